@@ -1,0 +1,16 @@
+namespace SylaLio
+{
+    public partial class FH_CargaProductoRecolectable
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+        protected global::System.Web.UI.WebControls.Label lbTitulo;
+        protected global::System.Web.UI.WebControls.FileUpload fuEntrada;
+        protected global::System.Web.UI.WebControls.ImageButton imgRegresa;
+        protected global::System.Web.UI.WebControls.ImageButton imgGuarda;
+        protected global::System.Web.UI.WebControls.Label lbMensaje;
+        protected global::System.Web.UI.WebControls.Label lblProductos;
+        protected global::System.Web.UI.WebControls.HyperLink hlnkArchivoProc;
+        protected global::System.Web.UI.WebControls.ImageButton imgMuestraError;
+        protected global::System.Web.UI.WebControls.CheckBox chkAfectaInventario;
+    }
+}

@@ -1,0 +1,19 @@
+namespace SylaLio
+{
+    public partial class FH_Cat_TipoCajaCab
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlHead Head1;
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+        protected global::System.Web.UI.ScriptManager ScriptManager1;
+        protected global::System.Web.UI.UpdatePanel UpdatePanel1;
+        protected global::System.Web.UI.WebControls.Label lblTitulo;
+        protected global::System.Web.UI.WebControls.DataGrid GrTipoCaja;
+        protected global::System.Web.UI.WebControls.ImageButton imgRegresa;
+        protected global::System.Web.UI.WebControls.ImageButton imgNuevo;
+        protected global::System.Web.UI.WebControls.ImageButton imgEdit;
+        protected global::System.Web.UI.WebControls.TextBox TxtBusqueda;
+        protected global::System.Web.UI.WebControls.ImageButton imgBuscaOrden;
+        protected global::System.Web.UI.WebControls.ImageButton imgMuestraTodo;
+        protected global::System.Web.UI.WebControls.DropDownList CBO_Mensajes;
+    }
+}

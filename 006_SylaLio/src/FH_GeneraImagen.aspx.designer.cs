@@ -1,0 +1,7 @@
+namespace SylaLio
+{
+    public partial class FH_GeneraImagen
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    }
+}

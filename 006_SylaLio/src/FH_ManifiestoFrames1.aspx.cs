@@ -1,0 +1,18 @@
+using System;
+using System.Web;
+using System.Web.SessionState;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+using System.Data.SqlClient;
+
+namespace SylaLio
+{
+	public class FH_ManifiestoFrames1 : System.Web.UI.Page
+	{
+		
+		protected void Page_Load(object sender, System.EventArgs e)
+		{
+		}
+	}
+}
