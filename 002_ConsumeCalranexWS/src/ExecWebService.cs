@@ -12,8 +12,8 @@ using Path = System.IO.Path;
 namespace ConsumeCalranex_WS;
 
 /// <summary>
-/// Holds the credentials and endpoint set through the set_ methods; Consume posts one request per
-/// call and opens a new connection each time.
+/// Holds the credentials and endpoint set through the URL, Usuario and Password properties;
+/// Consume posts one request per call and opens a new connection each time.
 /// </summary>
 public class ExecWebService
 {
@@ -30,7 +30,7 @@ public class ExecWebService
 	public virtual string Consume(string xml)
 	{
 		string text = "";
-		// sURL has no default, so set_URL must be called first or the URL constructor throws.
+		// sURL has no default, so URL must be set first or the URL constructor throws.
 		URL uRL = new URL(sURL);
 		Properties properties = new Properties();
 		properties.setProperty("cco_user", sUsuario);
@@ -128,14 +128,14 @@ public class ExecWebService
 		bNuevo = false;
 	}
 
-	public virtual void set_Usuario(string Usuario)
+	public virtual string Usuario
 	{
-		sUsuario = Usuario;
+		set { sUsuario = value; }
 	}
 
-	public virtual void set_Password(string Password)
+	public virtual string Password
 	{
-		sPassword = Password;
+		set { sPassword = value; }
 	}
 
 	public virtual void set_NuevaInstancia(bool Nuevo)
@@ -143,9 +143,15 @@ public class ExecWebService
 		bNuevo = Nuevo;
 	}
 
-	public virtual void set_URL(string URL)
+	public virtual string URL
 	{
-		sURL = URL;
+		set { sURL = value; }
+	}
+
+	[JavaThrownExceptions("1;java/io/IOException;")]
+	public virtual string Archivo(string sArchivo)
+	{
+		return Consume(File.ReadAllText(sArchivo));
 	}
 
 	[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
