@@ -1,0 +1,1 @@
+<%@ Application Inherits="SylaLio.Global" Language="C#" %>
