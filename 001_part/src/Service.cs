@@ -22,9 +22,10 @@ public class Service : System.Web.Services.WebService
         String Mensaje = "";
 
         datos.Archivo = Archivo;
-        // The server and database are fixed in code, so every request goes to the same database.
+        // The server comes from the web.config and the database is fixed, so every request goes
+        // to the same database.
         // Only Cliente, Archivo and idXMLSession come from the caller.
-        datos.Servidor = "10.10.4.1";
+        datos.Servidor = System.Configuration.ConfigurationManager.AppSettings["ServidorCalranex"];
         datos.BaseDatos = "fh_calranex";
         datos.ID_XML_Session = idXMLSession;
         datos.Entidad = Cliente;
@@ -58,7 +59,7 @@ public class Service : System.Web.Services.WebService
         String Mensaje = "";
 
         datos.Archivo = Archivo;
-        datos.Servidor = "10.10.4.1";
+        datos.Servidor = System.Configuration.ConfigurationManager.AppSettings["ServidorCalranex"];
         datos.BaseDatos = "fh_calranex";
         datos.ID_XML_Session = idXMLSession;
         datos.Entidad = Cliente;
@@ -87,7 +88,7 @@ public class Service : System.Web.Services.WebService
         String Mensaje = "";
 
         datos.Archivo = Archivo;
-        datos.Servidor = "10.10.4.1";
+        datos.Servidor = System.Configuration.ConfigurationManager.AppSettings["ServidorCalranex"];
         datos.BaseDatos = "fh_calranex";
         datos.ID_XML_Session = idXMLSession;
         datos.Entidad = Cliente;

@@ -11,6 +11,15 @@ using System.Reflection;
 public class clsFHL_ClaseBase
 {
     /// <summary>
+    /// Código de resultado para generaResultado. Mensaje es un resultado con error (Error = 1) cuyo
+    /// texto se muestra al usuario.
+    /// </summary>
+    public enum TiposDeResultado
+    {
+        Mensaje = 1
+    }
+
+    /// <summary>
     /// Variable privada usada para almacenar la cadena de conexión a la base de datos.
     /// </summary>
     private string m_CadenaConexion = "";

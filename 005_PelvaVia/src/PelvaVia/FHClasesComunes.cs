@@ -4,13 +4,13 @@ using System.Data;
 
 namespace PelvaVia
 {
-    #region clsMELVIFEN_ZPL_Codificador
+    #region clsFHL_ZPL_Codificador
     /// <summary>
     /// Builds a ZPL label. Every command is appended to codigoZPL and also returned as a fragment,
     /// and ToString gives the whole label. Values starting with i are inches and values starting
     /// with m are millimetres, both converted to dots at ImpresoraPPP (200 by default).
     /// </summary>
-    public class clsMELVIFEN_ZPL_Codificador : clsMELVIFEN_ClaseBase
+    public class clsFHL_ZPL_Codificador : clsFHL_ClaseBase
     {
         private int v_PrinterResolution;
         private String codigoZPL;
@@ -25,7 +25,7 @@ namespace PelvaVia
 
         private Double v_iCharWidth;
 
-        public clsMELVIFEN_ZPL_Codificador()
+        public clsFHL_ZPL_Codificador()
         {
             this.codigoZPL = "";
             this.v_PrinterResolution = 200;
@@ -255,7 +255,7 @@ namespace PelvaVia
             set { this.v_iCharWidth = value; }
         }
     }
-    #endregion clsMELVIFEN_ZPL_Codificador
+    #endregion clsFHL_ZPL_Codificador
 
     #region clsPersFH
     /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.IO;
-using FH.Utilerias;
 namespace PelvaVia
 {
     public partial class Persistencia:clsFHL_LecturaXML

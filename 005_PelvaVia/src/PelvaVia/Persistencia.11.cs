@@ -1,9 +1,6 @@
 using System;
 using System.Data.SqlClient;
-using FHLogistica;
 using System.Data;
-using FHL;
-using FH;
 using System.IO;
 using ATEB.Traductor;
 using ConsumeCalranex_WS;
@@ -14,21 +11,8 @@ namespace PelvaVia
 	/// Loads an inbound 3B14 message into B2B_3B14CAB and produces the matching outbound 3B14
 	/// response file.
 	/// </summary>
-	public class Persistencia:clsFHL_LecturaXML
+	public partial class Persistencia:clsFHL_LecturaXML
 	{
-		private clsPersFH oPers;
-		private string ArchivoB2B;
-		private string Sinserta;
-		private string mensajes;
-		private string fileName;
-		private string  linea_truncada;
-		public string Servidor {get;set;}
-		public string BaseDatos {get;set;}
-		public string Archivo {get;set;}
-		public string ID_XML_Session {get;set;}
-		public string CarpetaOrigen {get;set;}
-		public string CarpetaDestino {get;set;}
-		public string MensajeError {get;set;}
 		
 		/// <summary>
 		/// Runs one inbound file end to end inside a single transaction. It copies the file,

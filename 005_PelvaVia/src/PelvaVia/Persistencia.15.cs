@@ -18,21 +18,8 @@ namespace PelvaVia
     /// header and line items in the logistics database within a single transaction opened by
     /// proc3B12_req.
     /// </summary>
-    public class Persistencia : clsFHL_LecturaXML
+    public partial class Persistencia : clsFHL_LecturaXML
     {
-        private clsPersFH oPers;
-        private string Sinserta;
-        private string mensajes;
-        private string linea_truncada;
-        private string ruta_archivos_xml;
-        private string ruta_destino_txt;
-
-        public string Servidor { get; set; }
-        public string BaseDatos { get; set; }
-        public string Entidad { get; set; }
-        public string Archivo { get; set; }
-        public string CarpetaOrigen { get; set; }
-        public string MensajeError { get; set; }
 
 
         /// <summary>
@@ -518,13 +505,5 @@ namespace PelvaVia
             return RecibioC;
         }
 
-        /// <summary>
-        /// Doubles single quotes so a value can sit inside a SQL string literal. Null is returned
-        /// unchanged.
-        /// </summary>
-        private static string TextoSql(string valor)
-        {
-            return valor == null ? null : valor.Replace("'", "''");
-        }
     }
 }

@@ -405,7 +405,7 @@ namespace PelvaVia
                                         // uses Muestra() without the local transaction, so a later
                                         // rollback here does not undo the SIR change.
                                         oPers.BaseDatos = "FH_CALRANEX_SYSTEM";
-                                        oPers.Servidor = "10.10.4.15";
+                                        oPers.Servidor = System.Configuration.ConfigurationManager.AppSettings["ServidorCalranexSystem"];
                                         oPers.Sentencia = "EXEC sp_fhl_intercabioTCAD_SIR @SO ='" + cSO.Replace("'", "''") + "', @nPeso =" + cPeso + ",@nBultos =" + cNumBultos;
                                         Bitacora("Sentencia: " + oPers.Sentencia);
                                         Daux = oPers.Muestra();
@@ -420,7 +420,7 @@ namespace PelvaVia
                                             // The server and database are switched back before the
                                             // registration runs on the local connection and
                                             // transaction.
-                                            oPers.Servidor = "10.10.4.5";
+                                            oPers.Servidor = System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"];
                                             oPers.BaseDatos = "FH_CALRANEX";
                                             oPers.Sentencia = @"EXEC sp_FHL_RegistraExporta @SO ='" + cSO.Replace("'", "''") + "', @Peso =" + cPeso + " ,@Bultos =" + cNumBultos;
                                             Daux = oPers.Muestra(oSQLTran, oSQLCon);

@@ -8,14 +8,12 @@ using System.IO;
 using System.Net.Mail;
 using System.Text;
 using System.Security.Cryptography;
-using Seguridad;
-using CallTraduction;
 
 
 
 namespace PelvaVia
 {
-    public class Persistencia : clsMELVIFEN_LecturaXML
+    public partial class Persistencia : clsFHL_LecturaXML
     {
         /// <summary>
         /// Converts the incoming shipping notice at ArchivoOrigen into a new notification file at

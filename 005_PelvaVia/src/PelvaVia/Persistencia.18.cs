@@ -3,10 +3,6 @@ using System.IO;
 using System.Text;
 using System.Xml;
 using System.Data.SqlClient;
-using FENRADEX.Seguridad.ConectorBD;
-using CSO_WS_NORLETOR;
-using CallTraduction;
-using libWS_NORLETOR;
 
 namespace PelvaVia {
 	public partial class Persistencia : clsFHL_LecturaXML {

@@ -1,30 +1,15 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
-using CommonFH;
 using System.IO;
-using PriArcMin.XML.Schema.Calranex.Base;
 using ATEB.Traductor;
 using System.Xml;
 
 namespace PelvaVia
 {
-    public class Persistencia : clsFHL_LecturaXML
+    public partial class Persistencia : clsFHL_LecturaXML
     {
-        #region "ATRIBUTOS"
 
-        clsPersFH oPers;
-        string Sinserta;
-        string mensajes, linea_truncada;
-        string ruta_archivos_xml;
-        string ruta_destino_txt;
-        public string Servidor { get; set; }
-        public string BaseDatos { get; set; }
-        public string Entidad { get; set; }
-        public string Archivo { get; set; }
-        public string CarpetaOrigen { get; set; }
-        public string MensajeError { get; set; }
-        #endregion
 
         #region "PROCEDIMIENTOS"
         private bool Genera_3b18_RBxx()

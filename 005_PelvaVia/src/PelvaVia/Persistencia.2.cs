@@ -5,7 +5,7 @@ using System.IO;
 
 namespace PelvaVia
 {
-    public partial class Persistencia : clsMELVIFEN_LecturaXML
+    public partial class Persistencia : clsFHL_LecturaXML
     {
         #region procedimientos
         #region B2B

@@ -2,7 +2,7 @@ namespace PelvaVia
 {
 
 
-    public partial class Persistencia : PelvaVia.clsMELVIFEN_LecturaXML
+    public partial class Persistencia : clsFHL_LecturaXML
     {
         private clsPersFH oPers = new clsPersFH();
         private string m_BaseDatos = "";
@@ -19,10 +19,10 @@ namespace PelvaVia
         private string m_Ticket = "";
         private string m_Motivo = "";
         private string ErrorDesc = "";
-        private bool m_Pruebas = false;
         private string mensajes = "";
         private string m_MessageError = "";
         private string m_NvaFechaPOD = "";
+        private string m_NvoContacto = "";
         private bool m_usarSendFTP = true;
         private string Sinserta = "";
         private string fileName = "";
@@ -304,12 +304,6 @@ namespace PelvaVia
         {
             get { return m_Mensaje; }
             set { m_Mensaje = value; }
-        }
-
-        public bool Pruebas
-        {
-            get { return m_Pruebas; }
-            set { m_Pruebas = value; }
         }
 
         public bool OrigenLaredo

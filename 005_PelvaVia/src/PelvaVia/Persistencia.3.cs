@@ -3,7 +3,6 @@ using System.IO;
 using System.Data;
 using System.Data.SqlClient;
 using ATEB.Traductor;
-using FHLSeguridad;
 
 
 namespace PelvaVia

@@ -391,14 +391,6 @@ namespace PelvaVia
             }
         }
 
-        /// <summary>
-        /// Doubles single quotes so a value can sit inside a T-SQL string literal. Null passes
-        /// through unchanged, and concatenating null gives an empty literal.
-        /// </summary>
-        private static String EscapaComillas(String valor)
-        {
-            return valor == null ? null : valor.Replace("'", "''");
-        }
 
     }
 }

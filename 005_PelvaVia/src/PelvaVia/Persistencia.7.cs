@@ -16,35 +16,8 @@ namespace PelvaVia
     /// Builds outbound shipment notification files from incident data, using the connection and
     /// transaction supplied by the caller. Log and message helpers come from the base class.
     /// </summary>
-    public class Persistencia : clsFHL_LecturaXML
+    public partial class Persistencia : clsFHL_LecturaXML
     {
-    	  private clsPersFH oPers;
-        
-        private string Sinserta;
-        
-        private string mensajes;
-        
-        private string linea_truncada;
-        
-        private string strError;
-        
-        public string Servidor { get; set; }
-
-        public string BaseDatos { get; set; }
-
-        public string Entidad { get; set; } 
-        
-        public string Archivo { get; set; }
-        
-        public string Ticket { get; set; }   // Se usará para pasar el Ticket de CALRANEX en k caso de que se este hablando de Calranex
-        
-        public string CarpetaDestino { get; set; }  // Se usará para pasar la carpeta vdonde se depositaran los archivos generados que se utilizarnan después para enviar el archivo de interface
-        
-        public string MensajeError { get; set; }   // Se usará para devolver los mensajes que se generen en esta clase        
-        
-        public string NvaFechaPOD {get;set;}
-        
-        public string NvoContacto {get;set;}
         
         // Duplica las comillas simples para usar el valor dentro de una literal SQL
         private static string Escapar(string valor)

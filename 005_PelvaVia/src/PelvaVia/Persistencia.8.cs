@@ -1,14 +1,10 @@
 using System;
 using System.Data;
-using FH.SQL.DAL;
-using FH.Services.Logg;
-using FH.Global;
-using FH.Dispatcher.Dispatcher;
 using FENRADEX.Seguridad;
 
 namespace PelvaVia
 {
-    public class Persistencia : clsFHL_LecturaXML
+    public partial class Persistencia : clsFHL_LecturaXML
     {
         //***************************************FORCE HANDLER LOGISTICA**************************************************************************************//
         //***********************************ENTRADA  CORE2LOG********************************************************************************************//

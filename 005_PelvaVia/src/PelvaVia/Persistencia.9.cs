@@ -4,12 +4,8 @@ using System.Data;
 using System.Xml;
 using System.Data.SqlClient;
 using System.Data.Common;
-using FH.Comun;
-using ATEB.Globales;
 using FENRADEX.Seguridad;
-using CallTraduction;
 using System.Web.Services;
-using CISCOWS;
 using PelvaVia;
 namespace PelvaVia
 {

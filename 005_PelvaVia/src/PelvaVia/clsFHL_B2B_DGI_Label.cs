@@ -1041,7 +1041,7 @@ namespace PelvaVia
             obtieneDatosDeConexion();
 
             // The endpoint is set here. Any URL loaded into DGI_WS_URL is not used for the call.
-            jConsume.URL = "https://wsgx-test.calranex.com/drd/services/por5";
+            jConsume.URL = System.Configuration.ConfigurationManager.AppSettings["UrlDGICalranex"];
             jConsume.Usuario = DGI_WS_User;
             jConsume.Password = DGI_WS_Password;
             

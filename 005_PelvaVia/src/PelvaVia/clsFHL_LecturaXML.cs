@@ -2,6 +2,7 @@ using System;
 using System.Data.SqlClient;
 using System.IO;
 using System.Net;
+using System.Configuration;
 using System.Xml.Serialization;
 
 namespace PelvaVia
@@ -39,7 +40,7 @@ namespace PelvaVia
                 Bitacora("incia transferencia de archivo del 64 al 112");
 
                 Bitacora("ya se conecto al 112");
-                using (NetworkConnection nc = new NetworkConnection(@"\\10.10.4.64\E$", new NetworkCredential(@"administrador", @"<password>", "EXAMPLE-DOMAIN")))
+                using (NetworkConnection nc = new NetworkConnection(@"\\" + ConfigurationManager.AppSettings["ServidorArchivosCalranex"] + @"\E$", new NetworkCredential(@"administrador", @"<password>", "EXAMPLE-DOMAIN")))
                 {
                     try
                     {
@@ -59,7 +60,7 @@ namespace PelvaVia
             else
             {
                 Bitacora("incia transferencia de archivo del 64 a local");
-                using (NetworkConnection nc = new NetworkConnection(@"\\10.10.4.64\E$", new NetworkCredential(@"administrador", @"<password>", "EXAMPLE-DOMAIN")))
+                using (NetworkConnection nc = new NetworkConnection(@"\\" + ConfigurationManager.AppSettings["ServidorArchivosCalranex"] + @"\E$", new NetworkCredential(@"administrador", @"<password>", "EXAMPLE-DOMAIN")))
                 {
                     try
                     {
@@ -75,11 +76,11 @@ namespace PelvaVia
 
 
                         if (!Pruebas)
-                            File.Copy(@"\\10.10.4.64\E$\FH\B2B\Calranex\Produccion\in\Pendiente\" + Xen_XML_ArchivoNombre, ArchivoRuta + "\\" + Xen_XML_ArchivoNombre, true);
+                            File.Copy(@"\\" + ConfigurationManager.AppSettings["ServidorArchivosCalranex"] + @"\E$\FH\B2B\Calranex\Produccion\in\Pendiente\" + Xen_XML_ArchivoNombre, ArchivoRuta + "\\" + Xen_XML_ArchivoNombre, true);
 
 
                         if (Pruebas)
-                            File.Copy(@"\\10.10.4.64\E$\FH\B2B\Calranex\Pruebas\in\Pendiente\" + Xen_XML_ArchivoNombre, ArchivoRuta + "\\" + Xen_XML_ArchivoNombre, true);
+                            File.Copy(@"\\" + ConfigurationManager.AppSettings["ServidorArchivosCalranex"] + @"\E$\FH\B2B\Calranex\Pruebas\in\Pendiente\" + Xen_XML_ArchivoNombre, ArchivoRuta + "\\" + Xen_XML_ArchivoNombre, true);
 
                         ArchivoRuta += Xen_XML_ArchivoNombre;
                         res = true;

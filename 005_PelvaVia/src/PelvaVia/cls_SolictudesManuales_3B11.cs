@@ -5,8 +5,6 @@ using System.Data.SqlClient;
 using System.Net;
 using System.Net.Mail;
 using PelvaVia;
-using PersGlobalCalranex;
-using PersSistemaFH;
 using Microsoft.Win32;
 
 using System.IO;
@@ -702,7 +700,7 @@ namespace PelvaVia
 		/// Replaces the listed accented vowels, ñ and Ñ with plain ASCII letters. Any other
 		/// non-ASCII character passes through unchanged.
 		/// </summary>
-		private static string ReemplazaCaractersNoPermitidos(string Cadena)
+		internal static string ReemplazaCaractersNoPermitidos(string Cadena)
 		{
 			string RetVal="";
 

@@ -84,8 +84,8 @@ namespace clsDGI_Lectora
             }
 
             //Abre una carpeta compartida de red a la que se conectará sin necesidad de iniciar sesión de en el SO
-            NetworkConnection nc = new NetworkConnection("\\\\10.10.4.4\\c$", new System.Net.NetworkCredential("administrador", "<password>", "EXAMPLE-DOMAIN"));
-            NetworkConnection nc1 = new NetworkConnection("\\\\10.10.3.64\\d$", new System.Net.NetworkCredential("administrator", "<password>", "svr-example"));
+            NetworkConnection nc = new NetworkConnection("\\\\" + System.Configuration.ConfigurationManager.AppSettings["ServidorADS"] + "\\c$", new System.Net.NetworkCredential("administrador", "<password>", "EXAMPLE-DOMAIN"));
+            NetworkConnection nc1 = new NetworkConnection("\\\\" + System.Configuration.ConfigurationManager.AppSettings["ServidorServiciosFH"] + "\\d$", new System.Net.NetworkCredential("administrator", "<password>", "svr-example"));
             
             try
             {

@@ -16,7 +16,7 @@ namespace PelvaVia.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://10.10.3.64/fhservice/b2bSendNotifycation.asmx")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1/fhservice/b2bSendNotifycation.asmx")]
         public string PelvaVia_wsEnviaArchivos_Service {
             get {
                 return ((string)(this["PelvaVia_wsEnviaArchivos_Service"]));
