@@ -572,7 +572,7 @@ namespace SelroLin
                                     try
                                     {
                                         oPers.DataBase = "FH_DISTRIBUCION";
-                                        oPers.Servidor = "10.10.4.4";
+                                        oPers.Servidor = System.Configuration.ConfigurationManager.AppSettings["ServidorADS"];
                                         oPers.Sentencia = "exec fh_DISTRIBUCION..sp_MELVIFEN_ManifiestoActualizaEstatus '" + Texto(Ticket) + "',3," + Numero(ID_Persona) + ",'" + Texto(NuevaFechaPOD) + "','" + Texto(Motivo) + "'";
                                         oPers.Ejecuta();
                                     }
@@ -606,7 +606,7 @@ namespace SelroLin
                                                 try
                                                 {
                                                     oPers.DataBase = "FH_DISTRIBUCION";
-                                                    oPers.Servidor = "10.10.4.4";
+                                                    oPers.Servidor = System.Configuration.ConfigurationManager.AppSettings["ServidorADS"];
                                                     oPers.Sentencia = "exec fh_DISTRIBUCION..sp_MELVIFEN_ManifiestoActualizaEstatus '" + Texto(Ticket) + "',3," + Numero(ID_Persona) + ",'" + Texto(NuevaFechaPOD) + "','" + Texto(Motivo) + "'";
                                                     oPers.Ejecuta();
                                                 }
@@ -621,7 +621,7 @@ namespace SelroLin
                                             oPelvaVia.Motivo = Motivo;
                                             if (oPelvaVia.Genera3b3OND(Ticket, Motivo, Coneccion, Transaccion) == false)
                                                 throw (new InvalidProgramException("No se Genero OND"));
-                                            SelroLin.FHwsTransfer.FH_wsTransfer FHFHwsTransfer = new SelroLin.FHwsTransfer.FH_wsTransfer();
+                                            SylaLio.wsTransfer.FH_wsTransfer FHFHwsTransfer = new SylaLio.wsTransfer.FH_wsTransfer();
                                             string sResul = FHFHwsTransfer.wst_02R(2711, long.Parse(Ticket));
                                             if (sResul == "341")
                                                 throw (new InvalidOperationException("No Se envio notificacion a Galrolor"));
@@ -680,7 +680,7 @@ namespace SelroLin
 				try
 				{
 					oPers.DataBase="FH_DISTRIBUCION";
-					oPers.Servidor="10.10.4.4";
+					oPers.Servidor=System.Configuration.ConfigurationManager.AppSettings["ServidorADS"];
 					oPers.Sentencia="exec fh_DISTRIBUCION..sp_MELVIFEN_ManifiestoActualizaEstatus '"+ Texto(Ticket) + "',3,"+Numero(ID_Persona)+",'" + Texto(NuevaFechaPOD) + "','" + Texto(Motivo) + "'";
 					oPers.Ejecuta();
 				}

@@ -108,7 +108,7 @@ public class clsFH_ClaseBase
         {
             try
             {
-                oConexion = new SqlConnection("Persist Security Info=True;User ID=app_user;Password=<password>;Initial Catalog=FH_ADS;Data Source=10.10.4.4;Packet Size=4096;");
+                oConexion = new SqlConnection("Persist Security Info=True;User ID=app_user;Password=<password>;Initial Catalog=FH_ADS;Data Source=" + System.Configuration.ConfigurationManager.AppSettings["ServidorADS"] + ";Packet Size=4096;");
                 oConexion.Open();
                 oTran = oConexion.BeginTransaction();
                 tmpBeginTransaction = true;
@@ -279,7 +279,7 @@ public class clsFH_ClaseBase
 
 class clsDataAccess
 {
-    String connectionString = "Data Source=10.10.4.4;initial catalog=FH_ADS;User id=app_user;password=<password>";
+    String connectionString = "Data Source=" + System.Configuration.ConfigurationManager.AppSettings["ServidorADS"] + ";initial catalog=FH_ADS;User id=app_user;password=<password>";
     public clsDataAccess()
     {
     }

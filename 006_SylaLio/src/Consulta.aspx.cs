@@ -2331,7 +2331,7 @@ namespace SylaLio
 		#region Funciones
         private int LocalForaneo (int NoIncidencia ,int idAcceso) {
 			int iando = -1;
-			String myConnection = "server='10.10.4.5'; user id='sa'; password='<password>'; database='FH_Gestion'";
+			String myConnection = "server='" + System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"] + "'; user id='sa'; password='<password>'; database='FH_Gestion'";
 			SqlConnection Connection  = new SqlConnection(myConnection);
 			SqlCommand myCommand = new SqlCommand();
 			myCommand.CommandType = CommandType.Text;

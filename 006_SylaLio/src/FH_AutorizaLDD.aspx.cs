@@ -14,7 +14,6 @@ using System.IO;
 using System.Net;
 using System.Data.SqlClient;
 
-using ConsumeCalranex_WS.b2b.calranex.com;
 
 namespace SylaLio
 {

@@ -12,6 +12,14 @@ using System.Web.Script.Services;
 
 namespace SylaLio {
     public partial class FH_CargaArchivosPC : System.Web.UI.Page {
+        protected FileUpload fuPedidos;
+        protected FileUpload fuCajas;
+        protected Panel PnlLog;
+        protected Panel PnlGrid;
+        protected Label LblGrid;
+        protected DropDownList cboTipoMovimiento;
+        protected DataGrid Gr_Docuemntos;
+        protected AjaxControlToolkit.ModalPopupExtender MPE_DescargaLog;
         clsPersLorraVio oPers = new clsPersLorraVio();
         String str_cnx = "";
 

@@ -9,7 +9,6 @@ using System.IO;
 using FlexCel.Core;
 using FlexCel.XlsAdapter;
 using FlexCel.Report;
-using LB;
 
 namespace SylaLio
 {

@@ -9,7 +9,6 @@ using CrystalDecisions.Shared;
 using CrystalDecisions.CrystalReports.Engine;
 using CrystalDecisions.ReportSource;
 using CrystalDecisions.Web;
-using PelvaVia.Personalizados;
 using FlexCel.Core;
 using FlexCel.XlsAdapter;
 using FlexCel.Report;

@@ -8,7 +8,6 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.IO;
 using System.Web.Services;
-using Reports;
 using System.Globalization;
 using System.Threading;
 using System.Data.SqlClient;

@@ -11,6 +11,7 @@ namespace SylaLio
 {
     public partial class FH_Hojaruta_OdsOtsMasivo : System.Web.UI.Page
     {
+        protected DropDownList DD_Client;
         string sManejoSesion;
         clsPersLorraVio oPers = new clsPersLorraVio();
         string strSQL = "";

@@ -8,8 +8,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using Reports;
-using FHL_ImpFedex;
 using System.Net;     // Clases de .NET para utilizar la red
 using System.IO;      // Clases de .NET para acceder a la entrada/salida
 using System.Globalization;

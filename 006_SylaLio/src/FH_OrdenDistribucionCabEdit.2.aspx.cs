@@ -98,12 +98,6 @@ namespace SylaLio
         {
         }
 
-        private static bool EsNumerico(string valor)
-        {
-            long numero;
-            return long.TryParse(valor, out numero);
-        }
-
         private static string ListaValoresSql(string lista)
         {
             string[] partes = lista.Split(',');

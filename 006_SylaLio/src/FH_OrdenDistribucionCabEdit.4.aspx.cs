@@ -294,7 +294,7 @@ namespace SylaLio
                 chkMayorista.Checked = false;
             }
         }
-        private bool EsNumerico(string Valor)
+        private static bool EsNumerico(string Valor)
         {
             float iValor=0;
             bool bResultado=false;

@@ -8,7 +8,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using Reports;
 using System.Web.Services;
 using Westwind.Web.Controls;
 
@@ -379,6 +378,67 @@ namespace SylaLio
             }
 
         }
+        private void imgGuarda_Click(object sender, ImageClickEventArgs e)
+        {
+            GuardaDistribucion(true);
+        }
+
+        protected void imgGuardaSinNotificar_Click(object sender, ImageClickEventArgs e)
+        {
+            GuardaDistribucion(false);
+        }
+
+        /// <summary>
+        /// Sentencia que GuardaOrdenDistribucion corre ya creada la orden (@id_incidencia es el ticket nuevo):
+        /// genera la recoleccion de los productos RECOLECTABLE del ticket de salida.
+        /// </summary>
+        private string GeneraSentenciaOrdenDistribucionRecoleccion()
+        {
+            return "exec fhl..sp_WebOrdenDistribucionRecoleccion @id_incidencia," + NumeroSQL(lstTicketsSeleccionados.Items[0].Value)
+                + ",'" + EscapaSQL(Session["sBase"].ToString().Trim()) + "'";
+        }
+
+        /// <summary>
+        /// Avisa por correo el kilometraje de Long Distance Drive capturado, como FH_AutorizaLDD: a los correos
+        /// de notificacion, o de confirmacion con NotificarCALRANEX; Paso se acepta por igual.
+        /// </summary>
+        private void EnviaNotificacionLDD(bool NotificarCALRANEX, bool Paso)
+        {
+            string Ticket = oPers.Incidencia.Trim().Length > 0 ? oPers.Incidencia.Trim() : txtTicket.Text.Trim();
+            string Para = "";
+            using (System.Data.SqlClient.SqlConnection cnx = new System.Data.SqlClient.SqlConnection("server='" + oPers.Servidor + "'; user id='sa'; password='<password>'; database='FH_GESTION'"))
+            {
+                System.Data.SqlClient.SqlCommand cmd = new System.Data.SqlClient.SqlCommand("select pag_valor from fh_gestionparametro where pag_parametro=@Parametro and id_persona=@Entidad", cnx);
+                cmd.Parameters.AddWithValue("@Parametro", NotificarCALRANEX ? "ID_b2b_correosLDDConfirmacion" : "ID_b2b_correosLDDNotificacion");
+                cmd.Parameters.AddWithValue("@Entidad", Session["Entidad"].ToString());
+                cnx.Open();
+                using (System.Data.IDataReader dr = cmd.ExecuteReader())
+                    while (dr.Read())
+                        Para += (Para.Length > 0 ? "," : "") + dr[0].ToString().Trim();
+            }
+            if (Para.Length == 0)
+                return;
+
+            oPers.Sentencia = "EXec FH_GESTION..sp_FHL_ParametrosCorreo";
+            DataTable oParametros = oPers.BuscaInfo().Tables[0];
+            string Texto = "Ticket: " + Server.HtmlEncode(Ticket) + "<br>Distancia: " + Server.HtmlEncode(txtKmLongDistance.Text.Trim())
+                + " Km<br>Autorizado por: " + Server.HtmlEncode(txtAutorizaLongDistance.Text.Trim());
+            System.Net.Mail.MailMessage mail = new System.Net.Mail.MailMessage(oParametros.Rows[0]["Usuario"].ToString().Trim(), Para,
+                "Administrador de servicios FHL.  " + Session["sBase"].ToString().Trim() + "  Ticket " + Ticket + " Notificacion de Long Distance Drive", Texto);
+            mail.IsBodyHtml = true;
+            System.Net.Mail.SmtpClient mailClient = new System.Net.Mail.SmtpClient(oParametros.Rows[0]["Servidor"].ToString().Trim());
+            mailClient.Credentials = new System.Net.NetworkCredential(oParametros.Rows[0]["Usuario"].ToString().Trim(), oParametros.Rows[0]["Password"].ToString().Trim());
+            mailClient.Port = int.Parse(oParametros.Rows[0]["PuertoSMTP"].ToString());
+            try
+            {
+                mailClient.Send(mail);
+            }
+            catch (Exception ex)
+            {
+                oPers.ShowMessage("No se logro enviar el correo:\n" + Server.HtmlEncode(ex.Message), this);
+            }
+        }
+
         private void CargaEmpresaResponsables()
         {
             oPers.Sentencia = "select cliente, RazonSocial from cliente";

@@ -1545,7 +1545,7 @@ namespace SylaLio
                         }
                         if (Session["sBase"].ToString() == "FH_CALRANEX")
                         {
-                            SylaLio.SelroLin.TerminaServicio webService = new SylaLio.SelroLin.TerminaServicio();
+                            global::SelroLin.TerminaServicio webService = new global::SelroLin.TerminaServicio();
                             webService.Id_Aplicacion = 6;
                             webService.Ticket = Session["Id_Incidencia"].ToString();
                             // Failures of the status service are ignored so that they do not hide

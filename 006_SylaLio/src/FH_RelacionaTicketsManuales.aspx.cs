@@ -171,7 +171,7 @@ namespace SylaLio
                     // Column 3 of the ticket grid is the key passed to noProcedeRelacion. Any
                     // error is swallowed and the grids are left as they were.
                     String IDK = grdTicketsManuales.SelectedItem.Cells[3].Text;
-                    PelvaVia.cls_SolictudesManuales_3B11.noProcedeRelacion(IDK);
+                    PelvaVia.cls_SolictudesManuales_3B11.noProcedeRelacion(IDK,"2");
                     aplicaFiltro();
                 }
                 catch

@@ -8,7 +8,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Xml.Linq;
-using Tf_SylaLio;
 using System.Data.SqlClient;
 using System.Drawing ;
 using System.Threading;
@@ -28,10 +27,10 @@ namespace SylaLio
             oPersMens.Pagina = "inicio";
             oPersMens.Idioma = Session["lang"].ToString();
 
-            pvServidor = "10.10.4.5";
+            pvServidor = System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"];
             if (Request.QueryString["Pagina"] != null)
             {
-                pvServidor = "10.10.4.232";
+                pvServidor = System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_232"];
                 Session.Add("Pagina","P");
             }
             else Session.Remove("Pagina");
@@ -108,7 +107,7 @@ namespace SylaLio
 	                        cmbRoll.Enabled = false;
                         }
                         else {
-							if (pvServidor == "10.10.4.5")
+							if (pvServidor == System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"])
 							{
 								Response.Redirect("Default.asp?Usuario=" + Session["Per_Nombre"].ToString().Trim() +
 															"&Logo=" + Session["Per_Imagen"].ToString().Trim() +
@@ -163,7 +162,7 @@ namespace SylaLio
             filcom.Parameters.AddWithValue("@Alias", AUser);
             filcom.Parameters.AddWithValue("@Contrasena", APass);
 
-            if (sq_Con.DataSource.Trim() != "10.10.4.5")
+            if (sq_Con.DataSource.Trim() != System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"])
             {
                 lblAviso.ForeColor = Color.Red;
                 lblAviso.Text = "Aviso. Todos los datos ingresados en esta sesion seran de prueba.";
@@ -195,7 +194,7 @@ namespace SylaLio
                 lblNvoPwd.Visible = liDias.TotalDays > 30;
                 imgGuardar.Visible = liDias.TotalDays > 30;
 
-                if (Request.QueryString["Pagina"] != null) { Session["sServidor"] = "10.10.4.232"; }
+                if (Request.QueryString["Pagina"] != null) { Session["sServidor"] = System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_232"]; }
 
                 oPersWeb.Servidor = Session["sServidor"].ToString();
                 oPersWeb.DataBase = Session["sBase"].ToString();
@@ -288,7 +287,7 @@ namespace SylaLio
             
             if (txtNvoPwd.Visible == false)
             {
-                if (pvServidor == "10.10.4.5")
+                if (pvServidor == System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"])
                 {
                     Response.Redirect("Default.asp?Usuario=" + Session["Per_Nombre"].ToString().Trim() +
                                                 "&Logo=" + Session["Per_Imagen"].ToString().Trim() +
@@ -312,7 +311,7 @@ namespace SylaLio
                 oPers.DataBase = "fh_gestion";
                 oPers.BuscaInfo();
 
-                if (pvServidor == "10.10.4.5")
+                if (pvServidor == System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"])
                 {
                     Response.Redirect("Default.asp?Usuario=" + Session["Per_Nombre"].ToString().Trim() +
                                                 "&Logo=" + Session["Per_Imagen"].ToString().Trim() +

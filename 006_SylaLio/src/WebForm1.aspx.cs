@@ -68,10 +68,10 @@ namespace SylaLio
         {
 			oPersMens.Pagina="inicio";
 			oPersMens.Idioma = Session["lang"].ToString();
-			pvServidor = "10.10.4.5";
+			pvServidor = System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"];
 			if(Request.QueryString["Pagina"]!=null)
 			{
-				pvServidor="10.10.4.5";				
+				pvServidor=System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"];				
 				Session.Add("Pagina","P");
 			}
 			else
@@ -190,7 +190,7 @@ namespace SylaLio
 			sql += AUser.Replace("'", "''") + "' and p.Per_Contrasena = '" + APass.Replace("'", "''") + "' and p.per_estatus!=2";
 
 
-			if (pvServidor != "10.10.4.5" && pvServidor!= "10.10.4.12")
+			if (pvServidor != System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"] && pvServidor!= System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_12"])
 			{
 				lblAviso.ForeColor = Color.Red ;
 				lblAviso.Text = "Aviso. Todos los datos ingresados en esta sesion seran de prueba.";
@@ -252,7 +252,7 @@ namespace SylaLio
 				//los accesos a bd así como los roles del usuario en curso
 				if(Request.QueryString["Pagina"]!=null)
 				{
-					Session["sServidor"]="10.10.4.5";
+					Session["sServidor"]=System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"];
 				}
 				oFunciones.Servidor=Session["sServidor"].ToString();
 				oFunciones.DataBase=Session["sBase"].ToString();
@@ -417,7 +417,7 @@ namespace SylaLio
 			
 			if(!txtNvoPwd.Visible)
 			{
-				if(pvServidor=="10.10.4.5")
+				if(pvServidor==System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"])
 				{
 					Response.Redirect("Default.asp?Usuario="+Session["Per_Nombre"].ToString().Trim()+"&Logo="+Session["Per_Imagen"].ToString().Trim()+"&perm="+Session["sRol"].ToString());
 				}
@@ -527,7 +527,7 @@ namespace SylaLio
 						}
 						else
 						{
-							if(pvServidor=="10.10.4.5")
+							if(pvServidor==System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"])
 							{
 								Response.Redirect("Default.asp?Usuario="+Session["Per_Nombre"].ToString().Trim()+"&Logo="+Session["Per_Imagen"].ToString().Trim()+"&perm="+Session["sRol"].ToString());
 							}
@@ -573,7 +573,7 @@ namespace SylaLio
 				oPers.DataBase="fh_gestion";
 				oPers.BuscaInfo();
 				
-				if(pvServidor=="10.10.4.5")
+				if(pvServidor==System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"])
 				{
 					Response.Redirect("Default.asp?Usuario="+Session["Per_Nombre"].ToString().Trim()+"&Logo="+Session["Per_Imagen"].ToString().Trim()+"&perm="+Session["sRol"].ToString());
 				}

@@ -378,19 +378,5 @@ namespace SylaLio
             return true;
         }
 
-        private static string SqlTexto(string valor)
-        {
-            return valor == null ? valor : valor.Replace("'", "''");
-        }
-
-        private static string SqlNumero(string valor)
-        {
-            decimal numero;
-            if (string.IsNullOrWhiteSpace(valor) || decimal.TryParse(valor, NumberStyles.Float, CultureInfo.InvariantCulture, out numero))
-            {
-                return valor;
-            }
-            throw new FormatException("Valor numérico no válido: " + valor);
-        }
     }
 }

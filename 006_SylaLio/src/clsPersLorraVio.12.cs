@@ -15,7 +15,6 @@ using FlexCel.Render;
 using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
 using System.IO.Compression;
-using TMSWebControls;
 
 namespace SylaLio
 {

@@ -19,10 +19,6 @@ namespace SylaLio
 {
     public partial class clsPersLorraVio
     {
-        private string str_cnx;
-        public string Sentencia { set; get;}
-        public string Servidor { set; get;}
-        public string DataBase { set; get; }
        
 
         //Funciones ImportacionImeis
@@ -379,7 +375,7 @@ namespace SylaLio
         }
 
 
-        public bool BrightStarOs(string Server_MapPath, string IDPersona, FileUpload fuLEnt, Page oPagina, string Entidad, ref string Error, bool bAfectaInventario, int id_entidad)
+        public bool TelbeDorOs(string Server_MapPath, string IDPersona, FileUpload fuLEnt, Page oPagina, string Entidad, ref string Error, bool bAfectaInventario, int id_entidad)
         {
 
             string dir = "c:\\tmp\\";

@@ -10,11 +10,9 @@ using System.IO.Ports;
 using System.Data;
 using FlexCel.XlsAdapter;
 using FlexCel.Core;
-using iTextSharp.text.pdf;
 using System.IO;
 using System.Security.Cryptography;
 using SylaLio;
-using Reports;
 using System.Globalization;
 
 namespace SylaLio
@@ -113,7 +111,7 @@ namespace SylaLio
             string CamposObligatoriosEntradaMasiva = "";
             DateTime dtConvertida;
             if (bAfectaInventario 
-                && this.Servidor.Trim() != "10.10.4.232")
+                && this.Servidor.Trim() != System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_232"])
             { 
                 string cpBackUp = "E:\\Respaldo BD\\" + Entidad + "\\" + Entidad + "_" + DateTime.Now.Year.ToString() +
                             DateTime.Now.Month.ToString().PadLeft(2,'0') + DateTime.Now.Day.ToString().PadLeft(2,'0') +

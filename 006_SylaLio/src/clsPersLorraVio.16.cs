@@ -6,10 +6,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Data.SqlClient;
 using System.Web.Caching;
-using TMSWebControls;
 using System.Security.Cryptography;
-using CrystalDecisions.CrystalReports.Engine;
-using CrystalDecisions.Shared;
 using SylaLio;
 
 using FlexCel.Core;
@@ -722,6 +719,76 @@ namespace SylaLio
             return true;
 
 
+        }
+        #endregion
+
+        #region CargaProductoDalrotro
+
+        /// <summary>
+        /// Catalogo de productos de FH_DALROTRO: renglon 1 encabezados; columnas Almacen, Estilo, Clave,
+        /// Unidades por empaque y Descripcion. El codigo es Estilo|Clave|Unidades, como lo buscan las
+        /// importaciones de arriba. Pasa por catalogo y sp_cargacatalogo; bitacora en c:\tmp\log_archivo.
+        /// </summary>
+        public bool CargaProductoDalrotro(string Server_MapPath, string IDPersona, FileUpload fuLEnt, Page oPagina, string Entidad, ref string Error, bool bAfectaInventario, int id_entidad)
+        {
+            Errores = "";
+            string oFilename = System.IO.Path.GetFileName(fuLEnt.FileName);
+            fuLEnt.SaveAs(@"c:\tmp\" + oFilename);
+            XlsFile XLS = new XlsFile(true);
+            XLS.Open(@"c:\tmp\" + oFilename);
+            if (XLS.GetCellValue(2, 3) == null || XLS.GetCellValue(2, 5) == null)
+            {
+                Errores = "1";
+                return false;
+            }
+
+            bool bError = false;
+            str_cnx = "server='" + Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
+            SqlConnection conn = new SqlConnection(str_cnx);
+            conn.Open();
+            SqlTransaction trans = conn.BeginTransaction();
+            try
+            {
+                new SqlCommand("delete from catalogo", conn, trans).ExecuteNonQuery();
+                for (int Row = 2; Row <= XLS.RowCount && XLS.GetCellValue(Row, 3) != null; Row++)
+                {
+                    string sUnidades = Convert.ToString(XLS.GetCellValue(Row, 4)).Trim();
+                    SqlCommand cmd = new SqlCommand("select almacen from almacen where descripcion=@Descripcion", conn, trans);
+                    cmd.Parameters.AddWithValue("@Descripcion", Convert.ToString(XLS.GetCellValue(Row, 1)).Trim());
+                    object oAlmacen = cmd.ExecuteScalar();
+                    if (oAlmacen == null || !IsNumeric(sUnidades))
+                    {
+                        XLS.SetCellValue(Row, 6, oAlmacen == null ? "Esta mal escrito el almacen" : "Solo números en unidades por empaque");
+                        bError = true;
+                        continue;
+                    }
+                    cmd = new SqlCommand("insert into catalogo (Almacen,Codigo,Descripcion,Familiapt,Maximo,Minimo,Marca,Costo,PesoKilogramos,contenidoreal,numerocajas,linea) "
+                        + "values (@Almacen,@Codigo,@Descripcion,1,0,0,0,0,0,@Unidades,0,@Linea)", conn, trans);
+                    cmd.Parameters.AddWithValue("@Almacen", oAlmacen);
+                    cmd.Parameters.AddWithValue("@Codigo", Convert.ToString(XLS.GetCellValue(Row, 2)).Trim() + "|" + Convert.ToString(XLS.GetCellValue(Row, 3)).Trim() + "|" + sUnidades);
+                    cmd.Parameters.AddWithValue("@Descripcion", Convert.ToString(XLS.GetCellValue(Row, 5)).Trim());
+                    cmd.Parameters.AddWithValue("@Unidades", sUnidades);
+                    cmd.Parameters.AddWithValue("@Linea", Row.ToString());
+                    cmd.ExecuteNonQuery();
+                    XLS.SetCellValue(Row, 6, "Producto correcto");
+                }
+                if (!bError)
+                    new SqlCommand("execute sp_cargacatalogo", conn, trans).ExecuteNonQuery();
+                XLS.SetCellValue(1, 6, bError ? "NO SE PROCESO EL ARCHIVO" : "Se dieron de alta los productos");
+                XLS.Save(@"c:\tmp\log_" + oFilename);
+                if (bError) trans.Rollback(); else trans.Commit();
+            }
+            catch (Exception ex)
+            {
+                trans.Rollback();
+                bError = true;
+                bitacora(oFilename, "NO se realizo la carga del archivo por " + ex.Message);
+            }
+            finally
+            {
+                conn.Close();
+            }
+            return !bError;
         }
         #endregion
         

@@ -23,7 +23,7 @@ namespace SylaLio
             return valor == null ? null : valor.Replace("'", "''");
         }
 
-        public bool CargaArchivoGaldevia_eDocumento(System.Web.UI.WebControls.FileUpload fuCarga, int Id_Persona)
+        public bool CargaArchivoAvaya_eDocumento(System.Web.UI.WebControls.FileUpload fuCarga, int Id_Persona)
         {
             bool bProcesados = false;
             bool Bandera = false;
@@ -110,7 +110,7 @@ namespace SylaLio
         /// <param name="fuCarga"></param>
         /// <param name="Cuenta">Cuenta</param>
         /// <returns></returns>
-        public bool CargaArchivoGaldeviaDo(System.Web.UI.WebControls.FileUpload fuCarga, string Cuenta)
+        public bool CargaArchivoAvayaDo(System.Web.UI.WebControls.FileUpload fuCarga, string Cuenta)
         {
             bool bProcesados = false;
             bool Bandera = false;
@@ -212,7 +212,7 @@ namespace SylaLio
             DataSet dsEST;
             #region Inicializa_Conexion
 
-            str_cnx = "server='10.10.4.5'; user id='sa'; password='DB_PASSWORD'; database='" + Entidad.Trim() + "'";
+            str_cnx = "server='" + System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"] + "'; user id='sa'; password='DB_PASSWORD'; database='" + Entidad.Trim() + "'";
 
             IDbConnection cnx_SQLServer = new SqlConnection(str_cnx);
             cnx_SQLServer.Open();

@@ -614,16 +614,5 @@ namespace SylaLio
 
 	        }
 
-	        /// <summary>
-	        /// Builds a T-SQL string literal by doubling each apostrophe, so O'Brien becomes
-	        /// 'O''Brien'. A null value becomes the bare keyword NULL with no quotes, so the stored
-	        /// procedure receives SQL NULL rather than the text "NULL".
-	        /// </summary>
-	        private static string Literal(string valor)
-	        {
-	            if (valor == null)
-	                return "NULL";
-	            return "'" + valor.Replace("'", "''") + "'";
-	        }
 	    }
 	}

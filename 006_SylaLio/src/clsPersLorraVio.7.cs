@@ -10,17 +10,11 @@ using System.Web.UI.HtmlControls;
 using System.IO;
 using System.Linq;
 
-using FHL_ImpFedex;
 using FlexCel.XlsAdapter;
-using CrystalDecisions.CrystalReports.Engine;
 namespace SylaLio
 {
     public partial class clsPersLorraVio
     {
-        private static string EscapaTexto(string valor)
-        {
-            return valor == null ? null : valor.Replace("'", "''");
-        }
 
         public bool ImportacionRMA(string Server_MapPath, string IDPersona, FileUpload fuLEnt, Page oPagina, string Entidad, ref string Error, bool bAfectaInventario, int id_entidad,string hoja)
         {

@@ -6,10 +6,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using AjaxControlToolkit;
-using iTextSharp;
-using iTextSharp.text.pdf;
-using iTextSharp.text;
 
 
 /// <summary>
@@ -20,10 +16,6 @@ namespace SylaLio
     public partial class clsPersLorraVio
     {
 
-        private static string EscapaSql(string valor)
-        {
-            return valor == null ? null : valor.Replace("'", "''");
-        }
 
         private static string NombreBase(string cuenta)
         {
@@ -31,7 +23,7 @@ namespace SylaLio
             return "[" + cuenta.Trim().Replace("]", "]]") + "]";
         }
 
-        public bool HoyCargaCajas(System.Web.UI.WebControls.FileUpload fuCarga, string Cuenta)
+        public bool CargaCajas(System.Web.UI.WebControls.FileUpload fuCarga, string Cuenta)
         {
             int CajasInsertadas = 0;
             string TotaldePedido="0";

@@ -24,7 +24,6 @@ namespace SylaLio
 
         public bool CargaPedidos(FileUpload fuCarga, string Cuenta, string TipoMovimiento)
         {
-            int i_Procesados = 0;
             str_cnx = "server='" + Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
 
 
@@ -32,6 +31,21 @@ namespace SylaLio
             cnx.Open();
             SqlTransaction tran = cnx.BeginTransaction();
 
+            bool blnConstruido = CargaArchivoPedidos(fuCarga, Cuenta, TipoMovimiento, cnx, tran);
+            if (blnConstruido)
+            {
+                tran.Commit();
+                cnx.Close();
+            }
+            return blnConstruido;
+        }
+
+        /// <summary>
+        /// Carga el archivo de pedidos dentro de la transaccion del llamador; si no hay error la deja abierta.
+        /// </summary>
+        public bool CargaArchivoPedidos(FileUpload fuCarga, string Cuenta, string TipoMovimiento, IDbConnection cnx, IDbTransaction tran)
+        {
+            int i_Procesados = 0;
 
             string archivo1 = fuCarga.FileName;
 
@@ -430,7 +444,6 @@ namespace SylaLio
                     }
                     else
                     {
-                        tran.Commit();
                         xlsxFile.Save("c:\\tmp\\logPedidos" + System.IO.Path.GetFileName(archivo1));
                         blnConstruido = true;
                     }
@@ -453,7 +466,7 @@ namespace SylaLio
             }
             finally
             {
-                if (cnx.State == ConnectionState.Open)
+                if (!blnConstruido && cnx.State == ConnectionState.Open)
                     cnx.Close();
             }
             return blnConstruido;

@@ -17,7 +17,7 @@ namespace SylaLio
         #region "Variables"
         
         private string m_strSQL = "";
-        private string m_strServer = "10.10.4.5";
+        private string m_strServer = System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"];
         private string m_strDataBase = "";
         private string m_strSentencia = "";
         private string m_Error = "";
@@ -37,7 +37,7 @@ namespace SylaLio
 
         public clsPersLorraVio()
         {           
-            if (this.Servidor == null || this.Servidor == "") this.Servidor = "10.10.4.5";
+            if (this.Servidor == null || this.Servidor == "") this.Servidor = System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"];
             this.str_cnx = "server='" + this.Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + this.DataBase.Trim() + "'";
         } //end function
 

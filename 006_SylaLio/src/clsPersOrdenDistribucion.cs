@@ -20,7 +20,7 @@ namespace SylaLio
         #region Variables
         System.Data.IDbConnection m_idcConection;
 
-        private string m_strServer = "10.10.4.5";
+        private string m_strServer = System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"];
 		private string m_strDataBase = "";
 		private string m_strSentencia = "";
 		private string str_cnx="";
@@ -35,7 +35,7 @@ namespace SylaLio
         public clsPersOrdenDistribucion()
         {
            if (Servidor==null || Servidor=="")
-               Servidor = "10.10.4.5";
+               Servidor = System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"];
         }
 
         public bool GuardaOrdenDistribucion( DataGrid oGrid,string Entidad,ref string sRet,System.Web.UI.Page oPagina,string strSentencia,bool NotificaGalrolor,int accion)

@@ -9,7 +9,6 @@ using System.Globalization;
 using System.Web.UI;
 using FlexCel.Core;
 using FlexCel.XlsAdapter;
-using TNS.BC.Utilitarios;
 namespace SylaLio
 {
     public partial class clsPersLorraVio

@@ -41,7 +41,7 @@ namespace SylaLio
                 Session["PaginaCab"] = "0";
             }
 
-            Session["sServidor"] = "10.10.4.94";
+            Session["sServidor"] = System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_94"];
             Session["sBase"] = "FH_Calranex";
 
             CargaGrid(Session["sServidor"].ToString(), Session["sBase"].ToString(), (TXT_Almacen.Value.Trim().Length > 0));

@@ -10,7 +10,6 @@ using DataGridControls;
 using System.Data.Odbc;
 using System.Threading;
 using System.Globalization;
-using LB;
 
 namespace SylaLio
 {

@@ -30,7 +30,7 @@ namespace SylaLio
             }
             if (Session["sServidor"] != null)
             {
-                if (Session["sServidor"].ToString().Trim() != "10.10.4.5")
+                if (Session["sServidor"].ToString().Trim() != System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"])
                 {
                     sParametros = "Pagina=p";
                 }

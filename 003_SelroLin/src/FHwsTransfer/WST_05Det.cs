@@ -2,9 +2,9 @@ using System;
 using System.Xml;
 using System.Xml.Serialization;
 
-namespace SelroLin.FHwsTransfer
+namespace SylaLio.wsTransfer
 {
-    [XmlType(Namespace = "http://services.example/")]
+    [XmlType(Namespace = "http://bellelio.com/")]
     [Serializable()]
     [System.ComponentModel.DesignerCategory("code")]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
