@@ -6,6 +6,8 @@ ROOT=$(cd "$(dirname "$0")" && pwd)
 RUN="$ROOT/run"
 mkdir -p "$RUN/nginx"
 export MONO_IOMAP=all
+# FreeTDS (the code's ODBC connections) finds the SQL Server stand-in's port here.
+export TDSPORT=1433
 
 # 1. MariaDB and the SQL Server stand-in (stubs/SqlServer).
 if [ -x "$ROOT/stubs/SqlServer/start.sh" ]; then "$ROOT/stubs/SqlServer/start.sh"; fi

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text;
@@ -6,13 +9,72 @@ using System.Threading.Tasks;
 
 namespace Tests;
 
-/// <summary>A browser session against the running program: cookies, pages and SOAP calls.</summary>
+/// <summary>A browser session against the running program: cookies, pages, form postbacks and SOAP calls.</summary>
 public class Web
 {
     public const string Base = "http://127.0.0.1:8080/";
     readonly HttpClient client = new(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = true });
 
-    public async Task<string> Get(string path) => await client.GetStringAsync(Base + path);
+    /// <summary>The last page received and its address.</summary>
+    public string Page = "";
+    public Uri Url = new(Base);
+
+    public async Task<string> Get(string path) => await Keep(await client.GetAsync(new Uri(Url, path)));
+
+    /// <summary>Posts the current page's form back as a browser would: its fields as they stand, changed by the given ones.
+    /// An image button is clicked by passing its name (name.x and name.y are sent); a link or auto-postback control by __EVENTTARGET.</summary>
+    public async Task<string> Post(params (string Name, string Value)[] changes)
+    {
+        var fields = FormFields(Page);
+        foreach (var (name, value) in changes)
+        {
+            if (name.EndsWith("!")) { var button = name.TrimEnd('!'); fields[button + ".x"] = "1"; fields[button + ".y"] = "1"; }
+            else fields[name] = value;
+        }
+        var action = Regex.Match(Page, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value;
+        var target = new Uri(Url, WebUtility.HtmlDecode(action));
+        return await Keep(await client.PostAsync(target, new FormUrlEncodedContent(fields)));
+    }
+
+    /// <summary>Logs in through InicioSesion.aspx and returns the page it lands on.</summary>
+    public async Task<string> Login(string user = "admin", string password = "admin")
+    {
+        await Get(Base + "InicioSesion.aspx");
+        return await Post(("edUname", user), ("edPasswd", password), ("imgAcceso!", ""));
+    }
+
+    async Task<string> Keep(HttpResponseMessage reply)
+    {
+        Url = reply.RequestMessage!.RequestUri!;
+        Page = await reply.Content.ReadAsStringAsync();
+        return Page;
+    }
+
+    /// <summary>The fields a browser would send: inputs with values, checked boxes, each select's chosen option, text areas.</summary>
+    static Dictionary<string, string> FormFields(string html)
+    {
+        var fields = new Dictionary<string, string>();
+        string Attr(string tag, string name) => WebUtility.HtmlDecode(Regex.Match(tag, $"\\b{name}=\"([^\"]*)\"").Groups[1].Value);
+        foreach (Match m in Regex.Matches(html, "<input[^>]*>", RegexOptions.IgnoreCase))
+        {
+            var type = Attr(m.Value, "type").ToLowerInvariant();
+            var name = Attr(m.Value, "name");
+            if (name == "" || type is "submit" or "image" or "button" or "file") continue;
+            if (type is "checkbox" or "radio" && !m.Value.Contains("checked")) continue;
+            fields[name] = type is "checkbox" && !m.Value.Contains("value=") ? "on" : Attr(m.Value, "value");
+        }
+        foreach (Match m in Regex.Matches(html, "<select[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</select>", RegexOptions.Singleline | RegexOptions.IgnoreCase))
+        {
+            var options = Regex.Matches(m.Groups[2].Value, "<option([^>]*)>", RegexOptions.IgnoreCase).Select(o => o.Groups[1].Value).ToList();
+            var chosen = options.FirstOrDefault(o => o.Contains("selected")) ?? options.FirstOrDefault();
+            if (chosen != null) fields[WebUtility.HtmlDecode(m.Groups[1].Value)] = Attr(chosen, "value");
+        }
+        foreach (Match m in Regex.Matches(html, "<textarea[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</textarea>", RegexOptions.Singleline | RegexOptions.IgnoreCase))
+            fields[WebUtility.HtmlDecode(m.Groups[1].Value)] = WebUtility.HtmlDecode(m.Groups[2].Value);
+        fields["__EVENTTARGET"] = "";
+        fields["__EVENTARGUMENT"] = "";
+        return fields;
+    }
 
     /// <summary>Calls an operation of the B2B web service (/ws/Service.asmx) and returns its result text.</summary>
     public async Task<string> Soap(string operation, params (string Name, string Value)[] args)
