@@ -13,7 +13,7 @@ public static class Db
         return cnx;
     }
 
-    public static object? Scalar(string database, string sql, params (string Name, object Value)[] args)
+    public static object Scalar(string database, string sql, params (string Name, object Value)[] args)
     {
         using var cnx = Open(database);
         return Command(cnx, sql, args).ExecuteScalar();

@@ -179,6 +179,7 @@ namespace SylaLio
                 Session["Acc_ClaveDocufy"] = Rs_Datos["Acc_ClaveDocufy"].ToString().Trim();
                 Session["Id_Permiso"] = Rs_Datos["Id_Permiso"].ToString().Trim();
                 Session["Id_persona"] = Rs_Datos["Id_persona"].ToString().Trim();
+                Session["Entidad"] = Rs_Datos["id_entidad1"].ToString().Trim();
                 lblFechaPwd.Text = Rs_Datos["per_FechaUltCambioPwd"].ToString().Trim();
                 ldFecha1 = DateTime.Parse(lblFechaPwd.Text);
                 liDias = DateTime.Now.Subtract(ldFecha1);
