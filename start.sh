@@ -11,6 +11,8 @@ export TDSPORT=1433
 
 # 1. MariaDB and the SQL Server stand-in (stubs/SqlServer).
 if [ -x "$ROOT/stubs/SqlServer/start.sh" ]; then "$ROOT/stubs/SqlServer/start.sh"; fi
+# The mail server's stand-in (stubs/Smtp).
+"$ROOT/stubs/Smtp/start.sh"
 
 # 2. The ASP.NET applications: 006_SylaLio/src at /, 001_part/src at /ws/.
 # Drive-letter paths of the code (c:\tmp ...) resolve under the working directory.
