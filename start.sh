@@ -14,6 +14,14 @@ if [ -x "$ROOT/stubs/SqlServer/start.sh" ]; then "$ROOT/stubs/SqlServer/start.sh
 # The mail server's stand-in (stubs/Smtp).
 "$ROOT/stubs/Smtp/start.sh"
 
+# Windows' print spooler and networking (stubs/winspool, stubs/mpr), mapped for Mono: print jobs go to run/printer/.
+mkdir -p "$RUN/lib"
+gcc -shared -fPIC -o "$RUN/lib/libwinspool.so" "$ROOT/stubs/winspool/winspool.c"
+gcc -shared -fPIC -o "$RUN/lib/libmpr.so" "$ROOT/stubs/mpr/mpr.c"
+sed "s#</configuration>#<dllmap dll=\"i:winspool.drv\" target=\"$RUN/lib/libwinspool.so\"/><dllmap dll=\"i:mpr.dll\" target=\"$RUN/lib/libmpr.so\"/></configuration>#" \
+  /etc/mono/config > "$RUN/mono-config"
+export MONO_CONFIG="$RUN/mono-config" WINSPOOL_DIR="$RUN/printer"
+
 # 2. The ASP.NET applications: 006_SylaLio/src at /, 001_part/src at /ws/.
 # Drive-letter paths of the code (c:\tmp ...) resolve under the working directory.
 mkdir -p "$RUN/c:/tmp"
