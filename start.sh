@@ -22,12 +22,12 @@ sed "s#</configuration>#<dllmap dll=\"i:winspool.drv\" target=\"$RUN/lib/libwins
   /etc/mono/config > "$RUN/mono-config"
 export MONO_CONFIG="$RUN/mono-config" WINSPOOL_DIR="$RUN/printer"
 
-# 2. The ASP.NET applications: 006_SylaLio/src at /, 001_part/src at /ws/.
+# 2. The ASP.NET applications: 006_SylaLio/src at /, 001_part/src at /ws/, the partners' services (stubs/Partners) at /stubs/.
 # Drive-letter paths of the code (c:\tmp ...) resolve under the working directory.
 mkdir -p "$RUN/c:/tmp"
 cd "$RUN"
 nohup fastcgi-mono-server4 --socket=tcp:127.0.0.1:9000 \
-  --applications="/:$ROOT/006_SylaLio/src,/ws:$ROOT/001_part/src" \
+  --applications="/:$ROOT/006_SylaLio/src,/ws:$ROOT/001_part/src,/stubs:$ROOT/stubs/Partners" \
   --logfile="$RUN/fastcgi.log" --loglevels=Standard > "$RUN/fastcgi.out" 2>&1 &
 echo $! > "$RUN/fastcgi.pid"
 

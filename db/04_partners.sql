@@ -16,3 +16,11 @@ BEGIN
          'avisos@localhost' AS UsuarioMensaje;
 END$$
 DELIMITER ;
+
+-- Calranex's DGI disposition service (stubs/Partners/CalranexDGI.ashx), read by parameter name alone.
+INSERT INTO FH_GESTION.fh_gestionparametro (id_persona, pag_parametro, pag_valor)
+SELECT v.p, v.n, v.v FROM (
+  SELECT 173 p, 'ID_URL_DGI_CALRANEX_WEBSERVICE' n, 'http://127.0.0.1:8080/stubs/CalranexDGI.ashx' v UNION ALL
+  SELECT 173, 'ID_USR_WEBSERVICE_CALRANEX', 'fhl' UNION ALL
+  SELECT 173, 'ID_PWD_USR_WEBSERVICE_CALRANEX', 'fhl') v
+WHERE NOT EXISTS (SELECT 1 FROM FH_GESTION.fh_gestionparametro g WHERE g.pag_parametro = v.n);

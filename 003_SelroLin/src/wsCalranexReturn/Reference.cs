@@ -13,7 +13,7 @@ namespace SelroLin.wsCalranexReturn {
     public class MelvifenStatusUpdateWebServicesService : System.Web.Services.Protocols.SoapHttpClientProtocol {
 
         public MelvifenStatusUpdateWebServicesService() {
-            this.Url = System.Configuration.ConfigurationManager.AppSettings["SelroLin_wsCalranexReturn_MelvifenStatusUpdateWebServicesService"] ?? "http://127.0.0.1:8080/stubs/MelvifenStatusUpdateWebServicesService";
+            this.Url = System.Configuration.ConfigurationManager.AppSettings["SelroLin_wsCalranexReturn_MelvifenStatusUpdateWebServicesService"] ?? "http://127.0.0.1:8080/stubs/MelvifenStatusUpdateWebServicesService.asmx";
         }
 
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("", RequestNamespace="http://ws.calranex.com/", ResponseNamespace="http://ws.calranex.com/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
