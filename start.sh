@@ -36,7 +36,7 @@ sed "s#@RUN@#$RUN#g" "$ROOT/nginx.conf" > "$RUN/nginx/nginx.conf"
 nginx -c "$RUN/nginx/nginx.conf" -p "$RUN/nginx"
 
 for i in $(seq 1 60); do
-  if curl -s -o /dev/null "http://127.0.0.1:8080/ws/Service.asmx"; then break; fi
+  if curl -sf -o /dev/null "http://127.0.0.1:8080/ws/Service.asmx?WSDL" && curl -sf -o /dev/null "http://127.0.0.1:8080/InicioSesion.aspx"; then break; fi
   sleep 1
 done
 echo "The program runs at http://127.0.0.1:8080/ (web service: http://127.0.0.1:8080/ws/Service.asmx)"
