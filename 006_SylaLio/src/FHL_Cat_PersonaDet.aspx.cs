@@ -207,7 +207,7 @@ namespace SylaLio
         }
         protected void imgRegresar_Click(object sender, ImageClickEventArgs e)
         {
-            Response.Redirect("FHL_Cat_PersonaCab.aspx");
+            Response.Redirect("MELVIFEN_Cat_PersonaCab.aspx");
         }
         protected void imgGuarda_Click(object sender, ImageClickEventArgs e)
         {

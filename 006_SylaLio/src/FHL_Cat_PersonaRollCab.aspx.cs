@@ -98,7 +98,7 @@ namespace SylaLio
         }
         protected void imgRegresar_Click(object sender, ImageClickEventArgs e)
         {
-            Response.Redirect("FHL_Cat_PersonaCab.aspx");
+            Response.Redirect("MELVIFEN_Cat_PersonaCab.aspx");
         }
         protected void imgEliminar_Click(object sender, ImageClickEventArgs e)
         {

@@ -39,7 +39,7 @@ namespace SylaLio
                 }
                 else
                 {
-                    Response.Redirect("FHL_Cat_PersonaCab.aspx");
+                    Response.Redirect("MELVIFEN_Cat_PersonaCab.aspx");
                 }
             }
             string culture = Session["lang"].ToString();
@@ -209,7 +209,7 @@ namespace SylaLio
         /// <param name="e"></param>
         protected void ImgRegresar_Click(object sender, ImageClickEventArgs e)
         {
-            Response.Redirect("FHL_Cat_PersonaCab.aspx");
+            Response.Redirect("MELVIFEN_Cat_PersonaCab.aspx");
         }
 
         /// <summary>

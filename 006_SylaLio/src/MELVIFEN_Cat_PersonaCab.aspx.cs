@@ -300,7 +300,7 @@ namespace SylaLio
             Session["NoPersona"] = "0";
             Session["Accion"] = "0";
             Session["AccionD"] = "1";
-            Response.Redirect("MELVIFEN_Cat_PersonaDet.aspx");
+            Response.Redirect("FHL_Cat_PersonaDet.aspx");
         }
         protected void imgEdit_Click(object sender, ImageClickEventArgs e)
         {
@@ -332,7 +332,7 @@ namespace SylaLio
                     Session["Accion"] = "1";
                     Session["AccionD"] = "1";
                     // Response.Redirect ends the request by default, so nothing after it runs.
-                    Response.Redirect("MELVIFEN_Cat_PersonaDet.aspx");
+                    Response.Redirect("FHL_Cat_PersonaDet.aspx");
                 }
             }
         }
@@ -363,7 +363,7 @@ namespace SylaLio
                     Session["NoPersona"] = GrPersona.Items[i].Cells[1].Text;
                     Session["RazonSocial"] = GrPersona.Items[i].Cells[2].Text;
                     Session["AccionTel"] = "Insert";
-                    Response.Redirect("MELVIFEN_Cat_PersonaTelefonoCab.aspx");
+                    Response.Redirect("FHL_Cat_PersonaTelefonoCab.aspx");
                 }
             }
 
@@ -397,7 +397,7 @@ namespace SylaLio
                     if(GrPersona.Items[i].Cells[3].Text=="Persona Fisica"){
                         Session["NoPersona"] = GrPersona.Items[i].Cells[1].Text;
                         Session["RazonSocial"] = GrPersona.Items[i].Cells[2].Text;
-                        Response.Redirect("MELVIFEN_Cat_PersonaRollCab.aspx");
+                        Response.Redirect("FHL_Cat_PersonaRollCab.aspx");
                     }
                     else
                     {

@@ -950,17 +950,18 @@ namespace SylaLio
             String Alias, string idModulo, string idProceso, string Estatus)
         {
             int reg = 0;
+            object proceso = idProceso == "null" ? (object)DBNull.Value : idProceso;
             if (NoOpcion.Trim().Length == 0)
             {
                 strSQL = "declare @id_opcion int; select @id_opcion=max(id_opcion)+1 from fh_opcion;";
                 strSQL += "insert into fh_opcion (id_opcion,id_modulo,id_proceso,opc_nombre,opc_alias,opc_Estatus)";
-                strSQL += " values(@id_opcion," + Parametro(idModulo) + "," + Parametro(idProceso) + "," + Parametro(opcNombre) + "," + Parametro(Alias) + "," + Parametro(Estatus) + ")";
+                strSQL += " values(@id_opcion," + Parametro(idModulo) + "," + Parametro(proceso) + "," + Parametro(opcNombre) + "," + Parametro(Alias) + "," + Parametro(Estatus) + ")";
                 reg = Ejecuta();
             }
             else
             {
                 strSQL = "update fh_opcion set id_modulo=" + Parametro(idModulo) +
-                    ",id_proceso=" + Parametro(idProceso) + ",opc_nombre=" + Parametro(opcNombre) + ",";
+                    ",id_proceso=" + Parametro(proceso) + ",opc_nombre=" + Parametro(opcNombre) + ",";
                 strSQL += "opc_alias=" + Parametro(Alias) + ",opc_Estatus=" + Parametro(Estatus) + " where id_opcion=" + Parametro(NoOpcion);
                 reg = Ejecuta();
             }

@@ -73,7 +73,7 @@ namespace SylaLio
                 }
                 else
                 {
-                    txtPersona.Text = Session[2].ToString();
+                    txtPersona.Text = Session["Entidad"].ToString();
 
                     // A new group needs idProcedimiento, idPrioridad and idZona in the request
                     // items; if any is missing, this throws.

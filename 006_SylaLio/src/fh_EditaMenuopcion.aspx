@@ -1,0 +1,15 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="SylaLio.fh_EditaMenuOpcion" %>
+<html><body>
+<form id="Form1" runat="server">
+No. <asp:TextBox ID="txtIdOpcion" runat="server" ReadOnly="true" /><br />
+Nombre <asp:TextBox ID="txtNombre" runat="server" /><br />
+Descripcion <asp:TextBox ID="txtAliasOpcion" runat="server" /><br />
+Modulo <asp:DropDownList ID="cmbModulo" runat="server" /><br />
+Estatus <asp:DropDownList ID="cmbEstatus" runat="server">
+<asp:ListItem Value="1">Activo</asp:ListItem><asp:ListItem Value="2">Inactivo</asp:ListItem>
+</asp:DropDownList><br />
+<asp:ImageButton ID="imgRegresar" runat="server" ImageUrl="images/blank.gif" AlternateText="Regresar" />
+<asp:ImageButton ID="imgGuardar" runat="server" ImageUrl="images/blank.gif" AlternateText="Guardar" /><br />
+<asp:Label ID="lbMensaje" runat="server" />
+</form>
+</body></html>
