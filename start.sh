@@ -14,7 +14,7 @@ if [ -x "$ROOT/stubs/SqlServer/start.sh" ]; then "$ROOT/stubs/SqlServer/start.sh
 
 # 2. The ASP.NET applications: 006_SylaLio/src at /, 001_part/src at /ws/.
 # Drive-letter paths of the code (c:\tmp ...) resolve under the working directory.
-mkdir -p "$RUN/c:/tmp"
+mkdir -p "$RUN/c:/tmp" "$RUN/c:/B2B/Calranex/in" "$RUN/c:/B2B/Calranex/rcv" "$RUN/c:/B2B/Calranex/out"
 cd "$RUN"
 nohup fastcgi-mono-server4 --socket=tcp:127.0.0.1:9000 \
   --applications="/:$ROOT/006_SylaLio/src,/ws:$ROOT/001_part/src" \
@@ -26,7 +26,7 @@ sed "s#@RUN@#$RUN#g" "$ROOT/nginx.conf" > "$RUN/nginx/nginx.conf"
 nginx -c "$RUN/nginx/nginx.conf" -p "$RUN/nginx"
 
 for i in $(seq 1 60); do
-  if curl -s -o /dev/null "http://127.0.0.1:8080/ws/Service.asmx"; then break; fi
+  if curl -sf -o /dev/null "http://127.0.0.1:8080/ws/Service.asmx"; then break; fi
   sleep 1
 done
 echo "The program runs at http://127.0.0.1:8080/ (web service: http://127.0.0.1:8080/ws/Service.asmx)"

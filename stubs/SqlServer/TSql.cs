@@ -44,8 +44,15 @@ namespace SqlServer
         {
             textVars.Clear();
             textVars.UnionWith(textParams);
+            bool first = true;
             foreach (var st in Split(Names(Lex(batch))))
-                yield return One(Trim(st));
+            {
+                var t = Trim(st);
+                // A batch may open with a procedure's name alone: that is exec.
+                if (first && t[0].K == K.Id && !Starts.Contains(t[0].T) && !Keywords.Contains(t[0].T)) t.InsertRange(0, new[] { new Tok(K.Id, "exec"), new Tok(K.Ws, " ") });
+                first = false;
+                yield return One(t);
+            }
         }
 
         static List<Tok> Lex(string s)
@@ -61,8 +68,8 @@ namespace SqlServer
                 {
                     if (c != '\'') j++;
                     while (j < s.Length) { if (s[j++] == '\'') { if (At(s, j, '\'')) j++; else break; } }
-                    // T-SQL strings know no backslash escapes; MariaDB's do.
-                    l.Add(new Tok(K.Str, s[i..j].Replace("\\", "\\\\"), true));
+                    // T-SQL strings know no backslash escapes; MariaDB's do. SQL Server reads 'yyyyMMdd HH:mm:ss' as a date; MariaDB wants the dashes.
+                    l.Add(new Tok(K.Str, Regex.Replace(s[i..j].Replace("\\", "\\\\"), @"^'(\d{4})(\d\d)(\d\d) (\d\d?:\d\d(:\d\d(\.\d+)?)?)'$", "'$1-$2-$3 $4'"), true));
                 }
                 else if (c == '[')
                 {

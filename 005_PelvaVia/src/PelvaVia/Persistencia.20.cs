@@ -214,12 +214,12 @@ namespace PelvaVia
         /// </summary>
         private static string RutaEnCarpeta(string carpeta, string archivo)
         {
-            string baseCompleta = System.IO.Path.GetFullPath(carpeta + @"\");
+            string baseCompleta = System.IO.Path.GetFullPath(RutaLocal(carpeta + @"\"));
             // The trailing separator stops "C:\rcv" from accepting "C:\rcvx\a.xml" through a plain
             // prefix match.
-            if (!baseCompleta.EndsWith(@"\"))
-                baseCompleta += @"\";
-            string rutaCompleta = System.IO.Path.GetFullPath(carpeta + @"\" + archivo);
+            if (!baseCompleta.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
+                baseCompleta += System.IO.Path.DirectorySeparatorChar;
+            string rutaCompleta = System.IO.Path.GetFullPath(RutaLocal(carpeta + @"\" + archivo));
             // Case is ignored, as it is in Windows paths.
             if (!rutaCompleta.StartsWith(baseCompleta, System.StringComparison.OrdinalIgnoreCase))
                 throw new System.IO.IOException("El archivo " + archivo + " no pertenece a la carpeta de recepcion");

@@ -47,6 +47,14 @@ namespace PelvaVia
         }
 
         /// <summary>
+        /// La ruta con el separador de carpetas del sistema donde corre ('\' en Windows).
+        /// </summary>
+        private static string RutaLocal(string ruta)
+        {
+            return ruta.Replace('\\', Path.DirectorySeparatorChar);
+        }
+
+        /// <summary>
         /// Nombre del archivo de una ruta escrita con '\' o con '/'.
         /// </summary>
         private static string NombreEnRuta(string ruta)
@@ -59,8 +67,9 @@ namespace PelvaVia
         /// </summary>
         private static void PasaArchivo(string origen, string carpeta, bool mover)
         {
-            Directory.CreateDirectory(carpeta);
-            string destino = carpeta + "\\" + NombreEnRuta(origen);
+            Directory.CreateDirectory(RutaLocal(carpeta));
+            string destino = RutaLocal(carpeta + "\\" + NombreEnRuta(origen));
+            origen = RutaLocal(origen);
             if (!mover)
                 File.Copy(origen, destino, true);
             else
@@ -159,7 +168,7 @@ namespace PelvaVia
             try
             {
                 string recepcion = ParametroGestion("ID_b2b_rcv", null, null);
-                Directory.CreateDirectory(recepcion);
+                Directory.CreateDirectory(RutaLocal(recepcion));
                 File.Copy(RutaEnCarpeta(ParametroGestion("ID_b2b_in", null, null), NombreArchivo), RutaEnCarpeta(recepcion, NombreArchivo), true);
                 return true;
             }

@@ -144,7 +144,7 @@ namespace PelvaVia
 
 
 
-                FileInfo file = new FileInfo(fileName);
+                FileInfo file = new FileInfo(RutaLocal(fileName));
                 while (!file.Exists)
                 {
                     Thread.Sleep(100);
@@ -559,6 +559,8 @@ namespace PelvaVia
 
                 if (!Isb3b11_finalizado)
                 {
+                    ltTrans.Rollback();
+                    loCnn.Close();
                     return false;
                 }
 
