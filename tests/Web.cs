@@ -85,7 +85,7 @@ public class Web
         var request = new HttpRequestMessage(HttpMethod.Post, Base + "ws/Service.asmx") { Content = new StringContent(body.ToString(), Encoding.UTF8, "text/xml") };
         request.Headers.Add("SOAPAction", $"\"http://BelleLio.com/{operation}\"");
         var reply = await (await client.SendAsync(request)).Content.ReadAsStringAsync();
-        var result = Regex.Match(reply, $"<{operation}Result>(.*?)</{operation}Result>", RegexOptions.Singleline);
+        var result = Regex.Match(reply, $"<{operation}Result(?: />|>(.*?)</{operation}Result>)", RegexOptions.Singleline);
         return result.Success ? WebUtility.HtmlDecode(result.Groups[1].Value) : reply;
     }
 }

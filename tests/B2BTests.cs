@@ -1,0 +1,90 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
+
+namespace Tests;
+
+/// <summary>The B2B web service (/ws/Service.asmx) on RosettaNet files put in the in folder (run/c:/B2B/Calranex/in).</summary>
+public class B2BTests
+{
+    public static readonly string Root = Raiz(AppContext.BaseDirectory);
+    static string Raiz(string d) => File.Exists(Path.Combine(d, "start.sh")) ? d : Raiz(Path.GetDirectoryName(d.TrimEnd('/'))!);
+    public static string Carpeta(string nombre) => Path.Combine(Root, "run", "c:", "B2B", "Calranex", nombre);
+
+    /// <summary>Writes tests/B2B/pip.xml with its order and document id into the in folder; returns the file name.</summary>
+    static string Entrada(string pip, string orden)
+    {
+        var archivo = $"{pip}_{orden}.xml";
+        var xml = File.ReadAllText(Path.Combine(Root, "tests", "B2B", pip + ".xml")).Replace("ORDEN", orden).Replace("DOCID", "D" + orden);
+        File.WriteAllText(Path.Combine(Carpeta("in"), archivo), xml);
+        return archivo;
+    }
+
+    static string Orden() => "T" + Guid.NewGuid().ToString("N")[..10].ToUpper();
+
+    static Task<string> Procesa(string operacion, string archivo) =>
+        new Web().Soap(operacion, ("Cliente", "173"), ("Archivo", archivo), ("idXMLSession", "S" + archivo));
+
+    [Fact]
+    public async Task ShippingOrderIsStoredAndItsReceiptAndEtaQueued()
+    {
+        var orden = Orden();
+        var archivo = Entrada("3B11", orden);
+
+        Assert.Equal("Archivo Generado", await Procesa("Procesa3b11", archivo));
+
+        Assert.True(File.Exists(Path.Combine(Carpeta("in"), archivo.Replace("xml", "txt"))));
+        var cab = Db.Table("FH_CALRANEX", "select c.Id_Incidencia, c.almacen, c.C3B11_DocDocId, d.D3B11_SOIProduct, d.D3B11_SOIQuantity from b2b_3b11cab c join b2b_3b11det d on d.Id_B2B_3B11_Cab = c.Id_B2B_3B11_Cab where c.C3B11_SOHOrderNumber = @o and c.C3B11_Archivo = @a", ("@o", orden), ("@a", archivo));
+        Assert.Single(cab.Rows);
+        Assert.Equal(("D" + orden, "PN-100", 2, 1), ((string)cab.Rows[0]["C3B11_DocDocId"], (string)cab.Rows[0]["D3B11_SOIProduct"], (int)cab.Rows[0]["D3B11_SOIQuantity"], (int)cab.Rows[0]["almacen"]));
+        Assert.Equal(orden, Db.Scalar("FH_GESTION", "select Inc_Identificador from fh_incidencia where Id_Incidencia = @i", ("@i", cab.Rows[0]["Id_Incidencia"])));
+        var b3b3 = Db.Table("FH_CALRANEX", "select C3B3_SSHShipCode, C3B3_Archivo from b2b_3b3cab where C3B3_SSHOrderNumber = @o order by C3B3_SSHShipCode", ("@o", orden));
+        Assert.Equal(new[] { "ITF", "SIR" }, new[] { (string)b3b3.Rows[0][0], (string)b3b3.Rows[1][0] });
+        foreach (System.Data.DataRow r in b3b3.Rows)
+            Assert.Contains($"<Campo>{orden}</Campo>", File.ReadAllText(Path.Combine(Carpeta("out"), "Enviar", (string)r["C3B3_Archivo"])));
+    }
+
+    [Fact]
+    public async Task ShipNoticeIsStoredWithItsSerials()
+    {
+        var envio = Orden();
+        var archivo = Entrada("3B2", envio);
+
+        Assert.Equal("Archivo Generado", await Procesa("Procesa3b2", archivo));
+
+        var cab = Db.Table("FH_CALRANEX", "select Id_B2B_3B2_Cab, Id_Incidencia, almacen from b2b_3b2cab where C3B2_DocDocId = @d and C3B2_ASNShipIdentifier = @e", ("@d", "D" + envio), ("@e", envio));
+        Assert.Single(cab.Rows);
+        Assert.Equal(1, cab.Rows[0]["almacen"]);
+        Assert.Equal("SN-1,SN-2", Db.Scalar("FH_CALRANEX", "select group_concat(D3B2_AISProductSerial order by Id_B2B_3B2_Det) from b2b_3b2det where Id_B2B_3B2_Cab = @c and D3B2_ASIProductIdentification = 'PN-200'", ("@c", cab.Rows[0]["Id_B2B_3B2_Cab"])));
+        Assert.Equal(envio, Db.Scalar("FH_GESTION", "select Inc_Identificador from fh_incidencia where Id_Incidencia = @i", ("@i", cab.Rows[0]["Id_Incidencia"])));
+    }
+
+    [Fact]
+    public async Task CancellationCancelsTheTicketAndWritesTheConfirmation()
+    {
+        var orden = Orden();
+        var ticket = Convert.ToInt32(Db.Scalar("FH_GESTION", "select ifnull(max(Id_Incidencia), 0) + 1000 from fh_incidencia"));
+        Db.Execute("FH_GESTION", "insert into fh_incidencia (Id_Incidencia, Id_Entidad, Id_Estatus, Almacen, Inc_Identificador) values (@i, 173, 1, 1, @o)", ("@i", ticket), ("@o", orden));
+        Db.Execute("FH_CALRANEX", "insert into b2b_3b11cab (Id_B2B_3B11_Cab, Id_Incidencia, almacen, C3B11_SOHOrderNumber) select ifnull(max(Id_B2B_3B11_Cab), 0) + 1, @i, 1, @o from b2b_3b11cab", ("@i", ticket), ("@o", orden));
+        var archivo = Entrada("3B14", orden);
+
+        Assert.Equal("Archivo Generado", await Procesa("Procesa3b14", archivo));
+
+        Assert.Equal(2, Db.Scalar("FH_GESTION", "select Id_Estatus from fh_incidencia where Id_Incidencia = @i", ("@i", ticket)));
+        var resp = Db.Table("FH_CALRANEX", "select C3B14_CORCancelation, C3B14_Archivo from b2b_3b14cab where C3B14_COROrderNumber = @o and C3B14_DocFunCode = 'Response'", ("@o", orden));
+        Assert.Equal("Accept", resp.Rows[0][0]);
+        var xml = File.ReadAllText(Path.Combine(Carpeta("out"), "Enviar", Path.GetFileName(((string)resp.Rows[0][1]).Replace('\\', '/'))));
+        Assert.Contains("<Campo>D" + orden + "</Campo>", xml);
+        Assert.Contains("<Campo>Accept</Campo>", xml);
+    }
+
+    [Fact]
+    public async Task MissingFileIsNotProcessed()
+    {
+        var archivo = "3B11_" + Orden() + ".xml";
+
+        Assert.Equal("", await Procesa("Procesa3b11", archivo));
+
+        Assert.Equal(0L, Db.Scalar("FH_CALRANEX", "select count(*) from b2b_3b11cab where C3B11_Archivo = @a", ("@a", archivo)));
+    }
+}
