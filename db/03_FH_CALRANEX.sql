@@ -7,13 +7,6 @@ CREATE DATABASE IF NOT EXISTS FH_GESTION;
 
 -- FH_GESTION: parameters and tickets -------------------------------------------------------------
 
-CREATE TABLE IF NOT EXISTS FH_GESTION.fh_gestionparametro (
-  id_persona INT NULL,
-  pag_parametro VARCHAR(100) NOT NULL,
-  pag_valor VARCHAR(1000) NULL,
-  KEY (pag_parametro)
-);
-
 CREATE TABLE IF NOT EXISTS FH_GESTION.fh_incidencia (
   Id_Incidencia int NOT NULL PRIMARY KEY,
   Id_Entidad int NULL,

@@ -35,6 +35,10 @@ namespace SqlServer
         static readonly HashSet<string> Starts = new(Cmp) { "select", "insert", "update", "delete", "declare", "exec", "execute", "set", "use", "truncate" };
         static readonly Dictionary<string, string> Styles = new() { ["103"] = "%d/%m/%Y", ["112"] = "%Y%m%d", ["113"] = "%d %b %Y %H:%i:%s", ["120"] = "%Y-%m-%d %H:%i:%s", ["14"] = "%H:%i:%s" };
 
+        // 'yyyyMMdd HH:mm:ss', a date to SQL Server.
+        const string FechaPat = @"(\d{4})(\d\d)(\d\d) (\d\d?:\d\d(:\d\d(\.\d+)?)?)";
+        public static object Fecha(object v) => v is string t ? Regex.Replace(t, "^" + FechaPat + "$", "$1-$2-$3 $4") : v;
+
         // Parameter names of a procedure in order, or null where there is none: (database or null, name).
         public Func<string, string, List<string>> ProcParams;
         readonly HashSet<string> textVars = new(Cmp);
@@ -69,7 +73,7 @@ namespace SqlServer
                     if (c != '\'') j++;
                     while (j < s.Length) { if (s[j++] == '\'') { if (At(s, j, '\'')) j++; else break; } }
                     // T-SQL strings know no backslash escapes; MariaDB's do. SQL Server reads 'yyyyMMdd HH:mm:ss' as a date; MariaDB wants the dashes.
-                    l.Add(new Tok(K.Str, Regex.Replace(s[i..j].Replace("\\", "\\\\"), @"^'(\d{4})(\d\d)(\d\d) (\d\d?:\d\d(:\d\d(\.\d+)?)?)'$", "'$1-$2-$3 $4'"), true));
+                    l.Add(new Tok(K.Str, Regex.Replace(s[i..j].Replace("\\", "\\\\"), "^'" + FechaPat + "'$", "'$1-$2-$3 $4'"), true));
                 }
                 else if (c == '[')
                 {

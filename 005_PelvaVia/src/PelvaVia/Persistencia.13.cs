@@ -433,6 +433,7 @@ namespace PelvaVia
                     // Commit only happens after all inserts and, for cancellations, the procedure
                     // have completed.
                     tran.Commit();
+                    Ok = true;
 
                     return Ok;
                 }catch (Exception error) {

@@ -161,12 +161,14 @@ namespace PelvaVia
 
         /// <summary>
         /// Copia el archivo recibido de la carpeta de entrada (ID_b2b_in) a la de recepción
-        /// (ID_b2b_rcv), de donde lo leen los procesos. Regresa false si no se pudo copiar.
+        /// (ID_b2b_rcv), de donde lo leen los procesos; de una ruta se toma el nombre. Regresa false
+        /// si no se pudo copiar.
         /// </summary>
         public bool ObtieneArchivoaProcesar(string NombreArchivo)
         {
             try
             {
+                NombreArchivo = NombreEnRuta(NombreArchivo);
                 string recepcion = ParametroGestion("ID_b2b_rcv", null, null);
                 Directory.CreateDirectory(RutaLocal(recepcion));
                 File.Copy(RutaEnCarpeta(ParametroGestion("ID_b2b_in", null, null), NombreArchivo), RutaEnCarpeta(recepcion, NombreArchivo), true);
