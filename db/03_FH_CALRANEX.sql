@@ -357,6 +357,11 @@ BEGIN
   DECLARE vMotivo varchar(255) DEFAULT '';
   SELECT MAX(c.Id_Incidencia), MAX(c.almacen) INTO vInc, vAlmacen FROM b2b_3b11cab c
    WHERE c.Id_B2B_3B11_Cab = (SELECT MAX(x.Id_B2B_3B11_Cab) FROM b2b_3b11cab x WHERE x.C3B11_SOHOrderNumber = pOrden);
+  -- An order that came without a 3B11 (3A4, 3B12) is found by its ticket.
+  IF vInc IS NULL THEN
+    SELECT MAX(i.Id_Incidencia) INTO vInc FROM FH_GESTION.fh_incidencia i WHERE i.Inc_Identificador = pOrden;
+    SELECT MAX(i.Almacen) INTO vAlmacen FROM FH_GESTION.fh_incidencia i WHERE i.Id_Incidencia = vInc;
+  END IF;
   SELECT MAX(i.Id_Estatus) INTO vEstatus FROM FH_GESTION.fh_incidencia i WHERE i.Id_Incidencia = vInc;
   IF vInc IS NULL THEN
     SET vCancela = 'Reject', vMotivo = 'Order not found';

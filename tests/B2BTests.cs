@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Threading.Tasks;
 
@@ -24,6 +25,26 @@ public class B2BTests
 
     static Task<string> Procesa(string operacion, string archivo) =>
         new Web().Soap(operacion, ("Cliente", "173"), ("Archivo", archivo), ("idXMLSession", "S" + archivo));
+
+    /// <summary>Runs examples/Procesa (tipo, the file in the in folder) under Mono from run/, as the server runs; returns what it prints.</summary>
+    static async Task<string> Ejemplo(string tipo, string archivo)
+    {
+        var psi = new ProcessStartInfo("mono", $"{Root}/examples/Procesa/bin/Procesa.exe {tipo} {Path.Combine(Carpeta("in"), archivo)}")
+        { WorkingDirectory = Path.Combine(Root, "run"), RedirectStandardOutput = true };
+        psi.Environment["MONO_IOMAP"] = "all";
+        using var p = Process.Start(psi)!;
+        var salida = await p.StandardOutput.ReadToEndAsync();
+        await p.WaitForExitAsync();
+        return salida.Trim();
+    }
+
+    /// <summary>An open ticket (fh_incidencia) for the order; returns its id.</summary>
+    static int Ticket(string orden)
+    {
+        var ticket = Convert.ToInt32(Db.Scalar("FH_GESTION", "select ifnull(max(Id_Incidencia), 0) + 1000 from fh_incidencia"));
+        Db.Execute("FH_GESTION", "insert into fh_incidencia (Id_Incidencia, Id_Entidad, Id_Estatus, Almacen, Inc_Identificador) values (@i, 173, 1, 1, @o)", ("@i", ticket), ("@o", orden));
+        return ticket;
+    }
 
     [Fact]
     public async Task ShippingOrderIsStoredAndItsReceiptAndEtaQueued()
@@ -63,8 +84,7 @@ public class B2BTests
     public async Task CancellationCancelsTheTicketAndWritesTheConfirmation()
     {
         var orden = Orden();
-        var ticket = Convert.ToInt32(Db.Scalar("FH_GESTION", "select ifnull(max(Id_Incidencia), 0) + 1000 from fh_incidencia"));
-        Db.Execute("FH_GESTION", "insert into fh_incidencia (Id_Incidencia, Id_Entidad, Id_Estatus, Almacen, Inc_Identificador) values (@i, 173, 1, 1, @o)", ("@i", ticket), ("@o", orden));
+        var ticket = Ticket(orden);
         Db.Execute("FH_CALRANEX", "insert into b2b_3b11cab (Id_B2B_3B11_Cab, Id_Incidencia, almacen, C3B11_SOHOrderNumber) select ifnull(max(Id_B2B_3B11_Cab), 0) + 1, @i, 1, @o from b2b_3b11cab", ("@i", ticket), ("@o", orden));
         var archivo = Entrada("3B14", orden);
 
@@ -86,5 +106,37 @@ public class B2BTests
         Assert.Equal("", await Procesa("Procesa3b11", archivo));
 
         Assert.Equal(0L, Db.Scalar("FH_CALRANEX", "select count(*) from b2b_3b11cab where C3B11_Archivo = @a", ("@a", archivo)));
+    }
+
+    [Fact]
+    public async Task RejectedPurchaseOrderConfirmationIsStoredAndCancelsTheOrder()
+    {
+        var orden = Orden();
+        var ticket = Ticket(orden);
+        var archivo = Entrada("3A4", orden);
+        File.WriteAllText(Path.Combine(Carpeta("in"), archivo), File.ReadAllText(Path.Combine(Carpeta("in"), archivo)).Replace("ESTATUS", "Reject"));
+
+        Assert.Equal("Procesado", await Ejemplo("3A4", archivo));
+
+        var cab = Db.Table("FH_CALRANEX", "select c.C3A4_PO_PurchaseOrderStatus, c.C3A4_DocReqDate, d.D3A4_PROProductIdentification, d.D3A4_PROTransportationDate from b2b_3a4cab c join b2b_3a4det d on d.Id_B2B_3A4_Cab = c.Id_B2B_3A4_Cab where c.C3A4_PO_PurchaseOrder = @o and c.C3A4_Archivo = @a", ("@o", orden), ("@a", archivo));
+        Assert.Equal(("Reject", new DateTime(2024, 1, 7, 9, 0, 0), "PN-300", new DateTime(2024, 1, 10)), ((string)cab.Rows[0][0], (DateTime)cab.Rows[0][1], (string)cab.Rows[0][2], (DateTime)cab.Rows[0][3]));
+        Assert.Equal(2, Db.Scalar("FH_GESTION", "select Id_Estatus from fh_incidencia where Id_Incidencia = @i", ("@i", ticket)));
+    }
+
+    [Fact]
+    public async Task ConsumptionOfAnOpenOrderIsStoredAndQueuesItsCancellation()
+    {
+        var orden = Orden();
+        var ticket = Ticket(orden);
+        Db.Execute("FH_CALRANEX", "insert into b2b_3b3cab (Id_B2B_3B3_Cab, Id_Incidencia, C3B3_DocRegId, C3B3_DocDateTime, C3B3_F_RRegId, C3B3_T_RRegId, C3B3_SSHRegId, C3B3_SSHMessageDate, C3B3_SSHDateTimeEvent, C3B3_SSHOrderNumber, C3B3_SSHShipCode) select ifnull(max(Id_B2B_3B3_Cab), 0) + 1, @i, 'DOC', now(), 'F_R', 'T_R', 'SSH', now(), now(), @o, 'SIR' from b2b_3b3cab", ("@i", ticket), ("@o", orden));
+        var archivo = Entrada("4B3", orden);
+
+        Assert.Equal("Procesado", await Ejemplo("4B3", archivo));
+
+        var cab = Db.Table("FH_CALRANEX", "select c.Id_IncidenciaEntrada, d.D4B3_COPProductIdentifier, d.D4B3_COPConsumptionDate from b2b_4b3cab c join b2b_4b3det d on d.Id_B2B_4B3_Cab = c.Id_B2B_4B3_Cab where c.C4B3_CONDocumentIdentifier = @o", ("@o", orden));
+        Assert.Equal((ticket, "PN-400", new DateTime(2024, 1, 9, 7, 0, 0)), ((int)cab.Rows[0][0], (string)cab.Rows[0][1], (DateTime)cab.Rows[0][2]));
+        Assert.Equal(2, Db.Scalar("FH_GESTION", "select Id_Estatus from fh_incidencia where Id_Incidencia = @i", ("@i", ticket)));
+        var ssg = (string)Db.Scalar("FH_CALRANEX", "select C3B3_Archivo from b2b_3b3cab where C3B3_SSHOrderNumber = @o and C3B3_SSHShipCode = 'SSG'", ("@o", orden));
+        Assert.Contains("<Campo>SSG</Campo>", File.ReadAllText(Path.Combine(Carpeta("out"), "Enviar", ssg)));
     }
 }

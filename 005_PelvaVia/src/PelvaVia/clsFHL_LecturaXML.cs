@@ -174,10 +174,11 @@ namespace PelvaVia
         public void Bitacora(string Mensaje)
         {
             string sFullPath = "";
-            if (Xen_XML_ArchivoNombre.Trim().Length == 0)
-                Xen_XML_ArchivoNombre = string.Format("{0:yyyyMMddHHmm}", DateTime.Now) + ".fhl";
+            string sNombre = Xen_XML_ArchivoNombre;
+            if (sNombre.Trim().Length == 0)
+                sNombre = string.Format("{0:yyyyMMddHHmm}", DateTime.Now) + ".fhl";
 
-            sFullPath = @"c:\tmp\" + Path.GetFileName(Xen_XML_ArchivoNombre).Replace("xml", "fhl");
+            sFullPath = @"c:\tmp\" + Path.GetFileName(sNombre).Replace("xml", "fhl");
             try
             {
 
