@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace Tests;
@@ -106,6 +107,8 @@ public class B2BTests
         Assert.Equal("", await Procesa("Procesa3b11", archivo));
 
         Assert.Equal(0L, Db.Scalar("FH_CALRANEX", "select count(*) from b2b_3b11cab where C3B11_Archivo = @a", ("@a", archivo)));
+        Assert.Contains(Directory.GetFiles(Path.Combine(Root, "run", "mail"), "*.eml").Select(File.ReadAllText),
+            m => m.Contains("Subject: B2B " + archivo) && m.Contains("No copio el archivo: " + archivo));
     }
 
     [Fact]
