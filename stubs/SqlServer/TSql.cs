@@ -35,6 +35,10 @@ namespace SqlServer
         static readonly HashSet<string> Starts = new(Cmp) { "select", "insert", "update", "delete", "declare", "exec", "execute", "set", "use", "truncate" };
         static readonly Dictionary<string, string> Styles = new() { ["103"] = "%d/%m/%Y", ["112"] = "%Y%m%d", ["113"] = "%d %b %Y %H:%i:%s", ["120"] = "%Y-%m-%d %H:%i:%s", ["14"] = "%H:%i:%s" };
 
+        // 'yyyyMMdd HH:mm:ss', a date to SQL Server.
+        const string FechaPat = @"(\d{4})(\d\d)(\d\d) (\d\d?:\d\d(:\d\d(\.\d+)?)?)";
+        public static object Fecha(object v) => v is string t ? Regex.Replace(t, "^" + FechaPat + "$", "$1-$2-$3 $4") : v;
+
         // Parameter names of a procedure in order, or null where there is none: (database or null, name).
         public Func<string, string, List<string>> ProcParams;
         readonly HashSet<string> textVars = new(Cmp);
@@ -44,8 +48,15 @@ namespace SqlServer
         {
             textVars.Clear();
             textVars.UnionWith(textParams);
+            bool first = true;
             foreach (var st in Split(Names(Lex(batch))))
-                yield return One(Trim(st));
+            {
+                var t = Trim(st);
+                // A batch may open with a procedure's name alone: that is exec.
+                if (first && t[0].K == K.Id && !Starts.Contains(t[0].T) && !Keywords.Contains(t[0].T)) t.InsertRange(0, new[] { new Tok(K.Id, "exec"), new Tok(K.Ws, " ") });
+                first = false;
+                yield return One(t);
+            }
         }
 
         static List<Tok> Lex(string s)
@@ -61,8 +72,8 @@ namespace SqlServer
                 {
                     if (c != '\'') j++;
                     while (j < s.Length) { if (s[j++] == '\'') { if (At(s, j, '\'')) j++; else break; } }
-                    // T-SQL strings know no backslash escapes; MariaDB's do.
-                    l.Add(new Tok(K.Str, s[i..j].Replace("\\", "\\\\"), true));
+                    // T-SQL strings know no backslash escapes; MariaDB's do. SQL Server reads 'yyyyMMdd HH:mm:ss' as a date; MariaDB wants the dashes.
+                    l.Add(new Tok(K.Str, Regex.Replace(s[i..j].Replace("\\", "\\\\"), "^'" + FechaPat + "'$", "'$1-$2-$3 $4'"), true));
                 }
                 else if (c == '[')
                 {
