@@ -33,6 +33,7 @@ namespace SqlServer
         static readonly HashSet<string> TextFuncs = new(Cmp) { "ltrim", "rtrim", "upper", "lower", "left", "right", "replace", "char", "space", "reverse", "substring" };
         static readonly HashSet<string> Keywords = new(Cmp) { "select", "from", "where", "and", "or", "not", "as", "on", "join", "inner", "outer", "left", "right", "cross", "full", "case", "when", "then", "else", "end", "like", "in", "is", "set", "values", "into", "by", "order", "group", "having", "union", "all", "distinct", "top", "between", "exists", "asc", "desc", "update", "delete", "insert", "with", "escape" };
         static readonly HashSet<string> Starts = new(Cmp) { "select", "insert", "update", "delete", "declare", "exec", "execute", "set", "use", "truncate" };
+        static readonly HashSet<string> Verbs = new(Cmp) { "begin", "commit", "rollback", "if", "while", "print", "return", "raiserror", "create", "alter", "drop", "go", "waitfor", "backup" };
         static readonly Dictionary<string, string> Styles = new() { ["103"] = "%d/%m/%Y", ["112"] = "%Y%m%d", ["113"] = "%d %b %Y %H:%i:%s", ["120"] = "%Y-%m-%d %H:%i:%s", ["14"] = "%H:%i:%s" };
 
         // Parameter names of a procedure in order, or null where there is none: (database or null, name).
@@ -44,8 +45,16 @@ namespace SqlServer
         {
             textVars.Clear();
             textVars.UnionWith(textParams);
+            bool first = true;
             foreach (var st in Split(Names(Lex(batch))))
-                yield return One(Trim(st));
+            {
+                var t = Trim(st);
+                // A procedure named without exec runs when it opens the batch.
+                if (first && t[0].K == K.Id && !Starts.Contains(t[0].T) && !Keywords.Contains(t[0].T) && !Verbs.Contains(t[0].T))
+                    t.InsertRange(0, new[] { new Tok(K.Id, "exec"), new Tok(K.Ws, " ") });
+                first = false;
+                yield return One(t);
+            }
         }
 
         static List<Tok> Lex(string s)
@@ -173,6 +182,7 @@ namespace SqlServer
                 case "select":
                     r.Cmd = 0xC1;
                     if (Assigns(st)) r.Kind = 'A';
+                    else st = Aliases(st);
                     break;
                 case "insert": r.Cmd = 0xC3; break;
                 case "update": r.Cmd = 0xC5; break;
@@ -205,6 +215,32 @@ namespace SqlServer
                 }
             }
             return any;
+        }
+
+        // select 'a' = x, y becomes select x as `a`, y.
+        static List<Tok> Aliases(List<Tok> st)
+        {
+            var o = new List<Tok> { st[0] };
+            var item = new List<Tok>();
+            void Flush()
+            {
+                int a = Next(item, -1), e = Next(item, a);
+                if (e < item.Count && item[a].K == K.Str && Is(item[e], "="))
+                    o.AddRange(item.Skip(e + 1).Append(new Tok(K.Ws, " as `" + item[a].T.TrimStart('N', 'n').Trim('\'') + "`")));
+                else o.AddRange(item);
+                item.Clear();
+            }
+            int i = 1;
+            for (int depth = 0; i < st.Count; i++)
+            {
+                if (Is(st[i], "(")) depth++; else if (Is(st[i], ")")) depth--;
+                if (depth == 0 && Is(st[i], "from")) break;
+                if (depth == 0 && Is(st[i], ",")) { Flush(); o.Add(st[i]); }
+                else item.Add(st[i]);
+            }
+            Flush();
+            o.AddRange(st.Skip(i));
+            return o;
         }
 
         // declare @a int, @b char(5) = 'x' becomes set @a = NULL, @b = 'x'.
