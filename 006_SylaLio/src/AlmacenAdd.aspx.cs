@@ -79,12 +79,14 @@ namespace SylaLio
             }
         }
 
-        private int EjecutaSQL()
+        private int EjecutaSQL(params System.Data.SqlClient.SqlParameter[] parametros)
         {
             System.Data.IDbConnection connection = new System.Data.SqlClient.SqlConnection(connectionString);
             System.Data.IDbCommand commandOne = new System.Data.SqlClient.SqlCommand();
 
             commandOne.CommandText = strSQL;
+            foreach (System.Data.SqlClient.SqlParameter parametro in parametros)
+                commandOne.Parameters.Add(parametro);
             commandOne.Connection = connection;
             int Rows = 0;
             connection.Open();
@@ -149,7 +151,15 @@ namespace SylaLio
             }
             else if (txtAlmacen.Text.Trim().Length > 0)
             {
-                oPers.ShowMessage(oMensajes.Aviso("Err_Actuali", CBO_Mensajes), this);
+                // Update Record
+                strSQL = "update almacen set descripcion=@descripcion,calle=@calle,colonia=@colonia,ciudad=@ciudad,cp=@cp,telefono=@telefono,";
+                strSQL = strSQL + "diferenciazonahoraria=@diferencia,collection=@coleccion where almacen=@almacen";
+                iReg = EjecutaSQL(new System.Data.SqlClient.SqlParameter("@descripcion", txtDescripcion.Text.Trim()),
+                    new System.Data.SqlClient.SqlParameter("@calle", txtCalle.Text.Trim()), new System.Data.SqlClient.SqlParameter("@colonia", txtColonia.Text.Trim()),
+                    new System.Data.SqlClient.SqlParameter("@ciudad", txtCiudad.Text.Trim()), new System.Data.SqlClient.SqlParameter("@cp", txtCp.Text.Trim()),
+                    new System.Data.SqlClient.SqlParameter("@telefono", txtTelefono.Text.Trim()), new System.Data.SqlClient.SqlParameter("@diferencia", txtDiferencia.Text.Trim()),
+                    new System.Data.SqlClient.SqlParameter("@coleccion", txtColeccion.Text.Trim()), new System.Data.SqlClient.SqlParameter("@almacen", txtAlmacen.Text.Trim()));
+                oPers.ShowMessage(oMensajes.Aviso(iReg > 0 ? "Err_Actuali" : "Err_NoActuali", CBO_Mensajes), this);
             }
             else
             {

@@ -53,9 +53,9 @@ namespace SylaLio
                 oPers.Servidor = Session["sservidor"].ToString();
                 oPers.DataBase = Session["sBase"].ToString();
 
-                // Session["Ticket"] must be set by the calling page; if it is missing, ToString
-                // throws.
-                txtTicketPadre.Text = Session["Ticket"].ToString();
+                // The calling page may leave the parent ticket in Session["Ticket"]; without it
+                // the ticket is typed and searched.
+                txtTicketPadre.Text = Convert.ToString(Session["Ticket"]);
 
                 // The grid is filled before the culture is applied below, so the first render
                 // formats data under the culture set in InitializeCulture.

@@ -109,7 +109,7 @@ namespace SylaLio
 
                 oPers.Sentencia = "EXECUTE sp_WebCat_TipoCajaEdit " + Session["ID_TipoCaja"].ToString().Trim() +  "," + Session["Id_Persona"].ToString().Trim();
                 oPers.Sentencia += "," + TxtTc_Alto.Text.Trim() + "," + TxtTc_Largo.Text.Trim() + "," + TxtTc_Ancho.Text.Trim() + ",'" + TxtTc_Descripcion.Text.Trim().Replace("'", "''") + "'";
-                oPers.DataBase = "FH_VIASTARA";
+                oPers.DataBase = Session["sBase"].ToString();
                 DataSet ds = new DataSet();
                 ds = oPers.BuscaInfo();
 

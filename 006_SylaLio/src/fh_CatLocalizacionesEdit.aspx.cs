@@ -27,11 +27,12 @@ namespace SylaLio
                         "; user id='sa'; password='PLACEHOLDER_PASSWORD'; database='" + Session["sBase"].ToString().Trim() + "'";
 
         }
-        private int EjecutaSQL()
+        private int EjecutaSQL(params SqlParameter[] parametros)
         {
             SqlConnection myConnection = new SqlConnection(connectionString);
             SqlCommand myCommand = new SqlCommand();
             myCommand.CommandText = strSQL;
+            myCommand.Parameters.AddRange(parametros);
             myCommand.Connection = myConnection;
             int reg = 0;
 
@@ -57,7 +58,8 @@ namespace SylaLio
 
             if (ds.Tables[0].Rows.Count > 0)
             {
-                Cbo_Almacen.Text = ds.Tables[0].Rows[0]["id_ordenCondicion"].ToString().Trim();
+                Cbo_Almacen.Text = ds.Tables[0].Rows[0]["almacen"].ToString().Trim();
+                TXT_DesAlma.Text = ds.Tables[0].Rows[0]["descripcion"].ToString().Trim();
             }
         }
           
@@ -71,6 +73,12 @@ namespace SylaLio
                         "; user id='sa'; password='PLACEHOLDER_PASSWORD'; database='" + Session["sBase"].ToString().Trim() + "'";
           
             Nocondicion = Convert.ToInt32 ( Request.QueryString["id"]);
+            // The warehouses are listed on every request, before the posted choice is read.
+            oPers.Sentencia = "select almacen, descripcion from almacen order by almacen";
+            Cbo_Almacen.DataSource = oPers.BuscaInfo();
+            Cbo_Almacen.DataTextField = "descripcion";
+            Cbo_Almacen.DataValueField = "almacen";
+            Cbo_Almacen.DataBind();
             if (! this.Page.IsPostBack)
             {
                 if (Nocondicion > 0)
@@ -86,55 +94,25 @@ namespace SylaLio
         }
         private void imgGuarda_Click(object sender, System.Web.UI.ImageClickEventArgs e)
         {
-            int reg = -1;
-
-            if (Nocondicion > 0)
+            // The location of the warehouse chosen is changed, or added when it is new.
+            strSQL = "update localizacion set descripcion=@descripcion,piso=@piso,pasillo=@pasillo,status=@status where almacen=@almacen and localizacion=@localizacion;";
+            strSQL += "insert into localizacion (almacen,localizacion,descripcion,piso,pasillo,status) select @almacen,@localizacion,@descripcion,@piso,@pasillo,@status";
+            strSQL += " where not exists (select * from localizacion where almacen=@almacen and localizacion=@localizacion)";
+            int reg = EjecutaSQL(new SqlParameter("@almacen", Cbo_Almacen.SelectedValue), new SqlParameter("@localizacion", TXT_Localizacion.Text.Trim()),
+                new SqlParameter("@descripcion", TXT_DesLocali.Text.Trim()), new SqlParameter("@piso", TXT_Piso.Text.Trim()),
+                new SqlParameter("@pasillo", TXT_Pasillo.Text.Trim()), new SqlParameter("@status", Cbo_Status.SelectedValue));
+            if (reg > 0)
             {
-                oPers.Sentencia = "select * from ordencondicion where id_ordencondicion=" + Nocondicion.ToString();
-              
-                ds = oPers.BuscaInfo();
-               
-
-                if (ds.Tables[0].Rows.Count > 0)
-                {
-                    if (reg > 0)
-                    {
-                        oPers.ShowMessage(oMensajes.Aviso("Err_Actuali", CBO_Mensajes), this);
-
-                    }
-                    else
-                    {
-                        oPers.ShowMessage(oMensajes.Aviso("Err_NoActuali", CBO_Mensajes), this);
-                    }
-                }
-
+                oPers.ShowMessage(oMensajes.Aviso("err_Ok", CBO_Mensajes), this);
             }
             else
             {
-                oPers.Sentencia = "select 'Maximo'= case when max(id_ordencondicion) is null then 1 else max(id_ordencondicion)+1  end  from ordencondicion";
-               
-                ds = oPers.BuscaInfo();
-                
-
-                reg = Convert.ToInt32(ds.Tables[0].Rows[0]["Maximo"]);
-                strSQL = "insert into ordencondicion (id_ordencondicion,oco_nombre)";
-                strSQL += " values("+reg+")";
-                reg = EjecutaSQL();
-
-                if (reg > 0)
-                {
-                    Cbo_Almacen.Text = reg.ToString();
-                    oPers.ShowMessage(oMensajes.Aviso("err_Ok",CBO_Mensajes),this);
-                }
-                else
-                {
-                    oPers.ShowMessage(oMensajes.Aviso("err_DataSaving",CBO_Mensajes), this);
-                }
+                oPers.ShowMessage(oMensajes.Aviso("err_DataSaving", CBO_Mensajes), this);
             }
         }
         private void imgRegresar_Click(object sender, System.Web.UI.ImageClickEventArgs e)
         {
-            Server.Transfer("fh_catcondicionventa.aspx");
+            Server.Transfer("fh_CatLocalizaciones.aspx");
         }
         protected void Cbo_Almacen_SelectedIndexChanged(object sender, EventArgs e)
         {

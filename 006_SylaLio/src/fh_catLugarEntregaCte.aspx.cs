@@ -91,7 +91,7 @@ namespace SylaLio
             cmd = new OdbcDataAdapter(strSQL, conn);
             cmd.SelectCommand.Parameters.AddWithValue("@numerocliente", lclNumeroCliente);
             if (Filtrado == true)
-                cmd.SelectCommand.Parameters.AddWithValue("@calle", "%" + Session["idcliente"].ToString().Trim() + "%");
+                cmd.SelectCommand.Parameters.AddWithValue("@calle", "%" + txtNoCliente.Text.Trim() + "%");
             conn.Open();
 
             dsTemp = new DataSet();
