@@ -41,7 +41,7 @@ namespace SylaLio
 		{
             Session.Add("idLugarEntrega", txtNoCliente.Text);
 
-            iCliente = Session["NoCliente"].ToString();
+            iCliente = Convert.ToString(Session["NoCliente"]);
 			
 			CargaGrid(Session["sServidor"].ToString(), Session["sBase"].ToString(),false);
             string lang = Session["lang"].ToString();
@@ -75,7 +75,7 @@ namespace SylaLio
             string strConn = "";
             String lclNumeroCliente = "";
 			
-            lclNumeroCliente = Session["Nocliente"].ToString();
+            lclNumeroCliente = Convert.ToString(Session["Nocliente"]);
 			
             strSQL = "select el.*,c.RazonSocial from entregalugar  el";
             strSQL += " inner join cliente c on c.cliente=el.cliente";
