@@ -1,5 +1,5 @@
--- Inbound and purchase orders: the FH_GESTION catalogs and procedures their pages read (statuses,
--- procedures, currencies, incoterms, customs offices, countries, posting messages, tickets, mail
+-- Inbound and purchase orders: the FH_GESTION catalogs and procedures their pages read (currencies,
+-- incoterms, customs offices, countries, posting messages, tickets, mail
 -- recipients), FHL's shipping types and units, and Calranex's status-service procedures.
 SET NAMES utf8mb4;
 SET SESSION sql_mode = 'STRICT_TRANS_TABLES,NO_ENGINE_SUBSTITUTION,NO_BACKSLASH_ESCAPES';
@@ -8,23 +8,6 @@ CREATE DATABASE IF NOT EXISTS FHL;
 CREATE DATABASE IF NOT EXISTS FH_CALRANEX;
 
 -- FH_GESTION ----------------------------------------------------------------------------------------
-
-ALTER TABLE FH_GESTION.fh_persona ADD COLUMN IF NOT EXISTS per_correo VARCHAR(200) NULL;
-
-CREATE TABLE IF NOT EXISTS FH_GESTION.fh_estatus (
-  id_estatus int NOT NULL PRIMARY KEY,
-  Est_Nombre varchar(100) NOT NULL,
-  Est_Nombre_ES_US varchar(100) NULL,
-  est_tipo int NOT NULL DEFAULT 1,
-  id_persona int NULL
-);
--- pro_tipo: S service, D distribution, E inbound.
-CREATE TABLE IF NOT EXISTS FH_GESTION.fh_procedimiento (
-  Id_Procedimiento int NOT NULL PRIMARY KEY,
-  Pro_Nombre varchar(100) NOT NULL,
-  Pro_Tipo char(1) NOT NULL DEFAULT 'S'
-);
-ALTER TABLE FH_GESTION.fh_procedimiento ADD COLUMN IF NOT EXISTS Pro_Nombre_en_us varchar(100) NULL;
 
 CREATE TABLE IF NOT EXISTS FH_GESTION.fh_moneda (
   Id_Moneda INT NOT NULL PRIMARY KEY,
@@ -79,10 +62,6 @@ CREATE TABLE IF NOT EXISTS FH_CALRANEX.WsCalranexReturn (
 
 -- Seed ------------------------------------------------------------------------------------------------
 
-INSERT IGNORE INTO FH_GESTION.fh_estatus (id_estatus, Est_Nombre, Est_Nombre_ES_US, est_tipo, id_persona) VALUES
-(1, 'Activo', 'Active', 1, NULL), (2, 'Inactivo', 'Inactive', 1, NULL), (3, 'Terminado', 'END', 1, NULL);
-INSERT IGNORE INTO FH_GESTION.fh_procedimiento (Id_Procedimiento, Pro_Nombre, Pro_Tipo) VALUES (3, 'Recepcion', 'E');
-UPDATE FH_GESTION.fh_procedimiento SET Pro_Nombre_en_us = 'Receipt' WHERE Id_Procedimiento = 3 AND Pro_Nombre_en_us IS NULL;
 INSERT IGNORE INTO FH_GESTION.fh_moneda VALUES (1, 'Peso mexicano', 'MXN'), (2, 'Dolar', 'USD');
 INSERT IGNORE INTO FH_GESTION.fh_incoterm VALUES (1, 'EXW'), (2, 'FOB'), (3, 'DDP');
 INSERT IGNORE INTO FH_GESTION.fh_aduana VALUES (1, 'Nuevo Laredo'), (2, 'Aeropuerto Ciudad de Mexico');
@@ -126,5 +105,5 @@ CREATE OR REPLACE PROCEDURE FH_CALRANEX.sp_MELVIFEN_ValidaTicketRecoleccion(pTic
 CREATE OR REPLACE PROCEDURE FH_CALRANEX.sp_RegistraWsCalranexReturn(pTipo CHAR(1), pFecha VARCHAR(30), pReferencia VARCHAR(255),
   pRespuesta VARCHAR(1000), pPersona INT, pAplicacion INT)
   INSERT INTO FH_CALRANEX.WsCalranexReturn (Wcr_Tipo, Wcr_Fecha, Wcr_Referencia, Wcr_Respuesta, ID_Persona, id_aplicacion, Wcr_FechaRegistro)
-  VALUES (pTipo, IFNULL(STR_TO_DATE(pFecha, '%Y%m%d %H:%i'), STR_TO_DATE(pFecha, '%Y-%m-%d %H:%i')), pReferencia, pRespuesta, pPersona, pAplicacion, NOW())$$
+  VALUES (pTipo, IF(pFecha REGEXP '^[0-9]{8} ', STR_TO_DATE(pFecha, '%Y%m%d %H:%i'), CAST(pFecha AS DATETIME)), pReferencia, pRespuesta, pPersona, pAplicacion, NOW())$$
 DELIMITER ;

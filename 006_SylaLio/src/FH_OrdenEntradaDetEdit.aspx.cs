@@ -126,15 +126,6 @@ namespace SylaLio
                     Session.Add("Consecutivo", "0");
                 }
             }
-            // Posting runs only when imgAfectaEntrada_Click has set the flag to "0" and the
-            // request carries "do". AfectaInventario sets the flag back to "1" after its
-            // pre-checks, so a repeated request does not post twice.
-            if (Session["AfectoInventarioEntrada"].ToString().Trim() == "0") {
-                if (Request.QueryString["do"] != null) {
-                    Session.Remove("do");
-                    AfectaInventario();
-                }
-            }
 			if (Request.QueryString["CodProd"] != null)
 			{
 			    // Accion "1" opens an existing line; any other value starts a new one. CodProd
@@ -175,6 +166,15 @@ namespace SylaLio
 			// missing key throws NullReferenceException here.
 			lsAccion			= Session["Accion"].ToString();
 			lsAlmacen			= Session["Almacen"].ToString();
+            // Posting runs only when imgAfectaEntrada_Click has set the flag to "0" and the
+            // request carries "do". AfectaInventario sets the flag back to "1" after its
+            // pre-checks, so a repeated request does not post twice.
+            if (Session["AfectoInventarioEntrada"].ToString().Trim() == "0") {
+                if (Request.QueryString["do"] != null) {
+                    Session.Remove("do");
+                    AfectaInventario();
+                }
+            }
 			if (lsAccion == "EDIT")
 			{
 				lsProducto			= Session["Producto"].ToString();
@@ -1319,7 +1319,7 @@ namespace SylaLio
             Session["AfectoInventarioEntrada"] = "0";
             Session["EnviaNotificacion"] = "1";
 
-            string ssq = "select id_incidencia from ordenentrada where oen_referencia='" + ValorSql(Session["BusquedaOrdenEntrada"].ToString()) + "' or id_incidencia in(1,3)";
+            string ssq = "select id_incidencia from ordenentrada where oen_referencia='" + ValorSql(Session["Oen_referencia"].ToString()) + "' or id_incidencia in(1,3)";
             oPers.Sentencia = ssq;
             DataSet ds = oPers.BuscaInfo();
             // When more than one incidence matches, the multi-entry confirmation is used;
@@ -1333,11 +1333,11 @@ namespace SylaLio
                     sDatos[i] = dr["id_incidencia"].ToString();
                     i = i + 1;
                 }
-                oPers.ConfirmaAfectacionEntrada(sDatos, "fh_ordenentradacab.aspx", this, "Form1", Session["BusquedaOrdenEntrada"].ToString());
+                oPers.ConfirmaAfectacionEntrada(sDatos, "FH_OrdenEntradaDetEdit.aspx", this, "frmCapturaOrdEntDetEdit", Session["Oen_referencia"].ToString());
             }
             else
             {
-                oPers.ConfirmaAfectacion(Session["Id_Incidencia"].ToString(), "fh_ordenentradacab.aspx", this, "Form1");
+                oPers.ConfirmaAfectacion(Session["Id_Incidencia"].ToString(), "FH_OrdenEntradaDetEdit.aspx", this, "frmCapturaOrdEntDetEdit");
             }
         }
 
@@ -1548,6 +1548,8 @@ namespace SylaLio
                             global::SelroLin.TerminaServicio webService = new global::SelroLin.TerminaServicio();
                             webService.Id_Aplicacion = 6;
                             webService.Ticket = Session["Id_Incidencia"].ToString();
+                            webService.ID_Persona = Session["id_Persona"].ToString();
+                            webService.Servidor = Session["sServidor"].ToString();
                             // Failures of the status service are ignored so that they do not hide
                             // a posting already done.
                             try

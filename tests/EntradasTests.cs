@@ -1,0 +1,167 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+
+namespace Tests;
+
+/// <summary>Inbound orders: the header, its lines and their posting into stock; receipt labels; the notices it sends.</summary>
+public class EntradasTests
+{
+    static string Unico(string prefijo) => prefijo + (DateTime.UtcNow.Ticks / 10 % 100000000);
+
+    static string Aviso(Web web) => WebUtility.HtmlDecode(Regex.Match(web.Page, @"window\.alert\('(.*?)'\);").Groups[1].Value);
+
+    /// <summary>A warehouse with location A-01, a customer and two products (with UPC) in the database; returns their keys.</summary>
+    static (int Almacen, int Cliente, string P1, string P2) Catalogo(string b, string clave)
+    {
+        var almacen = Convert.ToInt32(Db.Scalar(b, "select ifnull(max(almacen),0)+1 from almacen"));
+        var cliente = Convert.ToInt32(Db.Scalar(b, "select ifnull(max(cliente),0)+1 from cliente"));
+        var producto = Convert.ToInt32(Db.Scalar(b, "select ifnull(max(producto),0)+1 from producto"));
+        Db.Execute(b, "insert into almacen (almacen, descripcion, ciudad) values (@a, @d, 'Toluca');" +
+            "insert into localizacion (almacen, localizacion, descripcion) values (@a, 'A-01', 'Pasillo A');" +
+            "insert into cliente (cliente, numerocliente, razonsocial, tipocliente) values (@c, @c, @d, 5);" +
+            "insert into producto (producto, claveproducto, descripcion, upc, bserie) values (@p, @k1, 'Equipo 1', '7501', 'N'), (@p+1, @k2, 'Equipo 2', '7502', 'N')",
+            ("@a", almacen), ("@d", "Entradas " + clave), ("@c", cliente), ("@p", producto), ("@k1", clave + "-1"), ("@k2", clave + "-2"));
+        return (almacen, cliente, clave + "-1", clave + "-2");
+    }
+
+    /// <summary>Makes the header of an inbound order through its edit page; returns its ticket.</summary>
+    static async Task<string> Cabecera(Web web, string b, int almacen, int cliente, string referencia)
+    {
+        await web.Get("FH_OrdenEntradaCab.aspx");
+        await web.Post(("imgNuevo!", ""));
+        await web.Post(("cmbAlmacen", almacen.ToString()), ("cmbCliente", cliente.ToString()), ("Ed_Referencia", referencia),
+            ("Ed_Documento", "F-1"), ("Ed_NumeroControl", "NC-1"), ("imgGuarda!", ""));
+        Assert.Equal("Datos guardados", Aviso(web));
+        return Db.Scalar(b, "select id_incidencia from ordenentrada where oen_referencia=@r", ("@r", referencia)).ToString()!;
+    }
+
+    /// <summary>Finds the order in the list and ticks its row.</summary>
+    static async Task<(string, string)> Busca(Web web, string referencia)
+    {
+        await web.Get("FH_OrdenEntradaCab.aspx");
+        await web.Post(("Ed_BuscarOrden", referencia), ("imgBuscaOrden!", ""));
+        var fila = web.Page.Split("<tr").First(f => f.Contains(">" + referencia.ToUpper() + "<"));
+        return (Regex.Match(fila, "name=\"([^\"]*chkSel0)\"").Groups[1].Value, "on");
+    }
+
+    /// <summary>Opens the lines of the order from the list and saves one line in the capture frame.</summary>
+    static async Task Partida(Web web, string referencia, string producto, string cantidad, string serie = "")
+    {
+        await web.Post(await Busca(web, referencia), ("imgPartidas!", ""));
+        await web.Get("FH_OrdenEntradaDetEdit.aspx");
+        await web.Post(("Ed_Producto", producto), ("Ed_Cantidad", cantidad), ("Ed_Serie", serie), ("cmbLocalizacion", "A-01"), ("imgGuarda!", ""));
+    }
+
+    /// <summary>Posts the order from the list, answering yes to the confirmation as the browser does.</summary>
+    static async Task Afecta(Web web, string referencia)
+    {
+        await web.Post(await Busca(web, referencia), ("imgEntradaInventario!", ""));
+        var accion = Regex.Match(web.Page, @"\.action='(fh_ordenentradacab\.aspx\?do=[^']*)'").Groups[1].Value;
+        Assert.NotEqual("", accion);
+        web.Page = Regex.Replace(web.Page, "(<form[^>]*action=\")[^\"]*", "${1}" + accion);
+        await web.Post();
+    }
+
+    [Fact]
+    public async Task OrderWithTwoLinesIsPostedIntoStockAndMailed()
+    {
+        const string b = "FH_GALROLOR";
+        var clave = Unico("OE");
+        var (almacen, cliente, p1, p2) = Catalogo(b, clave);
+        Db.Execute("FH_GESTION", "update fh_persona set per_correo='entradas@localhost' where id_persona=1");
+        var web = new Web();
+        await web.Login();
+        var inc = await Cabecera(web, b, almacen, cliente, clave);
+
+        await Partida(web, clave, p1, "3");
+        Assert.Equal("Datos Guardados", Aviso(web));
+        await Partida(web, clave, p2, "2");
+        Assert.Equal("Datos Guardados", Aviso(web));
+        Assert.Equal(0L, Convert.ToInt64(Db.Scalar(b, "select count(*) from existencia where almacen=@a", ("@a", almacen))));
+
+        await Afecta(web, clave);
+        Assert.Equal("Inventario afectado", Aviso(web));
+        var stock = Db.Table(b, "select p.claveproducto, e.existencia, u.cantidad from existencia e join producto p on p.producto=e.producto " +
+            "join ubicacionpt u on u.almacen=e.almacen and u.producto=e.producto and u.localizacion='A-01' where e.almacen=@a order by 1", ("@a", almacen));
+        Assert.Equal(new[] { $"{p1} 3 3", $"{p2} 2 2" }, stock.Rows.Cast<System.Data.DataRow>().Select(r => $"{r[0]} {r[1]} {r[2]}"));
+        Assert.Contains(Directory.GetFiles(Path.Combine(B2BTests.Root, "run", "mail"), "*.eml").Select(File.ReadAllText),
+            m => m.Contains("entradas@localhost") && m.Contains(p1) && m.Contains(p2));
+    }
+
+    [Fact]
+    public async Task LineWithoutQuantityIsRefused()
+    {
+        const string b = "FH_GALROLOR";
+        var clave = Unico("OV");
+        var (almacen, cliente, p1, _) = Catalogo(b, clave);
+        var web = new Web();
+        await web.Login();
+        var inc = await Cabecera(web, b, almacen, cliente, clave);
+        await Partida(web, clave, p1, "");
+        Assert.Equal("No es posible guardar datos", Aviso(web));
+        Assert.Equal(0L, Convert.ToInt64(Db.Scalar(b, "select count(*) from ordenentradadetalle d join ordenentrada o on o.id_ordenentrada=d.id_ordenentrada where o.id_incidencia=@i", ("@i", inc))));
+    }
+    /// <summary>Calranex's account (entity 173, database FH_CALRANEX) and a user of it; logs in with it.</summary>
+    static async Task<Web> Calranex()
+    {
+        Db.Execute("FH_GESTION", "insert ignore into fh_acceso (id_acceso, Acc_Servidor, Acc_Base, Acc_ClaveDocufy) values (173, '127.0.0.1', 'FH_CALRANEX', 'CALRANEX');" +
+            "insert ignore into fh_persona (id_persona, id_acceso, Per_RazonSocial, per_estatus) values (173, 173, 'FH_CALRANEX', 1);" +
+            "insert ignore into fh_persona (id_persona, Per_Nombre, Per_Alias, Per_Contrasena, per_estatus, per_FechaUltCambioPwd) values (1308, 'Recibo Calranex', 'recibo173', 'recibo173', 1, now());" +
+            "insert ignore into fh_personaacceso (id_persona, id_acceso, id_entidad1) values (1308, 173, 173);" +
+            "insert ignore into fh_personaroll (id_persona, id_roll, id_entidad, id_estatus) values (1308, 1, 173, 1)");
+        var web = new Web();
+        await web.Login("recibo173", "recibo173");
+        return web;
+    }
+
+    static string[] Archivos(params string[] carpeta)
+    {
+        var d = Path.Combine(new[] { B2BTests.Root, "run" }.Concat(carpeta).ToArray());
+        return Directory.Exists(d) ? Directory.GetFiles(d).Select(File.ReadAllText).ToArray() : Array.Empty<string>();
+    }
+
+    [Fact]
+    public async Task CalranexReceiptTellsTheStatusServiceAndPrintsItsLabels()
+    {
+        const string b = "FH_CALRANEX";
+        var rma = Unico("RMA");
+        var (almacen, cliente, p1, _) = Catalogo(b, rma);
+        Db.Execute(b, "update producto set bserie='S' where claveproducto=@p", ("@p", p1));
+        var web = await Calranex();
+        await Cabecera(web, b, almacen, cliente, rma);
+        await Partida(web, rma, p1, "1", "SN" + rma);
+        await Afecta(web, rma);
+        Assert.Equal(1L, Convert.ToInt64(Db.Scalar(b, "select existencia from existencia where almacen=@a", ("@a", almacen))));
+        Assert.Contains(Archivos("partners", "MelvifenStatusUpdateWebServicesService"), x => x.Contains("updateShipmentDelivered") && x.Contains(rma.ToUpper()));
+
+        await web.Post(await Busca(web, rma), ("img_ImprimeEtiquetas!", ""));
+        var fila = web.Page.Split("<tr").First(f => f.Contains(">" + p1 + "<"));
+        await web.Post((Regex.Match(fila, "name=\"([^\"]*chkSel0)\"").Groups[1].Value, "on"), ("imgImprime!", ""));
+        Assert.Equal("Impresion realizada", Aviso(web));
+        Assert.Contains(Archivos("partners", "CalranexDGI"), x => x.Contains("<ProductIdentifier>" + p1 + "</ProductIdentifier>"));
+        Assert.Contains(Archivos("printer", "ZEBRA_RECIBO"), x => x.Contains("^FD1P: " + p1 + "^FS") && x.Contains("SERIAL: SN" + rma.ToUpper()));
+    }
+
+    [Fact]
+    public async Task CalranexReceiptPostedFromItsLinesTellsThePickup()
+    {
+        const string b = "FH_CALRANEX";
+        var rma = Unico("RMP");
+        var (almacen, cliente, p1, _) = Catalogo(b, rma);
+        var web = await Calranex();
+        await Cabecera(web, b, almacen, cliente, rma);
+        await Partida(web, rma, p1, "2");
+        await web.Post(("imgAfectaEntrada!", ""));
+        var accion = Regex.Match(web.Page, @"\.action='(FH_OrdenEntradaDetEdit\.aspx\?do=[^']*)'").Groups[1].Value;
+        web.Page = Regex.Replace(web.Page, "(<form[^>]*action=\")[^\"]*", "${1}" + accion);
+        await web.Post();
+        Assert.Equal("Inventario afectado", Aviso(web));
+        Assert.Equal(2L, Convert.ToInt64(Db.Scalar(b, "select existencia from existencia where almacen=@a", ("@a", almacen))));
+        Assert.Contains(Archivos("partners", "MelvifenStatusUpdateWebServicesService"), x => x.Contains("updatePickupMade") && x.Contains(rma.ToUpper()));
+        Assert.Equal("P", Db.Scalar(b, "select Wcr_Tipo from WsCalranexReturn where Wcr_Referencia=@r", ("@r", rma.ToUpper())));
+    }
+}
