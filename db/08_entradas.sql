@@ -1,6 +1,6 @@
 -- Inbound and purchase orders: the FH_GESTION catalogs and procedures their pages read (currencies,
 -- incoterms, customs offices, countries, posting messages, tickets, mail
--- recipients), FHL's shipping types and units, and Calranex's status-service procedures.
+-- recipients), FHL's shipping types and units, Calranex's status-service procedures and its 4B2 receipt notices.
 SET NAMES utf8mb4;
 SET SESSION sql_mode = 'STRICT_TRANS_TABLES,NO_ENGINE_SUBSTITUTION,NO_BACKSLASH_ESCAPES';
 CREATE DATABASE IF NOT EXISTS FH_GESTION;
@@ -60,6 +60,37 @@ CREATE TABLE IF NOT EXISTS FH_CALRANEX.WsCalranexReturn (
   Wcr_FechaRegistro DATETIME NOT NULL
 );
 
+-- 4B2 receipt notice of a ticket that came with a 3B2 ship notice (Genera4b2 sends the newest).
+CREATE TABLE IF NOT EXISTS FH_CALRANEX.b2b_4b2cab (
+  Id_B2B_4B2_Cab int NOT NULL PRIMARY KEY,
+  Id_Incidencia int NULL,
+  almacen int NULL,
+  C4B2_DocRegId varchar(10) NULL, C4B2_DocPipId varchar(50) NULL, C4B2_DocFunCode varchar(50) NULL,
+  C4B2_DocDocId varchar(255) NULL, C4B2_DocDateTime datetime NULL, C4B2_DocVersion varchar(20) NULL,
+  C4B2_F_RRegId varchar(10) NULL, C4B2_F_RClassCode varchar(255) NULL, C4B2_F_RPartnerId varchar(255) NULL,
+  C4B2_F_RPartnerName varchar(255) NULL, C4B2_F_RChainCode varchar(255) NULL, C4B2_F_RPartClassCode varchar(255) NULL,
+  C4B2_F_RContactName varchar(255) NULL, C4B2_F_REmail varchar(255) NULL, C4B2_F_RTelephone varchar(255) NULL,
+  C4B2_T_RRegId varchar(10) NULL, C4B2_T_RClassCode varchar(255) NULL, C4B2_T_RPartnerId varchar(255) NULL,
+  C4B2_T_RPartnerName varchar(255) NULL, C4B2_T_RChainCode varchar(255) NULL, C4B2_T_RPartClassCode varchar(255) NULL,
+  C4B2_T_RContactName varchar(255) NULL, C4B2_T_REmail varchar(255) NULL, C4B2_T_RTelephone varchar(255) NULL,
+  C4B2_RCVRegId varchar(10) NULL, C4B2_RCVIdentificaLocation varchar(255) NULL, C4B2_RCVTpAccount varchar(255) NULL,
+  C4B2_RCVTpLocation varchar(255) NULL,
+  C4B2_RIHRegId varchar(10) NULL, C4B2_RIHOrderNumber varchar(255) NULL, C4B2_RIHOrderType varchar(255) NULL,
+  C4B2_RIHReceipReport datetime NULL, C4B2_RIHTotalRecived int NULL, C4B2_RIHReceiptDate datetime NULL,
+  C4B2_RIHTrackingReference varchar(255) NULL, C4B2_RIHTrackingCode varchar(255) NULL, C4B2_RIHJobNumber varchar(50) NULL,
+  C4B2_Archivo varchar(500) NULL,
+  KEY ix_4b2_incidencia (Id_Incidencia)
+);
+
+CREATE TABLE IF NOT EXISTS FH_CALRANEX.b2b_4b2det (
+  Id_B2B_4B2_Det int NOT NULL PRIMARY KEY,
+  Id_B2B_4B2_Cab int NOT NULL,
+  D4B2_RIDLineNumber int NULL, D4B2_RIDProductIdentification varchar(255) NULL, D4B2_RIDUom varchar(50) NULL,
+  D4B2_RIDAcceptedQuantity int NULL, D4B2_RIDRecivedQuantity int NULL, D4B2_RIDPartnerCode varchar(255) NULL,
+  D4B2_SERSerial varchar(255) NULL,
+  KEY ix_4b2det_cab (Id_B2B_4B2_Cab)
+);
+
 -- Seed ------------------------------------------------------------------------------------------------
 
 INSERT IGNORE INTO FH_GESTION.fh_moneda VALUES (1, 'Peso mexicano', 'MXN'), (2, 'Dolar', 'USD');
@@ -106,4 +137,50 @@ CREATE OR REPLACE PROCEDURE FH_CALRANEX.sp_RegistraWsCalranexReturn(pTipo CHAR(1
   pRespuesta VARCHAR(1000), pPersona INT, pAplicacion INT)
   INSERT INTO FH_CALRANEX.WsCalranexReturn (Wcr_Tipo, Wcr_Fecha, Wcr_Referencia, Wcr_Respuesta, ID_Persona, id_aplicacion, Wcr_FechaRegistro)
   VALUES (pTipo, IF(pFecha REGEXP '^[0-9]{8} ', STR_TO_DATE(pFecha, '%Y%m%d %H:%i'), CAST(pFecha AS DATETIME)), pReferencia, pRespuesta, pPersona, pAplicacion, NOW())$$
+-- Whether the receipt of a ticket answers a 4B3 consumption notice (ErrorDesc 4B3) or is a 4B2.
+CREATE OR REPLACE PROCEDURE FH_CALRANEX.sp_FHL_OrdenEntrada_4B_Decide(ID_Incidencia int, DevuelveSet int)
+  SELECT IF(EXISTS (SELECT 1 FROM FH_CALRANEX.b2b_4b3cab c WHERE c.Id_IncidenciaEntrada = ID_Incidencia), '4B3', '4B2') AS ErrorDesc$$
+
+-- The 4B2 of a posted ticket with a 3B2: the parties of the 3B2 reversed, one line per product and
+-- serial received.
+CREATE OR REPLACE PROCEDURE FH_CALRANEX.Sp_B2B4B2_inserta(pIncidencia int)
+BEGIN
+  DECLARE vCab, vId, vDet int;
+  SELECT MAX(c.Id_B2B_3B2_Cab) INTO vCab FROM FH_CALRANEX.b2b_3b2cab c WHERE c.Id_Incidencia = pIncidencia;
+  IF vCab IS NOT NULL THEN
+    SELECT IFNULL(MAX(Id_B2B_4B2_Cab), 0) + 1 INTO vId FROM FH_CALRANEX.b2b_4b2cab;
+    INSERT INTO FH_CALRANEX.b2b_4b2cab (Id_B2B_4B2_Cab, Id_Incidencia, almacen, C4B2_DocRegId, C4B2_DocPipId, C4B2_DocFunCode,
+      C4B2_DocDocId, C4B2_DocDateTime, C4B2_DocVersion,
+      C4B2_F_RRegId, C4B2_F_RClassCode, C4B2_F_RPartnerId, C4B2_F_RPartnerName, C4B2_F_RChainCode, C4B2_F_RPartClassCode,
+      C4B2_F_RContactName, C4B2_F_REmail, C4B2_F_RTelephone,
+      C4B2_T_RRegId, C4B2_T_RClassCode, C4B2_T_RPartnerId, C4B2_T_RPartnerName, C4B2_T_RChainCode, C4B2_T_RPartClassCode,
+      C4B2_T_RContactName, C4B2_T_REmail, C4B2_T_RTelephone,
+      C4B2_RCVRegId, C4B2_RCVIdentificaLocation, C4B2_RCVTpAccount, C4B2_RCVTpLocation,
+      C4B2_RIHRegId, C4B2_RIHOrderNumber, C4B2_RIHOrderType, C4B2_RIHReceipReport, C4B2_RIHTotalRecived, C4B2_RIHReceiptDate,
+      C4B2_RIHTrackingReference, C4B2_RIHTrackingCode, C4B2_RIHJobNumber)
+    SELECT vId, pIncidencia, c.almacen, 'DOC', '4B2', 'Request', CONCAT('4B2', LPAD(vId, 9, '0')), NOW(), 'V01.00',
+      'F_R', c.C3B2_T_RClassCode, c.C3B2_T_RPartnerId, c.C3B2_T_RContactName, c.C3B2_T_RChainCode, c.C3B2_T_RPartClassCode,
+      c.C3B2_T_RContactName, c.C3B2_T_REmail, c.C3B2_T_RTelephone,
+      'T_R', c.C3B2_F_RClassCode, c.C3B2_F_RPartnerId, c.C3B2_F_RContactName, c.C3B2_F_RChainCode, c.C3B2_F_RPartClassCode,
+      c.C3B2_F_RContactName, c.C3B2_F_REmail, c.C3B2_F_RTelephone,
+      'RCV', a.Descripcion, c.C3B2_ST_TpAccount, c.C3B2_ST_TpLocation,
+      'RIH', c.C3B2_DocDocId, 'ASN', IFNULL(e.Fecha, NOW()),
+      (SELECT SUM(d.Cantidad) FROM FH_CALRANEX.detalleentrada d WHERE d.Almacen = e.Almacen AND d.`AñoEPT` = e.`AñoEPT` AND d.EntradaPT = e.EntradaPT),
+      IFNULL(e.Fecha, NOW()), c.C3B2_ASNTrackingIdentifier, c.C3B2_ASNTrackingCode, pIncidencia
+    FROM FH_CALRANEX.b2b_3b2cab c
+    LEFT JOIN FH_CALRANEX.entrada e ON e.Id_Incidencia = pIncidencia
+    LEFT JOIN FH_CALRANEX.almacen a ON a.Almacen = IFNULL(e.Almacen, c.almacen)
+    WHERE c.Id_B2B_3B2_Cab = vCab;
+    SELECT IFNULL(MAX(Id_B2B_4B2_Det), 0) INTO vDet FROM FH_CALRANEX.b2b_4b2det;
+    INSERT INTO FH_CALRANEX.b2b_4b2det (Id_B2B_4B2_Det, Id_B2B_4B2_Cab, D4B2_RIDLineNumber, D4B2_RIDProductIdentification, D4B2_RIDUom,
+      D4B2_RIDAcceptedQuantity, D4B2_RIDRecivedQuantity, D4B2_RIDPartnerCode, D4B2_SERSerial)
+    SELECT vDet + ROW_NUMBER() OVER (ORDER BY d.Renglon), vId, d.Renglon, p.ClaveProducto, 'EA', d.Cantidad, d.Cantidad, p.ClaveProducto, s.Serie
+    FROM FH_CALRANEX.entrada e
+    JOIN FH_CALRANEX.detalleentrada d ON d.Almacen = e.Almacen AND d.`AñoEPT` = e.`AñoEPT` AND d.EntradaPT = e.EntradaPT
+    JOIN FH_CALRANEX.producto p ON p.producto = d.Producto
+    LEFT JOIN FH_CALRANEX.existenciaserielote s ON s.Almacen = d.Almacen AND s.Producto = d.Producto AND s.Consecutivo = d.Consecutivo
+    WHERE e.Id_Incidencia = pIncidencia;
+  END IF;
+  SELECT vId AS Id_B2B_4B2_Cab;
+END$$
 DELIMITER ;

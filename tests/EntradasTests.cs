@@ -17,9 +17,8 @@ public class EntradasTests
     /// <summary>A warehouse with location A-01, a customer and two products (with UPC) in the database; returns their keys.</summary>
     static (int Almacen, int Cliente, string P1, string P2) Catalogo(string b, string clave)
     {
-        var almacen = Convert.ToInt32(Db.Scalar(b, "select ifnull(max(almacen),0)+1 from almacen"));
-        var cliente = Convert.ToInt32(Db.Scalar(b, "select ifnull(max(cliente),0)+1 from cliente"));
-        var producto = Convert.ToInt32(Db.Scalar(b, "select ifnull(max(producto),0)+1 from producto"));
+        // Keys far from the max + 1 that other tests take at the same time.
+        int almacen = Random.Shared.Next(100000, 1000000), cliente = almacen, producto = almacen * 2;
         Db.Execute(b, "insert into almacen (almacen, descripcion, ciudad) values (@a, @d, 'Toluca');" +
             "insert into localizacion (almacen, localizacion, descripcion) values (@a, 'A-01', 'Pasillo A');" +
             "insert into cliente (cliente, numerocliente, razonsocial, tipocliente) values (@c, @c, @d, 5);" +
@@ -163,5 +162,38 @@ public class EntradasTests
         Assert.Equal(2L, Convert.ToInt64(Db.Scalar(b, "select existencia from existencia where almacen=@a", ("@a", almacen))));
         Assert.Contains(Archivos("partners", "MelvifenStatusUpdateWebServicesService"), x => x.Contains("updatePickupMade") && x.Contains(rma.ToUpper()));
         Assert.Equal("P", Db.Scalar(b, "select Wcr_Tipo from WsCalranexReturn where Wcr_Referencia=@r", ("@r", rma.ToUpper())));
+    }
+    [Fact]
+    public async Task ReceiptOfAShipNoticeSendsItsReceiptNotice()
+    {
+        const string b = "FH_CALRANEX";
+        var rma = Unico("ASN");
+        var (almacen, cliente, p1, _) = Catalogo(b, rma);
+        var web = await Calranex();
+        var inc = await Cabecera(web, b, almacen, cliente, rma);
+        Db.Execute(b, "insert into b2b_3b2cab (Id_B2B_3B2_Cab, Id_Incidencia, almacen, C3B2_DocDocId, C3B2_F_RPartnerId, C3B2_T_RPartnerId) " +
+            "values (@a, @i, @a, @d, 'CALRANEX', 'FHL')", ("@i", inc), ("@a", almacen), ("@d", "D" + rma));
+        await Partida(web, rma, p1, "4");
+        await Afecta(web, rma);
+        Assert.Equal("Inventario afectado", Aviso(web));
+        var aviso = Db.Table(b, "select c.C4B2_RIHOrderNumber, c.C4B2_T_RPartnerId, d.D4B2_RIDProductIdentification, d.D4B2_RIDRecivedQuantity, c.C4B2_Archivo " +
+            "from b2b_4b2cab c join b2b_4b2det d on d.Id_B2B_4B2_Cab=c.Id_B2B_4B2_Cab where c.Id_Incidencia=@i", ("@i", inc)).Rows[0];
+        Assert.Equal($"D{rma} CALRANEX {p1} 4", $"{aviso[0]} {aviso[1]} {aviso[2]} {aviso[3]}");
+        Assert.NotEqual("", aviso[4].ToString());
+    }
+    [Fact]
+    public async Task HeaderIsOpenedFromTheListAndChanged()
+    {
+        const string b = "FH_GALROLOR";
+        var clave = Unico("OH");
+        var (almacen, cliente, _, _) = Catalogo(b, clave);
+        var web = new Web();
+        await web.Login();
+        var inc = await Cabecera(web, b, almacen, cliente, clave);
+        await web.Post(await Busca(web, clave), ("imgEdit!", ""));
+        Assert.Contains("value=\"" + inc + "\"", web.Page);
+        await web.Post(("Ed_Obs", "entrega parcial"), ("imgGuarda!", ""));
+        Assert.Equal("Datos guardados", Aviso(web));
+        Assert.Equal("ENTREGA PARCIAL", Db.Scalar(b, "select oen_observaciones from ordenentrada where id_incidencia=@i", ("@i", inc)));
     }
 }
