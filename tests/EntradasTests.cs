@@ -80,6 +80,10 @@ public class EntradasTests
         Assert.Equal("Datos Guardados", Aviso(web));
         await Partida(web, clave, p2, "2");
         Assert.Equal("Datos Guardados", Aviso(web));
+        await web.Get("FH_OrdenEntradaDet.aspx");
+        Assert.Contains(">" + p1 + "<", web.Page);
+        await web.Get("FH_OrdenEntradaDetCab.aspx");
+        Assert.Contains(">" + p2 + "<", web.Page);
         Assert.Equal(0L, Convert.ToInt64(Db.Scalar(b, "select count(*) from existencia where almacen=@a", ("@a", almacen))));
 
         await Afecta(web, clave);
@@ -195,5 +199,21 @@ public class EntradasTests
         await web.Post(("Ed_Obs", "entrega parcial"), ("imgGuarda!", ""));
         Assert.Equal("Datos guardados", Aviso(web));
         Assert.Equal("ENTREGA PARCIAL", Db.Scalar(b, "select oen_observaciones from ordenentrada where id_incidencia=@i", ("@i", inc)));
+    }
+    [Fact]
+    public async Task GalrolorReceiptOfAShipNoticeIsReportedToItsTransferService()
+    {
+        const string b = "FH_GALROLOR";
+        var clave = Unico("OT");
+        var (almacen, cliente, p1, _) = Catalogo(b, clave);
+        var web = new Web();
+        await web.Login();
+        var inc = await Cabecera(web, b, almacen, cliente, clave);
+        Db.Execute(b, "update ordenentrada set oen_pedimento='P-1', oen_fechapedimento=now(), oen_aduana='1' where id_incidencia=@i;" +
+            "insert into b2b_3b2cab (Id_B2B_3B2_Cab, Id_Incidencia, almacen) values (@a, @i, @a)", ("@i", inc), ("@a", almacen));
+        await Partida(web, clave, p1, "5");
+        await Afecta(web, clave);
+        Assert.Equal("Inventario afectado", Aviso(web));
+        Assert.Contains(Archivos("partners", "wsTransfer"), x => x.Contains("wsT_01R") && x.Contains(">" + inc + "<"));
     }
 }
