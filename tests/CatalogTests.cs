@@ -138,7 +138,7 @@ public class CatalogTests
     [Fact]
     public async Task ClientIsAddedFoundAndChanged()
     {
-        var numero = Unico("").Substring(1);
+        var numero = Unico("").Substring(1).TrimStart('0');
         var pais = Catalogos(numero);
         var web = await Abre("fhCatClientes.aspx");
         await web.Post(("imgNuevo!", ""));
@@ -159,7 +159,7 @@ public class CatalogTests
     [Fact]
     public async Task DeliveryPlaceOfAClientIsAddedFoundAndChanged()
     {
-        var numero = Unico("").Substring(1);
+        var numero = Unico("").Substring(1).TrimStart('0');
         var pais = Catalogos(numero);
         var cliente = Convert.ToInt32(Db.Scalar(B, "select ifnull(max(Cliente),0)+1 from cliente"));
         Db.Execute(B, "insert into cliente (Cliente, NumeroCliente, RazonSocial) values (@c, @n, 'Cliente de entregas')", ("@c", cliente), ("@n", numero));
