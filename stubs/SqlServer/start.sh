@@ -7,10 +7,10 @@ ROOT="$(cd "$HERE/../.." && pwd)"
 RUN="$ROOT/run/sqlserver"
 DATA="$RUN/mariadb"
 SOCK="$RUN/mariadb.sock"
-mkdir -p "$RUN"
+mkdir -p "$RUN/tmp"
 MARIADBD="$(command -v mariadbd || echo /usr/sbin/mariadbd)"
 USEROPT=""; [ "$(id -u)" = 0 ] && USEROPT="--user=root"
-OPTS="--no-defaults --datadir=$DATA --lower-case-table-names=1"
+OPTS="--no-defaults --datadir=$DATA --lower-case-table-names=1 --tmpdir=$RUN/tmp"
 
 alive() { [ -f "$1" ] && kill -0 "$(cat "$1")" 2>/dev/null; }
 
