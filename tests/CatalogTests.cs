@@ -69,7 +69,7 @@ public class CatalogTests
         Assert.Equal("G1", Valor(web, "TxtGrupo"));
         await web.Post(("TxtGrupo", "G2"), ("RbStatus", "0"), ("imgGuarda!", ""));
         Assert.Equal("Registro actualizado", Aviso(web));
-        Assert.Equal("G2 0", Db.Scalar(B, "select concat(grupo,' ',status) from localizacion where almacen=@a and localizacion=@l", ("@a", almacen), ("@l", loc)));
+        Assert.Equal("G2 INACTIVO", Db.Scalar(B, "select concat(grupo,' ',status) from localizacion where almacen=@a and localizacion=@l", ("@a", almacen), ("@l", loc)));
     }
 
     [Fact]
