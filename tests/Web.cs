@@ -25,6 +25,22 @@ public class Web
     /// An image button is clicked by passing its name (name.x and name.y are sent); a link or auto-postback control by __EVENTTARGET.</summary>
     public async Task<string> Post(params (string Name, string Value)[] changes)
     {
+        var (target, fields) = Form(changes);
+        return await Keep(await client.PostAsync(target, new FormUrlEncodedContent(fields)));
+    }
+
+    /// <summary>Posts the form as Post does, as multipart/form-data with one file chosen in the file field named.</summary>
+    public async Task<string> PostFile(string field, string fileName, byte[] content, params (string Name, string Value)[] changes)
+    {
+        var (target, fields) = Form(changes);
+        var body = new MultipartFormDataContent();
+        foreach (var (name, value) in fields) body.Add(new StringContent(value), name);
+        body.Add(new ByteArrayContent(content), field, fileName);
+        return await Keep(await client.PostAsync(target, body));
+    }
+
+    (Uri, Dictionary<string, string>) Form((string Name, string Value)[] changes)
+    {
         var fields = FormFields(Page);
         foreach (var (name, value) in changes)
         {
@@ -32,8 +48,7 @@ public class Web
             else fields[name] = value;
         }
         var action = Regex.Match(Page, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value;
-        var target = new Uri(Url, WebUtility.HtmlDecode(action));
-        return await Keep(await client.PostAsync(target, new FormUrlEncodedContent(fields)));
+        return (new Uri(Url, WebUtility.HtmlDecode(action)), fields);
     }
 
     /// <summary>Logs in through InicioSesion.aspx and returns the page it lands on.</summary>

@@ -44,7 +44,7 @@ namespace SylaLio
 
                 try
                 {
-                    xls.Open(@"c:\\tmp\\" + strFileName);
+                    xls.Open("c:\\tmp\\" + strFileName);
                     Renglon = 1;
 
                     for (int intRow = 2; intRow <= xls.RowCount; intRow++)
@@ -86,7 +86,7 @@ namespace SylaLio
                     }
 
                     xls.SetCellValue(Renglon + 2, 1, "Archivo procesado");
-                    xls.Save(@"c:\\tmp\\log_" + strFileName);
+                    xls.Save("c:\\tmp\\log_" + strFileName);
                     bProcesados = true;
 
                 }
@@ -95,7 +95,7 @@ namespace SylaLio
                     Errores = Ex.Message;
                     xls.SetCellValue(Renglon, 5, "Archivo No procesado");
                     xls.SetCellValue(Renglon + 1, 5, Ex.Message);
-                    xls.Save(@"c:\\tmp\\log_" + strFileName);
+                    xls.Save("c:\\tmp\\log_" + strFileName);
                     bProcesados = false;
                 }
 
@@ -233,9 +233,9 @@ namespace SylaLio
                 if (dsArcExiste.Tables[0].Rows.Count > 0)
                 {
                     //Archivo ya cargado
-                    xls.Open(@"c:\\tmp\\" + strFileName);
+                    xls.Open("c:\\tmp\\" + strFileName);
                     xls.SetCellValue(1, iColumna, "Anteriormente ya fue procesado este archivo");
-                    xls.Save(@"c:\\tmp\\log_" + strFileName);
+                    xls.Save("c:\\tmp\\log_" + strFileName);
                     trans.Rollback();
                     cnx_SQLServer.Close();
                     return false;
@@ -244,7 +244,7 @@ namespace SylaLio
 
                 try
                 {
-                    xls.Open(@"c:\\tmp\\" + strFileName);
+                    xls.Open("c:\\tmp\\" + strFileName);
                     for (int intRow = 2; intRow <= xls.RowCount; intRow++)
                     {
                         verErroresLinea = 0;
@@ -428,7 +428,7 @@ namespace SylaLio
                             {
 
                                 xls.SetCellValue(1, iColumna, "Se generaron las partidas");
-                                xls.Save(@"c:\\tmp\\log_" + strFileName);
+                                xls.Save("c:\\tmp\\log_" + strFileName);
                                 trans.Commit();
                                 cnx_SQLServer.Close();
                             }
@@ -436,7 +436,7 @@ namespace SylaLio
                             else
                             {
                                 xls.SetCellValue(1, iColumna, "No se generaron las partidas");
-                                xls.Save(@"c:\\tmp\\log_" + strFileName);
+                                xls.Save("c:\\tmp\\log_" + strFileName);
                                 trans.Rollback();
                                 cnx_SQLServer.Close();
                             }
@@ -445,7 +445,7 @@ namespace SylaLio
                         else
                         {
                             xls.SetCellValue(1, iColumna, "No se generaron las partidas");
-                            xls.Save(@"c:\\tmp\\log_" + strFileName);
+                            xls.Save("c:\\tmp\\log_" + strFileName);
                             trans.Rollback();
                             cnx_SQLServer.Close();
                         }
@@ -455,7 +455,7 @@ namespace SylaLio
                     {
                         trans.Rollback();
                         xls.SetCellValue(1, iColumna, "No se realizaron la partidas");
-                        xls.Save(@"c:\\tmp\\log_" + strFileName);
+                        xls.Save("c:\\tmp\\log_" + strFileName);
                         cnx_SQLServer.Close();
                     }
                     #endregion Proceso_De_Partidas
@@ -468,7 +468,7 @@ namespace SylaLio
                     xls.SetCellValue(1, iColumna + 1, Sentencia.ToString());
                     trans.Rollback();
                     cnx_SQLServer.Close();
-                    xls.Save(@"c:\\tmp\\log_" + strFileName);
+                    xls.Save("c:\\tmp\\log_" + strFileName);
                     return false;
                 }
 
@@ -671,7 +671,7 @@ namespace SylaLio
                 FlexCel.XlsAdapter.XlsFile xls = new FlexCel.XlsAdapter.XlsFile(true);
                 try
                 {
-                    xls.Open(@"c:\\tmp\\" + strFileName);
+                    xls.Open("c:\\tmp\\" + strFileName);
                     Renglon = 1;
 
                     if (xls.GetCellValue(1, 1).ToString() != "Part")
@@ -718,7 +718,7 @@ namespace SylaLio
                     #region Carga_Importacion_Recoletables
                     if (iMALO == 1)
                     {
-                        xls.Save(@"c:\\tmp\\log_" + strFileName);
+                        xls.Save("c:\\tmp\\log_" + strFileName);
                         trans.Rollback();
                         cnx_SQLServer.Close();
                         return false;
@@ -726,7 +726,7 @@ namespace SylaLio
 
                     else
                     {
-                        xls.Save(@"c:\\tmp\\log_" + strFileName);
+                        xls.Save("c:\\tmp\\log_" + strFileName);
                         trans.Commit();
                         cnx_SQLServer.Close();
 

@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Web;
 using System.Web.UI.WebControls;
 using System.Data;
@@ -495,11 +495,8 @@ namespace SylaLio
                             sProducto = flxExcel.GetCellValue(iCol, 3).ToString();
                             Sentencia = "select producto from " + DataBase.Trim() + "..producto where claveproducto='" + EscapaTexto(sProducto) + "'";
                             Info1 = BuscaInfo();
-                            if (Info1.Tables[0].Rows.Count > 0)
-                            {
-                                sProducto = Info1.Tables[0].Rows[0][0].ToString();
-                            }
-                            else
+                            //sp_cargacatalogo busca el producto por su clave (Codigo)
+                            if (Info1.Tables[0].Rows.Count == 0)
                             {
                                 flxExcel.SetCellValue(iCol, 1, " Esta mal escrito el producto");
                                 iError = 1;

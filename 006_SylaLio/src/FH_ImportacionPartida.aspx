@@ -1,0 +1,18 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="SylaLio.FH_ImportacionPartida" %>
+<html>
+<head runat="server"><title>Importación de partidas</title></head>
+<body>
+<form id="form1" runat="server">
+<asp:Label ID="lbTitulo" runat="server" Text="Importación de partidas" /><br />
+<asp:FileUpload ID="fuEntrada" runat="server" />
+<asp:Label ID="lblProductos" runat="server" />
+<asp:CheckBox ID="chkAfectaInventario" runat="server" Text="Afecta inventario" /><br />
+<asp:ImageButton ID="imgRegresa" runat="server" ImageUrl="images/blank.gif" AlternateText="Regresar" />
+<asp:ImageButton ID="imgGuarda" runat="server" ImageUrl="images/blank.gif" AlternateText="Guardar" OnClick="imgGuarda_Click" />
+<asp:ImageButton ID="imgMuestraError" runat="server" ImageUrl="images/blank.gif" AlternateText="Bitácora" OnClick="imgMuestraError_Click" />
+<asp:HyperLink ID="hlnkArchivoProc" runat="server" />
+<asp:Label ID="lbMensaje" runat="server" />
+<asp:Label ID="lblMsg" runat="server" />
+</form>
+</body>
+</html>

@@ -1,0 +1,170 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
+
+namespace Tests;
+
+/// <summary>The upload pages: each gets a small Excel file made here, uploaded through its FileUpload.</summary>
+public class CargasTests
+{
+    const string B = "FH_GALROLOR";
+
+    static string Unico(string prefijo) => prefijo + (DateTime.UtcNow.Ticks / 10 % 100000000);
+
+    static string Aviso(Web web) => WebUtility.HtmlDecode(Regex.Match(web.Page, @"window\.alert\('(.*?)'\);").Groups[1].Value);
+
+    /// <summary>An .xls with the rows given from row 1 (a null leaves the cell empty; numbers are written as numbers).</summary>
+    static byte[] Libro(params object?[][] filas)
+    {
+        var libro = new HSSFWorkbook();
+        var hoja = libro.CreateSheet("Hoja1");
+        for (int r = 0; r < filas.Length; r++)
+        {
+            var fila = hoja.CreateRow(r);
+            for (int c = 0; c < filas[r].Length; c++)
+                switch (filas[r][c])
+                {
+                    case null: break;
+                    case string s: fila.CreateCell(c).SetCellValue(s); break;
+                    case DateTime d: fila.CreateCell(c).SetCellValue(d.ToOADate()); break;
+                    case var n: fila.CreateCell(c).SetCellValue(Convert.ToDouble(n)); break;
+                }
+        }
+        var ms = new MemoryStream();
+        libro.Write(ms);
+        return ms.ToArray();
+    }
+
+    /// <summary>Logs in, opens the page and uploads the file in its file field with the button given.</summary>
+    static async Task<Web> Sube(string pagina, string campo, string archivo, byte[] libro, params (string, string)[] cambios)
+    {
+        var web = new Web();
+        await web.Login();
+        await web.Get(pagina);
+        await web.PostFile(campo, archivo, libro, cambios);
+        return web;
+    }
+
+    /// <summary>The sheet that the code wrote under c:\tmp\ (run/c:/tmp).</summary>
+    static ISheet Bitacora(string archivo)
+    {
+        using var fs = File.OpenRead(Path.Combine(B2BTests.Root, "run", "c:", "tmp", archivo));
+        return WorkbookFactory.Create(fs).GetSheetAt(0);
+    }
+
+    static string Celda(ISheet hoja, int fila, int col) => hoja.GetRow(fila - 1)?.GetCell(col - 1)?.ToString() ?? "";
+
+    /// <summary>A warehouse with location A-01, a client and two products (keys clave-1 and clave-2, UPC clave1 and clave2)
+    /// on keys far from the max + 1 that other tests take; all named after clave.</summary>
+    static (int Almacen, string P1, string P2) Catalogo(string b, string clave)
+    {
+        int almacen = Random.Shared.Next(3000000, 9000000), producto = almacen;
+        Db.Execute(b, "insert into almacen (almacen, descripcion) values (@a, @d);" +
+            "insert into localizacion (almacen, localizacion, descripcion) values (@a, 'A-01', 'A-01');" +
+            "insert into cliente (cliente, numerocliente, razonsocial, tipocliente, status) values (@a, @a, @d, 5, 'ACTIVO');" +
+            "insert into producto (producto, claveproducto, descripcion, upc, bserie) values (@a, @k1, 'Uno', @u1, 'N'), (@a+1, @k2, 'Dos', @u2, 'N')",
+            ("@a", almacen), ("@d", clave), ("@k1", clave + "-1"), ("@k2", clave + "-2"), ("@u1", clave + "1"), ("@u2", clave + "2"));
+        return (almacen, clave + "-1", clave + "-2");
+    }
+
+    static string Valores(string b, string sql, params (string, object)[] args) =>
+        string.Join("|", Db.Table(b, sql, args).AsEnumerable().Select(r => string.Join(" ", r.ItemArray)));
+
+    [Fact]
+    public async Task ProductCatalogUploadChangesTheProducts()
+    {
+        var clave = Unico("PC");
+        var (_, p1, p2) = Catalogo(B, clave);
+        var archivo = clave + ".xls";
+        await Sube("FH_EntradaProductos_bk.aspx", "fuEntrada", archivo, Libro(
+            new object?[] { "", "Almacen", "Producto", "Descripcion" },
+            new object?[] { null, clave, p1, "Uno nuevo", null, null, null, null, null, 10, 2 },
+            new object?[] { null, clave, p2, "Dos nuevo", null, null, null, null, null, 20, 4 }), ("imgGuarda!", ""));
+        Assert.Equal("Producto correcto", Celda(Bitacora("log_" + archivo), 3, 1));
+        Assert.Equal("Uno nuevo 10 2|Dos nuevo 20 4", Valores(B, "select Descripcion, Maximo, Minimo from producto where ClaveProducto like @c order by ClaveProducto", ("@c", clave + "%")));
+    }
+
+    [Fact]
+    public async Task ProductCatalogRowWithALetterInItsMaximumChangesNothing()
+    {
+        var clave = Unico("PM");
+        var (_, p1, p2) = Catalogo(B, clave);
+        var archivo = clave + ".xls";
+        await Sube("FH_EntradaProductos_bk.aspx", "fuEntrada", archivo, Libro(
+            new object?[] { "", "Almacen", "Producto", "Descripcion" },
+            new object?[] { null, clave, p1, "Uno nuevo", null, null, null, null, null, 10, 2 },
+            new object?[] { null, clave, p2, "Dos nuevo", null, null, null, null, null, "x", 4 }), ("imgGuarda!", ""));
+        Assert.Equal(" Solo números en el campo maximo", Celda(Bitacora("log_" + archivo), 3, 1));
+        Assert.Equal("Uno|Dos", Valores(B, "select Descripcion from producto where ClaveProducto like @c order by ClaveProducto", ("@c", clave + "%")));
+    }
+
+    [Fact]
+    public async Task MinMaxUploadSetsTheProductsLimits()
+    {
+        var clave = Unico("MM");
+        var (_, p1, p2) = Catalogo(B, clave);
+        var archivo = clave + ".xls";
+        var encabezado = new object?[] { "N° DE PARTE", "GRUPO", "DESCRIPCIÓN", "MÍNIMO", "MÁXIMO" };
+        await Sube("FH_CargaMaximoMinimo.aspx", "fuEntrada", archivo, Libro(encabezado,
+            new object?[] { p1, "G", "Uno", 3, 30 }, new object?[] { p2, "G", "Dos", 4, 40 }), ("imgGuarda!", ""));
+        Assert.Equal(" Datos Guardados", Celda(Bitacora("log_" + archivo), 2, 7));
+        Assert.Equal("3 30|4 40", Valores(B, "select Minimo, Maximo from producto where ClaveProducto like @c order by ClaveProducto", ("@c", clave + "%")));
+
+        archivo = clave + "b.xls";
+        await Sube("FH_CargaMaximoMinimo.aspx", "fuEntrada", archivo, Libro(encabezado,
+            new object?[] { p1, "G", "Uno", 5, 50 }, new object?[] { clave + "-9", "G", "Nueve", 4, 40 }), ("imgGuarda!", ""));
+        Assert.Equal(" Datos No Guardados", Celda(Bitacora("log_" + archivo), 3, 7));
+        Assert.Equal("3 30", Valores(B, "select Minimo, Maximo from producto where ClaveProducto = @c", ("@c", p1)));
+    }
+
+    [Fact]
+    public async Task CollectableProductsUploadMarksThePartsListedAsNotCollected()
+    {
+        var clave = Unico("RC");
+        var (_, p1, p2) = Catalogo(B, clave);
+        var archivo = clave + ".xls";
+        await Sube("FH_CargaProductoRecolectable.aspx", "fuEntrada", archivo, Libro(
+            new object?[] { "Part" }, new object?[] { p1 }, new object?[] { clave + "-9" }), ("imgGuarda!", ""));
+        var log = Bitacora("log_" + archivo);
+        Assert.Equal("Producto actualizado|No existe el producto", Celda(log, 2, 3) + "|" + Celda(log, 3, 3));
+        Assert.Equal("NO RECOLECTABLE|RECOLECTABLE", Valores(B, "select SubCollection from producto where ClaveProducto like @c order by ClaveProducto", ("@c", clave + "%")));
+    }
+
+    [Fact]
+    public async Task ExtendedZoneUploadAddsAndChangesPostalCodes()
+    {
+        var cp = Random.Shared.Next(100000000, 999999999).ToString();
+        var nuevo = (long.Parse(cp) + 1).ToString();
+        Db.Execute("FHL", "insert into codigopostal (id_cp, id_pais, id_carrier, cod_cp, cod_iata, cod_830, cod_compex) select ifnull(max(id_cp),0)+1, 142, 1, @c, 'MEX', 0, 0 from codigopostal", ("@c", cp));
+        var archivo = "ZE" + cp + ".xls";
+        var encabezado = new object?[] { "CP", "IATA", "830", "11", "14", "24", "2D" };
+        var web = await Sube("FH_CargaZonaExtendida.aspx", "fuEntrada", archivo, Libro(new object?[] { "Zona extendida" }, encabezado,
+            new object?[] { double.Parse(cp), "MEX", 1, 2, 3, 4, 5 }, new object?[] { double.Parse(nuevo), "TIJ", 0, 0, 0, 0, 1 }), ("imgGuarda!", ""));
+        Assert.Equal("Se proceso el archivo " + archivo, Aviso(web));
+        Assert.Equal($"{cp} MEX 1 2 3 4 5 0|{nuevo} TIJ 0 0 0 0 1 1", Valores("FHL", "select cod_cp, cod_iata, cod_830, cod_11, cod_14, cod_24, cod_2D, cod_compex from codigopostal where cod_cp in (@a, @b) order by cod_cp", ("@a", cp), ("@b", nuevo)));
+
+        web = await Sube("FH_CargaZonaExtendida.aspx", "fuEntrada", archivo, Libro(new object?[] { "Zona extendida" }, encabezado,
+            new object?[] { double.Parse(cp), "MEX", 9, 9, 9, 9, 9 }, new object?[] { double.Parse(nuevo), "TIJ", "x", 0, 0, 0, 1 }), ("imgGuarda!", ""));
+        Assert.Equal($"No se proceso el archivo {archivo} Valor numérico no válido: x", Aviso(web));
+        Assert.Equal("1", Db.Scalar("FHL", "select cod_830 from codigopostal where cod_cp = @a", ("@a", cp)).ToString());
+        Assert.Contains("Valor numérico no válido: x", File.ReadAllText(Path.Combine(B2BTests.Root, "006_SylaLio", "src", "LogCargaZonaExtendida.txt")));
+    }
+
+    [Fact]
+    public async Task CustomerStockFileIsKept()
+    {
+        var clave = Unico("IC");
+        var (_, p1, p2) = Catalogo(B, clave);
+        var archivo = clave + ".xls";
+        var web = await Sube("FH_Inventario_Cliente.aspx", "fuEntrada", archivo, Libro(new object?[] { "Inventario" }, new object?[] { "", "Producto", "", "Cantidad" },
+            new object?[] { "", p1, "", 5, "", "", "", "", "", "A-01" }, new object?[] { "", p2, "", 7, "", "", "", "", "", "A-02" }), ("imgGuarda!", ""));
+        Assert.Equal("Archivo procesado", Aviso(web));
+        Assert.Equal($"{p1} 5 A-01|{p2} 7 A-02", Valores("FH_AVAYA", "select ClaveProducto, Cantidad, Ubicacion from FH_Inventario_Cliente where Archivo = @a order by ClaveProducto", ("@a", archivo)));
+    }
+}
