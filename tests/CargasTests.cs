@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -166,5 +167,84 @@ public class CargasTests
             new object?[] { "", p1, "", 5, "", "", "", "", "", "A-01" }, new object?[] { "", p2, "", 7, "", "", "", "", "", "A-02" }), ("imgGuarda!", ""));
         Assert.Equal("Archivo procesado", Aviso(web));
         Assert.Equal($"{p1} 5 A-01|{p2} 7 A-02", Valores("FH_AVAYA", "select ClaveProducto, Cantidad, Ubicacion from FH_Inventario_Cliente where Archivo = @a order by ClaveProducto", ("@a", archivo)));
+    }
+
+    /// <summary>A row of FH_GALROLOR's opening-stock file: the columns the code reads, by number, from the values given.</summary>
+    static object?[] Fila(params (int Col, object Valor)[] celdas)
+    {
+        var fila = new object?[54];
+        foreach (var (col, valor) in celdas) fila[col - 1] = valor;
+        return fila;
+    }
+
+    [Fact]
+    public async Task OpeningStockUploadMakesAnInboundOrder()
+    {
+        var clave = Unico("EI");
+        var (almacen, p1, p2) = Catalogo(B, clave);
+        Db.Execute("FHL", "insert into carrier (Id_carrier, car_descripcion) values (@a, @d)", ("@a", almacen), ("@d", clave));
+        var nombres = new Dictionary<int, string> { [10] = "Almacen", [11] = "Factura", [12] = "Documento", [14] = "Cliente", [18] = "SKU", [19] = "UPC",
+            [21] = "Cantidad", [31] = "FechaEntrada", [35] = "Transporte", [36] = "Proceso" };
+        var encabezado = Enumerable.Range(1, 54).Select(c => (object?)(nombres.TryGetValue(c, out var n) ? n : "Col" + c)).ToArray();
+        (int, object)[] Cabecera(string upc, int cantidad) => new (int, object)[] { (10, clave), (11, "F" + clave), (12, "D" + clave), (14, clave),
+            (18, "A-01"), (19, upc), (21, cantidad), (30, "Dolar"), (31, "2024/01/15"), (33, "Nacional"), (35, clave), (36, "RECEPCION"), (37, "EXW") };
+        var archivo = clave + ".xls";
+        await Sube("fh_EntradaInicial.aspx", "fuEntrada", archivo, Libro(encabezado, Fila(Cabecera(clave + "1", 5)), Fila(Cabecera(clave + "2", 7))),
+            ("imgGuarda!", ""));
+        var log = Bitacora("log_" + archivo);
+        Assert.Equal("Procesado|Procesado", Celda(log, 2, 2) + "|" + Celda(log, 3, 2));
+        Assert.Equal($"{p1} 5|{p2} 7", Valores(B, "select p.ClaveProducto, d.Oed_Cantidad from ordenentrada o join ordenentradadetalle d on d.ID_OrdenEntrada = o.ID_OrdenEntrada join producto p on p.producto = d.Producto where o.Oen_Documento = @d order by 1", ("@d", "D" + clave)));
+
+        archivo = clave + "b.xls";
+        await Sube("fh_EntradaInicial.aspx", "fuEntrada", archivo, Libro(encabezado, Fila(Cabecera(clave + "1", 5)), Fila(Cabecera(clave + "9", 7))), ("imgGuarda!", ""));
+        Assert.Equal($"El producto: {clave}9 no existe en catalogo", Celda(Bitacora("log_" + archivo), 3, 2));
+        Assert.Equal(1L, Convert.ToInt64(Db.Scalar(B, "select count(*) from ordenentrada where Oen_Documento = @d", ("@d", "D" + clave))));
+    }
+
+    /// <summary>A user of the customer's account (database b, entity e) that logs in straight to it.</summary>
+    static async Task<Web> Cuenta(string b, int e)
+    {
+        Db.Execute("FH_GESTION", "insert ignore into fh_acceso (id_acceso, Acc_Servidor, Acc_Base, Acc_ClaveDocufy) values (@e, '127.0.0.1', @b, @b);" +
+            "insert ignore into fh_persona (id_persona, id_acceso, Per_RazonSocial, per_estatus) values (@e, @e, @b, 1);" +
+            "insert ignore into fh_persona (id_persona, Per_Nombre, Per_Alias, Per_Contrasena, per_estatus, per_FechaUltCambioPwd) values (@u, @b, @b, @b, 1, now());" +
+            "insert ignore into fh_personaacceso (id_persona, id_acceso, id_entidad1) values (@u, @e, @e);" +
+            "insert ignore into fh_personaroll (id_persona, id_roll, id_entidad, id_estatus) values (@u, 1, @e, 1)", ("@e", e), ("@b", b), ("@u", 120000 + e));
+        var web = new Web();
+        await web.Login(b, b);
+        return web;
+    }
+
+    static readonly string[] Pedidos = { "ZON_TER_COL_CP", "Sector", "Código", "Asesora", "Nueva", "Ultima campaña clasificación", "Clasificación",
+        "Doble chequeo", "Reubicada", "Fecha reubicación", "Cambio Dir", "Fecha cambio Dir", "Dirección", "Referencia Dirección", "Teléfonos", "Pedido",
+        "Documentos", "Cantidad Docs.", "Total cajas + FC", "Total cajas", "Caja Tipo A", "Caja Tipo B", "Caja tipo mini B", "Interplast", "Caja tipo mini A",
+        "Caja tipo C", "Cubicaje pedidos normales", "Total Unidades FC", "Referencia FC", "Descripción Referencia FC", "Cantidad FC" };
+
+    /// <summary>An orders file: its column names on row 15, one row from 16 on per (document, order).</summary>
+    static byte[] ArchivoPedidos(params (string Documento, object Pedido)[] filas) =>
+        Libro(Enumerable.Range(1, 14).Select(_ => new object?[] { "" })
+            .Append(Pedidos.Cast<object?>().ToArray())
+            .Concat(filas.Select(f => new object?[] { "Z1", "S1", "C" + f.Documento[^4..], "Asesora " + f.Documento, null, null, null, null, null, null, null, null,
+                "Calle 1", null, "5555", f.Pedido, f.Documento, 1, 2, null, null, null, null, null, null, null, 0.5 })).ToArray());
+
+    [Fact]
+    public async Task OrdersUploadKeepsEachDocument()
+    {
+        const string b = "FH_DYCLASS";
+        var folio = Random.Shared.Next(10000000, 99999999).ToString();
+        var archivo = "PD" + folio + ".xls";
+        var web = await Cuenta(b, 2695);
+        await web.Get("FH_CargaPedidos.aspx");
+        await web.PostFile("fuPedidos", archivo, ArchivoPedidos(("A-" + folio + "1", 11), ("A-" + folio + "2", 12)), ("cboTipoMovimiento", "1"), ("imgGuardar!", ""));
+        Assert.Equal("Procesado", Celda(Bitacora("logPedidos" + archivo), 16, 40));
+        Assert.Equal($"{folio}1 11 Asesora A-{folio}1|{folio}2 12 Asesora A-{folio}2",
+            Valores(b, "select imp_Factura, imp_Delivery, imp_Descripciondestinatario from importacioncab where imp_Archivo = @a order by 1", ("@a", archivo)));
+
+        archivo = "PD" + folio + "b.xls";
+        await web.Get("FH_CargaPedidos.aspx");
+        await web.PostFile("fuPedidos", archivo, ArchivoPedidos(("A-" + folio + "3", 13), ("A-" + folio + "4", "x")), ("cboTipoMovimiento", "1"), ("imgGuardar!", ""));
+        var log = Bitacora("logPedidos" + archivo);
+        Assert.Equal("NO PROCESADO, Porque el campo PEDIDO solo acepta valores Númericos(Enteros).", Celda(log, 17, 40));
+        Assert.Equal("NO SE PROCESO EL ARCHIVO, VERIFIQUE NUEVAMENTE EL ARCHIVO", Celda(log, 15, 40));
+        Assert.Equal(0L, Convert.ToInt64(Db.Scalar(b, "select count(*) from importacioncab where imp_Archivo = @a", ("@a", archivo))));
     }
 }
