@@ -247,4 +247,110 @@ public class CargasTests
         Assert.Equal("NO SE PROCESO EL ARCHIVO, VERIFIQUE NUEVAMENTE EL ARCHIVO", Celda(log, 15, 40));
         Assert.Equal(0L, Convert.ToInt64(Db.Scalar(b, "select count(*) from importacioncab where imp_Archivo = @a", ("@a", archivo))));
     }
+
+    [Fact]
+    public async Task EDocumentUploadRegistersEachDocumentOnce()
+    {
+        const string b = "FH_AVAYA";
+        var control = Unico("ED");
+        var web = await Cuenta(b, 2690);
+        await web.Get("FH_CargaeDocument.aspx");
+        var encabezado = new object?[] { "Control", "Nombre", "eDocument", "Documento" };
+        await web.PostFile("fuPedidos", control + ".xls", Libro(encabezado, new object?[] { control, "Factura", "E1", "F-1.pdf" },
+            new object?[] { control, "Pedimento", "E2", "P-1.pdf" }), ("imgGuardar!", ""));
+        Assert.Equal("Archivo procesado", Aviso(web));
+        Assert.Equal("Factura E1 F-1.pdf|Pedimento E2 P-1.pdf", Valores(b, "select ed_Nombre, ed_eDocument, ed_Documento from FHL_Edocumento where ed_Control = @c order by 1", ("@c", control)));
+
+        await web.Get("FH_CargaeDocument.aspx");
+        await web.PostFile("fuPedidos", control + "b.xls", Libro(encabezado, new object?[] { control, "Factura", "E3", "F-2.pdf" }), ("imgGuardar!", ""));
+        Assert.Equal($"El documento Factura del control {control} ya fue registrado", Aviso(web));
+        Assert.Equal("Archivo No procesado", Celda(Bitacora("log_" + control + "b.xls"), 1, 5));
+    }
+
+    [Fact]
+    public async Task ServiceOrdersUploadKeepsTheirCollectionStatus()
+    {
+        const string b = "FH_TELBEDOR";
+        var ticket = Random.Shared.Next(1000000, 9999999).ToString();
+        var web = await Cuenta(b, 2658);
+        var encabezado = new object?[] { "Ticket", "OS", "TIPO DE SERVICIO", "CAC (SERÍA CON CLAVE)", "ESTATUS", "Incidencia por clave", "OPERADOR", "CONTACTO", "Fecha", "Notas" };
+        await web.Get("FHL_CargaOSBright.aspx");
+        await web.PostFile("fuEntrada", "OS" + ticket + ".xls", Libro(encabezado,
+            new object?[] { ticket, "OS1", "Cambio", "CAC1", "RECOLECTADO", "", "Juan", "Ana", "2024/01/15" },
+            new object?[] { ticket, "OS2", "Cambio", "CAC1", "NO RECOLECTADO", "20", "Juan", "Ana", "2024/01/15" }), ("imgGuarda!", ""));
+        Assert.Equal("Datos Guardados", Celda(Bitacora("log_OS" + ticket + ".xls"), 3, 12));
+        Assert.Equal("OS1 RECOLECTADO 16|OS2 NO RECOLECTADO 20", Valores(b, "select OS, Estatus, Id_Incidencia from osdetalle where Ticket = @t order by OS", ("@t", ticket)));
+
+        await web.Get("FHL_CargaOSBright.aspx");
+        await web.PostFile("fuEntrada", "OS" + ticket + "b.xls", Libro(encabezado,
+            new object?[] { ticket, "OS3", "Cambio", "CAC1", "RECOLECTADO", "", "Juan", "Ana", "2024/01/15" },
+            new object?[] { ticket, "OS4", "Cambio", "CAC1", "NO RECOLECTADO", "", "Juan", "Ana", "2024/01/15" }), ("imgGuarda!", ""));
+        Assert.Equal("Es necesaria la incidencia", Celda(Bitacora("log_OS" + ticket + "b.xls"), 3, 12));
+        Assert.Equal(2L, Convert.ToInt64(Db.Scalar(b, "select count(*) from osdetalle where Ticket = @t", ("@t", ticket))));
+    }
+
+    [Fact]
+    public async Task AvayaDeliveryOrdersAndTheirSerialsAreKept()
+    {
+        const string b = "FH_AVAYA";
+        var dO = Random.Shared.Next(10000000, 99999999).ToString();
+        string Linea(string item, string material) =>
+            $"|{dO}|{item}|2|{material}|Telefono IP|Cliente|Destino|150|OV1|REF|15/01/2024|c12|c13|c14|c15|c16|c17|c18|c19|";
+        var texto = string.Join("\n", Enumerable.Range(1, 6).Select(n => "Encabezado " + n)
+            .Concat(new[] { Linea("10", "IP-1"), Linea("20", "IP-2"), "|" + new string('-', 40) }));
+        var web = await Cuenta(b, 2690);
+        await web.Get("FH_CargaPedidos.aspx");
+        await web.PostFile("fuPedidos", "DO" + dO + ".txt", System.Text.Encoding.UTF8.GetBytes(texto), ("imgGuardar!", ""));
+        Assert.Equal("Archivo procesado", Aviso(web));
+        Assert.Equal("10 IP-1 2.0000 2024-01-15|20 IP-2 2.0000 2024-01-15", Valores(b, "select ido_Item, ido_Material, ido_Cantidad, date_format(ido_Fecha, '%Y-%m-%d') from importaciondo where ido_DO = @d order by 1", ("@d", dO)));
+
+        var encabezado = new object?[] { null, "Delivery Order", "Delivery Date", "Delivery Item", "Product", "Product Name", "Serial Number", "FUP",
+            "Sales Order", "Sales Type", "Wholesaler", "Bussiness Partner", "End User", "Executive", "Customer PO", "SO Amount" };
+        object?[] Serie(string d, string serie) => new object?[] { null, d, "2024/01/15", "10", "IP-1", "Telefono IP", serie, "F", "OV1", "V", "M", "S", "U", "E", "PO", "150" };
+        byte[] Series(params object?[][] filas) => Libro(Enumerable.Range(1, 6).Select(_ => new object?[] { "" }).Append(encabezado).Concat(filas).ToArray());
+        await web.Get("FH_CargaPedidos.aspx");
+        await web.PostFile("fuCajas", "SE" + dO + ".xls", Series(Serie(dO, "S1" + dO), Serie(dO, "S2" + dO)), ("imgGuardar!", ""));
+        Assert.Equal("Correcto", Celda(Bitacora("log_SE" + dO + ".xls"), 9, 17));
+        Assert.Equal($"S1{dO}|S2{dO}", Valores(b, "select SerialNumber from importacionsaw where DeliveryOrder = @d order by 1", ("@d", dO)));
+
+        await web.Get("FH_CargaPedidos.aspx");
+        await web.PostFile("fuCajas", "SE" + dO + "b.xls", Series(Serie(dO, "S3" + dO), Serie("X" + dO, "S4" + dO)), ("imgGuardar!", ""));
+        Assert.Equal("No se guardaron los Datos", Celda(Bitacora("log_SE" + dO + "b.xls"), 9, 17));
+        Assert.Equal(2L, Convert.ToInt64(Db.Scalar(b, "select count(*) from importacionsaw where DeliveryOrder = @d", ("@d", dO))));
+    }
+
+    [Fact]
+    public async Task RelabellingUploadKeepsEachProductsNewLabel()
+    {
+        var clave = Unico("RE");
+        var (_, p1, p2) = Catalogo(B, clave);
+        var encabezado = new object?[] { "Referencia", "Cliente", "UPC_ReEtiquetado", "UPC", "Descripcion", "NoArticulo", "SKU_Validar", "Cantidad",
+            "Almacen", "Moneda", "PUnitario", "Total", "OrdenDeCompra", "CantidadPedido" };
+        object?[] Fila(string upc, int cantidad) => new object?[] { clave, "Cliente", "N" + upc, upc, "Uno", "A1", "S1", cantidad, clave, "MXN", 10, 10 * cantidad, "OC1", cantidad };
+        var web = await Sube("FH_ImportacionReEtiquetado.aspx", "fuEntrada", clave + ".xls", Libro(encabezado, Fila(clave + "1", 3), Fila(clave + "2", 4)), ("imgGuarda!", ""));
+        Assert.Equal("Registrado", Celda(Bitacora("log_" + clave + ".xls"), 2, 16));
+        Assert.Equal($"N{clave}1 3.0000|N{clave}2 4.0000", Valores(B, "select Imr_UPC_ReEtiquetado, Imr_Cantidad from FHL_ImportacionReEtiquetado where Imr_Referencia = @r order by 1", ("@r", clave)));
+
+        await Sube("FH_ImportacionReEtiquetado.aspx", "fuEntrada", clave + "b.xls", Libro(encabezado, Fila(clave + "1", 3), Fila(clave + "9", 4)), ("imgGuarda!", ""));
+        Assert.Equal($"No existe el producto con UPC {clave}9", Celda(Bitacora("log_" + clave + "b.xls"), 3, 16));
+        Assert.Equal(2L, Convert.ToInt64(Db.Scalar(B, "select count(*) from FHL_ImportacionReEtiquetado where Imr_Referencia = @r", ("@r", clave))));
+    }
+
+    [Fact]
+    public async Task LineItemsUploadGeneratesEachItem()
+    {
+        var clave = Unico("LI");
+        var (_, p1, p2) = Catalogo(B, clave);
+        var encabezado = new object?[] { "PO", "Entrega", "Cliente", "Venta", "Item", "Material", "Descripcion", "Cantidad", "Proforma", "Factura", "Rastreo" };
+        object?[] Fila(string material) => new object?[] { "PO" + clave, "E1", "Cliente", "V1", "10", material, "Uno", 2, "PF", "F1", "R1" };
+        await Sube("FH_ImportacionPartida.aspx", "fuEntrada", clave + ".xls", Libro(encabezado, Fila(p1), Fila(p2)), ("imgGuarda!", ""));
+        var log = Bitacora("log_" + clave + ".xls");
+        Assert.Equal("Se generaron las partidas|Partida generada", Celda(log, 1, 14) + "|" + Celda(log, 3, 14));
+        Assert.Equal($"{p1} Partida generada|{p2} Partida generada", Valores(B, "select ImpPar_Material, ImpPar_EstatusConsumo from FHL_ImpPartidas where ImpPar_Archivo = @a order by 1", ("@a", clave + ".xls")));
+
+        await Sube("FH_ImportacionPartida.aspx", "fuEntrada", clave + "b.xls", Libro(encabezado, Fila(p1), Fila(clave + "-9")), ("imgGuarda!", ""));
+        log = Bitacora("log_" + clave + "b.xls");
+        Assert.Equal($"No se generaron las partidas|No existe el material {clave}-9", Celda(log, 1, 14) + "|" + Celda(log, 3, 14));
+        Assert.Equal(0L, Convert.ToInt64(Db.Scalar(B, "select count(*) from FHL_ImpPartidas where ImpPar_Archivo = @a", ("@a", clave + "b.xls"))));
+    }
 }

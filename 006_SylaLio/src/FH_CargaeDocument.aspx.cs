@@ -41,7 +41,7 @@ namespace SylaLio
 
             if (fuPedidos.HasFile)
             {
-                string carpetaTmp = Path.GetFullPath("c:\\tmp\\");
+                string carpetaTmp = Path.GetFullPath("c:\\tmp\\.");
                 string rutaArchivo = Path.GetFullPath(Path.Combine(carpetaTmp, Path.GetFileName(fuPedidos.FileName)));
                 if (!rutaArchivo.StartsWith(carpetaTmp, StringComparison.OrdinalIgnoreCase))
                     return;
