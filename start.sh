@@ -14,7 +14,9 @@ if [ -x "$ROOT/stubs/SqlServer/start.sh" ]; then "$ROOT/stubs/SqlServer/start.sh
 
 # 2. The ASP.NET applications: 006_SylaLio/src at /, 001_part/src at /ws/.
 # Drive-letter paths of the code (c:\tmp ...) resolve under the working directory.
-mkdir -p "$RUN/c:/tmp"
+mkdir -p "$RUN/c:/tmp" "$RUN/c:/SylaLioPlantillas"
+# The report templates read from c:\SylaLioPlantillas.
+cp "$ROOT"/006_SylaLio/Plantillas/*.xls "$RUN/c:/SylaLioPlantillas/"
 cd "$RUN"
 nohup fastcgi-mono-server4 --socket=tcp:127.0.0.1:9000 \
   --applications="/:$ROOT/006_SylaLio/src,/ws:$ROOT/001_part/src" \

@@ -67,6 +67,7 @@ namespace SylaLio
             oPers.DataBase = Session["sBase"].ToString();
             lsServidor = Session["sServidor"].ToString();
             lsBase = Session["sBase"].ToString();
+            Entidad = lsBase;
             if (!Page.IsPostBack)
             {
                 CargaClientes(Session["sBase"].ToString());                
