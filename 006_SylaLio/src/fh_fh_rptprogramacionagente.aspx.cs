@@ -255,7 +255,7 @@ namespace SylaLio {
             oPers.Sentencia = fsQry;
             DataSet RS = oPers.BuscaInfo();
             DataTable dtrow = new DataTable();
-            DT = RS.Tables[tablaConCampos];
+            DT = RS.Tables[0];
             dsReporte = new DataSet();
 
             lsExcel = rutaUrl + "/ResumenServicios.xls";

@@ -1,0 +1,6 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="SylaLio.FH_MetricaDet" %>
+<%@ Register Assembly="CrystalDecisions" Namespace="CrystalDecisions.Web" TagPrefix="cr" %>
+<html>
+<head runat="server"><title>Metricas</title></head>
+<body><form id="form1" runat="server"><cr:CrystalReportViewer ID="crvMetricaDet" runat="server" /></form></body>
+</html>
