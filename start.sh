@@ -11,15 +11,25 @@ export TDSPORT=1433
 
 # 1. MariaDB and the SQL Server stand-in (stubs/SqlServer).
 if [ -x "$ROOT/stubs/SqlServer/start.sh" ]; then "$ROOT/stubs/SqlServer/start.sh"; fi
+# The mail server's stand-in (stubs/Smtp).
+"$ROOT/stubs/Smtp/start.sh"
 
-# 2. The ASP.NET applications: 006_SylaLio/src at /, 001_part/src at /ws/.
+# Windows' print spooler and networking (stubs/winspool, stubs/mpr), mapped for Mono: print jobs go to run/printer/.
+mkdir -p "$RUN/lib"
+gcc -shared -fPIC -o "$RUN/lib/libwinspool.so" "$ROOT/stubs/winspool/winspool.c"
+gcc -shared -fPIC -o "$RUN/lib/libmpr.so" "$ROOT/stubs/mpr/mpr.c"
+sed "s#</configuration>#<dllmap dll=\"i:winspool.drv\" target=\"$RUN/lib/libwinspool.so\"/><dllmap dll=\"i:mpr.dll\" target=\"$RUN/lib/libmpr.so\"/></configuration>#" \
+  /etc/mono/config > "$RUN/mono-config"
+export MONO_CONFIG="$RUN/mono-config" WINSPOOL_DIR="$RUN/printer"
+
+# 2. The ASP.NET applications: 006_SylaLio/src at /, 001_part/src at /ws/, the partners' services (stubs/Partners) at /stubs/.
 # Drive-letter paths of the code (c:\tmp ...) resolve under the working directory.
-mkdir -p "$RUN/c:/tmp" "$RUN/c:/SylaLioPlantillas"
+mkdir -p "$RUN/c:/tmp" "$RUN/c:/B2B/Calranex/in" "$RUN/c:/B2B/Calranex/rcv" "$RUN/c:/B2B/Calranex/out" "$RUN/c:/B2B/Calranex/pendientes" "$RUN/c:/SylaLioPlantillas"
 # The report templates read from c:\SylaLioPlantillas.
 cp "$ROOT"/006_SylaLio/Plantillas/*.xls "$RUN/c:/SylaLioPlantillas/"
 cd "$RUN"
 nohup fastcgi-mono-server4 --socket=tcp:127.0.0.1:9000 \
-  --applications="/:$ROOT/006_SylaLio/src,/ws:$ROOT/001_part/src" \
+  --applications="/:$ROOT/006_SylaLio/src,/ws:$ROOT/001_part/src,/stubs:$ROOT/stubs/Partners" \
   --logfile="$RUN/fastcgi.log" --loglevels=Standard > "$RUN/fastcgi.out" 2>&1 &
 echo $! > "$RUN/fastcgi.pid"
 
@@ -28,7 +38,7 @@ sed "s#@RUN@#$RUN#g" "$ROOT/nginx.conf" > "$RUN/nginx/nginx.conf"
 nginx -c "$RUN/nginx/nginx.conf" -p "$RUN/nginx"
 
 for i in $(seq 1 60); do
-  if curl -s -o /dev/null "http://127.0.0.1:8080/ws/Service.asmx"; then break; fi
+  if curl -sf -o /dev/null "http://127.0.0.1:8080/ws/Service.asmx?WSDL" && curl -sf -o /dev/null "http://127.0.0.1:8080/InicioSesion.aspx"; then break; fi
   sleep 1
 done
 echo "The program runs at http://127.0.0.1:8080/ (web service: http://127.0.0.1:8080/ws/Service.asmx)"

@@ -8,23 +8,6 @@ CREATE DATABASE IF NOT EXISTS FH_Quabeza;
 -- FH_GESTION: what the service summaries read. Tables of other areas, with the columns read here.
 ALTER TABLE FH_GESTION.fh_incidencia ADD COLUMN IF NOT EXISTS Id_Prioridad int NULL,
   ADD COLUMN IF NOT EXISTS id_estatusEntregaServicio int NULL;
-CREATE TABLE IF NOT EXISTS FH_GESTION.fh_estatus (id_estatus int NOT NULL PRIMARY KEY, Est_Nombre varchar(100) NOT NULL);
-CREATE TABLE IF NOT EXISTS FH_GESTION.fh_procedimiento (
-  Id_Procedimiento int NOT NULL PRIMARY KEY,
-  Pro_Nombre varchar(100) NOT NULL,
-  Pro_Tipo char(1) NOT NULL DEFAULT 'S'
-);
--- TiempoDeAtencion: the minutes a ticket of the procedure may take (its metric).
-ALTER TABLE FH_GESTION.fh_procedimiento ADD COLUMN IF NOT EXISTS TiempoDeAtencion int NULL;
-CREATE TABLE IF NOT EXISTS FH_GESTION.fh_procesogrupo (
-  ID_grupo int NOT NULL PRIMARY KEY,
-  ID_Persona int NULL,
-  id_Procedimiento int NULL,
-  id_prioridad int NULL,
-  id_zona int NULL,
-  Descripcion varchar(100) NULL,
-  Prc_secuencia int NULL
-);
 CREATE TABLE IF NOT EXISTS FH_GESTION.fh_incidenciadetalle (
   ID_IncidenciaDetalle int NOT NULL PRIMARY KEY,
   ID_Incidencia int NOT NULL,
@@ -33,21 +16,21 @@ CREATE TABLE IF NOT EXISTS FH_GESTION.fh_incidenciadetalle (
   Ide_FechaTermino datetime NULL,
   KEY ix_ide_incidencia (ID_Incidencia)
 );
-CREATE TABLE IF NOT EXISTS FHL.carrier (Id_carrier int NOT NULL PRIMARY KEY, car_descripcion varchar(100) NULL);
 
--- The metric groups of each entity, procedure, priority and zone.
+-- The metric groups of each entity, procedure, priority and zone, with the minutes of their processes.
 CREATE OR REPLACE VIEW FH_GESTION.vTiemposTotalesxGrupo AS
-  SELECT g.ID_Persona AS id_entidad, g.id_Procedimiento AS id_procedimiento, g.id_prioridad AS id_prioridad,
-         g.id_zona AS Id_Zona, g.ID_grupo AS id_grupo
-  FROM FH_GESTION.fh_procesogrupo g;
+  SELECT g.ID_Persona AS id_entidad, g.ID_Procedimiento AS id_procedimiento, g.ID_Prioridad AS id_prioridad,
+         g.ID_Zona AS Id_Zona, g.ID_Grupo AS id_grupo, SUM(d.TiempoDeAtencion) AS TiempoTotal
+  FROM FH_GESTION.fh_procesogrupo g LEFT JOIN FH_GESTION.fh_procesogrupodetalle d ON d.ID_Grupo = g.ID_Grupo
+  GROUP BY g.ID_Persona, g.ID_Procedimiento, g.ID_Prioridad, g.ID_Zona, g.ID_Grupo;
 
 DELIMITER $$
 -- The delivery zone of a ticket: tickets keep none here, so 0 (no zone).
 CREATE OR REPLACE FUNCTION FH_GESTION.zonacte(pIncidencia int) RETURNS int DETERMINISTIC
   RETURN 0$$
 
--- Whether a ticket kept its metric: 1 within, 0 outside, 2 without a metric (no group, no metric time
--- for its procedure or no finished steps). Its time runs from its first step to its last.
+-- Whether a ticket kept its metric: 1 within, 0 outside, 2 without one (no group, no minutes for its
+-- group, or else its procedure, or no finished steps). Its time runs from its first step to its last.
 CREATE OR REPLACE FUNCTION FH_GESTION.dentrofuerametricagrupo(pIncidencia int, pGrupo int, pOpcion int) RETURNS int
 READS SQL DATA
 BEGIN
@@ -56,8 +39,11 @@ BEGIN
   IF pGrupo < 0 THEN RETURN 2; END IF;
   SELECT TIMESTAMPDIFF(MINUTE, MIN(d.Ide_FechaInicio), MAX(d.Ide_FechaTermino)) INTO vTiempo
   FROM FH_GESTION.fh_incidenciadetalle d WHERE d.ID_Incidencia = pIncidencia;
-  SELECT MAX(p.TiempoDeAtencion) INTO vMetrica FROM FH_GESTION.fh_incidencia i
-  JOIN FH_GESTION.fh_procedimiento p ON p.Id_Procedimiento = i.Id_Procedimiento WHERE i.Id_Incidencia = pIncidencia;
+  SELECT MAX(v.TiempoTotal) INTO vMetrica FROM FH_GESTION.vTiemposTotalesxGrupo v WHERE v.id_grupo = pGrupo;
+  IF vMetrica IS NULL THEN
+    SELECT MAX(p.TiempoDeAtencion) INTO vMetrica FROM FH_GESTION.fh_incidencia i
+    JOIN FH_GESTION.fh_procedimiento p ON p.ID_Procedimiento = i.Id_Procedimiento WHERE i.Id_Incidencia = pIncidencia;
+  END IF;
   IF vTiempo IS NULL OR IFNULL(vMetrica, 0) <= 0 THEN RETURN 2; END IF;
   RETURN IF(vTiempo <= vMetrica, 1, 0);
 END$$

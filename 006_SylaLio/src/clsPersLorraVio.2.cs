@@ -598,6 +598,7 @@ namespace SylaLio
 	            strIdiomaKey = strGrid + "Col" + x.ToString().Trim();
 	            // The lookup uses the thread's CurrentCulture, not CurrentUICulture, and falls
 	            // back to neutral resources when no culture-specific entry exists.
+	            // A page without a resource file is treated like a missing key.
 	            try { strValorEncontrado = resxData.GetString(strIdiomaKey, currentCulture); }
 	            catch (System.Resources.MissingManifestResourceException) { strValorEncontrado = null; }
 	            // When the key is missing, or its value is empty or only whitespace, a

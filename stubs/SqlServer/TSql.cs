@@ -33,7 +33,12 @@ namespace SqlServer
         static readonly HashSet<string> TextFuncs = new(Cmp) { "ltrim", "rtrim", "upper", "lower", "left", "right", "replace", "char", "space", "reverse", "substring" };
         static readonly HashSet<string> Keywords = new(Cmp) { "select", "from", "where", "and", "or", "not", "as", "on", "join", "inner", "outer", "left", "right", "cross", "full", "case", "when", "then", "else", "end", "like", "in", "is", "set", "values", "into", "by", "order", "group", "having", "union", "all", "distinct", "top", "between", "exists", "asc", "desc", "update", "delete", "insert", "with", "escape" };
         static readonly HashSet<string> Starts = new(Cmp) { "select", "insert", "update", "delete", "declare", "exec", "execute", "set", "use", "truncate" };
+        static readonly HashSet<string> Verbs = new(Cmp) { "begin", "commit", "rollback", "if", "while", "print", "return", "raiserror", "create", "alter", "drop", "go", "waitfor", "backup" };
         static readonly Dictionary<string, string> Styles = new() { ["103"] = "%d/%m/%Y", ["112"] = "%Y%m%d", ["113"] = "%d %b %Y %H:%i:%s", ["120"] = "%Y-%m-%d %H:%i:%s", ["14"] = "%H:%i:%s" };
+
+        // 'yyyyMMdd HH:mm:ss', a date to SQL Server.
+        const string FechaPat = @"(\d{4})(\d\d)(\d\d) (\d\d?:\d\d(:\d\d(\.\d+)?)?)";
+        public static object Fecha(object v) => v is string t ? Regex.Replace(t, "^" + FechaPat + "$", "$1-$2-$3 $4") : v;
 
         // Parameter names of a procedure in order, or null where there is none: (database or null, name).
         public Func<string, string, List<string>> ProcParams;
@@ -48,8 +53,8 @@ namespace SqlServer
             foreach (var st in Split(Names(Lex(batch))))
             {
                 var t = Trim(st);
-                // A batch that opens with a procedure name runs it, as with exec.
-                if (first && t.Count > 0 && t[0].K == K.Id && !Starts.Contains(t[0].T) && !Keywords.Contains(t[0].T))
+                // A procedure named without exec runs when it opens the batch.
+                if (first && t[0].K == K.Id && !Starts.Contains(t[0].T) && !Keywords.Contains(t[0].T) && !Verbs.Contains(t[0].T))
                     t.InsertRange(0, new[] { new Tok(K.Id, "exec"), new Tok(K.Ws, " ") });
                 first = false;
                 yield return One(t);
@@ -69,8 +74,8 @@ namespace SqlServer
                 {
                     if (c != '\'') j++;
                     while (j < s.Length) { if (s[j++] == '\'') { if (At(s, j, '\'')) j++; else break; } }
-                    // T-SQL strings know no backslash escapes; MariaDB's do.
-                    l.Add(new Tok(K.Str, s[i..j].Replace("\\", "\\\\"), true));
+                    // T-SQL strings know no backslash escapes; MariaDB's do. SQL Server reads 'yyyyMMdd HH:mm:ss' as a date; MariaDB wants the dashes.
+                    l.Add(new Tok(K.Str, Regex.Replace(s[i..j].Replace("\\", "\\\\"), "^'" + FechaPat + "'$", "'$1-$2-$3 $4'"), true));
                 }
                 else if (c == '[')
                 {
@@ -182,6 +187,7 @@ namespace SqlServer
                 case "select":
                     r.Cmd = 0xC1;
                     if (Assigns(st)) r.Kind = 'A';
+                    else st = Aliases(st);
                     break;
                 case "insert": r.Cmd = 0xC3; break;
                 case "update": r.Cmd = 0xC5; break;
@@ -214,6 +220,32 @@ namespace SqlServer
                 }
             }
             return any;
+        }
+
+        // select 'a' = x, y becomes select x as `a`, y.
+        static List<Tok> Aliases(List<Tok> st)
+        {
+            var o = new List<Tok> { st[0] };
+            var item = new List<Tok>();
+            void Flush()
+            {
+                int a = Next(item, -1), e = Next(item, a);
+                if (e < item.Count && item[a].K == K.Str && Is(item[e], "="))
+                    o.AddRange(item.Skip(e + 1).Append(new Tok(K.Ws, " as `" + item[a].T.TrimStart('N', 'n').Trim('\'') + "`")));
+                else o.AddRange(item);
+                item.Clear();
+            }
+            int i = 1;
+            for (int depth = 0; i < st.Count; i++)
+            {
+                if (Is(st[i], "(")) depth++; else if (Is(st[i], ")")) depth--;
+                if (depth == 0 && Is(st[i], "from")) break;
+                if (depth == 0 && Is(st[i], ",")) { Flush(); o.Add(st[i]); }
+                else item.Add(st[i]);
+            }
+            Flush();
+            o.AddRange(st.Skip(i));
+            return o;
         }
 
         // declare @a int, @b char(5) = 'x' becomes set @a = NULL, @b = 'x'.
