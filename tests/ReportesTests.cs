@@ -1,7 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
 
 namespace Tests;
 
@@ -165,5 +171,145 @@ public class ReportesTests
         await web.Post(("txtFactura", "B-14007"), ("imgGuarda!", ""));
         Assert.Contains("Datos Guardados", web.Page);
         Assert.Equal("B-14007", Db.Scalar(B, "select C3B18_Factura from B2B_3B18CAB where ID_B2B_3B18_Cab=14007"));
+    }
+
+    /// <summary>The rows of the first sheet of an .xls, each as its cells' text joined by '|'.</summary>
+    static List<string> Filas(byte[] xls)
+    {
+        var hoja = new HSSFWorkbook(new MemoryStream(xls)).GetSheetAt(0);
+        var f = new DataFormatter(CultureInfo.InvariantCulture);
+        return hoja.Cast<IRow>().Select(r => string.Join("|", r.Cells.Select(c => f.FormatCellValue(c)))).ToList();
+    }
+
+    static string Destino(string page) => WebUtility.HtmlDecode(Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;").Groups[1].Value);
+
+    [Fact]
+    public async Task InvoiceReportChosenInTheFilterExportsToExcel()
+    {
+        Factura(14008, "A-14008", "PED14008");
+        var web = new Web();
+        await web.Login();
+        await web.Get("principal.aspx?rpt=Facturacion_Detallado");
+        await web.Post(("imgReporte!", ""));
+        Assert.Contains(Filas(web.Bytes), f => f.StartsWith("A-14008|1400800|PED14008|") && f.EndsWith("|PROD-14|3|12.5|37.5"));
+    }
+
+    static void Tickets(int primero, int cuantos, int procedimiento, string fecha) =>
+        Db.Execute("FH_GESTION", "insert ignore into fh_procedimiento (ID_Procedimiento, Pro_Nombre, TiempoDeAtencion, Pro_Tipo) values (1401, 'SERVICIO 14', 120, 'P'), (1402, 'OTRO 14', 0, 'P');" +
+            "delete from fh_incidenciadetalle where ID_Incidencia between @a and @a + @n - 1; delete from fh_incidencia where Id_Incidencia between @a and @a + @n - 1;" +
+            "insert into fh_incidencia (Id_Incidencia, Id_Entidad, Id_Estatus, Id_Procedimiento, Inc_Identificador, Inc_Fecha_Alta) select @a + seq, 2, 1, @p, concat('ID14-', seq), @f from seq_0_to_1000 where seq < @n",
+            ("@a", primero), ("@n", cuantos), ("@p", procedimiento), ("@f", fecha));
+
+    [Fact]
+    public async Task ServiceSummaryPagesAndExportsToExcel()
+    {
+        Tickets(1409001, 11, 1401, "2001-01-14 10:00");
+        var web = new Web();
+        await web.Login();
+        await web.Get("principal.aspx?rpt=Concentrado%20de%20Servicios");
+        var pagina = await web.Post(("da_Ini", "14/01/2001"), ("da_Fin", "14/01/2001"), ("btnGeneraKardex", "Concentrado de Servicios"));
+        Assert.Contains(">1409010<", pagina);
+        Assert.DoesNotContain(">1409011<", pagina);
+        await web.Post(("__EVENTTARGET", Destino(pagina)));
+        Assert.Contains(">1409011<", web.Page);
+        await web.Post(("ImExcel!", ""));
+        var filas = Filas(web.Bytes);
+        Assert.Equal(11, filas.Count(f => f.StartsWith("14090") && f.Contains("|SERVICIO 14|")));
+    }
+
+    [Fact]
+    public async Task ServiceTotalsCountTheMetricAndExportToExcel()
+    {
+        Tickets(1409101, 3, 1401, "2001-01-15 10:00");
+        Tickets(1409104, 2, 1402, "2001-01-15 10:00");
+        Db.Execute("FH_GESTION", "insert into fh_incidenciadetalle (ID_IncidenciaDetalle, ID_Incidencia, ID_Proceso, Ide_FechaInicio, Ide_FechaTermino) values " +
+            "(1409101, 1409101, 1, '2001-01-15 10:00', '2001-01-15 11:00'), (1409102, 1409102, 1, '2001-01-15 10:00', '2001-01-15 13:00')");
+        var web = new Web();
+        await web.Login();
+        await web.Get("principal.aspx?rpt=Resumen%20de%20Servicios");
+        var pagina = await web.Post(("da_Ini", "15/01/2001"), ("da_Fin", "15/01/2001"), ("btnGeneraKardex", "Resumen de Servicios"));
+        Assert.Contains("<td>Total servicios</td><td>5</td>", pagina);
+        Assert.Contains("<td>SERVICIO 14</td><td>3</td><td>60.00</td><td>1</td><td>33.33</td><td>1</td><td>33.33</td>", pagina);
+        await web.Post(("ImExcel!", ""));
+        Assert.Contains("OTRO 14|2|40.00|0|.00|0|.00|", Filas(web.Bytes));
+    }
+
+    [Fact]
+    public async Task ServiceTotalsDrawTheirChart()
+    {
+        Tickets(1409201, 2, 1402, "2001-01-16 10:00");
+        var web = new Web();
+        await web.Login();
+        await web.Get("principal.aspx?rpt=Resumen%20de%20Servicios");
+        await web.Post(("da_Ini", "16/01/2001"), ("da_Fin", "16/01/2001"), ("btnGeneraKardex", "Resumen de Servicios"));
+        var grafica = await web.Post(("imgGrafica!", ""));
+        Assert.Contains("Resumen por tipo de servicio(2)", grafica);
+        Assert.Matches("<td>OTRO 14\\s*</td>\\s*<td>2\\s*</td>", grafica);
+    }
+
+    [Fact]
+    public async Task MetricReportsGoThroughTheCrystalStandIn()
+    {
+        var web = new Web();
+        await web.Login();
+        await web.Get("principal.aspx?rpt=Servicios");
+        var visor = await web.Post(("da_Ini", "17/01/2001"), ("da_Fin", "18/01/2001"), ("imgReporte!", ""));
+        Assert.Contains("Report: MetricaDetallado.rpt", visor);
+        var listado = await web.Get("FH_Reporte.aspx?GenConc=1");
+        Assert.Contains("Parameter @FechaInicio\t17/01/2001 00:00", listado);
+        Assert.Contains("Parameter @FechaTermino\t18/01/2001 23:59", listado);
+        Assert.Contains("Formula Titulo\t'Metrica Concentrado'", listado);
+    }
+
+    [Fact]
+    public async Task ScannedPalletsShowAndExportToExcel()
+    {
+        Db.Execute(B, "delete from PalletScaneo where Pallet='PAL-14'; insert into PalletScaneo (id_incidencia, Pallet, Psc_Fecha, Psc_Usuario) values (1400010, 'PAL-14', now(), 'admin')");
+        var web = new Web();
+        await web.Login();
+        var pagina = await web.Get("FH_ConsultaScaneados.aspx?rpt=Scaneados%20Pallet");
+        Assert.Contains("<td>1400010</td><td>PAL-14</td>", pagina);
+        await web.Post(("ImExcel!", ""));
+        Assert.Contains(Filas(web.Bytes), f => f.StartsWith("1400010|PAL-14|"));
+    }
+
+    [Fact]
+    public async Task CustomsEntryExportsItsLinesToExcel()
+    {
+        Db.Execute("FH_Quabeza", "delete from ImportacionAduana where Pedimento='PED-14';" +
+            "insert into ImportacionAduana (Pedimento, FechaPedimento, Aduana, Control, Referencia, ClaveProducto, Descripcion, Cantidad) values " +
+            "('PED-14', curdate(), 'NUEVO LAREDO', 'CTL14', 'REF14', 'PROD-14A', 'Producto A', 5), ('PED-14', curdate(), 'NUEVO LAREDO', 'CTL14', 'REF14', 'PROD-14B', 'Producto B', 7)");
+        var web = new Web();
+        await web.Login();
+        var pagina = await web.Get("FHL_Rpt_PedimentoAduana.aspx");
+        var fila = Regex.Match(pagina, "<tr>((?:(?!</tr>).)*>PED-14<(?:(?!</tr>).)*)</tr>", RegexOptions.Singleline).Value;
+        Assert.Contains("<td>12.00</td>", fila);
+        await web.Post(("__EVENTTARGET", Destino(fila)));
+        var filas = Filas(web.Bytes);
+        Assert.Contains(filas, f => f.StartsWith("PED-14|") && f.EndsWith("|CTL14|PROD-14A|Producto A|5"));
+        Assert.Contains(filas, f => f.EndsWith("|PROD-14B|Producto B|7"));
+    }
+
+    [Fact]
+    public async Task ProductReportShowsAndExportsToExcel()
+    {
+        Db.Execute(B, "delete from producto where producto=14001; insert into producto (producto, ClaveProducto, Descripcion, status) values (14001, 'CLAVE-14', 'Producto catorce', 'ACTIVO')");
+        var web = new Web();
+        await web.Login();
+        Assert.Contains("<td>CLAVE-14</td>", await web.Get("FH_RptProducto.aspx"));
+        await web.Post(("ImExcel!", ""));
+        Assert.Contains("14001|CLAVE-14|Producto catorce|||ACTIVO", Filas(web.Bytes));
+    }
+
+    [Fact]
+    public async Task GeneratedFileIsDownloadedAndRemoved()
+    {
+        var archivo = Path.Combine(Path.GetTempPath(), "descarga14.xls");
+        File.WriteAllBytes(archivo, new byte[] { 1, 2, 3, 14 });
+        var web = new Web();
+        await web.Login();
+        await web.Get("FH_DescargaArchivo.aspx?FILENAME=" + Uri.EscapeDataString(archivo));
+        Assert.Equal(new byte[] { 1, 2, 3, 14 }, web.Bytes);
+        Assert.False(File.Exists(archivo));
     }
 }

@@ -18,6 +18,8 @@ public class Web
     /// <summary>The last page received and its address.</summary>
     public string Page = "";
     public Uri Url = new(Base);
+    /// <summary>The body of the last reply as received (a file the page sends).</summary>
+    public byte[] Bytes = Array.Empty<byte>();
 
     public async Task<string> Get(string path) => await Keep(await client.GetAsync(new Uri(Url, path)));
 
@@ -46,6 +48,7 @@ public class Web
     async Task<string> Keep(HttpResponseMessage reply)
     {
         Url = reply.RequestMessage!.RequestUri!;
+        Bytes = await reply.Content.ReadAsByteArrayAsync();
         Page = await reply.Content.ReadAsStringAsync();
         return Page;
     }

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" Inherits="SylaLio.principal" %>
+<%@ Page Language="C#" AutoEventWireup="true" EnableEventValidation="false" Inherits="SylaLio.principal" %>
 <%@ Register Assembly="AjaxControlToolkit" Namespace="AjaxControlToolkit" TagPrefix="act" %>
 <%@ Register Assembly="TMSWebControls" Namespace="TMSWebControls" TagPrefix="tms" %>
 <html>
