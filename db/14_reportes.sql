@@ -16,13 +16,14 @@ CREATE TABLE IF NOT EXISTS FH_GESTION.fh_incidenciadetalle (
   Ide_FechaTermino datetime NULL,
   KEY ix_ide_incidencia (ID_Incidencia)
 );
+ALTER TABLE FH_GESTION.fh_incidenciadetalle ADD COLUMN IF NOT EXISTS ID_Persona int NULL, ADD COLUMN IF NOT EXISTS Ide_Secuencia int NULL;
 
 -- The metric groups of each entity, procedure, priority and zone, with the minutes of their processes.
 CREATE OR REPLACE VIEW FH_GESTION.vTiemposTotalesxGrupo AS
   SELECT g.ID_Persona AS id_entidad, g.ID_Procedimiento AS id_procedimiento, g.ID_Prioridad AS id_prioridad,
-         g.ID_Zona AS Id_Zona, g.ID_Grupo AS id_grupo, SUM(d.TiempoDeAtencion) AS TiempoTotal
+         g.ID_Zona AS Id_Zona, g.ID_Grupo AS id_grupo, g.Descripcion, SUM(d.TiempoDeAtencion) AS TiempoTotal
   FROM FH_GESTION.fh_procesogrupo g LEFT JOIN FH_GESTION.fh_procesogrupodetalle d ON d.ID_Grupo = g.ID_Grupo
-  GROUP BY g.ID_Persona, g.ID_Procedimiento, g.ID_Prioridad, g.ID_Zona, g.ID_Grupo;
+  GROUP BY g.ID_Persona, g.ID_Procedimiento, g.ID_Prioridad, g.ID_Zona, g.ID_Grupo, g.Descripcion;
 
 DELIMITER $$
 -- The delivery zone of a ticket: tickets keep none here, so 0 (no zone).
@@ -66,6 +67,35 @@ CREATE OR REPLACE PROCEDURE FH_GESTION.sp_rptConcentradoServicios(pPersona int, 
   WHERE i.Id_Entidad = pPersona AND i.Inc_Fecha_Alta >= pFechaInicio AND i.Inc_Fecha_Alta < pFechaTermino + INTERVAL 1 DAY
     AND IFNULL(pProcedimiento, 0) IN (0, i.Id_Procedimiento) AND IFNULL(pStatus, 0) IN (0, i.Id_Estatus)
   ORDER BY i.Id_Incidencia$$
+
+-- The steps of the tickets of an entity created between two dates (yyyyMMdd, maybe with spaces), each
+-- with the metric of its group (minutes of the group and of the step's process) and of its procedure.
+-- Tipo (local or foreign) is not recorded for tickets here.
+CREATE OR REPLACE PROCEDURE FH_GESTION.sp_WebRptServicios(pFechaInicio varchar(20), pFechaTermino varchar(20), pEntidad int, pTipo int)
+  SELECT IFNULL(g.Descripcion, 'Sin Metrica') AS descripcion, i.Id_Incidencia AS servicio, g.TiempoTotal AS TiempoGrupo,
+         FH_GESTION.dentrofuerametricagrupo(i.Id_Incidencia, IFNULL(g.id_grupo, -1), 0) AS DentroFueraGrupo,
+         d.Ide_FechaInicio AS FechaInicio, IFNULL(g.TiempoTotal, 0) AS TiempoAtencionGrupo, d.Ide_FechaTermino AS fechatermino,
+         IFNULL(e.Est_Nombre, i.Id_Estatus) AS estatus, c.Per_RazonSocial AS Entidad, p.Pro_Nombre AS procedimiento,
+         i.Inc_Identificador AS identificador, DATE_FORMAT(i.Inc_Fecha_Alta, '%d/%m/%Y %H:%i') AS fechaincidencia, -1 AS LocalForaneo,
+         IFNULL(p.TiempoDeAtencion, 0) AS TiempoMetrica2,
+         ELT(FH_GESTION.dentrofuerametricagrupo(i.Id_Incidencia, 0, 0) + 1, 'No', 'Si', 'Sin Metrica') AS Resultadometrica,
+         IFNULL(ee.Est_Nombre, '') AS EstatusEntrega, IFNULL(d.ID_Proceso, 0) AS id_Proceso, pc.Prc_Nombre AS proceso,
+         TIMESTAMPDIFF(MINUTE, d.Ide_FechaInicio, d.Ide_FechaTermino) AS diferenciaminutos, IFNULL(gd.TiempoDeAtencion, 0) AS TiempoDeAtencion,
+         r.Per_Nombre AS Per_nombre, IFNULL(i.Id_Prioridad, 0) AS id_prioridad, FH_GESTION.zonacte(i.Id_Incidencia) AS Zona, '' AS MotivoRetraso,
+         g.TiempoTotal AS tiempogrupo
+  FROM FH_GESTION.fh_incidencia i
+  LEFT JOIN FH_GESTION.vTiemposTotalesxGrupo g ON g.id_entidad = i.Id_Entidad AND g.id_procedimiento = i.Id_Procedimiento
+    AND g.id_prioridad <=> i.Id_Prioridad AND g.Id_Zona = FH_GESTION.zonacte(i.Id_Incidencia)
+  LEFT JOIN FH_GESTION.fh_incidenciadetalle d ON d.ID_Incidencia = i.Id_Incidencia
+  LEFT JOIN FH_GESTION.fh_proceso pc ON pc.ID_Proceso = d.ID_Proceso
+  LEFT JOIN FH_GESTION.fh_procesogrupodetalle gd ON gd.ID_Grupo = g.id_grupo AND gd.ID_Proceso = d.ID_Proceso
+  LEFT JOIN FH_GESTION.fh_persona r ON r.id_persona = d.ID_Persona
+  LEFT JOIN FH_GESTION.fh_persona c ON c.id_persona = i.Id_Entidad
+  LEFT JOIN FH_GESTION.fh_procedimiento p ON p.ID_Procedimiento = i.Id_Procedimiento
+  LEFT JOIN FH_GESTION.fh_estatus e ON e.id_estatus = i.Id_Estatus
+  LEFT JOIN FH_GESTION.fh_estatus ee ON ee.id_estatus = i.id_estatusEntregaServicio
+  WHERE i.Id_Entidad = pEntidad AND i.Inc_Fecha_Alta >= TRIM(pFechaInicio) AND i.Inc_Fecha_Alta < TRIM(pFechaTermino) + INTERVAL 1 DAY
+  ORDER BY i.Id_Incidencia, d.Ide_Secuencia, d.ID_IncidenciaDetalle$$
 DELIMITER ;
 
 -- FHL: the amount billed to each account for a row of its billing data (its RptFacturacion).

@@ -109,13 +109,13 @@ public class ReportesTests
         await web.Login();
         await web.Get("FH_Fac_Cat_Facturacion.aspx");
         await web.Post(("imgNuevoR!", ""));
-        await web.Post(("txtTicket", "1400004"), ("txtReferencia", "REF14D"), ("cmbClientes", "CLIENTE CATORCE"), ("dtpFechaSalida", "07/07/2025"),
+        await web.Post(("txtTicket", "1400004"), ("txtReferencia", "REF14D"), ("cmbClientes", "CLIENTE CATORCE"), ("dtpFechaSalida", "15/07/2025"),
             ("txtBultos", "2"), ("txtPeso", "12.5"), ("cmbCiudad", "CIUDAD 14D"), ("txtCPCliente", "33101"), ("imgGuardaRegistro!", ""));
         Assert.Contains("Registro guardado", web.Page);
         var fila = Db.Table(B, "select RptF_RazonSocial, RptF_Peso, RptF_Ciudad, RptF_FSalida from RptFacturacion where id_incidencia=1400004").Rows[0];
         Assert.Equal("CLIENTE CATORCE", fila[0]);
         Assert.Equal(12.5m, fila[1]);
-        Assert.Equal(new DateTime(2025, 7, 7), fila[3]);
+        Assert.Equal(new DateTime(2025, 7, 15), fila[3]);
     }
 
     [Fact]
@@ -215,6 +215,22 @@ public class ReportesTests
         await web.Post(("ImExcel!", ""));
         var filas = Filas(web.Bytes);
         Assert.Equal(11, filas.Count(f => f.StartsWith("14090") && f.Contains("|SERVICIO 14|")));
+    }
+
+    [Fact]
+    public async Task ServiceReportRunsPagesAndExportsToExcel()
+    {
+        Tickets(1409301, 11, 1401, "2001-01-19 10:00");
+        var web = new Web();
+        await web.Login();
+        await web.Get("principal.aspx?rpt=Servicios");
+        var pagina = await web.Post(("da_Ini", "19/01/2001"), ("da_Fin", "19/01/2001"), ("btnGeneraKardex", "Servicios"));
+        Assert.Contains("<td>1409310</td><td>Activo</td><td>FH_GALROLOR</td><td>SERVICIO 14</td>", pagina);
+        Assert.DoesNotContain(">1409311<", pagina);
+        await web.Post(("__EVENTTARGET", Destino(pagina)));
+        Assert.Contains("<td>1409311</td>", web.Page);
+        await web.Post(("ImExcel!", ""));
+        Assert.Equal(11, Filas(web.Bytes).Count(f => f.StartsWith("14093") && f.Contains("|SERVICIO 14|")));
     }
 
     [Fact]

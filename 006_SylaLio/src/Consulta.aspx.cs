@@ -1849,7 +1849,6 @@ namespace SylaLio
 		{
 			GrResultado.CurrentPageIndex = e.NewPageIndex ;
             CargaGrid(Session["sServidor"].ToString(), Session["sBase"].ToString(), Session["sQry"].ToString(), Session["sReporte"].ToString());
-            GrResultado.DataBind();
 		}
 
 		private void ImExcel_Click(object sender, System.Web.UI.ImageClickEventArgs e)

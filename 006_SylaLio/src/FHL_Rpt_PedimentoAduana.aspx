@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" Inherits="SylaLio.FHL_Rpt_PedimentoAduana" %>
+<%@ Page Language="C#" AutoEventWireup="true" Culture="es-MX" Inherits="SylaLio.FHL_Rpt_PedimentoAduana" %>
 <%@ Register Assembly="Westwind.Web.Controls" Namespace="Westwind.Web.Controls" TagPrefix="ww" %>
 <html>
 <head id="Head1" runat="server"><title>Pedimentos</title></head>

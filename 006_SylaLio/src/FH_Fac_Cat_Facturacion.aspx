@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" Inherits="SylaLio.FH_Fac_Cat_Facturacion" %>
+<%@ Page Language="C#" AutoEventWireup="true" Culture="es-MX" Inherits="SylaLio.FH_Fac_Cat_Facturacion" %>
 <%@ Register Assembly="Westwind.Web.Controls" Namespace="Westwind.Web.Controls" TagPrefix="ww" %>
 <html>
 <head runat="server"><title>Datos de facturacion</title></head>

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" Inherits="SylaLio.FH_FacturacionCab" %>
+<%@ Page Language="C#" AutoEventWireup="true" Culture="es-MX" Inherits="SylaLio.FH_FacturacionCab" %>
 <%@ Register Assembly="SylaLio" Namespace="DataGridControls" TagPrefix="dgc" %>
 <%@ Register Assembly="SylaLio" Namespace="iX.Controls" TagPrefix="ix" %>
 <html>
