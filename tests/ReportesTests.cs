@@ -15,34 +15,16 @@ public class ReportesTests
 {
     const string B = "FH_GALROLOR";
 
-    /// <summary>The name of the check box in the grid row that shows the given cell text.</summary>
-    static string Casilla(string page, string celda)
-    {
-        foreach (Match tr in Regex.Matches(page, "<tr[^>]*>(.*?)</tr>", RegexOptions.Singleline))
-            if (tr.Value.Contains(">" + celda + "<"))
-                return Regex.Match(tr.Value, "name=\"([^\"]*chkSel0)\"").Groups[1].Value;
-        throw new Exception("no row with " + celda);
-    }
+    /// <summary>The grid row (tr) that shows the given cell text.</summary>
+    static string Fila(string page, string celda) =>
+        Regex.Matches(page, "<tr[^>]*>(?:(?!</tr>).)*</tr>", RegexOptions.Singleline).Select(m => m.Value).First(tr => tr.Contains(">" + celda + "<"));
 
-    /// <summary>The value of the input whose name ends with the given name, in the row that shows the text.</summary>
-    static string Campo(string page, string celda, string nombre)
-    {
-        foreach (Match tr in Regex.Matches(page, "<tr[^>]*>(.*?)</tr>", RegexOptions.Singleline))
-            if (tr.Value.Contains(">" + celda + "<"))
-            {
-                var input = Regex.Match(tr.Value, "<input[^>]*name=\"[^\"]*" + nombre + "\"[^>]*>").Value;
-                return WebUtility.HtmlDecode(Regex.Match(input, "value=\"([^\"]*)\"").Groups[1].Value);
-            }
-        throw new Exception("no row with " + celda);
-    }
+    /// <summary>The name of the input of that row whose name ends with the given one (its check box by default).</summary>
+    static string Casilla(string page, string celda, string nombre = "chkSel0") =>
+        Regex.Match(Fila(page, celda), "name=\"([^\"]*" + nombre + ")\"").Groups[1].Value;
 
-    static string NombreCampo(string page, string celda, string nombre)
-    {
-        foreach (Match tr in Regex.Matches(page, "<tr[^>]*>(.*?)</tr>", RegexOptions.Singleline))
-            if (tr.Value.Contains(">" + celda + "<"))
-                return Regex.Match(tr.Value, "name=\"([^\"]*" + nombre + ")\"").Groups[1].Value;
-        throw new Exception("no row with " + celda);
-    }
+    static string Valor(string page, string celda, string nombre) =>
+        WebUtility.HtmlDecode(Regex.Match(Regex.Match(Fila(page, celda), "<input[^>]*name=\"[^\"]*" + nombre + "\"[^>]*>").Value, "value=\"([^\"]*)\"").Groups[1].Value);
 
     static void Tarifa(int id, string ciudad, decimal pesoMinimo, decimal tarifa, decimal precio) =>
         Db.Execute(B, "delete from FHL_FacturacionTasas where id_FacturacionTasas=@i or Ciudad=@c; insert into FHL_FacturacionTasas values (@i, @c, @p, @t, @k, 1, 1)",
@@ -68,7 +50,7 @@ public class ReportesTests
         Assert.Equal(3.5m, Db.Scalar(B, "select FacT_PrecioKilo from FHL_FacturacionTasas where id_FacturacionTasas=1401"));
 
         var grid = await web.Get("FH_FacturacionCab.aspx");
-        Assert.Equal("35.00", Campo(grid, "1400001", "Ed_Importe"));
+        Assert.Equal("35.00", Valor(grid, "1400001", "Ed_Importe"));
     }
 
     [Fact]
@@ -91,12 +73,12 @@ public class ReportesTests
         var web = new Web();
         await web.Login();
         var grid = await web.Get("FH_FacturacionCab.aspx");
-        Assert.Equal("50.00", Campo(grid, "1400003", "Ed_Importe"));
+        Assert.Equal("50.00", Valor(grid, "1400003", "Ed_Importe"));
         await web.Post(("Ed_BuscarOrden", "1400003"), ("Img_Busca!", ""));
-        await web.Post((NombreCampo(web.Page, "1400003", "Ed_Importe"), "62.5"), ("imgGuarda!", ""));
+        await web.Post((Casilla(web.Page, "1400003", "Ed_Importe"), "62.5"), ("imgGuarda!", ""));
         Assert.Equal(62.5m, Db.Scalar(B, "select FaC_Importe from FHL.FacturacionCab where id_RptFacturacion=14003"));
         grid = await web.Get("FH_FacturacionCab.aspx");
-        Assert.Equal("62.50", Campo(grid, "1400003", "Ed_Importe"));
+        Assert.Equal("62.50", Valor(grid, "1400003", "Ed_Importe"));
     }
 
     [Fact]
@@ -298,7 +280,7 @@ public class ReportesTests
         var web = new Web();
         await web.Login();
         var pagina = await web.Get("FHL_Rpt_PedimentoAduana.aspx");
-        var fila = Regex.Match(pagina, "<tr>((?:(?!</tr>).)*>PED-14<(?:(?!</tr>).)*)</tr>", RegexOptions.Singleline).Value;
+        var fila = Fila(pagina, "PED-14");
         Assert.Contains("<td>12.00</td>", fila);
         await web.Post(("__EVENTTARGET", Destino(fila)));
         var filas = Filas(web.Bytes);
