@@ -122,7 +122,6 @@ namespace SqlServer
             {
                 var t = l[i];
                 if (t.T == "." && o.Count > 0 && o[^1].T == ".") continue;
-                if (t.K == K.Ws && o.Count > 0 && o[^1].T == ".") continue;
                 if (t.K == K.Id && t.T.Trim('`').Equals("dbo", IC) && i + 1 < l.Count && l[i + 1].T == ".") { i++; continue; }
                 int h = Is(t, "with") ? Next(l, i) : i;
                 if (h < l.Count && Is(l[h], "("))
