@@ -598,7 +598,8 @@ namespace SylaLio
 	            strIdiomaKey = strGrid + "Col" + x.ToString().Trim();
 	            // The lookup uses the thread's CurrentCulture, not CurrentUICulture, and falls
 	            // back to neutral resources when no culture-specific entry exists.
-	            strValorEncontrado = resxData.GetString(strIdiomaKey, currentCulture);
+	            try { strValorEncontrado = resxData.GetString(strIdiomaKey, currentCulture); }
+	            catch (System.Resources.MissingManifestResourceException) { strValorEncontrado = null; }
 	            // When the key is missing, or its value is empty or only whitespace, a
 	            // non-breaking space entity is returned so the header cell still renders.
 	            if (strValorEncontrado == null)

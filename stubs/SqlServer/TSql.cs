@@ -44,8 +44,16 @@ namespace SqlServer
         {
             textVars.Clear();
             textVars.UnionWith(textParams);
+            bool first = true;
             foreach (var st in Split(Names(Lex(batch))))
-                yield return One(Trim(st));
+            {
+                var t = Trim(st);
+                // A batch that opens with a procedure name runs it, as with exec.
+                if (first && t.Count > 0 && t[0].K == K.Id && !Starts.Contains(t[0].T) && !Keywords.Contains(t[0].T))
+                    t.InsertRange(0, new[] { new Tok(K.Id, "exec"), new Tok(K.Ws, " ") });
+                first = false;
+                yield return One(t);
+            }
         }
 
         static List<Tok> Lex(string s)
@@ -109,6 +117,7 @@ namespace SqlServer
             {
                 var t = l[i];
                 if (t.T == "." && o.Count > 0 && o[^1].T == ".") continue;
+                if (t.K == K.Ws && o.Count > 0 && o[^1].T == ".") continue;
                 if (t.K == K.Id && t.T.Trim('`').Equals("dbo", IC) && i + 1 < l.Count && l[i + 1].T == ".") { i++; continue; }
                 int h = Is(t, "with") ? Next(l, i) : i;
                 if (h < l.Count && Is(l[h], "("))

@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+
+namespace Tests;
+
+/// <summary>Service tickets of the Calranex account (entity 173, database FH_CALRANEX): console, tracking,
+/// rescheduling, arrival and closing, RMA cancellation and copy, OND/POD documents, manual tickets.</summary>
+public class IncidenciasTests
+{
+    static readonly string Root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../.."));
+    // The B2B out folder (ID_b2b_out, c:\B2B\Calranex\out) under the server's working directory.
+    static readonly string Salida = Path.Combine(Root, "run", "c:", "B2B", "Calranex", "out");
+
+    /// <summary>An open ticket of order <paramref name="orden"/> with its 3B11, outbound order and distribution;
+    /// its steps: received and picked (done), arrival on site (started) and delivery.</summary>
+    static int NuevoTicket(string orden)
+    {
+        int t = Random.Shared.Next(10_000_000, 200_000_000);
+        Db.Execute("FH_GESTION", "insert into fh_incidencia (Id_Incidencia, Id_Entidad, Id_Estatus, Id_Procedimiento, Almacen, Inc_Identificador, Inc_Nota, Inc_Fecha_Alta, Id_Prioridad) values (@t, 173, 1, 1, 1, @o, 'RMA de prueba', now(), 1)", ("@t", t), ("@o", orden));
+        Db.Execute("FH_GESTION", "insert into fh_incidenciadetalle (ID_IncidenciaDetalle, ID_Incidencia, ID_Proceso, ID_Estatus, ID_Persona, Ide_Secuencia, Ide_FechaInicio, Ide_FechaTermino) values " +
+            "(@t*10+1, @t, 1, 1, 1301, 1, now() - interval 2 day, now() - interval 2 day), (@t*10+2, @t, 5, 1, 1301, 2, now() - interval 1 day, now() - interval 1 day), " +
+            "(@t*10+3, @t, 13, 1, 1301, 5, now() - interval 2 hour, null), (@t*10+4, @t, 8, 1, null, 6, null, null)", ("@t", t));
+        Db.Execute("FH_CALRANEX", "insert into b2b_3b11cab (Id_B2B_3B11_Cab, Id_Incidencia, almacen, C3B11_SOHOrderNumber, C3B11_SOHOrderDate, C3B11_SOHOrderType, C3B11_SOHScac, C3B11_SOHShipping, " +
+            "C3B11_SOHTpAccount, C3B11_SOHTpLocation, C3B11_F_RClasCode, C3B11_F_RPartnerId, C3B11_F_RContactName, C3B11_T_RClassCode, C3B11_T_RPartnerId, C3B11_T_RContactName, C3B11_SOHShiptoTelephone) " +
+            "values (@t, @t, 1, @o, now(), 'Sales Order', 'FHLX', 'STD', 'ACC01', 'MX1-01', 'Shipper', 'CALRANEX', 'Mesa B2B', 'Carrier', 'FHL', 'Operaciones', '5555555555')", ("@t", t), ("@o", orden));
+        Db.Execute("FH_CALRANEX", "insert into ordensalida (ID_OrdenSalida, id_incidencia, id_procedimiento, Osa_Fecha, OSA_FechaSolEntrega) values (@t, @t, 1, now() - interval 2 day, date(now()) + interval 1 day + interval 10 hour)", ("@t", t));
+        Db.Execute("FHL", "insert into ordendistribucion (id_incidencia, odi_fechacompromiso, odi_contactodestino, odi_kilometrajelongdistance) values (@t, date(now()) + interval 1 day + interval 10 hour, 'Juan Perez', 0)", ("@t", t));
+        return t;
+    }
+
+    /// <summary>The 3B3 flat file of the order with the given event code in the out folder, or null.</summary>
+    static string Archivo3b3(string orden, string codigo) =>
+        Directory.Exists(Salida) ? Directory.GetFiles(Salida, "FHL_3B3_*.txt").Select(File.ReadAllText)
+            .FirstOrDefault(x => x.Contains("|" + orden + "|") && x.Contains("|" + codigo + "|")) : null;
+
+    /// <summary>Logs in as the Calranex operator and finds the ticket in the console; returns the name of its check box.</summary>
+    static async Task<(Web, string)> Consola(int ticket, string orden)
+    {
+        var web = new Web();
+        await web.Login("calranex", "calranex");
+        await web.Get("fh_DetalleIncidencias.aspx");
+        await web.Post(("txtBusqueda", orden), ("imgBuscaOrden!", ""));
+        var fila = Regex.Match(web.Page, "<tr[^>]*>((?:(?!</tr>).)*>" + ticket + "</td>(?:(?!</tr>).)*)</tr>", RegexOptions.Singleline);
+        Assert.True(fila.Success, "the ticket is listed");
+        return (web, Regex.Match(fila.Groups[1].Value, "name=\"([^\"]*chkSel0)\"").Groups[1].Value);
+    }
+
+    [Fact]
+    public async Task TheConsoleListsATicketWithItsStatusBarAndOpensItsTimeline()
+    {
+        var orden = "RMA" + Random.Shared.Next(1_000_000, 9_999_999);
+        var ticket = NuevoTicket(orden);
+        var (web, casilla) = await Consola(ticket, orden);
+        Assert.Contains(">" + orden + "<", web.Page);
+        Assert.Contains(">Activo<", web.Page);
+        var imagen = Regex.Match(web.Page, "src=.(FH_GeneraImagen.aspx[^'\"]*)").Groups[1].Value;
+
+        await web.Post((casilla, "on"), ("imgDetalle!", ""));
+        Assert.Contains("fh_incidenciadetalle.aspx", web.Url.AbsolutePath, StringComparison.OrdinalIgnoreCase);
+        Assert.Contains("Llegada a sitio", web.Page);
+        Assert.Contains("Entrega al cliente", web.Page);
+
+        await web.Get(System.Net.WebUtility.HtmlDecode(imagen));
+        Assert.Contains("JFIF", web.Page);
+    }
+}
