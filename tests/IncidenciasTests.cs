@@ -66,4 +66,24 @@ public class IncidenciasTests
         await web.Get(System.Net.WebUtility.HtmlDecode(imagen));
         Assert.Contains("JFIF", web.Page);
     }
+
+    [Fact]
+    public async Task ARescheduledTicketGetsItsNewDateAndWritesItsRetaDocument()
+    {
+        var orden = "RMA" + Random.Shared.Next(1_000_000, 9_999_999);
+        var ticket = NuevoTicket(orden);
+        var (web, casilla) = await Consola(ticket, orden);
+        await web.Post((casilla, "on"), ("IMG_Edit!", ""));
+        Assert.Contains("fh_incidenciaEdit.aspx", web.Url.AbsolutePath);
+        File.WriteAllText("/tmp/g13.html", web.Page); var fecha = DateTime.Today.AddDays(3);
+
+        await web.Post(("da_FechaEntrega", fecha.ToString("dd/MM/yyyy")), ("Ed_TimeEntrega", "15:30"), ("TXT_Motivo", ""), ("imgGuarda!", ""));
+        File.WriteAllText("/tmp/p13.html", web.Page); Assert.Contains("Capture el motivo de la reprogramación", web.Page);
+        Assert.Null(Archivo3b3(orden, "DDS"));
+
+        await web.Post(("da_FechaEntrega", fecha.ToString("dd/MM/yyyy")), ("Ed_TimeEntrega", "15:30"), ("TXT_Motivo", "Cliente pide otra fecha"), ("imgGuarda!", ""));
+        File.WriteAllText("/tmp/p13.html", web.Page); Assert.Contains("Entrega reprogramada", web.Page);
+        Assert.Equal(fecha.AddHours(15.5), (DateTime)Db.Scalar("FH_CALRANEX", "select OSA_FechaSolEntrega from ordensalida where id_incidencia = @t", ("@t", ticket)));
+        Assert.Contains("|RETA|", Archivo3b3(orden, "DDS"));
+    }
 }

@@ -6,15 +6,15 @@
 <body>
 <form id="form1" runat="server">
 <asp:ScriptManager ID="ScriptManager1" runat="server" />
-<asp:UpdatePanel ID="UpdatePanel1" runat="server"><ContentTemplate>
+<asp:UpdatePanel ID="UpdatePanel1" runat="server" />
 <asp:Label ID="lbTitulo" runat="server" Text="Reprogramar entrega" /><br />
 <asp:Label ID="lbIncidencia" runat="server" Text="Ticket" />
 <asp:Label ID="lbId" runat="server" Text="Id" />
-<asp:TextBox ID="TXT_Id" runat="server" ReadOnly="true" OnTextChanged="TXT_Id_TextChanged" />
+<asp:TextBox ID="TXT_Id" runat="server" OnTextChanged="TXT_Id_TextChanged" />
 <asp:ImageButton ID="btnBuscaCte" runat="server" ImageUrl="images/blank.gif" Visible="false" />
 <asp:ImageButton ID="imgEditar" runat="server" ImageUrl="images/blank.gif" Visible="false" /><br />
 <asp:Label ID="lbFecha_Ant" runat="server" Text="Fecha anterior" />
-<asp:TextBox ID="TXT_FechaAnt" runat="server" ReadOnly="true" />
+<asp:TextBox ID="TXT_FechaAnt" runat="server" />
 <asp:Label ID="lbFecha_Anterior" runat="server" /><br />
 <asp:Label ID="lbFecha_Nueva" runat="server" Text="Fecha nueva" />
 <asp:TextBox ID="da_FechaEntrega" runat="server" />
@@ -26,7 +26,6 @@
 <asp:ImageButton ID="imgRegresar" runat="server" ImageUrl="images/blank.gif" AlternateText="Regresar" OnClick="imgRegresar_Click" />
 <asp:ImageButton ID="imgGuarda" runat="server" ImageUrl="images/blank.gif" AlternateText="Guardar" OnClick="imgGuarda_Click" />
 <asp:DropDownList ID="CBO_Mensajes" runat="server" Visible="false" />
-</ContentTemplate></asp:UpdatePanel>
 </form>
 </body>
 </html>

@@ -87,6 +87,9 @@ namespace SqlServer
                 {
                     while (j < s.Length && (char.IsDigit(s[j]) || s[j] == '.')) j++;
                     l.Add(new Tok(K.Num, s[i..j]));
+                    // T-SQL reads 1and as 1 and.
+                    int w = j; while (w < s.Length && char.IsLetter(s[w])) w++;
+                    if (w > j && Keywords.Contains(s[j..w])) l.Add(new Tok(K.Ws, " "));
                 }
                 else
                 {
