@@ -11,42 +11,20 @@ CREATE DATABASE IF NOT EXISTS FH_CALRANEX;
 
 ALTER TABLE FH_GESTION.fh_incidencia ADD COLUMN IF NOT EXISTS Id_Prioridad int NULL,
   ADD COLUMN IF NOT EXISTS id_estatusEntregaServicio int NULL;
-ALTER TABLE FH_GESTION.fh_persona ADD COLUMN IF NOT EXISTS Per_Paterno varchar(100) NULL,
-  ADD COLUMN IF NOT EXISTS Per_Materno varchar(100) NULL;
 -- Whether closing a ticket of the account first checks its outbound order and distribution.
 ALTER TABLE FH_GESTION.fh_acceso ADD COLUMN IF NOT EXISTS acc_validasalida bit NOT NULL DEFAULT 0;
 
--- est_tipo 1: ticket status; 3: outcome of a delivery (16 delivered, the others why not).
-CREATE TABLE IF NOT EXISTS FH_GESTION.fh_estatus (
-  id_estatus int NOT NULL PRIMARY KEY,
-  Est_Nombre varchar(100) NOT NULL,
-  Est_Nombre_ES_US varchar(100) NULL,
-  est_tipo int NOT NULL DEFAULT 1,
-  id_persona int NULL
-);
+-- est_tipo 1: ticket status; 3: outcome of a delivery (16 delivered, the others why not), of an entity.
+ALTER TABLE FH_GESTION.fh_estatus ADD COLUMN IF NOT EXISTS Est_Nombre_ES_US varchar(100) NULL,
+  ADD COLUMN IF NOT EXISTS id_persona int NULL;
 CREATE TABLE IF NOT EXISTS FH_GESTION.fh_estatusentidad (
   id_estatus int NOT NULL,
   id_entidad int NOT NULL,
   PRIMARY KEY (id_estatus, id_entidad)
 );
--- pro_tipo: S service, D distribution, E inbound.
-CREATE TABLE IF NOT EXISTS FH_GESTION.fh_procedimiento (
-  Id_Procedimiento int NOT NULL PRIMARY KEY,
-  Pro_Nombre varchar(100) NOT NULL,
-  Pro_Tipo char(1) NOT NULL DEFAULT 'S'
-);
 -- Prc_Grupo names the stage a process belongs to (DISTRIBUCION: arrival on site and delivery).
-CREATE TABLE IF NOT EXISTS FH_GESTION.fh_proceso (
-  id_proceso int NOT NULL PRIMARY KEY,
-  Prc_Nombre varchar(100) NOT NULL,
-  Prc_Grupo varchar(50) NULL,
-  Url_ImgProceso varchar(200) NULL
-);
-CREATE TABLE IF NOT EXISTS FH_GESTION.fh_procesogrupodetalle (
-  id_procesogrupo int NOT NULL,
-  id_proceso int NOT NULL,
-  PRIMARY KEY (id_procesogrupo, id_proceso)
-);
+ALTER TABLE FH_GESTION.fh_proceso ADD COLUMN IF NOT EXISTS Prc_Grupo varchar(50) NULL,
+  ADD COLUMN IF NOT EXISTS Url_ImgProceso varchar(200) NULL;
 -- The steps of a ticket in order (Ide_Secuencia), each started and finished.
 CREATE TABLE IF NOT EXISTS FH_GESTION.fh_incidenciadetalle (
   ID_IncidenciaDetalle int NOT NULL PRIMARY KEY,
@@ -72,17 +50,16 @@ CREATE TABLE IF NOT EXISTS FH_GESTION.FH_IncidenciaEstatus (
   PRIMARY KEY (id_Entidad, Id_Estatus)
 );
 
-INSERT IGNORE INTO FH_GESTION.fh_estatus (id_estatus, Est_Nombre, Est_Nombre_ES_US, est_tipo, id_persona) VALUES
+INSERT INTO FH_GESTION.fh_estatus (id_estatus, Est_Nombre, Est_Nombre_ES_US, est_tipo, id_persona) VALUES
 (1, 'Activo', 'Active', 1, NULL), (2, 'Inactivo', 'Inactive', 1, NULL), (3, 'Terminado', 'END', 1, NULL),
 (16, 'Entrega realizada', 'Delivered', 3, 173), (17, 'cliente no se encontraba en domicilio', 'Customer not at home', 3, 173),
-(18, 'Mala condicion camino', 'Bad road conditions', 3, 173), (19, 'Direccion incorrecta', 'Wrong address', 3, 173);
+(18, 'Mala condicion camino', 'Bad road conditions', 3, 173), (19, 'Direccion incorrecta', 'Wrong address', 3, 173)
+ON DUPLICATE KEY UPDATE Est_Nombre_ES_US = VALUES(Est_Nombre_ES_US);
 INSERT IGNORE INTO FH_GESTION.fh_estatusentidad (id_estatus, id_entidad) VALUES (16, 173), (17, 173), (18, 173), (19, 173);
-INSERT IGNORE INTO FH_GESTION.fh_procedimiento (Id_Procedimiento, Pro_Nombre, Pro_Tipo) VALUES
-(1, 'Entrega', 'D'), (2, 'Servicio', 'S'), (3, 'Recepcion', 'E');
-INSERT IGNORE INTO FH_GESTION.fh_proceso (id_proceso, Prc_Nombre, Prc_Grupo, Url_ImgProceso) VALUES
-(1, 'Recepcion de la orden', 'ALMACEN', 'images/blank.gif'), (5, 'Surtido', 'ALMACEN', 'images/blank.gif'),
-(13, 'Llegada a sitio', 'DISTRIBUCION', 'images/blank.gif'), (8, 'Entrega al cliente', 'DISTRIBUCION', 'images/blank.gif');
-INSERT IGNORE INTO FH_GESTION.fh_procesogrupodetalle (id_procesogrupo, id_proceso) VALUES (1, 1), (1, 5), (1, 13), (1, 8);
+INSERT IGNORE INTO FH_GESTION.fh_procedimiento (ID_Procedimiento, Pro_Nombre, Pro_Nombre_en_us, Pro_Tipo) VALUES (14, 'ENTREGA A CLIENTE', 'DELIVERY', 'D');
+INSERT IGNORE INTO FH_GESTION.fh_proceso (ID_Proceso, Prc_Nombre, Prc_Grupo, Url_ImgProceso) VALUES
+(5, 'Surtido', 'ALMACEN', 'images/blank.gif'), (13, 'Llegada a sitio', 'DISTRIBUCION', 'images/blank.gif'),
+(8, 'Entrega al cliente', 'DISTRIBUCION', 'images/blank.gif');
 INSERT IGNORE INTO FH_GESTION.FH_IncidenciaEstatus (id_Entidad, Id_Estatus, IES_Color1, IES_Color2) VALUES
 (2, 1, '#FFCC00', '#33CC33'), (2, 2, '#999999', NULL), (2, 3, '#33CC33', NULL),
 (173, 1, '#FFCC00', '#33CC33'), (173, 2, '#999999', NULL), (173, 3, '#33CC33', NULL);
@@ -99,7 +76,6 @@ INSERT IGNORE INTO FH_GESTION.fh_personaroll (id_persona, id_roll, id_entidad, i
 INSERT INTO FH_GESTION.fh_gestionparametro (id_persona, pag_parametro, pag_valor)
 SELECT v.p, v.n, v.v FROM (
   SELECT NULL p, 'Id_DIasFiltroEstatusdeServicio' n, '30' v UNION ALL
-  SELECT 173, 'ID_ServidorCorreoSMTP', '127.0.0.1' UNION ALL
   SELECT 27, 'ID_CorreoAVisoPOD', 'pod@localhost' UNION ALL
   SELECT 173, 'ID_b2b_CorreoCancelacionRMA', 'rma@localhost' UNION ALL
   SELECT 173, 'CorreoNotificaRelacionTicketManual', 'manuales@localhost') v
@@ -178,13 +154,6 @@ BEGIN
              AND (pFechaI = '' OR i.Inc_Fecha_Alta >= STR_TO_DATE(pFechaI, '%Y%m%d'))
              AND (pFechaT = '' OR i.Inc_Fecha_Alta < STR_TO_DATE(pFechaT, '%Y%m%d') + INTERVAL 1 DAY)))
    ORDER BY i.Id_Incidencia DESC;
-END$$
-
--- Mail settings of the ticket notices (the local mail stand-in).
-CREATE PROCEDURE IF NOT EXISTS FH_GESTION.sp_MELVIFEN_ParametrosCorreo()
-BEGIN
-  SELECT '127.0.0.1' AS Servidor, 2525 AS PuertoSMTP, 'avisos@localhost' AS Usuario, '' AS Password,
-         'avisos@localhost' AS UsuarioMensaje;
 END$$
 
 DELIMITER ;

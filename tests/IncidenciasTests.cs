@@ -19,14 +19,14 @@ public class IncidenciasTests
     static int NuevoTicket(string orden)
     {
         int t = Random.Shared.Next(10_000_000, 200_000_000);
-        Db.Execute("FH_GESTION", "insert into fh_incidencia (Id_Incidencia, Id_Entidad, Id_Estatus, Id_Procedimiento, Almacen, Inc_Identificador, Inc_Nota, Inc_Fecha_Alta, Id_Prioridad) values (@t, 173, 1, 1, 1, @o, 'RMA de prueba', now(), 1)", ("@t", t), ("@o", orden));
+        Db.Execute("FH_GESTION", "insert into fh_incidencia (Id_Incidencia, Id_Entidad, Id_Estatus, Id_Procedimiento, Almacen, Inc_Identificador, Inc_Nota, Inc_Fecha_Alta, Id_Prioridad) values (@t, 173, 1, 14, 1, @o, 'RMA de prueba', now(), 1)", ("@t", t), ("@o", orden));
         Db.Execute("FH_GESTION", "insert into fh_incidenciadetalle (ID_IncidenciaDetalle, ID_Incidencia, ID_Proceso, ID_Estatus, ID_Persona, Ide_Secuencia, Ide_FechaInicio, Ide_FechaTermino) values " +
             "(@t*10+1, @t, 1, 1, 1301, 1, now() - interval 2 day, now() - interval 2 day), (@t*10+2, @t, 5, 1, 1301, 2, now() - interval 1 day, now() - interval 1 day), " +
             "(@t*10+3, @t, 13, 1, 1301, 5, now() - interval 2 hour, null), (@t*10+4, @t, 8, 1, null, 6, null, null)", ("@t", t));
         Db.Execute("FH_CALRANEX", "insert into b2b_3b11cab (Id_B2B_3B11_Cab, Id_Incidencia, almacen, C3B11_SOHOrderNumber, C3B11_SOHOrderDate, C3B11_SOHOrderType, C3B11_SOHScac, C3B11_SOHShipping, " +
             "C3B11_SOHTpAccount, C3B11_SOHTpLocation, C3B11_F_RClasCode, C3B11_F_RPartnerId, C3B11_F_RContactName, C3B11_T_RClassCode, C3B11_T_RPartnerId, C3B11_T_RContactName, C3B11_SOHShiptoTelephone) " +
             "values (@t, @t, 1, @o, now(), 'Sales Order', 'FHLX', 'STD', 'ACC01', 'MX1-01', 'Shipper', 'CALRANEX', 'Mesa B2B', 'Carrier', 'FHL', 'Operaciones', '5555555555')", ("@t", t), ("@o", orden));
-        Db.Execute("FH_CALRANEX", "insert into ordensalida (ID_OrdenSalida, id_incidencia, id_procedimiento, Osa_Fecha, OSA_FechaSolEntrega) values (@t, @t, 1, now() - interval 2 day, date(now()) + interval 1 day + interval 10 hour)", ("@t", t));
+        Db.Execute("FH_CALRANEX", "insert into ordensalida (ID_OrdenSalida, id_incidencia, id_procedimiento, Osa_Fecha, OSA_FechaSolEntrega) values (@t, @t, 14, now() - interval 2 day, date(now()) + interval 1 day + interval 10 hour)", ("@t", t));
         Db.Execute("FHL", "insert into ordendistribucion (id_incidencia, odi_fechacompromiso, odi_contactodestino, odi_kilometrajelongdistance) values (@t, date(now()) + interval 1 day + interval 10 hour, 'Juan Perez', 0)", ("@t", t));
         return t;
     }
