@@ -14,7 +14,7 @@ CREATE TABLE IF NOT EXISTS fh_estatus (
   Est_Nombre VARCHAR(50) NOT NULL,
   Est_Tipo INT NULL
 );
-INSERT IGNORE INTO fh_estatus VALUES (1, 'Activo', 1), (2, 'Inactivo', 1);
+INSERT IGNORE INTO fh_estatus (id_Estatus, Est_Nombre, Est_Tipo) VALUES (1, 'Activo', 1), (2, 'Inactivo', 1);
 
 -- Levels of the roles: a user manages the users and roles of the levels below his own.
 CREATE TABLE IF NOT EXISTS fh_jerarquia (
@@ -92,7 +92,7 @@ CREATE TABLE IF NOT EXISTS fh_proceso (
   ID_Estatus INT NOT NULL DEFAULT 1,
   Prc_Nombre VARCHAR(100) NOT NULL
 );
-INSERT IGNORE INTO fh_proceso VALUES (1, 1, 'REGISTRO');
+INSERT IGNORE INTO fh_proceso (ID_Proceso, ID_Estatus, Prc_Nombre) VALUES (1, 1, 'REGISTRO');
 
 CREATE TABLE IF NOT EXISTS fh_procedimientodetalle (
   ID_ProcedimientoDetalle INT NOT NULL PRIMARY KEY,
