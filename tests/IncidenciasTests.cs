@@ -86,4 +86,27 @@ public class IncidenciasTests
         Assert.Equal(fecha.AddHours(15.5), (DateTime)Db.Scalar("FH_CALRANEX", "select OSA_FechaSolEntrega from ordensalida where id_incidencia = @t", ("@t", ticket)));
         Assert.Contains("|RETA|", Archivo3b3(orden, "DDS"));
     }
+
+    /// <summary>The arrival on site is done and the delivery started.</summary>
+    static void EnSitio(int ticket) =>
+        Db.Execute("FH_GESTION", "update fh_incidenciadetalle set Ide_FechaTermino = now() - interval 1 hour where ID_Incidencia = @t and ID_Proceso = 13;" +
+            "update fh_incidenciadetalle set Ide_FechaInicio = now() - interval 1 hour where ID_Incidencia = @t and ID_Proceso = 8", ("@t", ticket));
+
+    [Fact]
+    public async Task APodClosesTheTicketAndWritesItsDeliveryDocument()
+    {
+        var orden = "RMA" + Random.Shared.Next(1_000_000, 9_999_999);
+        var ticket = NuevoTicket(orden);
+        EnSitio(ticket);
+        var (web, casilla) = await Consola(ticket, orden);
+        await web.Post((casilla, "on"), ("imgGeneraPOD!", ""));
+        Assert.Contains("fh_GeneraPOD.aspx", web.Url.AbsolutePath);
+
+        await web.Post(("ed_Contacto", "Maria Lopez"), ("cboMotivoNoEntrega", "16"), ("imgGuarda!", ""));
+        File.WriteAllText("/tmp/p13.html", web.Page);
+        Assert.Contains("Solicitud actualizada.", web.Page);
+        Assert.Equal(3, Convert.ToInt32(Db.Scalar("FH_GESTION", "select Id_Estatus from fh_incidencia where Id_Incidencia = @t", ("@t", ticket))));
+        Assert.NotNull(Db.Scalar("FH_GESTION", "select Ide_FechaTermino from fh_incidenciadetalle where ID_Incidencia = @t and ID_Proceso = 8", ("@t", ticket)));
+        Assert.Contains("|Maria Lopez|", Archivo3b3(orden, "DPD"));
+    }
 }
