@@ -47,6 +47,14 @@ namespace PelvaVia
         }
 
         /// <summary>
+        /// La ruta con el separador de carpetas del sistema donde corre ('\' en Windows).
+        /// </summary>
+        private static string RutaLocal(string ruta)
+        {
+            return ruta.Replace('\\', Path.DirectorySeparatorChar);
+        }
+
+        /// <summary>
         /// Nombre del archivo de una ruta escrita con '\' o con '/'.
         /// </summary>
         private static string NombreEnRuta(string ruta)
@@ -59,8 +67,9 @@ namespace PelvaVia
         /// </summary>
         private static void PasaArchivo(string origen, string carpeta, bool mover)
         {
-            Directory.CreateDirectory(carpeta);
-            string destino = carpeta + "\\" + NombreEnRuta(origen);
+            Directory.CreateDirectory(RutaLocal(carpeta));
+            string destino = RutaLocal(carpeta + "\\" + NombreEnRuta(origen));
+            origen = RutaLocal(origen);
             if (!mover)
                 File.Copy(origen, destino, true);
             else
@@ -152,14 +161,16 @@ namespace PelvaVia
 
         /// <summary>
         /// Copia el archivo recibido de la carpeta de entrada (ID_b2b_in) a la de recepción
-        /// (ID_b2b_rcv), de donde lo leen los procesos. Regresa false si no se pudo copiar.
+        /// (ID_b2b_rcv), de donde lo leen los procesos; de una ruta se toma el nombre. Regresa false
+        /// si no se pudo copiar.
         /// </summary>
         public bool ObtieneArchivoaProcesar(string NombreArchivo)
         {
             try
             {
+                NombreArchivo = NombreEnRuta(NombreArchivo);
                 string recepcion = ParametroGestion("ID_b2b_rcv", null, null);
-                Directory.CreateDirectory(recepcion);
+                Directory.CreateDirectory(RutaLocal(recepcion));
                 File.Copy(RutaEnCarpeta(ParametroGestion("ID_b2b_in", null, null), NombreArchivo), RutaEnCarpeta(recepcion, NombreArchivo), true);
                 return true;
             }
