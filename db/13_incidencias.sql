@@ -221,12 +221,12 @@ BEGIN
    WHERE c.Id_B2B_3B11_Cab = (SELECT MAX(x.Id_B2B_3B11_Cab) FROM FH_CALRANEX.b2b_3b11cab x WHERE x.C3B11_SOHOrderNumber = pOrden);
 END$$
 
--- Reschedule (fh_incidenciaEdit): new delivery date (yyyyMMdd HH:mm) on the outbound order and the
+-- Reschedule (fh_incidenciaEdit): new delivery date on the outbound order and the
 -- 3B3 RETA event (DDS) with it; the reason goes to the ticket's note.
 CREATE OR REPLACE PROCEDURE FH_CALRANEX.Sp_B2B3B3_reta(IN pOrden varchar(255), IN pEntidad int, IN pMotivo varchar(1000), IN pFecha varchar(20))
 BEGIN
   DECLARE vInc int;
-  DECLARE vFecha datetime DEFAULT STR_TO_DATE(pFecha, '%Y%m%d %H:%i');
+  DECLARE vFecha datetime DEFAULT CAST(NULLIF(TRIM(pFecha), '') AS datetime);
   SELECT MAX(c.Id_Incidencia) INTO vInc FROM FH_CALRANEX.b2b_3b11cab c WHERE c.C3B11_SOHOrderNumber = pOrden;
   IF vInc IS NULL OR vFecha IS NULL THEN
     SELECT 1 AS Error, 'Orden o fecha no validas' AS ErrorDesc;
@@ -245,10 +245,10 @@ BEGIN
   SELECT 0 AS Error, '' AS ErrorDesc;
 END$$
 
--- Delivery made (TerminaServicio): the 3B3 DPD event (POD) with the date (yyyyMMdd HH:mm) and who signed.
+-- Delivery made (TerminaServicio): the 3B3 DPD event (POD) with the date and who signed.
 CREATE OR REPLACE PROCEDURE FH_CALRANEX.sp_b2b3b3_alterno(IN pOrden varchar(255), IN pEntidad int, IN pFechaPOD varchar(20), IN pContacto varchar(255))
 BEGIN
-  CALL FH_CALRANEX.sp_b2b3b3_Registra(pOrden, 'DPD', 'POD', 'POD', IFNULL(STR_TO_DATE(pFechaPOD, '%Y%m%d %H:%i'), NOW()), pContacto);
+  CALL FH_CALRANEX.sp_b2b3b3_Registra(pOrden, 'DPD', 'POD', 'POD', IFNULL(CAST(NULLIF(TRIM(pFechaPOD), '') AS datetime), NOW()), pContacto);
   SELECT 0 AS Error, '' AS ErrorDesc;
 END$$
 
