@@ -75,14 +75,14 @@ public class IncidenciasTests
         var (web, casilla) = await Consola(ticket, orden);
         await web.Post((casilla, "on"), ("IMG_Edit!", ""));
         Assert.Contains("fh_incidenciaEdit.aspx", web.Url.AbsolutePath);
-        File.WriteAllText("/tmp/g13.html", web.Page); var fecha = DateTime.Today.AddDays(3);
+        var fecha = DateTime.Today.AddDays(3);
 
         await web.Post(("da_FechaEntrega", fecha.ToString("dd/MM/yyyy")), ("Ed_TimeEntrega", "15:30"), ("TXT_Motivo", ""), ("imgGuarda!", ""));
-        File.WriteAllText("/tmp/p13.html", web.Page); Assert.Contains("Capture el motivo de la reprogramación", web.Page);
+        Assert.Contains("Capture el motivo de la reprogramación", web.Page);
         Assert.Null(Archivo3b3(orden, "DDS"));
 
         await web.Post(("da_FechaEntrega", fecha.ToString("dd/MM/yyyy")), ("Ed_TimeEntrega", "15:30"), ("TXT_Motivo", "Cliente pide otra fecha"), ("imgGuarda!", ""));
-        File.WriteAllText("/tmp/p13.html", web.Page); Assert.Contains("Entrega reprogramada", web.Page);
+        Assert.Contains("Entrega reprogramada", web.Page);
         Assert.Equal(fecha.AddHours(15.5), (DateTime)Db.Scalar("FH_CALRANEX", "select OSA_FechaSolEntrega from ordensalida where id_incidencia = @t", ("@t", ticket)));
         Assert.Contains("|RETA|", Archivo3b3(orden, "DDS"));
     }
@@ -103,10 +103,28 @@ public class IncidenciasTests
         Assert.Contains("fh_GeneraPOD.aspx", web.Url.AbsolutePath);
 
         await web.Post(("ed_Contacto", "Maria Lopez"), ("cboMotivoNoEntrega", "16"), ("imgGuarda!", ""));
-        File.WriteAllText("/tmp/p13.html", web.Page);
         Assert.Contains("Solicitud actualizada.", web.Page);
         Assert.Equal(3, Convert.ToInt32(Db.Scalar("FH_GESTION", "select Id_Estatus from fh_incidencia where Id_Incidencia = @t", ("@t", ticket))));
         Assert.NotNull(Db.Scalar("FH_GESTION", "select Ide_FechaTermino from fh_incidenciadetalle where ID_Incidencia = @t and ID_Proceso = 8", ("@t", ticket)));
         Assert.Contains("|Maria Lopez|", Archivo3b3(orden, "DPD"));
+        Assert.IsType<DateTime>(Db.Scalar("FH_CALRANEX", "select Osa_FechaEntrega from ordensalida where id_incidencia = @t", ("@t", ticket)));
+    }
+
+    [Fact]
+    public async Task AnUndeliveredTicketIsClosedWithItsReasonAndWritesItsOndDocument()
+    {
+        var orden = "RMA" + Random.Shared.Next(1_000_000, 9_999_999);
+        var ticket = NuevoTicket(orden);
+        EnSitio(ticket);
+        var (web, casilla) = await Consola(ticket, orden);
+        await web.Post((casilla, "on"), ("imgGeneraOND!", ""));
+        Assert.Contains("fh_GeneraOND.aspx", web.Url.AbsolutePath);
+
+        await web.Post(("cboMotivoNoEntrega", "17"), ("imgGuarda!", ""));
+        Assert.Contains("Solicitud actualizada.", web.Page);
+        var fila = Db.Table("FH_GESTION", "select Id_Estatus, id_estatusEntregaServicio, Inc_Nota from fh_incidencia where Id_Incidencia = @t", ("@t", ticket)).Rows[0];
+        Assert.Equal((3, 17), (Convert.ToInt32(fila[0]), Convert.ToInt32(fila[1])));
+        Assert.EndsWith("cliente no se encontraba en domicilio", fila[2].ToString());
+        Assert.Contains("|CANCELLED|", Archivo3b3(orden, "CANCEL"));
     }
 }

@@ -53,8 +53,8 @@ namespace SqlServer
             foreach (var st in Split(Names(Lex(batch))))
             {
                 var t = Trim(st);
-                // A procedure named without exec runs when it opens the batch.
-                if (first && t[0].K == K.Id && !Starts.Contains(t[0].T) && !Keywords.Contains(t[0].T) && !Verbs.Contains(t[0].T))
+                // A procedure named without exec (db..proc, ..proc) runs when it opens the batch.
+                if (first && (t[0].K == K.Id || t[0].T == ".") && !Starts.Contains(t[0].T) && !Keywords.Contains(t[0].T) && !Verbs.Contains(t[0].T))
                     t.InsertRange(0, new[] { new Tok(K.Id, "exec"), new Tok(K.Ws, " ") });
                 first = false;
                 yield return One(t);
