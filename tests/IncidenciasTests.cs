@@ -127,4 +127,50 @@ public class IncidenciasTests
         Assert.EndsWith("cliente no se encontraba en domicilio", fila[2].ToString());
         Assert.Contains("|CANCELLED|", Archivo3b3(orden, "CANCEL"));
     }
+
+    /// <summary>The mail recorded by the SMTP stand-in whose text holds <paramref name="texto"/>, or null.</summary>
+    static string Correo(string texto) =>
+        Directory.GetFiles(Path.Combine(Root, "run", "mail"), "*.eml").Select(File.ReadAllText).FirstOrDefault(x => x.Contains(texto));
+
+    [Fact]
+    public async Task ACancelledRmaIsInactiveReleasesItsStockAndSendsItsSsgDocumentAndMail()
+    {
+        var orden = "RMA" + Random.Shared.Next(1_000_000, 9_999_999);
+        var ticket = NuevoTicket(orden);
+        Db.Execute("FHL", "delete from ordendistribucion where id_incidencia = @t", ("@t", ticket));
+        Db.Execute("FH_CALRANEX", "insert into producto (producto, ClaveProducto) values (@t, concat('CLV', @t));" +
+            "insert into existenciaserielote (Almacen, Producto, Consecutivo, Serie) values (1, @t, 1, concat('SN', @t));" +
+            "insert into ordensalidadetalle (ID_OrdenSalidaDetalle, ID_OrdenSalida, Producto) values (@t, @t, @t);" +
+            "insert into ordensalidadetalleapartado (id_ordensalidadetalleapartado, ID_OrdenSalidaDetalle, Almacen, Producto, Consecutivo) values (@t, @t, 1, @t, 1)", ("@t", ticket));
+        var (web, casilla) = await Consola(ticket, orden);
+        await web.Post((casilla, "on"), ("IMG_BorraRMA!", ""));
+        Assert.Contains("name=\"TXT_Motivo\"", web.Page);
+
+        await web.Post(("TXT_Motivo", "El cliente cancela"), ("imgGuarda!", ""));
+        Assert.Contains("Cancelación realizada", web.Page);
+        var fila = Db.Table("FH_GESTION", "select Id_Estatus, Inc_Nota from fh_incidencia where Id_Incidencia = @t", ("@t", ticket)).Rows[0];
+        Assert.Equal(2, Convert.ToInt32(fila[0]));
+        Assert.EndsWith("El cliente cancela", fila[1].ToString());
+        Assert.Equal(0L, Db.Scalar("FH_CALRANEX", "select count(*) from ordensalidadetalleapartado where id_ordensalidadetalleapartado = @t", ("@t", ticket)));
+        Assert.Contains("|CANCELLED|", Archivo3b3(orden, "SSG"));
+        Assert.Contains("CLV" + ticket, Correo("RMA Cancel:" + orden));
+    }
+
+    [Fact]
+    public async Task TheArrivalOnSiteFinishesThatStepAndStartsTheDelivery()
+    {
+        var orden = "RMA" + Random.Shared.Next(1_000_000, 9_999_999);
+        var ticket = NuevoTicket(orden);
+        var (web, casilla) = await Consola(ticket, orden);
+        await web.Post((casilla, "on"), ("imgLlegadaSitio!", ""));
+        Assert.Contains("fh_llegadaSitio.aspx", web.Url.AbsolutePath);
+
+        var hora = DateTime.Now;
+        await web.Post(("Ed_HorallegadaSitio", hora.ToString("HH:mm")), ("imgGuarda!", ""));
+        Assert.Contains("Llega a sitio registrado satisfactoriamente", web.Page);
+        var pasos = Db.Table("FH_GESTION", "select ID_Proceso, Ide_FechaInicio, Ide_FechaTermino from fh_incidenciadetalle where ID_Incidencia = @t and ID_Proceso in (13, 8) order by Ide_Secuencia", ("@t", ticket));
+        var llegada = hora.Date.AddHours(hora.Hour).AddMinutes(hora.Minute);
+        Assert.Equal(llegada, (DateTime)pasos.Rows[0]["Ide_FechaTermino"]);
+        Assert.Equal(llegada, (DateTime)pasos.Rows[1]["Ide_FechaInicio"]);
+    }
 }

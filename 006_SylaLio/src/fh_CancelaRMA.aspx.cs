@@ -115,9 +115,11 @@ namespace SylaLio
                 try 
 				{
                     myDataSet=oPers.BuscaInfo(tran, myConn);
-				oPers.Sentencia="	select id_ordensalidadetalleapartado	from ordensalidadetalleapartado osda ";
+				oPers.Sentencia="	select id_ordensalidadetalleapartado, p.ClaveProducto, esl.Serie	from ordensalidadetalleapartado osda ";
 				oPers.Sentencia+="	    inner join ordensalidadetalle osd on osd.ID_OrdenSalidaDetalle=osda.ID_OrdenSalidaDetalle ";
 				oPers.Sentencia+="	    inner join ordensalida os on osd.ID_OrdenSalida =os.ID_OrdenSalida ";
+				oPers.Sentencia+="	    inner join producto p on p.producto=osda.producto ";
+				oPers.Sentencia+="	    left join existenciaserielote esl on esl.almacen=osda.almacen and esl.producto=osda.producto and esl.consecutivo=osda.consecutivo ";
 				oPers.Sentencia+="  where id_incidencia= "+numIncidencia;
 				DataSet myDataSet2=oPers.BuscaInfo(tran, myConn);
 				// The affected items are saved to a file named after the ticket, relative to the

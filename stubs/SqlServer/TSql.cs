@@ -448,8 +448,12 @@ namespace SqlServer
                 if (terms.Count > 1 && terms.Any(x => x.Item2 - x.Item1 == 1 && m[sig[x.Item1]].Text))
                 {
                     res.AddRange(m.GetRange(last, sig[k] - last));
-                    var parts = terms.Select(x => Render(m.GetRange(sig[x.Item1], sig[x.Item2 - 1] - sig[x.Item1] + 1)));
-                    res.Add(new Tok(K.Grp, "concat(" + string.Join(", ", parts) + ")", true));
+                    var parts = terms.Select(x => Render(m.GetRange(sig[x.Item1], sig[x.Item2 - 1] - sig[x.Item1] + 1))).ToList();
+                    var cat = "concat(" + string.Join(", ", parts) + ")";
+                    // A yyyyMMdd date (style 112) joined to an ' HH:mm' time is a date to SQL Server.
+                    if (parts.Count == 2 && parts[0].Contains("'%Y%m%d')") && Regex.IsMatch(parts[1], @"^' \d\d?:\d\d(:\d\d)?'$"))
+                        cat = $"str_to_date({cat}, '%Y%m%d %H:%i{(parts[1].Length > 8 ? ":%s" : "")}')";
+                    res.Add(new Tok(K.Grp, cat, true));
                     last = sig[e - 1] + 1;
                 }
                 k = e;

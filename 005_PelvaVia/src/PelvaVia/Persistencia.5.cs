@@ -55,7 +55,7 @@ namespace PelvaVia
                 // When notifications are off, the method still returns true with bEncontro true,
                 // and no file is written. If no incidence row was found, idTransaccion is passed
                 // as an empty string.
-                if (NotificarB2B(idTransaccion) == false)
+                if (NotificarB2B(idTransaccion, Oconecc, Trans) == false)
                 {
                     return true;
                 }
