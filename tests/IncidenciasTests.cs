@@ -173,4 +173,50 @@ public class IncidenciasTests
         Assert.Equal(llegada, (DateTime)pasos.Rows[0]["Ide_FechaTermino"]);
         Assert.Equal(llegada, (DateTime)pasos.Rows[1]["Ide_FechaInicio"]);
     }
+
+    [Fact]
+    public async Task ABagDeliveredOnSiteClosesTheTicket()
+    {
+        var orden = "RMA" + Random.Shared.Next(1_000_000, 9_999_999);
+        var ticket = NuevoTicket(orden);
+        var (web, casilla) = await Consola(ticket, orden);
+        await web.Post((casilla, "on"), ("imgRegistraAviso!", ""));
+        Assert.Contains("fh_RegistraAviso.aspx", web.Url.AbsolutePath);
+
+        await web.Post(("txtNoBolsa", "B" + ticket), ("imgGuarda!", ""));
+        Assert.Contains("Se registro la bolsa.", web.Page);
+        Assert.Equal(1L, Db.Scalar("FH_TELBEDOR", "select count(*) from RegistroBolsa where Id_Incidencia = @t and Rbo_Bolsa = concat('B', @t)", ("@t", ticket)));
+        Assert.Equal(3, Convert.ToInt32(Db.Scalar("FH_GESTION", "select Id_Estatus from fh_incidencia where Id_Incidencia = @t", ("@t", ticket))));
+    }
+
+    [Fact]
+    public async Task CopyingAnRmaOpensANewTicketThatTakesItsOrder()
+    {
+        var orden = "RMA" + Random.Shared.Next(1_000_000, 9_999_999);
+        var ticket = NuevoTicket(orden);
+        var web = new Web();
+        await web.Login("calranex", "calranex");
+        await web.Get("FH_BuscaRMA.aspx");
+        await web.Post(("TxtBoxBuscaRMA", orden), ("imgCopiaRMA!", ""));
+        Assert.Contains("Datos guardados", web.Page);
+        var copia = Convert.ToInt32(Db.Scalar("FH_CALRANEX", "select Id_Incidencia from b2b_3b11cab where Id_B2B_3B11_Cab = @t", ("@t", ticket)));
+        Assert.NotEqual(ticket, copia);
+        var fila = Db.Table("FH_GESTION", "select Id_Estatus, Inc_Identificador from fh_incidencia where Id_Incidencia = @c", ("@c", copia)).Rows[0];
+        Assert.Equal((1, orden), (Convert.ToInt32(fila[0]), fila[1].ToString()));
+    }
+
+    [Fact]
+    public async Task TheCustomersViewFindsATicketByItsReferenceAndShowsItsSteps()
+    {
+        var orden = "RMA" + Random.Shared.Next(1_000_000, 9_999_999);
+        var ticket = NuevoTicket(orden);
+        var web = new Web();
+        await web.Login("calranex", "calranex");
+        await web.Get("fh_DetalleIncidencias_Clientes.aspx");
+        await web.Post(("txtBusqueda", orden), ("imgBuscaOrden!", ""));
+        Assert.Contains("fh_incidenciadetalle_Clientes.aspx", web.Url.AbsolutePath);
+        Assert.Contains("<b>" + ticket + "</b>", web.Page);
+        Assert.Contains("Llegada a sitio", web.Page);
+        Assert.Contains("RMA de prueba", web.Page);
+    }
 }
