@@ -441,7 +441,8 @@ BEGIN
 END$$
 
 -- No-stock 3B11 (EnalazaTicket23b11): links the RMA to a ticket opened by hand for it (or the one
--- given), one no 3B11 holds yet. A served ticket (status 3) asks for the 3B13 and the POD.
+-- given), one no 3B11 holds yet, and queues its SIR and ITF 3B3. A served ticket (status 3) asks
+-- for the 3B13 and the POD.
 CREATE OR REPLACE PROCEDURE sp_Web_SalidasManuales(IN RMA varchar(255), IN id_Persona int, IN Valida int, IN id_incidencia int)
 BEGIN
   DECLARE vRMA varchar(255) DEFAULT RMA;
@@ -459,6 +460,8 @@ BEGIN
     IF IFNULL(Valida, 1) = 1 THEN
       UPDATE b2b_3b11cab c SET c.Id_Incidencia = vInc, c.almacen = IFNULL(c.almacen, vAlmacen)
        WHERE c.C3B11_SOHOrderNumber = vRMA AND c.Id_Incidencia IS NULL;
+      CALL FH_CALRANEX.sp_b2b3b3_Registra(vRMA, 'SIR', 'Shipment Information Received', 'SRN', NOW(), '');
+      CALL FH_CALRANEX.sp_b2b3b3_Registra(vRMA, 'ITF', 'In Transit - Estimated Arrival', 'SRN', NOW(), '');
     END IF;
     IF vEstatus = 3 THEN
       SET vPOD = 1, v3b13 = 1;

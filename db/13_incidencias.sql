@@ -290,3 +290,46 @@ BEGIN
 END$$
 
 DELIMITER ;
+
+DELIMITER $$
+
+-- RMAs without stock that no ticket holds (pOrigen 1), or the tickets opened by hand still waiting
+-- for their RMA (2; with a status of their link, those in it). Dates are yyyyMMdd or null.
+CREATE OR REPLACE PROCEDURE FH_CALRANEX.sp_FH_ObtieneRAMSinRelacion(IN RMA varchar(255), IN FechaInicial varchar(8),
+  IN FechaTermino varchar(8), IN Origen int, IN ID_EstatusRelacionTicketManual int, IN id_MotivoRegistroManual int)
+BEGIN
+  DECLARE vRMA varchar(255) DEFAULT CONCAT('%', IFNULL(TRIM(RMA), ''), '%');
+  DECLARE vDesde datetime DEFAULT IFNULL(STR_TO_DATE(FechaInicial, '%Y%m%d'), '1900-01-01');
+  DECLARE vHasta datetime DEFAULT IFNULL(STR_TO_DATE(FechaTermino, '%Y%m%d') + INTERVAL 1 DAY, '9999-12-31');
+  DECLARE vEstatus int DEFAULT ID_EstatusRelacionTicketManual;
+  DECLARE vMotivo int DEFAULT id_MotivoRegistroManual;
+  IF Origen = 1 THEN
+    SELECT c.C3B11_SOHOrderNumber, c.C3B11_SOHOrderDate, c.almacen
+      FROM FH_CALRANEX.b2b_3b11cab c
+     WHERE c.Id_Incidencia IS NULL AND c.C3B11_SOHOrderNumber LIKE vRMA
+       AND IFNULL(c.C3B11_SOHOrderDate, NOW()) >= vDesde AND IFNULL(c.C3B11_SOHOrderDate, NOW()) < vHasta
+     ORDER BY c.Id_B2B_3B11_Cab DESC;
+  ELSE
+    SELECT i.Inc_Identificador, c.C3B11_SOHOrderNumber, i.Id_Incidencia, i.Almacen, e.Ert_Nombre, m.MotivoRegistroManual
+      FROM FH_CALRANEX.TicketManual t
+      JOIN FH_GESTION.fh_incidencia i ON i.Id_Incidencia = t.Id_Incidencia
+      JOIN FH_CALRANEX.fh_motivoregistromanual m ON m.Id_MotivoRegistroManual = t.Id_MotivoRegistroManual
+      LEFT JOIN FH_CALRANEX.FHL_EstatusRelacionTicketManual e ON e.ID_EstatusRelacionTicketManual = t.ID_EstatusRelacionTicketManual
+      LEFT JOIN FH_CALRANEX.b2b_3b11cab c ON c.Id_Incidencia = i.Id_Incidencia
+     WHERE IFNULL(i.Id_Estatus, 0) <> 2 AND i.Inc_Identificador LIKE vRMA
+       AND i.Inc_Fecha_Alta >= vDesde AND i.Inc_Fecha_Alta < vHasta
+       AND (vMotivo IS NULL OR t.Id_MotivoRegistroManual = vMotivo)
+       AND IF(vEstatus IS NULL, t.ID_EstatusRelacionTicketManual IS NULL AND c.Id_Incidencia IS NULL, t.ID_EstatusRelacionTicketManual = vEstatus)
+     ORDER BY i.Id_Incidencia DESC;
+  END IF;
+END$$
+
+-- A ticket opened by hand that will have no RMA: its link ends with the status given (2 no procede).
+CREATE OR REPLACE PROCEDURE FH_CALRANEX.sp_FH_NoProcedeRelacionTicketManual(IN ID_Incidencia int, IN tipo int, IN RMA varchar(255))
+BEGIN
+  DECLARE vInc int DEFAULT ID_Incidencia;
+  UPDATE FH_CALRANEX.TicketManual t SET t.ID_EstatusRelacionTicketManual = tipo WHERE t.Id_Incidencia = vInc;
+  SELECT 0 AS Error, '' AS Descripcion;
+END$$
+
+DELIMITER ;

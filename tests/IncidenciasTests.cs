@@ -219,4 +219,30 @@ public class IncidenciasTests
         Assert.Contains("Llegada a sitio", web.Page);
         Assert.Contains("RMA de prueba", web.Page);
     }
+
+    [Fact]
+    public async Task AManualTicketLinkedToItsRmaWritesTheSirAndItfDocuments()
+    {
+        var rma = "RMA" + Random.Shared.Next(1_000_000, 9_999_999);
+        int ticket = Random.Shared.Next(10_000_000, 200_000_000);
+        Db.Execute("FH_GESTION", "insert into fh_incidencia (Id_Incidencia, Id_Entidad, Id_Estatus, Id_Procedimiento, Almacen, Inc_Identificador, Inc_Fecha_Alta) values (@t, 173, 1, 14, 1, @o, now())", ("@t", ticket), ("@o", rma));
+        Db.Execute("FH_CALRANEX", "insert into TicketManual (Id_Incidencia, Id_MotivoRegistroManual) values (@t, 1);" +
+            "insert into b2b_3b11cab (Id_B2B_3B11_Cab, almacen, C3B11_SOHOrderNumber, C3B11_SOHOrderDate, C3B11_SOHScac, C3B11_SOHTpAccount, C3B11_SOHTpLocation, C3B11_F_RPartnerId, C3B11_T_RPartnerId) " +
+            "values (@t, 1, @o, now(), 'FHLX', 'ACC01', 'MX1-01', 'CALRANEX', 'FHL')", ("@t", ticket), ("@o", rma));
+        var web = new Web();
+        await web.Login("calranex", "calranex");
+        await web.Get("FH_RelacionaTicketsManuales.aspx");
+        await web.Post(("txtRMABusqueda", rma), ("imgBuscar!", ""));
+        string Boton(string grid) => Regex.Match(web.Page, "name=\"(" + grid + "\\$[^\"]*\\$btnSel)\"").Groups[1].Value;
+        await web.Post((Boton("grdRMAs"), "Sel."));
+        await web.Post((Boton("grdTicketsManuales"), "Sel."));
+        Assert.Matches("value=\"" + rma + "\" name=\"[^\"]*txtRMA\"", web.Page);
+
+        await web.Post(("imgGuarda!", ""));
+        Assert.Contains("Ticket relacionado correctamente", web.Page);
+        Assert.Equal(ticket, Convert.ToInt32(Db.Scalar("FH_CALRANEX", "select Id_Incidencia from b2b_3b11cab where Id_B2B_3B11_Cab = @t", ("@t", ticket))));
+        Assert.NotNull(Archivo3b3(rma, "SIR"));
+        Assert.NotNull(Archivo3b3(rma, "ITF"));
+        Assert.Contains(rma, Correo("Relacionado a ticket Manual"));
+    }
 }

@@ -89,10 +89,9 @@ namespace SylaLio
                     if (grdRMAs.SelectedItem != null)
                     {
                         // A ticket and an RMA from different warehouses cannot be linked: this
-                        // clears both selections and stops. The ticket's warehouse is read from
-                        // column 5 here but from column 4 in grdRMAs_ItemCommand; both grids'
-                        // column order must match these indexes.
-                        if (HttpUtility.HtmlDecode(e.Item.Cells[5].Text).Trim() != HttpUtility.HtmlDecode(grdRMAs.SelectedItem.Cells[3].Text).Trim())
+                        // clears both selections and stops. The ticket's warehouse is column 4,
+                        // the RMA's column 3.
+                        if (HttpUtility.HtmlDecode(e.Item.Cells[4].Text).Trim() != HttpUtility.HtmlDecode(grdRMAs.SelectedItem.Cells[3].Text).Trim())
                         {
                             grdTicketsManuales.SelectedIndex = -1;
                             grdRMAs.SelectedIndex = -1;
@@ -233,6 +232,7 @@ namespace SylaLio
                             if (txtRMA.Text.Trim().Length > 0)
                             {
                                 PelvaVia.cls_SolictudesManuales_3B11.RMA = txtRMA.Text;
+                                PelvaVia.cls_SolictudesManuales_3B11.id_Incidencia = grdTicketsManuales.SelectedItem.Cells[3].Text;
                                 PelvaVia.cls_SolictudesManuales_3B11.Transaccion = Tran;
                                 PelvaVia.cls_SolictudesManuales_3B11.Coneccion = Coneccion;
                                 // When this returns false or the RMA box is blank, nothing commits
