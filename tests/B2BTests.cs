@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 namespace Tests;
 
 /// <summary>The B2B web service (/ws/Service.asmx) on RosettaNet files put in the in folder (run/c:/B2B/Calranex/in).</summary>
+[Collection("B2B")]
 public class B2BTests
 {
     public static readonly string Root = Raiz(AppContext.BaseDirectory);

@@ -7,7 +7,9 @@ using System.Threading.Tasks;
 namespace Tests;
 
 /// <summary>Service tickets of the Calranex account (entity 173, database FH_CALRANEX): console, tracking,
-/// rescheduling, arrival and closing, RMA cancellation and copy, OND/POD documents, manual tickets.</summary>
+/// rescheduling, arrival and closing, RMA cancellation and copy, OND/POD documents, manual tickets.
+/// They number tickets and B2B documents as the B2B jobs do (max + 1), so they do not run beside them.</summary>
+[Collection("B2B")]
 public class IncidenciasTests
 {
     static readonly string Root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../.."));
@@ -243,6 +245,6 @@ public class IncidenciasTests
         Assert.Equal(ticket, Convert.ToInt32(Db.Scalar("FH_CALRANEX", "select Id_Incidencia from b2b_3b11cab where Id_B2B_3B11_Cab = @t", ("@t", ticket))));
         Assert.NotNull(Archivo3b3(rma, "SIR"));
         Assert.NotNull(Archivo3b3(rma, "ITF"));
-        Assert.Contains(rma, Correo("Relacionado a ticket Manual"));
+        Assert.NotNull(Correo("<td>Referencia</td><td>" + rma + "<"));
     }
 }
