@@ -442,7 +442,7 @@ END$$
 
 -- No-stock 3B11 (EnalazaTicket23b11): links the RMA to a ticket opened by hand for it (or the one
 -- given), one no 3B11 holds yet, and queues its SIR and ITF 3B3. A served ticket (status 3) asks
--- for the 3B13 and the POD.
+-- for the 3B13 and the POD, whose DPD event is queued too.
 CREATE OR REPLACE PROCEDURE sp_Web_SalidasManuales(IN RMA varchar(255), IN id_Persona int, IN Valida int, IN id_incidencia int)
 BEGIN
   DECLARE vRMA varchar(255) DEFAULT RMA;
@@ -465,6 +465,8 @@ BEGIN
     END IF;
     IF vEstatus = 3 THEN
       SET vPOD = 1, v3b13 = 1;
+      CALL FH_CALRANEX.sp_b2b3b3_Registra(vRMA, 'DPD', 'POD', 'POD',
+        (SELECT MAX(d.Ide_FechaTermino) FROM FH_GESTION.fh_incidenciadetalle d WHERE d.ID_Incidencia = vInc), '');
     END IF;
     SELECT 0 AS Error, '' AS Descripcion, vPOD AS GeneraPOD, v3b13 AS Generar3b13, vInc AS Id_incidencia,
            NULL AS FechaPOD, NULL AS ContactoPOD, NULL AS Fecha_3b13;
