@@ -120,7 +120,7 @@ namespace SylaLio
 				oPers.Sentencia+="	    inner join ordensalida os on osd.ID_OrdenSalida =os.ID_OrdenSalida ";
 				oPers.Sentencia+="	    inner join producto p on p.producto=osda.producto ";
 				oPers.Sentencia+="	    left join existenciaserielote esl on esl.almacen=osda.almacen and esl.producto=osda.producto and esl.consecutivo=osda.consecutivo ";
-				oPers.Sentencia+="  where id_incidencia= "+numIncidencia;
+				oPers.Sentencia+="  where os.id_incidencia= "+numIncidencia;
 				DataSet myDataSet2=oPers.BuscaInfo(tran, myConn);
 				// The affected items are saved to a file named after the ticket, relative to the
 				// process working directory, so the notification can list them after commit.
