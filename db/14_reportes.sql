@@ -8,15 +8,6 @@ CREATE DATABASE IF NOT EXISTS FH_Quabeza;
 -- FH_GESTION: what the service summaries read. Tables of other areas, with the columns read here.
 ALTER TABLE FH_GESTION.fh_incidencia ADD COLUMN IF NOT EXISTS Id_Prioridad int NULL,
   ADD COLUMN IF NOT EXISTS id_estatusEntregaServicio int NULL;
-CREATE TABLE IF NOT EXISTS FH_GESTION.fh_incidenciadetalle (
-  ID_IncidenciaDetalle int NOT NULL PRIMARY KEY,
-  ID_Incidencia int NOT NULL,
-  ID_Proceso int NOT NULL,
-  Ide_FechaInicio datetime NULL,
-  Ide_FechaTermino datetime NULL,
-  KEY ix_ide_incidencia (ID_Incidencia)
-);
-ALTER TABLE FH_GESTION.fh_incidenciadetalle ADD COLUMN IF NOT EXISTS ID_Persona int NULL, ADD COLUMN IF NOT EXISTS Ide_Secuencia int NULL;
 
 -- The metric groups of each entity, procedure, priority and zone, with the minutes of their processes.
 CREATE OR REPLACE VIEW FH_GESTION.vTiemposTotalesxGrupo AS
