@@ -53,8 +53,8 @@ namespace SqlServer
             foreach (var st in Split(Names(Lex(batch))))
             {
                 var t = Trim(st);
-                // A procedure named without exec runs when it opens the batch.
-                if (first && t[0].K == K.Id && !Starts.Contains(t[0].T) && !Keywords.Contains(t[0].T) && !Verbs.Contains(t[0].T))
+                // A procedure named without exec (db..proc, ..proc) runs when it opens the batch.
+                if (first && (t[0].K == K.Id || t[0].T == ".") && !Starts.Contains(t[0].T) && !Keywords.Contains(t[0].T) && !Verbs.Contains(t[0].T))
                     t.InsertRange(0, new[] { new Tok(K.Id, "exec"), new Tok(K.Ws, " ") });
                 first = false;
                 yield return One(t);
@@ -92,6 +92,9 @@ namespace SqlServer
                 {
                     while (j < s.Length && (char.IsDigit(s[j]) || s[j] == '.')) j++;
                     l.Add(new Tok(K.Num, s[i..j]));
+                    // T-SQL reads 1and as 1 and.
+                    int w = j; while (w < s.Length && char.IsLetter(s[w])) w++;
+                    if (w > j && Keywords.Contains(s[j..w])) l.Add(new Tok(K.Ws, " "));
                 }
                 else
                 {
@@ -122,6 +125,7 @@ namespace SqlServer
             {
                 var t = l[i];
                 if (t.T == "." && o.Count > 0 && o[^1].T == ".") continue;
+                if (t.K == K.Ws && o.Count > 0 && o[^1].T == ".") continue;
                 if (t.K == K.Id && t.T.Trim('`').Equals("dbo", IC) && i + 1 < l.Count && l[i + 1].T == ".") { i++; continue; }
                 int h = Is(t, "with") ? Next(l, i) : i;
                 if (h < l.Count && Is(l[h], "("))
@@ -444,8 +448,12 @@ namespace SqlServer
                 if (terms.Count > 1 && terms.Any(x => x.Item2 - x.Item1 == 1 && m[sig[x.Item1]].Text))
                 {
                     res.AddRange(m.GetRange(last, sig[k] - last));
-                    var parts = terms.Select(x => Render(m.GetRange(sig[x.Item1], sig[x.Item2 - 1] - sig[x.Item1] + 1)));
-                    res.Add(new Tok(K.Grp, "concat(" + string.Join(", ", parts) + ")", true));
+                    var parts = terms.Select(x => Render(m.GetRange(sig[x.Item1], sig[x.Item2 - 1] - sig[x.Item1] + 1))).ToList();
+                    var cat = "concat(" + string.Join(", ", parts) + ")";
+                    // A yyyyMMdd date (style 112) joined to an ' HH:mm' time is a date to SQL Server.
+                    if (parts.Count == 2 && parts[0].Contains("'%Y%m%d')") && Regex.IsMatch(parts[1], @"^' \d\d?:\d\d(:\d\d)?'$"))
+                        cat = $"str_to_date({cat}, '%Y%m%d %H:%i{(parts[1].Length > 8 ? ":%s" : "")}')";
+                    res.Add(new Tok(K.Grp, cat, true));
                     last = sig[e - 1] + 1;
                 }
                 k = e;
