@@ -158,15 +158,19 @@ public class CargasTests
     }
 
     [Fact]
-    public async Task CustomerStockFileIsKept()
+    public async Task CustomerStockFileIsComparedWithTheStock()
     {
         var clave = Unico("IC");
-        var (_, p1, p2) = Catalogo(B, clave);
+        var (almacen, p1, p2) = Catalogo(B, clave);
         var archivo = clave + ".xls";
         var web = await Sube("FH_Inventario_Cliente.aspx", "fuEntrada", archivo, Libro(new object?[] { "Inventario" }, new object?[] { "", "Producto", "", "Cantidad" },
             new object?[] { "", p1, "", 5, "", "", "", "", "", "A-01" }, new object?[] { "", p2, "", 7, "", "", "", "", "", "A-02" }), ("imgGuarda!", ""));
         Assert.Equal("Archivo procesado", Aviso(web));
         Assert.Equal($"{p1} 5 A-01|{p2} 7 A-02", Valores("FH_AVAYA", "select ClaveProducto, Cantidad, Ubicacion from FH_Inventario_Cliente where Archivo = @a order by ClaveProducto", ("@a", archivo)));
+        Db.Execute(B, "insert into existencia (Almacen, Producto, Existencia) select @a, producto, 6 from producto where ClaveProducto like @c", ("@a", almacen), ("@c", clave + "%"));
+        await web.Post(("imgReporte!", ""));
+        var reporte = WorkbookFactory.Create(new MemoryStream(web.Bytes)).GetSheetAt(0);
+        Assert.Equal($"{p1} 5 6 1|{p2} 7 6 -1", string.Join("|", new[] { 2, 3 }.Select(f => string.Join(" ", new[] { 1, 3, 4, 5 }.Select(c => Celda(reporte, f, c))))));
     }
 
     /// <summary>A row of FH_GALROLOR's opening-stock file: the columns the code reads, by number, from the values given.</summary>

@@ -52,7 +52,7 @@ namespace SylaLio
             if (strSQL != "")
             {
                 Session.Add("sQry", strSQL);
-                Session.Add("sReporte", "Inventario FENRADEX vs Cliente");
+                Session.Add("sReporte", "Inventario FH vs Cliente");
                 Server.Transfer("Consulta.aspx", false);
             }
         }         
