@@ -30,3 +30,32 @@ SELECT NULL, v.n, v.v FROM (
   SELECT 'ID_CamposobligatoriosCabeceraEntrada', 'Almacen,Documento' UNION ALL
   SELECT 'ID_CamposObligatoriosPartidasEntrada', 'UPC,Cantidad') v
 WHERE NOT EXISTS (SELECT 1 FROM FH_GESTION.fh_gestionparametro g WHERE g.pag_parametro = v.n);
+
+-- Calranex's outbound file (FH_CargaArchivoSalidasCalranex): after the first four columns, one column
+-- per column of the file, named as it heads them (spaces as _).
+CREATE TABLE IF NOT EXISTS FH_CALRANEX.FHL_Imp_ArchivoSalidasCalranex (
+  ID_Imp_ArchivoSalidasCalranex INT NOT NULL PRIMARY KEY,
+  ID_PersonaUsuario INT NULL,
+  Ars_FechaRegistro DATETIME NULL,
+  Ars_NombreArchivo VARCHAR(255) NULL,
+  Service_Order VARCHAR(50) NULL,
+  Ticket INT NULL,
+  Ship_Date DATETIME NULL,
+  Tracking VARCHAR(50) NULL,
+  Weight DECIMAL(18,4) NULL
+);
+
+DELIMITER $$
+-- The rows of a file stay when each names a known ticket. Called with a named argument.
+CREATE OR REPLACE PROCEDURE FH_CALRANEX.sp_FHL_Imp_ArchivoSalidasCalranexProcesa(Ars_NombreArchivo VARCHAR(255))
+BEGIN
+  DECLARE vTicket INT;
+  SELECT MIN(a.Ticket) INTO vTicket FROM FH_CALRANEX.FHL_Imp_ArchivoSalidasCalranex a
+  WHERE a.Ars_NombreArchivo = Ars_NombreArchivo AND NOT EXISTS (SELECT 1 FROM FH_GESTION.fh_incidencia i WHERE i.Id_Incidencia = a.Ticket);
+  IF vTicket IS NOT NULL THEN
+    SELECT 1 AS Error, CONCAT('No existe el ticket ', vTicket) AS ErrorDesc;
+  ELSE
+    SELECT 0 AS Error, 'Archivo procesado' AS ErrorDesc;
+  END IF;
+END$$
+DELIMITER ;

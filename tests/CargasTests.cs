@@ -357,4 +357,26 @@ public class CargasTests
         Assert.Equal($"No se generaron las partidas|No existe el material {clave}-9", Celda(log, 1, 14) + "|" + Celda(log, 3, 14));
         Assert.Equal(0L, Convert.ToInt64(Db.Scalar(B, "select count(*) from FHL_ImpPartidas where ImpPar_Archivo = @a", ("@a", clave + "b.xls"))));
     }
+
+    [Fact]
+    public async Task CalranexOutboundFileIsKeptWhenItsTicketsExist()
+    {
+        const string b = "FH_CALRANEX";
+        var ticket = Random.Shared.Next(50000000, 99999999);
+        Db.Execute("FH_GESTION", "insert into fh_incidencia (Id_Incidencia, Id_Entidad, Id_Estatus) values (@t, 173, 1), (@t + 1, 173, 1)", ("@t", ticket));
+        var encabezado = new object?[] { "Service Order", "Ticket", "Ship Date", "Tracking", "Weight" };
+        var web = await Cuenta(b, 173);
+        await web.Get("FH_CargaArchivoSalidasCalranex.aspx");
+        await web.PostFile("fuEntrada", "SC" + ticket + ".xls", Libro(encabezado, new object?[] { "SO1", ticket, "01-15-2024 10:00:00 AM", "TRK1", 2.5 },
+            new object?[] { "SO2", ticket + 1, "01-16-2024 11:30:00 AM", "TRK2", 3 }), ("imgGuarda!", ""));
+        Assert.Equal("Datos procesados correctamente.", Celda(Bitacora("log_SC" + ticket + ".xls"), 1, 6));
+        Assert.Equal($"{ticket} 2024-01-15 10:00 TRK1 2.5000|{ticket + 1} 2024-01-16 11:30 TRK2 3.0000",
+            Valores(b, "select Ticket, date_format(Ship_Date, '%Y-%m-%d %H:%i'), Tracking, Weight from FHL_Imp_ArchivoSalidasCalranex where Ars_NombreArchivo = @a order by Ticket", ("@a", "SC" + ticket + ".xls")));
+
+        await web.Get("FH_CargaArchivoSalidasCalranex.aspx");
+        await web.PostFile("fuEntrada", "SC" + ticket + "b.xls", Libro(encabezado, new object?[] { "SO3", ticket, "01-15-2024 10:00:00 AM", "TRK3", 1 },
+            new object?[] { "SO4", ticket, "mañana", "TRK4", 1 }), ("imgGuarda!", ""));
+        Assert.Equal("Se esperaba un valor de tipo fecha en la fila 3, columna 3 'mañana'.", Celda(Bitacora("log_SC" + ticket + "b.xls"), 3, 6));
+        Assert.Equal(0L, Convert.ToInt64(Db.Scalar(b, "select count(*) from FHL_Imp_ArchivoSalidasCalranex where Ars_NombreArchivo = @a", ("@a", "SC" + ticket + "b.xls"))));
+    }
 }

@@ -127,6 +127,8 @@ namespace SqlServer
                 if (t.T == "." && o.Count > 0 && o[^1].T == ".") continue;
                 if (t.K == K.Ws && o.Count > 0 && o[^1].T == ".") continue;
                 if (t.K == K.Id && t.T.Trim('`').Equals("dbo", IC) && i + 1 < l.Count && l[i + 1].T == ".") { i++; continue; }
+                // sys.x (the catalog views) becomes sys_x, the views of each database.
+                if (t.K == K.Id && t.T.Equals("sys", IC) && i + 2 < l.Count && l[i + 1].T == "." && l[i + 2].K == K.Id) { o.Add(new Tok(K.Id, "sys_" + l[i + 2].T)); i += 2; continue; }
                 int h = Is(t, "with") ? Next(l, i) : i;
                 if (h < l.Count && Is(l[h], "("))
                 {
