@@ -379,4 +379,36 @@ public class CargasTests
         Assert.Equal("Se esperaba un valor de tipo fecha en la fila 3, columna 3 'mañana'.", Celda(Bitacora("log_SC" + ticket + "b.xls"), 3, 6));
         Assert.Equal(0L, Convert.ToInt64(Db.Scalar(b, "select count(*) from FHL_Imp_ArchivoSalidasCalranex where Ars_NombreArchivo = @a", ("@a", "SC" + ticket + "b.xls"))));
     }
+
+    /// <summary>A row of an ASN file (123 columns): the SKU, its description and quantity, cost, price and invoice.</summary>
+    static object?[] Asn(string sku, int cantidad, object? costo)
+    {
+        var fila = new object?[123];
+        fila[0] = "2024/01/15"; fila[4] = "Producto " + sku; fila[6] = cantidad; fila[20] = "Equipo " + sku; fila[23] = sku; fila[30] = "IT-" + sku;
+        fila[93] = costo; fila[116] = 12; fila[117] = 12; fila[119] = "FAC-1";
+        return fila;
+    }
+
+    [Fact]
+    public async Task AsnUploadAddsItsProductsAndMakesTheInboundOrder()
+    {
+        var clave = Unico("AS");
+        var (almacen, _, _) = Catalogo(B, clave);
+        byte[] Archivo(params object?[][] filas) => Libro(Enumerable.Range(1, 4).Select(_ => new object?[] { "" }).Append(new object?[] { "Métier code" }).Concat(filas).ToArray());
+        var web = new Web();
+        await web.Login();
+        await web.Get("FH_CargaArchivoTaltedex.aspx");
+        await web.PostFile("fuEntrada", clave + ".xls", Archivo(Asn(clave + "-3", 4, 10), Asn(clave + "-4", 6, 11)),
+            ("cboAlmacen", almacen.ToString()), ("cboCliente", almacen.ToString()), ("txtReferencia", clave), ("imgGuarda!", ""));
+        var log = Bitacora("log_" + clave + ".xls");
+        Assert.Equal("Se Realizo la orden de entrada|Correcto", Celda(log, 1, 126) + "|" + Celda(log, 7, 126));
+        Assert.Equal($"{clave}-3 Equipo {clave}-3 4|{clave}-4 Equipo {clave}-4 6", Valores(B, "select p.ClaveProducto, p.Descripcion, d.Oed_CantidadASN from ordenentrada o " +
+            "join ordenentradadetalle d on d.ID_OrdenEntrada = o.ID_OrdenEntrada join producto p on p.producto = d.Producto where o.Oen_Referencia = @r and o.Almacen = @a order by 1", ("@r", clave), ("@a", almacen)));
+
+        await web.Get("FH_CargaArchivoTaltedex.aspx");
+        await web.PostFile("fuEntrada", clave + "b.xls", Archivo(Asn(clave + "-5", 4, 10), Asn(clave + "-6", 6, null)),
+            ("cboAlmacen", almacen.ToString()), ("cboCliente", almacen.ToString()), ("txtReferencia", clave + "b"), ("imgGuarda!", ""));
+        Assert.Equal("Es necesario el Costo", Celda(Bitacora("log_" + clave + "b.xls"), 7, 125));
+        Assert.Equal(0L, Convert.ToInt64(Db.Scalar(B, "select count(*) from producto where ClaveProducto in (@a, @b)", ("@a", clave + "-5"), ("@b", clave + "-6"))));
+    }
 }
