@@ -84,6 +84,39 @@ namespace SylaLio
 
         #endregion
 
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            oPers.Servidor = Session["sServidor"].ToString();
+            oPers.DataBase = Session["sBase"].ToString().Trim();
+            creatmpTabla();
+            if (!IsPostBack)
+            {
+                oMensajes.Idioma = Session["lang"].ToString();
+                oMensajes.Pagina = "FH_OrdendistribucionCabEdit";
+                oMensajes.Descripciones(Server.MapPath("mensajes.xml"), CBO_Mensajes);
+                if (Session["Id_Estatus_Orden"] == null) Session.Add("Id_Estatus_Orden", "");
+                lblEntidad.Text = Session["sBase"].ToString().Trim();
+                lblIdSolicitante.Text = Session["Id_persona"].ToString();
+                txtSolicita.Text = Session["Per_Nombre"].ToString();
+                dtpFechaServicio.Text = DateTime.Today.ToShortDateString();
+                CargaTickets(lblEntidad.Text);
+                CargaProcedimientos();
+                CargaEstatus();
+                CargaPrioridades();
+                CargaTransporte("");
+                CargaTipoServicio();
+                CargaUnidadMedida(cboUnidadMedida);
+                CargaUnidadMedida(cboUnidadMedidas);
+                CargaTipoEnvio(1);
+                CargaTipoEnvio(2);
+                CargaTipoUnidad();
+                CargaServAdicionales();
+                CargaEstadoFacturacion();
+                CargaTipoServicioFacturacion();
+                CargaEmpresaResponsables();
+            }
+        }
+
         private void imgRegresa_Click(object sender, System.Web.UI.ImageClickEventArgs e)
         {
             Session.Remove("TicketsSalida");
