@@ -24,7 +24,11 @@ export MONO_CONFIG="$RUN/mono-config" WINSPOOL_DIR="$RUN/printer"
 
 # 2. The ASP.NET applications: 006_SylaLio/src at /, 001_part/src at /ws/, the partners' services (stubs/Partners) at /stubs/.
 # Drive-letter paths of the code (c:\tmp ...) resolve under the working directory.
-mkdir -p "$RUN/c:/tmp" "$RUN/c:/B2B/Calranex/in" "$RUN/c:/B2B/Calranex/rcv" "$RUN/c:/B2B/Calranex/out" "$RUN/c:/B2B/Calranex/pendientes"
+mkdir -p "$RUN/c:/tmp" "$RUN/c:/dyclass" "$RUN/c:/B2B/Calranex/in" "$RUN/c:/B2B/Calranex/rcv" "$RUN/c:/B2B/Calranex/out" "$RUN/c:/B2B/Calranex/pendientes"
+# Templates of the distribution pages: the long-distance mail and the manifest.
+mkdir -p "$RUN/c:/SylaLioPlantillas" "$RUN/c:/Webfhplantillas"
+cp "$ROOT/006_SylaLio/Plantillas/FormatoLDD.htm" "$RUN/c:/SylaLioPlantillas/"
+cp "$ROOT/006_SylaLio/Plantillas/Manifiesto.xls" "$RUN/c:/Webfhplantillas/"
 cd "$RUN"
 nohup fastcgi-mono-server4 --socket=tcp:127.0.0.1:9000 \
   --applications="/:$ROOT/006_SylaLio/src,/ws:$ROOT/001_part/src,/stubs:$ROOT/stubs/Partners" \

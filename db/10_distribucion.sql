@@ -229,6 +229,18 @@ CREATE TABLE IF NOT EXISTS FH_GESTION.fh_correo (
   KEY (Id_Incidencia)
 );
 
+-- The Calranex account (entity 173, database FH_CALRANEX) and its user calranex/calranex, as the ticket area seeds them.
+INSERT IGNORE INTO FH_GESTION.fh_acceso (id_acceso, Acc_Servidor, Acc_Base, Acc_ClaveDocufy) VALUES (173, '127.0.0.1', 'FH_CALRANEX', 'CALRANEX');
+INSERT IGNORE INTO FH_GESTION.fh_persona (id_persona, id_acceso, Per_Nombre, Per_RazonSocial, Per_Alias, Per_Contrasena, per_estatus, per_FechaUltCambioPwd) VALUES
+(173, 173, NULL, 'FH_CALRANEX', NULL, NULL, 1, NULL),
+(1301, NULL, 'Operador Calranex', NULL, 'calranex', 'calranex', 1, NOW());
+INSERT IGNORE INTO FH_GESTION.fh_personaacceso (id_persona, id_acceso, id_entidad1, Id_Estatus) VALUES (1301, 173, 173, 1);
+INSERT IGNORE INTO FH_GESTION.fh_personaroll (id_persona, id_roll, id_entidad, id_estatus) VALUES (1301, 1, 173, 1);
+-- Who may send the long-distance mail of a ticket being served.
+INSERT INTO FH_GESTION.fh_gestionparametro (id_persona, pag_parametro, pag_valor)
+SELECT NULL, 'ID_EmiteCorreoLDD', ',1,1301,' FROM DUAL
+WHERE NOT EXISTS (SELECT 1 FROM FH_GESTION.fh_gestionparametro g WHERE g.pag_parametro = 'ID_EmiteCorreoLDD');
+
 ALTER TABLE FH_GESTION.fh_persona ADD COLUMN IF NOT EXISTS per_imei VARCHAR(50) NULL;
 ALTER TABLE FH_CALRANEX.almacen ADD COLUMN IF NOT EXISTS ciudad VARCHAR(100) NULL;
 INSERT IGNORE INTO FH_GESTION.fh_procedimiento (ID_Procedimiento, Pro_Nombre, Pro_Nombre_en_us, Pro_Tipo) VALUES
@@ -290,8 +302,23 @@ CREATE TABLE IF NOT EXISTS FHL.fh_manifiestodetalle (
   KEY (id_Manifiesto)
 );
 
--- FH_GALROLOR's shipping notices of its distribution tickets.
-CREATE TABLE IF NOT EXISTS FH_GALROLOR.b2b_3b13cab LIKE FH_CALRANEX.b2b_3b13cab;
+-- The steps of a ticket (the service-ticket area's table; a manifest starts and ends the
+-- distribution steps of its tickets).
+CREATE TABLE IF NOT EXISTS FH_GESTION.fh_incidenciadetalle (
+  ID_IncidenciaDetalle int NOT NULL PRIMARY KEY,
+  ID_Incidencia int NOT NULL,
+  ID_Proceso int NOT NULL,
+  ID_Estatus int NULL,
+  ID_Persona int NULL,
+  ID_MotivoRetraso int NULL,
+  Ide_Secuencia int NULL,
+  Ide_FechaInicio datetime NULL,
+  Ide_FechaTermino datetime NULL,
+  id_aplicacion int NULL,
+  Ide_Latitud varchar(50) NULL,
+  Ide_Longitud varchar(50) NULL,
+  KEY ix_ide_incidencia (ID_Incidencia)
+);
 
 DELIMITER $$
 

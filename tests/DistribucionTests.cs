@@ -1,0 +1,106 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Tests;
+
+/// <summary>Distribution orders from outbound tickets, their lines, documents, pallets, bags and rate; manifests and their stops.</summary>
+public class DistribucionTests
+{
+    const string G = "FH_GALROLOR", C = "FH_CALRANEX";
+    static int siguiente = (int)(DateTimeOffset.UtcNow.ToUnixTimeSeconds() % 10000000) * 100;
+    static int Nuevo() => Interlocked.Increment(ref siguiente);
+
+    static string Aviso(Web web) => WebUtility.HtmlDecode(Regex.Match(web.Page, @"window\.alert\('(.*?)'\);").Groups[1].Value);
+
+    static (string, string) Marca(Web web, string texto)
+    {
+        var fila = web.Page.Split("<tr").First(f => f.Contains(">" + texto + "<"));
+        return (Regex.Match(fila, "name=\"([^\"]*chkSel0)\"").Groups[1].Value, "on");
+    }
+
+    static string[] Archivos(params string[] ruta) =>
+        Directory.Exists(Path.Combine(ruta)) ? Directory.GetFiles(Path.Combine(ruta)) : Array.Empty<string>();
+
+    /// <summary>An outbound ticket of the account b: its client and delivery place, warehouse, product line and shipment.</summary>
+    static int TicketDeSalida(string b, int entidad)
+    {
+        int t = Nuevo();
+        Db.Execute(b, "insert into FH_GESTION.fh_incidencia (Id_Incidencia, Id_Entidad, Id_Estatus, Id_Procedimiento, Inc_Identificador, Inc_Fecha_Alta) values (@t, @e, 1, 14, concat('RMA', @t), now());" +
+            "insert into cliente (Cliente, NumeroCliente, RazonSocial, Status) values (@t, @t, concat('CLIENTE ', @t), 'ACTIVO');" +
+            "insert into entregalugar (Cliente, EntregaLugar, Calle, Colonia, Ciudad, CP, Estado, ForaneoLocal, Zona, Contacto) values (@t, 1, concat('CALLE ', @t), 'CENTRO', 'CDMX', '06000', 'CDMX', '0', 1, 'JUAN');" +
+            "insert ignore into almacen (almacen, descripcion, ciudad) values (1, 'ALMACEN CENTRAL', 'MONTERREY');" +
+            "insert into producto (producto, ClaveProducto, Descripcion, SubCollection) values (@t, concat('P', @t), 'PIEZA', 'RECOLECTABLE');" +
+            "insert into idiomaproducto (producto, idioma, Descripcion) values (@t, 1, 'PIEZA');" +
+            "insert into ordensalida (Id_OrdenSalida, Id_Incidencia, Almacen, Id_Cliente, EntregaLugar, Id_Procedimiento, Id_Estatus, Osa_Fecha, Osa_FechaSolEntrega) values (@t, @t, 1, @t, 1, 14, 1, now(), now() + interval 2 day);" +
+            "insert into ordensalidadetalle (Id_OrdenSalidaDetalle, Id_OrdenSalida, Producto, Osd_Cantidad) values (@t, @t, @t, 2);" +
+            "insert into salida (SalidaPT, Almacen, `AñoSPT`, Id_Incidencia, Status) values (@t, 1, 2026, @t, 'AFECTADA')", ("@t", t), ("@e", entidad));
+        return t;
+    }
+
+    /// <summary>The distribution order of an outbound ticket (its id is the ticket), with reference RMA + ticket.</summary>
+    static int OrdenDeTicket(string b, int entidad, int estatus = 1)
+    {
+        int t = TicketDeSalida(b, entidad);
+        Db.Execute("FHL", "insert into ordendistribucion (Id_OrdenDistribucion, Id_Incidencia, Id_Entidad, Odi_Base, Odi_Orden, Odi_Referencia, Id_ClienteDestino, Id_EntregaLugarDestino," +
+            " Odi_RazonSocialDestino, Odi_DireccionDestino, Id_Procedimiento, Id_Estatus, Odi_ForaneoLocal, Odi_Fecha, Odi_FechaCompromiso)" +
+            " values (@t, @t, @e, @b, concat('OD-', @t), concat('RMA', @t), @t, 1, concat('CLIENTE ', @t), concat('CALLE ', @t), 14, @s, 0, now(), now() + interval 1 day)",
+            ("@t", t), ("@e", entidad), ("@b", b), ("@s", estatus));
+        Db.Execute(b, "update ordensalida set ID_IncidenciaOrdenDistribucion = @t where Id_Incidencia = @t", ("@t", t));
+        return t;
+    }
+
+    static async Task<Web> Abre(string pagina, string usuario = "admin")
+    {
+        var web = new Web();
+        await web.Login(usuario, usuario);
+        await web.Get(pagina);
+        return web;
+    }
+
+    /// <summary>The orders list with the order of the ticket ticked.</summary>
+    static async Task<Web> ListaConOrden(int ticket, string usuario = "admin")
+    {
+        var web = await Abre("FH_OrdenDistribucionCab.aspx", usuario);
+        await web.Post(("Ed_BuscarOrden", ticket.ToString()), ("imgBuscaOrden!", ""));
+        return web;
+    }
+
+    static readonly (string, string)[] DatosDeLaOrden =
+    {
+        ("txtIdClienteOrigen", "1"), ("txtClienteOrigen", "FHL"), ("lblIDEntregaLugarOrigen", "1"), ("txtEntregaLugarOrigen", "ALMACEN"),
+        ("cmbTipoEnvio", "1"), ("cboTipoServicio", "1"), ("cboUnidadMedida", "1"), ("cmbEstatus", "1"), ("cmbProcedimiento", "14"), ("txtPeso", "5")
+    };
+
+    [Fact]
+    public async Task OrderMadeFromATicketIsSavedLinkedAndNotified()
+    {
+        int t = TicketDeSalida(G, 2);
+        var web = await Abre("FH_OrdenDistribucionCabEdit.aspx");
+        await web.Post(("txtIncidenciasSalida", t.ToString()), ("imgAgregaTicket!", ""));
+        Assert.Contains("CALLE " + t, web.Page);
+        await web.Post(DatosDeLaOrden.Append(("txtHoraIncioCompromiso", "09:00")).Append(("imgGuarda!", "")).ToArray());
+
+        Assert.Equal("Orden de distribución guardada", Aviso(web));
+        Assert.Equal("RMA" + t, Db.Scalar("FHL", "select Odi_Referencia from ordendistribucion where Id_Incidencia = @t", ("@t", t)));
+        Assert.Equal(t, Convert.ToInt32(Db.Scalar(G, "select ID_IncidenciaOrdenDistribucion from ordensalida where Id_Incidencia = @t", ("@t", t))));
+        Assert.Equal(1L, Db.Scalar(G, "select count(*) from b2b_3b13cab where Id_Incidencia = @t", ("@t", t)));
+        Assert.Contains(Archivos(B2BTests.Root, "run", "partners", "wsTransfer").Select(File.ReadAllText), x => x.Contains("<id_Incidencia>" + t + "<"));
+    }
+
+    [Fact]
+    public async Task OrderWithoutCommitmentTimeIsRefusedAndNothingSaved()
+    {
+        int t = TicketDeSalida(G, 2);
+        var web = await Abre("FH_OrdenDistribucionCabEdit.aspx");
+        await web.Post(("txtIncidenciasSalida", t.ToString()), ("imgAgregaTicket!", ""));
+        await web.Post(DatosDeLaOrden.Append(("imgGuarda!", "")).ToArray());
+
+        Assert.Equal("La hora de inicio del compromiso es requerida", Aviso(web));
+        Assert.Equal(0L, Db.Scalar("FHL", "select count(*) from ordendistribucion where Id_Incidencia = @t", ("@t", t)));
+    }
+}
