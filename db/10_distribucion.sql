@@ -142,18 +142,16 @@ CREATE TABLE IF NOT EXISTS FHL.ordendistribucionservadicionales (
   PRIMARY KEY (Id_OrdenDistribucion, Id_ServicioAdicional)
 );
 
--- Lines of an order by product of the account (Odd_Base); the older lines are kept apart.
+-- Lines of an order by product of its account (the product's status and type are the line's); the older lines are kept apart.
 CREATE TABLE IF NOT EXISTS FHL.ordendistribuciondetalle (
   ID_OrdenDistribucionDetalle INT NOT NULL PRIMARY KEY,
   ID_OrdenDistribucion INT NOT NULL,
   Producto INT NOT NULL,
   Cantidad DECIMAL(18,2) NOT NULL DEFAULT 0,
-  Status VARCHAR(20) NULL,
-  Id_Estatus INT NULL,
+  Odd_Estatus INT NULL,
   Job VARCHAR(50) NULL,
   Lote VARCHAR(100) NULL,
   Serie VARCHAR(100) NULL,
-  SubCollection VARCHAR(50) NULL,
   KitProducto VARCHAR(50) NULL,
   KitSerie VARCHAR(100) NULL,
   FCaducidad DATETIME NULL,
@@ -415,24 +413,22 @@ CREATE OR REPLACE PROCEDURE FHL.Sp_WebOrdenDistribucionDetEdit(pOrden INT, pIdDe
 proc: BEGIN
   DECLARE vProducto INT;
   IF pBase NOT REGEXP '^[A-Za-z0-9_]+$' THEN LEAVE proc; END IF;
-  SET @vProd = NULL, @vSub = NULL;
-  EXECUTE IMMEDIATE CONCAT('SELECT producto, SubCollection INTO @vProd, @vSub FROM `', pBase, '`.producto WHERE ClaveProducto = ?')
+  SET @vProd = NULL;
+  EXECUTE IMMEDIATE CONCAT('SELECT producto INTO @vProd FROM `', pBase, '`.producto WHERE ClaveProducto = ?')
     USING TRIM(pClave);
   SET vProducto = @vProd;
   IF vProducto IS NULL THEN
     SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'El producto no existe';
   END IF;
   IF pIdDet > 0 THEN
-    UPDATE FHL.ordendistribuciondetalle SET Producto = vProducto, Cantidad = pCantidad, Id_Estatus = pEstatus,
-      Status = (SELECT Est_Nombre FROM FH_GESTION.fh_estatus WHERE id_Estatus = pEstatus), Job = pJob, Lote = pLote, Serie = pSerie,
-      SubCollection = @vSub, CostoUSD = pCosto, KitSerie = pKitSerie, Peso = pPeso,
+    UPDATE FHL.ordendistribuciondetalle SET Producto = vProducto, Cantidad = pCantidad, Odd_Estatus = pEstatus,
+      Job = pJob, Lote = pLote, Serie = pSerie, CostoUSD = pCosto, KitSerie = pKitSerie, Peso = pPeso,
       FCaducidad = pCaducidad, Id_Persona = pPersona
     WHERE ID_OrdenDistribucionDetalle = pIdDet;
   ELSE
-    INSERT INTO FHL.ordendistribuciondetalle (ID_OrdenDistribucionDetalle, ID_OrdenDistribucion, Producto, Cantidad, Status, Id_Estatus,
-      Job, Lote, Serie, SubCollection, KitSerie, FCaducidad, Peso, CostoUSD, Id_Persona)
-    SELECT IFNULL(MAX(ID_OrdenDistribucionDetalle), 0) + 1, pOrden, vProducto, pCantidad,
-      (SELECT Est_Nombre FROM FH_GESTION.fh_estatus WHERE id_Estatus = pEstatus), pEstatus, pJob, pLote, pSerie, @vSub, pKitSerie,
+    INSERT INTO FHL.ordendistribuciondetalle (ID_OrdenDistribucionDetalle, ID_OrdenDistribucion, Producto, Cantidad, Odd_Estatus,
+      Job, Lote, Serie, KitSerie, FCaducidad, Peso, CostoUSD, Id_Persona)
+    SELECT IFNULL(MAX(ID_OrdenDistribucionDetalle), 0) + 1, pOrden, vProducto, pCantidad, pEstatus, pJob, pLote, pSerie, pKitSerie,
       pCaducidad, pPeso, pCosto, pPersona
     FROM FHL.ordendistribuciondetalle;
   END IF;

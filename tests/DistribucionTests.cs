@@ -103,4 +103,103 @@ public class DistribucionTests
         Assert.Equal("La hora de inicio del compromiso es requerida", Aviso(web));
         Assert.Equal(0L, Db.Scalar("FHL", "select count(*) from ordendistribucion where Id_Incidencia = @t", ("@t", t)));
     }
+
+    [Fact]
+    public async Task LineIsAddedToAnOrderAndListed()
+    {
+        int t = OrdenDeTicket(G, 2);
+        var web = await ListaConOrden(t);
+        await web.Post(Marca(web, t.ToString()), ("imgPartidas!", ""));
+        await web.Post(("imgNuevo!", ""));
+        await web.Post(("cmbProducto", "P" + t), ("Ed_Cantidad", "3"), ("imgGuarda!", ""));
+        Assert.Equal("Datos Guardados", Aviso(web));
+
+        await web.Post(("imgRegresa!", ""));
+        var fila = web.Page.Split("<tr").Single(f => f.Contains(">P" + t + "<") && f.Contains(">3.00<"));
+        Assert.Contains("RECOLECTABLE", fila);
+    }
+
+    [Fact]
+    public async Task CalranexLabelOfALineReachesTheLabelPrinter()
+    {
+        int t = OrdenDeTicket(C, 173);
+        Db.Execute("FHL", "insert into ordendistribuciondetalle (ID_OrdenDistribucionDetalle, ID_OrdenDistribucion, Producto, Cantidad, Serie)" +
+            " values (@t, @t, @t, 1, concat('SN', @t))", ("@t", t));
+        var antes = Archivos(B2BTests.Root, "run", "printer", "ZEBRA-ODI").Length;
+        var web = await ListaConOrden(t, "calranex");
+        await web.Post(Marca(web, t.ToString()), ("imgPartidas!", ""));
+        await web.Post(Marca(web, "SN" + t), ("ImgImprimeEtiqueta!", ""));
+
+        var trabajos = Archivos(B2BTests.Root, "run", "printer", "ZEBRA-ODI");
+        Assert.Equal(antes + 1, trabajos.Length);
+        var etiqueta = trabajos.Select(File.ReadAllText).Single(x => x.Contains("Numero de Serie : SN" + t));
+        Assert.Contains("RMA : RMA" + t, etiqueta);
+        Assert.Contains("Favor de retornar", etiqueta);
+    }
+
+    [Fact]
+    public async Task DocumentOfAnOrderIsAddedListedAndRemoved()
+    {
+        int t = OrdenDeTicket(G, 2);
+        var web = await ListaConOrden(t);
+        await web.Post(Marca(web, t.ToString()), ("imgDocumentos!", ""));
+        Assert.Contains("FH_OrdeDistribucionDocumentosCab.aspx", web.Page);
+        await web.Get("FH_OrdenDistribucionDocumentos.aspx");
+        await web.Post(("txtDocumentos", "FACTURA " + t), ("imgGuarda!", ""));
+        Assert.Equal("Registro actualizado", Aviso(web));
+
+        await web.Get("FH_OrdeDistribucionDocumentosCab.aspx");
+        var fila = web.Page.Split("<tr").Single(f => f.Contains(">FACTURA " + t + "<"));
+        Assert.Contains(">RMA" + t + "<", fila);
+        var id = Db.Scalar("FHL", "select id_OrdenDistribucionDoc from ordendistribuciondocumentos where id_Incidencia = @t", ("@t", t));
+        await web.Get("FH_OrdeDistribucionDocumentosCab.aspx?do=" + id);
+        Assert.Equal("Se dio de baja el documento", Aviso(web));
+        Assert.DoesNotContain("FACTURA " + t, web.Page);
+    }
+
+    [Fact]
+    public async Task PalletsOfATicketAreNumberedAndSaved()
+    {
+        int t = OrdenDeTicket(G, 2);
+        var web = await ListaConOrden(t);
+        await web.Post(Marca(web, t.ToString()), ("imgPallets!", ""));
+        await web.Post(("DdlOdp_TipoPallet", "EUROPEO"), ("TxtOdp_Largo", "1.2"), ("TxtOdp_Ancho", "0.8"), ("TxtOdp_Alto", "1.5"), ("TxtOdp_Peso", "250"), ("imgGuardar!", ""));
+        Assert.Equal("Pallet guardado", Aviso(web));
+        await web.Post(("TxtOdp_Largo", "x"), ("TxtOdp_Ancho", "1"), ("TxtOdp_Alto", "1"), ("TxtOdp_Peso", "1"), ("imgGuardar!", ""));
+        Assert.Equal("Largo debe de ser un dato númerico.", Aviso(web));
+
+        var pallet = Db.Table("FHL", "select Odp_NumPallet, Odp_TipoPallet, Odp_Peso from ordendistribucionpallet where ID_Incidencia = @t", ("@t", t));
+        Assert.Equal(1, pallet.Rows.Count);
+        Assert.Equal("1 EUROPEO 250.00", string.Join(" ", pallet.Rows[0].ItemArray));
+    }
+
+    [Fact]
+    public async Task BagIsScannedForATicketAndClosedByItsSecondScan()
+    {
+        int t = TicketDeSalida(G, 2);
+        var bolsa = "B" + t;
+        var web = await Abre("FH_EscaneoBolsaCab.aspx");
+        await web.Post(("txtTicket", t.ToString()), ("txtBolsa", bolsa), ("imgGuarda!", ""));
+        Assert.Equal("", Aviso(web));
+        await web.Post(("txtTicket", t.ToString()), ("txtBolsa", bolsa), ("imgGuarda!", ""));
+        Assert.Equal("La bolsa " + bolsa + " ya fue escaneada", Aviso(web));
+
+        await web.Get("FH_EscaneoBolsa.aspx");
+        await web.Post(("TxtNoBolsa", bolsa), ("__EVENTTARGET", "TxtNoBolsa"));
+        Assert.Equal(1L, Db.Scalar("FHL", "select count(*) from fh_bolsa where ID_Incidencia = @t and Bol_NoBolsaApliScan = @b and Bol_FechaApli is not null", ("@t", t), ("@b", bolsa)));
+        await web.Post(("TxtNoBolsa", "X" + bolsa), ("__EVENTTARGET", "TxtNoBolsa"));
+        Assert.Contains("No se encontro el registro con el No. de bolsa X" + bolsa, web.Page);
+    }
+
+    [Fact]
+    public async Task TicketDetailShowsTheOrderItsDeliveryAndWaybill()
+    {
+        int t = OrdenDeTicket(G, 2);
+        Db.Execute(G, "insert into fhl_imppaqueteriaA (ImpPaq_Guia, ImpPaq_Referencia, ImpPaq_Contacto, ImpPaq_Fecha) values (concat('G', @t), concat(@t, ' RMA', @t), 'RECIBE', now())", ("@t", t));
+        var web = await Abre("FH_ConsultaOrdenDet.aspx?inc=" + t);
+        Assert.Contains("id=\"txtOrden\">RMA" + t + "<", web.Page);
+        Assert.Contains("id=\"txtcalle\">CALLE " + t + "<", web.Page);
+        Assert.Contains("id=\"Guia\">G" + t + "<", web.Page);
+        Assert.Contains("id=\"lblContacto\">RECIBE<", web.Page);
+    }
 }
