@@ -27,6 +27,7 @@ export MONO_CONFIG="$RUN/mono-config" WINSPOOL_DIR="$RUN/printer"
 mkdir -p "$RUN/c:/tmp" "$RUN/c:/dyclass" "$RUN/c:/B2B/Calranex/in" "$RUN/c:/B2B/Calranex/rcv" "$RUN/c:/B2B/Calranex/out" "$RUN/c:/B2B/Calranex/pendientes"
 # Templates of the distribution pages: the long-distance mail and the manifest.
 mkdir -p "$RUN/c:/SylaLioPlantillas" "$RUN/c:/Webfhplantillas"
+ln -sfn c: "$RUN/C:"
 cp "$ROOT/006_SylaLio/Plantillas/FormatoLDD.htm" "$RUN/c:/SylaLioPlantillas/"
 cp "$ROOT/006_SylaLio/Plantillas/Manifiesto.xls" "$RUN/c:/Webfhplantillas/"
 cd "$RUN"

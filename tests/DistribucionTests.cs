@@ -192,14 +192,53 @@ public class DistribucionTests
     }
 
     [Fact]
+    public async Task BillingRateOfAnOrderIsTakenFromTheRateTable()
+    {
+        int t = OrdenDeTicket(G, 2);
+        Db.Execute("FHL", "update ordendistribucion set Id_Cedis = 1 where Id_Incidencia = @t", ("@t", t));
+        var web = await Abre("FH_OrdenDistribucionCabEdit.aspx");
+        await web.Post(("txtTicket", t.ToString()), ("imgRegistroTarifaFacDist!", ""));
+        Assert.Contains("id=\"lblCedisDesc\">CEDIS CENTRO<", web.Page);
+        await web.Post(("imgBuscaOrden!", ""));
+        await web.Post(Marca(web, "4200.00"), ("imgEdit!", ""));
+        await web.Post(("imgGuarda!", ""));
+
+        Assert.Equal("Tarifa guardada", Aviso(web));
+        var tarifa = Db.Table("FHL", "select ID_Tabulador, Id_EstadoOrigen, Id_EstadoDestino, ID_VehiculoFamilia from ordendistribucion where Id_Incidencia = @t", ("@t", t));
+        Assert.Equal("2 9 19 2", string.Join(" ", tarifa.Rows[0].ItemArray));
+    }
+
+    [Fact]
+    public async Task LongDistanceDriveIsAuthorizedAndMailed()
+    {
+        int t = OrdenDeTicket(C, 173);
+        Db.Execute("FHL", "update ordendistribucion set odi_KilometrajeLongDistance = '300', odi_ContactoCallCenter = 1301 where Id_Incidencia = @t;" +
+            "update FH_GESTION.fh_incidencia set Id_Estatus = 3 where Id_Incidencia = @t", ("@t", t));
+        var web = await ListaConOrden(t, "calranex");
+        await web.Post(Marca(web, t.ToString()), ("imgLongDistance!", ""));
+        Assert.Contains(">P" + t + "<", web.Page);
+        await web.Post(("imgEnviaCorreo!", ""));
+        Assert.Equal("La persona que autoriza el LDD es requerida", Aviso(web));
+        await web.Post(("txtAutorizaLDD", "GERENTE " + t), ("imgEnviaCorreo!", ""));
+
+        Assert.Equal("Se envio notificacion", Aviso(web));
+        Assert.Equal("GERENTE " + t, Db.Scalar("FHL", "select odi_AutorizacionLongDistance from ordendistribucion where Id_Incidencia = @t", ("@t", t)));
+        var correo = Archivos(B2BTests.Root, "run", "mail").Select(File.ReadAllText).Single(x => x.Contains("Ticket " + t + " Notificacion de Long Distance"));
+        Assert.Contains("ldd@localhost", correo);
+        Assert.Equal(1L, Db.Scalar("FH_GESTION", "select count(*) from fh_correo where Id_Incidencia = @t and Cor_Tipo = 1", ("@t", t)));
+    }
+
+    [Fact]
     public async Task TicketDetailShowsTheOrderItsDeliveryAndWaybill()
     {
         int t = OrdenDeTicket(G, 2);
-        Db.Execute(G, "insert into fhl_imppaqueteriaA (ImpPaq_Guia, ImpPaq_Referencia, ImpPaq_Contacto, ImpPaq_Fecha) values (concat('G', @t), concat(@t, ' RMA', @t), 'RECIBE', now())", ("@t", t));
+        Db.Execute(G, "insert into fhl_imppaqueteriaA (ImpPaq_Guia, ImpPaq_Referencia, ImpPaq_Contacto, ImpPaq_Fecha) values (concat('G', @t), concat(@t, ' RMA', @t), 'RECIBE', now());" +
+            "insert into FH_GESTION.fh_incidenciadetalle (ID_IncidenciaDetalle, ID_Incidencia, ID_Proceso, Ide_Secuencia, Ide_FechaInicio) values (@t, @t, 1, 1, now())", ("@t", t));
         var web = await Abre("FH_ConsultaOrdenDet.aspx?inc=" + t);
         Assert.Contains("id=\"txtOrden\">RMA" + t + "<", web.Page);
         Assert.Contains("id=\"txtcalle\">CALLE " + t + "<", web.Page);
         Assert.Contains("id=\"Guia\">G" + t + "<", web.Page);
         Assert.Contains("id=\"lblContacto\">RECIBE<", web.Page);
+        Assert.Contains(">REGISTRO<", web.Page.Split("id=\"Gr_Nota\"")[1]);
     }
 }
