@@ -646,18 +646,18 @@ BEGIN
   ORDER BY o.Id_OrdenDistribucion;
 END$$
 
--- The stops of a manifest in their order.
+-- The stops of a manifest in their order; a stop is known by its order's ticket.
 CREATE OR REPLACE PROCEDURE FHL.sp_webManifiestoObtieneAsignados(pManifiesto INT)
-  SELECT o.Odi_RazonSocialDestino AS razonsocial, o.Odi_Referencia AS odi_referencia, o.Odi_ZonaCliente AS odi_zonacliente,
+  SELECT o.Odi_RazonSocialDestino AS razonsocial, o.Id_Incidencia AS odi_referencia, o.Odi_ZonaCliente AS odi_zonacliente,
     o.Odi_DireccionDestino AS calle, d.consecutivo
   FROM FHL.fh_manifiestodetalle d JOIN FHL.ordendistribucion o ON o.Id_OrdenDistribucion = d.id_ordendistribucion
   WHERE d.id_Manifiesto = pManifiesto ORDER BY d.consecutivo, d.ID_ManifiestoDetalle$$
 
--- Gives a stop of the manifest (by its order's reference) its place in the route.
-CREATE OR REPLACE PROCEDURE FHL.sp_webManifiestoQuitaDet(pManifiesto VARCHAR(20), pReferencia VARCHAR(100), pConsecutivo INT)
+-- Gives a stop of the manifest (by its order's ticket) its place in the route.
+CREATE OR REPLACE PROCEDURE FHL.sp_webManifiestoQuitaDet(pManifiesto VARCHAR(20), pTicket INT, pConsecutivo INT)
   UPDATE FHL.fh_manifiestodetalle d JOIN FHL.ordendistribucion o ON o.Id_OrdenDistribucion = d.id_ordendistribucion
   SET d.consecutivo = pConsecutivo
-  WHERE d.id_Manifiesto = pManifiesto AND o.Odi_Referencia = pReferencia$$
+  WHERE d.id_Manifiesto = pManifiesto AND o.Id_Incidencia = pTicket$$
 
 DELIMITER ;
 

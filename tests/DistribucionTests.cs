@@ -228,6 +228,42 @@ public class DistribucionTests
         Assert.Equal(1L, Db.Scalar("FH_GESTION", "select count(*) from fh_correo where Id_Incidencia = @t and Cor_Tipo = 1", ("@t", t)));
     }
 
+    /// <summary>A person with a role of FH_GESTION (operator 6 with a phone, 12, forklift 23, helper 24), named by its id.</summary>
+    static int Persona(int rol)
+    {
+        int p = Nuevo();
+        Db.Execute("FH_GESTION", "insert into fh_persona (id_persona, Per_Nombre, Per_Paterno, Per_Materno, per_imei, per_estatus) values (@p, concat('PERSONA ', @p), 'P', 'M', '3500', 1);" +
+            "insert into fh_personaroll (id_persona, id_roll, id_entidad, id_estatus) values (@p, @r, 2, 1)", ("@p", p), ("@r", rol));
+        return p;
+    }
+
+    [Fact]
+    public async Task OrdersGoOnAManifestAndItsStopsAreReordered()
+    {
+        int operador = Persona(6), t1 = OrdenDeTicket(G, 2), t2 = OrdenDeTicket(G, 2);
+        var web = await Abre("FH_Manifiesto_Cab.aspx");
+        await web.Post(("imgNuevo!", ""));
+        await web.Post(("cmbvehiculo", "1"), ("__EVENTTARGET", "cmbvehiculo"));
+        await web.Post(("cmbOperador", operador.ToString()), ("cmbNumEco", "1"), ("txtReferencia", "RUTA " + t1), ("cmbZona", "1"),
+            ("da_Ini", DateTime.Today.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture)), ("imgGuarda!", ""));
+        Assert.Equal("Se registro el Manifiesto", Aviso(web));
+
+        await web.Get("FH_Manifiesto_Cab.aspx");
+        await web.Post(("txtDescripcion", "RUTA " + t1), ("imgBuscaOrden!", ""));
+        await web.Post(Marca(web, "RUTA " + t1), ("imgPartidas!", ""));
+        Assert.Contains("FH_ManifiestoDet_Edit.aspx", web.Page);
+        await web.Get("FH_Manifiesto_CabDet.aspx");
+        Assert.Contains("value=\"PERSONA " + operador + " P M\"", web.Page);
+        await web.Get("FH_ManifiestoDet.aspx");
+        await web.Post(Marca(web, "RMA" + t1), Marca(web, "RMA" + t2), ("imgGuarda!", ""));
+
+        await web.Get("FH_ManifiestoDet_Edit.aspx");
+        Assert.True(web.Page.IndexOf("| " + t1 + " |") < web.Page.IndexOf("| " + t2 + " |"));
+        await web.Post(("__EVENTTARGET", "ReorderList1"), ("__EVENTARGUMENT", "reorder:0:1"));
+        Assert.True(web.Page.IndexOf("| " + t2 + " |") < web.Page.IndexOf("| " + t1 + " |"));
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar("FHL", "select d.consecutivo from fh_manifiestodetalle d join ordendistribucion o on o.Id_OrdenDistribucion = d.id_ordendistribucion where o.Id_Incidencia = @t", ("@t", t2))));
+    }
+
     [Fact]
     public async Task TicketDetailShowsTheOrderItsDeliveryAndWaybill()
     {
