@@ -17,10 +17,10 @@ public class DistribucionTests
 
     static string Aviso(Web web) => WebUtility.HtmlDecode(Regex.Match(web.Page, @"window\.alert\('(.*?)'\);").Groups[1].Value);
 
-    static (string, string) Marca(Web web, string texto)
+    static (string, string) Marca(Web web, string texto, int columna = 0)
     {
         var fila = web.Page.Split("<tr").First(f => f.Contains(">" + texto + "<"));
-        return (Regex.Match(fila, "name=\"([^\"]*chkSel0)\"").Groups[1].Value, "on");
+        return (Regex.Match(fila, "name=\"([^\"]*chkSel" + columna + ")\"").Groups[1].Value, "on");
     }
 
     static string[] Archivos(params string[] ruta) =>
@@ -262,6 +262,34 @@ public class DistribucionTests
         await web.Post(("__EVENTTARGET", "ReorderList1"), ("__EVENTARGUMENT", "reorder:0:1"));
         Assert.True(web.Page.IndexOf("| " + t2 + " |") < web.Page.IndexOf("| " + t1 + " |"));
         Assert.Equal(1, Convert.ToInt32(Db.Scalar("FHL", "select d.consecutivo from fh_manifiestodetalle d join ordendistribucion o on o.Id_OrdenDistribucion = d.id_ordendistribucion where o.Id_Incidencia = @t", ("@t", t2))));
+    }
+
+    [Fact]
+    public async Task ManifestIsAssignedItsOrdersPrintedAndClosed()
+    {
+        int operador = Persona(12), montacarguista = Persona(23), t = OrdenDeTicket(G, 2, 3);
+        var web = await Abre("fh_catmanifiestos.aspx");
+        await web.Post(("imgNuevo!", ""));
+        await web.Post(("cmbTipoEnvio", "0"), Marca(web, t.ToString(), 1), ("imgAgregarSol!", ""));
+        Assert.Contains(">OD-" + t + "<", web.Page.Split("id=\"GrSolicitudesDist\"")[0]);
+        await web.Post(("cmbOperador", operador.ToString()), ("cmbUnidadTransporte", "1"), ("cmbZona", "1"),
+            ("cmbMontacarguista", montacarguista.ToString()), ("cmbEstatus", "1"), ("imgGuardar!", ""));
+        Assert.Equal("Se registro el Manifiesto", Aviso(web));
+        var manifiesto = Db.Scalar("FHL", "select d.id_Manifiesto from fh_manifiestodetalle d join ordendistribucion o on o.Id_OrdenDistribucion = d.id_ordendistribucion where o.Id_Incidencia = @t", ("@t", t)).ToString();
+
+        await web.Get("fh_catmanifiestos.aspx");
+        await web.Post(("txtBusqueda", manifiesto!), ("imgBuscar!", ""));
+        var fila = web.Page.Split("<tr").Single(f => f.Contains(">" + manifiesto + "<") && f.Contains("PERSONA " + operador));
+        await web.Post(("__EVENTTARGET", Regex.Match(fila, @"__doPostBack\(&#39;([^&]*)&#39;").Groups[1].Value));
+        await web.Post(("imgGenManifiesto!", ""));
+        Assert.StartsWith("%PDF", web.Page);
+        Assert.Contains("CLIENTE " + t, web.Page);
+
+        await web.Get("fh_catmanifiestos.aspx");
+        await web.Post(("txtBusqueda", manifiesto), ("__EVENTTARGET", Regex.Match(fila, @"__doPostBack\(&#39;([^&]*)&#39;").Groups[1].Value));
+        await web.Post(("imgTerminaServicio!", ""));
+        Assert.Equal("Manifiesto actualizado", Aviso(web));
+        Assert.Equal(3, Convert.ToInt32(Db.Scalar("FHL", "select id_estatus from fh_manifiesto where id_manifiesto = @m", ("@m", manifiesto))));
     }
 
     [Fact]

@@ -295,9 +295,7 @@ namespace SylaLio
 				using (System.IO.MemoryStream ms = new System.IO.MemoryStream())
 				{
 
-					// The name differs from the written file only in case. The Windows file system
-					// treats both as the same file.
-					using (System.IO.FileStream fs = System.IO.File.Open(Server.MapPath("/") + "manifiesto" + IdManifiesto() + ".pdf", System.IO.FileMode.Open))
+					using (System.IO.FileStream fs = System.IO.File.Open(Server.MapPath("/") + "Manifiesto" + IdManifiesto() + ".pdf", System.IO.FileMode.Open))
 					{
 						// Sizing the stream first lets Read fill its buffer in place. The int cast
 						// limits the file to 2 GB.
