@@ -69,7 +69,7 @@ public class CatalogTests
         Assert.Equal("G1", Valor(web, "TxtGrupo"));
         await web.Post(("TxtGrupo", "G2"), ("RbStatus", "0"), ("imgGuarda!", ""));
         Assert.Equal("Registro actualizado", Aviso(web));
-        Assert.Equal("G2 0", Db.Scalar(B, "select concat(grupo,' ',status) from localizacion where almacen=@a and localizacion=@l", ("@a", almacen), ("@l", loc)));
+        Assert.Equal("G2 INACTIVO", Db.Scalar(B, "select concat(grupo,' ',status) from localizacion where almacen=@a and localizacion=@l", ("@a", almacen), ("@l", loc)));
     }
 
     [Fact]
@@ -138,7 +138,7 @@ public class CatalogTests
     [Fact]
     public async Task ClientIsAddedFoundAndChanged()
     {
-        var numero = Unico("").Substring(1);
+        var numero = Unico("").Substring(1).TrimStart('0');
         var pais = Catalogos(numero);
         var web = await Abre("fhCatClientes.aspx");
         await web.Post(("imgNuevo!", ""));
@@ -159,7 +159,7 @@ public class CatalogTests
     [Fact]
     public async Task DeliveryPlaceOfAClientIsAddedFoundAndChanged()
     {
-        var numero = Unico("").Substring(1);
+        var numero = Unico("").Substring(1).TrimStart('0');
         var pais = Catalogos(numero);
         var cliente = Convert.ToInt32(Db.Scalar(B, "select ifnull(max(Cliente),0)+1 from cliente"));
         Db.Execute(B, "insert into cliente (Cliente, NumeroCliente, RazonSocial) values (@c, @n, 'Cliente de entregas')", ("@c", cliente), ("@n", numero));

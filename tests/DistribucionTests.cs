@@ -38,7 +38,7 @@ public class DistribucionTests
             "insert into idiomaproducto (producto, idioma, Descripcion) values (@t, 1, 'PIEZA');" +
             "insert into ordensalida (Id_OrdenSalida, Id_Incidencia, Almacen, Id_Cliente, EntregaLugar, Id_Procedimiento, Id_Estatus, Osa_Fecha, Osa_FechaSolEntrega) values (@t, @t, 1, @t, 1, 14, 1, now(), now() + interval 2 day);" +
             "insert into ordensalidadetalle (Id_OrdenSalidaDetalle, Id_OrdenSalida, Producto, Osd_Cantidad) values (@t, @t, @t, 2);" +
-            "insert into salida (SalidaPT, Almacen, `AñoSPT`, Id_Incidencia, Status) values (@t, 1, 2026, @t, 'AFECTADA')", ("@t", t), ("@e", entidad));
+            "insert into salida (id_salida, SalidaPT, Almacen, `AñoSPT`, Id_Incidencia, Status) values (@t, @t, 1, 2026, @t, 'AFECTADA')", ("@t", t), ("@e", entidad));
         return t;
     }
 
