@@ -10,9 +10,9 @@ CREATE DATABASE IF NOT EXISTS FH_GALROLOR;
 -- Catalogs of the order page -----------------------------------------------------------------------
 
 CREATE TABLE IF NOT EXISTS FHL.tipodeservicio (id_TipoServicio INT NOT NULL PRIMARY KEY, ts_Descripcion VARCHAR(100) NULL);
-CREATE TABLE IF NOT EXISTS FHL.unidad (id_Unidad INT NOT NULL PRIMARY KEY, Unidad VARCHAR(50) NULL, Descripcion1 VARCHAR(100) NULL);
--- te_tipo 1: local or foreign sending (its text matches the place's LocalForaneo); 2 and 4: send mode.
-CREATE TABLE IF NOT EXISTS FHL.tipodeenvio (id_TipoEnvio INT NOT NULL PRIMARY KEY, te_Descripcion VARCHAR(100) NULL, te_tipo INT NOT NULL);
+-- Units and sending types (the inbound area's tables): a unit's short name and description; te_tipo 1
+-- local or foreign sending (its text matches the delivery place's LocalForaneo), 2 and 4 send mode.
+ALTER TABLE FHL.unidad ADD COLUMN IF NOT EXISTS Unidad VARCHAR(50) NULL, ADD COLUMN IF NOT EXISTS Descripcion1 VARCHAR(100) NULL;
 CREATE TABLE IF NOT EXISTS FHL.tipounidadtransporte (id_TipoUnidad INT NOT NULL PRIMARY KEY, tu_Descripcion VARCHAR(100) NULL);
 CREATE TABLE IF NOT EXISTS FHL.serviciosadicionales (
   id_ServicioAdicional INT NOT NULL PRIMARY KEY,
@@ -42,9 +42,10 @@ CREATE TABLE IF NOT EXISTS FHL.fhl_tabuladordistribucion (
 );
 
 INSERT IGNORE INTO FHL.tipodeservicio VALUES (1, 'NORMAL'), (2, 'URGENTE');
-INSERT IGNORE INTO FHL.unidad VALUES (1, 'PZA', 'PIEZA'), (2, 'CAJA', 'CAJA'), (3, 'TARIMA', 'TARIMA');
-INSERT IGNORE INTO FHL.tipodeenvio VALUES (1, 'Local', 1), (2, 'Foraneo', 1), (3, 'Terrestre', 2), (4, 'Aereo', 2),
-  (7, 'Zona Extendida', 2), (11, 'Mensajeria', 4);
+INSERT IGNORE INTO FHL.unidad (Id_Unidad, Descripcion) VALUES (3, 'TARIMA');
+UPDATE FHL.unidad SET Unidad = Descripcion, Descripcion1 = Descripcion WHERE Unidad IS NULL;
+INSERT IGNORE INTO FHL.tipodeenvio (id_TipoEnvio, te_Descripcion, te_tipo) VALUES (5, 'Local', 1), (6, 'Foraneo', 1), (3, 'Terrestre', 2),
+  (4, 'Aereo', 2), (7, 'Zona Extendida', 2), (11, 'Mensajeria', 4);
 INSERT IGNORE INTO FHL.tipounidadtransporte VALUES (1, 'CAMIONETA'), (2, 'TORTON');
 INSERT IGNORE INTO FHL.serviciosadicionales VALUES (1, 'MANIOBRA', 0, 1), (2, 'ESCOLTA', 1, 1), (3, 'SEGURO', 1, 0);
 INSERT IGNORE INTO FHL.cliente VALUES (1, 'FHL LOGISTICA');
@@ -302,8 +303,8 @@ CREATE TABLE IF NOT EXISTS FHL.fh_manifiestodetalle (
   KEY (id_Manifiesto)
 );
 
--- The steps of a ticket (the service-ticket area's table; a manifest starts and ends the
--- distribution steps of its tickets).
+-- The steps of a ticket (the service-ticket area's table, all its columns; a manifest starts and ends
+-- the distribution steps of its tickets).
 CREATE TABLE IF NOT EXISTS FH_GESTION.fh_incidenciadetalle (
   ID_IncidenciaDetalle int NOT NULL PRIMARY KEY,
   ID_Incidencia int NOT NULL,
@@ -394,7 +395,7 @@ proc: BEGIN
     NULLIF(pGuia, ''), pContacto, pContactoDestino, pClienteOrigen, pClienteDestino, pLugarOrigen,
     pLugarDestino, pNumeroInterior, @vRazon, @vDireccion, @vZona, pSolicitante,
     pSolicita, pTipoUnidad, pProcedimiento, pUnidadMedida, pUnidadMedidas, pCarrier, pTransporte, pTipoServicio,
-    pTipoEnvio, pModoEnvio, IFNULL(pFechaServicio, NOW()), pFechaEntrega, pHoraCita, pHoraInicio,
+    (SELECT IF(te_Descripcion = 'Foraneo', 1, 0) FROM FHL.tipodeenvio WHERE id_TipoEnvio = pTipoEnvio), pModoEnvio, IFNULL(pFechaServicio, NOW()), pFechaEntrega, pHoraCita, pHoraInicio,
     pCantidad, pPiezas, pPeso, pBultos, pLongitud, pAlto, pAncho, pRestriccion, pPeligroso,
     pTipoCliente, pImpExp, pImporte, pObservaciones, pEstatus, NULLIF(pClienteAFacturar, -1),
     NULLIF(pEmpresa, -1), NULLIF(pEstadoOrigen, 0), NULLIF(pEstadoDestino, 0), NULLIF(pTipoServicioFac, 0), NULLIF(pCedis, 0),

@@ -73,7 +73,7 @@ public class DistribucionTests
     static readonly (string, string)[] DatosDeLaOrden =
     {
         ("txtIdClienteOrigen", "1"), ("txtClienteOrigen", "FHL"), ("lblIDEntregaLugarOrigen", "1"), ("txtEntregaLugarOrigen", "ALMACEN"),
-        ("cmbTipoEnvio", "1"), ("cboTipoServicio", "1"), ("cboUnidadMedida", "1"), ("cmbEstatus", "1"), ("cmbProcedimiento", "14"), ("txtPeso", "5")
+        ("cmbTipoEnvio", "5"), ("cboTipoServicio", "1"), ("cboUnidadMedida", "1"), ("cmbEstatus", "1"), ("cmbProcedimiento", "14"), ("txtPeso", "5")
     };
 
     [Fact]
