@@ -167,7 +167,7 @@ public class UsuariosTests
 
     static int Proceso(string nombre)
     {
-        Db.Execute("FH_GESTION", "insert into fh_proceso select max(ID_Proceso)+1, 1, @n from fh_proceso", ("@n", nombre));
+        Db.Execute("FH_GESTION", "insert into fh_proceso (ID_Proceso, ID_Estatus, Prc_Nombre) select max(ID_Proceso)+1, 1, @n from fh_proceso", ("@n", nombre));
         return Convert.ToInt32(Db.Scalar("FH_GESTION", "select ID_Proceso from fh_proceso where Prc_Nombre=@n", ("@n", nombre)));
     }
 
