@@ -93,6 +93,23 @@ public class DistribucionTests
     }
 
     [Fact]
+    public async Task CalranexOrderOfALongDistanceTicketGeneratesItsShippingConfirmation()
+    {
+        int t = TicketDeSalida(C, 173);
+        Db.Execute(C, "update FH_GESTION.fh_incidencia set Id_Procedimiento = 18 where Id_Incidencia = @t; update ordensalida set Id_Procedimiento = 18 where Id_Incidencia = @t;" +
+            "insert into b2b_3b11cab (Id_B2B_3B11_Cab, Id_Incidencia, almacen, C3B11_SOHOrderNumber, C3B11_SOHOrderType) select ifnull(max(Id_B2B_3B11_Cab), 0) + 1, @t, 1, concat('SO', @t), 'Field' from b2b_3b11cab;" +
+            "insert into b2b_3b11det (Id_B2B_3B11_Det, Id_B2B_3B11_Cab, D3B11_SOILineNumber, D3B11_SOIProduct, D3B11_SOIQuantity)" +
+            " select ifnull(max(Id_B2B_3B11_Det), 0) + 1, (select Id_B2B_3B11_Cab from b2b_3b11cab where Id_Incidencia = @t), 1, concat('P', @t), 2 from b2b_3b11det", ("@t", t));
+        var web = await Abre("FH_OrdenDistribucionCabEdit.aspx", "calranex");
+        await web.Post(("txtIncidenciasSalida", t.ToString()), ("imgAgregaTicket!", ""));
+        await web.Post(DatosDeLaOrden.Append(("cmbProcedimiento", "18")).Append(("txtHoraIncioCompromiso", "09:00")).Append(("imgGuarda!", "")).ToArray());
+
+        Assert.Equal("Orden de distribución guardada", Aviso(web));
+        Assert.Equal("SO" + t, Db.Scalar(C, "select C3B13_SCHOrderNumber from b2b_3b13cab where Id_Incidencia = @t", ("@t", t)));
+        Assert.Contains(Directory.GetFiles(B2BTests.Carpeta("out"), "FHL_3B13_*.xml").Select(File.ReadAllText), x => x.Contains("SO" + t));
+    }
+
+    [Fact]
     public async Task OrderWithoutCommitmentTimeIsRefusedAndNothingSaved()
     {
         int t = TicketDeSalida(G, 2);
