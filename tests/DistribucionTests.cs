@@ -310,6 +310,30 @@ public class DistribucionTests
     }
 
     [Fact]
+    public async Task OrdersAreAssignedToANewManifestFromTheOlderPage()
+    {
+        int operador = Persona(12), montacarguista = Persona(23), auxiliar = Persona(21), t = OrdenDeTicket(G, 2, 3);
+        var web = await Abre("fh_catmanifiestos.aspx");
+        await web.Get("fh_AsignaSolicitudDist.aspx");
+        await web.Post(("cmbTipoEnvio", "0"), Marca(web, t.ToString(), 1), ("imgAgregarSol!", ""));
+        await web.Post(("cmbOperador", operador.ToString()), ("cmbUnidadTransporte", "1"), ("cmbZona", "2"), ("cmbMontacarguista", montacarguista.ToString()),
+            ("cmbAuxiliar", auxiliar.ToString()), ("cmbEstatus", "1"), ("imgGuardar!", ""));
+
+        Assert.Equal("Se registraron todas las solicitudes", Aviso(web));
+        Assert.Equal(2, Convert.ToInt32(Db.Scalar("FHL", "select m.id_zona from fh_manifiesto m join fh_manifiestodetalle d on d.id_Manifiesto = m.id_manifiesto" +
+            " join ordendistribucion o on o.Id_OrdenDistribucion = d.id_ordendistribucion where o.Id_Incidencia = @t", ("@t", t))));
+    }
+
+    [Fact]
+    public async Task RouteSheetListsTheActiveClients()
+    {
+        int t = TicketDeSalida(G, 2);
+        var web = await Abre("FH_Hojaruta_OdsOtsMasivo.aspx");
+        Assert.Contains("value=\"" + t + "\">CLIENTE " + t + "<", web.Page);
+        Assert.Contains("selected=\"selected\" value=\"0\">Seleccione un cliente<", web.Page);
+    }
+
+    [Fact]
     public async Task TicketDetailShowsTheOrderItsDeliveryAndWaybill()
     {
         int t = OrdenDeTicket(G, 2);

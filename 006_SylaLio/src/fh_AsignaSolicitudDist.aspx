@@ -17,7 +17,7 @@ Auxiliar <asp:DropDownList ID="cmbAuxiliar" runat="server" /> Estatus <asp:DropD
 <asp:Label ID="lblIDIncidencia" runat="server" /> <asp:Label ID="lblIDSolicitud" runat="server" /> <asp:Label ID="lblRazonSocial" runat="server" /> <asp:Label ID="lblOrden" runat="server" /><br />
 <asp:DataGrid ID="grSolicitudes" runat="server" AutoGenerateColumns="false"><Columns>
 <asp:ButtonColumn CommandName="Select" Text="Sel" /><asp:BoundColumn DataField="id_incidencia" HeaderText="Ticket" />
-<asp:BoundColumn DataField="NoSolicitud" HeaderText="Id" /><asp:BoundColumn DataField="Orden" HeaderText="Orden" /><asp:BoundColumn DataField="RazonSocial" HeaderText="Cliente" />
+<asp:BoundColumn DataField="NoSolicitud" HeaderText="Id" /><asp:BoundColumn DataField="RazonSocial" HeaderText="Cliente" />
 </Columns></asp:DataGrid>
 <asp:DataGrid ID="GrSolicitudesDist" runat="server" AutoGenerateColumns="false"><Columns>
 <asp:ButtonColumn CommandName="Select" Text="Sel" /><dgc:CheckBoxColumn /><asp:BoundColumn DataField="Ticket" HeaderText="Ticket" />
