@@ -303,24 +303,6 @@ CREATE TABLE IF NOT EXISTS FHL.fh_manifiestodetalle (
   KEY (id_Manifiesto)
 );
 
--- The steps of a ticket (the service-ticket area's table, all its columns; a manifest starts and ends
--- the distribution steps of its tickets).
-CREATE TABLE IF NOT EXISTS FH_GESTION.fh_incidenciadetalle (
-  ID_IncidenciaDetalle int NOT NULL PRIMARY KEY,
-  ID_Incidencia int NOT NULL,
-  ID_Proceso int NOT NULL,
-  ID_Estatus int NULL,
-  ID_Persona int NULL,
-  ID_MotivoRetraso int NULL,
-  Ide_Secuencia int NULL,
-  Ide_FechaInicio datetime NULL,
-  Ide_FechaTermino datetime NULL,
-  id_aplicacion int NULL,
-  Ide_Latitud varchar(50) NULL,
-  Ide_Longitud varchar(50) NULL,
-  KEY ix_ide_incidencia (ID_Incidencia)
-);
-
 DELIMITER $$
 
 -- Order page -------------------------------------------------------------------------------------
