@@ -63,7 +63,7 @@ INSERT IGNORE INTO FHL.fhl_tabuladordistribucion VALUES (1, 1, 1, 9, 15, 1, 1, 1
 -- An order delivers the outbound order(s) of a ticket (Id_Incidencia: the outbound ticket when there
 -- is one, otherwise a new ticket); destination name and address are kept as they were when saved.
 CREATE TABLE IF NOT EXISTS FHL.ordendistribucion (
-  Id_OrdenDistribucion INT NOT NULL PRIMARY KEY,
+  Id_OrdenDistribucion INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
   Id_Incidencia INT NOT NULL,
   Id_Entidad INT NULL,
   Odi_Base VARCHAR(50) NULL,
