@@ -83,9 +83,13 @@ public class DistribucionTests
         var web = await Abre("FH_OrdenDistribucionCabEdit.aspx");
         await web.Post(("txtIncidenciasSalida", t.ToString()), ("imgAgregaTicket!", ""));
         Assert.Contains("CALLE " + t, web.Page);
+        await web.Post(("cboServicioAdicional", "1"), ("__EVENTTARGET", "cboServicioAdicional"));
+        await web.Post(("txtCantidadServAd", "2"), ("txtNoPersonas", "3"), ("imgAgregar!", ""));
         await web.Post(DatosDeLaOrden.Append(("txtHoraIncioCompromiso", "09:00")).Append(("imgGuarda!", "")).ToArray());
 
         Assert.Equal("Orden de distribución guardada", Aviso(web));
+        Assert.Equal("2 3", string.Join(" ", Db.Table("FHL", "select s.Osa_Cantidad, s.Osa_NoPersonas from ordendistribucionservadicionales s" +
+            " join ordendistribucion o on o.Id_OrdenDistribucion = s.Id_OrdenDistribucion where o.Id_Incidencia = @t and s.Id_ServicioAdicional = 1", ("@t", t)).Rows[0].ItemArray));
         Assert.Equal("RMA" + t, Db.Scalar("FHL", "select Odi_Referencia from ordendistribucion where Id_Incidencia = @t", ("@t", t)));
         Assert.Equal(t, Convert.ToInt32(Db.Scalar(G, "select ID_IncidenciaOrdenDistribucion from ordensalida where Id_Incidencia = @t", ("@t", t))));
         Assert.Equal(1L, Db.Scalar(G, "select count(*) from b2b_3b13cab where Id_Incidencia = @t", ("@t", t)));
