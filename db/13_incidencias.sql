@@ -168,12 +168,6 @@ CREATE TABLE IF NOT EXISTS MELVIFEN.ordendistribucion (
   Odi_FechaCompromiso datetime NULL,
   odi_contactodestino varchar(200) NULL
 );
-CREATE TABLE IF NOT EXISTS FHL.ordendistribucion (
-  id_incidencia int NOT NULL PRIMARY KEY,
-  odi_fechacompromiso datetime NULL,
-  odi_contactodestino varchar(200) NULL,
-  odi_kilometrajelongdistance int NULL
-);
 -- The customers' view reads the tracking of every entity from FHL.
 CREATE TABLE IF NOT EXISTS FHL.solicitudserviciodistribucion (
   Id_Incidencia int NOT NULL PRIMARY KEY,
