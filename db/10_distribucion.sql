@@ -621,6 +621,9 @@ CREATE OR REPLACE PROCEDURE FHL.sp_WebManifiestoAsignaDet(pManifiesto INT, pRefe
 BEGIN
   SET @n = (SELECT IFNULL(MAX(ID_ManifiestoDetalle), 0) FROM FHL.fh_manifiestodetalle);
   SET @c = (SELECT IFNULL(MAX(consecutivo), 0) FROM FHL.fh_manifiestodetalle WHERE id_Manifiesto = pManifiesto);
+  -- error 2 when the reference has no order left to assign (the manifest upload reads it).
+  SELECT IF(EXISTS (SELECT 1 FROM FHL.ordendistribucion o WHERE o.Odi_Referencia = pReferencia AND o.Id_Entidad = pEntidad
+    AND NOT EXISTS (SELECT 1 FROM FHL.fh_manifiestodetalle d WHERE d.id_ordendistribucion = o.Id_OrdenDistribucion)), 0, 2) AS error;
   INSERT INTO FHL.fh_manifiestodetalle (ID_ManifiestoDetalle, id_Manifiesto, id_Entidad, id_ordendistribucion, consecutivo)
   SELECT @n := @n + 1, pManifiesto, pEntidad, o.Id_OrdenDistribucion, @c := @c + 1
   FROM FHL.ordendistribucion o

@@ -59,3 +59,19 @@ BEGIN
   END IF;
 END$$
 DELIMITER ;
+
+DELIMITER $$
+-- A manifest for the stops of a client in a manifest file: a new route of the operator (by name) and
+-- the client as its reference; answers its number.
+CREATE OR REPLACE PROCEDURE FHL.sp_webCargaManifiesto(pPersona INT, pOperador VARCHAR(100), pPlaca VARCHAR(50), pMoviles VARCHAR(50),
+  pFolio VARCHAR(50), pCliente VARCHAR(150), pDestino VARCHAR(150), pRuta VARCHAR(50), pPedido VARCHAR(50))
+BEGIN
+  DECLARE vId INT;
+  SELECT IFNULL(MAX(id_manifiesto), 0) + 1 INTO vId FROM FHL.fh_manifiesto;
+  INSERT INTO FHL.fh_manifiesto (id_manifiesto, ma_clave, ma_fecha, ma_referencia, ma_zonacliente, ma_fechaEmbarque, id_persona,
+    id_personaOperador, id_estatus, id_entidad)
+  VALUES (vId, CONCAT('M', vId), NOW(), pCliente, pDestino, NOW(), pPersona,
+    (SELECT MIN(id_persona) FROM FH_GESTION.fh_persona WHERE Per_Nombre = pOperador), 1, 2695);
+  SELECT vId AS manifiesto;
+END$$
+DELIMITER ;

@@ -411,4 +411,46 @@ public class CargasTests
         Assert.Equal("Es necesario el Costo", Celda(Bitacora("log_" + clave + "b.xls"), 7, 125));
         Assert.Equal(0L, Convert.ToInt64(Db.Scalar(B, "select count(*) from producto where ClaveProducto in (@a, @b)", ("@a", clave + "-5"), ("@b", clave + "-6"))));
     }
+
+    [Fact]
+    public async Task TrackingNumbersUploadSetsThemOnTheDistributionOrders()
+    {
+        var ticket = Random.Shared.Next(50000000, 99999999);
+        Db.Execute("FHL", "insert into ordendistribucion (Id_Incidencia, Id_Entidad) values (@t, 2), (@t + 1, 2)", ("@t", ticket));
+        byte[] Archivo(params object?[][] filas) => Libro(Enumerable.Range(1, 15).Select(_ => new object?[] { "" })
+            .Append(new object?[] { null, "Guia", "Referencia", null, "Peso" }).Concat(filas).ToArray());
+        var archivo = "GU" + ticket + ".xls";
+        var web = await Sube("FH_CargaGuias.aspx", "fuEntrada", archivo, Archivo(new object?[] { null, "G" + ticket, ticket, null, 2 },
+            new object?[] { null, "G" + (ticket + 1), ticket + 1, null, 3 }), ("imgGuarda!", ""));
+        Assert.Equal("Correcto", Celda(Bitacora("log_" + archivo), 18, 19));
+        Assert.Equal($"G{ticket} 2.00|G{ticket + 1} 3.00", Valores("FHL", "select Odi_Guia, odi_Peso from ordendistribucion where Id_Incidencia in (@t, @t + 1) order by Id_Incidencia", ("@t", ticket)));
+
+        archivo = "GU" + ticket + "b.xls";
+        await Sube("FH_CargaGuias.aspx", "fuEntrada", archivo, Archivo(new object?[] { null, "H" + ticket, ticket, null, 4 },
+            new object?[] { null, "H1", ticket + 1, null, 5 }), ("imgGuarda!", ""));
+        Assert.Equal("La guia no debe ser menor a 7 caracteres", Celda(Bitacora("log_" + archivo), 18, 19));
+        Assert.Equal($"G{ticket}", Db.Scalar("FHL", "select Odi_Guia from ordendistribucion where Id_Incidencia = @t", ("@t", ticket)));
+    }
+
+    [Fact]
+    public async Task ManifestUploadPutsTheOrdersOfEachClientOnARoute()
+    {
+        var pedido = Random.Shared.Next(50000000, 99999999);
+        Db.Execute("FHL", "insert into ordendistribucion (Id_Incidencia, Id_Entidad, Odi_Referencia) values (@t, 2695, @t), (@t + 1, 2695, @t + 1)", ("@t", pedido));
+        object?[] Fila(string cliente, object pedido) => new object?[] { "Operador", "ABC-1", "M1", 1, cliente, "Toluca", "Z1", "L1", "R1", "", "", "", "", "", "", pedido };
+        byte[] Archivo(params object?[][] filas) => Libro(filas.Prepend(new object?[] { "Operador" }).ToArray());
+        var web = await Cuenta("FH_DYCLASS", 2695);
+        await web.Get("FH_CargaManifiesto.aspx");
+        await web.PostFile("fuEntrada", "MA" + pedido + ".xls", Archivo(Fila("C" + pedido, pedido), Fila("C" + pedido, pedido + 1)), ("imgGuarda!", ""));
+        Assert.Equal("Se genero el detalle", Celda(Bitacora("log_MA" + pedido + ".xls"), 3, 22));
+        Assert.Equal($"C{pedido} {pedido} 1|C{pedido} {pedido + 1} 2", Valores("FHL", "select m.ma_referencia, o.Odi_Referencia, d.consecutivo from fh_manifiestodetalle d " +
+            "join fh_manifiesto m on m.id_manifiesto = d.id_Manifiesto join ordendistribucion o on o.Id_OrdenDistribucion = d.id_ordendistribucion " +
+            "where o.Id_Incidencia in (@t, @t + 1) order by d.consecutivo", ("@t", pedido)));
+
+        Db.Execute("FHL", "insert into ordendistribucion (Id_Incidencia, Id_Entidad, Odi_Referencia) values (@t + 2, 2695, @t + 2)", ("@t", pedido));
+        await web.Get("FH_CargaManifiesto.aspx");
+        await web.PostFile("fuEntrada", "MA" + pedido + "b.xls", Archivo(Fila("D" + pedido, pedido + 2), Fila("D" + pedido, pedido + 3)), ("imgGuarda!", ""));
+        Assert.Equal("No encontro el pedido", Celda(Bitacora("log_MA" + pedido + "b.xls"), 3, 22));
+        Assert.Equal(0L, Convert.ToInt64(Db.Scalar("FHL", "select count(*) from fh_manifiesto where ma_referencia = @c", ("@c", "D" + pedido))));
+    }
 }
