@@ -453,4 +453,29 @@ public class CargasTests
         Assert.Equal("No encontro el pedido", Celda(Bitacora("log_MA" + pedido + "b.xls"), 3, 22));
         Assert.Equal(0L, Convert.ToInt64(Db.Scalar("FHL", "select count(*) from fh_manifiesto where ma_referencia = @c", ("@c", "D" + pedido))));
     }
+
+    [Fact]
+    public async Task ImeiUploadMakesADistributionOrderForEachClient()
+    {
+        var clave = Unico("IM");
+        var (almacen, _, _) = Catalogo(B, clave);
+        Db.Execute(B, "insert into fh_clientegrupo values (@a, @d)", ("@a", almacen), ("@d", clave));
+        object?[] Fila(object cliente, string imei) => new object?[] { "F" + imei, "Marca", "Modelo", imei, cliente, "Punto" };
+        var web = new Web();
+        await web.Login();
+        await web.Get("FH_CargaImeis.aspx");
+        await web.PostFile("fuEntrada", clave + ".xls", Libro(new object?[] { "Folio" }, Fila(almacen, clave + "1"), Fila(almacen, clave + "2")),
+            ("cmbClienteGrupo", almacen.ToString()), ("rbTipoIme", "0"), ("imgGuarda!", ""));
+        var ticket = Db.Scalar(B, "select id_incidencia from importacioncab where imp_Archivo = @a", ("@a", clave + ".xls"))!.ToString();
+        Assert.Equal(ticket, Celda(Bitacora("log_" + clave + ".xls"), 3, 7));
+        Assert.Equal($"{almacen} 2 {clave}1,{clave}2", Valores("FHL", "select o.Id_ClienteDestino, o.Odi_Piezas, " +
+            "(select group_concat(d.impdet_EAN13 order by 1) from FH_GALROLOR.importaciondet d join FH_GALROLOR.importacioncab c on c.Id_Importacion = d.id_Importacion where c.id_incidencia = o.Id_Incidencia) " +
+            "from ordendistribucion o where o.Id_Incidencia = @t", ("@t", ticket)));
+
+        await web.Get("FH_CargaImeis.aspx");
+        await web.PostFile("fuEntrada", clave + "b.xls", Libro(new object?[] { "Folio" }, Fila(almacen, clave + "3"), Fila(almacen + 1, clave + "4")),
+            ("cmbClienteGrupo", almacen.ToString()), ("rbTipoIme", "0"), ("imgGuarda!", ""));
+        Assert.Equal("No esta dado de alta el cliente", Celda(Bitacora("log_" + clave + "b.xls"), 3, 14));
+        Assert.Equal(0L, Convert.ToInt64(Db.Scalar(B, "select count(*) from importacioncab where imp_Archivo = @a", ("@a", clave + "b.xls"))));
+    }
 }
