@@ -75,3 +75,7 @@ BEGIN
   SELECT vId AS manifiesto;
 END$$
 DELIMITER ;
+
+-- The boxes of an order (an orders file's distribution order): the box's handling unit and its units.
+ALTER TABLE FHL.ordendistribuciondetalle ADD COLUMN IF NOT EXISTS odi_LoteASN VARCHAR(50) NULL,
+  ADD COLUMN IF NOT EXISTS odi_CantidadASN INT NULL;

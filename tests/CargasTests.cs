@@ -478,4 +478,35 @@ public class CargasTests
         Assert.Equal("No esta dado de alta el cliente", Celda(Bitacora("log_" + clave + "b.xls"), 3, 14));
         Assert.Equal(0L, Convert.ToInt64(Db.Scalar(B, "select count(*) from importacioncab where imp_Archivo = @a", ("@a", clave + "b.xls"))));
     }
+
+    static byte[] ArchivoCajas(params (string Documento, string Caja, int Unidades)[] cajas) =>
+        Libro(cajas.Select(c => new object?[] { "2024/01/15", "F", "N", "C" + c.Documento[^4..], "Asesora " + c.Documento, c.Documento, "Z1", "S1",
+                c.Caja[^2..], "A", c.Unidades, c.Caja })
+            .Prepend(new object?[] { "FECHAFACTURACION", "TIPODOCUMENTO", "TIPODEORDEN", "CODIGOASESORA", "NOMBREASESORA", "DOCUMENTO", "ZONA", "SECCION",
+                "NUMEROCAJA", "TIPODECAJA", "TOTUNIDADES", "CODIGOBARRAS" }).ToArray());
+
+    [Fact]
+    public async Task OrdersAndBoxesUploadMakesTheDistributionOrders()
+    {
+        const string b = "FH_DYCLASS";
+        var folio = Random.Shared.Next(10000000, 99999999).ToString();
+        var (d1, d2) = ("A-" + folio + "1", "A-" + folio + "2");
+        var web = await Cuenta(b, 2695);
+        await web.Get("FH_CargaArchivosPC.aspx");
+        await web.PostFiles(new[] { ("fuPedidos", "PP" + folio + ".xls", ArchivoPedidos((d1, 11), (d2, 12))),
+            ("fuCajas", "CJ" + folio + ".xls", ArchivoCajas((d1, "B" + folio + "01", 3), (d1, "B" + folio + "02", 4), (d2, "B" + folio + "03", 5))) },
+            ("cboTipoMovimiento", "1"), ("imgGuardar!", ""));
+        Assert.Equal("Procesado", Celda(Bitacora("LogDetallePedido" + "CJ" + folio + ".xls"), 4, 14));
+        Assert.Equal($"11 B{folio}01 3|11 B{folio}02 4|12 B{folio}03 5", Valores("FHL", "select o.Odi_Referencia, d.odi_LoteASN, d.odi_CantidadASN from ordendistribucion o " +
+            "join ordendistribuciondetalle d on d.ID_OrdenDistribucion = o.Id_OrdenDistribucion where o.Id_Entidad = 2695 and d.odi_LoteASN like @c order by 2", ("@c", "B" + folio + "%")));
+
+        await web.Get("FH_CargaArchivosPC.aspx");
+        await web.PostFiles(new[] { ("fuPedidos", "PP" + folio + "b.xls", ArchivoPedidos(("A-" + folio + "3", 13))),
+            ("fuCajas", "CJ" + folio + "b.xls", ArchivoCajas(("A-" + folio + "3", "B" + folio + "04", 3), ("A-" + folio + "4", "B" + folio + "05", 4))) },
+            ("cboTipoMovimiento", "1"), ("imgGuardar!", ""));
+        var log = Bitacora("LogDetallePedido" + "CJ" + folio + "b.xls");
+        Assert.Equal($"No existe el documento {folio}4 de la asesora C{folio[^3..]}4", Celda(log, 3, 14));
+        Assert.Equal("NO SE PROCESO EL ARCHIVO, VERIFIQUE NUEVAMENTE EL ARCHIVO", Celda(log, 1, 15));
+        Assert.Equal(0L, Convert.ToInt64(Db.Scalar(b, "select count(*) from importacioncab where imp_Archivo like @a", ("@a", "PP" + folio + "b%"))));
+    }
 }

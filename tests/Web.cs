@@ -32,12 +32,16 @@ public class Web
     }
 
     /// <summary>Posts the form as Post does, as multipart/form-data with one file chosen in the file field named.</summary>
-    public async Task<string> PostFile(string field, string fileName, byte[] content, params (string Name, string Value)[] changes)
+    public Task<string> PostFile(string field, string fileName, byte[] content, params (string Name, string Value)[] changes) =>
+        PostFiles(new[] { (field, fileName, content) }, changes);
+
+    /// <summary>PostFile with a file chosen in each of the file fields named.</summary>
+    public async Task<string> PostFiles((string Field, string FileName, byte[] Content)[] files, params (string Name, string Value)[] changes)
     {
         var (target, fields) = Form(changes);
         var body = new MultipartFormDataContent();
         foreach (var (name, value) in fields) body.Add(new StringContent(value), name);
-        body.Add(new ByteArrayContent(content), field, fileName);
+        foreach (var (field, fileName, content) in files) body.Add(new ByteArrayContent(content), field, fileName);
         return await Keep(await client.PostAsync(target, body));
     }
 
