@@ -509,4 +509,26 @@ public class CargasTests
         Assert.Equal("NO SE PROCESO EL ARCHIVO, VERIFIQUE NUEVAMENTE EL ARCHIVO", Celda(log, 1, 15));
         Assert.Equal(0L, Convert.ToInt64(Db.Scalar(b, "select count(*) from importacioncab where imp_Archivo like @a", ("@a", "PP" + folio + "b%"))));
     }
+
+    [Fact]
+    public async Task InboundFileMakesTheInboundOrderOfEachInvoice()
+    {
+        var clave = Unico("QE");
+        var (almacen, p1, p2) = Catalogo(B, clave);
+        var encabezado = new object?[] { "PROVEEDOR ORIGEN", "FACTURA", "# OC", "CODIGO PRODUCTO", "DESCRIPCION", "CANTIDAD", "PRESENTACION ENVASE",
+            "NUMERO DE PEDIMENTO", "FECHADO PEDIMENTO", "CANT.  ENVASES", "LOTE", "FECHA  MANUFACT", "FECHA  CADUCIDAD", "LOCALIDAD", "TIPO SERVICIO" };
+        object?[] Fila(string factura, string producto, int cantidad) => new object?[] { clave, factura, "OC1", producto, "Uno", cantidad, "CAJA",
+            "PED1", "2024/01/10", 1, "L1", "2024/01/01", "2025/01/01", clave, "RECEPCION" };
+        byte[] Archivo(params object?[][] filas) => Libro(Enumerable.Range(1, 5).Select(_ => new object?[] { "" }).Append(encabezado).Concat(filas).ToArray());
+        var web = await Sube("FH_CargaSalida.aspx", "fuEntrada", clave + ".xls", Archivo(Fila("F" + clave, p1, 3), Fila("F" + clave, p2, 4)),
+            ("cmbGenera", "1"), ("imgGuarda!", ""));
+        Assert.Equal("Se Generaron Orden de Entrada", Celda(Bitacora("log_" + clave + ".xls"), 3, 16));
+        Assert.Equal($"{almacen} {p1} 3 L1 PED1|{almacen} {p2} 4 L1 PED1", Valores(B, "select o.Almacen, p.ClaveProducto, d.Oed_Cantidad, d.Oed_Lote, d.Oed_Pedimento " +
+            "from ordenentrada o join ordenentradadetalle d on d.ID_OrdenEntrada = o.ID_OrdenEntrada join producto p on p.producto = d.Producto where o.Oen_Referencia = @f order by 2", ("@f", "F" + clave)));
+
+        await Sube("FH_CargaSalida.aspx", "fuEntrada", clave + "b.xls", Archivo(Fila("G" + clave, p1, 3), Fila("G" + clave, clave + "-9", 4)),
+            ("cmbGenera", "1"), ("imgGuarda!", ""));
+        Assert.Equal("No existe el producto", Celda(Bitacora("log_" + clave + "b.xls"), 8, 16));
+        Assert.Equal(0L, Convert.ToInt64(Db.Scalar(B, "select count(*) from ordenentrada where Oen_Referencia = @f", ("@f", "G" + clave))));
+    }
 }
