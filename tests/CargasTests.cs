@@ -531,4 +531,34 @@ public class CargasTests
         Assert.Equal("No existe el producto", Celda(Bitacora("log_" + clave + "b.xls"), 8, 16));
         Assert.Equal(0L, Convert.ToInt64(Db.Scalar(B, "select count(*) from ordenentrada where Oen_Referencia = @f", ("@f", "G" + clave))));
     }
+
+    [Fact]
+    public async Task DalrotroCatalogAndItsBoxesMakeAnInboundOrder()
+    {
+        const string b = "FH_DALROTRO";
+        var clave = Unico("DR");
+        var (almacen, _, _) = Catalogo(b, clave);
+        var web = await Cuenta(b, 2679);
+        await web.Get("FH_EntradaProductos_bk.aspx");
+        await web.PostFile("fuEntrada", clave + ".xls", Libro(new object?[] { "Almacen", "Estilo", "Clave", "Unidades", "Descripcion" },
+            new object?[] { clave, "E1", clave, 6, "Playera" }, new object?[] { clave, "E2", clave, 12, "Pantalon" }), ("imgGuarda!", ""));
+        Assert.Equal("Se dieron de alta los productos", Celda(Bitacora("log_" + clave + ".xls"), 1, 6));
+        Assert.Equal($"E1|{clave}|6 Playera|E2|{clave}|12 Pantalon", Valores(b, "select ClaveProducto, Descripcion from producto where ClaveProducto like @c order by 1", ("@c", "E_|" + clave + "|%")));
+
+        object?[] Caja(string estilo, int unidades, string caja) => new object?[] { null, null, null, null, "FA" + clave, null, caja, null, null, null, null, null,
+            "D1", null, "T1", estilo, null, clave, unidades, caja };
+        await web.Get("FH_ImportacionCarga.aspx");
+        await web.PostFile("fuEntrada", "BX" + clave + ".xls", Libro(Caja("E1", 6, "C1"), Caja("E1", 6, "C2"), Caja("E2", 12, "C3")),
+            ("rbArchivo", "1"), ("cboAlmacen", almacen.ToString()), ("imgGuarda!", ""));
+        var log = Bitacora("log_BX" + clave + ".xls");
+        Assert.Equal("SE REALIZO LA ORDEN DE ENTRADA|Correcto", Celda(log, 1, 26) + "|" + Celda(log, 3, 25));
+        Assert.Equal($"{almacen} E1|{clave}|6 12|{almacen} E2|{clave}|12 12", Valores(b, "select o.Almacen, p.ClaveProducto, d.Oed_Cantidad from ordenentrada o " +
+            "join ordenentradadetalle d on d.ID_OrdenEntrada = o.ID_OrdenEntrada join producto p on p.producto = d.Producto where o.Oen_Referencia = @f order by 2", ("@f", "FA" + clave)));
+
+        await web.Get("FH_ImportacionCarga.aspx");
+        await web.PostFile("fuEntrada", "BX" + clave + "b.xls", Libro(Caja("E1", 6, "C4"), Caja("E9", 6, "C5")),
+            ("rbArchivo", "1"), ("cboAlmacen", almacen.ToString()), ("imgGuarda!", ""));
+        Assert.Equal("No se Encontro el Producto", Celda(Bitacora("log_BX" + clave + "b.xls"), 2, 24));
+        Assert.Equal(0L, Convert.ToInt64(Db.Scalar(b, "select count(*) from importaciondet where impdet_Archivo = @a", ("@a", "BX" + clave + "b.xls"))));
+    }
 }
