@@ -79,3 +79,18 @@ DELIMITER ;
 -- The boxes of an order (an orders file's distribution order): the box's handling unit and its units.
 ALTER TABLE FHL.ordendistribuciondetalle ADD COLUMN IF NOT EXISTS odi_LoteASN VARCHAR(50) NULL,
   ADD COLUMN IF NOT EXISTS odi_CantidadASN INT NULL;
+
+-- Menu entries of the upload pages that the login's menu does not list yet.
+INSERT IGNORE INTO FH_GESTION.fh_menu (idMenu, idPadre, idNivel, id_opcion, me_url, Me_Descripcion, Me_en_US, me_FrameDestino) VALUES
+(712, 7, 1, 712, 'FH_EntradaProductos_bk.aspx', 'Catálogo de productos', 'Product catalog', 'derecha'),
+(713, 7, 1, 713, 'm_FH_SalidaMasiva.aspx', 'Salida masiva', 'Bulk outbound', 'derecha'),
+(714, 7, 1, 714, 'FH_CargaArchivosPC.aspx', 'Pedidos y cajas', 'Orders and boxes', 'derecha'),
+(715, 7, 1, 715, 'FH_CargaArchivoTaltedex.aspx', 'Archivo de entrada (ASN)', 'ASN file', 'derecha'),
+(716, 7, 1, 716, 'FH_CargaArchivoSalidasCalranex.aspx', 'Salidas Calranex', 'Calranex outbound', 'derecha'),
+(717, 7, 1, 717, 'FH_CargaeDocument.aspx', 'eDocuments', 'eDocuments', 'derecha'),
+(718, 7, 1, 718, 'FHL_CargaOSBright.aspx', 'Órdenes de servicio', 'Service orders', 'derecha'),
+(719, 7, 1, 719, 'FH_ImportacionPartida.aspx', 'Importación de partidas', 'Line items import', 'derecha'),
+(720, 7, 1, 720, 'FH_ImportacionReEtiquetado.aspx', 'Re-etiquetado', 'Relabelling', 'derecha');
+INSERT IGNORE INTO FH_GESTION.fh_opcion (id_opcion, id_modulo, opc_nombre, opc_alias)
+SELECT id_opcion, 10, Me_Descripcion, me_url FROM FH_GESTION.fh_menu WHERE idMenu BETWEEN 712 AND 720;
+INSERT IGNORE INTO FH_GESTION.fh_permiso (id_roll, id_opcion) SELECT 1, id_opcion FROM FH_GESTION.fh_menu WHERE idMenu BETWEEN 712 AND 720;
