@@ -231,7 +231,7 @@ public class CargasTests
                 "Calle 1", null, "5555", f.Pedido, f.Documento, 1, 2, null, null, null, null, null, null, null, 0.5 })).ToArray());
 
     [Fact]
-    public async Task OrdersUploadKeepsEachDocument()
+    public async Task OrdersUploadKeepsEachDocumentAndItsBoxes()
     {
         const string b = "FH_DYCLASS";
         var folio = Random.Shared.Next(10000000, 99999999).ToString();
@@ -250,6 +250,14 @@ public class CargasTests
         Assert.Equal("NO PROCESADO, Porque el campo PEDIDO solo acepta valores Númericos(Enteros).", Celda(log, 17, 40));
         Assert.Equal("NO SE PROCESO EL ARCHIVO, VERIFIQUE NUEVAMENTE EL ARCHIVO", Celda(log, 15, 40));
         Assert.Equal(0L, Convert.ToInt64(Db.Scalar(b, "select count(*) from importacioncab where imp_Archivo = @a", ("@a", archivo))));
+
+        var (d1, d2) = ("A-" + folio + "5", "A-" + folio + "6");
+        await web.Get("FH_CargaPedidos.aspx");
+        await web.PostFiles(new[] { ("fuPedidos", "PD" + folio + "c.xls", ArchivoPedidos((d1, 15), (d2, 16))),
+            ("fuCajas", "PC" + folio + ".xls", ArchivoCajas((d1, "K" + folio + "01", 2), (d2, "K" + folio + "02", 3))) }, ("cboTipoMovimiento", "1"), ("imgGuardar!", ""));
+        Assert.Equal("Procesado", Celda(Bitacora("LogDetallePedido" + "PC" + folio + ".xls"), 3, 14));
+        Assert.Equal($"15 K{folio}01 2|16 K{folio}02 3", Valores("FHL", "select o.Odi_Referencia, d.odi_LoteASN, d.odi_CantidadASN from ordendistribucion o " +
+            "join ordendistribuciondetalle d on d.ID_OrdenDistribucion = o.Id_OrdenDistribucion where d.odi_LoteASN like @c order by 2", ("@c", "K" + folio + "%")));
     }
 
     [Fact]
