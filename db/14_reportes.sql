@@ -4,6 +4,17 @@ SET NAMES utf8mb4;
 CREATE DATABASE IF NOT EXISTS FH_GESTION;
 CREATE DATABASE IF NOT EXISTS FHL;
 CREATE DATABASE IF NOT EXISTS FH_Quabeza;
+CREATE DATABASE IF NOT EXISTS Fh_Avaya;
+
+-- A client's count of its stock as uploaded from its file (the file's columns 2, 4 and 10).
+CREATE TABLE IF NOT EXISTS Fh_Avaya.FH_Inventario_Cliente (
+  ClaveProducto varchar(50) NOT NULL,
+  Cantidad decimal(12,2) NULL,
+  Ubicacion varchar(50) NULL,
+  Fecha datetime NOT NULL,
+  Archivo varchar(255) NOT NULL,
+  KEY (Archivo)
+);
 
 -- FH_GESTION: what the service summaries read. Tables of other areas, with the columns read here.
 ALTER TABLE FH_GESTION.fh_incidencia ADD COLUMN IF NOT EXISTS Id_Prioridad int NULL,
@@ -87,6 +98,10 @@ CREATE OR REPLACE PROCEDURE FH_GESTION.sp_WebRptServicios(pFechaInicio varchar(2
   LEFT JOIN FH_GESTION.fh_estatus ee ON ee.id_estatus = i.id_estatusEntregaServicio
   WHERE i.Id_Entidad = pEntidad AND i.Inc_Fecha_Alta >= TRIM(pFechaInicio) AND i.Inc_Fecha_Alta < TRIM(pFechaTermino) + INTERVAL 1 DAY
   ORDER BY i.Id_Incidencia, d.Ide_Secuencia, d.ID_IncidenciaDetalle$$
+
+-- The summary of report R2: the tickets of sp_rptConcentradoServicios, of any procedure and status.
+CREATE OR REPLACE PROCEDURE FH_GESTION.sp_rptConcentradoServiciosR2(pPersona int, pFechaInicio varchar(20), pFechaTermino varchar(20), pTipo int)
+  CALL FH_GESTION.sp_rptConcentradoServicios(pPersona, pFechaInicio, pFechaTermino, pTipo, 0, 0)$$
 DELIMITER ;
 
 -- FHL: the amount billed to each account for a row of its billing data (its RptFacturacion).
@@ -206,7 +221,9 @@ INSERT IGNORE INTO FH_GESTION.fh_menu (idMenu, idPadre, idNivel, id_opcion, me_u
 (908, 9, 1, 908, 'FH_ConsultaScaneados.aspx?rpt=Scaneados%20Caja', 'Cajas escaneadas', 'Scanned boxes', 'derecha'),
 (909, 9, 1, 909, 'principal.aspx?rpt=Resumen%20de%20Servicios', 'Resumen de servicios', 'Service totals', 'derecha'),
 (910, 9, 1, 910, 'principal.aspx?rpt=Servicios', 'Métricas de servicios', 'Service metrics', 'derecha'),
-(911, 9, 1, 911, 'principal.aspx?rpt=Facturacion_Detallado', 'Facturas detallado', 'Invoice detail', 'derecha');
+(911, 9, 1, 911, 'principal.aspx?rpt=Facturacion_Detallado', 'Facturas detallado', 'Invoice detail', 'derecha'),
+(912, 9, 1, 912, 'principal.aspx?rpt=Concentrado%20de%20ServiciosR2', 'Concentrado de servicios R2', 'Service summary R2', 'derecha'),
+(913, 9, 1, 913, 'principal.aspx?rpt=Inventario%20FH%20vs%20Cliente', 'Inventario FH vs cliente', 'Stock vs customer', 'derecha');
 INSERT IGNORE INTO FH_GESTION.fh_opcion (id_opcion, id_modulo, opc_nombre, opc_alias)
-SELECT id_opcion, 10, Me_Descripcion, me_url FROM FH_GESTION.fh_menu WHERE idMenu BETWEEN 908 AND 911;
-INSERT IGNORE INTO FH_GESTION.fh_permiso (id_roll, id_opcion) SELECT 1, id_opcion FROM FH_GESTION.fh_opcion WHERE id_opcion BETWEEN 908 AND 911;
+SELECT id_opcion, 10, Me_Descripcion, me_url FROM FH_GESTION.fh_menu WHERE idMenu BETWEEN 908 AND 913;
+INSERT IGNORE INTO FH_GESTION.fh_permiso (id_roll, id_opcion) SELECT 1, id_opcion FROM FH_GESTION.fh_opcion WHERE id_opcion BETWEEN 908 AND 913;

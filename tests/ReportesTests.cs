@@ -200,6 +200,35 @@ public class ReportesTests
     }
 
     [Fact]
+    public async Task ServiceSummaryR2ExportsToExcelAndShowsOnItsPage()
+    {
+        Tickets(1409401, 2, 1401, "2001-01-20 10:00");
+        var web = new Web();
+        await web.Login();
+        await web.Get("principal.aspx?rpt=Concentrado%20de%20ServiciosR2");
+        await web.Post(("da_Ini", "20/01/2001"), ("da_Fin", "20/01/2001"), ("btnGeneraKardex", "Concentrado de ServiciosR2"));
+        Assert.Equal(2, Filas(web.Bytes).Count(f => f.StartsWith("14094") && f.Contains("|SERVICIO 14|ID14-")));
+        Assert.Contains("<td>1409402</td>", await web.Get("FH_ConsultaConcentradoR2.aspx"));
+        await web.Post(("ImExcel!", ""));
+        Assert.Equal(2, Filas(web.Bytes).Count(f => f.StartsWith("14094") && f.Contains("|SERVICIO 14|ID14-")));
+    }
+
+    [Fact]
+    public async Task StockAgainstTheClientsFileShowsTheDifference()
+    {
+        Db.Execute(B, "delete from existencia where Producto=14011; delete from producto where producto=14011;" +
+            "insert into producto (producto, ClaveProducto, Descripcion, status) values (14011, 'CLAVE-14VS', 'Producto vs', 'ACTIVO');" +
+            "insert into existencia (Almacen, Producto, Existencia) values (1, 14011, 10);" +
+            "delete from Fh_Avaya.FH_Inventario_Cliente where Archivo='inv14.xls';" +
+            "insert into Fh_Avaya.FH_Inventario_Cliente values ('CLAVE-14VS', 7, 'A1', now(), 'inv14.xls')");
+        var web = new Web();
+        await web.Login();
+        await web.Get("principal.aspx?rpt=Inventario%20FH%20vs%20Cliente");
+        await web.Post(("te_Referencia", "inv14.xls"), ("btnGeneraKardex", "Inventario FH vs Cliente"));
+        Assert.Contains("CLAVE-14VS|Producto vs|10|7|3", Filas(web.Bytes));
+    }
+
+    [Fact]
     public async Task ServiceReportRunsPagesAndExportsToExcel()
     {
         Tickets(1409301, 11, 1401, "2001-01-19 10:00");
