@@ -3,23 +3,12 @@
 SET NAMES utf8mb4;
 CREATE DATABASE IF NOT EXISTS FHL;
 CREATE DATABASE IF NOT EXISTS FH_GESTION;
-CREATE DATABASE IF NOT EXISTS FH_AVAYA;
 
 -- The extended-zone coverage by postal code (emptied by each extended-zone upload).
 CREATE TABLE IF NOT EXISTS FHL.cobertura_cp (
   id_cp INT NOT NULL,
   id_carrier INT NOT NULL,
   PRIMARY KEY (id_cp, id_carrier)
-);
-
--- The client's own stock file (FH_Inventario_Cliente), compared by Sp_WebRpt_Inventario_vs_Cliente.
-CREATE TABLE IF NOT EXISTS FH_AVAYA.FH_Inventario_Cliente (
-  ClaveProducto VARCHAR(50) NULL,
-  Cantidad VARCHAR(20) NULL,
-  Ubicacion VARCHAR(50) NULL,
-  Fecha DATETIME NULL,
-  Archivo VARCHAR(255) NULL,
-  KEY (Archivo)
 );
 
 -- The columns an extended-zone file heads (row 2); the required columns of an opening-stock file

@@ -166,11 +166,12 @@ public class CargasTests
         var web = await Sube("FH_Inventario_Cliente.aspx", "fuEntrada", archivo, Libro(new object?[] { "Inventario" }, new object?[] { "", "Producto", "", "Cantidad" },
             new object?[] { "", p1, "", 5, "", "", "", "", "", "A-01" }, new object?[] { "", p2, "", 7, "", "", "", "", "", "A-02" }), ("imgGuarda!", ""));
         Assert.Equal("Archivo procesado", Aviso(web));
-        Assert.Equal($"{p1} 5 A-01|{p2} 7 A-02", Valores("FH_AVAYA", "select ClaveProducto, Cantidad, Ubicacion from FH_Inventario_Cliente where Archivo = @a order by ClaveProducto", ("@a", archivo)));
+        Assert.Equal($"{p1} 5.00 A-01|{p2} 7.00 A-02", Valores("FH_AVAYA", "select ClaveProducto, Cantidad, Ubicacion from FH_Inventario_Cliente where Archivo = @a order by ClaveProducto", ("@a", archivo)));
         Db.Execute(B, "insert into existencia (Almacen, Producto, Existencia) select @a, producto, 6 from producto where ClaveProducto like @c", ("@a", almacen), ("@c", clave + "%"));
         await web.Post(("imgReporte!", ""));
         var reporte = WorkbookFactory.Create(new MemoryStream(web.Bytes)).GetSheetAt(0);
-        Assert.Equal($"{p1} 5 6 1|{p2} 7 6 -1", string.Join("|", new[] { 2, 3 }.Select(f => string.Join(" ", new[] { 1, 3, 4, 5 }.Select(c => Celda(reporte, f, c))))));
+        var filas = Enumerable.Range(1, reporte.LastRowNum + 1).Select(f => string.Join(" ", new[] { 1, 3, 4, 5 }.Select(c => Celda(reporte, f, c))));
+        Assert.Equal($"{p1} 6 5 1|{p2} 6 7 -1", string.Join("|", filas.Where(f => f.StartsWith(clave))));
     }
 
     /// <summary>A row of FH_GALROLOR's opening-stock file: the columns the code reads, by number, from the values given.</summary>
