@@ -98,8 +98,8 @@ INSERT IGNORE INTO FH_GESTION.fh_incoterm VALUES (1, 'EXW'), (2, 'FOB'), (3, 'DD
 INSERT IGNORE INTO FH_GESTION.fh_aduana VALUES (1, 'Nuevo Laredo'), (2, 'Aeropuerto Ciudad de Mexico');
 INSERT IGNORE INTO FH_GESTION.fh_pais VALUES (1, 'Mexico', 'Mexico', 'MEX', 'MX'), (2, 'Estados Unidos', 'United States', 'USA', 'US');
 INSERT IGNORE INTO FH_GESTION.fh_mensaje VALUES (1, 'Partida afectada'), (2, 'La ubicacion no existe en el almacen');
-INSERT IGNORE INTO FHL.tipodeenvio VALUES (1, 'Nacional', 3), (2, 'Importacion', 3);
-INSERT IGNORE INTO FHL.unidad VALUES (1, 'PIEZA'), (2, 'CAJA');
+INSERT IGNORE INTO FHL.tipodeenvio (id_TipoEnvio, Te_descripcion, te_tipo) VALUES (1, 'Nacional', 3), (2, 'Importacion', 3);
+INSERT IGNORE INTO FHL.unidad (Id_Unidad, Descripcion) VALUES (1, 'PIEZA'), (2, 'CAJA');
 -- Days the inbound list shows; the role whose people get the inbound notices; Calranex's label printer.
 INSERT INTO FH_GESTION.fh_gestionparametro (id_persona, pag_parametro, pag_valor)
 SELECT v.p, v.n, v.v FROM (
@@ -184,3 +184,10 @@ BEGIN
   SELECT vId AS Id_B2B_4B2_Cab;
 END$$
 DELIMITER ;
+
+-- Menu entry of the purchase orders.
+INSERT IGNORE INTO FH_GESTION.fh_menu (idMenu, idPadre, idNivel, id_opcion, me_url, Me_Descripcion, Me_en_US, me_FrameDestino) VALUES
+(304, 3, 1, 304, 'FH_OrdenCompraCab.aspx', 'Órdenes de compra', 'Purchase orders', 'derecha');
+INSERT IGNORE INTO FH_GESTION.fh_opcion (id_opcion, id_modulo, opc_nombre, opc_alias)
+SELECT id_opcion, 10, Me_Descripcion, me_url FROM FH_GESTION.fh_menu WHERE idMenu = 304;
+INSERT IGNORE INTO FH_GESTION.fh_permiso (id_roll, id_opcion) VALUES (1, 304);

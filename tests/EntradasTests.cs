@@ -216,4 +216,130 @@ public class EntradasTests
         Assert.Equal("Inventario afectado", Aviso(web));
         Assert.Contains(Archivos("partners", "wsTransfer"), x => x.Contains("wsT_01R") && x.Contains(">" + inc + "<"));
     }
+
+    /// <summary>Clicks the select link of the grid row that shows the text.</summary>
+    static async Task Elige(Web web, string texto)
+    {
+        var fila = web.Page.Split("<tr").First(f => f.Contains(">" + texto + "<"));
+        await web.Post(("__EVENTTARGET", WebUtility.HtmlDecode(Regex.Match(fila, @"__doPostBack\(&#39;([^&]*)&#39;").Groups[1].Value)));
+    }
+
+    /// <summary>Ticks the purchase order of the warehouse in its list.</summary>
+    static async Task<(string, string)> BuscaCompra(Web web, int almacen)
+    {
+        await web.Get("FH_OrdenCompraCab.aspx");
+        await web.Post(("cmbAlmacen", almacen.ToString()), ("imgBuscaOrden!", ""));
+        return (Regex.Match(web.Page, "name=\"([^\"]*chkSel0)\"").Groups[1].Value, "on");
+    }
+
+    /// <summary>Makes a purchase order of the warehouse from its list, delivered on 5 March 2026 at 10:05; returns its id and ticket.</summary>
+    static async Task<(int Id, int Ticket)> OrdenCompra(Web web, string b, int almacen, string obs, string fecha = "05/03/2026")
+    {
+        await web.Get("FH_OrdenCompraCab.aspx");
+        await web.Post(("cmbAlmacen", almacen.ToString()), ("imgNuevo!", ""));
+        await web.Post(("da_FechaEntrega", fecha), ("cmbHoraEntrega", "10"), ("cmbMinutosEntrega", "5"), ("Ed_Obs", obs), ("imgGuarda!", ""));
+        var r = Db.Table(b, "select Id_OrdenCompra, Id_Incidencia from ordencompra where almacen=@a", ("@a", almacen)).Rows.Cast<System.Data.DataRow>().FirstOrDefault();
+        return r == null ? (0, 0) : (Convert.ToInt32(r[0]), Convert.ToInt32(r[1]));
+    }
+
+    /// <summary>A purchase order with a line of 3 of the product and serials S1 (reserved by a ticket) and S2; opens its lines.</summary>
+    static async Task<string> CompraConSeries(Web web, string b, string clave)
+    {
+        var (almacen, _, p1, _) = Catalogo(b, clave);
+        var (id, _) = await OrdenCompra(web, b, almacen, clave);
+        Db.Execute(b, "insert into ordencompradetalle (Id_OrdenCompraDetalle, Id_OrdenCompra, Producto, Ocd_Cantidad) select @o, @o, producto, 3 from producto where claveproducto=@p;" +
+            "insert into ordencompradetalleserie (Id_OrdenCompra, Producto, Ocs_Serie, Id_IncidenciaApartado) select @o, producto, concat(@p, '-S1'), 77 from producto where claveproducto=@p;" +
+            "insert into ordencompradetalleserie (Id_OrdenCompra, Producto, Ocs_Serie) select @o, producto, concat(@p, '-S2') from producto where claveproducto=@p", ("@o", id), ("@p", p1));
+        await web.Post(await BuscaCompra(web, almacen), ("imgPartidas!", ""));
+        return p1;
+    }
+
+    [Fact]
+    public async Task PurchaseOrderIsMadeAndChangedFromItsList()
+    {
+        const string b = "FH_GALROLOR";
+        var clave = Unico("OC");
+        var (almacen, _, _, _) = Catalogo(b, clave);
+        var web = new Web();
+        await web.Login();
+        var (id, ticket) = await OrdenCompra(web, b, almacen, clave);
+        Assert.Equal("Datos guardados", Aviso(web));
+        Assert.NotEqual(0, ticket);
+
+        await web.Post(await BuscaCompra(web, almacen), ("imgEdit!", ""));
+        Assert.Contains("value=\"05/03/2026\"", web.Page);
+        await web.Post(("Ed_Obs", "urgente"), ("imgGuarda!", ""));
+        Assert.Equal("Datos guardados", Aviso(web));
+        var oc = Db.Table(b, "select Oco_Observaciones, Oco_FechaSolEntrega from ordencompra where Id_OrdenCompra=@i", ("@i", id)).Rows[0];
+        Assert.Equal(("URGENTE", new DateTime(2026, 3, 5, 10, 5, 0)), ((string)oc[0], (DateTime)oc[1]));
+    }
+
+    [Fact]
+    public async Task PurchaseOrderWithoutDeliveryDateIsRefused()
+    {
+        const string b = "FH_GALROLOR";
+        var (almacen, _, _, _) = Catalogo(b, Unico("OF"));
+        var web = new Web();
+        await web.Login();
+        Assert.Equal(0, (await OrdenCompra(web, b, almacen, "sin fecha", "")).Id);
+        Assert.Equal("Capture la fecha de entrega", Aviso(web));
+    }
+
+    [Fact]
+    public async Task PurchaseOrderLineChangesItsFillType()
+    {
+        const string b = "FH_GALROLOR";
+        var web = new Web();
+        await web.Login();
+        var p1 = await CompraConSeries(web, b, Unico("OD"));
+        Assert.Contains(">" + p1 + "<", web.Page);
+        await Elige(web, p1);
+        await web.Post(("img_TipoSurtido!", ""));
+        Assert.Equal("0", Db.Scalar(b, "select d.Ocd_TipoSurtido from ordencompradetalle d join producto p on p.producto=d.producto where p.claveproducto=@p", ("@p", p1)));
+    }
+
+    [Fact]
+    public async Task PurchaseOrderLineShowsItsReservedSerials()
+    {
+        var web = new Web();
+        await web.Login();
+        var p1 = await CompraConSeries(web, "FH_GALROLOR", Unico("OA"));
+        await web.Post((Regex.Match(web.Page, "name=\"([^\"]*chkSel0)\"").Groups[1].Value, "on"), ("imgSeries!", ""));
+        Assert.Contains(">" + p1 + "-S1<", web.Page);
+        Assert.DoesNotContain(p1 + "-S2", web.Page);
+    }
+
+    [Fact]
+    public async Task PurchaseOrderLineShowsAllItsSerials()
+    {
+        var web = new Web();
+        await web.Login();
+        var p1 = await CompraConSeries(web, "FH_GALROLOR", Unico("OS"));
+        await Elige(web, p1);
+        await web.Get("FH_OrdenCompraDetSerie.aspx");
+        Assert.Contains(">" + p1 + "-S1<", web.Page);
+        Assert.Contains(">" + p1 + "-S2<", web.Page);
+    }
+
+    [Fact]
+    public async Task SerialOfAPostedLineGetsItsJob()
+    {
+        const string b = "FH_GALROLOR";
+        var clave = Unico("OJ");
+        var (almacen, cliente, p1, _) = Catalogo(b, clave);
+        Db.Execute(b, "update producto set bserie='S' where claveproducto=@p", ("@p", p1));
+        var web = new Web();
+        await web.Login();
+        await Cabecera(web, b, almacen, cliente, clave);
+        await Partida(web, clave, p1, "1", "SJ" + clave);
+        await Afecta(web, clave);
+        await web.Post(await Busca(web, clave), ("imgPartidas!", ""));
+        await web.Get("FH_OrdenEntradaDet.aspx");
+        await Elige(web, p1);
+        await web.Get("FH_OrdenEntradaDetSerie.aspx");
+        await Elige(web, "SJ" + clave.ToUpper());
+        await web.Post(("Ed_Job", "j-7"), ("imgGuarda!", ""));
+        Assert.Contains("Datos Guardados", web.Page);
+        Assert.Equal("J-7", Db.Scalar(b, "select Oed_Job from ordenentradadetalle where Oed_Serie=@s", ("@s", "SJ" + clave)));
+    }
 }

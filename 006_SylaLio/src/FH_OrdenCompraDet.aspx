@@ -10,6 +10,7 @@
 <asp:ImageButton ID="imgBuscarProducto" runat="server" ImageUrl="images/blank.gif" AlternateText="Buscar" />
 <asp:ImageButton ID="imgMuestraTodoDetalle" runat="server" ImageUrl="images/blank.gif" AlternateText="Todos" />
 <asp:ImageButton ID="imgSeries" runat="server" ImageUrl="images/blank.gif" AlternateText="Series" />
+<a href="FH_OrdenCompraDetSerie.aspx">Todas las series</a>
 <asp:ImageButton ID="img_TipoSurtido" runat="server" ImageUrl="images/blank.gif" AlternateText="Tipo de surtido" />
 <asp:ImageButton ID="imgRegresa" runat="server" ImageUrl="images/blank.gif" AlternateText="Regresar" />
 <asp:DataGrid ID="Gr_Detalle" runat="server" AutoGenerateColumns="false" OnItemCommand="Gr_Detalle_ItemCommand1">

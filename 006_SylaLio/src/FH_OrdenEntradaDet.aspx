@@ -9,7 +9,7 @@
 <asp:ImageButton ID="imgBuscarProducto" runat="server" ImageUrl="images/blank.gif" AlternateText="Buscar" />
 <asp:ImageButton ID="imgNuevo" runat="server" ImageUrl="images/blank.gif" AlternateText="Nuevo" />
 <asp:ImageButton ID="imgEdit" runat="server" ImageUrl="images/blank.gif" AlternateText="Editar" />
-<asp:ImageButton ID="imgSeries" runat="server" ImageUrl="images/blank.gif" AlternateText="Series" />
+<asp:ImageButton ID="imgSeries" runat="server" ImageUrl="images/blank.gif" AlternateText="Series" OnClientClick="location='FH_OrdenEntradaDetSerie.aspx';return false;" />
 <asp:DataGrid ID="Gr_Detalle" runat="server" AutoGenerateColumns="false">
 <Columns>
 <dgc:CheckBoxColumn />

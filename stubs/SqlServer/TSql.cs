@@ -516,6 +516,10 @@ namespace SqlServer
             {
                 case "xml": return new Tok(K.Grp, x, IsText(xt));
                 case "char": case "varchar": case "nchar": case "nvarchar": case "text": case "ntext": case "sysname":
+                    // A datetime without a style: SQL Server's 'mon dd yyyy hh:miAM'.
+                    if (style == null && !IsText(xt))
+                        x = $"if(cast({x} as char) regexp '^[0-9]{{4}}-[0-9]{{2}}-[0-9]{{2}} [0-9]{{2}}:[0-9]{{2}}:[0-9]{{2}}', concat(date_format({x}, '%b '), " +
+                            $"lpad(day({x}), 2, ' '), date_format({x}, ' %Y '), lpad(date_format({x}, '%l'), 2, ' '), date_format({x}, ':%i%p')), {x})";
                     if (fmt == null) return new Tok(K.Grp, $"cast({x} as char{(len != null ? "(" + len + ")" : "")})", true);
                     return new Tok(K.Grp, len != null ? $"left(date_format({x}, '{fmt}'), {len})" : $"date_format({x}, '{fmt}')", true);
                 case "datetime": case "smalldatetime": case "datetime2": case "date":
