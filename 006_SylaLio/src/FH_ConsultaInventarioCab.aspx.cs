@@ -410,7 +410,7 @@ namespace SylaLio
                     this.RegisterStartupScript("FrameRefresh1", "<script languaje=javascript>window.parent.frames[1].location='fh_ConsultainventarioDet.aspx';</script>");
                     oPers.ShowMessage(oMensajes.Aviso("Err_NoHayInventario", CBO_Mensajes), this);
                 }
-                ListItem lstemp = cmbProducto.Items.FindByValue(ed_Producto.Text.ToUpper().PadRight(30, ' '));
+                ListItem lstemp = cmbProducto.Items.FindByValue(ed_Producto.Text.ToUpper().PadRight(30, ' ')) ?? cmbProducto.Items.FindByValue(ed_Producto.Text.Trim());
 
                 if (lstemp != null)
                 {

@@ -186,13 +186,13 @@ public partial class FH_OrdenReubicacionCabEdit : System.Web.UI.Page
         }
         if (num == 0)
         {
-            oPers.ShowMessage("Datos no Guardados",this);
+            oPers.ShowMessage("Datos Guardados",this);
             Session["Accion"] = "EDIT";
             imgPartidas.Visible = true;
         }
         else
         {
-            oPers.ShowMessage("Datos Guardados",this);
+            oPers.ShowMessage("Datos no Guardados",this);
         }
     }
     protected void imgRegresar_Click(object sender, ImageClickEventArgs e)

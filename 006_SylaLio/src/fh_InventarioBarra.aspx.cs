@@ -37,7 +37,9 @@ namespace SylaLio
         {
             string pstrServidor;
             pstrServidor = Session["sServidor"].ToString();
-            Almacenes = Session["glalmacen"].ToString().Trim().Substring(1).Substring(0,Session["glalmacen"].ToString().Trim().Length-2) ;
+            Almacenes = "";
+            if (Session["glalmacen"].ToString().Trim().Length > 0)
+                Almacenes = Session["glalmacen"].ToString().Trim().Substring(1).Substring(0,Session["glalmacen"].ToString().Trim().Length-2) ;
             if (!IsPostBack)
             {
                 llenaCombos();
