@@ -15,8 +15,9 @@ public class Web
     public const string Base = "http://127.0.0.1:8080/";
     readonly HttpClient client = new(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = true });
 
-    /// <summary>The last page received and its address.</summary>
+    /// <summary>The last page received (also as bytes) and its address.</summary>
     public string Page = "";
+    public byte[] Bytes = [];
     public Uri Url = new(Base);
 
     public async Task<string> Get(string path) => await Keep(await client.GetAsync(new Uri(Url, path)));
@@ -46,6 +47,7 @@ public class Web
     async Task<string> Keep(HttpResponseMessage reply)
     {
         Url = reply.RequestMessage!.RequestUri!;
+        Bytes = await reply.Content.ReadAsByteArrayAsync();
         Page = await reply.Content.ReadAsStringAsync();
         return Page;
     }

@@ -242,10 +242,10 @@ namespace SylaLio
 
             if (Valores.Length > 1)
             {
-                strSQL = strSQL + " almacen in (" + lsListaAlmacenes + ")";
+                strSQL = strSQL + " e.almacen in (" + lsListaAlmacenes + ")";
             }
             else
-                strSQL = strSQL + " almacen =" + lsListaAlmacenes;
+                strSQL = strSQL + " e.almacen =" + lsListaAlmacenes;
 
             strSQL = strSQL + " Union";
             strSQL = strSQL + " Select 88888,'Sin Seleccion','Sin Seleccion'";
