@@ -15,10 +15,11 @@ public class Web
     public const string Base = "http://127.0.0.1:8080/";
     readonly HttpClient client = new(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = true });
 
-    /// <summary>The last page received (also as bytes) and its address.</summary>
+    /// <summary>The last page received and its address.</summary>
     public string Page = "";
-    public byte[] Bytes = [];
     public Uri Url = new(Base);
+    /// <summary>The body of the last reply as received (a file the page sends).</summary>
+    public byte[] Bytes = Array.Empty<byte>();
 
     public async Task<string> Get(string path) => await Keep(await client.GetAsync(new Uri(Url, path)));
 
