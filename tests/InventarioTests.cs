@@ -133,6 +133,9 @@ public class InventarioTests
         await Confirma(web);
         Assert.Equal("Inventario Afectado", Aviso(web));
         Assert.Contains($"|{ticket}|PROCESADA|", Filas(web, clave).Single());
+        await web.Post(await Orden(web, clave), ("imgReporteReubicacion!", ""));
+        hoja = new HSSFWorkbook(new MemoryStream(web.Bytes)).GetSheetAt(0);
+        Assert.Equal($"{clave}|Equipo|1|{clave}|A-01|B-01|3", string.Join("|", hoja.GetRow(6).Cells.Select(c => c.ToString())));
 
         await web.Get("FH_OrdenEntradaDisponibleFrames.asp");
         await web.Get("Fh_OrdenEntradaFiltro.aspx");
