@@ -242,10 +242,10 @@ namespace SylaLio
 
             if (Valores.Length > 1)
             {
-                strSQL = strSQL + " almacen in (" + lsListaAlmacenes + ")";
+                strSQL = strSQL + " e.almacen in (" + lsListaAlmacenes + ")";
             }
             else
-                strSQL = strSQL + " almacen =" + lsListaAlmacenes;
+                strSQL = strSQL + " e.almacen =" + lsListaAlmacenes;
 
             strSQL = strSQL + " Union";
             strSQL = strSQL + " Select 88888,'Sin Seleccion','Sin Seleccion'";
@@ -410,7 +410,7 @@ namespace SylaLio
                     this.RegisterStartupScript("FrameRefresh1", "<script languaje=javascript>window.parent.frames[1].location='fh_ConsultainventarioDet.aspx';</script>");
                     oPers.ShowMessage(oMensajes.Aviso("Err_NoHayInventario", CBO_Mensajes), this);
                 }
-                ListItem lstemp = cmbProducto.Items.FindByValue(ed_Producto.Text.ToUpper().PadRight(30, ' '));
+                ListItem lstemp = cmbProducto.Items.FindByValue(ed_Producto.Text.ToUpper().PadRight(30, ' ')) ?? cmbProducto.Items.FindByValue(ed_Producto.Text.Trim());
 
                 if (lstemp != null)
                 {
