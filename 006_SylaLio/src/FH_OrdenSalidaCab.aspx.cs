@@ -336,7 +336,7 @@ public static string lsOrden;
             Server.Transfer("Consulta.aspx", false);
         }
         //--------------------------------------------------------------------------------
-        private void imgRemision_Click(object sender, System.Web.UI.ImageClickEventArgs e)
+        protected void imgRemision_Click(object sender, System.Web.UI.ImageClickEventArgs e)
         {
             Session["AfectoInventario"] = "1";
             Session.Add("sQry", "Sp_WebOrdenSalidaRemision");
@@ -355,7 +355,8 @@ public static string lsOrden;
         private void imgCargaPartidas_Click(object sender, System.Web.UI.ImageClickEventArgs e)
         {
             Session["AfectoInventario"] = "1";
-            Server.Transfer("FileUpload.aspx", false);
+            if (IndexGrid())
+                Server.Transfer("procesaarchivos/FileUpload.aspx", false);
         }
         //-----------------------------------------------------------------------------------
         private void imgPedidoPDF_Click(object sender, System.Web.UI.ImageClickEventArgs e)

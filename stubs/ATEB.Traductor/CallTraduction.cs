@@ -28,7 +28,7 @@ namespace ATEB.Traductor
         // fields named here as "TAG:position".
         private static readonly Dictionary<string, string> Salida = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
-            { "3B3", "" }, { "4B2", "" }, { "3B14Con", "" }, { "3A4Req", "" },
+            { "3B3", "" }, { "4B2", "" }, { "3B14Con", "" }, { "3A4Req", "" }, { "3B12Req", "" }, { "3B12Con", "" },
             { "3B13", "SCH:7=MassPhysicalDimension/GrossWeight SCH:8=MassPhysicalDimension/GlobalPhysicalUnitOfMeasureCode" },
         };
 
@@ -42,7 +42,8 @@ namespace ATEB.Traductor
             try
             {
                 string mapa;
-                if (Entrada.TryGetValue(pip, out mapa))
+                // A PIP goes out when it is sent to CALRANEX (3B12Con goes both ways).
+                if (!to.Equals("CALRANEX", StringComparison.OrdinalIgnoreCase) && Entrada.TryGetValue(pip, out mapa))
                     XmlAPlano(pip, Mapa(mapa + " fromRole=F_R toRole=T_R"), inputPath);
                 else if (Salida.TryGetValue(pip, out mapa))
                     PlanoAXml(pip, Mapa(mapa), inputPath);

@@ -64,7 +64,7 @@ namespace BrataTo
 
 			if (!IsPostBack)
 			{
-				lbTitulo.Text=Session["sTitulo"].ToString();
+				lbTitulo.Text=Convert.ToString(Session["sTitulo"]);
 				LlenaComboEstatus();
 				LlenaComboEstatusDetalle();
 				LlenaComboProductos();
@@ -135,6 +135,7 @@ namespace BrataTo
 			lsQry = "select Id_procedimiento,Pro_Nombre from FH_Gestion..Fh_Procedimiento  with (nolock) ";
 			cmbProcedimiento.DataTextField="Pro_Nombre";
 			cmbProcedimiento.DataValueField="Id_procedimiento";
+			cmbProcedimiento.DataSource=SylaLio.clsPersLorraVio.BuscaInfoTabla(lsServidor,lsBase,lsQry).DefaultView;
 			DataBind();
 			
 		}
@@ -145,6 +146,7 @@ namespace BrataTo
 			lsQry = "select Id_estatus,Est_Nombre  from FH_Gestion..Fh_estatus  with (nolock) Where Id_estatus <> 3";
 			cmbEstatus.DataTextField="Est_Nombre";
 			cmbEstatus.DataValueField="Id_estatus";
+			cmbEstatus.DataSource=SylaLio.clsPersLorraVio.BuscaInfoTabla(lsServidor,lsBase,lsQry).DefaultView;
 			DataBind();
 			
 		}
@@ -155,6 +157,7 @@ namespace BrataTo
 			lsQry = "select Id_estatus,Est_Nombre  from FH_Gestion..Fh_estatus  with (nolock) Where Id_estatus <> 3";
 			cmbEstatusDetalle.DataTextField="Est_Nombre";
 			cmbEstatusDetalle.DataValueField="Id_estatus";
+			cmbEstatusDetalle.DataSource=SylaLio.clsPersLorraVio.BuscaInfoTabla(lsServidor,lsBase,lsQry).DefaultView;
 			DataBind();
 			
 		}
@@ -166,6 +169,7 @@ namespace BrataTo
 					 "Union Select 88888,'Sin Seleccion','Sin Seleccion' Order by 3";
 			cmbProducto.DataTextField="descripcion";
 			cmbProducto.DataValueField="claveproducto";
+			cmbProducto.DataSource=SylaLio.clsPersLorraVio.BuscaInfoTabla(lsServidor,lsBase,lsQry).DefaultView;
 			DataBind();
 			Ed_Producto.Text=cmbProducto.SelectedItem.Text.Substring(0,19);
 
@@ -218,6 +222,7 @@ namespace BrataTo
 			}
 
 			Gr_Detalle.CurrentPageIndex=Convert.ToInt32(Session["DetPageIndex"].ToString());
+			Gr_Detalle.DataSource=SylaLio.clsPersLorraVio.BuscaInfoTabla(fsServidor,fsBase,fsQry).DefaultView;
 			DataBind();
 		}
 		#endregion
@@ -226,6 +231,7 @@ namespace BrataTo
 		private void CargaGCabecera(string fsServidor, string fsBase, string fsQry)
 		{
 			Gr_Cabecera.Visible=true;
+			Gr_Cabecera.DataSource=SylaLio.clsPersLorraVio.BuscaInfoTabla(fsServidor,fsBase,fsQry).DefaultView;
 			DataBind();
 		}
 		#endregion

@@ -64,7 +64,19 @@ namespace procesaarchivos
 		/// </summary>
 		private void imgRegresa_Click(object sender, System.Web.UI.ImageClickEventArgs e)
 		{
-			Server.Transfer("FH_OrdenSalidaCab.aspx");
+			Server.Transfer("../FH_OrdenSalidaCab.aspx");
+		}
+
+		/// <summary>
+		/// Guarda el archivo en c:\upload y lo pasa a procesaarchivos.aspx, que agrega sus partidas a la orden.
+		/// </summary>
+		protected void Button1_ServerClick(object sender, System.EventArgs e)
+		{
+			if (!Page.IsValid || txtFile.PostedFile == null || txtFile.PostedFile.ContentLength == 0) return;
+			string lsArchivo = System.IO.Path.GetFileName(txtFile.PostedFile.FileName);
+			System.IO.Directory.CreateDirectory("c:\\upload");
+			txtFile.PostedFile.SaveAs("c:\\upload\\" + lsArchivo);
+			Response.Redirect("procesaarchivos.aspx?archivo=" + Server.UrlEncode(lsArchivo));
 		}
 	}
 }

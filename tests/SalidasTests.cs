@@ -1,0 +1,101 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+
+namespace Tests;
+
+/// <summary>Outbound orders: header, lines with the stock check, reservations, posting; service orders.</summary>
+public class SalidasTests
+{
+    const string B = "FH_GALROLOR";
+
+    static string Unico(string prefijo) => prefijo + (DateTime.UtcNow.Ticks / 10 % 100000000);
+
+    static string Aviso(Web web) => WebUtility.HtmlDecode(Regex.Match(web.Page, @"window\.alert\('(.*?)'\);").Groups[1].Value);
+
+    static long Num(string b, string sql, params (string, object)[] args) => Convert.ToInt64(Db.Scalar(b, sql, args));
+
+    /// <summary>A warehouse with location A-01, a client and a product with stock put in by an inbound order; their keys.</summary>
+    static (int Almacen, int Cliente, string Producto) Catalogo(string b, string clave, int existencia)
+    {
+        int almacen = Random.Shared.Next(100000, 1000000), producto = almacen * 2;
+        Db.Execute(b, "insert into almacen (almacen, descripcion) values (@a, @d);" +
+            "insert into localizacion (almacen, localizacion, descripcion) values (@a, 'A-01', 'Pasillo A');" +
+            "insert into cliente (cliente, numerocliente, razonsocial, tipocliente) values (@a, @a, @d, 5);" +
+            "insert into producto (producto, claveproducto, descripcion, bserie) values (@p, @k, 'Equipo', 'N');" +
+            "insert into idiomaproducto (producto, idioma, descripcion) values (@p, 1, 'Equipo');" +
+            "insert into existencia (almacen, producto, existencia) values (@a, @p, @n);" +
+            "insert into existenciaserielote (almacen, producto, consecutivo, lote, existencia) values (@a, @p, 1, @d, @n);" +
+            "insert into ubicacionpt (almacen, producto, consecutivo, localizacion, cantidad) values (@a, @p, 1, 'A-01', @n)",
+            ("@a", almacen), ("@d", "Salidas " + clave), ("@p", producto), ("@k", clave), ("@n", existencia));
+        return (almacen, almacen, clave);
+    }
+
+    /// <summary>Makes the header of an outbound order through its edit page; returns its ticket.</summary>
+    static async Task<string> Cabecera(Web web, string b, int almacen, int cliente, string clave)
+    {
+        await web.Get("FH_OrdenSalidaCab.aspx");
+        await web.Post(("imgNuevo!", ""));
+        await web.Post(("cmbProcedimiento", "20"), ("cmbAlmacen", almacen.ToString()), ("cmbCliente", cliente.ToString()),
+            ("Ed_Identificador", clave), ("Ed_Referencia", clave), ("da_FechaEntrega", DateTime.Today.ToString("dd/MM/yyyy")),
+            ("Ed_TimeEntrega", "10:30"), ("imgGuarda!", ""));
+        Assert.Equal("Datos guardados", Aviso(web));
+        return Db.Scalar(b, "select id_incidencia from ordensalida where osa_referencia=@r", ("@r", clave)).ToString()!;
+    }
+
+    /// <summary>Finds the order in the list and ticks its row.</summary>
+    static async Task<(string, string)> Busca(Web web, string referencia)
+    {
+        await web.Get("FH_OrdenSalidaCab.aspx");
+        await web.Post(("Ed_BuscarOrden", referencia), ("imgBuscaOrden!", ""));
+        var fila = web.Page.Split("<tr").First(f => f.Contains(">" + referencia + "<"));
+        return (Regex.Match(fila, "name=\"([^\"]*chkSel0)\"").Groups[1].Value, "on");
+    }
+
+    /// <summary>Opens the lines of the order from the list and saves one line in the capture frame.</summary>
+    static async Task Partida(Web web, string referencia, string producto, string cantidad, string apartado)
+    {
+        await web.Post(await Busca(web, referencia), ("imgPartidas!", ""));
+        Assert.Contains("FH_OrdenSalidaDetEdit.aspx", web.Page);
+        await web.Get("FH_OrdenSalidaDetEdit.aspx");
+        await web.Post(("Ed_Producto", producto), ("ImgbuscaProd!", ""));
+        await web.Post(("Ed_Cantidad", cantidad), ("Ed_PartidaApartado", apartado), ("imgGuarda!", ""));
+    }
+
+    [Fact]
+    public async Task OrderReservedAndPostedTakesTheStockOut()
+    {
+        var clave = Unico("OS");
+        var (almacen, cliente, producto) = Catalogo(B, clave, 5);
+        var web = new Web();
+        await web.Login();
+        var inc = await Cabecera(web, B, almacen, cliente, clave);
+
+        await Partida(web, clave, producto, "3", "0");
+        Assert.Equal("Datos guardados", Aviso(web));
+        await web.Get("FH_ordensalidadet.aspx");
+        Assert.Contains(">" + producto + "<", web.Page);
+
+        // Reserve the line from the free stock of the frame, as a user picks the row and saves.
+        await web.Get("FH_disponible.aspx");
+        Assert.Matches(">5<", web.Page);
+        await web.Post(("__EVENTTARGET", Regex.Match(web.Page, @"__doPostBack\(&#39;([^&]*)&#39;").Groups[1].Value));
+        await web.Post(("imgAparta!", ""));
+        await web.Get("FH_apartado.aspx");
+        Assert.Contains(">A-01<", web.Page);
+        Assert.Equal(3L, Num(B, "select cantidad from apartadopt where almacen=@a", ("@a", almacen)));
+
+        await web.Post(await Busca(web, clave), ("imgSalidaInventario!", ""));
+        var accion = Regex.Match(web.Page, @"\.action='(fh_ordensalidacab\.aspx\?do=[^']*)'").Groups[1].Value;
+        Assert.NotEqual("", accion);
+        web.Page = Regex.Replace(web.Page, "(<form[^>]*action=\")[^\"]*", "${1}" + accion);
+        await web.Post();
+        Assert.Equal("Inventario afectado Ticket " + inc, Aviso(web));
+        Assert.Equal(2L, Num(B, "select existencia from existencia where almacen=@a", ("@a", almacen)));
+        Assert.Equal(2L, Num(B, "select cantidad from ubicacionpt where almacen=@a", ("@a", almacen)));
+        Assert.Equal(0L, Num(B, "select count(*) from apartadopt where almacen=@a", ("@a", almacen)));
+        Assert.Equal(3L, Num("FH_GESTION", "select id_estatus from fh_incidencia where id_incidencia=@i", ("@i", inc)));
+    }
+}
