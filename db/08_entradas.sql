@@ -97,7 +97,7 @@ INSERT IGNORE INTO FH_GESTION.fh_moneda VALUES (1, 'Peso mexicano', 'MXN'), (2, 
 INSERT IGNORE INTO FH_GESTION.fh_incoterm VALUES (1, 'EXW'), (2, 'FOB'), (3, 'DDP');
 INSERT IGNORE INTO FH_GESTION.fh_aduana VALUES (1, 'Nuevo Laredo'), (2, 'Aeropuerto Ciudad de Mexico');
 INSERT IGNORE INTO FH_GESTION.fh_pais VALUES (1, 'Mexico', 'Mexico', 'MEX', 'MX'), (2, 'Estados Unidos', 'United States', 'USA', 'US');
-INSERT IGNORE INTO FH_GESTION.fh_mensaje VALUES (1, 'Partida afectada'), (2, 'La ubicacion no existe en el almacen');
+INSERT IGNORE INTO FH_GESTION.fh_mensaje (Id_Mensaje, Men_Descripcion) VALUES (1, 'Partida afectada'), (2, 'La ubicacion no existe en el almacen');
 INSERT IGNORE INTO FHL.tipodeenvio VALUES (1, 'Nacional', 3), (2, 'Importacion', 3);
 INSERT IGNORE INTO FHL.unidad VALUES (1, 'PIEZA'), (2, 'CAJA');
 -- Days the inbound list shows; the role whose people get the inbound notices; Calranex's label printer.

@@ -24,11 +24,12 @@ public class SalidasTests
         Db.Execute(b, "insert into almacen (almacen, descripcion) values (@a, @d);" +
             "insert into localizacion (almacen, localizacion, descripcion) values (@a, 'A-01', 'Pasillo A');" +
             "insert into cliente (cliente, numerocliente, razonsocial, tipocliente) values (@a, @a, @d, 5);" +
+            "insert into entregalugar (cliente, entregalugar, calle, ciudad) values (@a, 1, 'Reforma 1', 'Toluca');" +
             "insert into producto (producto, claveproducto, descripcion, bserie) values (@p, @k, 'Equipo', 'N');" +
             "insert into idiomaproducto (producto, idioma, descripcion) values (@p, 1, 'Equipo');" +
-            "insert into existencia (almacen, producto, existencia) values (@a, @p, @n);" +
-            "insert into existenciaserielote (almacen, producto, consecutivo, lote, existencia) values (@a, @p, 1, @d, @n);" +
-            "insert into ubicacionpt (almacen, producto, consecutivo, localizacion, cantidad) values (@a, @p, 1, 'A-01', @n)",
+            "insert into ordenentrada (id_ordenentrada, id_incidencia, almacen, oen_referencia) values (@a, @a, @a, @d);" +
+            "insert into ordenentradadetalle (id_ordenentradadetalle, id_ordenentrada, producto, oed_consecutivo, oed_cantidad, localizacion) values (@a, @a, @p, 1, @n, 'A-01');" +
+            "call sp_CargaEntradaMasivaWeb(0, 0, 0, 0, @a, 1)",
             ("@a", almacen), ("@d", "Salidas " + clave), ("@p", producto), ("@k", clave), ("@n", existencia));
         return (almacen, almacen, clave);
     }

@@ -474,7 +474,7 @@ namespace SylaLio
             System.Data.DataTable DT1;
             string lsSQL = "select Isnull(e.Existencia,0) Existencia,Isnull(u.Cantidad,0) Disponible, Isnull(a.Cantidad,0) Apartado  " +
                 "from Producto p  with (nolock) " +
-                "	Left Outer Join Existencia e  with (nolock) On e.Producto = p.Producto And Almacen =  " + Session["AlmacenSCab"].ToString() +
+                "	Left Outer Join Existencia e  with (nolock) On e.Producto = p.Producto And e.Almacen =  " + Session["AlmacenSCab"].ToString() +
                 "	Left Outer Join (select Producto,Sum(Cantidad) Cantidad from Ubicacionpt with (nolock)  Where Almacen = " + Session["AlmacenSCab"].ToString() + " Group by producto) u   " +
                 " On u.Producto = p.Producto " +
                 "	Left Outer Join (select Producto,Sum(Cantidad) Cantidad from ApartadoPt  with (nolock) Where Almacen = " + Session["AlmacenSCab"].ToString() + " Group by producto) a " +
