@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
@@ -98,5 +99,68 @@ public class SalidasTests
         Assert.Equal(2L, Num(B, "select cantidad from ubicacionpt where almacen=@a", ("@a", almacen)));
         Assert.Equal(0L, Num(B, "select count(*) from apartadopt where almacen=@a", ("@a", almacen)));
         Assert.Equal(3L, Num("FH_GESTION", "select id_estatus from fh_incidencia where id_incidencia=@i", ("@i", inc)));
+
+        // The remission (an Excel book) lists what the posted order took out.
+        await web.Get("FH_OrdenSalidaCab.aspx");
+        await web.Post(("imgRemision!", ""));
+        var hoja = new NPOI.HSSF.UserModel.HSSFWorkbook(new MemoryStream(web.Bytes)).GetSheetAt(0);
+        var filas = Enumerable.Range(0, hoja.LastRowNum + 1).Select(hoja.GetRow).Where(r => r != null).Select(r => string.Join("|", r.Cells));
+        Assert.Contains(filas, f => f.StartsWith(inc + "|") && f.Contains("|" + producto + "|"));
+    }
+
+    [Fact]
+    public async Task LineReservingMoreThanTheStockIsRefused()
+    {
+        var clave = Unico("OX");
+        var (almacen, cliente, producto) = Catalogo(B, clave, 2);
+        var web = new Web();
+        await web.Login();
+        var inc = await Cabecera(web, B, almacen, cliente, clave);
+        await Partida(web, clave, producto, "5", "5");
+        Assert.Equal("La cantidad apartada excede la existencia", Aviso(web));
+        Assert.Equal(0L, Num(B, "select count(*) from ordensalidadetalle d join ordensalida o on o.id_ordensalida=d.id_ordensalida where o.id_incidencia=@i", ("@i", inc)));
+    }
+
+    [Fact]
+    public async Task ServiceOrderIsSavedAndListed()
+    {
+        var clave = Unico("SV");
+        var hoy = DateTime.Today.ToString("dd/MM/yyyy");
+        var web = new Web();
+        await web.Login();
+        await web.Get("FH_OrdenServicioCab.aspx");
+        await web.Post(("imgNuevo!", ""));
+        await web.Post(("cmbProcedimiento", "22"), ("Ed_Identificador", clave), ("Ed_Solicitante", "Ana Ruiz"), ("Ed_Obs", "Revisar equipo"),
+            ("da_FechaEntrega", hoy), ("Ed_TimeEntrega", "12:00"), ("da_FechaEntragaSolicita", hoy), ("Ed_TimeEntregaSolicita", "09:00"), ("imgGuarda!", ""));
+        var orden = Db.Table(B, "select o.ose_personasolicita, o.ose_observaciones, i.id_entidad from ordenservicio o " +
+            "join FH_GESTION.fh_incidencia i on i.id_incidencia=o.id_incidencia where i.inc_identificador=@c", ("@c", clave));
+        Assert.Equal("ANA RUIZ|REVISAR EQUIPO|2", string.Join("|", orden.Rows[0].ItemArray));
+        await web.Get("FH_OrdenServicioCab.aspx");
+        await web.Post(("Ed_BuscarOrden", clave), ("imgBuscaOrden!", ""));
+        Assert.Contains(">" + clave + "<", web.Page);
+    }
+
+    [Fact]
+    public async Task HeaderIsEditedAndAReservationReleased()
+    {
+        var clave = Unico("OE");
+        var (almacen, cliente, producto) = Catalogo(B, clave, 4);
+        var web = new Web();
+        await web.Login();
+        await Cabecera(web, B, almacen, cliente, clave);
+        // The reserved quantity of the line is taken from the free stock when the line is saved.
+        await Partida(web, clave, producto, "3", "2");
+        Assert.Equal(2L, Num(B, "select cantidad from apartadopt where almacen=@a", ("@a", almacen)));
+
+        await web.Get("FH_apartado.aspx");
+        await web.Post(("__EVENTTARGET", Regex.Match(web.Page, @"__doPostBack\(&#39;([^&]*)&#39;").Groups[1].Value));
+        await web.Post(("Ed_Cantidad", "1"), ("imgAparta!", ""));
+        Assert.Equal(1L, Num(B, "select cantidad from apartadopt where almacen=@a", ("@a", almacen)));
+
+        await web.Post(await Busca(web, clave), ("imgEdit!", ""));
+        Assert.Contains("value=\"" + clave + "\"", web.Page);
+        await web.Post(("Ed_Obs", "Entregar en anden 2"), ("imgGuarda!", ""));
+        Assert.Equal("Datos guardados", Aviso(web));
+        Assert.Equal("ENTREGAR EN ANDEN 2", Db.Scalar(B, "select osa_observaciones from ordensalida where osa_referencia=@r", ("@r", clave)));
     }
 }

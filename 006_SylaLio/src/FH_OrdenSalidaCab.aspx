@@ -5,7 +5,7 @@
 <head><title>Ordenes de salida</title></head>
 <body>
 <form id="frmOrdenSalidaCab" runat="server">
-<asp:Label ID="lbTitulo" runat="server" Text="Ordenes de salida" /><br />
+<asp:Label ID="lbTitulo" runat="server" Text="Orden de Salida" /><br />
 <asp:ImageButton ID="imgRegresar" runat="server" ImageUrl="images/blank.gif" AlternateText="Regresar" OnClick="imgRegresar_Click" />
 <asp:ImageButton ID="imgNuevo" runat="server" ImageUrl="images/blank.gif" AlternateText="Nuevo" />
 <asp:ImageButton ID="imgEdit" runat="server" ImageUrl="images/blank.gif" AlternateText="Editar" />
