@@ -24,7 +24,7 @@ export MONO_CONFIG="$RUN/mono-config" WINSPOOL_DIR="$RUN/printer"
 
 # 2. The ASP.NET applications: 006_SylaLio/src at /, 001_part/src at /ws/, the partners' services (stubs/Partners) at /stubs/.
 # Drive-letter paths of the code (c:\tmp ...) resolve under the working directory.
-mkdir -p "$RUN/c:/tmp" "$RUN/c:/B2B/Calranex/in" "$RUN/c:/B2B/Calranex/rcv" "$RUN/c:/B2B/Calranex/out" "$RUN/c:/B2B/Calranex/pendientes" "$RUN/c:/SylaLioPlantillas"
+mkdir -p "$RUN/c:/tmp" "$RUN/c:/upload" "$RUN/c:/B2B/Calranex/in" "$RUN/c:/B2B/Calranex/rcv" "$RUN/c:/B2B/Calranex/out" "$RUN/c:/B2B/Calranex/pendientes" "$RUN/c:/SylaLioPlantillas"
 # The report templates read from c:\SylaLioPlantillas.
 cp "$ROOT"/006_SylaLio/Plantillas/*.xls "$RUN/c:/SylaLioPlantillas/"
 cd "$RUN"

@@ -3,6 +3,7 @@
 SET NAMES utf8mb4;
 SET SESSION sql_mode = 'STRICT_TRANS_TABLES,NO_ENGINE_SUBSTITUTION,NO_BACKSLASH_ESCAPES';
 CREATE DATABASE IF NOT EXISTS FH_GESTION;
+CREATE DATABASE IF NOT EXISTS FH_CALRANEX;
 
 ALTER TABLE FH_GESTION.fh_incidencia ADD COLUMN IF NOT EXISTS Id_Prioridad INT NULL;
 ALTER TABLE FH_GESTION.fh_mensaje ADD COLUMN IF NOT EXISTS Men_Nombre VARCHAR(255) NULL;
@@ -40,4 +41,11 @@ CREATE OR REPLACE FUNCTION FH_GESTION.procedimientopropiedad(pEntidad INT, pProc
 RETURNS INT DETERMINISTIC
 RETURN EXISTS (SELECT 1 FROM FH_GESTION.fh_procedimientopropiedad WHERE id_entidad = pEntidad AND id_procedimiento = pProcedimiento
                AND id_propiedad = pPropiedad AND id_estatus = pEstatus)$$
+DELIMITER ;
+
+DELIMITER $$
+-- Checks of a Calranex outbound order captured by hand (tipo 1): why it was opened by hand must be given.
+CREATE OR REPLACE PROCEDURE FH_CALRANEX.sp_FHL_Validacion(tipo INT, ID_Procedimiento INT, ID_Motivo INT)
+  SELECT IF(tipo = 1 AND IFNULL(ID_Motivo, -1) <= 0, 1, 0) AS ERROR,
+         IF(tipo = 1 AND IFNULL(ID_Motivo, -1) <= 0, 'Seleccione el motivo del registro manual', '') AS ErrorDesc$$
 DELIMITER ;

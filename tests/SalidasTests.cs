@@ -36,13 +36,13 @@ public class SalidasTests
     }
 
     /// <summary>Makes the header of an outbound order through its edit page; returns its ticket.</summary>
-    static async Task<string> Cabecera(Web web, string b, int almacen, int cliente, string clave)
+    static async Task<string> Cabecera(Web web, string b, int almacen, int cliente, string clave, params (string, string)[] mas)
     {
         await web.Get("FH_OrdenSalidaCab.aspx");
         await web.Post(("imgNuevo!", ""));
-        await web.Post(("cmbProcedimiento", "20"), ("cmbAlmacen", almacen.ToString()), ("cmbCliente", cliente.ToString()),
+        await web.Post(mas.Concat(new[] { ("cmbProcedimiento", "20"), ("cmbAlmacen", almacen.ToString()), ("cmbCliente", cliente.ToString()),
             ("Ed_Identificador", clave), ("Ed_Referencia", clave), ("da_FechaEntrega", DateTime.Today.ToString("dd/MM/yyyy")),
-            ("Ed_TimeEntrega", "10:30"), ("imgGuarda!", ""));
+            ("Ed_TimeEntrega", "10:30"), ("imgGuarda!", "") }).ToArray());
         Assert.Equal("Datos guardados", Aviso(web));
         return Db.Scalar(b, "select id_incidencia from ordensalida where osa_referencia=@r", ("@r", clave)).ToString()!;
     }
@@ -162,5 +162,96 @@ public class SalidasTests
         await web.Post(("Ed_Obs", "Entregar en anden 2"), ("imgGuarda!", ""));
         Assert.Equal("Datos guardados", Aviso(web));
         Assert.Equal("ENTREGAR EN ANDEN 2", Db.Scalar(B, "select osa_observaciones from ordensalida where osa_referencia=@r", ("@r", clave)));
+    }
+
+    [Fact]
+    public async Task LinesAreLoadedFromAFile()
+    {
+        var clave = Unico("OF");
+        var (almacen, cliente, producto) = Catalogo(B, clave, 5);
+        var web = new Web();
+        await web.Login();
+        var inc = await Cabecera(web, B, almacen, cliente, clave);
+        await web.Post(await Busca(web, clave), ("imgCargaPartidas!", ""));
+        // Rows 1 and 2 are headings; from row 3 the quantity is in column B and the product in column D.
+        var libro = new NPOI.XSSF.UserModel.XSSFWorkbook();
+        var hoja = libro.CreateSheet("Partidas");
+        hoja.CreateRow(0).CreateCell(0).SetCellValue("Partidas");
+        hoja.CreateRow(1).CreateCell(1).SetCellValue("Cantidad");
+        var fila = hoja.CreateRow(2);
+        fila.CreateCell(1).SetCellValue(4);
+        fila.CreateCell(3).SetCellValue(producto);
+        var archivo = new MemoryStream();
+        libro.Write(archivo);
+        await web.PostFile("txtFile", clave + ".xlsx", archivo.ToArray(), ("Button1", "Cargar"));
+        Assert.Contains("Se ha procesado el archivo existosamente", web.Page);
+        Assert.Equal(4L, Num(B, "select d.osd_cantidad from ordensalidadetalle d join ordensalida o on o.id_ordensalida=d.id_ordensalida where o.id_incidencia=@i", ("@i", inc)));
+    }
+
+    [Fact]
+    public async Task OlderCaptureSavesAnOrderAndItsLine()
+    {
+        var clave = Unico("BT");
+        var (_, _, producto) = Catalogo(B, clave, 1);
+        var web = new Web();
+        await web.Login();
+        await web.Get("BrataTo/FH_OrdenSalida.aspx");
+        await web.Post(("Ed_Orden", clave), ("cmbProcedimiento", "20"), ("cmbEstatus", "1"), ("Ed_FechaSolEnt", DateTime.Today.ToString("dd/MM/yyyy")),
+            ("imgGuardaCabecera!", ""));
+        var fila = web.Page.Split("<tr").First(f => f.Contains(">" + clave + "<"));
+        await web.Post(("__EVENTTARGET", Regex.Match(fila, @"__doPostBack\(&#39;([^&]*)&#39;").Groups[1].Value));
+        await web.Post(("Ed_Producto", producto), ("Ed_Cantidad", "2"), ("cmbEstatusDetalle", "1"), ("imgGuardaDetalle!", ""));
+        Assert.Contains(">" + producto + "<", web.Page);
+        Assert.Equal(2L, Num(B, "select d.osd_cantidad from ordensalidadetalle d join ordensalida o on o.id_ordensalida=d.id_ordensalida where o.osa_orden=@o", ("@o", clave)));
+    }
+
+    [Fact]
+    public async Task PickListOfAnOrderOpensForItsAccount()
+    {
+        Db.Execute("FH_GESTION", "insert ignore into fh_persona (id_persona, Per_Nombre, Per_Alias, Per_Contrasena, per_estatus, per_FechaUltCambioPwd) " +
+            "values (1310, 'Surtido', 'surtido286', 'surtido286', 1, now());" +
+            "insert ignore into fh_personaacceso (id_persona, id_acceso, id_entidad1) values (1310, 1, 286);" +
+            "insert ignore into fh_personaroll (id_persona, id_roll, id_entidad, id_estatus) values (1310, 1, 286, 1)");
+        var clave = Unico("PK");
+        var (almacen, cliente, _) = Catalogo(B, clave, 1);
+        var web = new Web();
+        await web.Login("surtido286", "surtido286");
+        await Cabecera(web, B, almacen, cliente, clave);
+        await web.Post(await Busca(web, clave), ("imgPickList!", ""));
+        Assert.Contains("window.open('GeneraARchivo.aspx'", web.Page);
+    }
+
+    [Fact]
+    public async Task CalranexOrderSends3A4AndItsPostingA3B12Request()
+    {
+        const string c = "FH_CALRANEX";
+        Db.Execute("FH_GESTION", "insert ignore into fh_acceso (id_acceso, Acc_Servidor, Acc_Base, Acc_ClaveDocufy) values (173, '127.0.0.1', 'FH_CALRANEX', 'CALRANEX');" +
+            "insert ignore into fh_persona (id_persona, id_acceso, Per_RazonSocial, per_estatus) values (173, 173, 'FH_CALRANEX', 1);" +
+            "insert ignore into fh_persona (id_persona, Per_Nombre, Per_Alias, Per_Contrasena, per_estatus, per_FechaUltCambioPwd) values (1309, 'Salidas Calranex', 'salida173', 'salida173', 1, now());" +
+            "insert ignore into fh_personaacceso (id_persona, id_acceso, id_entidad1) values (1309, 173, 173);" +
+            "insert ignore into fh_personaroll (id_persona, id_roll, id_entidad, id_estatus) values (1309, 1, 173, 1);" +
+            "insert ignore into fh_procedimientopropiedad values (173, 20, 2, 1), (173, 20, 5, 1), (173, 20, 6, 1)");
+        Db.Execute(c, "insert ignore into fh_motivoregistromanual values (1, 'RMA sin stock')");
+        var clave = Unico("CX");
+        var (almacen, cliente, producto) = Catalogo(c, clave, 3);
+        var web = new Web();
+        await web.Login("salida173", "salida173");
+        var inc = await Cabecera(web, c, almacen, cliente, clave, ("cboMotivoRegistroManual", "1"));
+        await Partida(web, clave, producto, "3", "3");
+
+        await web.Post(await Busca(web, clave), ("ImgEnvia3a4!", ""));
+        Assert.Equal("Proceso terminado", Aviso(web));
+        await web.Post(await Busca(web, clave), ("imgSalidaInventario!", ""));
+        web.Page = Regex.Replace(web.Page, "(<form[^>]*action=\")[^\"]*", "${1}" + Regex.Match(web.Page, @"\.action='([^']*)'").Groups[1].Value);
+        await web.Post();
+        Assert.Equal("Inventario afectado Ticket " + inc, Aviso(web));
+        Assert.Equal(0L, Num(c, "select existencia from existencia where almacen=@a", ("@a", almacen)));
+
+        foreach (var (pip, tabla) in new[] { ("3A4", "b2b_3a4cab"), ("3B12", "b2b_3b12cab") })
+        {
+            var archivo = Db.Scalar(c, $"select c{pip}_archivo from {tabla} where id_incidencia=@i", ("@i", inc)).ToString()!;
+            var xml = Path.Combine(B2BTests.Carpeta("out"), "Enviar", Path.GetFileName(archivo.Replace('\\', '/')).Replace("txt", "xml"));
+            Assert.Contains(producto, File.ReadAllText(xml));
+        }
     }
 }

@@ -74,7 +74,6 @@ namespace procesaarchivos
 		{
 			if (!Page.IsValid || txtFile.PostedFile == null || txtFile.PostedFile.ContentLength == 0) return;
 			string lsArchivo = System.IO.Path.GetFileName(txtFile.PostedFile.FileName);
-			System.IO.Directory.CreateDirectory("c:\\upload");
 			txtFile.PostedFile.SaveAs("c:\\upload\\" + lsArchivo);
 			Response.Redirect("procesaarchivos.aspx?archivo=" + Server.UrlEncode(lsArchivo));
 		}

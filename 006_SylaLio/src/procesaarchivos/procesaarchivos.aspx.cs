@@ -55,7 +55,7 @@ namespace procesaarchivos
             FlexCel.XlsAdapter.XlsFile xlsarchivo = new FlexCel.XlsAdapter.XlsFile(true);
             try
             {
-                string carpeta = Path.GetFullPath("c:\\upload\\");
+                string carpeta = Path.GetFullPath("c:/upload/");
                 string ruta = Path.GetFullPath(Path.Combine(carpeta, sArchivo));
                 if (!ruta.StartsWith(carpeta, StringComparison.OrdinalIgnoreCase))
                 {
