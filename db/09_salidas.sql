@@ -1,11 +1,10 @@
 -- Outbound and service orders: the FH_GESTION rows their pages read (procedures, what each procedure
--- of an entity does, days the lists show, posting messages) and the menu entry of the older capture.
+-- of an entity does, posting messages), the menu entry of the older capture, Calranex's order check.
 SET NAMES utf8mb4;
 SET SESSION sql_mode = 'STRICT_TRANS_TABLES,NO_ENGINE_SUBSTITUTION,NO_BACKSLASH_ESCAPES';
 CREATE DATABASE IF NOT EXISTS FH_GESTION;
 CREATE DATABASE IF NOT EXISTS FH_CALRANEX;
 
-ALTER TABLE FH_GESTION.fh_incidencia ADD COLUMN IF NOT EXISTS Id_Prioridad INT NULL;
 ALTER TABLE FH_GESTION.fh_mensaje ADD COLUMN IF NOT EXISTS Men_Nombre VARCHAR(255) NULL;
 
 -- What a procedure does for an entity (id_propiedad): 1 transfer to another warehouse, 2 sends a 3B12
@@ -24,9 +23,6 @@ INSERT IGNORE INTO FH_GESTION.fh_procedimientopropiedad VALUES (2, 20, 6, 1), (2
 INSERT IGNORE INTO FH_GESTION.fh_estatus (id_Estatus, Est_Nombre, Est_Tipo) VALUES (3, 'Procesado', 1);
 INSERT IGNORE INTO FH_GESTION.fh_mensaje (Id_Mensaje, Men_Descripcion, Men_Nombre) VALUES
 (60, 'Partida sin afectar', 'Partida sin afectar'), (61, 'Existencia insuficiente en la ubicacion', 'Existencia insuficiente en la ubicacion');
-INSERT INTO FH_GESTION.fh_gestionparametro (pag_parametro, pag_valor)
-SELECT 'ID_Dias_FiltroOrdenSalida', '30' FROM DUAL
-WHERE NOT EXISTS (SELECT 1 FROM FH_GESTION.fh_gestionparametro WHERE pag_parametro = 'ID_Dias_FiltroOrdenSalida');
 
 -- The older outbound capture in the menu; the remission button of the outbound list.
 INSERT IGNORE INTO FH_GESTION.fh_menu (idMenu, idPadre, idNivel, id_opcion, me_url, Me_Descripcion, Me_en_US, me_FrameDestino) VALUES

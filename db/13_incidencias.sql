@@ -251,6 +251,11 @@ CREATE OR REPLACE PROCEDURE FH_CALRANEX.Sp_b2bCancelaRMA(IN pOrden varchar(255),
 BEGIN
   DECLARE vInc int;
   SELECT MAX(c.Id_Incidencia) INTO vInc FROM FH_CALRANEX.b2b_3b11cab c WHERE c.C3B11_SOHOrderNumber = pOrden;
+  UPDATE FH_CALRANEX.apartadopt p JOIN (SELECT a.Almacen, a.Producto, a.Consecutivo, a.Localizacion, SUM(a.Oda_Cantidad) AS q
+    FROM FH_CALRANEX.ordensalidadetalleapartado a JOIN FH_CALRANEX.ordensalidadetalle d ON d.ID_OrdenSalidaDetalle = a.ID_OrdenSalidaDetalle
+    JOIN FH_CALRANEX.ordensalida o ON o.ID_OrdenSalida = d.ID_OrdenSalida WHERE o.id_incidencia = vInc
+    GROUP BY a.Almacen, a.Producto, a.Consecutivo, a.Localizacion) x ON x.Almacen = p.Almacen AND x.Producto = p.Producto
+    AND x.Consecutivo = p.Consecutivo AND x.Localizacion = p.Localizacion SET p.Cantidad = p.Cantidad - x.q;
   DELETE a FROM FH_CALRANEX.ordensalidadetalleapartado a
     JOIN FH_CALRANEX.ordensalidadetalle d ON d.ID_OrdenSalidaDetalle = a.ID_OrdenSalidaDetalle
     JOIN FH_CALRANEX.ordensalida o ON o.ID_OrdenSalida = d.ID_OrdenSalida
