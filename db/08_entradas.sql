@@ -97,7 +97,7 @@ INSERT IGNORE INTO FH_GESTION.fh_moneda VALUES (1, 'Peso mexicano', 'MXN'), (2, 
 INSERT IGNORE INTO FH_GESTION.fh_incoterm VALUES (1, 'EXW'), (2, 'FOB'), (3, 'DDP');
 INSERT IGNORE INTO FH_GESTION.fh_aduana VALUES (1, 'Nuevo Laredo'), (2, 'Aeropuerto Ciudad de Mexico');
 INSERT IGNORE INTO FH_GESTION.fh_pais VALUES (1, 'Mexico', 'Mexico', 'MEX', 'MX'), (2, 'Estados Unidos', 'United States', 'USA', 'US');
-INSERT IGNORE INTO FH_GESTION.fh_mensaje VALUES (1, 'Partida afectada'), (2, 'La ubicacion no existe en el almacen');
+INSERT IGNORE INTO FH_GESTION.fh_mensaje (Id_Mensaje, Men_Descripcion) VALUES (1, 'Partida afectada'), (2, 'La ubicacion no existe en el almacen');
 INSERT IGNORE INTO FHL.tipodeenvio (id_TipoEnvio, Te_descripcion, te_tipo) VALUES (1, 'Nacional', 3), (2, 'Importacion', 3);
 INSERT IGNORE INTO FHL.unidad (Id_Unidad, Descripcion) VALUES (1, 'PIEZA'), (2, 'CAJA');
 -- Days the inbound list shows; the role whose people get the inbound notices; Calranex's label printer.
@@ -109,13 +109,15 @@ SELECT v.p, v.n, v.v FROM (
 WHERE NOT EXISTS (SELECT 1 FROM FH_GESTION.fh_gestionparametro g WHERE g.pag_parametro = v.n);
 
 DELIMITER $$
--- 'Genera': opens a ticket of the procedure for the entity with the identifier and note given.
+-- 'Genera': opens a ticket of the procedure for the entity with the identifier, note, priority and warehouse given.
 CREATE OR REPLACE PROCEDURE FH_GESTION.Sp_IncidenciasGenera(pAccion VARCHAR(20), pId INT, pProcedimiento INT, pEntidad INT,
-  pIdentificador VARCHAR(255), pNota VARCHAR(4000))
+  pIdentificador VARCHAR(255), pNota VARCHAR(4000), pPrioridad INT, pAlmacen INT)
 BEGIN
   IF pAccion = 'Genera' THEN
-    INSERT INTO FH_GESTION.fh_incidencia (Id_Incidencia, Id_Entidad, Id_Estatus, Id_Procedimiento, Inc_Identificador, Inc_Nota, Inc_Fecha_Alta)
-    SELECT IFNULL(MAX(Id_Incidencia), 0) + 1, pEntidad, 1, pProcedimiento, pIdentificador, pNota, NOW() FROM FH_GESTION.fh_incidencia;
+    INSERT INTO FH_GESTION.fh_incidencia (Id_Incidencia, Id_Entidad, Id_Estatus, Id_Procedimiento, Inc_Identificador, Inc_Nota, Inc_Fecha_Alta,
+      Id_Prioridad, Almacen)
+    SELECT IFNULL(MAX(Id_Incidencia), 0) + 1, pEntidad, 1, pProcedimiento, pIdentificador, pNota, NOW(), pPrioridad, pAlmacen
+    FROM FH_GESTION.fh_incidencia;
   END IF;
 END$$
 

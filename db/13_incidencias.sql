@@ -251,6 +251,7 @@ CREATE OR REPLACE PROCEDURE FH_CALRANEX.Sp_b2bCancelaRMA(IN pOrden varchar(255),
 BEGIN
   DECLARE vInc int;
   SELECT MAX(c.Id_Incidencia) INTO vInc FROM FH_CALRANEX.b2b_3b11cab c WHERE c.C3B11_SOHOrderNumber = pOrden;
+  DELETE FROM FH_CALRANEX.apartadopt WHERE Id_Incidencia = vInc;
   DELETE a FROM FH_CALRANEX.ordensalidadetalleapartado a
     JOIN FH_CALRANEX.ordensalidadetalle d ON d.ID_OrdenSalidaDetalle = a.ID_OrdenSalidaDetalle
     JOIN FH_CALRANEX.ordensalida o ON o.ID_OrdenSalida = d.ID_OrdenSalida

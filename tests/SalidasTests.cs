@@ -1,0 +1,257 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+
+namespace Tests;
+
+/// <summary>Outbound orders: header, lines with the stock check, reservations, posting; service orders.</summary>
+public class SalidasTests
+{
+    const string B = "FH_GALROLOR";
+
+    static string Unico(string prefijo) => prefijo + (DateTime.UtcNow.Ticks / 10 % 100000000);
+
+    static string Aviso(Web web) => WebUtility.HtmlDecode(Regex.Match(web.Page, @"window\.alert\('(.*?)'\);").Groups[1].Value);
+
+    static long Num(string b, string sql, params (string, object)[] args) => Convert.ToInt64(Db.Scalar(b, sql, args));
+
+    /// <summary>A warehouse with location A-01, a client and a product with stock put in by an inbound order; their keys.</summary>
+    static (int Almacen, int Cliente, string Producto) Catalogo(string b, string clave, int existencia)
+    {
+        int almacen = Random.Shared.Next(100000, 1000000), producto = almacen * 2;
+        Db.Execute(b, "insert into almacen (almacen, descripcion) values (@a, @d);" +
+            "insert into localizacion (almacen, localizacion, descripcion) values (@a, 'A-01', 'Pasillo A');" +
+            "insert into cliente (cliente, numerocliente, razonsocial, tipocliente) values (@a, @a, @d, 5);" +
+            "insert into entregalugar (cliente, entregalugar, calle, ciudad) values (@a, 1, 'Reforma 1', 'Toluca');" +
+            "insert into producto (producto, claveproducto, descripcion, bserie) values (@p, @k, 'Equipo', 'N');" +
+            "insert into idiomaproducto (producto, idioma, descripcion) values (@p, 1, 'Equipo');" +
+            "insert into ordenentrada (id_ordenentrada, id_incidencia, almacen, oen_referencia) values (@a, @a, @a, @d);" +
+            "insert into ordenentradadetalle (id_ordenentradadetalle, id_ordenentrada, producto, oed_consecutivo, oed_cantidad, localizacion) values (@a, @a, @p, 1, @n, 'A-01');" +
+            "call sp_CargaEntradaMasivaWeb(0, 0, 0, 0, @a, 1)",
+            ("@a", almacen), ("@d", "Salidas " + clave), ("@p", producto), ("@k", clave), ("@n", existencia));
+        return (almacen, almacen, clave);
+    }
+
+    /// <summary>Makes the header of an outbound order through its edit page; returns its ticket.</summary>
+    static async Task<string> Cabecera(Web web, string b, int almacen, int cliente, string clave, params (string, string)[] mas)
+    {
+        await web.Get("FH_OrdenSalidaCab.aspx");
+        await web.Post(("imgNuevo!", ""));
+        await web.Post(mas.Concat(new[] { ("cmbProcedimiento", "20"), ("cmbAlmacen", almacen.ToString()), ("cmbCliente", cliente.ToString()),
+            ("Ed_Identificador", clave), ("Ed_Referencia", clave), ("da_FechaEntrega", DateTime.Today.ToString("dd/MM/yyyy")),
+            ("Ed_TimeEntrega", "10:30"), ("imgGuarda!", "") }).ToArray());
+        Assert.Equal("Datos guardados", Aviso(web));
+        return Db.Scalar(b, "select id_incidencia from ordensalida where osa_referencia=@r", ("@r", clave)).ToString()!;
+    }
+
+    /// <summary>Finds the order in the list and ticks its row.</summary>
+    static async Task<(string, string)> Busca(Web web, string referencia)
+    {
+        await web.Get("FH_OrdenSalidaCab.aspx");
+        await web.Post(("Ed_BuscarOrden", referencia), ("imgBuscaOrden!", ""));
+        var fila = web.Page.Split("<tr").First(f => f.Contains(">" + referencia + "<"));
+        return (Regex.Match(fila, "name=\"([^\"]*chkSel0)\"").Groups[1].Value, "on");
+    }
+
+    /// <summary>Opens the lines of the order from the list and saves one line in the capture frame.</summary>
+    static async Task Partida(Web web, string referencia, string producto, string cantidad, string apartado)
+    {
+        await web.Post(await Busca(web, referencia), ("imgPartidas!", ""));
+        Assert.Contains("FH_OrdenSalidaDetEdit.aspx", web.Page);
+        await web.Get("FH_OrdenSalidaDetEdit.aspx");
+        await web.Post(("Ed_Producto", producto), ("ImgbuscaProd!", ""));
+        await web.Post(("Ed_Cantidad", cantidad), ("Ed_PartidaApartado", apartado), ("imgGuarda!", ""));
+    }
+
+    [Fact]
+    public async Task OrderReservedAndPostedTakesTheStockOut()
+    {
+        var clave = Unico("OS");
+        var (almacen, cliente, producto) = Catalogo(B, clave, 5);
+        var web = new Web();
+        await web.Login();
+        var inc = await Cabecera(web, B, almacen, cliente, clave);
+
+        await Partida(web, clave, producto, "3", "0");
+        Assert.Equal("Datos guardados", Aviso(web));
+        await web.Get("FH_ordensalidadet.aspx");
+        Assert.Contains(">" + producto + "<", web.Page);
+
+        // Reserve the line from the free stock of the frame, as a user picks the row and saves.
+        await web.Get("FH_disponible.aspx");
+        Assert.Matches(">5<", web.Page);
+        await web.Post(("__EVENTTARGET", Regex.Match(web.Page, @"__doPostBack\(&#39;([^&]*)&#39;").Groups[1].Value));
+        await web.Post(("imgAparta!", ""));
+        await web.Get("FH_apartado.aspx");
+        Assert.Contains(">A-01<", web.Page);
+        Assert.Equal(3L, Num(B, "select cantidad from apartadopt where almacen=@a", ("@a", almacen)));
+
+        await web.Post(await Busca(web, clave), ("imgSalidaInventario!", ""));
+        var accion = Regex.Match(web.Page, @"\.action='(fh_ordensalidacab\.aspx\?do=[^']*)'").Groups[1].Value;
+        Assert.NotEqual("", accion);
+        web.Page = Regex.Replace(web.Page, "(<form[^>]*action=\")[^\"]*", "${1}" + accion);
+        await web.Post();
+        Assert.Equal("Inventario afectado Ticket " + inc, Aviso(web));
+        Assert.Equal(2L, Num(B, "select existencia from existencia where almacen=@a", ("@a", almacen)));
+        Assert.Equal(2L, Num(B, "select cantidad from ubicacionpt where almacen=@a", ("@a", almacen)));
+        Assert.Equal(0L, Num(B, "select count(*) from apartadopt where almacen=@a", ("@a", almacen)));
+        Assert.Equal(3L, Num("FH_GESTION", "select id_estatus from fh_incidencia where id_incidencia=@i", ("@i", inc)));
+
+        // The remission (an Excel book) lists what the posted order took out.
+        await web.Get("FH_OrdenSalidaCab.aspx");
+        await web.Post(("imgRemision!", ""));
+        var hoja = new NPOI.HSSF.UserModel.HSSFWorkbook(new MemoryStream(web.Bytes)).GetSheetAt(0);
+        var filas = Enumerable.Range(0, hoja.LastRowNum + 1).Select(hoja.GetRow).Where(r => r != null).Select(r => string.Join("|", r.Cells));
+        Assert.Contains(filas, f => f.StartsWith(inc + "|") && f.Contains("|" + producto + "|"));
+    }
+
+    [Fact]
+    public async Task LineReservingMoreThanTheStockIsRefused()
+    {
+        var clave = Unico("OX");
+        var (almacen, cliente, producto) = Catalogo(B, clave, 2);
+        var web = new Web();
+        await web.Login();
+        var inc = await Cabecera(web, B, almacen, cliente, clave);
+        await Partida(web, clave, producto, "5", "5");
+        Assert.Equal("La cantidad apartada excede la existencia", Aviso(web));
+        Assert.Equal(0L, Num(B, "select count(*) from ordensalidadetalle d join ordensalida o on o.id_ordensalida=d.id_ordensalida where o.id_incidencia=@i", ("@i", inc)));
+    }
+
+    [Fact]
+    public async Task ServiceOrderIsSavedAndListed()
+    {
+        var clave = Unico("SV");
+        var hoy = DateTime.Today.ToString("dd/MM/yyyy");
+        var web = new Web();
+        await web.Login();
+        await web.Get("FH_OrdenServicioCab.aspx");
+        await web.Post(("imgNuevo!", ""));
+        await web.Post(("cmbProcedimiento", "22"), ("Ed_Identificador", clave), ("Ed_Solicitante", "Ana Ruiz"), ("Ed_Obs", "Revisar equipo"),
+            ("da_FechaEntrega", hoy), ("Ed_TimeEntrega", "12:00"), ("da_FechaEntragaSolicita", hoy), ("Ed_TimeEntregaSolicita", "09:00"), ("imgGuarda!", ""));
+        var orden = Db.Table(B, "select o.ose_personasolicita, o.ose_observaciones, i.id_entidad from ordenservicio o " +
+            "join FH_GESTION.fh_incidencia i on i.id_incidencia=o.id_incidencia where i.inc_identificador=@c", ("@c", clave));
+        Assert.Equal("ANA RUIZ|REVISAR EQUIPO|2", string.Join("|", orden.Rows[0].ItemArray));
+        await web.Get("FH_OrdenServicioCab.aspx");
+        await web.Post(("Ed_BuscarOrden", clave), ("imgBuscaOrden!", ""));
+        Assert.Contains(">" + clave + "<", web.Page);
+    }
+
+    [Fact]
+    public async Task HeaderIsEditedAndAReservationReleased()
+    {
+        var clave = Unico("OE");
+        var (almacen, cliente, producto) = Catalogo(B, clave, 4);
+        var web = new Web();
+        await web.Login();
+        await Cabecera(web, B, almacen, cliente, clave);
+        // The reserved quantity of the line is taken from the free stock when the line is saved.
+        await Partida(web, clave, producto, "3", "2");
+        Assert.Equal(2L, Num(B, "select cantidad from apartadopt where almacen=@a", ("@a", almacen)));
+
+        await web.Get("FH_apartado.aspx");
+        await web.Post(("__EVENTTARGET", Regex.Match(web.Page, @"__doPostBack\(&#39;([^&]*)&#39;").Groups[1].Value));
+        await web.Post(("Ed_Cantidad", "1"), ("imgAparta!", ""));
+        Assert.Equal(1L, Num(B, "select cantidad from apartadopt where almacen=@a", ("@a", almacen)));
+
+        await web.Post(await Busca(web, clave), ("imgEdit!", ""));
+        Assert.Contains("value=\"" + clave + "\"", web.Page);
+        await web.Post(("Ed_Obs", "Entregar en anden 2"), ("imgGuarda!", ""));
+        Assert.Equal("Datos guardados", Aviso(web));
+        Assert.Equal("ENTREGAR EN ANDEN 2", Db.Scalar(B, "select osa_observaciones from ordensalida where osa_referencia=@r", ("@r", clave)));
+    }
+
+    [Fact]
+    public async Task LinesAreLoadedFromAFile()
+    {
+        var clave = Unico("OF");
+        var (almacen, cliente, producto) = Catalogo(B, clave, 5);
+        var web = new Web();
+        await web.Login();
+        var inc = await Cabecera(web, B, almacen, cliente, clave);
+        await web.Post(await Busca(web, clave), ("imgCargaPartidas!", ""));
+        // Rows 1 and 2 are headings; from row 3 the quantity is in column B and the product in column D.
+        var libro = new NPOI.XSSF.UserModel.XSSFWorkbook();
+        var hoja = libro.CreateSheet("Partidas");
+        hoja.CreateRow(0).CreateCell(0).SetCellValue("Partidas");
+        hoja.CreateRow(1).CreateCell(1).SetCellValue("Cantidad");
+        var fila = hoja.CreateRow(2);
+        fila.CreateCell(1).SetCellValue(4);
+        fila.CreateCell(3).SetCellValue(producto);
+        var archivo = new MemoryStream();
+        libro.Write(archivo);
+        await web.PostFile("txtFile", clave + ".xlsx", archivo.ToArray(), ("Button1", "Cargar"));
+        Assert.Contains("Se ha procesado el archivo existosamente", web.Page);
+        Assert.Equal(4L, Num(B, "select d.osd_cantidad from ordensalidadetalle d join ordensalida o on o.id_ordensalida=d.id_ordensalida where o.id_incidencia=@i", ("@i", inc)));
+    }
+
+    [Fact]
+    public async Task OlderCaptureSavesAnOrderAndItsLine()
+    {
+        var clave = Unico("BT");
+        var (_, _, producto) = Catalogo(B, clave, 1);
+        var web = new Web();
+        await web.Login();
+        await web.Get("BrataTo/FH_OrdenSalida.aspx");
+        await web.Post(("Ed_Orden", clave), ("cmbProcedimiento", "20"), ("cmbEstatus", "1"), ("Ed_FechaSolEnt", DateTime.Today.ToString("dd/MM/yyyy")),
+            ("imgGuardaCabecera!", ""));
+        var fila = web.Page.Split("<tr").First(f => f.Contains(">" + clave + "<"));
+        await web.Post(("__EVENTTARGET", Regex.Match(fila, @"__doPostBack\(&#39;([^&]*)&#39;").Groups[1].Value));
+        await web.Post(("Ed_Producto", producto), ("Ed_Cantidad", "2"), ("cmbEstatusDetalle", "1"), ("imgGuardaDetalle!", ""));
+        Assert.Contains(">" + producto + "<", web.Page);
+        Assert.Equal(2L, Num(B, "select d.osd_cantidad from ordensalidadetalle d join ordensalida o on o.id_ordensalida=d.id_ordensalida where o.osa_orden=@o", ("@o", clave)));
+    }
+
+    [Fact]
+    public async Task PickListOfAnOrderOpensForItsAccount()
+    {
+        Db.Execute("FH_GESTION", "insert ignore into fh_persona (id_persona, Per_Nombre, Per_Alias, Per_Contrasena, per_estatus, per_FechaUltCambioPwd) " +
+            "values (1310, 'Surtido', 'surtido286', 'surtido286', 1, now());" +
+            "insert ignore into fh_personaacceso (id_persona, id_acceso, id_entidad1) values (1310, 1, 286);" +
+            "insert ignore into fh_personaroll (id_persona, id_roll, id_entidad, id_estatus) values (1310, 1, 286, 1)");
+        var clave = Unico("PK");
+        var (almacen, cliente, _) = Catalogo(B, clave, 1);
+        var web = new Web();
+        await web.Login("surtido286", "surtido286");
+        await Cabecera(web, B, almacen, cliente, clave);
+        await web.Post(await Busca(web, clave), ("imgPickList!", ""));
+        Assert.Contains("window.open('GeneraARchivo.aspx'", web.Page);
+    }
+
+    [Fact]
+    public async Task CalranexOrderSends3A4AndItsPostingA3B12Request()
+    {
+        const string c = "FH_CALRANEX";
+        Db.Execute("FH_GESTION", "insert ignore into fh_acceso (id_acceso, Acc_Servidor, Acc_Base, Acc_ClaveDocufy) values (173, '127.0.0.1', 'FH_CALRANEX', 'CALRANEX');" +
+            "insert ignore into fh_persona (id_persona, id_acceso, Per_RazonSocial, per_estatus) values (173, 173, 'FH_CALRANEX', 1);" +
+            "insert ignore into fh_persona (id_persona, Per_Nombre, Per_Alias, Per_Contrasena, per_estatus, per_FechaUltCambioPwd) values (1309, 'Salidas Calranex', 'salida173', 'salida173', 1, now());" +
+            "insert ignore into fh_personaacceso (id_persona, id_acceso, id_entidad1) values (1309, 173, 173);" +
+            "insert ignore into fh_personaroll (id_persona, id_roll, id_entidad, id_estatus) values (1309, 1, 173, 1);" +
+            "insert ignore into fh_procedimientopropiedad values (173, 20, 2, 1), (173, 20, 5, 1), (173, 20, 6, 1)");
+        Db.Execute(c, "insert ignore into fh_motivoregistromanual values (1, 'RMA sin stock')");
+        var clave = Unico("CX");
+        var (almacen, cliente, producto) = Catalogo(c, clave, 3);
+        var web = new Web();
+        await web.Login("salida173", "salida173");
+        var inc = await Cabecera(web, c, almacen, cliente, clave, ("cboMotivoRegistroManual", "1"));
+        await Partida(web, clave, producto, "3", "3");
+
+        await web.Post(await Busca(web, clave), ("ImgEnvia3a4!", ""));
+        Assert.Equal("Proceso terminado", Aviso(web));
+        await web.Post(await Busca(web, clave), ("imgSalidaInventario!", ""));
+        web.Page = Regex.Replace(web.Page, "(<form[^>]*action=\")[^\"]*", "${1}" + Regex.Match(web.Page, @"\.action='([^']*)'").Groups[1].Value);
+        await web.Post();
+        Assert.Equal("Inventario afectado Ticket " + inc, Aviso(web));
+        Assert.Equal(0L, Num(c, "select existencia from existencia where almacen=@a", ("@a", almacen)));
+
+        foreach (var (pip, tabla) in new[] { ("3A4", "b2b_3a4cab"), ("3B12", "b2b_3b12cab") })
+        {
+            var archivo = Db.Scalar(c, $"select c{pip}_archivo from {tabla} where id_incidencia=@i", ("@i", inc)).ToString()!;
+            var xml = Path.Combine(B2BTests.Carpeta("out"), "Enviar", Path.GetFileName(archivo.Replace('\\', '/')).Replace("txt", "xml"));
+            Assert.Contains(producto, File.ReadAllText(xml));
+        }
+    }
+}
