@@ -116,8 +116,10 @@ BEGIN
   IF pAccion = 'Genera' THEN
     INSERT INTO FH_GESTION.fh_incidencia (Id_Incidencia, Id_Entidad, Id_Estatus, Id_Procedimiento, Inc_Identificador, Inc_Nota, Inc_Fecha_Alta,
       Id_Prioridad, Almacen)
-    SELECT IFNULL(MAX(Id_Incidencia), 0) + 1, pEntidad, 1, pProcedimiento, pIdentificador, pNota, NOW(), pPrioridad, pAlmacen
+    SELECT LAST_INSERT_ID(IFNULL(MAX(Id_Incidencia), 0) + 1), pEntidad, 1, pProcedimiento, pIdentificador, pNota, NOW(), pPrioridad, pAlmacen
     FROM FH_GESTION.fh_incidencia;
+    -- The new ticket is what exec @r = Sp_IncidenciasGenera gives.
+    SET @RETURN_VALUE = LAST_INSERT_ID();
   END IF;
 END$$
 

@@ -57,18 +57,6 @@ public class Web
         return (new Uri(Url, WebUtility.HtmlDecode(action)), fields);
     }
 
-    /// <summary>Posts the current page's form as multipart/form-data, with a file in the file input given.</summary>
-    public async Task<string> PostFile(string input, string fileName, byte[] content, params (string Name, string Value)[] changes)
-    {
-        var fields = FormFields(Page);
-        foreach (var (name, value) in changes) fields[name] = value;
-        var form = new MultipartFormDataContent();
-        foreach (var f in fields) form.Add(new StringContent(f.Value), $"\"{f.Key}\"");
-        form.Add(new ByteArrayContent(content), $"\"{input}\"", $"\"{fileName}\"");
-        var action = Regex.Match(Page, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value;
-        return await Keep(await client.PostAsync(new Uri(Url, WebUtility.HtmlDecode(action)), form));
-    }
-
     /// <summary>Logs in through InicioSesion.aspx and returns the page it lands on.</summary>
     public async Task<string> Login(string user = "admin", string password = "admin")
     {
