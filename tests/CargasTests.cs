@@ -183,11 +183,14 @@ public class CargasTests
     }
 
     [Fact]
-    public async Task OpeningStockUploadMakesAnInboundOrder()
+    public async Task OpeningStockUploadMakesAnInboundOrderAndPostsIt()
     {
         var clave = Unico("EI");
         var (almacen, p1, p2) = Catalogo(B, clave);
         Db.Execute("FHL", "insert into carrier (Id_carrier, car_descripcion) values (@a, @d)", ("@a", almacen), ("@d", clave));
+        // The upload takes the order of the highest ticket as its own: the next ticket goes above those of orders other tests made.
+        Db.Execute("FH_GESTION", "insert into fh_incidencia (Id_Incidencia, Id_Estatus) select max(ID_Incidencia) + 1, 2 from FH_GALROLOR.ordenentrada " +
+            "having max(ID_Incidencia) >= (select max(Id_Incidencia) from fh_incidencia)");
         var nombres = new Dictionary<int, string> { [10] = "Almacen", [11] = "Factura", [12] = "Documento", [14] = "Cliente", [18] = "SKU", [19] = "UPC",
             [21] = "Cantidad", [31] = "FechaEntrada", [35] = "Transporte", [36] = "Proceso" };
         var encabezado = Enumerable.Range(1, 54).Select(c => (object?)(nombres.TryGetValue(c, out var n) ? n : "Col" + c)).ToArray();
@@ -195,10 +198,11 @@ public class CargasTests
             (18, "A-01"), (19, upc), (21, cantidad), (30, "Dolar"), (31, "2024/01/15"), (33, "Nacional"), (35, clave), (36, "RECEPCION"), (37, "EXW") };
         var archivo = clave + ".xls";
         await Sube("fh_EntradaInicial.aspx", "fuEntrada", archivo, Libro(encabezado, Fila(Cabecera(clave + "1", 5)), Fila(Cabecera(clave + "2", 7))),
-            ("imgGuarda!", ""));
+            ("chkAfectaInventario", "on"), ("imgGuarda!", ""));
         var log = Bitacora("log_" + archivo);
         Assert.Equal("Procesado|Procesado", Celda(log, 2, 2) + "|" + Celda(log, 3, 2));
         Assert.Equal($"{p1} 5|{p2} 7", Valores(B, "select p.ClaveProducto, d.Oed_Cantidad from ordenentrada o join ordenentradadetalle d on d.ID_OrdenEntrada = o.ID_OrdenEntrada join producto p on p.producto = d.Producto where o.Oen_Documento = @d order by 1", ("@d", "D" + clave)));
+        Assert.Equal("5|7", Valores(B, "select Existencia from existencia where Almacen = @a order by Producto", ("@a", almacen)));
 
         archivo = clave + "b.xls";
         await Sube("fh_EntradaInicial.aspx", "fuEntrada", archivo, Libro(encabezado, Fila(Cabecera(clave + "1", 5)), Fila(Cabecera(clave + "9", 7))), ("imgGuarda!", ""));
@@ -569,5 +573,29 @@ public class CargasTests
             ("rbArchivo", "1"), ("cboAlmacen", almacen.ToString()), ("imgGuarda!", ""));
         Assert.Equal("No se Encontro el Producto", Celda(Bitacora("log_BX" + clave + "b.xls"), 2, 24));
         Assert.Equal(0L, Convert.ToInt64(Db.Scalar(b, "select count(*) from importaciondet where impdet_Archivo = @a", ("@a", "BX" + clave + "b.xls"))));
+    }
+
+    [Fact]
+    public async Task BulkOutboundFileMakesTheOrderAndReservesItsStock()
+    {
+        var clave = Unico("SM");
+        var (almacen, p1, p2) = Catalogo(B, clave);
+        Db.Execute(B, "insert into existencia (Almacen, Producto, Existencia) select @a, producto, 10 from producto where ClaveProducto like @c;" +
+            "insert into existenciaserielote (Almacen, Producto, Consecutivo, Lote, Existencia) select @a, producto, 1, 'L1', 10 from producto where ClaveProducto like @c;" +
+            "insert into ubicacionpt (Almacen, Producto, Consecutivo, Localizacion, Cantidad) select @a, producto, 1, 'A-01', 10 from producto where ClaveProducto like @c",
+            ("@a", almacen), ("@c", clave + "-%"));
+        object?[] Fila(string referencia, string producto, int cantidad) =>
+            new object?[] { null, null, clave, referencia, clave, null, "2024/01/20", null, producto, cantidad, "L1", "A-01" };
+        byte[] Archivo(params object?[][] filas) => Libro(filas.Prepend(new object?[] { null, null, "Almacen" }).ToArray());
+        await Sube("m_FH_SalidaMasiva.aspx", "fuEntrada", clave + ".xls", Archivo(Fila(clave, p1, 3), Fila(clave, p2, 4)), ("imgGuarda!", ""));
+        var log = Bitacora("log_" + clave + ".xls");
+        Assert.Equal("Procesado|Procesado", Celda(log, 2, 1) + "|" + Celda(log, 3, 1));
+        Assert.Equal($"{p1} 3 3|{p2} 4 4", Valores(B, "select p.ClaveProducto, d.Osd_Cantidad, (select sum(a.Oda_Cantidad) from ordensalidadetalleapartado a " +
+            "where a.ID_OrdenSalidaDetalle = d.ID_OrdenSalidaDetalle) from ordensalida o join ordensalidadetalle d on d.ID_OrdenSalida = o.ID_OrdenSalida " +
+            "join producto p on p.producto = d.Producto where o.Osa_Referencia = @r and o.Id_Incidencia = @t order by 1", ("@r", clave), ("@t", Celda(log, 2, 2))));
+
+        await Sube("m_FH_SalidaMasiva.aspx", "fuEntrada", clave + "b.xls", Archivo(Fila(clave + "b", p1, 3), Fila(clave + "b", p2, 40)), ("imgGuarda!", ""));
+        Assert.Equal("No hay suficiente cantidad para apartar", Celda(Bitacora("log_" + clave + "b.xls"), 3, 1));
+        Assert.Equal(0L, Convert.ToInt64(Db.Scalar(B, "select count(*) from ordensalida where Osa_Referencia = @r", ("@r", clave + "b"))));
     }
 }
