@@ -13,7 +13,7 @@ using FlexCel.Core;
 
 namespace SylaLio
 {
-    public class FH_EntradaClientes
+    public class FH_EntradaClientes : System.Web.UI.Page
     {
         protected HtmlForm form1;
         protected Label lbTitulo;
