@@ -16,9 +16,7 @@ public class CargasTests
 {
     const string B = "FH_GALROLOR";
 
-    static string Unico(string prefijo) => prefijo + (DateTime.UtcNow.Ticks / 10 % 100000000);
 
-    static string Aviso(Web web) => WebUtility.HtmlDecode(Regex.Match(web.Page, @"window\.alert\('(.*?)'\);").Groups[1].Value);
 
     /// <summary>An .xls with the rows given from row 1 (a null leaves the cell empty; numbers are written as numbers).</summary>
     static byte[] Libro(params object?[][] filas)
@@ -80,7 +78,7 @@ public class CargasTests
     [Fact]
     public async Task ProductCatalogUploadChangesTheProducts()
     {
-        var clave = Unico("PC");
+        var clave = Web.Unico("PC");
         var (_, p1, p2) = Catalogo(B, clave);
         var archivo = clave + ".xls";
         await Sube("FH_EntradaProductos_bk.aspx", "fuEntrada", archivo, Libro(
@@ -94,7 +92,7 @@ public class CargasTests
     [Fact]
     public async Task ProductCatalogRowWithALetterInItsMaximumChangesNothing()
     {
-        var clave = Unico("PM");
+        var clave = Web.Unico("PM");
         var (_, p1, p2) = Catalogo(B, clave);
         var archivo = clave + ".xls";
         await Sube("FH_EntradaProductos_bk.aspx", "fuEntrada", archivo, Libro(
@@ -108,7 +106,7 @@ public class CargasTests
     [Fact]
     public async Task MinMaxUploadSetsTheProductsLimits()
     {
-        var clave = Unico("MM");
+        var clave = Web.Unico("MM");
         var (_, p1, p2) = Catalogo(B, clave);
         var archivo = clave + ".xls";
         var encabezado = new object?[] { "N° DE PARTE", "GRUPO", "DESCRIPCIÓN", "MÍNIMO", "MÁXIMO" };
@@ -127,7 +125,7 @@ public class CargasTests
     [Fact]
     public async Task CollectableProductsUploadMarksThePartsListedAsNotCollected()
     {
-        var clave = Unico("RC");
+        var clave = Web.Unico("RC");
         var (_, p1, p2) = Catalogo(B, clave);
         var archivo = clave + ".xls";
         await Sube("FH_CargaProductoRecolectable.aspx", "fuEntrada", archivo, Libro(
@@ -147,12 +145,12 @@ public class CargasTests
         var encabezado = new object?[] { "CP", "IATA", "830", "11", "14", "24", "2D" };
         var web = await Sube("FH_CargaZonaExtendida.aspx", "fuEntrada", archivo, Libro(new object?[] { "Zona extendida" }, encabezado,
             new object?[] { double.Parse(cp), "MEX", 1, 2, 3, 4, 5 }, new object?[] { double.Parse(nuevo), "TIJ", 0, 0, 0, 0, 1 }), ("imgGuarda!", ""));
-        Assert.Equal("Se proceso el archivo " + archivo, Aviso(web));
+        Assert.Equal("Se proceso el archivo " + archivo, web.Aviso);
         Assert.Equal($"{cp} MEX 1 2 3 4 5 0|{nuevo} TIJ 0 0 0 0 1 1", Valores("FHL", "select cod_cp, cod_iata, cod_830, cod_11, cod_14, cod_24, cod_2D, cod_compex from codigopostal where cod_cp in (@a, @b) order by cod_cp", ("@a", cp), ("@b", nuevo)));
 
         web = await Sube("FH_CargaZonaExtendida.aspx", "fuEntrada", archivo, Libro(new object?[] { "Zona extendida" }, encabezado,
             new object?[] { double.Parse(cp), "MEX", 9, 9, 9, 9, 9 }, new object?[] { double.Parse(nuevo), "TIJ", "x", 0, 0, 0, 1 }), ("imgGuarda!", ""));
-        Assert.Equal($"No se proceso el archivo {archivo} Valor numérico no válido: x", Aviso(web));
+        Assert.Equal($"No se proceso el archivo {archivo} Valor numérico no válido: x", web.Aviso);
         Assert.Equal("1", Db.Scalar("FHL", "select cod_830 from codigopostal where cod_cp = @a", ("@a", cp)).ToString());
         Assert.Contains("Valor numérico no válido: x", File.ReadAllText(Path.Combine(B2BTests.Root, "006_SylaLio", "src", "LogCargaZonaExtendida.txt")));
     }
@@ -160,12 +158,12 @@ public class CargasTests
     [Fact]
     public async Task CustomerStockFileIsComparedWithTheStock()
     {
-        var clave = Unico("IC");
+        var clave = Web.Unico("IC");
         var (almacen, p1, p2) = Catalogo(B, clave);
         var archivo = clave + ".xls";
         var web = await Sube("FH_Inventario_Cliente.aspx", "fuEntrada", archivo, Libro(new object?[] { "Inventario" }, new object?[] { "", "Producto", "", "Cantidad" },
             new object?[] { "", p1, "", 5, "", "", "", "", "", "A-01" }, new object?[] { "", p2, "", 7, "", "", "", "", "", "A-02" }), ("imgGuarda!", ""));
-        Assert.Equal("Archivo procesado", Aviso(web));
+        Assert.Equal("Archivo procesado", web.Aviso);
         Assert.Equal($"{p1} 5.00 A-01|{p2} 7.00 A-02", Valores("FH_AVAYA", "select ClaveProducto, Cantidad, Ubicacion from FH_Inventario_Cliente where Archivo = @a order by ClaveProducto", ("@a", archivo)));
         Db.Execute(B, "insert into existencia (Almacen, Producto, Existencia) select @a, producto, 6 from producto where ClaveProducto like @c", ("@a", almacen), ("@c", clave + "%"));
         await web.Post(("imgReporte!", ""));
@@ -185,7 +183,7 @@ public class CargasTests
     [Fact]
     public async Task OpeningStockUploadMakesAnInboundOrderAndPostsIt()
     {
-        var clave = Unico("EI");
+        var clave = Web.Unico("EI");
         var (almacen, p1, p2) = Catalogo(B, clave);
         Db.Execute("FHL", "insert into carrier (Id_carrier, car_descripcion) values (@a, @d)", ("@a", almacen), ("@d", clave));
         // The upload takes the order of the highest ticket as its own: the next ticket goes above those of orders other tests made.
@@ -269,18 +267,18 @@ public class CargasTests
     public async Task EDocumentUploadRegistersEachDocumentOnce()
     {
         const string b = "FH_AVAYA";
-        var control = Unico("ED");
+        var control = Web.Unico("ED");
         var web = await Cuenta(b, 2690);
         await web.Get("FH_CargaeDocument.aspx");
         var encabezado = new object?[] { "Control", "Nombre", "eDocument", "Documento" };
         await web.PostFile("fuPedidos", control + ".xls", Libro(encabezado, new object?[] { control, "Factura", "E1", "F-1.pdf" },
             new object?[] { control, "Pedimento", "E2", "P-1.pdf" }), ("imgGuardar!", ""));
-        Assert.Equal("Archivo procesado", Aviso(web));
+        Assert.Equal("Archivo procesado", web.Aviso);
         Assert.Equal("Factura E1 F-1.pdf|Pedimento E2 P-1.pdf", Valores(b, "select ed_Nombre, ed_eDocument, ed_Documento from FHL_Edocumento where ed_Control = @c order by 1", ("@c", control)));
 
         await web.Get("FH_CargaeDocument.aspx");
         await web.PostFile("fuPedidos", control + "b.xls", Libro(encabezado, new object?[] { control, "Factura", "E3", "F-2.pdf" }), ("imgGuardar!", ""));
-        Assert.Equal($"El documento Factura del control {control} ya fue registrado", Aviso(web));
+        Assert.Equal($"El documento Factura del control {control} ya fue registrado", web.Aviso);
         Assert.Equal("Archivo No procesado", Celda(Bitacora("log_" + control + "b.xls"), 1, 5));
     }
 
@@ -318,7 +316,7 @@ public class CargasTests
         var web = await Cuenta(b, 2690);
         await web.Get("FH_CargaPedidos.aspx");
         await web.PostFile("fuPedidos", "DO" + dO + ".txt", System.Text.Encoding.UTF8.GetBytes(texto), ("imgGuardar!", ""));
-        Assert.Equal("Archivo procesado", Aviso(web));
+        Assert.Equal("Archivo procesado", web.Aviso);
         Assert.Equal("10 IP-1 2.0000 2024-01-15|20 IP-2 2.0000 2024-01-15", Valores(b, "select ido_Item, ido_Material, ido_Cantidad, date_format(ido_Fecha, '%Y-%m-%d') from importaciondo where ido_DO = @d order by 1", ("@d", dO)));
 
         var encabezado = new object?[] { null, "Delivery Order", "Delivery Date", "Delivery Item", "Product", "Product Name", "Serial Number", "FUP",
@@ -339,7 +337,7 @@ public class CargasTests
     [Fact]
     public async Task RelabellingUploadKeepsEachProductsNewLabel()
     {
-        var clave = Unico("RE");
+        var clave = Web.Unico("RE");
         var (_, p1, p2) = Catalogo(B, clave);
         var encabezado = new object?[] { "Referencia", "Cliente", "UPC_ReEtiquetado", "UPC", "Descripcion", "NoArticulo", "SKU_Validar", "Cantidad",
             "Almacen", "Moneda", "PUnitario", "Total", "OrdenDeCompra", "CantidadPedido" };
@@ -356,7 +354,7 @@ public class CargasTests
     [Fact]
     public async Task LineItemsUploadGeneratesEachItem()
     {
-        var clave = Unico("LI");
+        var clave = Web.Unico("LI");
         var (_, p1, p2) = Catalogo(B, clave);
         var encabezado = new object?[] { "PO", "Entrega", "Cliente", "Venta", "Item", "Material", "Descripcion", "Cantidad", "Proforma", "Factura", "Rastreo" };
         object?[] Fila(string material) => new object?[] { "PO" + clave, "E1", "Cliente", "V1", "10", material, "Uno", 2, "PF", "F1", "R1" };
@@ -405,7 +403,7 @@ public class CargasTests
     [Fact]
     public async Task AsnUploadAddsItsProductsAndMakesTheInboundOrder()
     {
-        var clave = Unico("AS");
+        var clave = Web.Unico("AS");
         var (almacen, _, _) = Catalogo(B, clave);
         byte[] Archivo(params object?[][] filas) => Libro(Enumerable.Range(1, 4).Select(_ => new object?[] { "" }).Append(new object?[] { "Métier code" }).Concat(filas).ToArray());
         var web = new Web();
@@ -470,7 +468,7 @@ public class CargasTests
     [Fact]
     public async Task ImeiUploadMakesADistributionOrderForEachClient()
     {
-        var clave = Unico("IM");
+        var clave = Web.Unico("IM");
         var (almacen, _, _) = Catalogo(B, clave);
         Db.Execute(B, "insert into fh_clientegrupo values (@a, @d)", ("@a", almacen), ("@d", clave));
         object?[] Fila(object cliente, string imei) => new object?[] { "F" + imei, "Marca", "Modelo", imei, cliente, "Punto" };
@@ -526,7 +524,7 @@ public class CargasTests
     [Fact]
     public async Task InboundFileMakesTheInboundOrderOfEachInvoice()
     {
-        var clave = Unico("QE");
+        var clave = Web.Unico("QE");
         var (almacen, p1, p2) = Catalogo(B, clave);
         var encabezado = new object?[] { "PROVEEDOR ORIGEN", "FACTURA", "# OC", "CODIGO PRODUCTO", "DESCRIPCION", "CANTIDAD", "PRESENTACION ENVASE",
             "NUMERO DE PEDIMENTO", "FECHADO PEDIMENTO", "CANT.  ENVASES", "LOTE", "FECHA  MANUFACT", "FECHA  CADUCIDAD", "LOCALIDAD", "TIPO SERVICIO" };
@@ -549,7 +547,7 @@ public class CargasTests
     public async Task DalrotroCatalogAndItsBoxesMakeAnInboundOrder()
     {
         const string b = "FH_DALROTRO";
-        var clave = Unico("DR");
+        var clave = Web.Unico("DR");
         var (almacen, _, _) = Catalogo(b, clave);
         var web = await Cuenta(b, 2679);
         await web.Get("FH_EntradaProductos_bk.aspx");
@@ -578,7 +576,7 @@ public class CargasTests
     [Fact]
     public async Task BulkOutboundFileMakesTheOrderAndReservesItsStock()
     {
-        var clave = Unico("SM");
+        var clave = Web.Unico("SM");
         var (almacen, p1, p2) = Catalogo(B, clave);
         Db.Execute(B, "insert into existencia (Almacen, Producto, Existencia) select @a, producto, 10 from producto where ClaveProducto like @c;" +
             "insert into existenciaserielote (Almacen, Producto, Consecutivo, Lote, Existencia) select @a, producto, 1, 'L1', 10 from producto where ClaveProducto like @c;" +

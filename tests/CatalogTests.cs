@@ -11,9 +11,7 @@ public class CatalogTests
 {
     const string B = "FH_GALROLOR";
 
-    static string Unico(string prefijo) => prefijo + (DateTime.UtcNow.Ticks / 10 % 100000000);
 
-    static string Aviso(Web web) => WebUtility.HtmlDecode(Regex.Match(web.Page, @"window\.alert\('(.*?)'\);").Groups[1].Value);
 
     static string Valor(Web web, string campo) =>
         WebUtility.HtmlDecode(Regex.Match(Regex.Match(web.Page, $"<input[^>]*name=\"{campo}\"[^>]*>").Value, "value=\"([^\"]*)\"").Groups[1].Value);
@@ -36,11 +34,11 @@ public class CatalogTests
     [Fact]
     public async Task WarehouseIsAddedFoundAndChanged()
     {
-        var nombre = Unico("ALM");
+        var nombre = Web.Unico("ALM");
         var web = await Abre("FH_CatAlmacen.aspx");
         await web.Post(("imgNuevo!", ""));
         await web.Post(("txtDescripcion", nombre), ("txtDiferencia", "-6"), ("txtCiudad", "Toluca"), ("imgGuarda!", ""));
-        Assert.Equal("Registro guardado", Aviso(web));
+        Assert.Equal("Registro guardado", web.Aviso);
         var id = Db.Scalar(B, "select almacen from almacen where descripcion=@d", ("@d", nombre));
 
         await web.Get("FH_CatAlmacen.aspx");
@@ -48,34 +46,34 @@ public class CatalogTests
         await web.Post(Marca(web, nombre), ("imgEdit!", ""));
         Assert.Equal("Toluca", Valor(web, "txtCiudad"));
         await web.Post(("txtCiudad", "Puebla"), ("imgGuarda!", ""));
-        Assert.Equal("Registro actualizado", Aviso(web));
+        Assert.Equal("Registro actualizado", web.Aviso);
         Assert.Equal("Puebla", Db.Scalar(B, "select ciudad from almacen where almacen=@a", ("@a", id)));
     }
 
     [Fact]
     public async Task LocationOfAWarehouseIsAddedFoundAndChanged()
     {
-        var loc = Unico("L");
+        var loc = Web.Unico("L");
         var almacen = Convert.ToInt32(Db.Scalar(B, "select ifnull(max(almacen),0)+1 from almacen"));
         Db.Execute(B, "insert into almacen (almacen, descripcion) values (@a, @d)", ("@a", almacen), ("@d", "Almacen " + loc));
         var web = await Abre("FH_CatLocalidad.aspx");
         await web.Post(("imgNuevo!", ""));
         await web.Post(("cboAlmacen", almacen.ToString()), ("txtLocalidad", loc), ("TxtGrupo", "G1"), ("imgGuarda!", ""));
-        Assert.Equal("Registro guardado", Aviso(web));
+        Assert.Equal("Registro guardado", web.Aviso);
 
         await web.Get("FH_CatLocalidad.aspx");
         await web.Post(("txtLocalidad", loc), ("imgBuscaOrden!", ""));
         await web.Post(Marca(web, loc), ("imgEdit!", ""));
         Assert.Equal("G1", Valor(web, "TxtGrupo"));
         await web.Post(("TxtGrupo", "G2"), ("RbStatus", "0"), ("imgGuarda!", ""));
-        Assert.Equal("Registro actualizado", Aviso(web));
+        Assert.Equal("Registro actualizado", web.Aviso);
         Assert.Equal("G2 INACTIVO", Db.Scalar(B, "select concat(grupo,' ',status) from localizacion where almacen=@a and localizacion=@l", ("@a", almacen), ("@l", loc)));
     }
 
     [Fact]
     public async Task CalranexBinLocationIsAddedFoundAndChanged()
     {
-        var loc = Unico("R");
+        var loc = Web.Unico("R");
         var web = await Abre("fh_CatLocalizaciones.aspx");
         await web.Post(("imgNuevo!", ""));
         await web.Post(("Cbo_Almacen", "2"), ("TXT_Localizacion", loc), ("TXT_DesLocali", "Rack"), ("TXT_Piso", "1"), ("TXT_Pasillo", "A"), ("imgGuarda!", ""));
@@ -92,14 +90,14 @@ public class CatalogTests
     [Fact]
     public async Task ProductIsAddedFoundAndChanged()
     {
-        var clave = Unico("P");
+        var clave = Web.Unico("P");
         var familia = Convert.ToInt32(Db.Scalar(B, "select ifnull(max(FamiliaPT),0)+1 from familiapt"));
         Db.Execute(B, "insert into familiapt values (@f, @d)", ("@f", familia), ("@d", "Familia " + clave));
         var web = await Abre("fh_CatProductos.aspx");
         await web.Post(("imgNuevo!", ""));
         await web.Post(("txtNoProducto", clave), ("txtDescripcion", "Radio " + clave), ("cboFamilia", familia.ToString()),
             ("txtMinimo", "1"), ("txtMaximo", "10"), ("cbo_Comportamiento", "S"), ("imgGuarda!", ""));
-        Assert.Equal("Datos guardados", Aviso(web));
+        Assert.Equal("Datos guardados", web.Aviso);
 
         await web.Get("fh_CatProductos.aspx");
         await web.Post(("TextBox1", clave), ("imgBuscaOrden!", ""));
@@ -112,13 +110,13 @@ public class CatalogTests
     [Fact]
     public async Task BrandIsAddedFoundAndChanged()
     {
-        var nombre = Unico("MARCA");
+        var nombre = Web.Unico("MARCA");
         var fabricante = Convert.ToInt32(Db.Scalar(B, "select ifnull(max(Fabricante),0)+1 from fabricante"));
         Db.Execute(B, "insert into fabricante values (@f, @d)", ("@f", fabricante), ("@d", "Fabricante " + nombre));
         var web = await Abre("FH_MarcaCab.aspx");
         await web.Post(("imgNuevo!", ""));
         await web.Post(("cmbFabricante", fabricante.ToString()), ("txtDescripcion", nombre), ("imgGuarda!", ""));
-        Assert.Equal("Datos Guardados", Aviso(web));
+        Assert.Equal("Datos Guardados", web.Aviso);
 
         await web.Get("FH_MarcaCab.aspx");
         await web.Post(("txtBusca", nombre), ("imgBuscaOrden!", ""));
@@ -138,13 +136,13 @@ public class CatalogTests
     [Fact]
     public async Task ClientIsAddedFoundAndChanged()
     {
-        var numero = Unico("").Substring(1).TrimStart('0');
+        var numero = Web.Unico("").Substring(1).TrimStart('0');
         var pais = Catalogos(numero);
         var web = await Abre("fhCatClientes.aspx");
         await web.Post(("imgNuevo!", ""));
         await web.Post(("txtNoCte", numero), ("txtRazonSocial", "Cliente " + numero), ("txtCPCliente", "44100"), ("txtDireccion", "Juarez 1"),
             ("cmbEstado", "JAL"), ("cmbPais", pais.ToString()), ("imgGuarda!", ""));
-        Assert.Equal("Registro guardado", Aviso(web));
+        Assert.Equal("Registro guardado", web.Aviso);
         Assert.Equal("Juarez 1", Db.Scalar(B, "select el.Calle from cliente c join entregalugar el on el.Cliente=c.Cliente where c.NumeroCliente=@n", ("@n", numero)));
 
         await web.Get("fhCatClientes.aspx");
@@ -152,14 +150,14 @@ public class CatalogTests
         await web.Post(Marca(web, numero), ("imgEdit!", ""));
         Assert.Equal("Cliente " + numero, Valor(web, "txtRazonSocial"));
         await web.Post(("txtRazonSocial", "Cliente Norte"), ("imgGuarda!", ""));
-        Assert.Equal("Registro actualizado", Aviso(web));
+        Assert.Equal("Registro actualizado", web.Aviso);
         Assert.Equal("Cliente Norte", Db.Scalar(B, "select RazonSocial from cliente where NumeroCliente=@n", ("@n", numero)));
     }
 
     [Fact]
     public async Task DeliveryPlaceOfAClientIsAddedFoundAndChanged()
     {
-        var numero = Unico("").Substring(1).TrimStart('0');
+        var numero = Web.Unico("").Substring(1).TrimStart('0');
         var pais = Catalogos(numero);
         var cliente = Convert.ToInt32(Db.Scalar(B, "select ifnull(max(Cliente),0)+1 from cliente"));
         Db.Execute(B, "insert into cliente (Cliente, NumeroCliente, RazonSocial) values (@c, @n, 'Cliente de entregas')", ("@c", cliente), ("@n", numero));
@@ -170,7 +168,7 @@ public class CatalogTests
         await web.Post(("imgNuevo!", ""));
         await web.Post(("txtDireccion", "Hidalgo 5"), ("txtCPCliente", "44200"), ("cmbEstado", "JAL"), ("cmbPais", pais.ToString()),
             ("cmbTipoCliente", "L"), ("cmbZona", "1"), ("imgGuarda!", ""));
-        Assert.Equal("Lugar de entrega guardado", Aviso(web));
+        Assert.Equal("Lugar de entrega guardado", web.Aviso);
 
         await web.Get("fh_catLugarEntregaCte.aspx");
         await web.Post(("txtNoCliente", "Hidalgo"), ("imgBuscar!", ""));
@@ -183,46 +181,46 @@ public class CatalogTests
     [Fact]
     public async Task CustomerTypeIsAddedFoundAndChanged()
     {
-        var nombre = Unico("TIPO");
+        var nombre = Web.Unico("TIPO");
         var web = await Abre("fh_CatTipoCliente.aspx");
         await web.Post(("imgNuevo!", ""));
         await web.Post(("txtDescripcion", nombre), ("imgGuarda!", ""));
-        Assert.Equal("Registro guardado", Aviso(web));
+        Assert.Equal("Registro guardado", web.Aviso);
 
         await web.Get("fh_CatTipoCliente.aspx");
         await web.Post(("txtNoCliente", nombre), ("imgBuscaOrden!", ""));
         await web.Post(Marca(web, nombre), ("imgEdit!", ""));
         await web.Post(("txtDescripcion", nombre + "X"), ("imgGuarda!", ""));
-        Assert.Equal("Registro actualizado", Aviso(web));
+        Assert.Equal("Registro actualizado", web.Aviso);
         Assert.Equal(1L, Db.Scalar(B, "select count(*) from tipocliente where Descripcion=@d", ("@d", nombre + "X")));
     }
 
     [Fact]
     public async Task CarrierIsAddedFoundAndChanged()
     {
-        var nombre = Unico("TRANSP");
+        var nombre = Web.Unico("TRANSP");
         Db.Execute("FHL", "insert into carrier select 1, 'Propio', 1 from dual where not exists (select * from carrier)");
         var web = await Abre("FH_CarrierCab.aspx");
         await web.Post(("imgNuevo!", ""));
         await web.Post(("txtDescripcionCondVta", nombre), ("imgGuarda!", ""));
-        Assert.Equal("Registro guardado", Aviso(web));
+        Assert.Equal("Registro guardado", web.Aviso);
 
         await web.Get("FH_CarrierCab.aspx");
         await web.Post(("txtNoCliente", nombre), ("imgBuscaOrden!", ""));
         await web.Post(Marca(web, nombre), ("imgEdit!", ""));
         await web.Post(("txtDescripcionCondVta", nombre + "X"), ("imgGuarda!", ""));
-        Assert.Equal("Registro actualizado", Aviso(web));
+        Assert.Equal("Registro actualizado", web.Aviso);
         Assert.Equal(1L, Db.Scalar("FHL", "select count(*) from carrier where car_descripcion=@d", ("@d", nombre + "X")));
     }
 
     [Fact]
     public async Task BoxTypeIsAddedFoundAndChanged()
     {
-        var nombre = Unico("CAJA");
+        var nombre = Web.Unico("CAJA");
         var web = await Abre("FH_Cat_TipoCajaCab.aspx");
         await web.Post(("imgNuevo!", ""));
         await web.Post(("TxtTc_Descripcion", nombre), ("TxtTc_Alto", "10"), ("TxtTc_Largo", "20"), ("TxtTc_Ancho", "30"), ("imgGuarda!", ""));
-        Assert.Equal("Tipo de caja guardado", Aviso(web));
+        Assert.Equal("Tipo de caja guardado", web.Aviso);
 
         await web.Get("FH_Cat_TipoCajaCab.aspx");
         await web.Post(("TxtBusqueda", nombre), ("imgBuscaOrden!", ""));
@@ -235,25 +233,25 @@ public class CatalogTests
     [Fact]
     public async Task PriorityIsAddedFoundAndChanged()
     {
-        var nombre = Unico("PRIO");
+        var nombre = Web.Unico("PRIO");
         Db.Execute("FH_GESTION", "insert into fh_prioridad select 1, 'Normal' from dual where not exists (select * from fh_prioridad)");
         var web = await Abre("fh_catprioridad.aspx");
         await web.Post(("imgNuevo!", ""));
         await web.Post(("txtDescripcionCondVta", nombre), ("imgGuarda!", ""));
-        Assert.Equal("Registro guardado", Aviso(web));
+        Assert.Equal("Registro guardado", web.Aviso);
 
         await web.Get("fh_catprioridad.aspx");
         await web.Post(("TextBox1", nombre), ("imgBuscaOrden!", ""));
         await web.Post(Marca(web, nombre), ("imgEdit!", ""));
         await web.Post(("txtDescripcionCondVta", nombre + "X"), ("imgGuarda!", ""));
-        Assert.Equal("Registro actualizado", Aviso(web));
+        Assert.Equal("Registro actualizado", web.Aviso);
         Assert.Equal(1L, Db.Scalar("FH_GESTION", "select count(*) from fh_prioridad where pri_nombre=@d", ("@d", nombre + "X")));
     }
 
     [Fact]
     public async Task SalesConditionIsAddedAndChanged()
     {
-        var nombre = Unico("COND");
+        var nombre = Web.Unico("COND");
         var web = await Abre("fh_condicionventa.aspx?id=0");
         await web.Post(("txtDescripcionCondVta", nombre), ("imgGuarda!", ""));
         var id = Valor(web, "txtNoCondicionVta");
@@ -268,11 +266,11 @@ public class CatalogTests
     [Fact]
     public async Task TicketRelationIsAddedFoundAndChanged()
     {
-        var padre = Unico("T");
+        var padre = Web.Unico("T");
         var web = await Abre("FH_Cat_IncidenciaRelacion.aspx");
         await web.Post(("txtTicketPadre", padre), ("imgBuscaOrden!", ""));
         await web.Post(("TxtTicketHijo", padre + "H"), ("txtReferencia", "Reenvio"), ("imgGuarda!", ""));
-        Assert.Equal("Relación guardada", Aviso(web));
+        Assert.Equal("Relación guardada", web.Aviso);
 
         await web.Post(Marca(web, padre + "H"), ("imgEdit!", ""));
         Assert.Equal("Reenvio", Valor(web, "txtReferencia"));
@@ -283,20 +281,20 @@ public class CatalogTests
     [Fact]
     public async Task EmptyRequiredFieldsShowTheirMessageAndSaveNothing()
     {
-        var nombre = Unico("VACIO");
+        var nombre = Web.Unico("VACIO");
         var web = await Abre("Fh_CatAlmacenEdit.aspx?id=0");
         await web.Post(("txtCiudad", nombre), ("txtDiferencia", "-6"), ("imgGuarda!", ""));
-        Assert.Equal("Es necesario escribir la descripción", Aviso(web));
+        Assert.Equal("Es necesario escribir la descripción", web.Aviso);
         Assert.Equal(0L, Db.Scalar(B, "select count(*) from almacen where ciudad=@c", ("@c", nombre)));
 
         await web.Get("fh_producto.aspx?id=0");
         await web.Post(("txtNoProducto", nombre), ("txtMinimo", "1"), ("txtMaximo", "10"), ("imgGuarda!", ""));
-        Assert.Equal("Debes Escribir la descripción", Aviso(web));
+        Assert.Equal("Debes Escribir la descripción", web.Aviso);
         Assert.Equal(0L, Db.Scalar(B, "select count(*) from producto where ClaveProducto=@c", ("@c", nombre)));
 
         await web.Get("FH_Cat_IncidenciaRelacion.aspx");
         await web.Post(("txtTicketPadre", nombre), ("txtReferencia", "Sin hijo"), ("imgGuarda!", ""));
-        Assert.Equal("Capture el ticket padre y el ticket relacionado", Aviso(web));
+        Assert.Equal("Capture el ticket padre y el ticket relacionado", web.Aviso);
         Assert.Equal(0L, Db.Scalar("FHL", "select count(*) from fhl_incidenciarelacion where Inr_TicketPadre=@p", ("@p", nombre)));
     }
 }

@@ -15,7 +15,6 @@ public class DistribucionTests
     static int siguiente = (int)(DateTimeOffset.UtcNow.ToUnixTimeSeconds() % 10000000) * 100;
     static int Nuevo() => Interlocked.Increment(ref siguiente);
 
-    static string Aviso(Web web) => WebUtility.HtmlDecode(Regex.Match(web.Page, @"window\.alert\('(.*?)'\);").Groups[1].Value);
 
     static (string, string) Marca(Web web, string texto, int columna = 0)
     {
@@ -87,7 +86,7 @@ public class DistribucionTests
         await web.Post(("txtCantidadServAd", "2"), ("txtNoPersonas", "3"), ("imgAgregar!", ""));
         await web.Post(DatosDeLaOrden.Append(("txtHoraIncioCompromiso", "09:00")).Append(("imgGuarda!", "")).ToArray());
 
-        Assert.Equal("Orden de distribución guardada", Aviso(web));
+        Assert.Equal("Orden de distribución guardada", web.Aviso);
         Assert.Equal("2 3", string.Join(" ", Db.Table("FHL", "select s.Osa_Cantidad, s.Osa_NoPersonas from ordendistribucionservadicionales s" +
             " join ordendistribucion o on o.Id_OrdenDistribucion = s.Id_OrdenDistribucion where o.Id_Incidencia = @t and s.Id_ServicioAdicional = 1", ("@t", t)).Rows[0].ItemArray));
         Assert.Equal("RMA" + t, Db.Scalar("FHL", "select Odi_Referencia from ordendistribucion where Id_Incidencia = @t", ("@t", t)));
@@ -108,7 +107,7 @@ public class DistribucionTests
         await web.Post(("txtIncidenciasSalida", t.ToString()), ("imgAgregaTicket!", ""));
         await web.Post(DatosDeLaOrden.Append(("cmbProcedimiento", "18")).Append(("txtHoraIncioCompromiso", "09:00")).Append(("imgGuarda!", "")).ToArray());
 
-        Assert.Equal("Orden de distribución guardada", Aviso(web));
+        Assert.Equal("Orden de distribución guardada", web.Aviso);
         Assert.Equal("SO" + t, Db.Scalar(C, "select C3B13_SCHOrderNumber from b2b_3b13cab where Id_Incidencia = @t", ("@t", t)));
         Assert.Contains(Directory.GetFiles(B2BTests.Carpeta("out"), "FHL_3B13_*.xml").Select(File.ReadAllText), x => x.Contains("SO" + t));
     }
@@ -121,7 +120,7 @@ public class DistribucionTests
         await web.Post(("txtIncidenciasSalida", t.ToString()), ("imgAgregaTicket!", ""));
         await web.Post(DatosDeLaOrden.Append(("imgGuarda!", "")).ToArray());
 
-        Assert.Equal("La hora de inicio del compromiso es requerida", Aviso(web));
+        Assert.Equal("La hora de inicio del compromiso es requerida", web.Aviso);
         Assert.Equal(0L, Db.Scalar("FHL", "select count(*) from ordendistribucion where Id_Incidencia = @t", ("@t", t)));
     }
 
@@ -133,7 +132,7 @@ public class DistribucionTests
         await web.Post(Marca(web, t.ToString()), ("imgPartidas!", ""));
         await web.Post(("imgNuevo!", ""));
         await web.Post(("cmbProducto", "P" + t), ("Ed_Cantidad", "3"), ("imgGuarda!", ""));
-        Assert.Equal("Datos Guardados", Aviso(web));
+        Assert.Equal("Datos Guardados", web.Aviso);
 
         await web.Post(("imgRegresa!", ""));
         var fila = web.Page.Split("<tr").Single(f => f.Contains(">P" + t + "<") && f.Contains(">3.00<"));
@@ -167,14 +166,14 @@ public class DistribucionTests
         Assert.Contains("FH_OrdeDistribucionDocumentosCab.aspx", web.Page);
         await web.Get("FH_OrdenDistribucionDocumentos.aspx");
         await web.Post(("txtDocumentos", "FACTURA " + t), ("imgGuarda!", ""));
-        Assert.Equal("Registro actualizado", Aviso(web));
+        Assert.Equal("Registro actualizado", web.Aviso);
 
         await web.Get("FH_OrdeDistribucionDocumentosCab.aspx");
         var fila = web.Page.Split("<tr").Single(f => f.Contains(">FACTURA " + t + "<"));
         Assert.Contains(">RMA" + t + "<", fila);
         var id = Db.Scalar("FHL", "select id_OrdenDistribucionDoc from ordendistribuciondocumentos where id_Incidencia = @t", ("@t", t));
         await web.Get("FH_OrdeDistribucionDocumentosCab.aspx?do=" + id);
-        Assert.Equal("Se dio de baja el documento", Aviso(web));
+        Assert.Equal("Se dio de baja el documento", web.Aviso);
         Assert.DoesNotContain("FACTURA " + t, web.Page);
     }
 
@@ -185,9 +184,9 @@ public class DistribucionTests
         var web = await ListaConOrden(t);
         await web.Post(Marca(web, t.ToString()), ("imgPallets!", ""));
         await web.Post(("DdlOdp_TipoPallet", "EUROPEO"), ("TxtOdp_Largo", "1.2"), ("TxtOdp_Ancho", "0.8"), ("TxtOdp_Alto", "1.5"), ("TxtOdp_Peso", "250"), ("imgGuardar!", ""));
-        Assert.Equal("Pallet guardado", Aviso(web));
+        Assert.Equal("Pallet guardado", web.Aviso);
         await web.Post(("TxtOdp_Largo", "x"), ("TxtOdp_Ancho", "1"), ("TxtOdp_Alto", "1"), ("TxtOdp_Peso", "1"), ("imgGuardar!", ""));
-        Assert.Equal("Largo debe de ser un dato númerico.", Aviso(web));
+        Assert.Equal("Largo debe de ser un dato númerico.", web.Aviso);
 
         var pallet = Db.Table("FHL", "select Odp_NumPallet, Odp_TipoPallet, Odp_Peso from ordendistribucionpallet where ID_Incidencia = @t", ("@t", t));
         Assert.Equal(1, pallet.Rows.Count);
@@ -201,9 +200,9 @@ public class DistribucionTests
         var bolsa = "B" + t;
         var web = await Abre("FH_EscaneoBolsaCab.aspx");
         await web.Post(("txtTicket", t.ToString()), ("txtBolsa", bolsa), ("imgGuarda!", ""));
-        Assert.Equal("", Aviso(web));
+        Assert.Equal("", web.Aviso);
         await web.Post(("txtTicket", t.ToString()), ("txtBolsa", bolsa), ("imgGuarda!", ""));
-        Assert.Equal("La bolsa " + bolsa + " ya fue escaneada", Aviso(web));
+        Assert.Equal("La bolsa " + bolsa + " ya fue escaneada", web.Aviso);
 
         await web.Get("FH_EscaneoBolsa.aspx");
         await web.Post(("TxtNoBolsa", bolsa), ("__EVENTTARGET", "TxtNoBolsa"));
@@ -224,7 +223,7 @@ public class DistribucionTests
         await web.Post(Marca(web, "4200.00"), ("imgEdit!", ""));
         await web.Post(("imgGuarda!", ""));
 
-        Assert.Equal("Tarifa guardada", Aviso(web));
+        Assert.Equal("Tarifa guardada", web.Aviso);
         var tarifa = Db.Table("FHL", "select ID_Tabulador, Id_EstadoOrigen, Id_EstadoDestino, ID_VehiculoFamilia from ordendistribucion where Id_Incidencia = @t", ("@t", t));
         Assert.Equal("2 9 19 2", string.Join(" ", tarifa.Rows[0].ItemArray));
     }
@@ -239,10 +238,10 @@ public class DistribucionTests
         await web.Post(Marca(web, t.ToString()), ("imgLongDistance!", ""));
         Assert.Contains(">P" + t + "<", web.Page);
         await web.Post(("imgEnviaCorreo!", ""));
-        Assert.Equal("La persona que autoriza el LDD es requerida", Aviso(web));
+        Assert.Equal("La persona que autoriza el LDD es requerida", web.Aviso);
         await web.Post(("txtAutorizaLDD", "GERENTE " + t), ("imgEnviaCorreo!", ""));
 
-        Assert.Equal("Se envio notificacion", Aviso(web));
+        Assert.Equal("Se envio notificacion", web.Aviso);
         Assert.Equal("GERENTE " + t, Db.Scalar("FHL", "select odi_AutorizacionLongDistance from ordendistribucion where Id_Incidencia = @t", ("@t", t)));
         var correo = Archivos(B2BTests.Root, "run", "mail").Select(File.ReadAllText).Single(x => x.Contains("Ticket " + t + " Notificacion de Long Distance"));
         Assert.Contains("ldd@localhost", correo);
@@ -267,7 +266,7 @@ public class DistribucionTests
         await web.Post(("cmbvehiculo", "1"), ("__EVENTTARGET", "cmbvehiculo"));
         await web.Post(("cmbOperador", operador.ToString()), ("cmbNumEco", "1"), ("txtReferencia", "RUTA " + t1), ("cmbZona", "1"),
             ("da_Ini", DateTime.Today.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture)), ("imgGuarda!", ""));
-        Assert.Equal("Se registro el Manifiesto", Aviso(web));
+        Assert.Equal("Se registro el Manifiesto", web.Aviso);
 
         await web.Get("FH_Manifiesto_Cab.aspx");
         await web.Post(("txtDescripcion", "RUTA " + t1), ("imgBuscaOrden!", ""));
@@ -295,7 +294,7 @@ public class DistribucionTests
         Assert.Contains(">OD-" + t + "<", web.Page.Split("id=\"GrSolicitudesDist\"")[0]);
         await web.Post(("cmbOperador", operador.ToString()), ("cmbUnidadTransporte", "1"), ("cmbZona", "1"),
             ("cmbMontacarguista", montacarguista.ToString()), ("cmbEstatus", "1"), ("imgGuardar!", ""));
-        Assert.Equal("Se registro el Manifiesto", Aviso(web));
+        Assert.Equal("Se registro el Manifiesto", web.Aviso);
         var manifiesto = Db.Scalar("FHL", "select d.id_Manifiesto from fh_manifiestodetalle d join ordendistribucion o on o.Id_OrdenDistribucion = d.id_ordendistribucion where o.Id_Incidencia = @t", ("@t", t)).ToString();
 
         await web.Get("fh_catmanifiestos.aspx");
@@ -309,7 +308,7 @@ public class DistribucionTests
         await web.Get("fh_catmanifiestos.aspx");
         await web.Post(("txtBusqueda", manifiesto), ("__EVENTTARGET", Regex.Match(fila, @"__doPostBack\(&#39;([^&]*)&#39;").Groups[1].Value));
         await web.Post(("imgTerminaServicio!", ""));
-        Assert.Equal("Manifiesto actualizado", Aviso(web));
+        Assert.Equal("Manifiesto actualizado", web.Aviso);
         Assert.Equal(3, Convert.ToInt32(Db.Scalar("FHL", "select id_estatus from fh_manifiesto where id_manifiesto = @m", ("@m", manifiesto))));
     }
 
@@ -323,7 +322,7 @@ public class DistribucionTests
         await web.Post(("cmbOperador", operador.ToString()), ("cmbUnidadTransporte", "1"), ("cmbZona", "2"), ("cmbMontacarguista", montacarguista.ToString()),
             ("cmbAuxiliar", auxiliar.ToString()), ("cmbEstatus", "1"), ("imgGuardar!", ""));
 
-        Assert.Equal("Se registraron todas las solicitudes", Aviso(web));
+        Assert.Equal("Se registraron todas las solicitudes", web.Aviso);
         Assert.Equal(2, Convert.ToInt32(Db.Scalar("FHL", "select m.id_zona from fh_manifiesto m join fh_manifiestodetalle d on d.id_Manifiesto = m.id_manifiesto" +
             " join ordendistribucion o on o.Id_OrdenDistribucion = d.id_ordendistribucion where o.Id_Incidencia = @t", ("@t", t))));
     }

@@ -10,9 +10,7 @@ namespace Tests;
 /// <summary>Inbound orders: the header, its lines and their posting into stock; receipt labels; the notices it sends.</summary>
 public class EntradasTests
 {
-    static string Unico(string prefijo) => prefijo + (DateTime.UtcNow.Ticks / 10 % 100000000);
 
-    static string Aviso(Web web) => WebUtility.HtmlDecode(Regex.Match(web.Page, @"window\.alert\('(.*?)'\);").Groups[1].Value);
 
     /// <summary>A warehouse with location A-01, a customer and two products (with UPC) in the database; returns their keys.</summary>
     static (int Almacen, int Cliente, string P1, string P2) Catalogo(string b, string clave)
@@ -34,7 +32,7 @@ public class EntradasTests
         await web.Post(("imgNuevo!", ""));
         await web.Post(("cmbAlmacen", almacen.ToString()), ("cmbCliente", cliente.ToString()), ("Ed_Referencia", referencia),
             ("Ed_Documento", "F-1"), ("Ed_NumeroControl", "NC-1"), ("imgGuarda!", ""));
-        Assert.Equal("Datos guardados", Aviso(web));
+        Assert.Equal("Datos guardados", web.Aviso);
         return Db.Scalar(b, "select id_incidencia from ordenentrada where oen_referencia=@r", ("@r", referencia)).ToString()!;
     }
 
@@ -69,7 +67,7 @@ public class EntradasTests
     public async Task OrderWithTwoLinesIsPostedIntoStockAndMailed()
     {
         const string b = "FH_GALROLOR";
-        var clave = Unico("OE");
+        var clave = Web.Unico("OE");
         var (almacen, cliente, p1, p2) = Catalogo(b, clave);
         Db.Execute("FH_GESTION", "update fh_persona set per_correo='entradas@localhost' where id_persona=1");
         var web = new Web();
@@ -77,9 +75,9 @@ public class EntradasTests
         var inc = await Cabecera(web, b, almacen, cliente, clave);
 
         await Partida(web, clave, p1, "3");
-        Assert.Equal("Datos Guardados", Aviso(web));
+        Assert.Equal("Datos Guardados", web.Aviso);
         await Partida(web, clave, p2, "2");
-        Assert.Equal("Datos Guardados", Aviso(web));
+        Assert.Equal("Datos Guardados", web.Aviso);
         await web.Get("FH_OrdenEntradaDet.aspx");
         Assert.Contains(">" + p1 + "<", web.Page);
         await web.Get("FH_OrdenEntradaDetCab.aspx");
@@ -87,7 +85,7 @@ public class EntradasTests
         Assert.Equal(0L, Convert.ToInt64(Db.Scalar(b, "select count(*) from existencia where almacen=@a", ("@a", almacen))));
 
         await Afecta(web, clave);
-        Assert.Equal("Inventario afectado", Aviso(web));
+        Assert.Equal("Inventario afectado", web.Aviso);
         var stock = Db.Table(b, "select p.claveproducto, e.existencia, u.cantidad from existencia e join producto p on p.producto=e.producto " +
             "join ubicacionpt u on u.almacen=e.almacen and u.producto=e.producto and u.localizacion='A-01' where e.almacen=@a order by 1", ("@a", almacen));
         Assert.Equal(new[] { $"{p1} 3 3", $"{p2} 2 2" }, stock.Rows.Cast<System.Data.DataRow>().Select(r => $"{r[0]} {r[1]} {r[2]}"));
@@ -99,13 +97,13 @@ public class EntradasTests
     public async Task LineWithoutQuantityIsRefused()
     {
         const string b = "FH_GALROLOR";
-        var clave = Unico("OV");
+        var clave = Web.Unico("OV");
         var (almacen, cliente, p1, _) = Catalogo(b, clave);
         var web = new Web();
         await web.Login();
         var inc = await Cabecera(web, b, almacen, cliente, clave);
         await Partida(web, clave, p1, "");
-        Assert.Equal("No es posible guardar datos", Aviso(web));
+        Assert.Equal("No es posible guardar datos", web.Aviso);
         Assert.Equal(0L, Convert.ToInt64(Db.Scalar(b, "select count(*) from ordenentradadetalle d join ordenentrada o on o.id_ordenentrada=d.id_ordenentrada where o.id_incidencia=@i", ("@i", inc))));
     }
     /// <summary>Calranex's account (entity 173, database FH_CALRANEX) and a user of it; logs in with it.</summary>
@@ -131,7 +129,7 @@ public class EntradasTests
     public async Task CalranexReceiptTellsTheStatusServiceAndPrintsItsLabels()
     {
         const string b = "FH_CALRANEX";
-        var rma = Unico("RMA");
+        var rma = Web.Unico("RMA");
         var (almacen, cliente, p1, _) = Catalogo(b, rma);
         Db.Execute(b, "update producto set bserie='S' where claveproducto=@p", ("@p", p1));
         var web = await Calranex();
@@ -144,7 +142,7 @@ public class EntradasTests
         await web.Post(await Busca(web, rma), ("img_ImprimeEtiquetas!", ""));
         var fila = web.Page.Split("<tr").First(f => f.Contains(">" + p1 + "<"));
         await web.Post((Regex.Match(fila, "name=\"([^\"]*chkSel0)\"").Groups[1].Value, "on"), ("imgImprime!", ""));
-        Assert.Equal("Impresion realizada", Aviso(web));
+        Assert.Equal("Impresion realizada", web.Aviso);
         Assert.Contains(Archivos("partners", "CalranexDGI"), x => x.Contains("<ProductIdentifier>" + p1 + "</ProductIdentifier>"));
         Assert.Contains(Archivos("printer", "ZEBRA_RECIBO"), x => x.Contains("^FD1P: " + p1 + "^FS") && x.Contains("SERIAL: SN" + rma.ToUpper()));
     }
@@ -153,7 +151,7 @@ public class EntradasTests
     public async Task CalranexReceiptPostedFromItsLinesTellsThePickup()
     {
         const string b = "FH_CALRANEX";
-        var rma = Unico("RMP");
+        var rma = Web.Unico("RMP");
         var (almacen, cliente, p1, _) = Catalogo(b, rma);
         var web = await Calranex();
         await Cabecera(web, b, almacen, cliente, rma);
@@ -162,7 +160,7 @@ public class EntradasTests
         var accion = Regex.Match(web.Page, @"\.action='(FH_OrdenEntradaDetEdit\.aspx\?do=[^']*)'").Groups[1].Value;
         web.Page = Regex.Replace(web.Page, "(<form[^>]*action=\")[^\"]*", "${1}" + accion);
         await web.Post();
-        Assert.Equal("Inventario afectado", Aviso(web));
+        Assert.Equal("Inventario afectado", web.Aviso);
         Assert.Equal(2L, Convert.ToInt64(Db.Scalar(b, "select existencia from existencia where almacen=@a", ("@a", almacen))));
         Assert.Contains(Archivos("partners", "MelvifenStatusUpdateWebServicesService"), x => x.Contains("updatePickupMade") && x.Contains(rma.ToUpper()));
         Assert.Equal("P", Db.Scalar(b, "select Wcr_Tipo from WsCalranexReturn where Wcr_Referencia=@r", ("@r", rma.ToUpper())));
@@ -171,7 +169,7 @@ public class EntradasTests
     public async Task ReceiptOfAShipNoticeSendsItsReceiptNotice()
     {
         const string b = "FH_CALRANEX";
-        var rma = Unico("ASN");
+        var rma = Web.Unico("ASN");
         var (almacen, cliente, p1, _) = Catalogo(b, rma);
         var web = await Calranex();
         var inc = await Cabecera(web, b, almacen, cliente, rma);
@@ -179,7 +177,7 @@ public class EntradasTests
             "values (@a, @i, @a, @d, 'CALRANEX', 'FHL')", ("@i", inc), ("@a", almacen), ("@d", "D" + rma));
         await Partida(web, rma, p1, "4");
         await Afecta(web, rma);
-        Assert.Equal("Inventario afectado", Aviso(web));
+        Assert.Equal("Inventario afectado", web.Aviso);
         var aviso = Db.Table(b, "select c.C4B2_RIHOrderNumber, c.C4B2_T_RPartnerId, d.D4B2_RIDProductIdentification, d.D4B2_RIDRecivedQuantity, c.C4B2_Archivo " +
             "from b2b_4b2cab c join b2b_4b2det d on d.Id_B2B_4B2_Cab=c.Id_B2B_4B2_Cab where c.Id_Incidencia=@i", ("@i", inc)).Rows[0];
         Assert.Equal($"D{rma} CALRANEX {p1} 4", $"{aviso[0]} {aviso[1]} {aviso[2]} {aviso[3]}");
@@ -189,7 +187,7 @@ public class EntradasTests
     public async Task HeaderIsOpenedFromTheListAndChanged()
     {
         const string b = "FH_GALROLOR";
-        var clave = Unico("OH");
+        var clave = Web.Unico("OH");
         var (almacen, cliente, _, _) = Catalogo(b, clave);
         var web = new Web();
         await web.Login();
@@ -197,14 +195,14 @@ public class EntradasTests
         await web.Post(await Busca(web, clave), ("imgEdit!", ""));
         Assert.Contains("value=\"" + inc + "\"", web.Page);
         await web.Post(("Ed_Obs", "entrega parcial"), ("imgGuarda!", ""));
-        Assert.Equal("Datos guardados", Aviso(web));
+        Assert.Equal("Datos guardados", web.Aviso);
         Assert.Equal("ENTREGA PARCIAL", Db.Scalar(b, "select oen_observaciones from ordenentrada where id_incidencia=@i", ("@i", inc)));
     }
     [Fact]
     public async Task GalrolorReceiptOfAShipNoticeIsReportedToItsTransferService()
     {
         const string b = "FH_GALROLOR";
-        var clave = Unico("OT");
+        var clave = Web.Unico("OT");
         var (almacen, cliente, p1, _) = Catalogo(b, clave);
         var web = new Web();
         await web.Login();
@@ -213,7 +211,7 @@ public class EntradasTests
             "insert into b2b_3b2cab (Id_B2B_3B2_Cab, Id_Incidencia, almacen) values (@a, @i, @a)", ("@i", inc), ("@a", almacen));
         await Partida(web, clave, p1, "5");
         await Afecta(web, clave);
-        Assert.Equal("Inventario afectado", Aviso(web));
+        Assert.Equal("Inventario afectado", web.Aviso);
         Assert.Contains(Archivos("partners", "wsTransfer"), x => x.Contains("wsT_01R") && x.Contains(">" + inc + "<"));
     }
 
@@ -258,18 +256,18 @@ public class EntradasTests
     public async Task PurchaseOrderIsMadeAndChangedFromItsList()
     {
         const string b = "FH_GALROLOR";
-        var clave = Unico("OC");
+        var clave = Web.Unico("OC");
         var (almacen, _, _, _) = Catalogo(b, clave);
         var web = new Web();
         await web.Login();
         var (id, ticket) = await OrdenCompra(web, b, almacen, clave);
-        Assert.Equal("Datos guardados", Aviso(web));
+        Assert.Equal("Datos guardados", web.Aviso);
         Assert.NotEqual(0, ticket);
 
         await web.Post(await BuscaCompra(web, almacen), ("imgEdit!", ""));
         Assert.Contains("value=\"05/03/2026\"", web.Page);
         await web.Post(("Ed_Obs", "urgente"), ("imgGuarda!", ""));
-        Assert.Equal("Datos guardados", Aviso(web));
+        Assert.Equal("Datos guardados", web.Aviso);
         var oc = Db.Table(b, "select Oco_Observaciones, Oco_FechaSolEntrega from ordencompra where Id_OrdenCompra=@i", ("@i", id)).Rows[0];
         Assert.Equal(("URGENTE", new DateTime(2026, 3, 5, 10, 5, 0)), ((string)oc[0], (DateTime)oc[1]));
     }
@@ -278,11 +276,11 @@ public class EntradasTests
     public async Task PurchaseOrderWithoutDeliveryDateIsRefused()
     {
         const string b = "FH_GALROLOR";
-        var (almacen, _, _, _) = Catalogo(b, Unico("OF"));
+        var (almacen, _, _, _) = Catalogo(b, Web.Unico("OF"));
         var web = new Web();
         await web.Login();
         Assert.Equal(0, (await OrdenCompra(web, b, almacen, "sin fecha", "")).Id);
-        Assert.Equal("Capture la fecha de entrega", Aviso(web));
+        Assert.Equal("Capture la fecha de entrega", web.Aviso);
     }
 
     [Fact]
@@ -291,7 +289,7 @@ public class EntradasTests
         const string b = "FH_GALROLOR";
         var web = new Web();
         await web.Login();
-        var p1 = await CompraConSeries(web, b, Unico("OD"));
+        var p1 = await CompraConSeries(web, b, Web.Unico("OD"));
         Assert.Contains(">" + p1 + "<", web.Page);
         await Elige(web, p1);
         await web.Post(("img_TipoSurtido!", ""));
@@ -303,7 +301,7 @@ public class EntradasTests
     {
         var web = new Web();
         await web.Login();
-        var p1 = await CompraConSeries(web, "FH_GALROLOR", Unico("OA"));
+        var p1 = await CompraConSeries(web, "FH_GALROLOR", Web.Unico("OA"));
         await web.Post((Regex.Match(web.Page, "name=\"([^\"]*chkSel0)\"").Groups[1].Value, "on"), ("imgSeries!", ""));
         Assert.Contains(">" + p1 + "-S1<", web.Page);
         Assert.DoesNotContain(p1 + "-S2", web.Page);
@@ -314,7 +312,7 @@ public class EntradasTests
     {
         var web = new Web();
         await web.Login();
-        var p1 = await CompraConSeries(web, "FH_GALROLOR", Unico("OS"));
+        var p1 = await CompraConSeries(web, "FH_GALROLOR", Web.Unico("OS"));
         await Elige(web, p1);
         await web.Get("FH_OrdenCompraDetSerie.aspx");
         Assert.Contains(">" + p1 + "-S1<", web.Page);
@@ -325,7 +323,7 @@ public class EntradasTests
     public async Task SerialOfAPostedLineGetsItsJob()
     {
         const string b = "FH_GALROLOR";
-        var clave = Unico("OJ");
+        var clave = Web.Unico("OJ");
         var (almacen, cliente, p1, _) = Catalogo(b, clave);
         Db.Execute(b, "update producto set bserie='S' where claveproducto=@p", ("@p", p1));
         var web = new Web();

@@ -13,7 +13,6 @@ public class InventarioTests
 {
     const string B = "FH_GALROLOR";
 
-    static string Aviso(Web web) => WebUtility.HtmlDecode(Regex.Match(web.Page, @"window\.alert\('(.*?)'\);").Groups[1].Value);
 
     /// <summary>A warehouse with locations A-01 and B-01 and a product, put in at A-01 by posting an inbound order.
     /// The warehouse, product, order and ticket share one number.</summary>
@@ -115,7 +114,7 @@ public class InventarioTests
         await web.Get("FH_OrdenReubicacionCab.aspx");
         await web.Post(("imgNuevo!", ""));
         await web.Post(("cmbAlmacen", almacen.ToString()), ("txtReferecia", clave), ("imgGuarda!", ""));
-        Assert.Equal("Datos Guardados", Aviso(web));
+        Assert.Equal("Datos Guardados", web.Aviso);
         var ticket = Db.Scalar(B, "select id_incidencia from ordenreubicacioncab where OReubicacionCab_Referencia=@k", ("@k", clave)).ToString()!;
 
         await Partidas(web, clave);
@@ -127,11 +126,11 @@ public class InventarioTests
         await web.Get("FH_Reubicacion.aspx");
         await web.Post(("txtProducto", clave), ("ImageButton1!", ""));
         await web.Post((Fila(web, clave), "on"), ("txtLocalidadDestino", "B-01"), ("txtCantidad", "3"), ("imgSalidaInventario!", ""));
-        Assert.Equal("Datos Guardados", Aviso(web));
+        Assert.Equal("Datos Guardados", web.Aviso);
 
         await web.Post(await Orden(web, clave), ("imgEntradaInventario!", ""));
         await Confirma(web);
-        Assert.Equal("Inventario Afectado", Aviso(web));
+        Assert.Equal("Inventario Afectado", web.Aviso);
         Assert.Contains($"|{ticket}|PROCESADA|", Filas(web, clave).Single());
         await web.Post(await Orden(web, clave), ("imgReporteReubicacion!", ""));
         hoja = new HSSFWorkbook(new MemoryStream(web.Bytes)).GetSheetAt(0);
@@ -159,7 +158,7 @@ public class InventarioTests
         await Partidas(web, clave);
         await web.Post(("txtProducto", clave), ("ImageButton1!", ""));
         await web.Post((Fila(web, clave), "on"), ("txtLocalidadDestino", "B-01"), ("txtCantidad", "3"), ("imgSalidaInventario!", ""));
-        Assert.Equal("La Cantidad destino no puede ser mayor que la de origen", Aviso(web));
+        Assert.Equal("La Cantidad destino no puede ser mayor que la de origen", web.Aviso);
         Assert.Equal(0L, Convert.ToInt64(Db.Scalar(B, "select count(*) from ordenreubicaciondet d join ordenreubicacioncab c on c.id_ordenreubicacion=d.id_orcab where c.id_incidencia=@t", ("@t", ticket))));
     }
 
@@ -191,7 +190,7 @@ public class InventarioTests
         await web.Get("FH_OrdenEntradaRespaldar.aspx");
         await web.Post(("imgGuarda!", ""));
         await Confirma(web);
-        Assert.Matches("^Se respaldaron y limpiaron [1-9][0-9]* ordenes de entrada$", Aviso(web));
+        Assert.Matches("^Se respaldaron y limpiaron [1-9][0-9]* ordenes de entrada$", web.Aviso);
         Assert.Equal("0 1 1", Db.Scalar(B, "select concat((select count(*) from ordenentrada where id_ordenentrada=@a), ' ', " +
             "(select count(*) from ordenentradarespaldo where id_ordenentrada=@a), ' ', (select count(*) from ordenentradadetallerespaldo where id_ordenentrada=@a))", ("@a", a)));
         Assert.Equal(1L, Convert.ToInt64(Db.Scalar(B, "select count(*) from ordenentrada where id_ordenentrada=@a + 1", ("@a", a))));

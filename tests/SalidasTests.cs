@@ -12,9 +12,7 @@ public class SalidasTests
 {
     const string B = "FH_GALROLOR";
 
-    static string Unico(string prefijo) => prefijo + (DateTime.UtcNow.Ticks / 10 % 100000000);
 
-    static string Aviso(Web web) => WebUtility.HtmlDecode(Regex.Match(web.Page, @"window\.alert\('(.*?)'\);").Groups[1].Value);
 
     static long Num(string b, string sql, params (string, object)[] args) => Convert.ToInt64(Db.Scalar(b, sql, args));
 
@@ -43,7 +41,7 @@ public class SalidasTests
         await web.Post(mas.Concat(new[] { ("cmbProcedimiento", "20"), ("cmbAlmacen", almacen.ToString()), ("cmbCliente", cliente.ToString()),
             ("Ed_Identificador", clave), ("Ed_Referencia", clave), ("da_FechaEntrega", DateTime.Today.ToString("dd/MM/yyyy")),
             ("Ed_TimeEntrega", "10:30"), ("imgGuarda!", "") }).ToArray());
-        Assert.Equal("Datos guardados", Aviso(web));
+        Assert.Equal("Datos guardados", web.Aviso);
         return Db.Scalar(b, "select id_incidencia from ordensalida where osa_referencia=@r", ("@r", clave)).ToString()!;
     }
 
@@ -69,14 +67,14 @@ public class SalidasTests
     [Fact]
     public async Task OrderReservedAndPostedTakesTheStockOut()
     {
-        var clave = Unico("OS");
+        var clave = Web.Unico("OS");
         var (almacen, cliente, producto) = Catalogo(B, clave, 5);
         var web = new Web();
         await web.Login();
         var inc = await Cabecera(web, B, almacen, cliente, clave);
 
         await Partida(web, clave, producto, "3", "0");
-        Assert.Equal("Datos guardados", Aviso(web));
+        Assert.Equal("Datos guardados", web.Aviso);
         await web.Get("FH_ordensalidadet.aspx");
         Assert.Contains(">" + producto + "<", web.Page);
 
@@ -94,7 +92,7 @@ public class SalidasTests
         Assert.NotEqual("", accion);
         web.Page = Regex.Replace(web.Page, "(<form[^>]*action=\")[^\"]*", "${1}" + accion);
         await web.Post();
-        Assert.Equal("Inventario afectado Ticket " + inc, Aviso(web));
+        Assert.Equal("Inventario afectado Ticket " + inc, web.Aviso);
         Assert.Equal(2L, Num(B, "select existencia from existencia where almacen=@a", ("@a", almacen)));
         Assert.Equal(2L, Num(B, "select cantidad from ubicacionpt where almacen=@a", ("@a", almacen)));
         Assert.Equal(0L, Num(B, "select count(*) from apartadopt where almacen=@a", ("@a", almacen)));
@@ -111,20 +109,20 @@ public class SalidasTests
     [Fact]
     public async Task LineReservingMoreThanTheStockIsRefused()
     {
-        var clave = Unico("OX");
+        var clave = Web.Unico("OX");
         var (almacen, cliente, producto) = Catalogo(B, clave, 2);
         var web = new Web();
         await web.Login();
         var inc = await Cabecera(web, B, almacen, cliente, clave);
         await Partida(web, clave, producto, "5", "5");
-        Assert.Equal("La cantidad apartada excede la existencia", Aviso(web));
+        Assert.Equal("La cantidad apartada excede la existencia", web.Aviso);
         Assert.Equal(0L, Num(B, "select count(*) from ordensalidadetalle d join ordensalida o on o.id_ordensalida=d.id_ordensalida where o.id_incidencia=@i", ("@i", inc)));
     }
 
     [Fact]
     public async Task ServiceOrderIsSavedAndListed()
     {
-        var clave = Unico("SV");
+        var clave = Web.Unico("SV");
         var hoy = DateTime.Today.ToString("dd/MM/yyyy");
         var web = new Web();
         await web.Login();
@@ -143,7 +141,7 @@ public class SalidasTests
     [Fact]
     public async Task HeaderIsEditedAndAReservationReleased()
     {
-        var clave = Unico("OE");
+        var clave = Web.Unico("OE");
         var (almacen, cliente, producto) = Catalogo(B, clave, 4);
         var web = new Web();
         await web.Login();
@@ -160,14 +158,14 @@ public class SalidasTests
         await web.Post(await Busca(web, clave), ("imgEdit!", ""));
         Assert.Contains("value=\"" + clave + "\"", web.Page);
         await web.Post(("Ed_Obs", "Entregar en anden 2"), ("imgGuarda!", ""));
-        Assert.Equal("Datos guardados", Aviso(web));
+        Assert.Equal("Datos guardados", web.Aviso);
         Assert.Equal("ENTREGAR EN ANDEN 2", Db.Scalar(B, "select osa_observaciones from ordensalida where osa_referencia=@r", ("@r", clave)));
     }
 
     [Fact]
     public async Task LinesAreLoadedFromAFile()
     {
-        var clave = Unico("OF");
+        var clave = Web.Unico("OF");
         var (almacen, cliente, producto) = Catalogo(B, clave, 5);
         var web = new Web();
         await web.Login();
@@ -191,7 +189,7 @@ public class SalidasTests
     [Fact]
     public async Task OlderCaptureSavesAnOrderAndItsLine()
     {
-        var clave = Unico("BT");
+        var clave = Web.Unico("BT");
         var (_, _, producto) = Catalogo(B, clave, 1);
         var web = new Web();
         await web.Login();
@@ -212,7 +210,7 @@ public class SalidasTests
             "values (91310, 'Surtido', 'surtido286', 'surtido286', 1, now());" +
             "insert ignore into fh_personaacceso (id_persona, id_acceso, id_entidad1) values (91310, 1, 286);" +
             "insert ignore into fh_personaroll (id_persona, id_roll, id_entidad, id_estatus) values (91310, 1, 286, 1)");
-        var clave = Unico("PK");
+        var clave = Web.Unico("PK");
         var (almacen, cliente, _) = Catalogo(B, clave, 1);
         var web = new Web();
         await web.Login("surtido286", "surtido286");
@@ -232,7 +230,7 @@ public class SalidasTests
             "insert ignore into fh_personaroll (id_persona, id_roll, id_entidad, id_estatus) values (91309, 1, 173, 1);" +
             "insert ignore into fh_procedimientopropiedad values (173, 20, 2, 1), (173, 20, 5, 1), (173, 20, 6, 1)");
         Db.Execute(c, "insert ignore into fh_motivoregistromanual values (1, 'RMA sin stock')");
-        var clave = Unico("CX");
+        var clave = Web.Unico("CX");
         var (almacen, cliente, producto) = Catalogo(c, clave, 3);
         var web = new Web();
         await web.Login("salida173", "salida173");
@@ -240,11 +238,11 @@ public class SalidasTests
         await Partida(web, clave, producto, "3", "3");
 
         await web.Post(await Busca(web, clave), ("ImgEnvia3a4!", ""));
-        Assert.Equal("Proceso terminado", Aviso(web));
+        Assert.Equal("Proceso terminado", web.Aviso);
         await web.Post(await Busca(web, clave), ("imgSalidaInventario!", ""));
         web.Page = Regex.Replace(web.Page, "(<form[^>]*action=\")[^\"]*", "${1}" + Regex.Match(web.Page, @"\.action='([^']*)'").Groups[1].Value);
         await web.Post();
-        Assert.Equal("Inventario afectado Ticket " + inc, Aviso(web));
+        Assert.Equal("Inventario afectado Ticket " + inc, web.Aviso);
         Assert.Equal(0L, Num(c, "select existencia from existencia where almacen=@a", ("@a", almacen)));
 
         foreach (var (pip, tabla) in new[] { ("3A4", "b2b_3a4cab"), ("3B12", "b2b_3b12cab") })

@@ -57,6 +57,12 @@ public class Web
         return (new Uri(Url, WebUtility.HtmlDecode(action)), fields);
     }
 
+    /// <summary>The message that the last page shows in its alert (clsPersLorraVio.ShowMessage), or "".</summary>
+    public string Aviso => WebUtility.HtmlDecode(Regex.Match(Page, @"window\.alert\('(.*?)'\);").Groups[1].Value);
+
+    /// <summary>A key no earlier run has used: the prefix and eight digits of the clock.</summary>
+    public static string Unico(string prefijo) => prefijo + (DateTime.UtcNow.Ticks / 10 % 100000000);
+
     /// <summary>Logs in through InicioSesion.aspx and returns the page it lands on.</summary>
     public async Task<string> Login(string user = "admin", string password = "admin")
     {
