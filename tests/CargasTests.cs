@@ -544,6 +544,22 @@ public class CargasTests
     }
 
     [Fact]
+    public async Task OutboundFileMakesTheOutboundOrderOfEachClient()
+    {
+        var clave = Web.Unico("QS");
+        var (almacen, p1, p2) = Catalogo(B, clave);
+        Db.Execute(B, "update producto set PesoKilogramos = 2 where ClaveProducto like @c", ("@c", clave + "-%"));
+        var encabezado = new object?[] { "FECHA DE ENTREGA", "# ORDEN DE VENTA", "CLIENTE", "PRODUCTO", "ITEM", "KG", "LOTE", "CUSTOMER", "# ENVASES", "KG X ENV." };
+        object?[] Fila(string producto, int kg) => new object?[] { "20/01/2024", "OV" + clave, clave, "Uno", producto, kg, "L1", "Cliente final", 1, kg };
+        var archivo = clave + "s.xls";
+        await Sube("FH_CargaSalida.aspx", "fuEntrada", archivo, Libro(Enumerable.Range(1, 5).Select(_ => new object?[] { "" }).Append(encabezado)
+            .Append(Fila(p1, 6)).Append(Fila(p2, 8)).ToArray()), ("cmbGenera", "2"), ("imgGuarda!", ""));
+        Assert.Equal("Se Generaron Orden de Salida", Celda(Bitacora("log_" + archivo), 3, 15));
+        Assert.Equal($"{almacen} {p1} 3|{almacen} {p2} 4", Valores(B, "select o.Id_Cliente, p.ClaveProducto, d.Osd_Cantidad from ordensalida o " +
+            "join ordensalidadetalle d on d.ID_OrdenSalida = o.ID_OrdenSalida join producto p on p.producto = d.Producto where o.Osa_Referencia = @r order by 2", ("@r", "OV" + clave)));
+    }
+
+    [Fact]
     public async Task DalrotroCatalogAndItsBoxesMakeAnInboundOrder()
     {
         const string b = "FH_DALROTRO";
