@@ -590,6 +590,22 @@ public class CargasTests
     }
 
     [Fact]
+    public async Task DalrotroOrdersFileLoadsEachBoxForTheClientOfItsCode()
+    {
+        const string b = "FH_DALROTRO";
+        var clave = Web.Unico("DP");
+        var cliente = Random.Shared.Next(3000000, 9000000);
+        Db.Execute(b, "insert into cliente (cliente, numerocliente, razonsocial, status) values (@c, @n, @d, 'ACTIVO')", ("@c", cliente), ("@n", clave + " 2"), ("@d", clave));
+        object?[] Caja(string caja) => new object?[] { "C1", "CIA", "15/01/2024", "", "PF" + clave, "D1", caja, "OC1", clave, "RFC", "Calle 1", "Toluca", clave, 2 };
+        var web = await Cuenta(b, 2679);
+        await web.Get("FH_ImportacionCarga.aspx");
+        await web.PostFile("fuEntrada", "PD" + clave + ".xls", Libro(Caja("K1"), Caja("K2")), ("rbArchivo", "0"), ("imgGuarda!", ""));
+        var log = Bitacora("log_PD" + clave + ".xls");
+        Assert.Equal("Correcto|Correcto", Celda(log, 1, 16) + "|" + Celda(log, 2, 16));
+        Assert.Equal($"K1 {cliente}|K2 {cliente}", Valores(b, "select imp_Delivery, imp_Destinatariodemercancia from importacioncab where imp_Factura = @f order by 1", ("@f", "PF" + clave)));
+    }
+
+    [Fact]
     public async Task BulkOutboundFileMakesTheOrderAndReservesItsStock()
     {
         var clave = Web.Unico("SM");
