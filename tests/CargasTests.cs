@@ -606,6 +606,25 @@ public class CargasTests
     }
 
     [Fact]
+    public async Task DalrotroPriceFileKeepsItsLabelLinesOnce()
+    {
+        var clave = Web.Unico("DE");
+        object?[] Linea(string caja, int qty) => new object?[] { "C1", "CIA", "15/01/2024", 2, "CAJA", caja, "PF" + clave, "D1", "FFV", "DIO", "LUHC", qty, "Precio " + caja, 2, "R1" };
+        var archivo = "PH" + clave + ".xls";
+        var libro = Libro(new object?[] { "CARGA", "CIA" }, Linea("K1", 5), Linea("K2", 7));
+        var web = await Cuenta("FH_DALROTRO", 2679);
+        await web.Get("FH_ImportacionCarga.aspx");
+        await web.PostFile("fuEntrada", archivo, libro, ("rbArchivo", "2"), ("imgGuarda!", ""));
+        var log = Bitacora("log_" + archivo);
+        Assert.Equal("SE REALIZO LA ORDEN DE ENTRADA|Datos Procesados", Celda(log, 1, 26) + "|" + Celda(log, 3, 28));
+        Assert.Equal("K1 5 Precio K1|K2 7 Precio K2", Valores("FH_DALROTRO", "select CajaInformacion, QTY, DescripcionPH from ImportacionInfoEtiquetas where Archivo = @a order by Renglon", ("@a", archivo)));
+
+        await web.Get("FH_ImportacionCarga.aspx");
+        await web.PostFile("fuEntrada", archivo, libro, ("rbArchivo", "2"), ("imgGuarda!", ""));
+        Assert.Equal("El archivo ya fue dado de alta", web.Aviso);
+    }
+
+    [Fact]
     public async Task BulkOutboundFileMakesTheOrderAndReservesItsStock()
     {
         var clave = Web.Unico("SM");
