@@ -71,6 +71,10 @@ public class UsuariosTests
         await web.Post(("txtDescripcionRol", nombre), ("cmbEstatus", "1"), ("cboNivel", "3"), ("imgGuardar!", ""));
         Assert.Contains("rol guardado satisfactoriamente", web.Page);
         var rol = Convert.ToInt32(Db.Scalar("FH_GESTION", "select id_roll from fh_roll where rol_nombre=@n and id_jerarquia=3", ("@n", nombre)));
+        // A new role named by part of an existing role's name takes that role's place.
+        await web.Post(("txtDescripcionRol", nombre[11..]), ("imgGuardar!", ""));
+        Assert.Contains("rol guardado satisfactoriamente", web.Page);
+        Assert.Equal(nombre[11..], Db.Scalar("FH_GESTION", "select rol_nombre from fh_roll where id_roll=@r", ("@r", rol)));
         Db.Execute("FH_GESTION", "insert into fh_permiso (id_roll, id_opcion) values (@r, 201)", ("@r", rol));
 
         await web.Get("usuariorol.aspx");

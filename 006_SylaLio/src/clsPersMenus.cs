@@ -285,7 +285,7 @@ namespace SylaLio
                 {
                     strSQL = "update fh_roll set rol_nombre=" + Parametro(Descripcion) +
                         ",Rol_estatus=" + Parametro(Estatus);
-                    strSQL += "where id_roll=" + Parametro(rol.Tables[0].Rows[0]["id_roll"].ToString());
+                    strSQL += " where id_roll=" + Parametro(rol.Tables[0].Rows[0]["id_roll"].ToString());
                 }
                 else
                 {
