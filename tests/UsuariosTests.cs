@@ -205,6 +205,11 @@ public class UsuariosTests
         Assert.Contains("Informacion guardada", web.Page);
         await web.Post(("imgRegresar!", ""));
         Assert.True(web.Page.IndexOf($"<td>{b}</td>") < web.Page.IndexOf($"<td>{a}</td>"));
+        await web.Get("fh_catProcedimiento.aspx");
+        await web.Post(("__EVENTTARGET", Fila(web.Page, "grdProcedimiento", id)));
+        await web.Post(("imgEditar!", ""));
+        await web.Post(("imgDetalleProcedimiento!", ""));
+        Assert.True(web.Page.IndexOf($"<td>{b}</td>") < web.Page.IndexOf($"<td>{a}</td>"));
         Assert.Equal(1, Db.Scalar("FH_GESTION", "select Det_Secuencia from fh_procedimientodetalle where ID_Procedimiento=@p and ID_Proceso=@b", ("@p", id), ("@b", b)));
     }
 

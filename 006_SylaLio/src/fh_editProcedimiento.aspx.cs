@@ -117,7 +117,7 @@ namespace SylaLio
 		private void imgDetalleProcedimiento_Click(object sender, System.Web.UI.ImageClickEventArgs e)
 		{
 			HttpContext ol_Contexto = HttpContext.Current;
-			ol_Contexto.Items.Add("idProcedimiento",txtIdProcedimiento.Text);
+			ol_Contexto.Items.Add("id_Procedimiento",txtIdProcedimiento.Text);
 			Server.Transfer("fh_Procedimientodetalle.aspx");
 		}
     }
