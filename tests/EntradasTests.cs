@@ -89,8 +89,14 @@ public class EntradasTests
         var stock = Db.Table(b, "select p.claveproducto, e.existencia, u.cantidad from existencia e join producto p on p.producto=e.producto " +
             "join ubicacionpt u on u.almacen=e.almacen and u.producto=e.producto and u.localizacion='A-01' where e.almacen=@a order by 1", ("@a", almacen));
         Assert.Equal(new[] { $"{p1} 3 3", $"{p2} 2 2" }, stock.Rows.Cast<System.Data.DataRow>().Select(r => $"{r[0]} {r[1]} {r[2]}"));
-        Assert.Contains(Directory.GetFiles(Path.Combine(B2BTests.Root, "run", "mail"), "*.eml").Select(File.ReadAllText),
-            m => m.Contains("entradas@localhost") && m.Contains(p1) && m.Contains(p2));
+        int Correos() => Directory.GetFiles(Path.Combine(B2BTests.Root, "run", "mail"), "*.eml").Select(File.ReadAllText)
+            .Count(m => m.Contains("entradas@localhost") && m.Contains(p1) && m.Contains(p2));
+        Assert.Equal(1, Correos());
+
+        web = new Web();
+        await web.Login();
+        await web.Post(await Busca(web, clave), ("imgCorreo!", ""));
+        Assert.Equal(2, Correos());
     }
 
     [Fact]

@@ -402,6 +402,7 @@ namespace SylaLio
                 return;
 			}
             fiRow = ChkAvisos.SelectedIndexes[0];      
+            Session.Add("Id_Incidencia",Gr_Cabecera.Items[fiRow].Cells[1].Text.Trim());
             Session.Add("Id_OrdenEntrada",Gr_Cabecera.Items[fiRow].Cells[11].Text.Trim());
             EnviaCorreo();
 		}
