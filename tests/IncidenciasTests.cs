@@ -180,7 +180,9 @@ public class IncidenciasTests
     public async Task ABagDeliveredOnSiteClosesTheTicket()
     {
         var orden = "RMA" + Random.Shared.Next(1_000_000, 9_999_999);
-        var ticket = NuevoTicket(orden);
+        // Two tickets of the order: the one ticked is listed second.
+        int otro = NuevoTicket(orden), ticket = NuevoTicket(orden);
+        if (ticket > otro) (ticket, otro) = (otro, ticket);
         var (web, casilla) = await Consola(ticket, orden);
         await web.Post((casilla, "on"), ("imgRegistraAviso!", ""));
         Assert.Contains("fh_RegistraAviso.aspx", web.Url.AbsolutePath);

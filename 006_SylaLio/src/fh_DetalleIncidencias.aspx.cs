@@ -463,8 +463,8 @@ namespace SylaLio
             }
             
 
-            Session["Noincidencia"] = grIncidencias.Items[0].Cells[1].Text;
-            Session["No_orden"] = grIncidencias.Items[0].Cells[2].Text;
+            Session["Noincidencia"] = grIncidencias.Items[chkColumn.SelectedIndexes[chkColumn.SelectedIndexes.Length - 1]].Cells[1].Text;
+            Session["No_orden"] = grIncidencias.Items[chkColumn.SelectedIndexes[chkColumn.SelectedIndexes.Length - 1]].Cells[2].Text;
 
 
             foreach (int Index in chkColumn.SelectedIndexes)
@@ -488,10 +488,10 @@ namespace SylaLio
             {
                 oPers.ShowMessage("Debe seleccionar la Incidencia", this);
                 return;
-            }else if (grIncidencias.Items[0].Cells[3].Text.Trim().ToUpper() == "Activo".ToUpper() ||
-                       grIncidencias.Items[0].Cells[3].Text.Trim().ToUpper() == "Active".ToUpper())
+            }else if (grIncidencias.Items[chkColumn.SelectedIndexes[0]].Cells[3].Text.Trim().ToUpper() == "Activo".ToUpper() ||
+                       grIncidencias.Items[chkColumn.SelectedIndexes[0]].Cells[3].Text.Trim().ToUpper() == "Active".ToUpper())
                 {
-                Session["Noincidencia"] = grIncidencias.Items[0].Cells[1].Text;
+                Session["Noincidencia"] = grIncidencias.Items[chkColumn.SelectedIndexes[0]].Cells[1].Text;
 
                 Response.Redirect("fh_RegistraAviso.aspx");
             }
