@@ -265,8 +265,15 @@ public class DistribucionTests
         await web.Post(("imgNuevo!", ""));
         await web.Post(("cmbvehiculo", "1"), ("__EVENTTARGET", "cmbvehiculo"));
         await web.Post(("cmbOperador", operador.ToString()), ("cmbNumEco", "1"), ("txtReferencia", "RUTA " + t1), ("cmbZona", "1"),
-            ("da_Ini", DateTime.Today.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture)), ("imgGuarda!", ""));
+            ("da_Ini", DateTime.Today.ToString("dd/MM/yyyy")), ("imgGuarda!", ""));
         Assert.Equal("Se registro el Manifiesto", web.Aviso);
+
+        await web.Get("FH_Manifiesto_Cab.aspx");
+        await web.Post(("txtDescripcion", "RUTA " + t1), ("imgBuscaOrden!", ""));
+        await web.Post(Marca(web, "RUTA " + t1), ("imgEdit!", ""));
+        await web.Post(("txtZonaCli", "NORTE"), ("imgGuarda!", ""));
+        Assert.Equal("Se registro el Manifiesto", web.Aviso);
+        Assert.Equal(DateTime.Today, Db.Scalar("FHL", "select ma_fechaEmbarque from fh_manifiesto where ma_referencia = @r and ma_zonacliente = 'NORTE'", ("@r", "RUTA " + t1)));
 
         await web.Get("FH_Manifiesto_Cab.aspx");
         await web.Post(("txtDescripcion", "RUTA " + t1), ("imgBuscaOrden!", ""));
