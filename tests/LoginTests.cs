@@ -34,6 +34,19 @@ public class LoginTests
     }
 
     [Fact]
+    public async Task MenuHeaderLinkLogoutAspEndsTheSession()
+    {
+        var web = new Web();
+        var landing = await web.Login();
+        var menu = await web.Get(System.Net.WebUtility.HtmlDecode(Regex.Match(landing, "src=\"(fh_MenuPrincipal.aspx[^\"]*)\"").Groups[1].Value));
+        var area = Regex.Match(menu, "href='\\?idMenu=(\\d+)").Groups[1].Value;
+        await web.Get(Regex.Match(menu, "href='(logout\\.asp)'").Groups[1].Value);
+        Assert.Contains("name=\"edUname\"", web.Page);
+        await web.Get("fh_MenuPrincipal.aspx?idMenu=" + area);
+        Assert.DoesNotContain("idMenu=" + area, web.Page);
+    }
+
+    [Fact]
     public async Task WrongPasswordShowsTheMessageAndNoMenu()
     {
         var page = await new Web().Login("admin", "otra");
