@@ -165,6 +165,11 @@ BEGIN
   DROP TEMPORARY TABLE tmpFacturacion;
 END$$
 
+-- The billing report (FH_RPT_Facturacion): the rows of the billing grid for the same filters.
+CREATE OR REPLACE PROCEDURE FHL.Sp_WebRptFacturacion(pTicket decimal(18,0), pFechaIni varchar(20), pFechaFin varchar(20),
+  pEstatus varchar(10), pCuenta decimal(18,0))
+  CALL FHL.Sp_WebFacturacionCabConsulta(pTicket, pFechaIni, pFechaFin, pEstatus, pCuenta)$$
+
 -- The amount billed to the account for a row of the billing grid.
 CREATE OR REPLACE PROCEDURE FHL.Sp_WebFacturacionCabEdit(pCuenta decimal(18,0), pTicket decimal(18,0), pId decimal(18,0),
   pImporte decimal(12,2), p5 varchar(50), pCiudad varchar(100), p7 varchar(50), p8 varchar(50), p9 varchar(50))

@@ -82,6 +82,19 @@ public class ReportesTests
     }
 
     [Fact]
+    public async Task BillingPrintShowsTheReportOfTheTicket()
+    {
+        Tarifa(1409, "CIUDAD 14I", 0, 40, 1);
+        DatosFacturacion(14009, 1400009, "CIUDAD 14I", 5);
+        var web = new Web();
+        await web.Login();
+        await web.Get("FH_FacturacionCab.aspx");
+        await web.Post(("Ed_BuscarOrden", "1400009"), ("imgImprime!", ""));
+        Assert.Contains(">Facturacion<", web.Page);
+        Assert.Contains(">CIUDAD 14I<", Fila(web.Page, "1400009"));
+    }
+
+    [Fact]
     public async Task BillingDataOfATicketIsSaved()
     {
         Tarifa(1404, "CIUDAD 14D", 1, 10, 2);
