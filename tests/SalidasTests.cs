@@ -211,12 +211,16 @@ public class SalidasTests
             "insert ignore into fh_personaacceso (id_persona, id_acceso, id_entidad1) values (91310, 1, 286);" +
             "insert ignore into fh_personaroll (id_persona, id_roll, id_entidad, id_estatus) values (91310, 1, 286, 1)");
         var clave = Web.Unico("PK");
-        var (almacen, cliente, _) = Catalogo(B, clave, 1);
+        var (almacen, cliente, producto) = Catalogo(B, clave, 1);
         var web = new Web();
         await web.Login("surtido286", "surtido286");
-        await Cabecera(web, B, almacen, cliente, clave);
+        var inc = await Cabecera(web, B, almacen, cliente, clave);
+        await Partida(web, clave, producto, "1", "1");
         await web.Post(await Busca(web, clave), ("imgPickList!", ""));
         Assert.Contains("window.open('GeneraARchivo.aspx'", web.Page);
+        await web.Get("GeneraARchivo.aspx");
+        var hoja = new NPOI.HSSF.UserModel.HSSFWorkbook(new MemoryStream(web.Bytes)).GetSheetAt(0);
+        Assert.Equal($"{inc}|{clave}|Salidas {clave}|A-01|{producto}|Equipo||Salidas {clave}|1", string.Join("|", hoja.GetRow(3).Cells));
     }
 
     [Fact]

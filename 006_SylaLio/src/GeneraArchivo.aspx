@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" Culture="es-MX" Inherits="SylaLio.FH_MetricaDet" %>
+<%@ Page Language="C#" AutoEventWireup="true" Culture="es-MX" Inherits="SylaLio.GeneraARchivo" %>
 <%@ Register Assembly="CrystalDecisions" Namespace="CrystalDecisions.Web" TagPrefix="cr" %>
 <html>
 <head runat="server"><title>Metricas</title></head>
