@@ -127,6 +127,9 @@ public class InventarioTests
         await web.Post(("txtProducto", clave), ("ImageButton1!", ""));
         await web.Post((Fila(web, clave), "on"), ("txtLocalidadDestino", "B-01"), ("txtCantidad", "3"), ("imgSalidaInventario!", ""));
         Assert.Equal("Datos Guardados", web.Aviso);
+        Assert.Contains("frames[1].location='FH_OrdenReubicacionDetEdit.aspx'", web.Page);
+        await web.Get("FH_OrdenReubicacionDetEdit.aspx");
+        Assert.Equal($"{clave}|Equipo|1|{clave}|A-01|B-01|3", Filas(web, clave).Single());
 
         await web.Post(await Orden(web, clave), ("imgEntradaInventario!", ""));
         await Confirma(web);
