@@ -100,3 +100,5 @@ INSERT IGNORE INTO FH_GESTION.fh_menu (idMenu, idPadre, idNivel, id_opcion, me_u
 INSERT IGNORE INTO FH_GESTION.fh_opcion (id_opcion, id_modulo, opc_nombre, opc_alias)
 SELECT id_opcion, 10, Me_Descripcion, me_url FROM FH_GESTION.fh_menu WHERE idMenu IN (111, 112, 113);
 INSERT IGNORE INTO FH_GESTION.fh_permiso (id_roll, id_opcion) VALUES (1, 111), (1, 112), (1, 113);
+-- Sales conditions open on their list (fh_catcondicionventa), which opens each one and a new one.
+UPDATE FH_GESTION.fh_menu SET me_url = 'fh_catcondicionventa.aspx' WHERE idMenu = 112;

@@ -252,11 +252,18 @@ public class CatalogTests
     public async Task SalesConditionIsAddedAndChanged()
     {
         var nombre = Web.Unico("COND");
-        var web = await Abre("fh_condicionventa.aspx?id=0");
+        var web = new Web();
+        var landing = await web.Login();
+        await web.Get(WebUtility.HtmlDecode(Regex.Match(landing, "src=\"(fh_MenuPrincipal.aspx[^\"]*)\"").Groups[1].Value));
+        await web.Get("fh_MenuPrincipal.aspx?idMenu=1");
+        await web.Get(Regex.Match(web.Page, "href='?(fh_catcondicionventa\\.aspx)").Groups[1].Value);
+        await web.Get(Regex.Match(web.Page, "href=\"(fh_condicionventa\\.aspx\\?id=0)\"").Groups[1].Value);
         await web.Post(("txtDescripcionCondVta", nombre), ("imgGuarda!", ""));
         var id = Valor(web, "txtNoCondicionVta");
         Assert.Equal(nombre, Db.Scalar(B, "select oco_nombre from ordencondicion where id_ordencondicion=@i", ("@i", id)));
 
+        await web.Post(("imgRegresar!", ""));
+        Assert.Contains($"<a href=\"fh_condicionventa.aspx?id={id}\">{id}</a>", web.Page);
         await web.Get("fh_condicionventa.aspx?id=" + id);
         Assert.Equal(nombre, Valor(web, "txtDescripcionCondVta"));
         await web.Post(("txtDescripcionCondVta", nombre + "X"), ("imgGuarda!", ""));
