@@ -18,6 +18,8 @@ if [ -x "$ROOT/stubs/SqlServer/start.sh" ]; then "$ROOT/stubs/SqlServer/start.sh
 mkdir -p "$RUN/lib"
 gcc -shared -fPIC -o "$RUN/lib/libwinspool.so" "$ROOT/stubs/winspool/winspool.c"
 gcc -shared -fPIC -o "$RUN/lib/libmpr.so" "$ROOT/stubs/mpr/mpr.c"
+# Windows paths (stubs/winpath): preloaded into the FastCGI server, libc's file calls read c:\tmp\x as c:/tmp/x.
+gcc -shared -fPIC -o "$RUN/lib/libwinpath.so" "$ROOT/stubs/winpath/winpath.c" -ldl
 sed "s#</configuration>#<dllmap dll=\"i:winspool.drv\" target=\"$RUN/lib/libwinspool.so\"/><dllmap dll=\"i:mpr.dll\" target=\"$RUN/lib/libmpr.so\"/></configuration>#" \
   /etc/mono/config > "$RUN/mono-config"
 export MONO_CONFIG="$RUN/mono-config" WINSPOOL_DIR="$RUN/printer"
@@ -30,7 +32,7 @@ ln -sfn c: "$RUN/C:"
 cp "$ROOT"/006_SylaLio/Plantillas/*.xls "$ROOT/006_SylaLio/Plantillas/FormatoLDD.htm" "$RUN/c:/SylaLioPlantillas/"
 cp "$ROOT/006_SylaLio/Plantillas/Manifiesto.xls" "$RUN/c:/Webfhplantillas/"
 cd "$RUN"
-nohup fastcgi-mono-server4 --socket=tcp:127.0.0.1:9000 \
+LD_PRELOAD="$RUN/lib/libwinpath.so" nohup fastcgi-mono-server4 --socket=tcp:127.0.0.1:9000 \
   --applications="/:$ROOT/006_SylaLio/src,/ws:$ROOT/001_part/src,/stubs:$ROOT/stubs/Partners" \
   --logfile="$RUN/fastcgi.log" --loglevels=Standard > "$RUN/fastcgi.out" 2>&1 &
 echo $! > "$RUN/fastcgi.pid"

@@ -1,0 +1,57 @@
+/* Windows paths under Mono: preloaded (LD_PRELOAD) into the program by start.sh, it turns the backslashes of the
+   paths that libc's file calls receive into slashes, as Windows reads them: c:\tmp\x is the file x of the folder c:/tmp. */
+#define _GNU_SOURCE
+#include <dirent.h>
+#include <dlfcn.h>
+#include <fcntl.h>
+#include <limits.h>
+#include <stdarg.h>
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+#include <sys/stat.h>
+#include <unistd.h>
+#include <utime.h>
+
+static const char *ruta(const char *p, char *b)
+{
+    if (!p || !strchr(p, '\\') || strlen(p) >= PATH_MAX) return p;
+    for (char *c = strcpy(b, p); *c; c++) if (*c == '\\') *c = '/';
+    return b;
+}
+
+#define LIBC(f, ...) static __typeof__(f) *libc; char b[PATH_MAX], b2[PATH_MAX]; (void)b2; \
+    libc = libc ? libc : (__typeof__(f) *)dlsym(RTLD_NEXT, #f); return libc(__VA_ARGS__)
+
+int stat(const char *p, struct stat *s) { LIBC(stat, ruta(p, b), s); }
+int lstat(const char *p, struct stat *s) { LIBC(lstat, ruta(p, b), s); }
+int access(const char *p, int m) { LIBC(access, ruta(p, b), m); }
+int rmdir(const char *p) { LIBC(rmdir, ruta(p, b)); }
+int unlink(const char *p) { LIBC(unlink, ruta(p, b)); }
+int remove(const char *p) { LIBC(remove, ruta(p, b)); }
+int chmod(const char *p, mode_t m) { LIBC(chmod, ruta(p, b), m); }
+int utime(const char *p, const struct utimbuf *t) { LIBC(utime, ruta(p, b), t); }
+int utimes(const char *p, const struct timeval t[2]) { LIBC(utimes, ruta(p, b), t); }
+int rename(const char *p, const char *q) { LIBC(rename, ruta(p, b), ruta(q, b2)); }
+int link(const char *p, const char *q) { LIBC(link, ruta(p, b), ruta(q, b2)); }
+DIR *opendir(const char *p) { LIBC(opendir, ruta(p, b)); }
+char *realpath(const char *p, char *r) { LIBC(realpath, ruta(p, b), r); }
+int open(const char *p, int f, ...)
+{
+    va_list a;
+    va_start(a, f);
+    mode_t m = va_arg(a, int);
+    va_end(a);
+    LIBC(open, ruta(p, b), f, m);
+}
+
+/* Mono's Directory.CreateDirectory makes the missing folders of a path between its slashes: here, between its backslashes. */
+int mkdir(const char *p, mode_t m)
+{
+    char b[PATH_MAX];
+    static __typeof__(mkdir) *libc;
+    libc = libc ? libc : (__typeof__(mkdir) *)dlsym(RTLD_NEXT, "mkdir");
+    if (ruta(p, b) == b)
+        for (char *c = b + 1; (c = strchr(c, '/')); *c++ = '/') { *c = 0; libc(b, m); }
+    return libc(ruta(p, b), m);
+}
