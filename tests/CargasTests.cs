@@ -50,6 +50,9 @@ public class CargasTests
         return web;
     }
 
+    /// <summary>The log sheet that the page answered with.</summary>
+    static ISheet Bitacora(Web web) => WorkbookFactory.Create(new MemoryStream(web.Bytes)).GetSheetAt(0);
+
     /// <summary>The sheet that the code wrote under c:\tmp\ (run/c:/tmp).</summary>
     static ISheet Bitacora(string archivo)
     {
@@ -81,11 +84,11 @@ public class CargasTests
         var clave = Web.Unico("PC");
         var (_, p1, p2) = Catalogo(B, clave);
         var archivo = clave + ".xls";
-        await Sube("FH_EntradaProductos_bk.aspx", "fuEntrada", archivo, Libro(
+        var web = await Sube("FH_EntradaProductos_bk.aspx", "fuEntrada", archivo, Libro(
             new object?[] { "", "Almacen", "Producto", "Descripcion" },
             new object?[] { null, clave, p1, "Uno nuevo", null, null, null, null, null, 10, 2 },
             new object?[] { null, clave, p2, "Dos nuevo", null, null, null, null, null, 20, 4 }), ("imgGuarda!", ""));
-        Assert.Equal("Producto correcto", Celda(Bitacora("log_" + archivo), 3, 1));
+        Assert.Equal("Producto correcto", Celda(Bitacora(web), 3, 1));
         Assert.Equal("Uno nuevo 10 2|Dos nuevo 20 4", Valores(B, "select Descripcion, Maximo, Minimo from producto where ClaveProducto like @c order by ClaveProducto", ("@c", clave + "%")));
     }
 
@@ -95,11 +98,11 @@ public class CargasTests
         var clave = Web.Unico("PM");
         var (_, p1, p2) = Catalogo(B, clave);
         var archivo = clave + ".xls";
-        await Sube("FH_EntradaProductos_bk.aspx", "fuEntrada", archivo, Libro(
+        var web = await Sube("FH_EntradaProductos_bk.aspx", "fuEntrada", archivo, Libro(
             new object?[] { "", "Almacen", "Producto", "Descripcion" },
             new object?[] { null, clave, p1, "Uno nuevo", null, null, null, null, null, 10, 2 },
             new object?[] { null, clave, p2, "Dos nuevo", null, null, null, null, null, "x", 4 }), ("imgGuarda!", ""));
-        Assert.Equal(" Solo números en el campo maximo", Celda(Bitacora("log_" + archivo), 3, 1));
+        Assert.Equal(" Solo números en el campo maximo", Celda(Bitacora(web), 3, 1));
         Assert.Equal("Uno|Dos", Valores(B, "select Descripcion from producto where ClaveProducto like @c order by ClaveProducto", ("@c", clave + "%")));
     }
 
@@ -110,15 +113,15 @@ public class CargasTests
         var (_, p1, p2) = Catalogo(B, clave);
         var archivo = clave + ".xls";
         var encabezado = new object?[] { "N° DE PARTE", "GRUPO", "DESCRIPCIÓN", "MÍNIMO", "MÁXIMO" };
-        await Sube("FH_CargaMaximoMinimo.aspx", "fuEntrada", archivo, Libro(encabezado,
+        var web = await Sube("FH_CargaMaximoMinimo.aspx", "fuEntrada", archivo, Libro(encabezado,
             new object?[] { p1, "G", "Uno", 3, 30 }, new object?[] { p2, "G", "Dos", 4, 40 }), ("imgGuarda!", ""));
-        Assert.Equal(" Datos Guardados", Celda(Bitacora("log_" + archivo), 2, 7));
+        Assert.Equal(" Datos Guardados", Celda(Bitacora(web), 2, 7));
         Assert.Equal("3 30|4 40", Valores(B, "select Minimo, Maximo from producto where ClaveProducto like @c order by ClaveProducto", ("@c", clave + "%")));
 
         archivo = clave + "b.xls";
-        await Sube("FH_CargaMaximoMinimo.aspx", "fuEntrada", archivo, Libro(encabezado,
+        web = await Sube("FH_CargaMaximoMinimo.aspx", "fuEntrada", archivo, Libro(encabezado,
             new object?[] { p1, "G", "Uno", 5, 50 }, new object?[] { clave + "-9", "G", "Nueve", 4, 40 }), ("imgGuarda!", ""));
-        Assert.Equal(" Datos No Guardados", Celda(Bitacora("log_" + archivo), 3, 7));
+        Assert.Equal(" Datos No Guardados", Celda(Bitacora(web), 3, 7));
         Assert.Equal("3 30", Valores(B, "select Minimo, Maximo from producto where ClaveProducto = @c", ("@c", p1)));
     }
 
@@ -195,16 +198,16 @@ public class CargasTests
         (int, object)[] Cabecera(string upc, int cantidad) => new (int, object)[] { (10, clave), (11, "F" + clave), (12, "D" + clave), (14, clave),
             (18, "A-01"), (19, upc), (21, cantidad), (30, "Dolar"), (31, "2024/01/15"), (33, "Nacional"), (35, clave), (36, "RECEPCION"), (37, "EXW") };
         var archivo = clave + ".xls";
-        await Sube("fh_EntradaInicial.aspx", "fuEntrada", archivo, Libro(encabezado, Fila(Cabecera(clave + "1", 5)), Fila(Cabecera(clave + "2", 7))),
+        var web = await Sube("fh_EntradaInicial.aspx", "fuEntrada", archivo, Libro(encabezado, Fila(Cabecera(clave + "1", 5)), Fila(Cabecera(clave + "2", 7))),
             ("chkAfectaInventario", "on"), ("imgGuarda!", ""));
-        var log = Bitacora("log_" + archivo);
+        var log = Bitacora(web);
         Assert.Equal("Procesado|Procesado", Celda(log, 2, 2) + "|" + Celda(log, 3, 2));
         Assert.Equal($"{p1} 5|{p2} 7", Valores(B, "select p.ClaveProducto, d.Oed_Cantidad from ordenentrada o join ordenentradadetalle d on d.ID_OrdenEntrada = o.ID_OrdenEntrada join producto p on p.producto = d.Producto where o.Oen_Documento = @d order by 1", ("@d", "D" + clave)));
         Assert.Equal("5|7", Valores(B, "select Existencia from existencia where Almacen = @a order by Producto", ("@a", almacen)));
 
         archivo = clave + "b.xls";
-        await Sube("fh_EntradaInicial.aspx", "fuEntrada", archivo, Libro(encabezado, Fila(Cabecera(clave + "1", 5)), Fila(Cabecera(clave + "9", 7))), ("imgGuarda!", ""));
-        Assert.Equal($"El producto: {clave}9 no existe en catalogo", Celda(Bitacora("log_" + archivo), 3, 2));
+        web = await Sube("fh_EntradaInicial.aspx", "fuEntrada", archivo, Libro(encabezado, Fila(Cabecera(clave + "1", 5)), Fila(Cabecera(clave + "9", 7))), ("imgGuarda!", ""));
+        Assert.Equal($"El producto: {clave}9 no existe en catalogo", Celda(Bitacora(web), 3, 2));
         Assert.Equal(1L, Convert.ToInt64(Db.Scalar(B, "select count(*) from ordenentrada where Oen_Documento = @d", ("@d", "D" + clave))));
     }
 
@@ -242,14 +245,14 @@ public class CargasTests
         var web = await Cuenta(b, 2695);
         await web.Get("FH_CargaPedidos.aspx");
         await web.PostFile("fuPedidos", archivo, ArchivoPedidos(("A-" + folio + "1", 11), ("A-" + folio + "2", 12)), ("cboTipoMovimiento", "1"), ("imgGuardar!", ""));
-        Assert.Equal("Procesado", Celda(Bitacora("logPedidos" + archivo), 16, 40));
+        Assert.Equal("Procesado", Celda(Bitacora(web), 16, 40));
         Assert.Equal($"{folio}1 11 Asesora A-{folio}1|{folio}2 12 Asesora A-{folio}2",
             Valores(b, "select imp_Factura, imp_Delivery, imp_Descripciondestinatario from importacioncab where imp_Archivo = @a order by 1", ("@a", archivo)));
 
         archivo = "PD" + folio + "b.xls";
         await web.Get("FH_CargaPedidos.aspx");
         await web.PostFile("fuPedidos", archivo, ArchivoPedidos(("A-" + folio + "3", 13), ("A-" + folio + "4", "x")), ("cboTipoMovimiento", "1"), ("imgGuardar!", ""));
-        var log = Bitacora("logPedidos" + archivo);
+        var log = Bitacora(web);
         Assert.Equal("NO PROCESADO, Porque el campo PEDIDO solo acepta valores Númericos(Enteros).", Celda(log, 17, 40));
         Assert.Equal("NO SE PROCESO EL ARCHIVO, VERIFIQUE NUEVAMENTE EL ARCHIVO", Celda(log, 15, 40));
         Assert.Equal(0L, Convert.ToInt64(Db.Scalar(b, "select count(*) from importacioncab where imp_Archivo = @a", ("@a", archivo))));
@@ -258,7 +261,7 @@ public class CargasTests
         await web.Get("FH_CargaPedidos.aspx");
         await web.PostFiles(new[] { ("fuPedidos", "PD" + folio + "c.xls", ArchivoPedidos((d1, 15), (d2, 16))),
             ("fuCajas", "PC" + folio + ".xls", ArchivoCajas((d1, "K" + folio + "01", 2), (d2, "K" + folio + "02", 3))) }, ("cboTipoMovimiento", "1"), ("imgGuardar!", ""));
-        Assert.Equal("Procesado", Celda(Bitacora("LogDetallePedido" + "PC" + folio + ".xls"), 3, 14));
+        Assert.Equal("Procesado", Celda(Bitacora(web), 3, 14));
         Assert.Equal($"15 K{folio}01 2|16 K{folio}02 3", Valores("FHL", "select o.Odi_Referencia, d.odi_LoteASN, d.odi_CantidadASN from ordendistribucion o " +
             "join ordendistribuciondetalle d on d.ID_OrdenDistribucion = o.Id_OrdenDistribucion where d.odi_LoteASN like @c order by 2", ("@c", "K" + folio + "%")));
     }
@@ -358,13 +361,13 @@ public class CargasTests
         var (_, p1, p2) = Catalogo(B, clave);
         var encabezado = new object?[] { "PO", "Entrega", "Cliente", "Venta", "Item", "Material", "Descripcion", "Cantidad", "Proforma", "Factura", "Rastreo" };
         object?[] Fila(string material) => new object?[] { "PO" + clave, "E1", "Cliente", "V1", "10", material, "Uno", 2, "PF", "F1", "R1" };
-        await Sube("FH_ImportacionPartida.aspx", "fuEntrada", clave + ".xls", Libro(encabezado, Fila(p1), Fila(p2)), ("imgGuarda!", ""));
-        var log = Bitacora("log_" + clave + ".xls");
+        var web = await Sube("FH_ImportacionPartida.aspx", "fuEntrada", clave + ".xls", Libro(encabezado, Fila(p1), Fila(p2)), ("imgGuarda!", ""));
+        var log = Bitacora(web);
         Assert.Equal("Se generaron las partidas|Partida generada", Celda(log, 1, 14) + "|" + Celda(log, 3, 14));
         Assert.Equal($"{p1} Partida generada|{p2} Partida generada", Valores(B, "select ImpPar_Material, ImpPar_EstatusConsumo from FHL_ImpPartidas where ImpPar_Archivo = @a order by 1", ("@a", clave + ".xls")));
 
-        await Sube("FH_ImportacionPartida.aspx", "fuEntrada", clave + "b.xls", Libro(encabezado, Fila(p1), Fila(clave + "-9")), ("imgGuarda!", ""));
-        log = Bitacora("log_" + clave + "b.xls");
+        web = await Sube("FH_ImportacionPartida.aspx", "fuEntrada", clave + "b.xls", Libro(encabezado, Fila(p1), Fila(clave + "-9")), ("imgGuarda!", ""));
+        log = Bitacora(web);
         Assert.Equal($"No se generaron las partidas|No existe el material {clave}-9", Celda(log, 1, 14) + "|" + Celda(log, 3, 14));
         Assert.Equal(0L, Convert.ToInt64(Db.Scalar(B, "select count(*) from FHL_ImpPartidas where ImpPar_Archivo = @a", ("@a", clave + "b.xls"))));
     }
@@ -380,14 +383,14 @@ public class CargasTests
         await web.Get("FH_CargaArchivoSalidasCalranex.aspx");
         await web.PostFile("fuEntrada", "SC" + ticket + ".xls", Libro(encabezado, new object?[] { "SO1", ticket, "01-15-2024 10:00:00 AM", "TRK1", 2.5 },
             new object?[] { "SO2", ticket + 1, "01-16-2024 11:30:00 AM", "TRK2", 3 }), ("imgGuarda!", ""));
-        Assert.Equal("Datos procesados correctamente.", Celda(Bitacora("log_SC" + ticket + ".xls"), 1, 6));
+        Assert.Equal("Datos procesados correctamente.", Celda(Bitacora(web), 1, 6));
         Assert.Equal($"{ticket} 2024-01-15 10:00 TRK1 2.5000|{ticket + 1} 2024-01-16 11:30 TRK2 3.0000",
             Valores(b, "select Ticket, date_format(Ship_Date, '%Y-%m-%d %H:%i'), Tracking, Weight from FHL_Imp_ArchivoSalidasCalranex where Ars_NombreArchivo = @a order by Ticket", ("@a", "SC" + ticket + ".xls")));
 
         await web.Get("FH_CargaArchivoSalidasCalranex.aspx");
         await web.PostFile("fuEntrada", "SC" + ticket + "b.xls", Libro(encabezado, new object?[] { "SO3", ticket, "01-15-2024 10:00:00 AM", "TRK3", 1 },
             new object?[] { "SO4", ticket, "mañana", "TRK4", 1 }), ("imgGuarda!", ""));
-        Assert.Equal("Se esperaba un valor de tipo fecha en la fila 3, columna 3 'mañana'.", Celda(Bitacora("log_SC" + ticket + "b.xls"), 3, 6));
+        Assert.Equal("Se esperaba un valor de tipo fecha en la fila 3, columna 3 'mañana'.", Celda(Bitacora(web), 3, 6));
         Assert.Equal(0L, Convert.ToInt64(Db.Scalar(b, "select count(*) from FHL_Imp_ArchivoSalidasCalranex where Ars_NombreArchivo = @a", ("@a", "SC" + ticket + "b.xls"))));
     }
 
@@ -433,13 +436,13 @@ public class CargasTests
         var archivo = "GU" + ticket + ".xls";
         var web = await Sube("FH_CargaGuias.aspx", "fuEntrada", archivo, Archivo(new object?[] { null, "G" + ticket, ticket, null, 2 },
             new object?[] { null, "G" + (ticket + 1), ticket + 1, null, 3 }), ("imgGuarda!", ""));
-        Assert.Equal("Correcto", Celda(Bitacora("log_" + archivo), 18, 19));
+        Assert.Equal("Correcto", Celda(Bitacora(web), 18, 19));
         Assert.Equal($"G{ticket} 2.00|G{ticket + 1} 3.00", Valores("FHL", "select Odi_Guia, odi_Peso from ordendistribucion where Id_Incidencia in (@t, @t + 1) order by Id_Incidencia", ("@t", ticket)));
 
         archivo = "GU" + ticket + "b.xls";
-        await Sube("FH_CargaGuias.aspx", "fuEntrada", archivo, Archivo(new object?[] { null, "H" + ticket, ticket, null, 4 },
+        web = await Sube("FH_CargaGuias.aspx", "fuEntrada", archivo, Archivo(new object?[] { null, "H" + ticket, ticket, null, 4 },
             new object?[] { null, "H1", ticket + 1, null, 5 }), ("imgGuarda!", ""));
-        Assert.Equal("La guia no debe ser menor a 7 caracteres", Celda(Bitacora("log_" + archivo), 18, 19));
+        Assert.Equal("La guia no debe ser menor a 7 caracteres", Celda(Bitacora(web), 18, 19));
         Assert.Equal($"G{ticket}", Db.Scalar("FHL", "select Odi_Guia from ordendistribucion where Id_Incidencia = @t", ("@t", ticket)));
     }
 
@@ -507,7 +510,8 @@ public class CargasTests
         await web.PostFiles(new[] { ("fuPedidos", "PP" + folio + ".xls", ArchivoPedidos((d1, 11), (d2, 12))),
             ("fuCajas", "CJ" + folio + ".xls", ArchivoCajas((d1, "B" + folio + "01", 3), (d1, "B" + folio + "02", 4), (d2, "B" + folio + "03", 5))) },
             ("cboTipoMovimiento", "1"), ("imgGuardar!", ""));
-        Assert.Equal("Procesado", Celda(Bitacora("LogDetallePedido" + "CJ" + folio + ".xls"), 4, 14));
+        await web.Post(("BtnLogCajas!", ""));
+        Assert.Equal("Procesado", Celda(Bitacora(web), 4, 14));
         Assert.Equal($"11 B{folio}01 3|11 B{folio}02 4|12 B{folio}03 5", Valores("FHL", "select o.Odi_Referencia, d.odi_LoteASN, d.odi_CantidadASN from ordendistribucion o " +
             "join ordendistribuciondetalle d on d.ID_OrdenDistribucion = o.Id_OrdenDistribucion where o.Id_Entidad = 2695 and d.odi_LoteASN like @c order by 2", ("@c", "B" + folio + "%")));
 
@@ -515,7 +519,7 @@ public class CargasTests
         await web.PostFiles(new[] { ("fuPedidos", "PP" + folio + "b.xls", ArchivoPedidos(("A-" + folio + "3", 13))),
             ("fuCajas", "CJ" + folio + "b.xls", ArchivoCajas(("A-" + folio + "3", "B" + folio + "04", 3), ("A-" + folio + "4", "B" + folio + "05", 4))) },
             ("cboTipoMovimiento", "1"), ("imgGuardar!", ""));
-        var log = Bitacora("LogDetallePedido" + "CJ" + folio + "b.xls");
+        var log = Bitacora(web);
         Assert.Equal($"No existe el documento {folio}4 de la asesora C{folio[^3..]}4", Celda(log, 3, 14));
         Assert.Equal("NO SE PROCESO EL ARCHIVO, VERIFIQUE NUEVAMENTE EL ARCHIVO", Celda(log, 1, 15));
         Assert.Equal(0L, Convert.ToInt64(Db.Scalar(b, "select count(*) from importacioncab where imp_Archivo like @a", ("@a", "PP" + folio + "b%"))));
@@ -636,15 +640,15 @@ public class CargasTests
         object?[] Fila(string referencia, string producto, int cantidad) =>
             new object?[] { null, null, clave, referencia, clave, null, "2024/01/20", null, producto, cantidad, "L1", "A-01" };
         byte[] Archivo(params object?[][] filas) => Libro(filas.Prepend(new object?[] { null, null, "Almacen" }).ToArray());
-        await Sube("m_FH_SalidaMasiva.aspx", "fuEntrada", clave + ".xls", Archivo(Fila(clave, p1, 3), Fila(clave, p2, 4)), ("imgGuarda!", ""));
-        var log = Bitacora("log_" + clave + ".xls");
+        var web = await Sube("m_FH_SalidaMasiva.aspx", "fuEntrada", clave + ".xls", Archivo(Fila(clave, p1, 3), Fila(clave, p2, 4)), ("imgGuarda!", ""));
+        var log = Bitacora(web);
         Assert.Equal("Procesado|Procesado", Celda(log, 2, 1) + "|" + Celda(log, 3, 1));
         Assert.Equal($"{p1} 3 3|{p2} 4 4", Valores(B, "select p.ClaveProducto, d.Osd_Cantidad, (select sum(a.Oda_Cantidad) from ordensalidadetalleapartado a " +
             "where a.ID_OrdenSalidaDetalle = d.ID_OrdenSalidaDetalle) from ordensalida o join ordensalidadetalle d on d.ID_OrdenSalida = o.ID_OrdenSalida " +
             "join producto p on p.producto = d.Producto where o.Osa_Referencia = @r and o.Id_Incidencia = @t order by 1", ("@r", clave), ("@t", Celda(log, 2, 2))));
 
-        await Sube("m_FH_SalidaMasiva.aspx", "fuEntrada", clave + "b.xls", Archivo(Fila(clave + "b", p1, 3), Fila(clave + "b", p2, 40)), ("imgGuarda!", ""));
-        Assert.Equal("No hay suficiente cantidad para apartar", Celda(Bitacora("log_" + clave + "b.xls"), 3, 1));
+        web = await Sube("m_FH_SalidaMasiva.aspx", "fuEntrada", clave + "b.xls", Archivo(Fila(clave + "b", p1, 3), Fila(clave + "b", p2, 40)), ("imgGuarda!", ""));
+        Assert.Equal("No hay suficiente cantidad para apartar", Celda(Bitacora(web), 3, 1));
         Assert.Equal(0L, Convert.ToInt64(Db.Scalar(B, "select count(*) from ordensalida where Osa_Referencia = @r", ("@r", clave + "b"))));
     }
 }
