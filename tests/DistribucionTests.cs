@@ -140,7 +140,7 @@ public class DistribucionTests
     }
 
     [Fact]
-    public async Task CalranexLabelOfALineReachesTheLabelPrinter()
+    public async Task CalranexLabelOfALineReachesTheLabelPrinterOncePerPrint()
     {
         int t = OrdenDeTicket(C, 173);
         Db.Execute("FHL", "insert into ordendistribuciondetalle (ID_OrdenDistribucionDetalle, ID_OrdenDistribucion, Producto, Cantidad, Serie)" +
@@ -149,12 +149,16 @@ public class DistribucionTests
         var web = await ListaConOrden(t, "calranex");
         await web.Post(Marca(web, t.ToString()), ("imgPartidas!", ""));
         await web.Post(Marca(web, "SN" + t), ("ImgImprimeEtiqueta!", ""));
+        await web.Post(Marca(web, "SN" + t), ("ImgImprimeEtiqueta!", ""));
 
         var trabajos = Archivos(B2BTests.Root, "run", "printer", "ZEBRA-ODI");
-        Assert.Equal(antes + 1, trabajos.Length);
-        var etiqueta = trabajos.Select(File.ReadAllText).Single(x => x.Contains("Numero de Serie : SN" + t));
-        Assert.Contains("RMA : RMA" + t, etiqueta);
-        Assert.Contains("Favor de retornar", etiqueta);
+        Assert.Equal(antes + 2, trabajos.Length);
+        var etiquetas = trabajos.Select(File.ReadAllText).Where(x => x.Contains("Numero de Serie : SN" + t)).ToList();
+        Assert.Equal(2, etiquetas.Count);
+        Assert.All(etiquetas, e => Assert.Single(Regex.Matches(e, @"\^XA")));
+        Assert.Contains("RMA : RMA" + t, etiquetas[0]);
+        Assert.Contains("Favor de retornar", etiquetas[0]);
+        Assert.DoesNotContain(Archivos(B2BTests.Root, "run", "c:", "tmp").Select(File.ReadAllText), x => x.Contains("SN" + t));
     }
 
     [Fact]
