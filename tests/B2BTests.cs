@@ -28,12 +28,13 @@ public class B2BTests
     static Task<string> Procesa(string operacion, string archivo) =>
         new Web().Soap(operacion, ("Cliente", "173"), ("Archivo", archivo), ("idXMLSession", "S" + archivo));
 
-    /// <summary>Runs examples/Procesa (tipo, the file in the in folder) under Mono from run/, as the server runs; returns what it prints.</summary>
+    /// <summary>Runs examples/Procesa (tipo, the file in the in folder) under Mono from run/, as the server runs (with stubs/winpath); returns what it prints.</summary>
     static async Task<string> Ejemplo(string tipo, string archivo)
     {
         var psi = new ProcessStartInfo("mono", $"{Root}/examples/Procesa/bin/Procesa.exe {tipo} {Path.Combine(Carpeta("in"), archivo)}")
         { WorkingDirectory = Path.Combine(Root, "run"), RedirectStandardOutput = true };
         psi.Environment["MONO_IOMAP"] = "all";
+        psi.Environment["LD_PRELOAD"] = Path.Combine(Root, "run", "lib", "libwinpath.so");
         using var p = Process.Start(psi)!;
         var salida = await p.StandardOutput.ReadToEndAsync();
         await p.WaitForExitAsync();
@@ -98,6 +99,20 @@ public class B2BTests
         var xml = File.ReadAllText(Path.Combine(Carpeta("out"), "Enviar", Path.GetFileName(((string)resp.Rows[0][1]).Replace('\\', '/'))));
         Assert.Contains("<Campo>D" + orden + "</Campo>", xml);
         Assert.Contains("<Campo>Accept</Campo>", xml);
+    }
+
+    [Fact]
+    public async Task ResentShippingDocumentationEndsInItsResentFolder()
+    {
+        var orden = Orden();
+        var archivo = Entrada("TCAD", orden);
+        Assert.Equal("Procesado", await Ejemplo("TCAD", archivo));
+
+        Entrada("TCAD", orden);
+        Assert.StartsWith("No procesado", await Ejemplo("TCAD", archivo));
+
+        var hoy = DateTime.Now;
+        Assert.True(File.Exists(Path.Combine(Carpeta("rcv"), "b2b_TCAD", "SOsReenviados", hoy.ToString("yyyy"), hoy.ToString("MM"), hoy.ToString("dd"), archivo)));
     }
 
     [Fact]
