@@ -3,6 +3,7 @@
 #define _GNU_SOURCE
 #include <dirent.h>
 #include <dlfcn.h>
+#include <errno.h>
 #include <fcntl.h>
 #include <limits.h>
 #include <stdarg.h>
@@ -23,9 +24,17 @@ static const char *ruta(const char *p, char *b)
 #define LIBC(f, ...) static __typeof__(f) *libc; char b[PATH_MAX], b2[PATH_MAX]; (void)b2; \
     libc = libc ? libc : (__typeof__(f) *)dlsym(RTLD_NEXT, #f); return libc(__VA_ARGS__)
 
-int stat(const char *p, struct stat *s) { LIBC(stat, ruta(p, b), s); }
+/* Mono starts a program C:\x\y.exe as /x/y.exe (it drops the drive letter): a rooted path that is not found is
+   looked for on drive C:, the folder C: of the working directory, as Windows reads \x\y.exe. */
+#define LIBC_C(f, ...) static __typeof__(f) *libc; char b[PATH_MAX], b2[PATH_MAX]; int r; \
+    libc = libc ? libc : (__typeof__(f) *)dlsym(RTLD_NEXT, #f); r = libc(ruta(p, b), __VA_ARGS__); \
+    if (r < 0 && errno == ENOENT && p[0] == '/' && snprintf(b, sizeof b, "C:%s", ruta(p, b2)) < PATH_MAX) \
+        if ((r = libc(b, __VA_ARGS__)) < 0) errno = ENOENT; \
+    return r
+
+int stat(const char *p, struct stat *s) { LIBC_C(stat, s); }
 int lstat(const char *p, struct stat *s) { LIBC(lstat, ruta(p, b), s); }
-int access(const char *p, int m) { LIBC(access, ruta(p, b), m); }
+int access(const char *p, int m) { LIBC_C(access, m); }
 int rmdir(const char *p) { LIBC(rmdir, ruta(p, b)); }
 int unlink(const char *p) { LIBC(unlink, ruta(p, b)); }
 int remove(const char *p) { LIBC(remove, ruta(p, b)); }
@@ -42,7 +51,7 @@ int open(const char *p, int f, ...)
     va_start(a, f);
     mode_t m = va_arg(a, int);
     va_end(a);
-    LIBC(open, ruta(p, b), f, m);
+    LIBC_C(open, f, m);
 }
 
 /* Mono's Directory.CreateDirectory makes the missing folders of a path between its slashes: here, between its backslashes. */
