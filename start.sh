@@ -28,6 +28,11 @@ export MONO_CONFIG="$RUN/mono-config" WINSPOOL_DIR="$RUN/printer"
 # Drive-letter paths of the code (c:\tmp ...) resolve under the working directory.
 mkdir -p "$RUN/c:/tmp" "$RUN/c:/calranex" "$RUN/c:/upload" "$RUN/c:/dyclass" "$RUN/c:/B2B/Calranex/in" "$RUN/c:/B2B/Calranex/rcv" "$RUN/c:/B2B/Calranex/out" "$RUN/c:/B2B/Calranex/pendientes" "$RUN/c:/SylaLioPlantillas" "$RUN/c:/Webfhplantillas"
 ln -sfn c: "$RUN/C:"
+# The FTP senders (stubs/SendFTP), where the code starts them; what they are handed goes to run/ftp/.
+mkdir -p "$RUN/c:/FH_IntercambioArchivos"
+mcs -nologo -out:"$RUN/c:/tmp/SendFTP.exe" "$ROOT/stubs/SendFTP/SendFTP.cs"
+cp "$RUN/c:/tmp/SendFTP.exe" "$RUN/c:/FH_IntercambioArchivos/SendFTPGaldevia.exe"
+export SENDFTP_DIR="$RUN/ftp"
 # The report templates and the long-distance mail read from c:\SylaLioPlantillas, the manifest from c:\Webfhplantillas.
 cp "$ROOT"/006_SylaLio/Plantillas/*.xls "$ROOT/006_SylaLio/Plantillas/FormatoLDD.htm" "$RUN/c:/SylaLioPlantillas/"
 cp "$ROOT/006_SylaLio/Plantillas/Manifiesto.xls" "$RUN/c:/Webfhplantillas/"

@@ -100,12 +100,14 @@ INSERT IGNORE INTO FH_GESTION.fh_pais VALUES (1, 'Mexico', 'Mexico', 'MEX', 'MX'
 INSERT IGNORE INTO FH_GESTION.fh_mensaje (Id_Mensaje, Men_Descripcion) VALUES (1, 'Partida afectada'), (2, 'La ubicacion no existe en el almacen');
 INSERT IGNORE INTO FHL.tipodeenvio (id_TipoEnvio, Te_descripcion, te_tipo) VALUES (1, 'Nacional', 3), (2, 'Importacion', 3);
 INSERT IGNORE INTO FHL.unidad (Id_Unidad, Descripcion) VALUES (1, 'PIEZA'), (2, 'CAJA');
--- Days the inbound list shows; the role whose people get the inbound notices; Calranex's label printer.
+-- Days the inbound list shows; the role whose people get the inbound notices; Calranex's label printer; the folder of
+-- entity 130's receipt files, which SendFTPGaldevia sends.
 INSERT INTO FH_GESTION.fh_gestionparametro (id_persona, pag_parametro, pag_valor)
 SELECT v.p, v.n, v.v FROM (
   SELECT 173 p, 'ID_Dias_FiltroOrdenEntrada' n, '30' v UNION ALL
   SELECT NULL, 'id_roll_entrada', '1' UNION ALL
-  SELECT 173, 'ID_ImpresoraTermicaEtiquetas', 'ZEBRA_RECIBO') v
+  SELECT 173, 'ID_ImpresoraTermicaEtiquetas', 'ZEBRA_RECIBO' UNION ALL
+  SELECT 130, 'ID_Out_Origen', 'c:\FH_IntercambioArchivos') v
 WHERE NOT EXISTS (SELECT 1 FROM FH_GESTION.fh_gestionparametro g WHERE g.pag_parametro = v.n);
 
 DELIMITER $$

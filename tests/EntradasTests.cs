@@ -119,6 +119,29 @@ public class EntradasTests
         return web;
     }
 
+    [Fact]
+    public async Task ReceiptOfEntity130IsHandedToItsFtpSender()
+    {
+        const string b = "FH_DALROTRO";
+        Db.Execute("FH_GESTION", "insert ignore into fh_acceso (id_acceso, Acc_Servidor, Acc_Base, Acc_ClaveDocufy) values (130, '127.0.0.1', @b, @b);" +
+            "insert ignore into fh_persona (id_persona, id_acceso, Per_RazonSocial, per_estatus) values (130, 130, @b, 1);" +
+            "insert ignore into fh_persona (id_persona, Per_Nombre, Per_Alias, Per_Contrasena, per_estatus, per_FechaUltCambioPwd) values (91130, 'Recibo 130', 'recibo130', 'recibo130', 1, now());" +
+            "insert ignore into fh_personaacceso (id_persona, id_acceso, id_entidad1) values (91130, 130, 130);" +
+            "insert ignore into fh_personaroll (id_persona, id_roll, id_entidad, id_estatus) values (91130, 1, 130, 1)", ("@b", b));
+        var clave = Web.Unico("OF");
+        var (almacen, cliente, p1, _) = Catalogo(b, clave);
+        var web = new Web();
+        await web.Login("recibo130", "recibo130");
+        await Cabecera(web, b, almacen, cliente, clave);
+        await Partida(web, clave, p1, "3");
+        await Afecta(web, clave);
+        Assert.Equal("Inventario afectado", web.Aviso);
+
+        var ftp = Path.Combine(B2BTests.Root, "run", "ftp");
+        var copia = Directory.GetFiles(ftp, "*_SendFTPGaldevia_*").Single(f => File.ReadAllText(f).Contains("IV002" + clave, StringComparison.OrdinalIgnoreCase));
+        Assert.EndsWith(",99999", File.ReadAllLines(copia[..copia.LastIndexOf('_')] + ".txt")[0]);
+    }
+
     static string[] Archivos(params string[] carpeta)
     {
         var d = Path.Combine(new[] { B2BTests.Root, "run" }.Concat(carpeta).ToArray());
