@@ -18,6 +18,8 @@ if [ -x "$ROOT/stubs/SqlServer/start.sh" ]; then "$ROOT/stubs/SqlServer/start.sh
 mkdir -p "$RUN/lib"
 gcc -shared -fPIC -o "$RUN/lib/libwinspool.so" "$ROOT/stubs/winspool/winspool.c"
 gcc -shared -fPIC -o "$RUN/lib/libmpr.so" "$ROOT/stubs/mpr/mpr.c"
+# Windows paths (stubs/winpath): preloaded into the FastCGI server, libc's file calls read c:\tmp\x as c:/tmp/x.
+gcc -shared -fPIC -o "$RUN/lib/libwinpath.so" "$ROOT/stubs/winpath/winpath.c" -ldl
 sed "s#</configuration>#<dllmap dll=\"i:winspool.drv\" target=\"$RUN/lib/libwinspool.so\"/><dllmap dll=\"i:mpr.dll\" target=\"$RUN/lib/libmpr.so\"/></configuration>#" \
   /etc/mono/config > "$RUN/mono-config"
 export MONO_CONFIG="$RUN/mono-config" WINSPOOL_DIR="$RUN/printer"
@@ -26,11 +28,16 @@ export MONO_CONFIG="$RUN/mono-config" WINSPOOL_DIR="$RUN/printer"
 # Drive-letter paths of the code (c:\tmp ...) resolve under the working directory.
 mkdir -p "$RUN/c:/tmp" "$RUN/c:/calranex" "$RUN/c:/upload" "$RUN/c:/dyclass" "$RUN/c:/B2B/Calranex/in" "$RUN/c:/B2B/Calranex/rcv" "$RUN/c:/B2B/Calranex/out" "$RUN/c:/B2B/Calranex/pendientes" "$RUN/c:/SylaLioPlantillas" "$RUN/c:/Webfhplantillas"
 ln -sfn c: "$RUN/C:"
+# The FTP senders (stubs/SendFTP), where the code starts them; what they are handed goes to run/ftp/.
+mkdir -p "$RUN/c:/FH_IntercambioArchivos"
+mcs -nologo -out:"$RUN/c:/tmp/SendFTP.exe" "$ROOT/stubs/SendFTP/SendFTP.cs"
+cp "$RUN/c:/tmp/SendFTP.exe" "$RUN/c:/FH_IntercambioArchivos/SendFTPGaldevia.exe"
+export SENDFTP_DIR="$RUN/ftp"
 # The report templates and the long-distance mail read from c:\SylaLioPlantillas, the manifest from c:\Webfhplantillas.
 cp "$ROOT"/006_SylaLio/Plantillas/*.xls "$ROOT/006_SylaLio/Plantillas/FormatoLDD.htm" "$RUN/c:/SylaLioPlantillas/"
 cp "$ROOT/006_SylaLio/Plantillas/Manifiesto.xls" "$RUN/c:/Webfhplantillas/"
 cd "$RUN"
-nohup fastcgi-mono-server4 --socket=tcp:127.0.0.1:9000 \
+LD_PRELOAD="$RUN/lib/libwinpath.so" nohup fastcgi-mono-server4 --socket=tcp:127.0.0.1:9000 \
   --applications="/:$ROOT/006_SylaLio/src,/ws:$ROOT/001_part/src,/stubs:$ROOT/stubs/Partners" \
   --logfile="$RUN/fastcgi.log" --loglevels=Standard > "$RUN/fastcgi.out" 2>&1 &
 echo $! > "$RUN/fastcgi.pid"
