@@ -240,16 +240,44 @@ public class EntradasTests
         return r == null ? (0, 0) : (Convert.ToInt32(r[0]), Convert.ToInt32(r[1]));
     }
 
+    /// <summary>Saves a line of the purchase order whose lines are open, from their "Nuevo" button.</summary>
+    static async Task PartidaCompra(Web web, string producto, string cantidad)
+    {
+        await web.Post(("imgNuevo!", ""));
+        await web.Post(("Ed_Producto", producto), ("Ed_Cantidad", cantidad), ("Ed_Costo", "12.50"), ("imgGuarda!", ""));
+    }
+
     /// <summary>A purchase order with a line of 3 of the product and serials S1 (reserved by a ticket) and S2; opens its lines.</summary>
     static async Task<string> CompraConSeries(Web web, string b, string clave)
     {
         var (almacen, _, p1, _) = Catalogo(b, clave);
         var (id, _) = await OrdenCompra(web, b, almacen, clave);
-        Db.Execute(b, "insert into ordencompradetalle (Id_OrdenCompraDetalle, Id_OrdenCompra, Producto, Ocd_Cantidad) select @o, @o, producto, 3 from producto where claveproducto=@p;" +
-            "insert into ordencompradetalleserie (Id_OrdenCompra, Producto, Ocs_Serie, Id_IncidenciaApartado) select @o, producto, concat(@p, '-S1'), 77 from producto where claveproducto=@p;" +
-            "insert into ordencompradetalleserie (Id_OrdenCompra, Producto, Ocs_Serie) select @o, producto, concat(@p, '-S2') from producto where claveproducto=@p", ("@o", id), ("@p", p1));
         await web.Post(await BuscaCompra(web, almacen), ("imgPartidas!", ""));
+        await PartidaCompra(web, p1, "3");
+        Db.Execute(b, "insert into ordencompradetalleserie (Id_OrdenCompra, Producto, Ocs_Serie, Id_IncidenciaApartado) select @o, producto, concat(@p, '-S1'), 77 from producto where claveproducto=@p;" +
+            "insert into ordencompradetalleserie (Id_OrdenCompra, Producto, Ocs_Serie) select @o, producto, concat(@p, '-S2') from producto where claveproducto=@p", ("@o", id), ("@p", p1));
         return p1;
+    }
+
+    [Fact]
+    public async Task PurchaseOrderLineIsAddedAndChangedFromItsLines()
+    {
+        const string b = "FH_GALROLOR";
+        var clave = Web.Unico("OL");
+        var (almacen, _, p1, _) = Catalogo(b, clave);
+        var web = new Web();
+        await web.Login();
+        await OrdenCompra(web, b, almacen, clave);
+        await web.Post(await BuscaCompra(web, almacen), ("imgPartidas!", ""));
+        await PartidaCompra(web, clave + "-X", "3");
+        Assert.Equal("Capture un producto existente, la cantidad y el costo", web.Aviso);
+        await web.Post(("Ed_Producto", p1), ("imgGuarda!", ""));
+        Assert.Contains(">" + p1 + "<", web.Page);
+
+        await Elige(web, p1);
+        await web.Post(("imgEdit!", ""));
+        await web.Post(("Ed_Cantidad", "5"), ("cmbTipoSurtido", "0"), ("imgGuarda!", ""));
+        Assert.Equal("5 12.5000 0", string.Join(" ", Db.Table(b, "select d.Ocd_Cantidad, d.Ocd_Costo, d.Ocd_TipoSurtido from ordencompradetalle d join producto p on p.producto=d.producto where p.claveproducto=@p", ("@p", p1)).Rows.Cast<System.Data.DataRow>().Single().ItemArray));
     }
 
     [Fact]

@@ -113,6 +113,7 @@ namespace SylaLio
 			Session.Add("Oco_OrdenCompra", loRow.Cells[2].Text.Trim());
 			Session.Add("Id_OrdenCompra", loRow.Cells[7].Text.Trim());
 			Session.Add("Id_Almacen", loRow.Cells[8].Text.Trim());
+			Session.Add("StatusAsn", Consulta("select case when Id_Estatus = 3 then 'PROCESADA' else 'PENDIENTE' end from OrdenCompra where Id_OrdenCompra = @p0", loRow.Cells[7].Text.Trim()).Rows[0][0]);
 			return true;
 		}
 

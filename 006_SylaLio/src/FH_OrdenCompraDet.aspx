@@ -12,6 +12,8 @@
 <asp:ImageButton ID="imgSeries" runat="server" ImageUrl="images/blank.gif" AlternateText="Series" />
 <a href="FH_OrdenCompraDetSerie.aspx">Todas las series</a>
 <asp:ImageButton ID="img_TipoSurtido" runat="server" ImageUrl="images/blank.gif" AlternateText="Tipo de surtido" />
+<asp:ImageButton ID="imgNuevo" runat="server" ImageUrl="images/blank.gif" AlternateText="Nueva partida" />
+<asp:ImageButton ID="imgEdit" runat="server" ImageUrl="images/blank.gif" AlternateText="Editar partida" />
 <asp:ImageButton ID="imgRegresa" runat="server" ImageUrl="images/blank.gif" AlternateText="Regresar" />
 <asp:DataGrid ID="Gr_Detalle" runat="server" AutoGenerateColumns="false" OnItemCommand="Gr_Detalle_ItemCommand1">
 <Columns>

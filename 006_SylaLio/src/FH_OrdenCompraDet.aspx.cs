@@ -28,6 +28,8 @@ namespace SylaLio
         protected System.Web.UI.WebControls.ImageButton imgMuestraTodoDetalle;
         protected System.Web.UI.WebControls.ImageButton imgSeries;
         protected System.Web.UI.WebControls.ImageButton img_TipoSurtido;
+        protected System.Web.UI.WebControls.ImageButton imgNuevo;
+        protected System.Web.UI.WebControls.ImageButton imgEdit;
 
         private void Page_Load(object sender, System.EventArgs e)
         {
@@ -125,6 +127,8 @@ namespace SylaLio
             this.imgRegresa.Click += new System.Web.UI.ImageClickEventHandler(this.imgRegresa_Click);
             this.imgSeries.Click += new System.Web.UI.ImageClickEventHandler(this.imgSeries_Click);
             this.img_TipoSurtido.Click += new System.Web.UI.ImageClickEventHandler(this.img_TipoSurtido_Click);
+            this.imgNuevo.Click += new System.Web.UI.ImageClickEventHandler(this.imgNuevo_Click);
+            this.imgEdit.Click += new System.Web.UI.ImageClickEventHandler(this.imgEdit_Click);
             this.Load += new System.EventHandler(this.Page_Load);
 
 		}
