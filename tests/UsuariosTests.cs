@@ -48,6 +48,20 @@ public class UsuariosTests
     }
 
     [Fact]
+    public async Task UserSearchListsOnlyTheUsersOfThatName()
+    {
+        var alias = Nuevo("B");
+        var id = Usuario(alias, Rol(Nuevo("BUSCA ")));
+        Db.Execute("FH_GESTION", "update fh_persona set Per_Nombre=@a where id_persona=@p", ("@a", alias), ("@p", id));
+        var web = new Web();
+        await web.Login();
+        await web.Get("fh_catUsuario.aspx");
+        await web.Post(("txtBusqueda", alias), ("imgBuscaOrden!", ""));
+        Assert.NotEqual("", Fila(web.Page, "grdUsuarios", id));
+        Assert.Single(Regex.Matches(web.Page, ">Sel</a>"));
+    }
+
+    [Fact]
     public async Task UserWithoutNameIsNotSaved()
     {
         var alias = Nuevo("U");

@@ -1080,8 +1080,8 @@ namespace SylaLio
             if (Filtro.Trim().Length > 0)
             {
                 strSQL = "select *,E.est_nombre Estatus,upper(ltrim(rtrim(isnull(per_Nombre,''))))+' '+upper(rtrim(ltrim(isnull(per_Paterno,''))))+  ' '+" +
-                "upper(ltrim(rtrim(isnull(per_Materno,'')))) Nombre from fH_persona P inner join fh_Estatus E on E.id_Estatus=P.per_estatus where not per_nombre is null and not id_persona in (23,24,27)" +
-                " and per_Nombre like '%' + " + Parametro(Filtro) + " + '%' and not id_persona in (select id_padre from fh_personarelacion )order by per_Nombre ";
+                "upper(ltrim(rtrim(isnull(per_Materno,'')))) Nombre from fH_persona P inner join fh_Estatus E on E.id_Estatus=P.per_estatus where not per_nombre is null and not p.id_persona in (23,24,27)" +
+                " and per_Nombre like '%' + " + Parametro(Filtro) + " + '%' and not p.id_persona in (select id_padre from fh_personarelacion )order by per_Nombre ";
             }
             else
             {

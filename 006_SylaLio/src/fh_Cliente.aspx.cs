@@ -356,6 +356,7 @@ namespace SylaLio
             this.imgNo.Click += new System.Web.UI.ImageClickEventHandler(this.imgNo_Click);
             this.imgSiActualiza.Click += new System.Web.UI.ImageClickEventHandler(this.imgSiActualiza_Click);
             this.imgNoAcutaliza.Click += new System.Web.UI.ImageClickEventHandler(this.imgNoAcutaliza_Click);
+            this.inmgAgregaEntregaLugar.Click += new System.Web.UI.ImageClickEventHandler(this.inmgAgregaEntregaLugar_Click);
         }
 
         // Escapa un valor para usarlo dentro de una literal de texto SQL
@@ -801,6 +802,9 @@ namespace SylaLio
 
         private void inmgAgregaEntregaLugar_Click(object sender, System.Web.UI.ImageClickEventArgs e)
         {
+            // A new place of this client, as the list of places opens it.
+            Session["idLugarEntrega"] = 0;
+            Session["idCliente"] = txtCteLocal.Text;
             Response.Redirect("fh_cteLugarEntrega.aspx");
         }
 

@@ -136,6 +136,7 @@ namespace SylaLio
 			imgNuevo.Click += new System.Web.UI.ImageClickEventHandler(imgNuevo_Click);
 			imgEdit.Click += new System.Web.UI.ImageClickEventHandler(imgEdit_Click);
 			imgBuscaOrden.Click += new System.Web.UI.ImageClickEventHandler(imgBuscaOrden_Click);
+			imgMuestraTodo.Click += new System.Web.UI.ImageClickEventHandler(imgMuestraTodo_ServerClick);
 
 		}
 		#endregion

@@ -65,6 +65,8 @@ namespace SylaLio
 
 		private void imgBuscaOrden_Click(object sender, System.Web.UI.ImageClickEventArgs e)
 		{
+			oPers.Servidor = Session["sServidor"].ToString();
+			oPers.MuestraCatUsuario(grdUsuarios, txtBusqueda.Text.Trim());
 		}
 
 		private void imgEdit_Click(object sender, System.Web.UI.ImageClickEventArgs e)
