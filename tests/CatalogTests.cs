@@ -77,6 +77,7 @@ public class CatalogTests
         var web = await Abre("fh_CatLocalizaciones.aspx");
         await web.Post(("imgNuevo!", ""));
         await web.Post(("Cbo_Almacen", "2"), ("TXT_Localizacion", loc), ("TXT_DesLocali", "Rack"), ("TXT_Piso", "1"), ("TXT_Pasillo", "A"), ("imgGuarda!", ""));
+        Assert.Equal("Datos guardados", web.Aviso);
         Assert.Equal("Rack", Db.Scalar("FH_CALRANEX", "select descripcion from localizacion where almacen=2 and localizacion=@l", ("@l", loc)));
 
         await web.Get("fh_CatLocalizaciones.aspx");
@@ -284,6 +285,7 @@ public class CatalogTests
         await web.Get("fh_condicionventa.aspx?id=" + id);
         Assert.Equal(nombre, Valor(web, "txtDescripcionCondVta"));
         await web.Post(("txtDescripcionCondVta", nombre + "X"), ("imgGuarda!", ""));
+        Assert.Equal("Registro actualizado", web.Aviso);
         Assert.Equal(nombre + "X", Db.Scalar(B, "select oco_nombre from ordencondicion where id_ordencondicion=@i", ("@i", id)));
     }
 

@@ -231,10 +231,15 @@ public class DistribucionTests
     [Fact]
     public async Task LongDistanceDriveIsAuthorizedAndMailed()
     {
-        int t = OrdenDeTicket(C, 173);
-        Db.Execute("FHL", "update ordendistribucion set odi_KilometrajeLongDistance = '300', odi_ContactoCallCenter = 1301 where Id_Incidencia = @t;" +
-            "update FH_GESTION.fh_incidencia set Id_Estatus = 3 where Id_Incidencia = @t", ("@t", t));
-        var web = await ListaConOrden(t, "calranex");
+        int t = TicketDeSalida(C, 173);
+        Db.Execute(C, "update FH_GESTION.fh_incidencia set Id_Procedimiento = 18 where Id_Incidencia = @t; update ordensalida set Id_Procedimiento = 18 where Id_Incidencia = @t", ("@t", t));
+        var web = await Abre("FH_OrdenDistribucionCabEdit.aspx", "calranex");
+        await web.Post(("txtIncidenciasSalida", t.ToString()), ("imgAgregaTicket!", ""));
+        await web.Post(DatosDeLaOrden.Append(("cmbProcedimiento", "18")).Append(("txtHoraIncioCompromiso", "09:00"))
+            .Append(("txtKmLongDistance", "300")).Append(("cboContactoCallCenter", "1301")).Append(("imgGuarda!", "")).ToArray());
+        Assert.Equal("Orden de distribución guardada", web.Aviso);
+        Db.Execute(C, "update FH_GESTION.fh_incidencia set Id_Estatus = 3 where Id_Incidencia = @t", ("@t", t));
+        web = await ListaConOrden(t, "calranex");
         await web.Post(Marca(web, t.ToString()), ("imgLongDistance!", ""));
         Assert.Contains(">P" + t + "<", web.Page);
         await web.Post(("imgEnviaCorreo!", ""));
@@ -243,7 +248,7 @@ public class DistribucionTests
 
         Assert.Equal("Se envio notificacion", web.Aviso);
         Assert.Equal("GERENTE " + t, Db.Scalar("FHL", "select odi_AutorizacionLongDistance from ordendistribucion where Id_Incidencia = @t", ("@t", t)));
-        var correo = Archivos(B2BTests.Root, "run", "mail").Select(File.ReadAllText).Single(x => x.Contains("Ticket " + t + " Notificacion de Long Distance"));
+        var correo = Archivos(B2BTests.Root, "run", "mail").Select(File.ReadAllText).Single(x => x.Contains("Ticket " + t + " Notificacion de Long Distance Drive Referencia"));
         Assert.Contains("ldd@localhost", correo);
         Assert.Equal(1L, Db.Scalar("FH_GESTION", "select count(*) from fh_correo where Id_Incidencia = @t and Cor_Tipo = 1", ("@t", t)));
     }

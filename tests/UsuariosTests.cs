@@ -109,6 +109,10 @@ public class UsuariosTests
         await web.Post(("__EVENTTARGET", "cmbModDisponibles"), ("cmbModDisponibles", "10"));
         await web.Post((Casilla(web.Page, "grdMenusDisponibles", 2, 1), "on"), (Casilla(web.Page, "grdMenusDisponibles", 203, 1), "on"), ("Guardar!", ""));
         Assert.Contains("Menu actualizado", web.Page);
+        await web.Post(("imgRegresar!", ""));
+        var vista = Regex.Match(web.Page, @"function AbreVentana\(\) \{ window\.open\('([^']*)'").Groups[1].Value;
+        Assert.Equal("Menus.aspx?op=" + rol, vista);
+        Assert.Contains(">MELVIFEN_Cat_PersonaCab.aspx<", await web.Get(vista));
 
         var usuario = new Web();
         var menu = Regex.Match(await usuario.Login(alias, "clave"), "src=\"(fh_MenuPrincipal.aspx[^\"]*)\"").Groups[1].Value;

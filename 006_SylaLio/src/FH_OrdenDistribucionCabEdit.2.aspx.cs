@@ -114,6 +114,7 @@ namespace SylaLio
                 CargaEstadoFacturacion();
                 CargaTipoServicioFacturacion();
                 CargaEmpresaResponsables();
+                CargaContactosCallCenter();
             }
         }
 
@@ -387,6 +388,14 @@ namespace SylaLio
                     cmbPrioridad.Items.Add(odlItemCombo);
                 }
             }
+        }
+
+        // The persons that FH_AutorizaLDD's mail names as the call center contact (odi_ContactoCallCenter).
+        private void CargaContactosCallCenter()
+        {
+            oPers.Sentencia = "select id_persona, ltrim(rtrim(per_nombre)) + ' ' + ltrim(rtrim(isnull(per_paterno, ''))) Nombre from fh_gestion..fh_persona with (nolock) where not per_nombre is null order by per_nombre";
+            foreach (System.Data.DataRow odrPersona in oPers.BuscaInfo().Tables[0].Rows)
+                cboContactoCallCenter.Items.Add(new ListItem(odrPersona["Nombre"].ToString(), odrPersona["id_persona"].ToString()));
         }
 
         private void CargaClientes(string Entidad)

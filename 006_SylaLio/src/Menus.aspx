@@ -1,6 +1,7 @@
 <%@ Page Language="C#" AutoEventWireup="true" Inherits="SylaLio.Menus" %>
 <%@ Register Assembly="SylaLio" Namespace="DataGridControls" TagPrefix="dgc" %>
 <html><body>
+<script type="text/javascript">function AbreVentana() { window.open('Menus.aspx?op=<%= HttpUtility.UrlEncode(Convert.ToString(Session["Rol"])) %>', 'VistaPrevia', 'width=600,height=500'); }</script>
 <form id="Form1" runat="server">
 Rol <asp:Label ID="lblRoll" runat="server" /> Opciones <asp:Label ID="lblOpcionesAsignadas" runat="server" /><br />
 Modulo <asp:DropDownList ID="cmbModAsignados" runat="server" AutoPostBack="true" OnSelectedIndexChanged="cmbModAsignados_SelectedIndexChanged" />

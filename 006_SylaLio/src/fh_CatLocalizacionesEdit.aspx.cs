@@ -25,6 +25,9 @@ namespace SylaLio
     
             connectionString = "server='" + Session["sServidor"].ToString().Trim() + "'" +
                         "; user id='sa'; password='PLACEHOLDER_PASSWORD'; database='" + Session["sBase"].ToString().Trim() + "'";
+            oMensajes.Idioma = Session["lang"].ToString();
+            oMensajes.Pagina = "fh_CatLocalizacionesEdit";
+            oMensajes.Descripciones(Server.MapPath("mensajes.xml"), CBO_Mensajes);
 
         }
         private int EjecutaSQL(params SqlParameter[] parametros)

@@ -46,6 +46,9 @@ namespace SylaLio
             connectionString = "server='" + Session["sServidor"].ToString().Trim() + "'; user id='sa'; password='<password>'; database='" + Session["sBase"].ToString().Trim() + "'";
             oPers.Servidor = Session["sServidor"].ToString();
             oPers.DataBase = Session["sBase"].ToString().Trim();
+            oMensajes.Idioma = Session["lang"].ToString();
+            oMensajes.Pagina = "fh_condicionventa";
+            oMensajes.Descripciones(Server.MapPath("mensajes.xml"), CBO_Mensajes);
             // Session["lang"] is dereferenced before any null check, so a missing "lang" entry
             // throws here rather than being restored below.
             System.String sLang = Session["lang"].ToString();
