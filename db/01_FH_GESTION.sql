@@ -140,7 +140,6 @@ INSERT IGNORE INTO fh_menu (idMenu, idPadre, idNivel, id_opcion, me_url, Me_Desc
 (105, 1, 1, 105, 'FH_MarcaCab.aspx', 'Marcas', 'Brands', 'derecha'),
 (106, 1, 1, 106, 'fhCatClientes.aspx', 'Clientes', 'Customers', 'derecha'),
 (107, 1, 1, 107, 'fh_CatTipoCliente.aspx', 'Tipos de cliente', 'Customer types', 'derecha'),
-(108, 1, 1, 108, 'fh_catLugarEntregaCte.aspx', 'Lugares de entrega', 'Delivery places', 'derecha'),
 (109, 1, 1, 109, 'FH_CarrierCab.aspx', 'Transportistas', 'Carriers', 'derecha'),
 (110, 1, 1, 110, 'FH_Cat_TipoCajaCab.aspx', 'Tipos de caja', 'Box types', 'derecha'),
 (2, 0, 0, 2, NULL, 'Usuarios y roles', 'Users and roles', NULL),
@@ -159,17 +158,12 @@ INSERT IGNORE INTO fh_menu (idMenu, idPadre, idNivel, id_opcion, me_url, Me_Desc
 (402, 4, 1, 402, 'FH_OrdenServicioCab.aspx', 'Órdenes de servicio', 'Service orders', 'derecha'),
 (5, 0, 0, 5, NULL, 'Distribución', 'Distribution', NULL),
 (501, 5, 1, 501, 'FH_OrdenDistribucionCabEdit.aspx', 'Orden de distribución', 'Distribution order', 'derecha'),
-(502, 5, 1, 502, 'FH_OrdeDistribucionDocumentosCab.aspx', 'Documentos', 'Documents', 'derecha'),
 (503, 5, 1, 503, 'FH_Manifiesto_Cab.aspx', 'Manifiestos', 'Manifests', 'derecha'),
-(504, 5, 1, 504, 'FH_AsigacionPallets.aspx', 'Pallets', 'Pallets', 'derecha'),
 (505, 5, 1, 505, 'FH_EscaneoBolsaCab.aspx', 'Escaneo de bolsas', 'Bag scanning', 'derecha'),
-(506, 5, 1, 506, 'FH_Impresion.aspx', 'Impresión', 'Printing', 'derecha'),
 (6, 0, 0, 6, NULL, 'Inventario', 'Inventory', NULL),
 (601, 6, 1, 601, 'FH_ConsultaInventarioCab.aspx', 'Consulta de inventario', 'Inventory query', 'derecha'),
 (602, 6, 1, 602, 'fh_InventarioPrincipal.aspx', 'Existencias', 'Stock', 'derecha'),
-(603, 6, 1, 603, 'FH_InventarioKit.aspx', 'Kits', 'Kits', 'derecha'),
 (604, 6, 1, 604, 'FH_OrdenReubicacionCab.aspx', 'Órdenes de reubicación', 'Relocation orders', 'derecha'),
-(605, 6, 1, 605, 'FH_Reubicacion.aspx', 'Reubicación', 'Relocation', 'derecha'),
 (7, 0, 0, 7, NULL, 'Cargas', 'Uploads', NULL),
 (701, 7, 1, 701, 'FH_CargaPedidos.aspx', 'Pedidos', 'Orders', 'derecha'),
 (702, 7, 1, 702, 'FH_CargaSalida.aspx', 'Entradas y salidas', 'Inbound and outbound', 'derecha'),
@@ -200,6 +194,10 @@ INSERT IGNORE INTO fh_menu (idMenu, idPadre, idNivel, id_opcion, me_url, Me_Desc
 (1002, 10, 1, 1002, 'FH_FacturasCab.aspx', 'Facturas', 'Invoices', 'derecha'),
 (1003, 10, 1, 1003, 'FH_Fac_CatTarifaServiciosCab.aspx', 'Tarifas', 'Rates', 'derecha'),
 (1004, 10, 1, 1004, 'FH_Fac_Cat_Facturacion.aspx', 'Datos de facturación', 'Billing data', 'derecha');
+-- Pages that work on a record chosen in another page open only from there, not from the menu (rows of earlier loads go):
+-- a client's delivery places, the documents, pallets and printing of the distribution orders chosen in their list,
+-- a kit's locations, the relocation of the order chosen in FH_OrdenReubicacionCab.
+DELETE FROM fh_menu WHERE idMenu IN (108, 502, 504, 506, 603, 605);
 INSERT IGNORE INTO fh_opcion (id_opcion, id_modulo, opc_nombre, opc_alias) SELECT id_opcion, 10, Me_Descripcion, me_url FROM fh_menu WHERE id_opcion IS NOT NULL;
 
 -- The pages that check their controls through Sp_Seguridad, and their controls.

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 
@@ -31,6 +32,22 @@ public class LoginTests
         Assert.Contains("name=\"edUname\"", web.Page);
         await web.Get("fh_MenuPrincipal.aspx?idMenu=" + area);
         Assert.DoesNotContain("idMenu=" + area, web.Page);
+    }
+
+    [Fact]
+    public async Task MenuEntriesOpenWithoutARecordChosenFirst()
+    {
+        var web = new Web();
+        var landing = await web.Login();
+        await web.Get(System.Net.WebUtility.HtmlDecode(Regex.Match(landing, "src=\"(fh_MenuPrincipal.aspx[^\"]*)\"").Groups[1].Value));
+        foreach (var area in new[] { 1, 5, 6 })
+        {
+            var entradas = Regex.Matches(await web.Get("fh_MenuPrincipal.aspx?idMenu=" + area), "<a href='(\\w+\\.aspx)' target='derecha'>").Select(m => m.Groups[1].Value).ToList();
+            Assert.NotEmpty(entradas);
+            Assert.DoesNotContain("FH_OrdeDistribucionDocumentosCab.aspx", entradas);
+            foreach (var pagina in entradas)
+                Assert.DoesNotContain("Error 500", await web.Get(pagina));
+        }
     }
 
     [Fact]
