@@ -48,6 +48,20 @@ public class UsuariosTests
     }
 
     [Fact]
+    public async Task UserSearchListsOnlyTheUsersOfThatName()
+    {
+        var alias = Nuevo("B");
+        var id = Usuario(alias, Rol(Nuevo("BUSCA ")));
+        Db.Execute("FH_GESTION", "update fh_persona set Per_Nombre=@a where id_persona=@p", ("@a", alias), ("@p", id));
+        var web = new Web();
+        await web.Login();
+        await web.Get("fh_catUsuario.aspx");
+        await web.Post(("txtBusqueda", alias), ("imgBuscaOrden!", ""));
+        Assert.NotEqual("", Fila(web.Page, "grdUsuarios", id));
+        Assert.Single(Regex.Matches(web.Page, ">Sel</a>"));
+    }
+
+    [Fact]
     public async Task UserWithoutNameIsNotSaved()
     {
         var alias = Nuevo("U");
@@ -99,6 +113,10 @@ public class UsuariosTests
         await web.Post(("__EVENTTARGET", "cmbModDisponibles"), ("cmbModDisponibles", "10"));
         await web.Post((Casilla(web.Page, "grdMenusDisponibles", 2, 1), "on"), (Casilla(web.Page, "grdMenusDisponibles", 203, 1), "on"), ("Guardar!", ""));
         Assert.Contains("Menu actualizado", web.Page);
+        await web.Post(("imgRegresar!", ""));
+        var vista = Regex.Match(web.Page, @"function AbreVentana\(\) \{ window\.open\('([^']*)'").Groups[1].Value;
+        Assert.Equal("Menus.aspx?op=" + rol, vista);
+        Assert.Contains(">MELVIFEN_Cat_PersonaCab.aspx<", await web.Get(vista));
 
         var usuario = new Web();
         var menu = Regex.Match(await usuario.Login(alias, "clave"), "src=\"(fh_MenuPrincipal.aspx[^\"]*)\"").Groups[1].Value;
