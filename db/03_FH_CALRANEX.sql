@@ -49,12 +49,13 @@ CREATE TABLE IF NOT EXISTS almacen (
   Descripcion varchar(255) NULL
 );
 
--- Calranex depots: a 3B11/3B2 location is valid when its first three letters open a description.
+-- Calranex depots, described by their code: a 3B11/3B2 location is valid when its first three letters
+-- open a description, a 3B12 location when they are one.
 INSERT INTO almacen (Almacen, Descripcion)
 SELECT v.a, v.d FROM (
-  SELECT 1 a, 'MX1 Calranex Mexico' d UNION ALL SELECT 2, 'RMX Calranex Repair' UNION ALL
-  SELECT 3, 'DMX Calranex Demo' UNION ALL SELECT 4, 'BMX Calranex Buffer' UNION ALL
-  SELECT 5, 'HMX Calranex Hub') v
+  SELECT 1 a, 'MX1' d UNION ALL SELECT 2, 'RMX' UNION ALL
+  SELECT 3, 'DMX' UNION ALL SELECT 4, 'BMX' UNION ALL
+  SELECT 5, 'HMX') v
 WHERE NOT EXISTS (SELECT 1 FROM almacen x WHERE x.Almacen = v.a);
 
 CREATE TABLE IF NOT EXISTS b2b_archivo (
@@ -258,6 +259,18 @@ END$$
 
 -- Procedures --------------------------------------------------------------------------------------
 
+-- The steps of a ticket that the B2B engine opens, with its procedure: registered (done); a delivery to
+-- the customer (14) then waits for its arrival on site (started) and the delivery.
+CREATE OR REPLACE PROCEDURE sp_b2bPasosTicket(IN pInc int, IN pProcedimiento int)
+BEGIN
+  UPDATE FH_GESTION.fh_incidencia i SET i.Id_Procedimiento = pProcedimiento WHERE i.Id_Incidencia = pInc;
+  INSERT INTO FH_GESTION.fh_incidenciadetalle (ID_IncidenciaDetalle, ID_Incidencia, ID_Proceso, ID_Estatus, Ide_Secuencia,
+    Ide_FechaInicio, Ide_FechaTermino)
+  SELECT m.n + p.s, pInc, p.proceso, 1, p.s, IF(p.s < 3, NOW(), NULL), IF(p.s = 1, NOW(), NULL)
+    FROM (SELECT IFNULL(MAX(d.ID_IncidenciaDetalle), 0) n FROM FH_GESTION.fh_incidenciadetalle d) m
+    JOIN (SELECT 1 s, 1 proceso UNION ALL SELECT 2, 13 UNION ALL SELECT 3, 8) p ON p.s = 1 OR pProcedimiento = 14;
+END$$
+
 -- 3B11 received (Procesob3b11, ProcesoSHON): checks the newest header of the order, opens its ticket
 -- and queues the automatic 3B3 SIR (order received) and ITF (ETA). Column 0: 0 ok, 1 no order,
 -- 17 invalid depot.
@@ -287,6 +300,17 @@ BEGIN
         SELECT vInc, pEntidad, 1, vAlmacen, c.C3B11_SOHOrderNumber, CONCAT('3B11 ', IFNULL(c.C3B11_Archivo, '')), NOW()
           FROM b2b_3b11cab c WHERE c.Id_B2B_3B11_Cab = vCab;
         UPDATE b2b_3b11cab c SET c.Id_Incidencia = vInc, c.almacen = vAlmacen WHERE c.Id_B2B_3B11_Cab = vCab;
+        CALL sp_b2bPasosTicket(vInc, 14);
+        -- Its outbound order and distribution to the ship-to of the order, for the date it asks.
+        INSERT INTO ordensalida (ID_OrdenSalida, Id_Incidencia, Id_Procedimiento, Id_Estatus, Osa_Referencia, Osa_Fecha,
+          Osa_FechaSolEntrega, Almacen)
+        SELECT (SELECT IFNULL(MAX(o.ID_OrdenSalida), 0) + 1 FROM ordensalida o), vInc, 14, 1, c.C3B11_SOHOrderNumber, NOW(),
+          c.C3B11_SOHRequest, vAlmacen FROM b2b_3b11cab c WHERE c.Id_B2B_3B11_Cab = vCab;
+        INSERT INTO FHL.ordendistribucion (Id_Incidencia, Id_Entidad, Odi_Base, Odi_Referencia, Odi_ContactoDestino,
+          Odi_RazonSocialDestino, Odi_DireccionDestino, Id_Procedimiento, Id_Estatus, Odi_Fecha, Odi_FechaCompromiso)
+        SELECT vInc, pEntidad, DATABASE(), c.C3B11_SOHOrderNumber, c.C3B11_SOHShiptoContactName, c.C3B11_SOHShipTo,
+          CONCAT_WS(' ', c.C3B11_SOHShipToAdd1, c.C3B11_SOHShipToAdd2, c.C3B11_SOHShipToCity), 14, 1, NOW(), c.C3B11_SOHRequest
+          FROM b2b_3b11cab c WHERE c.Id_B2B_3B11_Cab = vCab;
         SELECT IFNULL(MAX(b.Id_B2B_3B3_Cab), 0) INTO vId FROM b2b_3b3cab b;
         INSERT INTO b2b_3b3cab (Id_B2B_3B3_Cab, Id_Incidencia, almacen, C3B3_DocRegId, C3B3_DocPipId, C3B3_DocFunCode,
           C3B3_DocDocId, C3B3_DocDocVersion, C3B3_DocDateTime,
@@ -341,6 +365,7 @@ BEGIN
         SELECT vInc, pEntidad, 1, vAlmacen, c.C3B2_ASNShipIdentifier, CONCAT('3B2 ', IFNULL(c.C3B2_Archivo, '')), NOW()
           FROM b2b_3b2cab c WHERE c.Id_B2B_3B2_Cab = vCab;
         UPDATE b2b_3b2cab c SET c.Id_Incidencia = vInc, c.almacen = vAlmacen WHERE c.Id_B2B_3B2_Cab = vCab;
+        CALL sp_b2bPasosTicket(vInc, 1);
       END IF;
       SELECT 0 AS Error, '' AS ErrorDesc, vInc AS Id_Incidencia;
     END IF;

@@ -20,6 +20,10 @@ CREATE TABLE IF NOT EXISTS FH_GESTION.fh_procedimientopropiedad (
 INSERT IGNORE INTO FH_GESTION.fh_procedimiento (ID_Procedimiento, Pro_Nombre, Pro_Nombre_en_us, Pro_Tipo) VALUES
 (20, 'SALIDA', 'OUTBOUND', 'S'), (21, 'TRASPASO', 'TRANSFER', 'S'), (22, 'SERVICIO', 'SERVICE', 'P');
 INSERT IGNORE INTO FH_GESTION.fh_procedimientopropiedad VALUES (2, 20, 6, 1), (2, 21, 1, 1), (2, 21, 6, 1);
+-- Calranex (173): an order captured by hand (20) asks for its 3B12; a ticket opened by the B2B engine (14)
+-- confirms the 3B12 received; both send the 3A4 and may be posted.
+INSERT IGNORE INTO FH_GESTION.fh_procedimientopropiedad VALUES (173, 20, 2, 1), (173, 20, 5, 1), (173, 20, 6, 1),
+  (173, 14, 3, 1), (173, 14, 5, 1), (173, 14, 6, 1);
 INSERT IGNORE INTO FH_GESTION.fh_estatus (id_Estatus, Est_Nombre, Est_Tipo) VALUES (3, 'Procesado', 1);
 INSERT IGNORE INTO FH_GESTION.fh_mensaje (Id_Mensaje, Men_Descripcion, Men_Nombre) VALUES
 (60, 'Partida sin afectar', 'Partida sin afectar'), (61, 'Existencia insuficiente en la ubicacion', 'Existencia insuficiente en la ubicacion');

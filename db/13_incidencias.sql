@@ -15,8 +15,7 @@ ALTER TABLE FH_GESTION.fh_incidencia ADD COLUMN IF NOT EXISTS Id_Prioridad int N
 ALTER TABLE FH_GESTION.fh_acceso ADD COLUMN IF NOT EXISTS acc_validasalida bit NOT NULL DEFAULT 0;
 
 -- est_tipo 1: ticket status; 3: outcome of a delivery (16 delivered, the others why not), of an entity.
-ALTER TABLE FH_GESTION.fh_estatus ADD COLUMN IF NOT EXISTS Est_Nombre_ES_US varchar(100) NULL,
-  ADD COLUMN IF NOT EXISTS id_persona int NULL;
+ALTER TABLE FH_GESTION.fh_estatus ADD COLUMN IF NOT EXISTS Est_Nombre_ES_US varchar(100) NULL;
 CREATE TABLE IF NOT EXISTS FH_GESTION.fh_estatusentidad (
   id_estatus int NOT NULL,
   id_entidad int NOT NULL,
@@ -50,12 +49,14 @@ CREATE TABLE IF NOT EXISTS FH_GESTION.FH_IncidenciaEstatus (
   PRIMARY KEY (id_Entidad, Id_Estatus)
 );
 
-INSERT INTO FH_GESTION.fh_estatus (id_estatus, Est_Nombre, Est_Nombre_ES_US, est_tipo, id_persona) VALUES
-(1, 'Activo', 'Active', 1, NULL), (2, 'Inactivo', 'Inactive', 1, NULL), (3, 'Terminado', 'END', 1, NULL),
-(16, 'Entrega realizada', 'Delivered', 3, 173), (17, 'cliente no se encontraba en domicilio', 'Customer not at home', 3, 173),
-(18, 'Mala condicion camino', 'Bad road conditions', 3, 173), (19, 'Direccion incorrecta', 'Wrong address', 3, 173)
+INSERT INTO FH_GESTION.fh_estatus (id_estatus, Est_Nombre, Est_Nombre_ES_US, est_tipo) VALUES
+(1, 'Activo', 'Active', 1), (2, 'Inactivo', 'Inactive', 1), (3, 'Terminado', 'END', 1),
+(16, 'Entrega realizada', 'Delivered', 3), (17, 'cliente no se encontraba en domicilio', 'Customer not at home', 3),
+(18, 'Mala condicion camino', 'Bad road conditions', 3), (19, 'Direccion incorrecta', 'Wrong address', 3)
 ON DUPLICATE KEY UPDATE Est_Nombre_ES_US = VALUES(Est_Nombre_ES_US);
-INSERT IGNORE INTO FH_GESTION.fh_estatusentidad (id_estatus, id_entidad) VALUES (16, 173), (17, 173), (18, 173), (19, 173);
+-- The outcomes each entity records: Calranex (173) and FH_GALROLOR (2).
+INSERT IGNORE INTO FH_GESTION.fh_estatusentidad (id_estatus, id_entidad) VALUES (16, 173), (17, 173), (18, 173), (19, 173),
+(16, 2), (17, 2), (18, 2), (19, 2);
 INSERT IGNORE INTO FH_GESTION.fh_procedimiento (ID_Procedimiento, Pro_Nombre, Pro_Nombre_en_us, Pro_Tipo) VALUES (14, 'ENTREGA A CLIENTE', 'DELIVERY', 'D');
 INSERT IGNORE INTO FH_GESTION.fh_proceso (ID_Proceso, Prc_Nombre, Prc_Grupo, Url_ImgProceso) VALUES
 (5, 'Surtido', 'ALMACEN', 'images/blank.gif'), (13, 'Llegada a sitio', 'DISTRIBUCION', 'images/blank.gif'),
@@ -316,6 +317,18 @@ BEGIN
        AND (vMotivo IS NULL OR t.Id_MotivoRegistroManual = vMotivo)
        AND IF(vEstatus IS NULL, t.ID_EstatusRelacionTicketManual IS NULL AND c.Id_Incidencia IS NULL, t.ID_EstatusRelacionTicketManual = vEstatus)
      ORDER BY i.Id_Incidencia DESC;
+  END IF;
+END$$
+
+-- "No stock" of an RMA that no ticket holds (FH_RelacionaTicketsManuales): its 3B3 SSG event (NO STOCK) is
+-- queued, with the parties of its 3B11; Error 1 when the order has no 3B11.
+CREATE OR REPLACE PROCEDURE FH_CALRANEX.Sp_B2B3B11_NoStock(IN NumeroOrden varchar(255), IN Valida int)
+BEGIN
+  IF NOT EXISTS (SELECT 1 FROM FH_CALRANEX.b2b_3b11cab c WHERE c.C3B11_SOHOrderNumber = TRIM(NumeroOrden)) THEN
+    SELECT 1 AS Error, CONCAT('No existe la orden ', NumeroOrden) AS ErrorDesc;
+  ELSE
+    CALL FH_CALRANEX.sp_b2b3b3_Registra(TRIM(NumeroOrden), 'SSG', 'NO STOCK', 'SRN', NOW(), '');
+    SELECT 0 AS Error, '' AS ErrorDesc;
   END IF;
 END$$
 

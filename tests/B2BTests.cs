@@ -15,7 +15,7 @@ public class B2BTests
     public static string Carpeta(string nombre) => Path.Combine(Root, "run", "c:", "B2B", "Calranex", nombre);
 
     /// <summary>Writes tests/B2B/pip.xml with its order and document id into the in folder; returns the file name.</summary>
-    static string Entrada(string pip, string orden)
+    public static string Entrada(string pip, string orden)
     {
         var archivo = $"{pip}_{orden}.xml";
         var xml = File.ReadAllText(Path.Combine(Root, "tests", "B2B", pip + ".xml")).Replace("ORDEN", orden).Replace("DOCID", "D" + orden);
@@ -23,9 +23,9 @@ public class B2BTests
         return archivo;
     }
 
-    static string Orden() => "T" + Guid.NewGuid().ToString("N")[..10].ToUpper();
+    public static string Orden() => "T" + Guid.NewGuid().ToString("N")[..10].ToUpper();
 
-    static Task<string> Procesa(string operacion, string archivo) =>
+    public static Task<string> Procesa(string operacion, string archivo) =>
         new Web().Soap(operacion, ("Cliente", "173"), ("Archivo", archivo), ("idXMLSession", "S" + archivo));
 
     /// <summary>Runs examples/Procesa (tipo, the file in the in folder) under Mono from run/, as the server runs; returns what it prints.</summary>

@@ -109,9 +109,7 @@ public class EntradasTests
     /// <summary>Calranex's account (entity 173, database FH_CALRANEX) and a user of it; logs in with it.</summary>
     static async Task<Web> Calranex()
     {
-        Db.Execute("FH_GESTION", "insert ignore into fh_acceso (id_acceso, Acc_Servidor, Acc_Base, Acc_ClaveDocufy) values (173, '127.0.0.1', 'FH_CALRANEX', 'CALRANEX');" +
-            "insert ignore into fh_persona (id_persona, id_acceso, Per_RazonSocial, per_estatus) values (173, 173, 'FH_CALRANEX', 1);" +
-            "insert ignore into fh_persona (id_persona, Per_Nombre, Per_Alias, Per_Contrasena, per_estatus, per_FechaUltCambioPwd) values (91308, 'Recibo Calranex', 'recibo173', 'recibo173', 1, now());" +
+        Db.Execute("FH_GESTION", "insert ignore into fh_persona (id_persona, Per_Nombre, Per_Alias, Per_Contrasena, per_estatus, per_FechaUltCambioPwd) values (91308, 'Recibo Calranex', 'recibo173', 'recibo173', 1, now());" +
             "insert ignore into fh_personaacceso (id_persona, id_acceso, id_entidad1) values (91308, 173, 173);" +
             "insert ignore into fh_personaroll (id_persona, id_roll, id_entidad, id_estatus) values (91308, 1, 173, 1)");
         var web = new Web();

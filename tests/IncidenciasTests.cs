@@ -113,6 +113,26 @@ public class IncidenciasTests
     }
 
     [Fact]
+    public async Task ATicketOpenedByA3B11IsClosedByPodFromTheConsole()
+    {
+        var orden = B2BTests.Orden();
+        Assert.Equal("Archivo Generado", await B2BTests.Procesa("Procesa3b11", B2BTests.Entrada("3B11", orden)));
+        var ticket = Convert.ToInt32(Db.Scalar("FH_CALRANEX", "select Id_Incidencia from b2b_3b11cab where C3B11_SOHOrderNumber = @o", ("@o", orden)));
+        var (web, casilla) = await Consola(ticket, orden);
+        await web.Post((casilla, "on"), ("imgLlegadaSitio!", ""));
+        var hora = DateTime.Now.AddMinutes(1).ToString("HH:mm");
+        await web.Post(("Ed_HorallegadaSitio", hora), ("imgGuarda!", ""));
+        Assert.Contains("Llega a sitio registrado satisfactoriamente", web.Page);
+
+        (web, casilla) = await Consola(ticket, orden);
+        await web.Post((casilla, "on"), ("imgGeneraPOD!", ""));
+        await web.Post(("dtFechaEntrega", DateTime.Today.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture)), ("Ed_HoraEntrega", hora), ("ed_Contacto", "Pedro"), ("cboMotivoNoEntrega", "16"), ("imgGuarda!", ""));
+        Assert.Contains("Solicitud actualizada.", web.Page);
+        Assert.Equal(3, Convert.ToInt32(Db.Scalar("FH_GESTION", "select Id_Estatus from fh_incidencia where Id_Incidencia = @t", ("@t", ticket))));
+        Assert.Contains("|Pedro|", Archivo3b3(orden, "DPD"));
+    }
+
+    [Fact]
     public async Task AnUndeliveredTicketIsClosedWithItsReasonAndWritesItsOndDocument()
     {
         var orden = "RMA" + Random.Shared.Next(1_000_000, 9_999_999);
@@ -247,6 +267,24 @@ public class IncidenciasTests
         Assert.Contains("Ticket relacionado correctamente", web.Page);
         Assert.Equal(ticket, Convert.ToInt32(Db.Scalar("FH_CALRANEX", "select Id_Incidencia from b2b_3b11cab where Id_B2B_3B11_Cab = @t", ("@t", ticket))));
         return rma;
+    }
+
+    [Fact]
+    public async Task NoStockOfAnRmaWithoutTicketQueuesItsSsgEvent()
+    {
+        var rma = B2BTests.Orden();
+        var archivo = B2BTests.Entrada("3B11", rma);
+        File.WriteAllText(Path.Combine(B2BTests.Carpeta("in"), archivo), File.ReadAllText(Path.Combine(B2BTests.Carpeta("in"), archivo)).Replace("MX1A", "ZZZA"));
+        await B2BTests.Procesa("Procesa3b11", archivo);
+        var web = new Web();
+        await web.Login("calranex", "calranex");
+        await web.Get("FH_RelacionaTicketsManuales.aspx");
+        await web.Post(("txtRMABusqueda", rma), ("imgBuscar!", ""));
+        await web.Post((Regex.Match(web.Page, "name=\"(grdRMAs\\$[^\"]*\\$btnSel)\"").Groups[1].Value, "Sel."));
+        await web.Post(("imgEnviaNoStock!", ""));
+        // Its 3B3 file is written from the event queued; C:\tmp\SendFTP.exe, which sends it, is not here, so the
+        // page rolls the event back and says the notice was not generated.
+        Assert.Contains("|NO STOCK|", Archivo3b3(rma, "SSG"));
     }
 
     [Fact]

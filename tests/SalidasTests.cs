@@ -223,13 +223,9 @@ public class SalidasTests
     public async Task CalranexOrderSends3A4AndItsPostingA3B12Request()
     {
         const string c = "FH_CALRANEX";
-        Db.Execute("FH_GESTION", "insert ignore into fh_acceso (id_acceso, Acc_Servidor, Acc_Base, Acc_ClaveDocufy) values (173, '127.0.0.1', 'FH_CALRANEX', 'CALRANEX');" +
-            "insert ignore into fh_persona (id_persona, id_acceso, Per_RazonSocial, per_estatus) values (173, 173, 'FH_CALRANEX', 1);" +
-            "insert ignore into fh_persona (id_persona, Per_Nombre, Per_Alias, Per_Contrasena, per_estatus, per_FechaUltCambioPwd) values (91309, 'Salidas Calranex', 'salida173', 'salida173', 1, now());" +
+        Db.Execute("FH_GESTION", "insert ignore into fh_persona (id_persona, Per_Nombre, Per_Alias, Per_Contrasena, per_estatus, per_FechaUltCambioPwd) values (91309, 'Salidas Calranex', 'salida173', 'salida173', 1, now());" +
             "insert ignore into fh_personaacceso (id_persona, id_acceso, id_entidad1) values (91309, 173, 173);" +
-            "insert ignore into fh_personaroll (id_persona, id_roll, id_entidad, id_estatus) values (91309, 1, 173, 1);" +
-            "insert ignore into fh_procedimientopropiedad values (173, 20, 2, 1), (173, 20, 5, 1), (173, 20, 6, 1)");
-        Db.Execute(c, "insert ignore into fh_motivoregistromanual values (1, 'RMA sin stock')");
+            "insert ignore into fh_personaroll (id_persona, id_roll, id_entidad, id_estatus) values (91309, 1, 173, 1)");
         var clave = Web.Unico("CX");
         var (almacen, cliente, producto) = Catalogo(c, clave, 3);
         var web = new Web();

@@ -48,6 +48,18 @@ public class UsuariosTests
     }
 
     [Fact]
+    public async Task UsersPageFindsAUserByName()
+    {
+        var id = Usuario(Nuevo("U"), 1);
+        var web = new Web();
+        await web.Login();
+        await web.Get("fh_catUsuario.aspx");
+        await web.Post(("imgNuevo!", ""));
+        await web.Post(("txtBusqueda", "Prueba"), ("imgBuscar!", ""));
+        Assert.NotEqual("", Fila(web.Page, "grdUsuario", id));
+    }
+
+    [Fact]
     public async Task UserWithoutNameIsNotSaved()
     {
         var alias = Nuevo("U");

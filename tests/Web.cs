@@ -78,7 +78,7 @@ public class Web
         return Page;
     }
 
-    /// <summary>The fields a browser would send: inputs with values, checked boxes, each select's chosen option, text areas.</summary>
+    /// <summary>The fields a browser would send: inputs with values, checked boxes, each enabled select's chosen option, text areas.</summary>
     static Dictionary<string, string> FormFields(string html)
     {
         var fields = new Dictionary<string, string>();
@@ -93,6 +93,7 @@ public class Web
         }
         foreach (Match m in Regex.Matches(html, "<select[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</select>", RegexOptions.Singleline | RegexOptions.IgnoreCase))
         {
+            if (Regex.IsMatch(m.Value, "^<select[^>]*disabled", RegexOptions.IgnoreCase)) continue;
             var options = Regex.Matches(m.Groups[2].Value, "<option([^>]*)>", RegexOptions.IgnoreCase).Select(o => o.Groups[1].Value).ToList();
             var chosen = options.FirstOrDefault(o => o.Contains("selected")) ?? options.FirstOrDefault();
             if (chosen != null) fields[WebUtility.HtmlDecode(m.Groups[1].Value)] = Attr(chosen, "value");

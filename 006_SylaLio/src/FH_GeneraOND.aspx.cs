@@ -42,7 +42,7 @@ namespace SylaLio
         {
             this.strSQL = "selecT s.id_estatus,est_nombre from fh_gestion..fh_estatus s with (nolock)";
             this.strSQL = this.strSQL + " inner join fh_gestion..fh_estatusentidad  se with (nolock) on s.id_estatus=se.id_estatus";
-            this.strSQL = this.strSQL + " where se.id_entidad=" + base.Session["entidad"].ToString() + " and s.id_Estatus!=16 and est_tipo=3  or ( s.id_persona is null and est_tipo=3) order by 1";
+            this.strSQL = this.strSQL + " where se.id_entidad=" + base.Session["entidad"].ToString() + " and s.id_Estatus!=16 and est_tipo=3 order by 1";
             this.oPers.Sentencia = this.strSQL;
             DataSet estatus = this.oPers.BuscaInfo();
             ListItem item = new ListItem("Sel.", "-1");
