@@ -91,11 +91,9 @@ public class CatalogTests
     public async Task ProductIsAddedFoundAndChanged()
     {
         var clave = Web.Unico("P");
-        var familia = Convert.ToInt32(Db.Scalar(B, "select ifnull(max(FamiliaPT),0)+1 from familiapt"));
-        Db.Execute(B, "insert into familiapt values (@f, @d)", ("@f", familia), ("@d", "Familia " + clave));
         var web = await Abre("fh_CatProductos.aspx");
         await web.Post(("imgNuevo!", ""));
-        await web.Post(("txtNoProducto", clave), ("txtDescripcion", "Radio " + clave), ("cboFamilia", familia.ToString()),
+        await web.Post(("txtNoProducto", clave), ("txtDescripcion", "Radio " + clave), ("cboFamilia", "1"),
             ("txtMinimo", "1"), ("txtMaximo", "10"), ("cbo_Comportamiento", "S"), ("imgGuarda!", ""));
         Assert.Equal("Datos guardados", web.Aviso);
 
@@ -111,11 +109,9 @@ public class CatalogTests
     public async Task BrandIsAddedFoundAndChanged()
     {
         var nombre = Web.Unico("MARCA");
-        var fabricante = Convert.ToInt32(Db.Scalar(B, "select ifnull(max(Fabricante),0)+1 from fabricante"));
-        Db.Execute(B, "insert into fabricante values (@f, @d)", ("@f", fabricante), ("@d", "Fabricante " + nombre));
         var web = await Abre("FH_MarcaCab.aspx");
         await web.Post(("imgNuevo!", ""));
-        await web.Post(("cmbFabricante", fabricante.ToString()), ("txtDescripcion", nombre), ("imgGuarda!", ""));
+        await web.Post(("cmbFabricante", "1"), ("txtDescripcion", nombre), ("imgGuarda!", ""));
         Assert.Equal("Datos Guardados", web.Aviso);
 
         await web.Get("FH_MarcaCab.aspx");
@@ -123,26 +119,28 @@ public class CatalogTests
         await web.Post(Marca(web, nombre), ("imgEdit!", ""));
         Assert.Equal(nombre, Valor(web, "txtDescripcion"));
         await web.Post(("txtDescripcion", nombre + "X"), ("imgGuarda!", ""));
-        Assert.Equal(fabricante, Convert.ToInt32(Db.Scalar(B, "select Fabricante from marca where descripcion=@d", ("@d", nombre + "X"))));
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar(B, "select Fabricante from marca where descripcion=@d", ("@d", nombre + "X"))));
     }
 
-    static int Catalogos(string sufijo)
+    /// <summary>Saves a new client with its first delivery place from the client page; returns its number.</summary>
+    static async Task<string> NuevoCliente(Web web)
     {
-        var n = Convert.ToInt32(Db.Scalar(B, "select ifnull(max(pais),0)+1 from pais"));
-        Db.Execute(B, "insert into pais values (@p, @d); insert ignore into estado values ('JAL', 'Jalisco')", ("@p", n), ("@d", "Pais " + sufijo));
-        return n;
+        var numero = Web.Unico("").Substring(1).TrimStart('0');
+        await web.Get("fhCatClientes.aspx");
+        await web.Post(("imgNuevo!", ""));
+        await web.Post(("txtCPCliente", "44100"), ("btnBuscaCP!", ""));
+        Assert.Equal("CENTRO", Valor(web, "txtColonia"));
+        await web.Post(("txtNoCte", numero), ("txtRazonSocial", "Cliente " + numero), ("txtDireccion", "Juarez 1"),
+            ("cmbEstado", "JAL"), ("cmbPais", "1"), ("imgGuarda!", ""));
+        Assert.Equal("Registro guardado", web.Aviso);
+        return numero;
     }
 
     [Fact]
     public async Task ClientIsAddedFoundAndChanged()
     {
-        var numero = Web.Unico("").Substring(1).TrimStart('0');
-        var pais = Catalogos(numero);
         var web = await Abre("fhCatClientes.aspx");
-        await web.Post(("imgNuevo!", ""));
-        await web.Post(("txtNoCte", numero), ("txtRazonSocial", "Cliente " + numero), ("txtCPCliente", "44100"), ("txtDireccion", "Juarez 1"),
-            ("cmbEstado", "JAL"), ("cmbPais", pais.ToString()), ("imgGuarda!", ""));
-        Assert.Equal("Registro guardado", web.Aviso);
+        var numero = await NuevoCliente(web);
         Assert.Equal("Juarez 1", Db.Scalar(B, "select el.Calle from cliente c join entregalugar el on el.Cliente=c.Cliente where c.NumeroCliente=@n", ("@n", numero)));
 
         await web.Get("fhCatClientes.aspx");
@@ -157,25 +155,22 @@ public class CatalogTests
     [Fact]
     public async Task DeliveryPlaceOfAClientIsAddedFoundAndChanged()
     {
-        var numero = Web.Unico("").Substring(1).TrimStart('0');
-        var pais = Catalogos(numero);
-        var cliente = Convert.ToInt32(Db.Scalar(B, "select ifnull(max(Cliente),0)+1 from cliente"));
-        Db.Execute(B, "insert into cliente (Cliente, NumeroCliente, RazonSocial) values (@c, @n, 'Cliente de entregas')", ("@c", cliente), ("@n", numero));
-        Db.Execute("FH_GESTION", "insert ignore into fh_ZonaEntrega values (1, 'Metropolitana')");
         var web = await Abre("fhCatClientes.aspx");
+        var numero = await NuevoCliente(web);
+        var cliente = Db.Scalar(B, "select Cliente from cliente where NumeroCliente=@n", ("@n", numero));
+        await web.Get("fhCatClientes.aspx");
         await web.Post(("txtNoCliente", numero), ("imgBuscaOrden!", ""));
         await web.Post(Marca(web, numero), ("imgLugaresEntrega!", ""));
         await web.Post(("imgNuevo!", ""));
-        await web.Post(("txtDireccion", "Hidalgo 5"), ("txtCPCliente", "44200"), ("cmbEstado", "JAL"), ("cmbPais", pais.ToString()),
+        await web.Post(("txtDireccion", "Hidalgo 5"), ("txtCPCliente", "44200"), ("cmbEstado", "JAL"), ("cmbPais", "1"),
             ("cmbTipoCliente", "L"), ("cmbZona", "1"), ("imgGuarda!", ""));
         Assert.Equal("Lugar de entrega guardado", web.Aviso);
 
         await web.Get("fh_catLugarEntregaCte.aspx");
-        await web.Post(("txtNoCliente", "Hidalgo"), ("imgBuscar!", ""));
-        await web.Post(Marca(web, "1"), ("imgEdit!", ""));
+        await web.Post(Marca(web, "Hidalgo 5"), ("imgEdit!", ""));
         Assert.Equal("Hidalgo 5", Valor(web, "txtDireccion"));
         await web.Post(("txtDireccion", "Hidalgo 7"), ("imgGuarda!", ""));
-        Assert.Equal("Hidalgo 7", Db.Scalar(B, "select Calle from entregalugar where Cliente=@c and EntregaLugar=1", ("@c", cliente)));
+        Assert.Equal("Hidalgo 7", Db.Scalar(B, "select Calle from entregalugar where Cliente=@c and EntregaLugar=2", ("@c", cliente)));
     }
 
     [Fact]
@@ -199,7 +194,6 @@ public class CatalogTests
     public async Task CarrierIsAddedFoundAndChanged()
     {
         var nombre = Web.Unico("TRANSP");
-        Db.Execute("FHL", "insert into carrier select 1, 'Propio', 1 from dual where not exists (select * from carrier)");
         var web = await Abre("FH_CarrierCab.aspx");
         await web.Post(("imgNuevo!", ""));
         await web.Post(("txtDescripcionCondVta", nombre), ("imgGuarda!", ""));
@@ -234,7 +228,6 @@ public class CatalogTests
     public async Task PriorityIsAddedFoundAndChanged()
     {
         var nombre = Web.Unico("PRIO");
-        Db.Execute("FH_GESTION", "insert into fh_prioridad select 1, 'Normal' from dual where not exists (select * from fh_prioridad)");
         var web = await Abre("fh_catprioridad.aspx");
         await web.Post(("imgNuevo!", ""));
         await web.Post(("txtDescripcionCondVta", nombre), ("imgGuarda!", ""));
