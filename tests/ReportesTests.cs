@@ -156,7 +156,7 @@ public class ReportesTests
     }
 
     /// <summary>The rows of the first sheet of an .xls, each as its cells' text joined by '|'.</summary>
-    static List<string> Filas(byte[] xls)
+    public static List<string> Filas(byte[] xls)
     {
         var hoja = new HSSFWorkbook(new MemoryStream(xls)).GetSheetAt(0);
         var f = new DataFormatter(CultureInfo.InvariantCulture);
@@ -326,6 +326,30 @@ public class ReportesTests
         Assert.Contains("<td>CLAVE-14</td>", await web.Get("FH_RptProducto.aspx"));
         await web.Post(("ImExcel!", ""));
         Assert.Contains("14001|CLAVE-14|Producto catorce|||ACTIVO", Filas(web.Bytes));
+    }
+
+    [Fact]
+    public async Task KardexAndDetailedInboundReportsExportToExcel()
+    {
+        int a = Random.Shared.Next(100000, 1000000), p = a * 2;
+        var clave = "KDX" + a;
+        Db.Execute(B, "insert into almacen (almacen, descripcion) values (@a, @k);" +
+            "insert into localizacion (almacen, localizacion, descripcion) values (@a, 'A-01', 'Pasillo A');" +
+            "insert into producto (producto, claveproducto, descripcion, bserie, status) values (@p, @k, 'Equipo kardex', 'N', 'ACTIVO');" +
+            "insert into idiomaproducto (producto, idioma, descripcion) values (@p, 1, 'Equipo kardex');" +
+            "insert into ordenentrada (id_ordenentrada, id_incidencia, almacen, oen_referencia, oen_fecha) values (@a, @a, @a, @k, now());" +
+            "insert into ordenentradadetalle (id_ordenentradadetalle, id_ordenentrada, producto, oed_consecutivo, oed_cantidad, localizacion) values (@a, @a, @p, 1, 4, 'A-01');" +
+            "call sp_CargaEntradaMasivaWeb(0, 0, 0, 0, @a, 1)", ("@a", a), ("@p", p), ("@k", clave));
+        var web = new Web();
+        await web.Login();
+        await web.Get("principal.aspx?rpt=Consulta%20Kardex");
+        await web.Post(("cmbProducto", p.ToString()), ("cmbAlmacen", a.ToString()), ("btnGeneraKardex", "Consulta Kardex"));
+        Assert.Contains(Filas(web.Bytes), f => f.EndsWith($"|Entrada|{a}|{a}|{clave}|Equipo kardex|4|0"));
+
+        var hoy = DateTime.Today.ToString("dd/MM/yyyy");
+        await web.Get("principal.aspx?rpt=Entradas%20Detallado");
+        await web.Post(("afecta", "RbAfectados"), ("da_Ini", hoy), ("da_Fin", hoy), ("btnGeneraKardex", "Entradas Detallado"));
+        Assert.Contains(Filas(web.Bytes), f => f.StartsWith($"{a}|{clave}|") && f.EndsWith($"|{a}|{clave}|Equipo kardex|4||A-01|AFECTADA"));
     }
 
     [Fact]

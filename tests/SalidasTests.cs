@@ -107,6 +107,19 @@ public class SalidasTests
     }
 
     [Fact]
+    public async Task DetailedReportOfAnOrderExportsItsLinesToExcel()
+    {
+        var clave = Web.Unico("RS");
+        var (almacen, cliente, producto) = Catalogo(B, clave, 2);
+        var web = new Web();
+        await web.Login();
+        var inc = await Cabecera(web, B, almacen, cliente, clave);
+        await Partida(web, clave, producto, "2", "2");
+        await web.Post(await Busca(web, clave), ("ImgReporte!", ""));
+        Assert.Contains(ReportesTests.Filas(web.Bytes), f => f.StartsWith($"{inc}|") && f.Contains($"|{clave}|Equipo|2|A-01|"));
+    }
+
+    [Fact]
     public async Task LineReservingMoreThanTheStockIsRefused()
     {
         var clave = Web.Unico("OX");
@@ -135,7 +148,10 @@ public class SalidasTests
         Assert.Equal("ANA RUIZ|REVISAR EQUIPO|2", string.Join("|", orden.Rows[0].ItemArray));
         await web.Get("FH_OrdenServicioCab.aspx");
         await web.Post(("Ed_BuscarOrden", clave), ("imgBuscaOrden!", ""));
-        Assert.Contains(">" + clave + "<", web.Page);
+        var fila = web.Page.Split("<tr").First(f => f.Contains(">" + clave + "<"));
+        await web.Post((Regex.Match(fila, "name=\"([^\"]*chkSel0)\"").Groups[1].Value, "on"), ("ImgReporte!", ""));
+        var ticket = Db.Scalar("FH_GESTION", "select id_incidencia from fh_incidencia where inc_identificador=@c", ("@c", clave));
+        Assert.Contains(ReportesTests.Filas(web.Bytes), f => f.StartsWith(ticket + "|"));
     }
 
     [Fact]
