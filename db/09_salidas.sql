@@ -28,6 +28,11 @@ INSERT IGNORE INTO FH_GESTION.fh_estatus (id_Estatus, Est_Nombre, Est_Tipo) VALU
 INSERT IGNORE INTO FH_GESTION.fh_mensaje (Id_Mensaje, Men_Descripcion, Men_Nombre) VALUES
 (60, 'Partida sin afectar', 'Partida sin afectar'), (61, 'Existencia insuficiente en la ubicacion', 'Existencia insuficiente en la ubicacion');
 
+-- The role whose people get the outbound notices (the list's mail button).
+INSERT INTO FH_GESTION.fh_gestionparametro (id_persona, pag_parametro, pag_valor)
+SELECT NULL, 'id_roll_salida', '1' FROM DUAL
+WHERE NOT EXISTS (SELECT 1 FROM FH_GESTION.fh_gestionparametro g WHERE g.pag_parametro = 'id_roll_salida');
+
 -- The older outbound capture in the menu; the remission button of the outbound list.
 INSERT IGNORE INTO FH_GESTION.fh_menu (idMenu, idPadre, idNivel, id_opcion, me_url, Me_Descripcion, Me_en_US, me_FrameDestino) VALUES
 (403, 4, 1, 403, 'BrataTo/FH_OrdenSalida.aspx', 'Captura de salidas', 'Outbound capture', 'derecha');

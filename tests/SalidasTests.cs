@@ -120,6 +120,21 @@ public class SalidasTests
     }
 
     [Fact]
+    public async Task OrderNoticeIsMailedFromTheList()
+    {
+        var clave = Web.Unico("CO");
+        var (almacen, cliente, producto) = Catalogo(B, clave, 2);
+        Db.Execute("FH_GESTION", "update fh_persona set per_correo='entradas@localhost' where id_persona=1");
+        var web = new Web();
+        await web.Login();
+        await Cabecera(web, B, almacen, cliente, clave);
+        await Partida(web, clave, producto, "2", "0");
+        await web.Post(await Busca(web, clave), ("imgCorreo!", ""));
+        Assert.Contains(Directory.GetFiles(Path.Combine(B2BTests.Root, "run", "mail"), "*.eml").Select(File.ReadAllText),
+            m => m.Contains("Orden de Salida") && m.Contains(producto));
+    }
+
+    [Fact]
     public async Task LineReservingMoreThanTheStockIsRefused()
     {
         var clave = Web.Unico("OX");
