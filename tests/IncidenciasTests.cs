@@ -150,6 +150,27 @@ public class IncidenciasTests
         Assert.Contains("|CANCELLED|", Archivo3b3(orden, "CANCEL"));
     }
 
+    [Fact]
+    public async Task AnUndeliveredGalrolorTicketGetsItsOndEventAndNotifiesGalrolor()
+    {
+        var orden = "OS" + Random.Shared.Next(1_000_000, 9_999_999);
+        int t = Random.Shared.Next(10_000_000, 200_000_000);
+        Db.Execute("FH_GESTION", "insert into fh_incidencia (Id_Incidencia, Id_Entidad, Id_Estatus, Id_Procedimiento, Almacen, Inc_Identificador, Inc_Fecha_Alta) values (@t, 2, 1, 14, 1, @o, now());" +
+            "insert into fh_incidenciadetalle (ID_IncidenciaDetalle, ID_Incidencia, ID_Proceso, Ide_Secuencia, Ide_FechaInicio, Ide_FechaTermino) values " +
+            "(@t*10+3, @t, 13, 5, now() - interval 2 hour, now() - interval 1 hour), (@t*10+4, @t, 8, 6, now() - interval 1 hour, null);" +
+            "insert into FHL.ordendistribucion (id_incidencia, Id_Entidad, odi_fechacompromiso, odi_contactodestino) values (@t, 2, now(), 'Juan Perez')", ("@t", t), ("@o", orden));
+        var web = new Web();
+        await web.Login();
+        await web.Get("fh_DetalleIncidencias.aspx");
+        await web.Post(("txtBusqueda", orden), ("imgBuscaOrden!", ""));
+        var fila = Regex.Match(web.Page, "<tr[^>]*>((?:(?!</tr>).)*>" + t + "</td>(?:(?!</tr>).)*)</tr>", RegexOptions.Singleline).Groups[1].Value;
+        await web.Post((Regex.Match(fila, "name=\"([^\"]*chkSel0)\"").Groups[1].Value, "on"), ("imgGeneraOND!", ""));
+        await web.Post(("cboMotivoNoEntrega", "18"), ("imgGuarda!", ""));
+        Assert.Contains("Solicitud actualizada.", web.Page);
+        Assert.Equal("Mala condicion camino", Db.Scalar("FH_GALROLOR", "select C3B3_SSHShipDescription from b2b_3b3cab where Id_Incidencia = @t and C3B3_SSHShipCode = 'OND'", ("@t", t)));
+        Assert.Contains(Directory.GetFiles(Path.Combine(Root, "run", "partners", "wsTransfer")).Select(File.ReadAllText), x => x.Contains("<id_Incidencia>" + t + "<"));
+    }
+
     /// <summary>The mail recorded by the SMTP stand-in whose text holds <paramref name="texto"/>, or null.</summary>
     static string Correo(string texto) =>
         Directory.GetFiles(Path.Combine(Root, "run", "mail"), "*.eml").Select(File.ReadAllText).FirstOrDefault(x => x.Contains(texto));
