@@ -117,6 +117,11 @@ public class SalidasTests
         await Partida(web, clave, producto, "2", "2");
         await web.Post(await Busca(web, clave), ("ImgReporte!", ""));
         Assert.Contains(ReportesTests.Filas(web.Bytes), f => f.StartsWith($"{inc}|") && f.Contains($"|{clave}|Equipo|2|A-01|"));
+
+        var hoy = DateTime.Today.ToString("dd/MM/yyyy");
+        await web.Get("principal.aspx?rpt=Orden%20de%20Salida%20Detallado");
+        await web.Post(("da_Ini", hoy), ("da_Fin", hoy), ("btnGeneraKardex", "Orden de Salida Detallado"));
+        Assert.Contains(ReportesTests.Filas(web.Bytes), f => f.StartsWith($"{inc}|") && f.Contains($"|{clave}|Equipo|2|A-01|"));
     }
 
     [Fact]
