@@ -55,7 +55,9 @@ INSERT INTO FH_GESTION.fh_estatus (id_estatus, Est_Nombre, Est_Nombre_ES_US, est
 (16, 'Entrega realizada', 'Delivered', 3, 173), (17, 'cliente no se encontraba en domicilio', 'Customer not at home', 3, 173),
 (18, 'Mala condicion camino', 'Bad road conditions', 3, 173), (19, 'Direccion incorrecta', 'Wrong address', 3, 173)
 ON DUPLICATE KEY UPDATE Est_Nombre_ES_US = VALUES(Est_Nombre_ES_US);
-INSERT IGNORE INTO FH_GESTION.fh_estatusentidad (id_estatus, id_entidad) VALUES (16, 173), (17, 173), (18, 173), (19, 173);
+-- The outcomes each entity records: Calranex (173) and FH_GALROLOR (2).
+INSERT IGNORE INTO FH_GESTION.fh_estatusentidad (id_estatus, id_entidad) VALUES (16, 173), (17, 173), (18, 173), (19, 173),
+(16, 2), (17, 2), (18, 2), (19, 2);
 INSERT IGNORE INTO FH_GESTION.fh_procedimiento (ID_Procedimiento, Pro_Nombre, Pro_Nombre_en_us, Pro_Tipo) VALUES (14, 'ENTREGA A CLIENTE', 'DELIVERY', 'D');
 INSERT IGNORE INTO FH_GESTION.fh_proceso (ID_Proceso, Prc_Nombre, Prc_Grupo, Url_ImgProceso) VALUES
 (5, 'Surtido', 'ALMACEN', 'images/blank.gif'), (13, 'Llegada a sitio', 'DISTRIBUCION', 'images/blank.gif'),
@@ -316,6 +318,18 @@ BEGIN
        AND (vMotivo IS NULL OR t.Id_MotivoRegistroManual = vMotivo)
        AND IF(vEstatus IS NULL, t.ID_EstatusRelacionTicketManual IS NULL AND c.Id_Incidencia IS NULL, t.ID_EstatusRelacionTicketManual = vEstatus)
      ORDER BY i.Id_Incidencia DESC;
+  END IF;
+END$$
+
+-- "No stock" of an RMA that no ticket holds (FH_RelacionaTicketsManuales): its 3B3 SSG event (NO STOCK) is
+-- queued, with the parties of its 3B11; Error 1 when the order has no 3B11.
+CREATE OR REPLACE PROCEDURE FH_CALRANEX.Sp_B2B3B11_NoStock(IN NumeroOrden varchar(255), IN Valida int)
+BEGIN
+  IF NOT EXISTS (SELECT 1 FROM FH_CALRANEX.b2b_3b11cab c WHERE c.C3B11_SOHOrderNumber = TRIM(NumeroOrden)) THEN
+    SELECT 1 AS Error, CONCAT('No existe la orden ', NumeroOrden) AS ErrorDesc;
+  ELSE
+    CALL FH_CALRANEX.sp_b2b3b3_Registra(TRIM(NumeroOrden), 'SSG', 'NO STOCK', 'SRN', NOW(), '');
+    SELECT 0 AS Error, '' AS ErrorDesc;
   END IF;
 END$$
 

@@ -113,6 +113,26 @@ public class IncidenciasTests
     }
 
     [Fact]
+    public async Task ATicketOpenedByA3B11IsClosedByPodFromTheConsole()
+    {
+        var orden = B2BTests.Orden();
+        Assert.Equal("Archivo Generado", await B2BTests.Procesa("Procesa3b11", B2BTests.Entrada("3B11", orden)));
+        var ticket = Convert.ToInt32(Db.Scalar("FH_CALRANEX", "select Id_Incidencia from b2b_3b11cab where C3B11_SOHOrderNumber = @o", ("@o", orden)));
+        var (web, casilla) = await Consola(ticket, orden);
+        await web.Post((casilla, "on"), ("imgLlegadaSitio!", ""));
+        var hora = DateTime.Now.AddMinutes(1).ToString("HH:mm");
+        await web.Post(("Ed_HorallegadaSitio", hora), ("imgGuarda!", ""));
+        Assert.Contains("Llega a sitio registrado satisfactoriamente", web.Page);
+
+        (web, casilla) = await Consola(ticket, orden);
+        await web.Post((casilla, "on"), ("imgGeneraPOD!", ""));
+        await web.Post(("dtFechaEntrega", DateTime.Today.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture)), ("Ed_HoraEntrega", hora), ("ed_Contacto", "Pedro"), ("cboMotivoNoEntrega", "16"), ("imgGuarda!", ""));
+        Assert.Contains("Solicitud actualizada.", web.Page);
+        Assert.Equal(3, Convert.ToInt32(Db.Scalar("FH_GESTION", "select Id_Estatus from fh_incidencia where Id_Incidencia = @t", ("@t", ticket))));
+        Assert.Contains("|Pedro|", Archivo3b3(orden, "DPD"));
+    }
+
+    [Fact]
     public async Task AnUndeliveredTicketIsClosedWithItsReasonAndWritesItsOndDocument()
     {
         var orden = "RMA" + Random.Shared.Next(1_000_000, 9_999_999);
@@ -128,6 +148,27 @@ public class IncidenciasTests
         Assert.Equal((3, 17), (Convert.ToInt32(fila[0]), Convert.ToInt32(fila[1])));
         Assert.EndsWith("cliente no se encontraba en domicilio", fila[2].ToString());
         Assert.Contains("|CANCELLED|", Archivo3b3(orden, "CANCEL"));
+    }
+
+    [Fact]
+    public async Task AnUndeliveredGalrolorTicketGetsItsOndEventAndNotifiesGalrolor()
+    {
+        var orden = "OS" + Random.Shared.Next(1_000_000, 9_999_999);
+        int t = Random.Shared.Next(10_000_000, 200_000_000);
+        Db.Execute("FH_GESTION", "insert into fh_incidencia (Id_Incidencia, Id_Entidad, Id_Estatus, Id_Procedimiento, Almacen, Inc_Identificador, Inc_Fecha_Alta) values (@t, 2, 1, 14, 1, @o, now());" +
+            "insert into fh_incidenciadetalle (ID_IncidenciaDetalle, ID_Incidencia, ID_Proceso, Ide_Secuencia, Ide_FechaInicio, Ide_FechaTermino) values " +
+            "(@t*10+3, @t, 13, 5, now() - interval 2 hour, now() - interval 1 hour), (@t*10+4, @t, 8, 6, now() - interval 1 hour, null);" +
+            "insert into FHL.ordendistribucion (id_incidencia, Id_Entidad, odi_fechacompromiso, odi_contactodestino) values (@t, 2, now(), 'Juan Perez')", ("@t", t), ("@o", orden));
+        var web = new Web();
+        await web.Login();
+        await web.Get("fh_DetalleIncidencias.aspx");
+        await web.Post(("txtBusqueda", orden), ("imgBuscaOrden!", ""));
+        var fila = Regex.Match(web.Page, "<tr[^>]*>((?:(?!</tr>).)*>" + t + "</td>(?:(?!</tr>).)*)</tr>", RegexOptions.Singleline).Groups[1].Value;
+        await web.Post((Regex.Match(fila, "name=\"([^\"]*chkSel0)\"").Groups[1].Value, "on"), ("imgGeneraOND!", ""));
+        await web.Post(("cboMotivoNoEntrega", "18"), ("imgGuarda!", ""));
+        Assert.Contains("Solicitud actualizada.", web.Page);
+        Assert.Equal("Mala condicion camino", Db.Scalar("FH_GALROLOR", "select C3B3_SSHShipDescription from b2b_3b3cab where Id_Incidencia = @t and C3B3_SSHShipCode = 'OND'", ("@t", t)));
+        Assert.Contains(Directory.GetFiles(Path.Combine(Root, "run", "partners", "wsTransfer")).Select(File.ReadAllText), x => x.Contains("<id_Incidencia>" + t + "<"));
     }
 
     /// <summary>The mail recorded by the SMTP stand-in whose text holds <paramref name="texto"/>, or null.</summary>
@@ -249,6 +290,24 @@ public class IncidenciasTests
         Assert.Contains("Ticket relacionado correctamente", web.Page);
         Assert.Equal(ticket, Convert.ToInt32(Db.Scalar("FH_CALRANEX", "select Id_Incidencia from b2b_3b11cab where Id_B2B_3B11_Cab = @t", ("@t", ticket))));
         return rma;
+    }
+
+    [Fact]
+    public async Task NoStockOfAnRmaWithoutTicketQueuesItsSsgEvent()
+    {
+        var rma = B2BTests.Orden();
+        var archivo = B2BTests.Entrada("3B11", rma);
+        File.WriteAllText(Path.Combine(B2BTests.Carpeta("in"), archivo), File.ReadAllText(Path.Combine(B2BTests.Carpeta("in"), archivo)).Replace("MX1A", "ZZZA"));
+        await B2BTests.Procesa("Procesa3b11", archivo);
+        var web = new Web();
+        await web.Login("calranex", "calranex");
+        await web.Get("FH_RelacionaTicketsManuales.aspx");
+        await web.Post(("txtRMABusqueda", rma), ("imgBuscar!", ""));
+        await web.Post((Regex.Match(web.Page, "name=\"(grdRMAs\\$[^\"]*\\$btnSel)\"").Groups[1].Value, "Sel."));
+        await web.Post(("imgEnviaNoStock!", ""));
+        // Its 3B3 file is written from the event queued; C:\tmp\SendFTP.exe, which sends it, is not here, so the
+        // page rolls the event back and says the notice was not generated.
+        Assert.Contains("|NO STOCK|", Archivo3b3(rma, "SSG"));
     }
 
     [Fact]

@@ -107,6 +107,39 @@ public class SalidasTests
     }
 
     [Fact]
+    public async Task DetailedReportOfAnOrderExportsItsLinesToExcel()
+    {
+        var clave = Web.Unico("RS");
+        var (almacen, cliente, producto) = Catalogo(B, clave, 2);
+        var web = new Web();
+        await web.Login();
+        var inc = await Cabecera(web, B, almacen, cliente, clave);
+        await Partida(web, clave, producto, "2", "2");
+        await web.Post(await Busca(web, clave), ("ImgReporte!", ""));
+        Assert.Contains(ReportesTests.Filas(web.Bytes), f => f.StartsWith($"{inc}|") && f.Contains($"|{clave}|Equipo|2|A-01|"));
+
+        var hoy = DateTime.Today.ToString("dd/MM/yyyy");
+        await web.Get("principal.aspx?rpt=Orden%20de%20Salida%20Detallado");
+        await web.Post(("da_Ini", hoy), ("da_Fin", hoy), ("btnGeneraKardex", "Orden de Salida Detallado"));
+        Assert.Contains(ReportesTests.Filas(web.Bytes), f => f.StartsWith($"{inc}|") && f.Contains($"|{clave}|Equipo|2|A-01|"));
+    }
+
+    [Fact]
+    public async Task OrderNoticeIsMailedFromTheList()
+    {
+        var clave = Web.Unico("CO");
+        var (almacen, cliente, producto) = Catalogo(B, clave, 2);
+        Db.Execute("FH_GESTION", "update fh_persona set per_correo='entradas@localhost' where id_persona=1");
+        var web = new Web();
+        await web.Login();
+        await Cabecera(web, B, almacen, cliente, clave);
+        await Partida(web, clave, producto, "2", "0");
+        await web.Post(await Busca(web, clave), ("imgCorreo!", ""));
+        Assert.Contains(Directory.GetFiles(Path.Combine(B2BTests.Root, "run", "mail"), "*.eml").Select(File.ReadAllText),
+            m => m.Contains("Orden de Salida") && m.Contains(producto));
+    }
+
+    [Fact]
     public async Task LineReservingMoreThanTheStockIsRefused()
     {
         var clave = Web.Unico("OX");
@@ -135,7 +168,10 @@ public class SalidasTests
         Assert.Equal("ANA RUIZ|REVISAR EQUIPO|2", string.Join("|", orden.Rows[0].ItemArray));
         await web.Get("FH_OrdenServicioCab.aspx");
         await web.Post(("Ed_BuscarOrden", clave), ("imgBuscaOrden!", ""));
-        Assert.Contains(">" + clave + "<", web.Page);
+        var fila = web.Page.Split("<tr").First(f => f.Contains(">" + clave + "<"));
+        await web.Post((Regex.Match(fila, "name=\"([^\"]*chkSel0)\"").Groups[1].Value, "on"), ("ImgReporte!", ""));
+        var ticket = Db.Scalar("FH_GESTION", "select id_incidencia from fh_incidencia where inc_identificador=@c", ("@c", clave));
+        Assert.Contains(ReportesTests.Filas(web.Bytes), f => f.StartsWith(ticket + "|"));
     }
 
     [Fact]
@@ -227,13 +263,9 @@ public class SalidasTests
     public async Task CalranexOrderSends3A4AndItsPostingA3B12Request()
     {
         const string c = "FH_CALRANEX";
-        Db.Execute("FH_GESTION", "insert ignore into fh_acceso (id_acceso, Acc_Servidor, Acc_Base, Acc_ClaveDocufy) values (173, '127.0.0.1', 'FH_CALRANEX', 'CALRANEX');" +
-            "insert ignore into fh_persona (id_persona, id_acceso, Per_RazonSocial, per_estatus) values (173, 173, 'FH_CALRANEX', 1);" +
-            "insert ignore into fh_persona (id_persona, Per_Nombre, Per_Alias, Per_Contrasena, per_estatus, per_FechaUltCambioPwd) values (91309, 'Salidas Calranex', 'salida173', 'salida173', 1, now());" +
+        Db.Execute("FH_GESTION", "insert ignore into fh_persona (id_persona, Per_Nombre, Per_Alias, Per_Contrasena, per_estatus, per_FechaUltCambioPwd) values (91309, 'Salidas Calranex', 'salida173', 'salida173', 1, now());" +
             "insert ignore into fh_personaacceso (id_persona, id_acceso, id_entidad1) values (91309, 173, 173);" +
-            "insert ignore into fh_personaroll (id_persona, id_roll, id_entidad, id_estatus) values (91309, 1, 173, 1);" +
-            "insert ignore into fh_procedimientopropiedad values (173, 20, 2, 1), (173, 20, 5, 1), (173, 20, 6, 1)");
-        Db.Execute(c, "insert ignore into fh_motivoregistromanual values (1, 'RMA sin stock')");
+            "insert ignore into fh_personaroll (id_persona, id_roll, id_entidad, id_estatus) values (91309, 1, 173, 1)");
         var clave = Web.Unico("CX");
         var (almacen, cliente, producto) = Catalogo(c, clave, 3);
         var web = new Web();
