@@ -177,18 +177,13 @@ public class CatalogTests
     [Fact]
     public async Task DeliveryPlaceIsAddedFromTheClientPage()
     {
-        var numero = Web.Unico("").Substring(1).TrimStart('0');
-        var pais = Catalogos(numero);
-        Db.Execute("FH_GESTION", "insert ignore into fh_ZonaEntrega values (1, 'Metropolitana')");
         var web = await Abre("fhCatClientes.aspx");
-        await web.Post(("imgNuevo!", ""));
-        await web.Post(("txtNoCte", numero), ("txtRazonSocial", "Cliente " + numero), ("txtCPCliente", "44100"), ("txtDireccion", "Juarez 1"),
-            ("cmbEstado", "JAL"), ("cmbPais", pais.ToString()), ("imgGuarda!", ""));
+        var numero = await NuevoCliente(web);
         await web.Get("fhCatClientes.aspx");
         await web.Post(("txtNoCliente", numero), ("imgBuscaOrden!", ""));
         await web.Post(Marca(web, numero), ("imgEdit!", ""));
         await web.Post(("inmgAgregaEntregaLugar!", ""));
-        await web.Post(("txtDireccion", "Morelos 3"), ("txtCPCliente", "44200"), ("cmbEstado", "JAL"), ("cmbPais", pais.ToString()), ("cmbTipoCliente", "L"), ("cmbZona", "1"), ("imgGuarda!", ""));
+        await web.Post(("txtDireccion", "Morelos 3"), ("txtCPCliente", "44200"), ("cmbEstado", "JAL"), ("cmbPais", "1"), ("cmbTipoCliente", "L"), ("cmbZona", "1"), ("imgGuarda!", ""));
         Assert.Equal("Lugar de entrega guardado", web.Aviso);
         Assert.Equal(1L, Db.Scalar(B, "select count(*) from cliente c join entregalugar el on el.Cliente=c.Cliente where c.NumeroCliente=@n and el.Calle='Morelos 3'", ("@n", numero)));
     }

@@ -126,7 +126,7 @@ public class IncidenciasTests
 
         (web, casilla) = await Consola(ticket, orden);
         await web.Post((casilla, "on"), ("imgGeneraPOD!", ""));
-        await web.Post(("dtFechaEntrega", DateTime.Today.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture)), ("Ed_HoraEntrega", hora), ("ed_Contacto", "Pedro"), ("cboMotivoNoEntrega", "16"), ("imgGuarda!", ""));
+        await web.Post(("dtFechaEntrega", DateTime.Today.ToString("dd/MM/yyyy")), ("Ed_HoraEntrega", hora), ("ed_Contacto", "Pedro"), ("cboMotivoNoEntrega", "16"), ("imgGuarda!", ""));
         Assert.Contains("Solicitud actualizada.", web.Page);
         Assert.Equal(3, Convert.ToInt32(Db.Scalar("FH_GESTION", "select Id_Estatus from fh_incidencia where Id_Incidencia = @t", ("@t", ticket))));
         Assert.Contains("|Pedro|", Archivo3b3(orden, "DPD"));
