@@ -305,8 +305,7 @@ public class IncidenciasTests
         await web.Post(("txtRMABusqueda", rma), ("imgBuscar!", ""));
         await web.Post((Regex.Match(web.Page, "name=\"(grdRMAs\\$[^\"]*\\$btnSel)\"").Groups[1].Value, "Sel."));
         await web.Post(("imgEnviaNoStock!", ""));
-        // Its 3B3 file is written from the event queued; C:\tmp\SendFTP.exe, which sends it, is not here, so the
-        // page rolls the event back and says the notice was not generated.
+        Assert.Contains("Notificacion No Stock enviada", web.Page);
         Assert.Contains("|NO STOCK|", Archivo3b3(rma, "SSG"));
     }
 
