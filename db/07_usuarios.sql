@@ -27,6 +27,8 @@ INSERT IGNORE INTO fh_jerarquia VALUES (1, 'DIRECCION', 1, 1), (2, 'GERENCIA', 2
 UPDATE fh_roll SET id_jerarquia = 1 WHERE id_roll = 1 AND id_jerarquia IS NULL;
 -- Role 10: the customers; the entity of FH_GALROLOR holds it.
 INSERT IGNORE INTO fh_roll VALUES (10, 'CLIENTE', 1, 4);
+-- Roles 6 and 24: the manifests' operators (drivers, with the IMEI of their phone) and helpers.
+INSERT IGNORE INTO fh_roll VALUES (6, 'OPERADOR', 1, 4), (24, 'AUXILIAR', 1, 4);
 INSERT IGNORE INTO fh_personaroll VALUES (2, 10, 2, 1);
 
 -- Who created each user (id_padre).
@@ -174,7 +176,7 @@ CREATE OR REPLACE PROCEDURE sp_webagregaPermiso(pRol INT, pOpcion INT, pLeer CHA
   ON DUPLICATE KEY UPDATE per_Lectura = IF(pLeer = 'S', 'S', per_Lectura), per_Escritura = IF(pGuardar = 'S', 'S', per_Escritura)$$
 
 -- Persons (accion 0 new, 1 edit) and companies (2 new, with their account; 3 edit). Companies send 13 arguments:
--- their account is pIdAcceso and pArea holds the user.
+-- their account is pIdAcceso and pArea holds the user. A person keeps the IMEI of his phone (per_imei), as the manifests read their operators.
 CREATE OR REPLACE PROCEDURE FHLsp_PersonaDetInsert(pAccion INT, pIdPersona INT, pEstatus INT, pNombre VARCHAR(100), pPaterno VARCHAR(100),
   pMaterno VARCHAR(100), pAlias VARCHAR(50), pContrasena VARCHAR(50), pCorreo VARCHAR(100), pRazonSocial VARCHAR(100), pRFC VARCHAR(20),
   pIdAcceso INT, pArea INT, pUsuario INT, pIMEI VARCHAR(30))
@@ -193,12 +195,12 @@ BEGIN
         SELECT vAcceso, (SELECT Acc_Servidor FROM fh_acceso ORDER BY id_acceso LIMIT 1), pRazonSocial;
     END IF;
     IF pAccion = 0 THEN
-      INSERT INTO fh_persona (id_persona, Per_Nombre, Per_Paterno, Per_Materno, Per_Alias, Per_Contrasena, Per_Correo, per_rfc, per_estatus, ID_AreaLaboral, per_FechaUltCambioPwd)
-        VALUES (vId, pNombre, pPaterno, pMaterno, NULLIF(pAlias, ''), NULLIF(pContrasena, ''), pCorreo, pRFC, pEstatus, pArea, NOW());
+      INSERT INTO fh_persona (id_persona, Per_Nombre, Per_Paterno, Per_Materno, Per_Alias, Per_Contrasena, Per_Correo, per_rfc, per_estatus, ID_AreaLaboral, per_FechaUltCambioPwd, per_imei)
+        VALUES (vId, pNombre, pPaterno, pMaterno, NULLIF(pAlias, ''), NULLIF(pContrasena, ''), pCorreo, pRFC, pEstatus, pArea, NOW(), NULLIF(pIMEI, ''));
     ELSEIF pAccion = 1 THEN
       UPDATE fh_persona SET Per_Nombre = pNombre, Per_Paterno = pPaterno, Per_Materno = pMaterno, Per_Alias = NULLIF(pAlias, ''),
-        Per_Contrasena = IFNULL(NULLIF(pContrasena, ''), Per_Contrasena), Per_Correo = pCorreo, per_rfc = pRFC, per_estatus = pEstatus, ID_AreaLaboral = pArea
-        WHERE id_persona = vId;
+        Per_Contrasena = IFNULL(NULLIF(pContrasena, ''), Per_Contrasena), Per_Correo = pCorreo, per_rfc = pRFC, per_estatus = pEstatus, ID_AreaLaboral = pArea,
+        per_imei = IFNULL(NULLIF(pIMEI, ''), per_imei) WHERE id_persona = vId;
     ELSEIF pAccion = 2 THEN
       INSERT INTO fh_persona (id_persona, id_acceso, Per_RazonSocial, Per_Correo, per_rfc, per_estatus) VALUES (vId, vAcceso, pRazonSocial, pCorreo, pRFC, pEstatus);
     ELSE

@@ -257,7 +257,7 @@ public class DistribucionTests
         Assert.Equal(1L, Db.Scalar("FH_GESTION", "select count(*) from fh_correo where Id_Incidencia = @t and Cor_Tipo = 1", ("@t", t)));
     }
 
-    /// <summary>A person with a role of FH_GESTION (operator 6 with a phone, 12, forklift 23, helper 24), named by its id.</summary>
+    /// <summary>A person with a role of FH_GESTION (operator 12, forklift 23, helper 21), named by its id.</summary>
     static int Persona(int rol)
     {
         int p = Nuevo();
@@ -266,14 +266,36 @@ public class DistribucionTests
         return p;
     }
 
+    /// <summary>An operator made on the person page, with the IMEI of his phone, and given role 6 in FH_GALROLOR's account.</summary>
+    static async Task<(int Id, string Nombre)> Operador(Web web)
+    {
+        var alias = Web.Unico("OP");
+        await web.Get("MELVIFEN_Cat_PersonaCab.aspx");
+        await web.Post(("imgNuevo!", ""));
+        await web.Post(("txtNombre", "PERSONA"), ("txtPaterno", alias), ("txtMaterno", "M"), ("txtAlias", alias), ("txtCon", "pw"), ("DdlArea", "2"),
+            ("TxtIMEI", alias[2..]), ("imgGuarda!", ""));
+        var id = Convert.ToInt32(Db.Scalar("FH_GESTION", "select id_persona from fh_persona where Per_Alias=@a", ("@a", alias)));
+        await web.Get("MELVIFEN_Cat_PersonaCab.aspx");
+        await web.Post(("TxtBusqueda", alias), ("imgBuscaOrden!", ""));
+        await web.Post((UsuariosTests.Casilla(web.Page, "GrPersona", id), "on"), ("imgRoll!", ""));
+        await web.Post(("imgNuevo!", ""));
+        await web.Post((UsuariosTests.Casilla(web.Page, "DGCuenta", 2), "on"), ("ImgAgregar!", ""));
+        await web.Post(("DDLRoll", "6"), ("imgGuarda!", ""));
+        Assert.Contains("Información procesada correctamente.", web.Page);
+        return (id, "PERSONA " + alias + " M");
+    }
+
     [Fact]
     public async Task OrdersGoOnAManifestAndItsStopsAreReordered()
     {
-        int operador = Persona(6), t1 = OrdenDeTicket(G, 2), t2 = OrdenDeTicket(G, 2);
-        var web = await Abre("FH_Manifiesto_Cab.aspx");
+        int t1 = OrdenDeTicket(G, 2), t2 = OrdenDeTicket(G, 2);
+        var web = new Web();
+        await web.Login();
+        var operador = await Operador(web);
+        await web.Get("FH_Manifiesto_Cab.aspx");
         await web.Post(("imgNuevo!", ""));
         await web.Post(("cmbvehiculo", "1"), ("__EVENTTARGET", "cmbvehiculo"));
-        await web.Post(("cmbOperador", operador.ToString()), ("cmbNumEco", "1"), ("txtReferencia", "RUTA " + t1), ("cmbZona", "1"),
+        await web.Post(("cmbOperador", operador.Id.ToString()), ("cmbNumEco", "1"), ("txtReferencia", "RUTA " + t1), ("cmbZona", "1"),
             ("da_Ini", DateTime.Today.ToString("dd/MM/yyyy")), ("imgGuarda!", ""));
         Assert.Equal("Se registro el Manifiesto", web.Aviso);
 
@@ -289,7 +311,7 @@ public class DistribucionTests
         await web.Post(Marca(web, "RUTA " + t1), ("imgPartidas!", ""));
         Assert.Contains("FH_ManifiestoDet_Edit.aspx", web.Page);
         await web.Get("FH_Manifiesto_CabDet.aspx");
-        Assert.Contains("value=\"PERSONA " + operador + " P M\"", web.Page);
+        Assert.Contains("value=\"" + operador.Nombre + "\"", web.Page);
         await web.Get("FH_ManifiestoDet.aspx");
         await web.Post(Marca(web, "RMA" + t1), Marca(web, "RMA" + t2), ("imgGuarda!", ""));
 

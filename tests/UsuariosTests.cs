@@ -13,7 +13,7 @@ public class UsuariosTests
         Regex.Match(page, $"__doPostBack\\(&#39;({grid}\\$ctl\\d+\\$ctl00)&#39;,&#39;&#39;\\)\">Sel</a></td><td>{key}</td>").Groups[1].Value;
 
     /// <summary>The name of the check box in column col of the grid row whose key column (after the box) holds key.</summary>
-    static string Casilla(string page, string grid, object key, int col = 0) =>
+    internal static string Casilla(string page, string grid, object key, int col = 0) =>
         Regex.Match(page, $"name=\"({grid}\\$ctl\\d+\\$chkSel{col})\" /></td>(<td><input[^>]*/></td>)*<td>{key}</td>").Groups[1].Value;
 
     static int Rol(string nombre, int jerarquia = 3)
