@@ -228,7 +228,9 @@ INSERT IGNORE INTO FH_GESTION.fh_menu (idMenu, idPadre, idNivel, id_opcion, me_u
 (910, 9, 1, 910, 'principal.aspx?rpt=Servicios', 'Métricas de servicios', 'Service metrics', 'derecha'),
 (911, 9, 1, 911, 'principal.aspx?rpt=Facturacion_Detallado', 'Facturas detallado', 'Invoice detail', 'derecha'),
 (912, 9, 1, 912, 'principal.aspx?rpt=Concentrado%20de%20ServiciosR2', 'Concentrado de servicios R2', 'Service summary R2', 'derecha'),
-(913, 9, 1, 913, 'principal.aspx?rpt=Inventario%20FH%20vs%20Cliente', 'Inventario FH vs cliente', 'Stock vs customer', 'derecha');
+(913, 9, 1, 913, 'principal.aspx?rpt=Inventario%20FH%20vs%20Cliente', 'Inventario FH vs cliente', 'Stock vs customer', 'derecha'),
+(914, 9, 1, 914, 'principal.aspx?rpt=Pick%20List', 'Pick List', 'Pick list', 'derecha'),
+(915, 9, 1, 915, 'principal.aspx?rpt=Packing%20List', 'Packing List', 'Packing list', 'derecha');
 INSERT IGNORE INTO FH_GESTION.fh_opcion (id_opcion, id_modulo, opc_nombre, opc_alias)
-SELECT id_opcion, 10, Me_Descripcion, me_url FROM FH_GESTION.fh_menu WHERE idMenu BETWEEN 908 AND 913;
-INSERT IGNORE INTO FH_GESTION.fh_permiso (id_roll, id_opcion) SELECT 1, id_opcion FROM FH_GESTION.fh_opcion WHERE id_opcion BETWEEN 908 AND 913;
+SELECT id_opcion, 10, Me_Descripcion, me_url FROM FH_GESTION.fh_menu WHERE idMenu BETWEEN 908 AND 915;
+INSERT IGNORE INTO FH_GESTION.fh_permiso (id_roll, id_opcion) SELECT 1, id_opcion FROM FH_GESTION.fh_opcion WHERE id_opcion BETWEEN 908 AND 915;

@@ -112,7 +112,7 @@ public class SalidasTests
         var clave = Web.Unico("RS");
         var (almacen, cliente, producto) = Catalogo(B, clave, 2);
         var web = new Web();
-        await web.Login();
+        var landing = await web.Login();
         var inc = await Cabecera(web, B, almacen, cliente, clave);
         await Partida(web, clave, producto, "2", "2");
         await web.Post(await Busca(web, clave), ("ImgReporte!", ""));
@@ -122,6 +122,17 @@ public class SalidasTests
         await web.Get("principal.aspx?rpt=Orden%20de%20Salida%20Detallado");
         await web.Post(("da_Ini", hoy), ("da_Fin", hoy), ("btnGeneraKardex", "Orden de Salida Detallado"));
         Assert.Contains(ReportesTests.Filas(web.Bytes), f => f.StartsWith($"{inc}|") && f.Contains($"|{clave}|Equipo|2|A-01|"));
+
+        // The pick list and the packing list of the ticket, from their entries of the reports menu.
+        await web.Get(WebUtility.HtmlDecode(Regex.Match(landing, "src=\"(fh_MenuPrincipal.aspx[^\"]*)\"").Groups[1].Value));
+        var reportes = await web.Get("fh_MenuPrincipal.aspx?idMenu=9");
+        foreach (var lista in new[] { "Pick List", "Packing List" })
+        {
+            await web.Get(Regex.Match(reportes, "href='(principal\\.aspx\\?rpt=" + lista.Replace(" ", "%20") + ")'").Groups[1].Value);
+            await web.Post(("Ed_Ticket", inc), ("btnGeneraKardex", lista));
+            await web.Get("GeneraARchivo.aspx");
+            Assert.Contains(ReportesTests.Filas(web.Bytes), f => f.StartsWith($"{inc}|") && f.Contains($"|{clave}|Equipo|"));
+        }
     }
 
     [Fact]
