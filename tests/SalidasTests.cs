@@ -182,7 +182,9 @@ public class SalidasTests
         var fila = web.Page.Split("<tr").First(f => f.Contains(">" + clave + "<"));
         await web.Post((Regex.Match(fila, "name=\"([^\"]*chkSel0)\"").Groups[1].Value, "on"), ("ImgReporte!", ""));
         var ticket = Db.Scalar("FH_GESTION", "select id_incidencia from fh_incidencia where inc_identificador=@c", ("@c", clave));
-        Assert.Contains(ReportesTests.Filas(web.Bytes), f => f.StartsWith(ticket + "|"));
+        var filas = ReportesTests.Filas(web.Bytes);
+        Assert.Contains(filas, f => f.StartsWith(ticket + "|") && f.Contains("|REVISAR EQUIPO|"));
+        Assert.DoesNotContain(filas, f => f.Contains("<#"));
     }
 
     [Fact]
