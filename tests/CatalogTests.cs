@@ -170,8 +170,10 @@ public class CatalogTests
         await web.Get("fh_catLugarEntregaCte.aspx");
         await web.Post(Marca(web, "Hidalgo 5"), ("imgEdit!", ""));
         Assert.Equal("Hidalgo 5", Valor(web, "txtDireccion"));
-        await web.Post(("txtDireccion", "Hidalgo 7"), ("imgGuarda!", ""));
+        await web.Post(("txtDireccion", "Hidalgo 7"), ("cmbDias", ",1,"), ("da_FechaInicio", "15/12/2026"), ("Ed_TimeInicio", "09:00"),
+            ("da_FechaTermino", "16/12/2026"), ("Ed_TimeFin", "18:30"), ("imgGuarda!", ""));
         Assert.Equal("Hidalgo 7", Db.Scalar(B, "select Calle from entregalugar where Cliente=@c and EntregaLugar=2", ("@c", cliente)));
+        Assert.Matches("Lunes</td><td>2026-12-15 09:00:00\\s*</td><td>2026-12-16 18:30:00", web.Page);
     }
 
     [Fact]
