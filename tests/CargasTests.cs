@@ -83,6 +83,7 @@ public class CargasTests
     {
         var clave = Web.Unico("PC");
         var (_, p1, p2) = Catalogo(B, clave);
+        Db.Execute(B, "update producto set BSerie='S', SerieCliente='S' where ClaveProducto=@p", ("@p", p1));
         var archivo = clave + ".xls";
         var web = await Sube("FH_EntradaProductos_bk.aspx", "fuEntrada", archivo, Libro(
             new object?[] { "", "Almacen", "Producto", "Descripcion" },
@@ -90,6 +91,8 @@ public class CargasTests
             new object?[] { null, clave, p2, "Dos nuevo", null, null, null, null, null, 20, 4 }), ("imgGuarda!", ""));
         Assert.Equal("Producto correcto", Celda(Bitacora(web), 3, 1));
         Assert.Equal("Uno nuevo 10 2|Dos nuevo 20 4", Valores(B, "select Descripcion, Maximo, Minimo from producto where ClaveProducto like @c order by ClaveProducto", ("@c", clave + "%")));
+        // The file brings no serial settings (column 13 and the customer's serial flag): the product keeps its own.
+        Assert.Equal("S S", Valores(B, "select BSerie, SerieCliente from producto where ClaveProducto=@p", ("@p", p1)));
     }
 
     [Fact]
