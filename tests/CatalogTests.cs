@@ -164,16 +164,16 @@ public class CatalogTests
         await web.Post(Marca(web, numero), ("imgLugaresEntrega!", ""));
         await web.Post(("imgNuevo!", ""));
         await web.Post(("txtDireccion", "Hidalgo 5"), ("txtCPCliente", "44200"), ("cmbEstado", "JAL"), ("cmbPais", "1"),
-            ("cmbTipoCliente", "L"), ("cmbZona", "1"), ("imgGuarda!", ""));
+            ("cmbTipoCliente", "L"), ("cmbZona", "1"), ("cmbDias", ",1,"), ("da_FechaInicio", "15/12/2026"), ("Ed_TimeInicio", "09:00"),
+            ("da_FechaTermino", "16/12/2026"), ("Ed_TimeFin", "18:30"), ("imgGuarda!", ""));
         Assert.Equal("Lugar de entrega guardado", web.Aviso);
 
         await web.Get("fh_catLugarEntregaCte.aspx");
         await web.Post(Marca(web, "Hidalgo 5"), ("imgEdit!", ""));
         Assert.Equal("Hidalgo 5", Valor(web, "txtDireccion"));
-        await web.Post(("txtDireccion", "Hidalgo 7"), ("cmbDias", ",1,"), ("da_FechaInicio", "15/12/2026"), ("Ed_TimeInicio", "09:00"),
-            ("da_FechaTermino", "16/12/2026"), ("Ed_TimeFin", "18:30"), ("imgGuarda!", ""));
-        Assert.Equal("Hidalgo 7", Db.Scalar(B, "select Calle from entregalugar where Cliente=@c and EntregaLugar=2", ("@c", cliente)));
         Assert.Matches("Lunes</td><td>2026-12-15 09:00:00\\s*</td><td>2026-12-16 18:30:00", web.Page);
+        await web.Post(("txtDireccion", "Hidalgo 7"), ("imgGuarda!", ""));
+        Assert.Equal("Hidalgo 7", Db.Scalar(B, "select Calle from entregalugar where Cliente=@c and EntregaLugar=2", ("@c", cliente)));
     }
 
     [Fact]
