@@ -27,8 +27,10 @@ INSERT IGNORE INTO fh_jerarquia VALUES (1, 'DIRECCION', 1, 1), (2, 'GERENCIA', 2
 UPDATE fh_roll SET id_jerarquia = 1 WHERE id_roll = 1 AND id_jerarquia IS NULL;
 -- Role 10: the customers; the entity of FH_GALROLOR holds it.
 INSERT IGNORE INTO fh_roll VALUES (10, 'CLIENTE', 1, 4);
--- Roles 6 and 24: the manifests' operators (drivers, with the IMEI of their phone) and helpers.
-INSERT IGNORE INTO fh_roll VALUES (6, 'OPERADOR', 1, 4), (24, 'AUXILIAR', 1, 4);
+-- Roles 6 and 24: the manifests' operators (drivers, with the IMEI of their phone) and helpers; 12, 21 and 23: the
+-- operators, helpers and forklift operators of the distribution manifests (fh_catmanifiestos, fh_AsignaSolicitudDist).
+INSERT IGNORE INTO fh_roll VALUES (6, 'OPERADOR', 1, 4), (24, 'AUXILIAR', 1, 4), (12, 'OPERADOR DE DISTRIBUCION', 1, 4),
+  (21, 'AUXILIAR DE DISTRIBUCION', 1, 4), (23, 'MONTACARGUISTA', 1, 4);
 INSERT IGNORE INTO fh_personaroll VALUES (2, 10, 2, 1);
 
 -- Who created each user (id_padre).

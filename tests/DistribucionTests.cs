@@ -257,18 +257,12 @@ public class DistribucionTests
         Assert.Equal(1L, Db.Scalar("FH_GESTION", "select count(*) from fh_correo where Id_Incidencia = @t and Cor_Tipo = 1", ("@t", t)));
     }
 
-    /// <summary>A person with a role of FH_GESTION (operator 12, forklift 23, helper 21), named by its id.</summary>
-    static int Persona(int rol)
+    /// <summary>A person made on the person page, with the IMEI of his phone, and given a role in FH_GALROLOR's account
+    /// (the manifests' operators 6 and 12, helpers 24 and 21, forklift operators 23). Its own session: the person page changes Session["sBase"].</summary>
+    static async Task<(int Id, string Nombre)> Persona(int rol)
     {
-        int p = Nuevo();
-        Db.Execute("FH_GESTION", "insert into fh_persona (id_persona, Per_Nombre, Per_Paterno, Per_Materno, per_imei, per_estatus) values (@p, concat('PERSONA ', @p), 'P', 'M', '3500', 1);" +
-            "insert into fh_personaroll (id_persona, id_roll, id_entidad, id_estatus) values (@p, @r, 2, 1)", ("@p", p), ("@r", rol));
-        return p;
-    }
-
-    /// <summary>An operator made on the person page, with the IMEI of his phone, and given role 6 in FH_GALROLOR's account.</summary>
-    static async Task<(int Id, string Nombre)> Operador(Web web)
-    {
+        var web = new Web();
+        await web.Login();
         var alias = Web.Unico("OP");
         await web.Get("MELVIFEN_Cat_PersonaCab.aspx");
         await web.Post(("imgNuevo!", ""));
@@ -280,7 +274,7 @@ public class DistribucionTests
         await web.Post((UsuariosTests.Casilla(web.Page, "GrPersona", id), "on"), ("imgRoll!", ""));
         await web.Post(("imgNuevo!", ""));
         await web.Post((UsuariosTests.Casilla(web.Page, "DGCuenta", 2), "on"), ("ImgAgregar!", ""));
-        await web.Post(("DDLRoll", "6"), ("imgGuarda!", ""));
+        await web.Post(("DDLRoll", rol.ToString()), ("imgGuarda!", ""));
         Assert.Contains("Información procesada correctamente.", web.Page);
         return (id, "PERSONA " + alias + " M");
     }
@@ -289,10 +283,8 @@ public class DistribucionTests
     public async Task OrdersGoOnAManifestAndItsStopsAreReordered()
     {
         int t1 = OrdenDeTicket(G, 2), t2 = OrdenDeTicket(G, 2);
-        var web = new Web();
-        await web.Login();
-        var operador = await Operador(web);
-        await web.Get("FH_Manifiesto_Cab.aspx");
+        var operador = await Persona(6);
+        var web = await Abre("FH_Manifiesto_Cab.aspx");
         await web.Post(("imgNuevo!", ""));
         await web.Post(("cmbvehiculo", "1"), ("__EVENTTARGET", "cmbvehiculo"));
         await web.Post(("cmbOperador", operador.Id.ToString()), ("cmbNumEco", "1"), ("txtReferencia", "RUTA " + t1), ("cmbZona", "1"),
@@ -325,19 +317,20 @@ public class DistribucionTests
     [Fact]
     public async Task ManifestIsAssignedItsOrdersPrintedAndClosed()
     {
-        int operador = Persona(12), montacarguista = Persona(23), t = OrdenDeTicket(G, 2, 3);
+        int t = OrdenDeTicket(G, 2, 3);
+        var (operador, montacarguista) = (await Persona(12), await Persona(23));
         var web = await Abre("fh_catmanifiestos.aspx");
         await web.Post(("imgNuevo!", ""));
         await web.Post(("cmbTipoEnvio", "0"), Marca(web, t.ToString(), 1), ("imgAgregarSol!", ""));
         Assert.Contains(">OD-" + t + "<", web.Page.Split("id=\"GrSolicitudesDist\"")[0]);
-        await web.Post(("cmbOperador", operador.ToString()), ("cmbUnidadTransporte", "1"), ("cmbZona", "1"),
-            ("cmbMontacarguista", montacarguista.ToString()), ("cmbEstatus", "1"), ("imgGuardar!", ""));
+        await web.Post(("cmbOperador", operador.Id.ToString()), ("cmbUnidadTransporte", "1"), ("cmbZona", "1"),
+            ("cmbMontacarguista", montacarguista.Id.ToString()), ("cmbEstatus", "1"), ("imgGuardar!", ""));
         Assert.Equal("Se registro el Manifiesto", web.Aviso);
         var manifiesto = Db.Scalar("FHL", "select d.id_Manifiesto from fh_manifiestodetalle d join ordendistribucion o on o.Id_OrdenDistribucion = d.id_ordendistribucion where o.Id_Incidencia = @t", ("@t", t)).ToString();
 
         await web.Get("fh_catmanifiestos.aspx");
         await web.Post(("txtBusqueda", manifiesto!), ("imgBuscar!", ""));
-        var fila = web.Page.Split("<tr").Single(f => f.Contains(">" + manifiesto + "<") && f.Contains("PERSONA " + operador));
+        var fila = web.Page.Split("<tr").Single(f => f.Contains(">" + manifiesto + "<") && f.Contains(operador.Nombre));
         await web.Post(("__EVENTTARGET", Regex.Match(fila, @"__doPostBack\(&#39;([^&]*)&#39;").Groups[1].Value));
         await web.Post(("imgGenManifiesto!", ""));
         Assert.StartsWith("%PDF", web.Page);
@@ -353,12 +346,13 @@ public class DistribucionTests
     [Fact]
     public async Task OrdersAreAssignedToANewManifestFromTheOlderPage()
     {
-        int operador = Persona(12), montacarguista = Persona(23), auxiliar = Persona(21), t = OrdenDeTicket(G, 2, 3);
+        int t = OrdenDeTicket(G, 2, 3);
+        var (operador, montacarguista, auxiliar) = (await Persona(12), await Persona(23), await Persona(21));
         var web = await Abre("fh_catmanifiestos.aspx");
         await web.Get("fh_AsignaSolicitudDist.aspx");
         await web.Post(("cmbTipoEnvio", "0"), Marca(web, t.ToString(), 1), ("imgAgregarSol!", ""));
-        await web.Post(("cmbOperador", operador.ToString()), ("cmbUnidadTransporte", "1"), ("cmbZona", "2"), ("cmbMontacarguista", montacarguista.ToString()),
-            ("cmbAuxiliar", auxiliar.ToString()), ("cmbEstatus", "1"), ("imgGuardar!", ""));
+        await web.Post(("cmbOperador", operador.Id.ToString()), ("cmbUnidadTransporte", "1"), ("cmbZona", "2"), ("cmbMontacarguista", montacarguista.Id.ToString()),
+            ("cmbAuxiliar", auxiliar.Id.ToString()), ("cmbEstatus", "1"), ("imgGuardar!", ""));
 
         Assert.Equal("Se registraron todas las solicitudes", web.Aviso);
         Assert.Equal(2, Convert.ToInt32(Db.Scalar("FHL", "select m.id_zona from fh_manifiesto m join fh_manifiestodetalle d on d.id_Manifiesto = m.id_manifiesto" +
