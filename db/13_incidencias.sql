@@ -190,33 +190,6 @@ CREATE TABLE IF NOT EXISTS FHL.histseguimientoguias (
 
 DELIMITER $$
 
--- Queues a 3B3 event of the order for its ticket, with the parties of its newest 3B11 reversed.
-CREATE OR REPLACE PROCEDURE FH_CALRANEX.sp_b2b3b3_Registra(IN pOrden varchar(255), IN pCodigo varchar(10),
-  IN pDescripcion varchar(255), IN pTipo varchar(10), IN pFecha datetime, IN pFirma varchar(255))
-BEGIN
-  DECLARE vId int;
-  SELECT IFNULL(MAX(b.Id_B2B_3B3_Cab), 0) + 1 INTO vId FROM FH_CALRANEX.b2b_3b3cab b;
-  INSERT INTO FH_CALRANEX.b2b_3b3cab (Id_B2B_3B3_Cab, Id_Incidencia, almacen, C3B3_DocRegId, C3B3_DocPipId, C3B3_DocFunCode,
-    C3B3_DocDocId, C3B3_DocDocVersion, C3B3_DocDateTime,
-    C3B3_F_RRegId, C3B3_F_RClassCode, C3B3_F_RPartnerId, C3B3_F_RPartnerName, C3B3_F_RChainCode, C3B3_F_RPartClassCode,
-    C3B3_F_RContactName, C3B3_F_REmail, C3B3_F_RTelephone,
-    C3B3_T_RRegId, C3B3_T_RClassCode, C3B3_T_RPartnerId, C3B3_T_RPartnerName, C3B3_T_RChainCode, C3B3_T_RPartClassCode,
-    C3B3_T_RContactName, C3B3_T_REmail, C3B3_T_RTelephone,
-    C3B3_SSHRegId, C3B3_SSHMessageDate, C3B3_SSHOrderNumber, C3B3_SSHSignature, C3B3_SSHScacCode, C3B3_SSHDateTimeEvent,
-    C3B3_SSHShipCode, C3B3_SSHShipDescription, C3B3_SSHShipReporting, C3B3_SSHShipReference, C3B3_SSHShipType,
-    C3B3_SSHTpAccount, C3B3_SSHTpLocation, C3B3_SSHService, C3B3_SSHWeigth, C3B3_SSHUom, C3B3_SSHPhoneContact)
-  SELECT vId, c.Id_Incidencia, c.almacen, 'DOC', '3B3', 'Request', CONCAT('3B3', LPAD(vId, 9, '0')), 'V01.00', NOW(),
-    'F_R', c.C3B11_T_RClassCode, c.C3B11_T_RPartnerId, c.C3B11_T_RContactName, c.C3B11_T_RChainCode, c.C3B11_T_RPartClassCode,
-    c.C3B11_T_RContactName, c.C3B11_T_REmail, c.C3B11_T_RTelephone,
-    'T_R', c.C3B11_F_RClasCode, c.C3B11_F_RPartnerId, c.C3B11_F_RContactName, c.C3B11_F_RChainCode, c.C3B11_F_RPartClassCode,
-    c.C3B11_F_RContactName, c.C3B11_F_REmail, c.C3B11_F_RTelephone,
-    'SSH', NOW(), c.C3B11_SOHOrderNumber, IFNULL(pFirma, ''), c.C3B11_SOHScac, IFNULL(pFecha, NOW()),
-    pCodigo, pDescripcion, SUBSTRING(c.C3B11_SOHTpLocation, 1, 3), c.Id_Incidencia, pTipo,
-    c.C3B11_SOHTpAccount, c.C3B11_SOHTpLocation, c.C3B11_SOHShipping, 0, 'KGM', c.C3B11_SOHShiptoTelephone
-    FROM FH_CALRANEX.b2b_3b11cab c
-   WHERE c.Id_B2B_3B11_Cab = (SELECT MAX(x.Id_B2B_3B11_Cab) FROM FH_CALRANEX.b2b_3b11cab x WHERE x.C3B11_SOHOrderNumber = pOrden);
-END$$
-
 -- Reschedule (fh_incidenciaEdit): new delivery date on the outbound order and the
 -- 3B3 RETA event (DDS) with it; the reason goes to the ticket's note.
 CREATE OR REPLACE PROCEDURE FH_CALRANEX.Sp_B2B3B3_reta(IN pOrden varchar(255), IN pEntidad int, IN pMotivo varchar(1000), IN pFecha varchar(20))
@@ -284,61 +257,6 @@ BEGIN
     UPDATE FH_CALRANEX.b2b_3b11cab c SET c.Id_Incidencia = vNvo WHERE c.Id_B2B_3B11_Cab = vCab;
     SELECT 0 AS Error, '' AS Ierror, vNvo AS Id_Incidencia;
   END IF;
-END$$
-
-DELIMITER ;
-
-DELIMITER $$
-
--- RMAs without stock that no ticket holds (pOrigen 1), or the tickets opened by hand still waiting
--- for their RMA (2; with a status of their link, those in it). Dates are yyyyMMdd or null.
-CREATE OR REPLACE PROCEDURE FH_CALRANEX.sp_FH_ObtieneRAMSinRelacion(IN RMA varchar(255), IN FechaInicial varchar(8),
-  IN FechaTermino varchar(8), IN Origen int, IN ID_EstatusRelacionTicketManual int, IN id_MotivoRegistroManual int)
-BEGIN
-  DECLARE vRMA varchar(255) DEFAULT CONCAT('%', IFNULL(TRIM(RMA), ''), '%');
-  DECLARE vDesde datetime DEFAULT IFNULL(STR_TO_DATE(FechaInicial, '%Y%m%d'), '1900-01-01');
-  DECLARE vHasta datetime DEFAULT IFNULL(STR_TO_DATE(FechaTermino, '%Y%m%d') + INTERVAL 1 DAY, '9999-12-31');
-  DECLARE vEstatus int DEFAULT ID_EstatusRelacionTicketManual;
-  DECLARE vMotivo int DEFAULT id_MotivoRegistroManual;
-  IF Origen = 1 THEN
-    SELECT c.C3B11_SOHOrderNumber, c.C3B11_SOHOrderDate, c.almacen
-      FROM FH_CALRANEX.b2b_3b11cab c
-     WHERE c.Id_Incidencia IS NULL AND c.C3B11_SOHOrderNumber LIKE vRMA
-       AND IFNULL(c.C3B11_SOHOrderDate, NOW()) >= vDesde AND IFNULL(c.C3B11_SOHOrderDate, NOW()) < vHasta
-     ORDER BY c.Id_B2B_3B11_Cab DESC;
-  ELSE
-    SELECT i.Inc_Identificador, c.C3B11_SOHOrderNumber, i.Id_Incidencia, i.Almacen, e.Ert_Nombre, m.MotivoRegistroManual
-      FROM FH_CALRANEX.TicketManual t
-      JOIN FH_GESTION.fh_incidencia i ON i.Id_Incidencia = t.Id_Incidencia
-      JOIN FH_CALRANEX.fh_motivoregistromanual m ON m.Id_MotivoRegistroManual = t.Id_MotivoRegistroManual
-      LEFT JOIN FH_CALRANEX.FHL_EstatusRelacionTicketManual e ON e.ID_EstatusRelacionTicketManual = t.ID_EstatusRelacionTicketManual
-      LEFT JOIN FH_CALRANEX.b2b_3b11cab c ON c.Id_Incidencia = i.Id_Incidencia
-     WHERE IFNULL(i.Id_Estatus, 0) <> 2 AND i.Inc_Identificador LIKE vRMA
-       AND i.Inc_Fecha_Alta >= vDesde AND i.Inc_Fecha_Alta < vHasta
-       AND (vMotivo IS NULL OR t.Id_MotivoRegistroManual = vMotivo)
-       AND IF(vEstatus IS NULL, t.ID_EstatusRelacionTicketManual IS NULL AND c.Id_Incidencia IS NULL, t.ID_EstatusRelacionTicketManual = vEstatus)
-     ORDER BY i.Id_Incidencia DESC;
-  END IF;
-END$$
-
--- "No stock" of an RMA that no ticket holds (FH_RelacionaTicketsManuales): its 3B3 SSG event (NO STOCK) is
--- queued, with the parties of its 3B11; Error 1 when the order has no 3B11.
-CREATE OR REPLACE PROCEDURE FH_CALRANEX.Sp_B2B3B11_NoStock(IN NumeroOrden varchar(255), IN Valida int)
-BEGIN
-  IF NOT EXISTS (SELECT 1 FROM FH_CALRANEX.b2b_3b11cab c WHERE c.C3B11_SOHOrderNumber = TRIM(NumeroOrden)) THEN
-    SELECT 1 AS Error, CONCAT('No existe la orden ', NumeroOrden) AS ErrorDesc;
-  ELSE
-    CALL FH_CALRANEX.sp_b2b3b3_Registra(TRIM(NumeroOrden), 'SSG', 'NO STOCK', 'SRN', NOW(), '');
-    SELECT 0 AS Error, '' AS ErrorDesc;
-  END IF;
-END$$
-
--- A ticket opened by hand that will have no RMA: its link ends with the status given (2 no procede).
-CREATE OR REPLACE PROCEDURE FH_CALRANEX.sp_FH_NoProcedeRelacionTicketManual(IN ID_Incidencia int, IN tipo int, IN RMA varchar(255))
-BEGIN
-  DECLARE vInc int DEFAULT ID_Incidencia;
-  UPDATE FH_CALRANEX.TicketManual t SET t.ID_EstatusRelacionTicketManual = tipo WHERE t.Id_Incidencia = vInc;
-  SELECT 0 AS Error, '' AS Descripcion;
 END$$
 
 DELIMITER ;

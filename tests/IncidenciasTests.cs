@@ -171,6 +171,17 @@ public class IncidenciasTests
         Assert.Contains(Directory.GetFiles(Path.Combine(Root, "run", "partners", "wsTransfer")).Select(File.ReadAllText), x => x.Contains("<id_Incidencia>" + t + "<"));
     }
 
+    [Fact]
+    public async Task ManualTicketsOpenForAdminWithTheRmasOfItsAccount()
+    {
+        var rma = Web.Unico("RMA");
+        Db.Execute("FH_GALROLOR", "insert into b2b_3b11cab (Id_B2B_3B11_Cab, almacen, C3B11_SOHOrderNumber, C3B11_SOHOrderDate) select ifnull(max(Id_B2B_3B11_Cab), 0) + 1, 1, @o, now() from b2b_3b11cab", ("@o", rma));
+        var web = new Web();
+        await web.Login();
+        await web.Get("FH_RelacionaTicketsManuales.aspx");
+        Assert.Contains(">" + rma + "<", web.Page);
+    }
+
     /// <summary>The mail recorded by the SMTP stand-in whose text holds <paramref name="texto"/>, or null.</summary>
     static string Correo(string texto) =>
         Directory.GetFiles(Path.Combine(Root, "run", "mail"), "*.eml").Select(File.ReadAllText).FirstOrDefault(x => x.Contains(texto));
