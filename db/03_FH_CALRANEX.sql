@@ -259,16 +259,18 @@ END$$
 
 -- Procedures --------------------------------------------------------------------------------------
 
--- The steps of a ticket that the B2B engine opens, with its procedure: registered (done); a delivery to
--- the customer (14) then waits for its arrival on site (started) and the delivery.
-CREATE OR REPLACE PROCEDURE sp_b2bPasosTicket(IN pInc int, IN pProcedimiento int)
+-- The steps of a ticket that the B2B engine or a page opens, with its procedure: registered (done); an
+-- outbound order or a delivery (procedures of type S or D, as 14) then waits for its arrival on site
+-- (started) and the delivery.
+CREATE OR REPLACE PROCEDURE FH_GESTION.sp_b2bPasosTicket(IN pInc int, IN pProcedimiento int)
 BEGIN
   UPDATE FH_GESTION.fh_incidencia i SET i.Id_Procedimiento = pProcedimiento WHERE i.Id_Incidencia = pInc;
   INSERT INTO FH_GESTION.fh_incidenciadetalle (ID_IncidenciaDetalle, ID_Incidencia, ID_Proceso, ID_Estatus, Ide_Secuencia,
     Ide_FechaInicio, Ide_FechaTermino)
   SELECT m.n + p.s, pInc, p.proceso, 1, p.s, IF(p.s < 3, NOW(), NULL), IF(p.s = 1, NOW(), NULL)
     FROM (SELECT IFNULL(MAX(d.ID_IncidenciaDetalle), 0) n FROM FH_GESTION.fh_incidenciadetalle d) m
-    JOIN (SELECT 1 s, 1 proceso UNION ALL SELECT 2, 13 UNION ALL SELECT 3, 8) p ON p.s = 1 OR pProcedimiento = 14;
+    JOIN (SELECT 1 s, 1 proceso UNION ALL SELECT 2, 13 UNION ALL SELECT 3, 8) p
+      ON p.s = 1 OR (SELECT r.Pro_Tipo FROM FH_GESTION.fh_procedimiento r WHERE r.ID_Procedimiento = pProcedimiento) IN ('S', 'D');
 END$$
 
 -- 3B11 received (Procesob3b11, ProcesoSHON): checks the newest header of the order, opens its ticket
@@ -300,7 +302,7 @@ BEGIN
         SELECT vInc, pEntidad, 1, vAlmacen, c.C3B11_SOHOrderNumber, CONCAT('3B11 ', IFNULL(c.C3B11_Archivo, '')), NOW()
           FROM b2b_3b11cab c WHERE c.Id_B2B_3B11_Cab = vCab;
         UPDATE b2b_3b11cab c SET c.Id_Incidencia = vInc, c.almacen = vAlmacen WHERE c.Id_B2B_3B11_Cab = vCab;
-        CALL sp_b2bPasosTicket(vInc, 14);
+        CALL FH_GESTION.sp_b2bPasosTicket(vInc, 14);
         -- Its outbound order and distribution to the ship-to of the order, for the date it asks.
         INSERT INTO ordensalida (ID_OrdenSalida, Id_Incidencia, Id_Procedimiento, Id_Estatus, Osa_Referencia, Osa_Fecha,
           Osa_FechaSolEntrega, Almacen)
@@ -365,7 +367,7 @@ BEGIN
         SELECT vInc, pEntidad, 1, vAlmacen, c.C3B2_ASNShipIdentifier, CONCAT('3B2 ', IFNULL(c.C3B2_Archivo, '')), NOW()
           FROM b2b_3b2cab c WHERE c.Id_B2B_3B2_Cab = vCab;
         UPDATE b2b_3b2cab c SET c.Id_Incidencia = vInc, c.almacen = vAlmacen WHERE c.Id_B2B_3B2_Cab = vCab;
-        CALL sp_b2bPasosTicket(vInc, 1);
+        CALL FH_GESTION.sp_b2bPasosTicket(vInc, 1);
       END IF;
       SELECT 0 AS Error, '' AS ErrorDesc, vInc AS Id_Incidencia;
     END IF;

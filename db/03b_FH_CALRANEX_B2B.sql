@@ -222,7 +222,7 @@ BEGIN
       INSERT INTO FH_GESTION.fh_incidencia (Id_Incidencia, Id_Entidad, Id_Estatus, Almacen, Inc_Identificador, Inc_Nota, Inc_Fecha_Alta)
       SELECT vInc, pEntidad, 1, c.almacen, pOrden, CONCAT('3B12 ', IFNULL(c.C3B12_Archivo, '')), NOW()
         FROM b2b_3b12cab c WHERE c.Id_B2B_3B12_Cab = vCab;
-      CALL sp_b2bPasosTicket(vInc, 14);
+      CALL FH_GESTION.sp_b2bPasosTicket(vInc, 14);
     END IF;
     UPDATE b2b_3b12cab c SET c.Id_Incidencia = vInc WHERE c.Id_B2B_3B12_Cab = vCab;
     SELECT 0 AS Error, '' AS Descripcion, vInc AS Id_Incidencia;

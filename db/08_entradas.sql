@@ -111,7 +111,7 @@ SELECT v.p, v.n, v.v FROM (
 WHERE NOT EXISTS (SELECT 1 FROM FH_GESTION.fh_gestionparametro g WHERE g.pag_parametro = v.n);
 
 DELIMITER $$
--- 'Genera': opens a ticket of the procedure for the entity with the identifier, note, priority and warehouse given.
+-- 'Genera': opens a ticket of the procedure, with its steps, for the entity with the identifier, note, priority and warehouse given.
 CREATE OR REPLACE PROCEDURE FH_GESTION.Sp_IncidenciasGenera(pAccion VARCHAR(20), pId INT, pProcedimiento INT, pEntidad INT,
   pIdentificador VARCHAR(255), pNota VARCHAR(4000), pPrioridad INT, pAlmacen INT)
 BEGIN
@@ -122,6 +122,7 @@ BEGIN
     FROM FH_GESTION.fh_incidencia;
     -- The new ticket is what exec @r = Sp_IncidenciasGenera gives.
     SET @RETURN_VALUE = LAST_INSERT_ID();
+    CALL FH_GESTION.sp_b2bPasosTicket(@RETURN_VALUE, pProcedimiento);
   END IF;
 END$$
 

@@ -363,6 +363,7 @@ proc: BEGIN
     SELECT IFNULL(MAX(Id_Incidencia), 0) + 1 INTO vTicket FROM FH_GESTION.fh_incidencia;
     INSERT INTO FH_GESTION.fh_incidencia (Id_Incidencia, Id_Entidad, Id_Estatus, Id_Procedimiento, Inc_Identificador, Inc_Fecha_Alta)
     VALUES (vTicket, vEntidad, 1, pProcedimiento, pReferencia, NOW());
+    CALL FH_GESTION.sp_b2bPasosTicket(vTicket, pProcedimiento);
   END IF;
   SELECT IFNULL(MAX(Id_OrdenDistribucion), 0) + 1 INTO vId FROM FHL.ordendistribucion;
   INSERT INTO FHL.ordendistribucion (Id_OrdenDistribucion, Id_Incidencia, Id_Entidad, Odi_Base, Odi_Orden, Odi_Referencia, Odi_Pedido,

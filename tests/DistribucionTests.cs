@@ -69,7 +69,7 @@ public class DistribucionTests
         return web;
     }
 
-    static readonly (string, string)[] DatosDeLaOrden =
+    internal static readonly (string, string)[] DatosDeLaOrden =
     {
         ("txtIdClienteOrigen", "1"), ("txtClienteOrigen", "FHL"), ("lblIDEntregaLugarOrigen", "1"), ("txtEntregaLugarOrigen", "ALMACEN"),
         ("cmbTipoEnvio", "5"), ("cboTipoServicio", "1"), ("cboUnidadMedida", "1"), ("cmbEstatus", "1"), ("cmbProcedimiento", "14"), ("txtPeso", "5")

@@ -38,11 +38,11 @@ public class IncidenciasTests
         Directory.Exists(Salida) ? Directory.GetFiles(Salida, "FHL_3B3_*.txt").Select(File.ReadAllText)
             .FirstOrDefault(x => x.Contains("|" + orden + "|") && x.Contains("|" + codigo + "|")) : null;
 
-    /// <summary>Logs in as the Calranex operator and finds the ticket in the console; returns the name of its check box.</summary>
-    static async Task<(Web, string)> Consola(int ticket, string orden)
+    /// <summary>Logs in as the Calranex operator (or the user given) and finds the ticket in the console; returns the name of its check box.</summary>
+    static async Task<(Web, string)> Consola(int ticket, string orden, string usuario = "calranex")
     {
         var web = new Web();
-        await web.Login("calranex", "calranex");
+        await web.Login(usuario, usuario);
         await web.Get("fh_DetalleIncidencias.aspx");
         await web.Post(("txtBusqueda", orden), ("imgBuscaOrden!", ""));
         var fila = Regex.Match(web.Page, "<tr[^>]*>((?:(?!</tr>).)*>" + ticket + "</td>(?:(?!</tr>).)*)</tr>", RegexOptions.Singleline);
@@ -153,22 +153,32 @@ public class IncidenciasTests
     [Fact]
     public async Task AnUndeliveredGalrolorTicketGetsItsOndEventAndNotifiesGalrolor()
     {
-        var orden = "OS" + Random.Shared.Next(1_000_000, 9_999_999);
-        int t = Random.Shared.Next(10_000_000, 200_000_000);
-        Db.Execute("FH_GESTION", "insert into fh_incidencia (Id_Incidencia, Id_Entidad, Id_Estatus, Id_Procedimiento, Almacen, Inc_Identificador, Inc_Fecha_Alta) values (@t, 2, 1, 14, 1, @o, now());" +
-            "insert into fh_incidenciadetalle (ID_IncidenciaDetalle, ID_Incidencia, ID_Proceso, Ide_Secuencia, Ide_FechaInicio, Ide_FechaTermino) values " +
-            "(@t*10+3, @t, 13, 5, now() - interval 2 hour, now() - interval 1 hour), (@t*10+4, @t, 8, 6, now() - interval 1 hour, null);" +
-            "insert into FHL.ordendistribucion (id_incidencia, Id_Entidad, odi_fechacompromiso, odi_contactodestino) values (@t, 2, now(), 'Juan Perez')", ("@t", t), ("@o", orden));
+        // An outbound order of FH_GALROLOR made, posted and given its distribution order through the pages.
+        var orden = Web.Unico("OS");
+        var (almacen, cliente, producto) = SalidasTests.Catalogo("FH_GALROLOR", orden, 2);
         var web = new Web();
         await web.Login();
-        await web.Get("fh_DetalleIncidencias.aspx");
-        await web.Post(("txtBusqueda", orden), ("imgBuscaOrden!", ""));
-        var fila = Regex.Match(web.Page, "<tr[^>]*>((?:(?!</tr>).)*>" + t + "</td>(?:(?!</tr>).)*)</tr>", RegexOptions.Singleline).Groups[1].Value;
-        await web.Post((Regex.Match(fila, "name=\"([^\"]*chkSel0)\"").Groups[1].Value, "on"), ("imgGeneraOND!", ""));
-        await web.Post(("cboMotivoNoEntrega", "18"), ("imgGuarda!", ""));
+        int t = int.Parse(await SalidasTests.Cabecera(web, "FH_GALROLOR", almacen, cliente, orden));
+        await SalidasTests.Partida(web, orden, producto, "2", "2");
+        await web.Post(await SalidasTests.Busca(web, orden), ("imgSalidaInventario!", ""));
+        web.Page = Regex.Replace(web.Page, "(<form[^>]*action=\")[^\"]*", "${1}" + Regex.Match(web.Page, @"\.action='([^']*)'").Groups[1].Value);
+        await web.Post();
+        await web.Get("FH_OrdenDistribucionCabEdit.aspx");
+        await web.Post(("txtIncidenciasSalida", t.ToString()), ("imgAgregaTicket!", ""));
+        await web.Post(DistribucionTests.DatosDeLaOrden.Append(("txtHoraIncioCompromiso", "09:00")).Append(("imgGuarda!", "")).ToArray());
+        Assert.Equal("Orden de distribución guardada", web.Aviso);
+
+        // Its arrival on site, then the delivery not made, from the console.
+        var hora = DateTime.Now.AddMinutes(1).ToString("HH:mm");
+        (web, var casilla) = await Consola(t, orden, "admin");
+        await web.Post((casilla, "on"), ("imgLlegadaSitio!", ""));
+        await web.Post(("Ed_HorallegadaSitio", hora), ("imgGuarda!", ""));
+        (web, casilla) = await Consola(t, orden, "admin");
+        await web.Post((casilla, "on"), ("imgGeneraOND!", ""));
+        await web.Post(("dtFechaEntrega", DateTime.Today.ToString("dd/MM/yyyy")), ("Ed_HoraEntrega", hora), ("cboMotivoNoEntrega", "18"), ("imgGuarda!", ""));
         Assert.Contains("Solicitud actualizada.", web.Page);
         Assert.Equal("Mala condicion camino", Db.Scalar("FH_GALROLOR", "select C3B3_SSHShipDescription from b2b_3b3cab where Id_Incidencia = @t and C3B3_SSHShipCode = 'OND'", ("@t", t)));
-        Assert.Contains(Directory.GetFiles(Path.Combine(Root, "run", "partners", "wsTransfer")).Select(File.ReadAllText), x => x.Contains("<id_Incidencia>" + t + "<"));
+        Assert.Contains(Directory.GetFiles(Path.Combine(Root, "run", "partners", "wsTransfer")).Select(File.ReadAllText), x => x.Contains("wst_02R") && x.Contains("<id_Incidencia>" + t + "<"));
     }
 
     [Fact]

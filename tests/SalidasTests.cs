@@ -17,7 +17,7 @@ public class SalidasTests
     static long Num(string b, string sql, params (string, object)[] args) => Convert.ToInt64(Db.Scalar(b, sql, args));
 
     /// <summary>A warehouse with location A-01, a client and a product with stock put in by an inbound order; their keys.</summary>
-    static (int Almacen, int Cliente, string Producto) Catalogo(string b, string clave, int existencia)
+    internal static (int Almacen, int Cliente, string Producto) Catalogo(string b, string clave, int existencia)
     {
         int almacen = Random.Shared.Next(100000, 1000000), producto = almacen * 2;
         Db.Execute(b, "insert into almacen (almacen, descripcion) values (@a, @d);" +
@@ -34,7 +34,7 @@ public class SalidasTests
     }
 
     /// <summary>Makes the header of an outbound order through its edit page; returns its ticket.</summary>
-    static async Task<string> Cabecera(Web web, string b, int almacen, int cliente, string clave, params (string, string)[] mas)
+    internal static async Task<string> Cabecera(Web web, string b, int almacen, int cliente, string clave, params (string, string)[] mas)
     {
         await web.Get("FH_OrdenSalidaCab.aspx");
         await web.Post(("imgNuevo!", ""));
@@ -46,7 +46,7 @@ public class SalidasTests
     }
 
     /// <summary>Finds the order in the list and ticks its row.</summary>
-    static async Task<(string, string)> Busca(Web web, string referencia)
+    internal static async Task<(string, string)> Busca(Web web, string referencia)
     {
         await web.Get("FH_OrdenSalidaCab.aspx");
         await web.Post(("Ed_BuscarOrden", referencia), ("imgBuscaOrden!", ""));
@@ -55,7 +55,7 @@ public class SalidasTests
     }
 
     /// <summary>Opens the lines of the order from the list and saves one line in the capture frame.</summary>
-    static async Task Partida(Web web, string referencia, string producto, string cantidad, string apartado)
+    internal static async Task Partida(Web web, string referencia, string producto, string cantidad, string apartado)
     {
         await web.Post(await Busca(web, referencia), ("imgPartidas!", ""));
         Assert.Contains("FH_OrdenSalidaDetEdit.aspx", web.Page);
@@ -96,7 +96,8 @@ public class SalidasTests
         Assert.Equal(2L, Num(B, "select existencia from existencia where almacen=@a", ("@a", almacen)));
         Assert.Equal(2L, Num(B, "select cantidad from ubicacionpt where almacen=@a", ("@a", almacen)));
         Assert.Equal(0L, Num(B, "select count(*) from apartadopt where almacen=@a", ("@a", almacen)));
-        Assert.Equal(3L, Num("FH_GESTION", "select id_estatus from fh_incidencia where id_incidencia=@i", ("@i", inc)));
+        // The ticket stays open for its delivery.
+        Assert.Equal(1L, Num("FH_GESTION", "select id_estatus from fh_incidencia where id_incidencia=@i", ("@i", inc)));
 
         // The remission (an Excel book) lists what the posted order took out.
         await web.Get("FH_OrdenSalidaCab.aspx");
