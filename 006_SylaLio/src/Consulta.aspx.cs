@@ -83,7 +83,7 @@ namespace SylaLio
 				doc = new System.Xml.XmlDocument();
 
 				//Creamos el objeto para la manipulacion de e archivo
-				string carpetaTmp = System.IO.Path.GetFullPath("c:\\tmp\\");
+				string carpetaTmp = System.IO.Path.GetFullPath("c:\\tmp\\.") + System.IO.Path.DirectorySeparatorChar;
 				string rutaArchivo = System.IO.Path.GetFullPath(System.IO.Path.Combine(carpetaTmp, Request.QueryString["fi"].ToString()));
 				if (rutaArchivo.StartsWith(carpetaTmp, StringComparison.OrdinalIgnoreCase))
 				{

@@ -98,7 +98,7 @@ public partial class FH_CargaProductoRecolectable : System.Web.UI.Page
 
 		// Stops if the combined path resolves outside c:\tmp; only the file-name part of the
 		// upload is used.
-		if (!string.Equals(Path.GetDirectoryName(Path.GetFullPath(strDir)), strBase, StringComparison.OrdinalIgnoreCase))
+		if (!string.Equals(Path.GetDirectoryName(Path.GetFullPath(strDir)), Path.GetFullPath(strBase + "\\."), StringComparison.OrdinalIgnoreCase))
 			return;
 
 		if (!File.Exists(strDir))

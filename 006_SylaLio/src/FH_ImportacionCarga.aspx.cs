@@ -226,8 +226,8 @@ using System.Xml.Xsl;
 			//asigna archivo log_
 			string filepath = "c:\\tmp\\" + "log_" + System.IO.Path.GetFileName(fuEntrada.FileName);
 
-			string logDir = System.IO.Path.GetFullPath("c:\\tmp\\");
-			if (!System.IO.Path.GetFullPath(filepath).StartsWith(logDir, StringComparison.OrdinalIgnoreCase))
+			string logDir = System.IO.Path.GetFullPath("c:\\tmp\\.");
+			if (!System.IO.Path.GetFullPath(System.IO.Path.Combine(logDir, System.IO.Path.GetFileName(filepath))).StartsWith(logDir, StringComparison.OrdinalIgnoreCase))
 			{
 				return;
 			}
