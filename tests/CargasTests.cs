@@ -131,9 +131,9 @@ public class CargasTests
         var clave = Web.Unico("RC");
         var (_, p1, p2) = Catalogo(B, clave);
         var archivo = clave + ".xls";
-        await Sube("FH_CargaProductoRecolectable.aspx", "fuEntrada", archivo, Libro(
+        var web = await Sube("FH_CargaProductoRecolectable.aspx", "fuEntrada", archivo, Libro(
             new object?[] { "Part" }, new object?[] { p1 }, new object?[] { clave + "-9" }), ("imgGuarda!", ""));
-        var log = Bitacora("log_" + archivo);
+        var log = Bitacora(web);
         Assert.Equal("Producto actualizado|No existe el producto", Celda(log, 2, 3) + "|" + Celda(log, 3, 3));
         Assert.Equal("NO RECOLECTABLE|RECOLECTABLE", Valores(B, "select SubCollection from producto where ClaveProducto like @c order by ClaveProducto", ("@c", clave + "%")));
     }
@@ -581,7 +581,7 @@ public class CargasTests
         await web.Get("FH_ImportacionCarga.aspx");
         await web.PostFile("fuEntrada", "BX" + clave + ".xls", Libro(Caja("E1", 6, "C1"), Caja("E1", 6, "C2"), Caja("E2", 12, "C3")),
             ("rbArchivo", "1"), ("cboAlmacen", almacen.ToString()), ("imgGuarda!", ""));
-        var log = Bitacora("log_BX" + clave + ".xls");
+        var log = Bitacora(web);
         Assert.Equal("SE REALIZO LA ORDEN DE ENTRADA|Correcto", Celda(log, 1, 26) + "|" + Celda(log, 3, 25));
         Assert.Equal($"{almacen} E1|{clave}|6 12|{almacen} E2|{clave}|12 12", Valores(b, "select o.Almacen, p.ClaveProducto, d.Oed_Cantidad from ordenentrada o " +
             "join ordenentradadetalle d on d.ID_OrdenEntrada = o.ID_OrdenEntrada join producto p on p.producto = d.Producto where o.Oen_Referencia = @f order by 2", ("@f", "FA" + clave)));
@@ -589,7 +589,7 @@ public class CargasTests
         await web.Get("FH_ImportacionCarga.aspx");
         await web.PostFile("fuEntrada", "BX" + clave + "b.xls", Libro(Caja("E1", 6, "C4"), Caja("E9", 6, "C5")),
             ("rbArchivo", "1"), ("cboAlmacen", almacen.ToString()), ("imgGuarda!", ""));
-        Assert.Equal("No se Encontro el Producto", Celda(Bitacora("log_BX" + clave + "b.xls"), 2, 24));
+        Assert.Equal("No se Encontro el Producto", Celda(Bitacora(web), 2, 24));
         Assert.Equal(0L, Convert.ToInt64(Db.Scalar(b, "select count(*) from importaciondet where impdet_Archivo = @a", ("@a", "BX" + clave + "b.xls"))));
     }
 
@@ -604,7 +604,7 @@ public class CargasTests
         var web = await Cuenta(b, 2679);
         await web.Get("FH_ImportacionCarga.aspx");
         await web.PostFile("fuEntrada", "PD" + clave + ".xls", Libro(Caja("K1"), Caja("K2")), ("rbArchivo", "0"), ("imgGuarda!", ""));
-        var log = Bitacora("log_PD" + clave + ".xls");
+        var log = Bitacora(web);
         Assert.Equal("Correcto|Correcto", Celda(log, 1, 16) + "|" + Celda(log, 2, 16));
         Assert.Equal($"K1 {cliente}|K2 {cliente}", Valores(b, "select imp_Delivery, imp_Destinatariodemercancia from importacioncab where imp_Factura = @f order by 1", ("@f", "PF" + clave)));
     }
@@ -619,7 +619,7 @@ public class CargasTests
         var web = await Cuenta("FH_DALROTRO", 2679);
         await web.Get("FH_ImportacionCarga.aspx");
         await web.PostFile("fuEntrada", archivo, libro, ("rbArchivo", "2"), ("imgGuarda!", ""));
-        var log = Bitacora("log_" + archivo);
+        var log = Bitacora(web);
         Assert.Equal("SE REALIZO LA ORDEN DE ENTRADA|Datos Procesados", Celda(log, 1, 26) + "|" + Celda(log, 3, 28));
         Assert.Equal("K1 5 Precio K1|K2 7 Precio K2", Valores("FH_DALROTRO", "select CajaInformacion, QTY, DescripcionPH from ImportacionInfoEtiquetas where Archivo = @a order by Renglon", ("@a", archivo)));
 
