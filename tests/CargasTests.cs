@@ -276,13 +276,13 @@ public class CargasTests
         var encabezado = new object?[] { "Control", "Nombre", "eDocument", "Documento" };
         await web.PostFile("fuPedidos", control + ".xls", Libro(encabezado, new object?[] { control, "Factura", "E1", "F-1.pdf" },
             new object?[] { control, "Pedimento", "E2", "P-1.pdf" }), ("imgGuardar!", ""));
-        Assert.Equal("Archivo procesado", web.Aviso);
+        Assert.Equal("Archivo procesado", Celda(Bitacora(web), 5, 1));
         Assert.Equal("Factura E1 F-1.pdf|Pedimento E2 P-1.pdf", Valores(b, "select ed_Nombre, ed_eDocument, ed_Documento from FHL_Edocumento where ed_Control = @c order by 1", ("@c", control)));
 
         await web.Get("FH_CargaeDocument.aspx");
         await web.PostFile("fuPedidos", control + "b.xls", Libro(encabezado, new object?[] { control, "Factura", "E3", "F-2.pdf" }), ("imgGuardar!", ""));
-        Assert.Equal($"El documento Factura del control {control} ya fue registrado", web.Aviso);
-        Assert.Equal("Archivo No procesado", Celda(Bitacora("log_" + control + "b.xls"), 1, 5));
+        var log = Bitacora(web);
+        Assert.Equal($"Archivo No procesado|El documento Factura del control {control} ya fue registrado", Celda(log, 1, 5) + "|" + Celda(log, 2, 5));
     }
 
     [Fact]

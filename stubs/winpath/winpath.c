@@ -21,6 +21,20 @@ static const char *ruta(const char *p, char *b)
     return b;
 }
 
+/* Windows ignores the case of file names: the name of a Windows path (c:\tmp\x) not found is looked for in its folder
+   without regard to case. */
+static const char *sincaso(const char *p, char *b)
+{
+    const char *n = strrchr(p, '/') ? strrchr(p, '/') + 1 : p;
+    struct dirent *e;
+    int x = errno;
+    DIR *d = opendir(n > p ? strncat(strcpy(b, ""), p, n - p) : ".");
+    while (d && (e = readdir(d)) && strcasecmp(e->d_name, n));
+    if (d && e) snprintf(b, PATH_MAX, "%.*s%s", (int)(n - p), p, e->d_name);
+    if (d) closedir(d);
+    return errno = x, d && e ? b : NULL;
+}
+
 #define LIBC(f, ...) static __typeof__(f) *libc; char b[PATH_MAX], b2[PATH_MAX]; (void)b2; \
     libc = libc ? libc : (__typeof__(f) *)dlsym(RTLD_NEXT, #f); return libc(__VA_ARGS__)
 
@@ -28,6 +42,7 @@ static const char *ruta(const char *p, char *b)
    looked for on drive C:, the folder C: of the working directory, as Windows reads \x\y.exe. */
 #define LIBC_C(f, ...) static __typeof__(f) *libc; char b[PATH_MAX], b2[PATH_MAX]; int r; \
     libc = libc ? libc : (__typeof__(f) *)dlsym(RTLD_NEXT, #f); r = libc(ruta(p, b), __VA_ARGS__); \
+    if (r < 0 && errno == ENOENT && ruta(p, b2) == b2 && sincaso(b2, b)) r = libc(b, __VA_ARGS__); \
     if (r < 0 && errno == ENOENT && p[0] == '/' && snprintf(b, sizeof b, "C:%s", ruta(p, b2)) < PATH_MAX) \
         if ((r = libc(b, __VA_ARGS__)) < 0) errno = ENOENT; \
     return r
