@@ -175,13 +175,10 @@ public class CatalogTests
     }
 
     [Fact]
-    public async Task DeliveryPlaceIsAddedFromTheClientPage()
+    public async Task DeliveryPlaceIsAddedRightAfterTheClientIsSaved()
     {
         var web = await Abre("fhCatClientes.aspx");
         var numero = await NuevoCliente(web);
-        await web.Get("fhCatClientes.aspx");
-        await web.Post(("txtNoCliente", numero), ("imgBuscaOrden!", ""));
-        await web.Post(Marca(web, numero), ("imgEdit!", ""));
         await web.Post(("inmgAgregaEntregaLugar!", ""));
         await web.Post(("txtDireccion", "Morelos 3"), ("txtCPCliente", "44200"), ("cmbEstado", "JAL"), ("cmbPais", "1"), ("cmbTipoCliente", "L"), ("cmbZona", "1"), ("imgGuarda!", ""));
         Assert.Equal("Lugar de entrega guardado", web.Aviso);

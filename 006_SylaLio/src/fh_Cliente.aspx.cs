@@ -747,6 +747,7 @@ namespace SylaLio
                         iRegs = EjecutaSQL();
                         if ( iRegs > 0)
                         {
+                            txtCteLocal.Text = NoCteLocal.ToString();
                             oPers.Sentencia = "select 'Maximo'= case when Max(entregalugar) is null then 1 else Max(entregalugar)+1 end  from entregalugar where cliente="+ Numero(txtNoCte.Text);
                             ds = oPers.BuscaInfo();
                             iEntrega = Convert.ToInt32(ds.Tables[0].Rows[0]["Maximo"]);
