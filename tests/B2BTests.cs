@@ -109,7 +109,7 @@ public class B2BTests
         Assert.Equal("Procesado", await Ejemplo("TCAD", archivo));
 
         Entrada("TCAD", orden);
-        Assert.StartsWith("No procesado", await Ejemplo("TCAD", archivo));
+        Assert.Equal($"No procesado: La SO {orden} ya se recibio", await Ejemplo("TCAD", archivo));
 
         var hoy = DateTime.Now;
         Assert.True(File.Exists(Path.Combine(Carpeta("rcv"), "b2b_TCAD", "SOsReenviados", hoy.ToString("yyyy"), hoy.ToString("MM"), hoy.ToString("dd"), archivo)));

@@ -2,6 +2,7 @@ using System;
 using System.Configuration;
 using System.Data.SqlClient;
 using System.IO;
+using System.Reflection;
 using PelvaVia;
 
 namespace Procesa
@@ -59,7 +60,8 @@ namespace Procesa
                         Console.Error.WriteLine("Tipo desconocido: " + args[0]);
                         return 2;
                 }
-                error = datos.MensajeError;
+                // 3C3 y TCAD (3B18) dejan su motivo en ErrorDesc; los demás procesadores, en MensajeError.
+                error = datos.MensajeError != "" ? datos.MensajeError : (string)typeof(Persistencia).GetField("ErrorDesc", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(datos);
             }
             Console.WriteLine(ok ? "Procesado" : "No procesado: " + error);
             return ok ? 0 : 1;
