@@ -15,8 +15,9 @@ public class EntradasTests
     /// <summary>A warehouse with location A-01, a customer and two products (with UPC) in the database; returns their keys.</summary>
     static (int Almacen, int Cliente, string P1, string P2) Catalogo(string b, string clave)
     {
-        // Keys far from the max + 1 that other tests take at the same time.
-        int almacen = Random.Shared.Next(100000, 1000000), cliente = almacen, producto = almacen * 2;
+        // Keys above those of all three tables, as the pages take max + 1 after them.
+        int almacen = Convert.ToInt32(Db.Scalar(b, "select greatest(ifnull(max(almacen), 0), (select ifnull(max(cliente), 0) from cliente), (select ifnull(max(producto), 0) from producto)) + 1 from almacen")),
+            cliente = almacen, producto = almacen;
         Db.Execute(b, "insert into almacen (almacen, descripcion, ciudad) values (@a, @d, 'Toluca');" +
             "insert into localizacion (almacen, localizacion, descripcion) values (@a, 'A-01', 'Pasillo A');" +
             "insert into cliente (cliente, numerocliente, razonsocial, tipocliente) values (@c, @c, @d, 5);" +
