@@ -28,7 +28,7 @@ static const char *sincaso(const char *p, char *b)
     const char *n = strrchr(p, '/') ? strrchr(p, '/') + 1 : p;
     struct dirent *e;
     int x = errno;
-    DIR *d = opendir(n > p ? strncat(strcpy(b, ""), p, n - p) : ".");
+    DIR *d = opendir(n > p ? (snprintf(b, PATH_MAX, "%.*s", (int)(n - p), p), b) : ".");
     while (d && (e = readdir(d)) && strcasecmp(e->d_name, n));
     if (d && e) snprintf(b, PATH_MAX, "%.*s%s", (int)(n - p), p, e->d_name);
     if (d) closedir(d);
