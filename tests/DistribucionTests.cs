@@ -257,26 +257,12 @@ public class DistribucionTests
         Assert.Equal(1L, Db.Scalar("FH_GESTION", "select count(*) from fh_correo where Id_Incidencia = @t and Cor_Tipo = 1", ("@t", t)));
     }
 
-    /// <summary>A person made on the person page, with the IMEI of his phone, and given a role in FH_GALROLOR's account
-    /// (the manifests' operators 6 and 12, helpers 24 and 21, forklift operators 23). Its own session: the person page changes Session["sBase"].</summary>
+    /// <summary>A person with the IMEI of his phone and a role in FH_GALROLOR's account (the manifests' operators 6 and 12,
+    /// helpers 24 and 21, forklift operators 23), made on the person page; its id and name.</summary>
     static async Task<(int Id, string Nombre)> Persona(int rol)
     {
-        var web = new Web();
-        await web.Login();
         var alias = Web.Unico("OP");
-        await web.Get("MELVIFEN_Cat_PersonaCab.aspx");
-        await web.Post(("imgNuevo!", ""));
-        await web.Post(("txtNombre", "PERSONA"), ("txtPaterno", alias), ("txtMaterno", "M"), ("txtAlias", alias), ("txtCon", "pw"), ("DdlArea", "2"),
-            ("TxtIMEI", alias[2..]), ("imgGuarda!", ""));
-        var id = Convert.ToInt32(Db.Scalar("FH_GESTION", "select id_persona from fh_persona where Per_Alias=@a", ("@a", alias)));
-        await web.Get("MELVIFEN_Cat_PersonaCab.aspx");
-        await web.Post(("TxtBusqueda", alias), ("imgBuscaOrden!", ""));
-        await web.Post((UsuariosTests.Casilla(web.Page, "GrPersona", id), "on"), ("imgRoll!", ""));
-        await web.Post(("imgNuevo!", ""));
-        await web.Post((UsuariosTests.Casilla(web.Page, "DGCuenta", 2), "on"), ("ImgAgregar!", ""));
-        await web.Post(("DDLRoll", rol.ToString()), ("imgGuarda!", ""));
-        Assert.Contains("Información procesada correctamente.", web.Page);
-        return (id, "PERSONA " + alias + " M");
+        return (await UsuariosTests.Persona(alias, rol, alias[2..]), "PERSONA " + alias + " M");
     }
 
     [Fact]

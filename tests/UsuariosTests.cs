@@ -13,7 +13,7 @@ public class UsuariosTests
         Regex.Match(page, $"__doPostBack\\(&#39;({grid}\\$ctl\\d+\\$ctl00)&#39;,&#39;&#39;\\)\">Sel</a></td><td>{key}</td>").Groups[1].Value;
 
     /// <summary>The name of the check box in column col of the grid row whose key column (after the box) holds key.</summary>
-    internal static string Casilla(string page, string grid, object key, int col = 0) =>
+    static string Casilla(string page, string grid, object key, int col = 0) =>
         Regex.Match(page, $"name=\"({grid}\\$ctl\\d+\\$chkSel{col})\" /></td>(<td><input[^>]*/></td>)*<td>{key}</td>").Groups[1].Value;
 
     static int Rol(string nombre, int jerarquia = 3)
@@ -161,23 +161,31 @@ public class UsuariosTests
     public async Task PersonGetsARoleInAnAccountAndLogsIn()
     {
         var alias = Nuevo("P");
+        await Persona(alias, 1);
+        Assert.Contains("name=\"derecha\"", await new Web().Login(alias, "pw1"));
+    }
+
+    /// <summary>A person (PERSONA alias M, password pw1, with the IMEI given) made on the person page and given the role
+    /// in FH_GALROLOR's account; its id. Its own session: the person page changes Session["sBase"].</summary>
+    internal static async Task<int> Persona(string alias, int rol, string imei = "")
+    {
         var web = new Web();
         await web.Login();
         await web.Get("MELVIFEN_Cat_PersonaCab.aspx");
         await web.Post(("imgNuevo!", ""));
-        await web.Post(("txtNombre", "Ana"), ("txtPaterno", "Ruiz"), ("txtMaterno", alias), ("txtAlias", alias), ("txtCon", "pw1"), ("DdlArea", "2"), ("imgGuarda!", ""));
-        Assert.Contains("Información guardada", web.Page);
-        var id = Db.Scalar("FH_GESTION", "select id_persona from fh_persona where Per_Alias=@a", ("@a", alias));
+        await web.Post(("txtNombre", "PERSONA"), ("txtPaterno", alias), ("txtMaterno", "M"), ("txtAlias", alias), ("txtCon", "pw1"), ("DdlArea", "2"),
+            ("TxtIMEI", imei), ("imgGuarda!", ""));
+        Assert.Contains(imei == "" ? "Información guardada" : "Teléfono guardado", web.Page);
+        var id = Convert.ToInt32(Db.Scalar("FH_GESTION", "select id_persona from fh_persona where Per_Alias=@a", ("@a", alias)));
 
         await web.Get("MELVIFEN_Cat_PersonaCab.aspx");
         await web.Post(("TxtBusqueda", alias), ("imgBuscaOrden!", ""));
         await web.Post((Casilla(web.Page, "GrPersona", id), "on"), ("imgRoll!", ""));
         await web.Post(("imgNuevo!", ""));
         await web.Post((Casilla(web.Page, "DGCuenta", 2), "on"), ("ImgAgregar!", ""));
-        await web.Post(("DDLRoll", "1"), ("imgGuarda!", ""));
+        await web.Post(("DDLRoll", rol.ToString()), ("imgGuarda!", ""));
         Assert.Contains("Información procesada correctamente.", web.Page);
-
-        Assert.Contains("name=\"derecha\"", await new Web().Login(alias, "pw1"));
+        return id;
     }
 
     [Fact]
