@@ -15,9 +15,7 @@ public class EntradasTests
     /// <summary>A warehouse with location A-01, a customer and two products (with UPC) in the database; returns their keys.</summary>
     static (int Almacen, int Cliente, string P1, string P2) Catalogo(string b, string clave)
     {
-        // Keys above those of all three tables, as the pages take max + 1 after them.
-        int almacen = Convert.ToInt32(Db.Scalar(b, "select greatest(ifnull(max(almacen), 0), (select ifnull(max(cliente), 0) from cliente), (select ifnull(max(producto), 0) from producto)) + 1 from almacen")),
-            cliente = almacen, producto = almacen;
+        int almacen = Db.Siguiente(b, "almacen.almacen", "cliente.cliente", "producto.producto"), cliente = almacen, producto = almacen;
         Db.Execute(b, "insert into almacen (almacen, descripcion, ciudad) values (@a, @d, 'Toluca');" +
             "insert into localizacion (almacen, localizacion, descripcion) values (@a, 'A-01', 'Pasillo A');" +
             "insert into cliente (cliente, numerocliente, razonsocial, tipocliente) values (@c, @c, @d, 5);" +
