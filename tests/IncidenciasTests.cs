@@ -160,9 +160,7 @@ public class IncidenciasTests
         await web.Login();
         int t = int.Parse(await SalidasTests.Cabecera(web, "FH_GALROLOR", almacen, cliente, orden));
         await SalidasTests.Partida(web, orden, producto, "2", "2");
-        await web.Post(await SalidasTests.Busca(web, orden), ("imgSalidaInventario!", ""));
-        web.Page = Regex.Replace(web.Page, "(<form[^>]*action=\")[^\"]*", "${1}" + Regex.Match(web.Page, @"\.action='([^']*)'").Groups[1].Value);
-        await web.Post();
+        await SalidasTests.SalidaInventario(web, orden);
         await web.Get("FH_OrdenDistribucionCabEdit.aspx");
         await web.Post(("txtIncidenciasSalida", t.ToString()), ("imgAgregaTicket!", ""));
         await web.Post(DistribucionTests.DatosDeLaOrden.Append(("txtHoraIncioCompromiso", "09:00")).Append(("imgGuarda!", "")).ToArray());

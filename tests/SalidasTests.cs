@@ -47,12 +47,22 @@ public class SalidasTests
     }
 
     /// <summary>Finds the order in the list and ticks its row.</summary>
-    internal static async Task<(string, string)> Busca(Web web, string referencia)
+    static async Task<(string, string)> Busca(Web web, string referencia)
     {
         await web.Get("FH_OrdenSalidaCab.aspx");
         await web.Post(("Ed_BuscarOrden", referencia), ("imgBuscaOrden!", ""));
         var fila = web.Page.Split("<tr").First(f => f.Contains(">" + referencia + "<"));
         return (Regex.Match(fila, "name=\"([^\"]*chkSel0)\"").Groups[1].Value, "on");
+    }
+
+    /// <summary>Posts the order found in the list ("Salida de inventario") and answers the page's confirmation.</summary>
+    internal static async Task SalidaInventario(Web web, string referencia)
+    {
+        await web.Post(await Busca(web, referencia), ("imgSalidaInventario!", ""));
+        var accion = Regex.Match(web.Page, @"\.action='(fh_ordensalidacab\.aspx\?do=[^']*)'").Groups[1].Value;
+        Assert.NotEqual("", accion);
+        web.Page = Regex.Replace(web.Page, "(<form[^>]*action=\")[^\"]*", "${1}" + accion);
+        await web.Post();
     }
 
     /// <summary>Opens the lines of the order from the list and saves one line in the capture frame.</summary>
@@ -88,11 +98,7 @@ public class SalidasTests
         Assert.Contains(">A-01<", web.Page);
         Assert.Equal(3L, Num(B, "select cantidad from apartadopt where almacen=@a", ("@a", almacen)));
 
-        await web.Post(await Busca(web, clave), ("imgSalidaInventario!", ""));
-        var accion = Regex.Match(web.Page, @"\.action='(fh_ordensalidacab\.aspx\?do=[^']*)'").Groups[1].Value;
-        Assert.NotEqual("", accion);
-        web.Page = Regex.Replace(web.Page, "(<form[^>]*action=\")[^\"]*", "${1}" + accion);
-        await web.Post();
+        await SalidaInventario(web, clave);
         Assert.Equal("Inventario afectado Ticket " + inc, web.Aviso);
         Assert.Equal(2L, Num(B, "select existencia from existencia where almacen=@a", ("@a", almacen)));
         Assert.Equal(2L, Num(B, "select cantidad from ubicacionpt where almacen=@a", ("@a", almacen)));
@@ -290,9 +296,7 @@ public class SalidasTests
 
         await web.Post(await Busca(web, clave), ("ImgEnvia3a4!", ""));
         Assert.Equal("Proceso terminado", web.Aviso);
-        await web.Post(await Busca(web, clave), ("imgSalidaInventario!", ""));
-        web.Page = Regex.Replace(web.Page, "(<form[^>]*action=\")[^\"]*", "${1}" + Regex.Match(web.Page, @"\.action='([^']*)'").Groups[1].Value);
-        await web.Post();
+        await SalidaInventario(web, clave);
         Assert.Equal("Inventario afectado Ticket " + inc, web.Aviso);
         Assert.Equal(0L, Num(c, "select existencia from existencia where almacen=@a", ("@a", almacen)));
 
