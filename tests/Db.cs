@@ -1,6 +1,4 @@
-using System;
 using System.Data;
-using System.Linq;
 using MySqlConnector;
 
 namespace Tests;
@@ -26,13 +24,6 @@ public static class Db
         using var cnx = Open(database);
         return Command(cnx, sql, args).ExecuteNonQuery();
     }
-
-    /// <summary>A key above every key of the columns given ("table.column"): the pages number their rows as max + 1,
-    /// so rows a test sets up with it meet no key a page took. At least 100000, away from the low keys that pages
-    /// treat apart (warehouses 1 and 4).</summary>
-    public static int Siguiente(string database, params string[] columnas) =>
-        Convert.ToInt32(Scalar(database, "select greatest(99999, " + string.Join(", ", columnas.Select(c =>
-            $"(select ifnull(max({c.Split('.')[1]}), 0) from {c.Split('.')[0]})")) + ") + 1"));
 
     public static DataTable Table(string database, string sql, params (string Name, object Value)[] args)
     {

@@ -15,7 +15,8 @@ public class EntradasTests
     /// <summary>A warehouse with location A-01, a customer and two products (with UPC) in the database; returns their keys.</summary>
     static (int Almacen, int Cliente, string P1, string P2) Catalogo(string b, string clave)
     {
-        int almacen = Db.Siguiente(b, "almacen.almacen", "cliente.cliente", "producto.producto"), cliente = almacen, producto = almacen;
+        // Keys far from the max + 1 that other tests take at the same time.
+        int almacen = Random.Shared.Next(100000, 1000000), cliente = almacen, producto = almacen * 2;
         Db.Execute(b, "insert into almacen (almacen, descripcion, ciudad) values (@a, @d, 'Toluca');" +
             "insert into localizacion (almacen, localizacion, descripcion) values (@a, 'A-01', 'Pasillo A');" +
             "insert into cliente (cliente, numerocliente, razonsocial, tipocliente) values (@c, @c, @d, 5);" +

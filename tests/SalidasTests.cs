@@ -19,8 +19,7 @@ public class SalidasTests
     /// <summary>A warehouse with location A-01, a client and a product with stock put in by an inbound order; their keys.</summary>
     internal static (int Almacen, int Cliente, string Producto) Catalogo(string b, string clave, int existencia)
     {
-        int almacen = Db.Siguiente(b, "almacen.almacen", "cliente.cliente", "producto.producto", "ordenentrada.id_ordenentrada",
-            "ordenentradadetalle.id_ordenentradadetalle"), producto = almacen;
+        int almacen = Random.Shared.Next(100000, 1000000), producto = almacen * 2;
         Db.Execute(b, "insert into almacen (almacen, descripcion) values (@a, @d);" +
             "insert into localizacion (almacen, localizacion, descripcion) values (@a, 'A-01', 'Pasillo A');" +
             "insert into cliente (cliente, numerocliente, razonsocial, tipocliente) values (@a, @a, @d, 5);" +
