@@ -115,9 +115,9 @@ public class EntradasTests
     /// <summary>Calranex's account (entity 173, database FH_CALRANEX) and a user of it; logs in with it.</summary>
     static async Task<Web> Calranex()
     {
-        Db.Execute("FH_GESTION", "insert ignore into fh_persona (id_persona, Per_Nombre, Per_Alias, Per_Contrasena, per_estatus, per_FechaUltCambioPwd) values (91308, 'Recibo Calranex', 'recibo173', 'recibo173', 1, now());" +
-            "insert ignore into fh_personaacceso (id_persona, id_acceso, id_entidad1) values (91308, 173, 173);" +
-            "insert ignore into fh_personaroll (id_persona, id_roll, id_entidad, id_estatus) values (91308, 1, 173, 1)");
+        Db.Execute("FH_GESTION", "insert ignore into fh_persona (id_persona, Per_Nombre, Per_Alias, Per_Contrasena, per_estatus, per_FechaUltCambioPwd) values (1173, 'Recibo Calranex', 'recibo173', 'recibo173', 1, now());" +
+            "insert ignore into fh_personaacceso (id_persona, id_acceso, id_entidad1) values (1173, 173, 173);" +
+            "insert ignore into fh_personaroll (id_persona, id_roll, id_entidad, id_estatus) values (1173, 1, 173, 1)");
         var web = new Web();
         await web.Login("recibo173", "recibo173");
         return web;
@@ -129,9 +129,9 @@ public class EntradasTests
         const string b = "FH_DALROTRO";
         Db.Execute("FH_GESTION", "insert ignore into fh_acceso (id_acceso, Acc_Servidor, Acc_Base, Acc_ClaveDocufy) values (130, '127.0.0.1', @b, @b);" +
             "insert ignore into fh_persona (id_persona, id_acceso, Per_RazonSocial, per_estatus) values (130, 130, @b, 1);" +
-            "insert ignore into fh_persona (id_persona, Per_Nombre, Per_Alias, Per_Contrasena, per_estatus, per_FechaUltCambioPwd) values (91130, 'Recibo 130', 'recibo130', 'recibo130', 1, now());" +
-            "insert ignore into fh_personaacceso (id_persona, id_acceso, id_entidad1) values (91130, 130, 130);" +
-            "insert ignore into fh_personaroll (id_persona, id_roll, id_entidad, id_estatus) values (91130, 1, 130, 1)", ("@b", b));
+            "insert ignore into fh_persona (id_persona, Per_Nombre, Per_Alias, Per_Contrasena, per_estatus, per_FechaUltCambioPwd) values (1130, 'Recibo 130', 'recibo130', 'recibo130', 1, now());" +
+            "insert ignore into fh_personaacceso (id_persona, id_acceso, id_entidad1) values (1130, 130, 130);" +
+            "insert ignore into fh_personaroll (id_persona, id_roll, id_entidad, id_estatus) values (1130, 1, 130, 1)", ("@b", b));
         var clave = Web.Unico("OF");
         var (almacen, cliente, p1, _) = Catalogo(b, clave);
         var web = new Web();

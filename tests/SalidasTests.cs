@@ -263,9 +263,9 @@ public class SalidasTests
     public async Task PickListOfAnOrderOpensForItsAccount()
     {
         Db.Execute("FH_GESTION", "insert ignore into fh_persona (id_persona, Per_Nombre, Per_Alias, Per_Contrasena, per_estatus, per_FechaUltCambioPwd) " +
-            "values (91310, 'Surtido', 'surtido286', 'surtido286', 1, now());" +
-            "insert ignore into fh_personaacceso (id_persona, id_acceso, id_entidad1) values (91310, 1, 286);" +
-            "insert ignore into fh_personaroll (id_persona, id_roll, id_entidad, id_estatus) values (91310, 1, 286, 1)");
+            "values (1286, 'Surtido', 'surtido286', 'surtido286', 1, now());" +
+            "insert ignore into fh_personaacceso (id_persona, id_acceso, id_entidad1) values (1286, 1, 286);" +
+            "insert ignore into fh_personaroll (id_persona, id_roll, id_entidad, id_estatus) values (1286, 1, 286, 1)");
         var clave = Web.Unico("PK");
         var (almacen, cliente, producto) = Catalogo(B, clave, 1);
         var web = new Web();
@@ -283,9 +283,9 @@ public class SalidasTests
     public async Task CalranexOrderSends3A4AndItsPostingA3B12Request()
     {
         const string c = "FH_CALRANEX";
-        Db.Execute("FH_GESTION", "insert ignore into fh_persona (id_persona, Per_Nombre, Per_Alias, Per_Contrasena, per_estatus, per_FechaUltCambioPwd) values (91309, 'Salidas Calranex', 'salida173', 'salida173', 1, now());" +
-            "insert ignore into fh_personaacceso (id_persona, id_acceso, id_entidad1) values (91309, 173, 173);" +
-            "insert ignore into fh_personaroll (id_persona, id_roll, id_entidad, id_estatus) values (91309, 1, 173, 1)");
+        Db.Execute("FH_GESTION", "insert ignore into fh_persona (id_persona, Per_Nombre, Per_Alias, Per_Contrasena, per_estatus, per_FechaUltCambioPwd) values (1174, 'Salidas Calranex', 'salida173', 'salida173', 1, now());" +
+            "insert ignore into fh_personaacceso (id_persona, id_acceso, id_entidad1) values (1174, 173, 173);" +
+            "insert ignore into fh_personaroll (id_persona, id_roll, id_entidad, id_estatus) values (1174, 1, 173, 1)");
         var clave = Web.Unico("CX");
         var (almacen, cliente, producto) = Catalogo(c, clave, 3);
         var web = new Web();
