@@ -35,7 +35,7 @@ namespace SylaLio
 			{
 				cmbAlmacen.DataTextField = "Descripcion";
 				cmbAlmacen.DataValueField = "Almacen";
-				cmbAlmacen.DataSource = Consulta("select Almacen, Descripcion from Almacen order by Descripcion");
+				cmbAlmacen.DataSource = Consulta(Session, "select Almacen, Descripcion from Almacen order by Descripcion");
 				cmbAlmacen.DataBind();
 				CargaGCabecera();
 			}
@@ -66,9 +66,9 @@ namespace SylaLio
 			this.Load += new System.EventHandler(this.Page_Load);
 		}
 
-		private DataTable Consulta(string fsQry, params object[] foValores)
+		internal static DataTable Consulta(System.Web.SessionState.HttpSessionState foSesion, string fsQry, params object[] foValores)
 		{
-			SqlDataAdapter loDa = new SqlDataAdapter(fsQry, "server='" + Session["sServidor"].ToString().Trim() + "'; user id='sa'; password='<password>'; database='" + Session["sBase"].ToString().Trim() + "'");
+			SqlDataAdapter loDa = new SqlDataAdapter(fsQry, "server='" + foSesion["sServidor"].ToString().Trim() + "'; user id='sa'; password='<password>'; database='" + foSesion["sBase"].ToString().Trim() + "'");
 			for (int i = 0; i < foValores.Length; i++)
 				loDa.SelectCommand.Parameters.AddWithValue("@p" + i, foValores[i]);
 			DataTable loTabla = new DataTable();
@@ -78,7 +78,7 @@ namespace SylaLio
 
 		private void CargaGCabecera()
 		{
-			Gr_Cabecera.DataSource = Consulta("select o.Id_Incidencia, o.Oco_Orden, o.Oco_Fecha Fecha, e.Est_Nombre Estatus, o.Oco_Referencia, a.Descripcion, o.Id_OrdenCompra, o.Almacen " +
+			Gr_Cabecera.DataSource = Consulta(Session, "select o.Id_Incidencia, o.Oco_Orden, o.Oco_Fecha Fecha, e.Est_Nombre Estatus, o.Oco_Referencia, a.Descripcion, o.Id_OrdenCompra, o.Almacen " +
 				"from OrdenCompra o inner join Almacen a on a.Almacen = o.Almacen left join FH_Gestion..Fh_Estatus e on e.Id_Estatus = o.Id_Estatus " +
 				"where o.Almacen = @p0 and (@p1 = '' or o.Oco_Orden = @p1 or o.Oco_Referencia like '%' + @p1 + '%') order by o.Id_OrdenCompra desc",
 				cmbAlmacen.SelectedValue, Ed_BuscarOrden.Text.Trim());
@@ -113,7 +113,7 @@ namespace SylaLio
 			Session.Add("Oco_OrdenCompra", loRow.Cells[2].Text.Trim());
 			Session.Add("Id_OrdenCompra", loRow.Cells[7].Text.Trim());
 			Session.Add("Id_Almacen", loRow.Cells[8].Text.Trim());
-			Session.Add("StatusAsn", Consulta("select case when Id_Estatus = 3 then 'PROCESADA' else 'PENDIENTE' end from OrdenCompra where Id_OrdenCompra = @p0", loRow.Cells[7].Text.Trim()).Rows[0][0]);
+			Session.Add("StatusAsn", Consulta(Session, "select case when Id_Estatus = 3 then 'PROCESADA' else 'PENDIENTE' end from OrdenCompra where Id_OrdenCompra = @p0", loRow.Cells[7].Text.Trim()).Rows[0][0]);
 			return true;
 		}
 

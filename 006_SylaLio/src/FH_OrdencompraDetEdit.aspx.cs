@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Data.SqlClient;
 using System.Globalization;
 using System.Threading;
 
@@ -29,7 +28,7 @@ namespace SylaLio
 			oMensajes.Descripciones(Server.MapPath("mensajes.xml"), CBO_Mensajes);
 			if (!IsPostBack && Session["Accion"].ToString() == "EDIT")
 			{
-				DataTable loTabla = Consulta("select p.ClaveProducto, d.Ocd_Cantidad, d.Ocd_Costo, d.Ocd_TipoSurtido from OrdenCompraDetalle d inner join Producto p on p.Producto = d.Producto " +
+				DataTable loTabla = FH_OrdenCompraCab.Consulta(Session, "select p.ClaveProducto, d.Ocd_Cantidad, d.Ocd_Costo, d.Ocd_TipoSurtido from OrdenCompraDetalle d inner join Producto p on p.Producto = d.Producto " +
 					"where d.Id_OrdenCompra = @p0 and d.Producto = @p1", Session["Id_OrdenCompra"].ToString(), Convert.ToString(Session["Id_Producto"]));
 				if (loTabla.Rows.Count > 0)
 				{
@@ -65,23 +64,13 @@ namespace SylaLio
 			this.Load += new System.EventHandler(this.Page_Load);
 		}
 
-		private DataTable Consulta(string fsQry, params object[] foValores)
-		{
-			SqlDataAdapter loDa = new SqlDataAdapter(fsQry, "server='" + Session["sServidor"].ToString().Trim() + "'; user id='sa'; password='<password>'; database='" + Session["sBase"].ToString().Trim() + "'");
-			for (int i = 0; i < foValores.Length; i++)
-				loDa.SelectCommand.Parameters.AddWithValue("@p" + i, foValores[i]);
-			DataTable loTabla = new DataTable();
-			loDa.Fill(loTabla);
-			return loTabla;
-		}
-
 		private void imgGuarda_Click(object sender, System.Web.UI.ImageClickEventArgs e)
 		{
 			int liCantidad;
 			decimal ldCosto;
 			// Sp_WebOrdenCompraDetEdit devuelve 0 si la clave no es de un producto.
 			if (!int.TryParse(Ed_Cantidad.Text.Trim(), out liCantidad) || liCantidad <= 0 || !decimal.TryParse(Ed_Costo.Text.Trim(), out ldCosto)
-				|| Convert.ToInt32(Consulta("exec Sp_WebOrdenCompraDetEdit @p0, @p1, @p2, @p3, @p4", Session["Id_OrdenCompra"].ToString(), Ed_Producto.Text.Trim(), liCantidad, ldCosto, cmbTipoSurtido.SelectedValue).Rows[0][0]) == 0)
+				|| Convert.ToInt32(FH_OrdenCompraCab.Consulta(Session, "exec Sp_WebOrdenCompraDetEdit @p0, @p1, @p2, @p3, @p4", Session["Id_OrdenCompra"].ToString(), Ed_Producto.Text.Trim(), liCantidad, ldCosto, cmbTipoSurtido.SelectedValue).Rows[0][0]) == 0)
 			{
 				oPers.ShowMessage(oMensajes.Aviso("Err_Partida", CBO_Mensajes), this);
 				return;
