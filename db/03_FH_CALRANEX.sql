@@ -375,7 +375,8 @@ BEGIN
 END$$
 
 -- Cancellation of an order (Procesob3b14 with the 3B14 response row; 3A4/3B12 rejections and the
--- cancel page with -1/0 and pForzar 1). A shipped order (ticket status 3) is refused unless forced;
+-- cancel page with -1/0 and pForzar 1). A shipped order (ticket status 3, or its outbound order
+-- posted) is refused unless forced;
 -- otherwise the ticket is cancelled (status 2). The answer is written on the response row.
 CREATE OR REPLACE PROCEDURE sp_b2b3b14(IN pOrden varchar(255), IN pIdCab int, IN pForzar int)
 BEGIN
@@ -392,7 +393,7 @@ BEGIN
   SELECT MAX(i.Id_Estatus) INTO vEstatus FROM FH_GESTION.fh_incidencia i WHERE i.Id_Incidencia = vInc;
   IF vInc IS NULL THEN
     SET vCancela = 'Reject', vMotivo = 'Order not found';
-  ELSEIF vEstatus = 3 AND IFNULL(pForzar, 0) <> 1 THEN
+  ELSEIF (vEstatus = 3 OR EXISTS (SELECT 1 FROM salida s WHERE s.Id_Incidencia = vInc)) AND IFNULL(pForzar, 0) <> 1 THEN
     SET vCancela = 'Reject', vMotivo = 'Order already shipped';
   ELSEIF IFNULL(vEstatus, 0) <> 2 THEN
     UPDATE FH_GESTION.fh_incidencia i
@@ -465,39 +466,6 @@ BEGIN
   SELECT IFNULL(MAX(c.C3B11_Es_OTM), 0) INTO vOTM FROM b2b_3b11cab c
    WHERE c.Id_B2B_3B11_Cab = (SELECT MAX(x.Id_B2B_3B11_Cab) FROM b2b_3b11cab x WHERE x.Id_Incidencia = vInc);
   SELECT vOTM AS EsOTM;
-END$$
-
--- No-stock 3B11 (EnalazaTicket23b11): links the RMA to a ticket opened by hand for it (or the one
--- given), one no 3B11 holds yet, and queues its SIR and ITF 3B3. A served ticket (status 3) asks
--- for the 3B13 and the POD, whose DPD event is queued too.
-CREATE OR REPLACE PROCEDURE sp_Web_SalidasManuales(IN RMA varchar(255), IN id_Persona int, IN Valida int, IN id_incidencia int)
-BEGIN
-  DECLARE vRMA varchar(255) DEFAULT RMA;
-  DECLARE vInc int DEFAULT NULLIF(id_incidencia, -1);
-  DECLARE vEstatus, vAlmacen int;
-  DECLARE vPOD, v3b13 bit(1) DEFAULT 0;
-  SELECT MAX(i.Id_Incidencia) INTO vInc FROM FH_GESTION.fh_incidencia i
-   WHERE (i.Id_Incidencia = vInc OR (vInc IS NULL AND i.Inc_Identificador = vRMA))
-     AND IFNULL(i.Id_Estatus, 0) <> 2
-     AND NOT EXISTS (SELECT 1 FROM b2b_3b11cab c WHERE c.Id_Incidencia = i.Id_Incidencia);
-  IF vInc IS NULL THEN
-    SELECT 1 AS Error, CONCAT('No existe ticket manual para el RMA ', IFNULL(vRMA, '')) AS Descripcion;
-  ELSE
-    SELECT i.Id_Estatus, i.Almacen INTO vEstatus, vAlmacen FROM FH_GESTION.fh_incidencia i WHERE i.Id_Incidencia = vInc;
-    IF IFNULL(Valida, 1) = 1 THEN
-      UPDATE b2b_3b11cab c SET c.Id_Incidencia = vInc, c.almacen = IFNULL(c.almacen, vAlmacen)
-       WHERE c.C3B11_SOHOrderNumber = vRMA AND c.Id_Incidencia IS NULL;
-      CALL FH_CALRANEX.sp_b2b3b3_Registra(vRMA, 'SIR', 'Shipment Information Received', 'SRN', NOW(), '');
-      CALL FH_CALRANEX.sp_b2b3b3_Registra(vRMA, 'ITF', 'In Transit - Estimated Arrival', 'SRN', NOW(), '');
-    END IF;
-    IF vEstatus = 3 THEN
-      SET vPOD = 1, v3b13 = 1;
-      CALL FH_CALRANEX.sp_b2b3b3_Registra(vRMA, 'DPD', 'POD', 'POD',
-        (SELECT MAX(d.Ide_FechaTermino) FROM FH_GESTION.fh_incidenciadetalle d WHERE d.ID_Incidencia = vInc), '');
-    END IF;
-    SELECT 0 AS Error, '' AS Descripcion, vPOD AS GeneraPOD, v3b13 AS Generar3b13, vInc AS Id_incidencia,
-           NULL AS FechaPOD, NULL AS ContactoPOD, NULL AS Fecha_3b13;
-  END IF;
 END$$
 
 -- Tracking id that the B2B gateway registered for an inbound file (Procesob3b14).

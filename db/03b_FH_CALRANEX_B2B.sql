@@ -159,7 +159,7 @@ WHERE NOT EXISTS (SELECT 1 FROM FH_GESTION.fh_gestionparametro g WHERE g.pag_par
 DELIMITER $$
 
 -- 4B3 received (Proc4B3, execute @r = Sp_B2B4B3 documento, entidad): ties the newest 4B3 of the
--- document to the ticket it names. When that is an outbound order still open, the consumption
+-- document to the ticket it names. When that is an outbound order still open and not posted, the consumption
 -- cancels it: the ticket is cancelled, its 3B3 SSG header is written and the return value is 100
 -- (the caller then sends the 3B3). 0 otherwise; 1 when no ticket has that reference.
 CREATE OR REPLACE PROCEDURE Sp_B2B4B3(IN pDocumento varchar(255), IN pEntidad int)
@@ -175,7 +175,8 @@ BEGIN
      WHERE c.Id_B2B_4B3_Cab = (SELECT MAX(x.Id_B2B_4B3_Cab) FROM b2b_4b3cab x WHERE x.C4B3_CONDocumentIdentifier = pDocumento);
     SELECT i.Id_Estatus INTO vEstatus FROM FH_GESTION.fh_incidencia i WHERE i.Id_Incidencia = vInc;
     SET @RETURN_VALUE = 0;
-    IF vEstatus = 1 AND EXISTS (SELECT 1 FROM b2b_3b3cab b WHERE b.Id_Incidencia = vInc AND b.C3B3_SSHShipCode = 'SIR') THEN
+    IF vEstatus = 1 AND EXISTS (SELECT 1 FROM b2b_3b3cab b WHERE b.Id_Incidencia = vInc AND b.C3B3_SSHShipCode = 'SIR')
+       AND NOT EXISTS (SELECT 1 FROM salida s WHERE s.Id_Incidencia = vInc) THEN
       UPDATE FH_GESTION.fh_incidencia i SET i.Id_Estatus = 2,
              i.Inc_Nota = LEFT(CONCAT(IFNULL(i.Inc_Nota, ''), ' Cancelado por 4B3'), 4000)
        WHERE i.Id_Incidencia = vInc;

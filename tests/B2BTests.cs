@@ -102,6 +102,24 @@ public class B2BTests
     }
 
     [Fact]
+    public async Task AnOrderWhoseOutboundOrderWasPostedIsNotCancelled()
+    {
+        var orden = Web.Unico("OS");
+        var (almacen, cliente, producto) = SalidasTests.Catalogo("FH_CALRANEX", orden, 2);
+        var web = new Web();
+        await web.Login("calranex", "calranex");
+        var ticket = await SalidasTests.Cabecera(web, "FH_CALRANEX", almacen, cliente, orden, ("cboMotivoRegistroManual", "1"));
+        await SalidasTests.Partida(web, orden, producto, "2", "2");
+        await SalidasTests.SalidaInventario(web, orden);
+
+        Assert.Equal("Archivo Generado", await Procesa("Procesa3b14", Entrada("3B14", orden)));
+
+        Assert.NotEqual(2, Db.Scalar("FH_GESTION", "select Id_Estatus from fh_incidencia where Id_Incidencia = @i", ("@i", ticket)));
+        var resp = Db.Table("FH_CALRANEX", "select C3B14_CORCancelation, C3B14_CORRejected from b2b_3b14cab where C3B14_COROrderNumber = @o and C3B14_DocFunCode = 'Response'", ("@o", orden));
+        Assert.Equal(("Reject", "Order already shipped"), ((string)resp.Rows[0][0], (string)resp.Rows[0][1]));
+    }
+
+    [Fact]
     public async Task ResentShippingDocumentationEndsInItsResentFolder()
     {
         var orden = Orden();

@@ -284,20 +284,21 @@ public class IncidenciasTests
         Assert.Contains("RMA de prueba", web.Page);
     }
 
-    /// <summary>Links a ticket opened by hand (in the status given) to its RMA that came without stock; returns the RMA.</summary>
-    static async Task<string> Relaciona(int estatus)
+    /// <summary>Links a ticket opened by hand (in the status given) to its RMA that came without stock, in the account of the user given; returns the RMA.</summary>
+    static async Task<string> Relaciona(int estatus, string b = "FH_CALRANEX", string usuario = "calranex")
     {
         var rma = "RMA" + Random.Shared.Next(1_000_000, 9_999_999);
         int ticket = Random.Shared.Next(10_000_000, 200_000_000);
         Db.Execute("FH_GESTION", "insert into fh_incidencia (Id_Incidencia, Id_Entidad, Id_Estatus, Id_Procedimiento, Almacen, Inc_Identificador, Inc_Fecha_Alta) values (@t, 173, @e, 14, 1, @o, now());" +
             "insert into fh_incidenciadetalle (ID_IncidenciaDetalle, ID_Incidencia, ID_Proceso, Ide_Secuencia, Ide_FechaInicio, Ide_FechaTermino) values (@t*10+4, @t, 8, 6, now(), if(@e = 3, now(), null))",
             ("@t", ticket), ("@o", rma), ("@e", estatus));
-        Db.Execute("FH_CALRANEX", "insert into TicketManual (Id_Incidencia, Id_MotivoRegistroManual) values (@t, 1);" +
+        Db.Execute(b, "insert into TicketManual (Id_Incidencia, Id_MotivoRegistroManual) values (@t, 1);" +
             "insert into b2b_3b11cab (Id_B2B_3B11_Cab, almacen, C3B11_SOHOrderNumber, C3B11_SOHOrderDate, C3B11_SOHScac, C3B11_SOHTpAccount, C3B11_SOHTpLocation, C3B11_F_RPartnerId, C3B11_T_RPartnerId) " +
             "values (@t, 1, @o, now(), 'FHLX', 'ACC01', 'MX1-01', 'CALRANEX', 'FHL');" +
-            "insert into b2b_3b11det (Id_B2B_3B11_Det, Id_B2B_3B11_Cab, D3B11_SOILineNumber, D3B11_SOIProduct, D3B11_SOIQuantity, D3B11_SOIUom) values (@t, @t, 1, 'PRD-1', 1, 'EA')", ("@t", ticket), ("@o", rma));
+            // The line of the order, which the 3B13 of a served ticket reads.
+            (estatus != 3 ? "" : "insert into b2b_3b11det (Id_B2B_3B11_Det, Id_B2B_3B11_Cab, D3B11_SOILineNumber, D3B11_SOIProduct, D3B11_SOIQuantity, D3B11_SOIUom) values (@t, @t, 1, 'PRD-1', 1, 'EA')"), ("@t", ticket), ("@o", rma));
         var web = new Web();
-        await web.Login("calranex", "calranex");
+        await web.Login(usuario, usuario);
         await web.Get("FH_RelacionaTicketsManuales.aspx");
         await web.Post(("txtRMABusqueda", rma), ("imgBuscar!", ""));
         string Boton(string grid) => Regex.Match(web.Page, "name=\"(" + grid + "\\$[^\"]*\\$btnSel)\"").Groups[1].Value;
@@ -307,8 +308,19 @@ public class IncidenciasTests
 
         await web.Post(("imgGuarda!", ""));
         Assert.Contains("Ticket relacionado correctamente", web.Page);
-        Assert.Equal(ticket, Convert.ToInt32(Db.Scalar("FH_CALRANEX", "select Id_Incidencia from b2b_3b11cab where Id_B2B_3B11_Cab = @t", ("@t", ticket))));
+        Assert.Equal(ticket, Convert.ToInt32(Db.Scalar(b, "select Id_Incidencia from b2b_3b11cab where Id_B2B_3B11_Cab = @t", ("@t", ticket))));
         return rma;
+    }
+
+    [Fact]
+    public async Task AdminRelatesAManualTicketToItsAccountsRmaAndTheRelatedFilterListsIt()
+    {
+        var rma = await Relaciona(1, "FH_GALROLOR", "admin");
+        var web = new Web();
+        await web.Login();
+        await web.Get("FH_RelacionaTicketsManuales.aspx");
+        await web.Post(("txtRMABusqueda", rma), ("ddlEstatusRelacion", "1"), ("imgBuscar!", ""));
+        Assert.Contains(web.Page.Split("<tr"), f => f.Contains(">" + rma + "<") && f.Contains(">Relacionado<"));
     }
 
     [Fact]
