@@ -69,10 +69,9 @@ public class ExecWebService
 	[JavaThrownExceptions("1;java/io/IOException;")]
 	private static void sendRequest(string message, HttpURLConnection connection)
 	{
-		// writeBytes keeps only the low byte of each char, so non-ASCII text is not sent as UTF-8
-		// despite the declared charset.
+		// The message is encoded as UTF-8 to match the declared charset.
 		DataOutputStream dataOutputStream = new DataOutputStream(((URLConnection)connection).getOutputStream());
-		((DataOutput)dataOutputStream).writeBytes(message);
+		((DataOutput)dataOutputStream).write(StringImpl.getBytes(message, "UTF-8"));
 		((OutputStream)dataOutputStream).flush();
 		((FilterOutputStream)dataOutputStream).close();
 	}

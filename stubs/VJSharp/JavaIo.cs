@@ -19,18 +19,14 @@ namespace java.io
 
 	public interface DataOutput
 	{
-		void writeBytes(string s);
+		void write(sbyte[] b);
 	}
 
 	public class DataOutputStream : FilterOutputStream, DataOutput
 	{
 		public DataOutputStream(OutputStream o) : base(o) { }
 
-		// As in Java, only the low byte of each char is written.
-		public virtual void writeBytes(string t)
-		{
-			foreach (char c in t) s.WriteByte((byte)c);
-		}
+		public virtual void write(sbyte[] b) => s.Write((byte[])(System.Array)b, 0, b.Length);
 	}
 
 	public class InputStream

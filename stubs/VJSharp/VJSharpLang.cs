@@ -17,6 +17,8 @@ namespace com.ms.vjsharp.lang
 	{
 		public static sbyte[] getBytes(string s) => (sbyte[])(Array)Encoding.Default.GetBytes(s);
 
+		public static sbyte[] getBytes(string s, string charset) => (sbyte[])(Array)Encoding.GetEncoding(charset).GetBytes(s);
+
 		public static string createString(char[] c) => new string(c);
 	}
 }
