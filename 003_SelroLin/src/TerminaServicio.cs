@@ -132,7 +132,7 @@ namespace SelroLin
                             }
                             catch (Exception ex)
                             {
-                                oPers.Sentencia = "select  ide_fechatermino from FH_Gestion..FH_IncidenciaDetalle  WHERE ID_Incidencia =@id_Incidencia and ID_Proceso =13";
+                                oPers.Sentencia = "select  ide_fechatermino from FH_Gestion..FH_IncidenciaDetalle  WHERE ID_Incidencia =" + Numero(Ticket) + " and ID_Proceso =13";
                                 ds = oPers.BuscaInfo(Coneccion, Transaccion);
                                 if (ds.Tables[0].Rows[0][0] == DBNull.Value)
                                 {
@@ -154,13 +154,13 @@ namespace SelroLin
 
                     if (NodeBolsa.Trim().Length > 0 && Motivo.Trim().Length > 0 && (Id_Aplicacion == 7 && Coneccion.Database == "FH_TELBEDOR"))
                     {
-                        if (Motivo.ToUpper() != "Llegada a sitio".ToUpper() || Motivo.ToUpper() != "Entrega realizada".ToUpper())
+                        if (Motivo.ToUpper() != "Llegada a sitio".ToUpper() && Motivo.ToUpper() != "Entrega realizada".ToUpper())
                         {
                             Resultado = "No se permite No de bolsa y Motivo al mismo tiempo.";
                             return false;
                         }
                     }
-                    if (((Id_Aplicacion == 7 || Id_Aplicacion == 6) && Coneccion.Database == "FH_TELBEDOR") && ((Motivo.ToUpper() != "Llegada a sitio".ToUpper() || Motivo.ToUpper() != "recibido".ToUpper()) && NoOS.Trim().Length > 0))
+                    if (((Id_Aplicacion == 7 || Id_Aplicacion == 6) && Coneccion.Database == "FH_TELBEDOR") && ((Motivo.ToUpper() != "Llegada a sitio".ToUpper() && Motivo.ToUpper() != "recibido".ToUpper()) && NoOS.Trim().Length > 0))
                     {
                         if (iMotivo == 0)
                             iMotivo = 3;
@@ -224,6 +224,7 @@ namespace SelroLin
                     }
 
 
+                    sBase = ds.Tables[0].Rows[0]["Base"].ToString().Trim();
                     if (bool.Parse(ds.Tables[0].Rows[0]["acc_validasalida"].ToString()) == true)
                     {
                         sBase = ds.Tables[0].Rows[0]["Base"].ToString().Trim();
@@ -267,6 +268,7 @@ namespace SelroLin
                                 strSQL = "declare @UltimoProceso int;";
                                 strSQL = strSQL + "select  top 1 @UltimoProceso=id_proceso from fh_gestion..fh_incidenciadetalle with (nolock) where id_incidencia =" + Math.Abs(long.Parse(Ticket)) + "  and id_proceso not in (120,121) order by ide_secuencia desc;";
                                 strSQL = strSQL + "select ide_fechainicio from  fh_gestion..fh_incidenciadetalle  where id_proceso=@UltimoProceso and id_incidencia =" + Math.Abs(long.Parse(Ticket)) + " and Ide_FechaTermino is null";
+                                oPers.Sentencia = strSQL;
                                 ds3 = oPers.BuscaInfo(Coneccion, Transaccion);
 
                                 if (ds3.Tables[0].Rows.Count > 0)
@@ -335,7 +337,7 @@ namespace SelroLin
                                 strSQL += " insert into fh_gestion..fh_incidenciadetalle (ID_IncidenciaDetalle,ID_Incidencia,ID_Proceso,ID_Estatus,ID_Persona,ID_MotivoRetraso,Ide_Secuencia,Ide_FechaInicio,Ide_FechaTermino)";
                                 strSQL = strSQL + " values(@MaxIdInciDet," + Math.Abs(long.Parse(Ticket)) + ",13,1,27,null,5,@FechaProc8," + strFecha + ");";
                             }
-                            if (ds1.Tables[0].Rows[0][0] == DBNull.Value)
+                            if (ds1.Tables[0].Rows.Count > 0 && ds1.Tables[0].Rows[0][0] == DBNull.Value)
                             {
                                 strSQL = strSQL + " update fh_gestion..fh_incidenciadetalle set ide_fechainicio=" + strFecha + ",id_persona=" + Numero(ID_Persona) + ",id_aplicacion=" + Id_Aplicacion.ToString() + ",ide_Latitud='" + Texto(Latitud) + "',ide_Longitud='" + Texto(Longitud) + "'" + "  where id_proceso=8 and id_incidencia=" + Math.Abs(long.Parse(Ticket));
                             }
@@ -379,6 +381,7 @@ namespace SelroLin
                             strSQL = "declare @UltimoProceso int;";
                             strSQL = strSQL + "select  top 1 @UltimoProceso=id_proceso from fh_gestion..fh_incidenciadetalle with (nolock) where id_incidencia =" + Math.Abs(long.Parse(Ticket)) + "  and id_proceso not in (120,121) order by ide_secuencia desc;";
                             strSQL = strSQL + "select ide_fechainicio from  fh_gestion..fh_incidenciadetalle  where id_proceso=@UltimoProceso and id_incidencia =" + Math.Abs(long.Parse(Ticket)) + " and Ide_FechaTermino is null";
+                            oPers.Sentencia = strSQL;
                             ds2 = oPers.BuscaInfo(Coneccion, Transaccion);
                             if (ds2.Tables[0].Rows.Count > 0)
                             {
@@ -719,7 +722,7 @@ namespace SelroLin
 
                 Bitacora("iMotivo  " + iMotivo.ToString());
                 if (Cuenta != "FH_GESTION")
-                    oPers.Sentencia = "select id_Estatus from " + sBase + "..melvifen_incidencia where id_incidencia ='" + Texto(Ticket.Trim()) + "'";
+                    oPers.Sentencia = "select id_Estatus from " + Identificador(Cuenta) + "..melvifen_incidencia where id_incidencia ='" + Texto(Ticket.Trim()) + "'";
                 else
                     oPers.Sentencia = "select id_Estatus from FH_GESTION..FH_INCIDENCIA where id_incidencia =" + Numero(Ticket);
                 ds = oPers.BuscaInfo(oCon, Trn);
