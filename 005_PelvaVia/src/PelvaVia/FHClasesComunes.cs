@@ -274,7 +274,7 @@ namespace PelvaVia
             if (oConnection == null)
             {
                 strConn = "server='" + this.Servidor + "'; user id='sa'; password='YOUR_DB_PASSWORD'; database='" + this.BaseDatos + "'";
-                System.Data.IDbConnection oConexion2 = new System.Data.SqlClient.SqlConnection(strConn);
+                oConnection = new System.Data.SqlClient.SqlConnection(strConn);
             }
 
             string Seperador = "";
