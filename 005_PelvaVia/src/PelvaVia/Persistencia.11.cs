@@ -408,7 +408,11 @@ namespace PelvaVia
 						Trans.Commit();	
 					}
 					else
+					{
+						Trans.Rollback();
+						Oconecc.Close();
 						return false;
+					}
 					
 				} 
 				catch (Exception ex)
@@ -423,6 +427,7 @@ namespace PelvaVia
 		        	string mod = "3B14 Lectura de Archivo";
 		        	EnviaMensaje(Archivo,mensajes, Oconecc, Trans);
 				} 
+				Oconecc.Close();
 				return Procesado;
 			} 
 		}	   
