@@ -88,6 +88,8 @@ namespace PelvaVia
                         // name, its trailing bytes stay after the new text.
                         FileStream file = new FileStream(pathString, FileMode.OpenOrCreate, FileAccess.Write);
                         StreamWriter sw = new StreamWriter(file);
+                        try
+                        {
 
                         string FechaDocume = ds.Tables[0].Rows[0]["C3B14_DocDateTime"].ToString();
                         // The stored date is reformatted as yyyyMMddTHHmmss with a fixed ".001Z"
@@ -172,6 +174,12 @@ namespace PelvaVia
                         // The writer must be closed before translation so the text is flushed to
                         // disk and the translator can read it.
                         sw.Close();
+                        }
+                        finally
+                        {
+                            // Ensures the file handle is released even when building a line throws.
+                            if (sw != null) ((IDisposable)sw).Dispose();
+                        }
 
                         // Prueba para Traducir el Archivo
                         CallTraduction CallTr = new CallTraduction();
