@@ -48,12 +48,15 @@ namespace PelvaVia
             {
                 linea_truncada = "Error al traducir el archivo xml";
                 EnviaMensaje(Archivo, linea_truncada, DbConn, DbTrans);
+                DbTrans.Rollback();
+                DbConn.Close();
                 return false;
             }
 
             int Maximo = 0;
             bool Inserto = false;
             bool Actualizar = false;
+            bool FalloDetalle = false;
             String[] Cadena_Detalle;
             string DOC = "";
             System.String linea = "";
@@ -286,6 +289,7 @@ namespace PelvaVia
                                 if (!oPers.GuardaDet(DbConn, DbTrans))
                                 {
                                     Actualizar = false;
+                                    FalloDetalle = true;
                                 }
                                 else
                                 {
@@ -304,8 +308,9 @@ namespace PelvaVia
                 }
                 archivo3B12.Close();
 
-                if (!Actualizar)
+                if (!Actualizar || FalloDetalle)
                 {
+                    DbTrans.Rollback();
                     return false;
                 }
 
@@ -349,6 +354,10 @@ namespace PelvaVia
                 this.MensajeError = mensajes;
                 string tipoMensaje = "3B12 Lectura de Archivo";
                 EnviaMensaje(Archivo, mensajes, DbConn, DbTrans);
+            }
+            finally
+            {
+                DbConn.Close();
             }
             return Procesado;
         }
