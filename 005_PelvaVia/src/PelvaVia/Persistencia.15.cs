@@ -88,6 +88,8 @@ namespace PelvaVia
             {
                 this.linea_truncada = "Error al traducir el archivo xml";
                 EnviaMensaje(this.Archivo, this.linea_truncada, con, tx);
+                tx.Rollback();
+                con.Close();
                 return false;
             }
 
@@ -95,6 +97,7 @@ namespace PelvaVia
 
             Boolean RecibioCab = false;
             Boolean RecibioDet = false;
+            Boolean FalloDet = false;
 
             string DOC_DocRegId = "";
             string DOC_DocPipId = "";
@@ -382,11 +385,12 @@ namespace PelvaVia
                                 oPers.Sentencia = this.ReemplazaCaractersNoPermitidos(Sinserta);
 
 
-                                // RecibioDet is overwritten on every line, so after the loop it
-                                // reflects only the last SLI record processed.
+                                // RecibioDet reflects the last SLI record; FalloDet keeps any
+                                // earlier failed detail insert.
                                 if (!oPers.GuardaDet(con, tx))
                                 {
                                     RecibioDet = false;
+                                    FalloDet = true;
                                 }
                                 else
                                 {
@@ -408,12 +412,12 @@ namespace PelvaVia
 
                 reader2.Close();
 
-                // With no SLI lines, or a failed last detail insert, the method returns false
-                // before the file name is stored and before the confirmation procedure runs.
-                if (!RecibioDet)
+                // With no SLI lines, or any failed detail insert, the method rolls back and returns
+                // false before the file name is stored and before the confirmation procedure runs.
+                if (!RecibioDet || FalloDet)
                 {
-
-                    return RecibioDet;
+                    tx.Rollback();
+                    return false;
                 }
 
                 //primero armamos el query para sacar el Cab donde se inserto
@@ -448,11 +452,13 @@ namespace PelvaVia
                 {
                     if (rDs.Tables[1].Rows[0][0].ToString() == "0")
                     {                        
+                        RecibioC = true;
                     }
                         else
                     {
                         if (rDs.Tables[1].Rows[0][0].ToString() == "100")
                         {
+                            RecibioC = true;
                         }
                     else if (rDs.Tables[0].Rows[0][0].ToString() == "15")
                         {
@@ -500,6 +506,10 @@ namespace PelvaVia
                 MensajeError = mensajes;
                 string esSQL = "3B12 Lectura de Archivo";
                 EnviaMensaje(this.Archivo, mensajes, con, tx);
+            }
+            finally
+            {
+                con.Close();
             }
 
             return RecibioC;
