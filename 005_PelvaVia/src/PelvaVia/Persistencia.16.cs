@@ -433,8 +433,8 @@ namespace PelvaVia
                                             else
                                             {
                                                 Bitacora("Se guardaron los datos del envio de informacion al SIR");
+                                                blnRes = true;
                                             }
-                                            blnRes = true;
                                         }
 
 
