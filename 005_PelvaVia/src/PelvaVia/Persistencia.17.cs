@@ -984,9 +984,10 @@ namespace PelvaVia
                                     ij++;
                                 }
                             }
-                            // The loop exits on the first UnitOfMeasure for which the counter left
-                            // by the previous loop equals ik. Otherwise the last unit in the
+                            // The loop exits on the UnitOfMeasure whose position in the whole
+                            // document equals ik. Otherwise the last unit in the
                             // document is used.
+                            ij = 0;
                             foreach (XmlNode _nUoM in myXMLDocument.SelectNodes("//uuom:UnitOfMeasure", _nsMgr))
                             {
                                 sUoM = _nUoM.ChildNodes[0].InnerText;
@@ -994,6 +995,7 @@ namespace PelvaVia
                                 {
                                     break;
                                 }
+                                ij++;
                             }
                             foreach (string ArrOriCoun1 in ArrOriCoun)
                             {
