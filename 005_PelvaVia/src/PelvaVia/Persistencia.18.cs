@@ -459,8 +459,8 @@ namespace PelvaVia {
                     if(xDoc.ChildNodes[1].ChildNodes[1].ChildNodes[1].ChildNodes[1].ChildNodes[1].ChildNodes[0].ChildNodes[aux].ChildNodes.Count >= 5) {
                         val = xDoc.ChildNodes[1].ChildNodes[1].ChildNodes[1].ChildNodes[1].ChildNodes[1].ChildNodes[0].ChildNodes[aux].ChildNodes[4].InnerText;
                         writer.WriteElementString("ulc", "PostalCode", null, val);
-                        writer.WriteEndElement();
                     }
+                    writer.WriteEndElement();
                     writer.WriteEndElement();
                     writer.WriteEndElement();
                     writer.WriteEndElement();
@@ -538,20 +538,23 @@ namespace PelvaVia {
                         if(xDoc.SelectNodes("//dl:Instructions", nsmgr).Item(i).ChildNodes[1].InnerText.Trim().Length > 0) {
                             val = xDoc.SelectNodes("//dl:Instructions", nsmgr).Item(i).ChildNodes[1].InnerText.Trim();
                             writer.WriteElementString("dl", "ShippingInstructionsCode", null, val);
-                            writer.WriteEndElement();
                         }
+                        writer.WriteEndElement();
                     }
                     // Each extra instruction block pushes the later children of shipment
                     // information further along. With two or more blocks the two flags are looked
                     // for at 8 and 9. Otherwise they are looked for at 6 or 7, and at 7 or 8.
                     if(xDoc.SelectNodes("//dl:Instructions", nsmgr).Count > 1) {
-                        // When the name does not match, val is left unchanged from the previous
-                        // step.
+                        // When the name does not match, the flag is written empty.
                         if(xDoc.ChildNodes[1].ChildNodes[1].ChildNodes[1].ChildNodes[8].Name == "IsInsuranceRequired")
                             val = xDoc.ChildNodes[1].ChildNodes[1].ChildNodes[1].ChildNodes[8].InnerText;
+                        else
+                            val = "";
                         writer.WriteElementString("IsInsuranceRequired", val);
                         if(xDoc.ChildNodes[1].ChildNodes[1].ChildNodes[1].ChildNodes[9].Name == "IsIntraCompanyTransfer")
                             val = xDoc.ChildNodes[1].ChildNodes[1].ChildNodes[1].ChildNodes[9].InnerText;
+                        else
+                            val = "";
                         writer.WriteElementString("IsIntraCompanyTransfer", val);
                     } else {
                         // A single instruction block leaves insurance at 6. If child 6 is
@@ -932,13 +935,14 @@ namespace PelvaVia {
                             }
                             fy++;
                         }
-                        // fy is not reset and not incremented in this loop. After the loop above
-                        // it holds the number of SAO references passed.
+                        // fy counts the units read in this loop.
+                        fy = 0;
                         foreach(XmlNode node in xDoc.SelectNodes("//uuom:UnitOfMeasure", nsmgr)) {
                             um = node.ChildNodes[0].InnerText;
                             if(fy == k) {
                                 break;
                             }
+                            fy++;
                         }
                         foreach(String s in serie) {
                             writer.WriteStartElement("dl", "ManufacturerProfile", null);
