@@ -185,12 +185,15 @@ namespace PelvaVia
             {
                 linea_truncada = "Error al traducir el archivo xml";
                 EnviaMensaje(Archivo, linea_truncada, sConex, tran);
+                tran.Rollback();
+                sConex.Close();
                 return false;
             }
 
             #region "Declaracion de variables"
             int id = 0;
             bool booDET = false;
+            bool booErrDet = false;
             // variables campos planos
             bool bb3ACK = false;
             string DOC_FunOnCode = "", DOC_DocId = "", DOC_DocDateTime = "", DOC_ReqId = "", DOC_ReqDate = "", DOC_DocRegId = "", DOC_PipId = "";
@@ -354,6 +357,7 @@ namespace PelvaVia
                                 if (oPers.GuardaDet(sConex, tran) == false)
                                 {
                                     booDET = false;
+                                    booErrDet = true;
                                 }
                                 else
                                 {
@@ -372,8 +376,10 @@ namespace PelvaVia
                 }
                 Lectura.Close();
 
-                if (booDET == false)
+                if (booDET == false || booErrDet)
                 {
+                    tran.Rollback();
+                    sConex.Close();
                     return false;
                 }
                 linea_truncada = "Entrara a ejecutar el Sp_B2B4B3";
@@ -425,6 +431,7 @@ namespace PelvaVia
                 EnviaMensaje(Archivo, linea_truncada, sConex, tran);
                 bSW = true;
                 tran.Commit();
+                sConex.Close();
                 return bSW;
             }
             catch (Exception e)
@@ -437,6 +444,7 @@ namespace PelvaVia
                 string sSubProceso = "4B3 Lectura de Archivo";
 
                 EnviaMensaje(Archivo, mensajes, sConex, tran);
+                sConex.Close();
             }
             return bSW;
         }
