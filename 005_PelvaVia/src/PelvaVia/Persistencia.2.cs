@@ -31,6 +31,7 @@ namespace PelvaVia
             bool bGuardoCab = false;
             bool bProceso = false;
             bool BENERROR = false;
+            bool bFalloDet = false;
             //---------------------------------------------------
             string id_cab = "";
             //---------------------------------------------------
@@ -124,7 +125,7 @@ namespace PelvaVia
                 string PipId = "";
                 string DocDateTime = "";
                 string ByerInfo = "";
-                Valida_Es_OTM(CarpetaRcv.Trim() + Archivo.Trim(), ref Es_OTM, ref RegId, ref PipId, ref DocDateTime, ref ByerInfo);
+                Valida_Es_OTM(CarpetaRcv.Trim() + "\\" + Archivo.Trim(), ref Es_OTM, ref RegId, ref PipId, ref DocDateTime, ref ByerInfo);
                 #region Reemplazar enter
                 string texto;
 
@@ -561,6 +562,7 @@ namespace PelvaVia
                                 if (oPers.GuardaDet(iConn, idbtrans) == false)
                                 {
                                     bProceso = false;
+                                    bFalloDet = true;
                                     linea_truncada = "NO se logro el insert del detalle de la 3b11cab";
                                 }
                                 else
@@ -576,8 +578,10 @@ namespace PelvaVia
                 }
                 strTrama.Close();
                 strTrama = null;
-                if (bProceso == false)
+                if (bProceso == false || bFalloDet)
                 {
+                    idbtrans.Rollback();
+                    iConn.Close();
                     return false;
                 }
                 #endregion
@@ -693,12 +697,14 @@ namespace PelvaVia
                 #endregion
 
                 idbtrans.Commit();
+                iConn.Close();
                 return Genero3b3;
 
             }
             catch (Exception Err)
             {
                 idbtrans.Rollback();
+                idbtrans = iConn.BeginTransaction();
                 mensajes = Err.Message + "\n" + linea_truncada;
                 Genero3b3 = false;
                 MensajeError = mensajes;
@@ -719,7 +725,7 @@ namespace PelvaVia
                     }
                    else
                    {
-                        Sinserta = "declare @maxId numeric;select @maxId=isnull(MAX(Id_b2b_archivo),0) from b2b_archivo;";
+                        Sinserta = "declare @maxId numeric;select @maxId=isnull(MAX(Id_b2b_archivo),0)+1 from b2b_archivo;";
                    Sinserta = Sinserta + "insert into b2b_archivo (";
                    Sinserta = Sinserta + "Id_b2b_archivo,";
                    Sinserta = Sinserta + "Arc_nombre,";
@@ -746,6 +752,8 @@ namespace PelvaVia
                 }
             #endregion
                 EnviaMensaje(Archivo, mensajes, iConn, idbtrans);
+                idbtrans.Commit();
+                iConn.Close();
             }
 
             Bitacora("Termina Procesob3b11");
