@@ -36,6 +36,7 @@ namespace PelvaVia
         private string strError = "";
         private string m_Carpeta3b18 = "";
         private string m_EstatusOND = "";
+        private string m_No3b11Cab = "";
 
         /// <summary>
         /// Reads a 3B11 shipping order and reports whether it is OTM, along with the carrier codes.
@@ -157,6 +158,8 @@ namespace PelvaVia
                 if (Archivo.Trim().Length == 0)
                 {
                     Bitacora("Arhivo no proporcionado");
+                    oTran.Rollback();
+                    oConexion.Close();
                     return false;
                 }
                 try
@@ -203,6 +206,7 @@ namespace PelvaVia
                 else
                     oTran.Rollback();
 
+                oConexion.Close();
 
                 return swRes;
             }
@@ -327,8 +331,8 @@ namespace PelvaVia
 
         public string No3b11Cab
         {
-            get { return m_CarpetaDestino; }
-            set { m_CarpetaDestino = value; }
+            get { return m_No3b11Cab; }
+            set { m_No3b11Cab = value; }
         }
 
 
@@ -341,7 +345,7 @@ namespace PelvaVia
         public string EstatusOND
         {
             get { return m_EstatusOND; }
-            set { m_EstatusOND = ""; }
+            set { m_EstatusOND = value; }
         }
 
         public bool UsarSendFTP
