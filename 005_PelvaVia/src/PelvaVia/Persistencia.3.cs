@@ -229,7 +229,7 @@ namespace PelvaVia
                      }
                      else
                      {
-                        Sinserta = "declare @maxId numeric;select @maxId=isnull(MAX(Id_b2b_archivo),0) from b2b_archivo;";
+                        Sinserta = "declare @maxId numeric;select @maxId=isnull(MAX(Id_b2b_archivo),0)+1 from b2b_archivo;";
                         Sinserta += "insert into b2b_archivo (";
                         Sinserta += "Id_b2b_archivo,Arc_nombre,Id_estatus,Arc_fecha,Arc_movimiento,";
                         Sinserta += "Arc_monitor_web,Arc_num_orden) ";
@@ -244,6 +244,11 @@ namespace PelvaVia
                 EnviaMensaje(Archivo, mensajes, coneccion, All_Trans);
                 Bitacora("Termina ProcesaSHON");
                 Bitacora("=============================================================================================");
+            }
+            finally
+            {
+                if (coneccion != null)
+                    coneccion.Close();
             }
 
 
@@ -338,10 +343,10 @@ namespace PelvaVia
                     EscribirArchCalranex.WriteLine(datos.Tables[0].Rows[0]["C3B3_DocRegId"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_DocPipId"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_DocFunCode"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_DocDocId"].ToString().Trim() + "|" + fechaActual + "|" + datos.Tables[0].Rows[0]["C3B3_DocDocVersion"].ToString().Trim() + "|");
                     linea_truncada = "Estaba escribiendo la linea del DOC en el archivo";
 
-                    EscribirArchCalranex.WriteLine(datos.Tables[0].Rows[0]["C3B3_T_RRegId"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_F_RClassCode"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_F_RPartnerId"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_F_RPartnerName"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_F_RChainCode"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_F_RPartClassCode"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_F_RContactName"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_F_REmail"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_F_RTelephone"].ToString().Trim() + "|");
+                    EscribirArchCalranex.WriteLine(datos.Tables[0].Rows[0]["C3B3_F_RRegId"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_F_RClassCode"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_F_RPartnerId"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_F_RPartnerName"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_F_RChainCode"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_F_RPartClassCode"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_F_RContactName"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_F_REmail"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_F_RTelephone"].ToString().Trim() + "|");
                     linea_truncada = "Estaba escribiendo la linea del T_R en el archivo";
 
-                    EscribirArchCalranex.WriteLine(datos.Tables[0].Rows[0]["C3B3_F_RRegId"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_T_RClassCode"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_T_RPartnerId"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_T_RPartnerName"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_T_RChainCode"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_T_RPartClassCode"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_T_RContactName"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_T_REmail"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_T_RTelephone"].ToString().Trim() + "|");
+                    EscribirArchCalranex.WriteLine(datos.Tables[0].Rows[0]["C3B3_T_RRegId"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_T_RClassCode"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_T_RPartnerId"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_T_RPartnerName"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_T_RChainCode"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_T_RPartClassCode"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_T_RContactName"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_T_REmail"].ToString().Trim() + "|" + datos.Tables[0].Rows[0]["C3B3_T_RTelephone"].ToString().Trim() + "|");
                     linea_truncada = "Estaba escribiendo la linea del F_R en el archivo";
 
                     linea_truncada = "Formateara el campo de fecha del SSHMessageDate";
