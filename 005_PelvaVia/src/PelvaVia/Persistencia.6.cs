@@ -228,17 +228,15 @@ namespace PelvaVia
                             else
                                 C3B13_SCHWeight = "1";
 
-                            // The TpAccount column fills both the second and third fields of this
-                            // record. ShipName, though selected, is not written.
+                            // Record 4 carries ShipName, TpAccount and TpLocation.
                             sw.WriteLine(ReemplazaCaractersNoPermitidos( //Resgistro 4
                                                           datos.Tables[0].Rows[0]["C3B13_S_FRegId"].ToString().Trim() + "|"
-                                                        + datos.Tables[0].Rows[0]["C3B13_S_FTpAccount"].ToString().Trim() + "|"
+                                                        + datos.Tables[0].Rows[0]["C3B13_S_FShipName"].ToString().Trim() + "|"
                                                         + datos.Tables[0].Rows[0]["C3B13_S_FTpAccount"].ToString().Trim() + "|"
                                                         + datos.Tables[0].Rows[0]["C3B13_S_FTpLocation"].ToString().Trim() + "|"
                                                         ));
-                            // Record 5 puts the document date (C3B13_DocDateTime) in the slot
-                            // after JobNumber. The ship date computed above is not written to any
-                            // record.
+                            // Record 5 puts the ship date (C3B13_SCHShipDateTime) in the slot
+                            // after JobNumber.
                             sw.WriteLine(ReemplazaCaractersNoPermitidos( //Registro 5
                                                           datos.Tables[0].Rows[0]["C3B13_SCHRegId"].ToString().Trim() + "|"
                                                         + datos.Tables[0].Rows[0]["C3B13_SCHOrderNumber"].ToString().Trim() + "|"
@@ -246,7 +244,7 @@ namespace PelvaVia
                                                         + datos.Tables[0].Rows[0]["C3B13_SCHReferenceCode"].ToString().Trim() + "|"
                                                         + datos.Tables[0].Rows[0]["C3B13_SCHReferenceIdentifier"].ToString().Trim() + "|"
                                                         + datos.Tables[0].Rows[0]["C3B13_SCHJobNumber"].ToString().Trim() + "|"
-                                                        + C3B13_DocDateTime + "|"
+                                                        + C3B13_SCHShipDateTime + "|"
                                                         + C3B13_SCHWeight.Trim() + "|"
                                                         + datos.Tables[0].Rows[0]["C3B13_SCHUom"].ToString().Trim() + "|"
                                                         + datos.Tables[0].Rows[0]["C3B13_SCHConsolodated"].ToString().Trim() + "|"
