@@ -21,16 +21,16 @@ namespace PelvaVia
             float VOlumenCm, VolumenDec;
             try
             {
-                // Values are joined into the markup without XML escaping, so an "&" or "<" in any
-                // field produces a document that is not well-formed.
+                // Name, contact and address values are XML-escaped before being joined into the
+                // markup, so an "&" or "<" in them keeps the document well-formed.
                 sXML = "<?xml version=\"1.0\"?>" + Environment.NewLine;
                 sXML = sXML + "<!DOCTYPE Pip3B13ShippingOrderConfirmationNotification SYSTEM  \"3B13_MS_V01_04_ShippingOrderConfirmationNotification.dtd\">" + Environment.NewLine;
                 sXML = sXML + "<Pip3B13ShippingOrderConfirmationNotification>" + Environment.NewLine;
                 sXML = sXML + "   <fromRole>" + Environment.NewLine;
                 sXML = sXML + "      <PartnerRoleDescription>" + Environment.NewLine;
                 sXML = sXML + "         <ContactInformation>" + Environment.NewLine;
-                sXML = sXML + "            <contactName>" + dsOTM.Tables[0].Rows[0]["C3B13_F_RContactName"].ToString().Trim() + "</contactName>" + Environment.NewLine;
-                sXML = sXML + "            <EmailAddress>" + dsOTM.Tables[0].Rows[0]["C3B13_F_REmail"].ToString().Trim() + "</EmailAddress>" + Environment.NewLine;
+                sXML = sXML + "            <contactName>" + System.Security.SecurityElement.Escape(dsOTM.Tables[0].Rows[0]["C3B13_F_RContactName"].ToString().Trim()) + "</contactName>" + Environment.NewLine;
+                sXML = sXML + "            <EmailAddress>" + System.Security.SecurityElement.Escape(dsOTM.Tables[0].Rows[0]["C3B13_F_REmail"].ToString().Trim()) + "</EmailAddress>" + Environment.NewLine;
                 sXML = sXML + "            <telephoneNumber>" + dsOTM.Tables[0].Rows[0]["C3B13_F_RTelephone"].ToString().Trim() + "</telephoneNumber>" + Environment.NewLine;
                 sXML = sXML + "         </ContactInformation>" + Environment.NewLine;
                 sXML = sXML + "         <GlobalPartnerRoleClassificationCode>Shipping Provider</GlobalPartnerRoleClassificationCode>" + Environment.NewLine;
@@ -61,10 +61,8 @@ namespace PelvaVia
                 sXML = sXML + "         </containerTotalCount>" + Environment.NewLine;
                 sXML = sXML + "         <DateInformation>" + Environment.NewLine;
                 sXML = sXML + "            <actualShipDate>" + Environment.NewLine;
-                // The same C3B13_DocDateTime value is used again for
-                // thisDocumentGenerationDateTime near the end, so the ship date and the generation
-                // date are always equal.
-                sXML = sXML + "               <DateTimeStamp>" + string.Format("{0:yyyyMMddTHHmmss.000Z}", DateTime.Parse(dsOTM.Tables[0].Rows[0]["C3B13_DocDateTime"].ToString().Trim())) + "</DateTimeStamp>" + Environment.NewLine;
+                // The actual ship date is the ship date C3B13_SCHShipDateTime.
+                sXML = sXML + "               <DateTimeStamp>" + string.Format("{0:yyyyMMddTHHmmss.000Z}", DateTime.Parse(dsOTM.Tables[0].Rows[0]["C3B13_SCHShipDateTime"].ToString().Trim())) + "</DateTimeStamp>" + Environment.NewLine;
                 sXML = sXML + "            </actualShipDate>" + Environment.NewLine;
                 sXML = sXML + "         </DateInformation>" + Environment.NewLine;
                 sXML = sXML + "         <freightTotalPhysicalDimension>" + Environment.NewLine;
@@ -165,7 +163,7 @@ namespace PelvaVia
                 sXML = sXML + "               <PartnerDescription>" + Environment.NewLine;
                 sXML = sXML + "                  <BusinessDescription>" + Environment.NewLine;
                 sXML = sXML + "                     <businessName>" + Environment.NewLine;
-                sXML = sXML + "                        <FreeFormText>" + dsOTM.Tables[0].Rows[0]["C3B13_SCHTransportedName"].ToString().Trim() + "</FreeFormText>" + Environment.NewLine;
+                sXML = sXML + "                        <FreeFormText>" + System.Security.SecurityElement.Escape(dsOTM.Tables[0].Rows[0]["C3B13_SCHTransportedName"].ToString().Trim()) + "</FreeFormText>" + Environment.NewLine;
                 sXML = sXML + "                     </businessName>" + Environment.NewLine;
                 DataRow drPallet;
                 // With pallets, one PartnerBusinessIdentification is written per row of table 2,
@@ -233,25 +231,25 @@ namespace PelvaVia
                 sXML = sXML + "            <PartnerDescription>" + Environment.NewLine;
                 sXML = sXML + "               <BusinessDescription>" + Environment.NewLine;
                 sXML = sXML + "                  <businessName>" + Environment.NewLine;
-                sXML = sXML + "                     <FreeFormText>" + dsOTM.Tables[0].Rows[0]["C3B11_SOHShipTo"].ToString().Trim() + "</FreeFormText>" + Environment.NewLine;
+                sXML = sXML + "                     <FreeFormText>" + System.Security.SecurityElement.Escape(dsOTM.Tables[0].Rows[0]["C3B11_SOHShipTo"].ToString().Trim()) + "</FreeFormText>" + Environment.NewLine;
                 sXML = sXML + "                  </businessName>" + Environment.NewLine;
                 sXML = sXML + "               </BusinessDescription>" + Environment.NewLine;
                 sXML = sXML + "               <GlobalPartnerClassificationCode>End User</GlobalPartnerClassificationCode>" + Environment.NewLine;
                 sXML = sXML + "               <ContactInformation>" + Environment.NewLine;
-                sXML = sXML + "                  <contactName>" + dsOTM.Tables[0].Rows[0]["C3B11_SOHShipToContactName"].ToString().Trim() + "</contactName>" + Environment.NewLine;
+                sXML = sXML + "                  <contactName>" + System.Security.SecurityElement.Escape(dsOTM.Tables[0].Rows[0]["C3B11_SOHShipToContactName"].ToString().Trim()) + "</contactName>" + Environment.NewLine;
                 sXML = sXML + "                  <telephoneNumber>" + dsOTM.Tables[0].Rows[0]["C3B11_SOHShipToTelephone"].ToString().Trim() + "</telephoneNumber>" + Environment.NewLine;
                 sXML = sXML + "               </ContactInformation>" + Environment.NewLine;
                 sXML = sXML + "               <PhysicalLocation>" + Environment.NewLine;
                 sXML = sXML + "                  <PhysicalAddress>" + Environment.NewLine;
                 sXML = sXML + "                     <addressLine1>" + Environment.NewLine;
-                sXML = sXML + "                        <FreeFormText>" + dsOTM.Tables[0].Rows[0]["C3B11_SOHShipToAdd1"].ToString().Trim() + "</FreeFormText>" + Environment.NewLine;
+                sXML = sXML + "                        <FreeFormText>" + System.Security.SecurityElement.Escape(dsOTM.Tables[0].Rows[0]["C3B11_SOHShipToAdd1"].ToString().Trim()) + "</FreeFormText>" + Environment.NewLine;
                 sXML = sXML + "                     </addressLine1>" + Environment.NewLine;
                 sXML = sXML + "                     <cityName>" + Environment.NewLine;
-                sXML = sXML + "                        <FreeFormText>" + dsOTM.Tables[0].Rows[0]["C3B11_SOHShipToCity"].ToString().Trim() + "</FreeFormText>" + Environment.NewLine;
+                sXML = sXML + "                        <FreeFormText>" + System.Security.SecurityElement.Escape(dsOTM.Tables[0].Rows[0]["C3B11_SOHShipToCity"].ToString().Trim()) + "</FreeFormText>" + Environment.NewLine;
                 sXML = sXML + "                     </cityName>" + Environment.NewLine;
                 sXML = sXML + "                     <GlobalCountryCode>" + dsOTM.Tables[0].Rows[0]["C3B11_SOHShipToCountry"].ToString().Trim() + "</GlobalCountryCode>" + Environment.NewLine;
                 sXML = sXML + "                     <postOfficeBoxIdentifier>" + Environment.NewLine;
-                sXML = sXML + "                        <FreeFormText>" + dsOTM.Tables[0].Rows[0]["C3B11_SOHShipToPostal"].ToString().Trim() + "</FreeFormText>" + Environment.NewLine;
+                sXML = sXML + "                        <FreeFormText>" + System.Security.SecurityElement.Escape(dsOTM.Tables[0].Rows[0]["C3B11_SOHShipToPostal"].ToString().Trim()) + "</FreeFormText>" + Environment.NewLine;
                 sXML = sXML + "                     </postOfficeBoxIdentifier>" + Environment.NewLine;
                 sXML = sXML + "                     <regionName>" + Environment.NewLine;
                 sXML = sXML + "                        <FreeFormText>NA</FreeFormText>" + Environment.NewLine;
