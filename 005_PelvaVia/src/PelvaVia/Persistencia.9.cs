@@ -129,11 +129,13 @@ namespace PelvaVia
 					linea_truncada = "Error al traducir el archivo xml: " + callTraduction.Error;
 					this.Bitacora(linea_truncada);
 					EnviaMensaje(Archivo,  linea_truncada,Conn, Tran);
+					Tran.Rollback();
 					return false;
 				}	
 				///Aqui Iran todas las variables de lectura de ArchivoTipo
 				Int32 secline=0;
 				Boolean grabado =false;
+				Boolean detFallido = false;
 				Boolean GrabaB2d = false;
 				string L3B2 = "";
 				string DOCDATE = "",	DOCDOC = "",	DOCFON = "",	DOCPIP = "",	DOCREG = "";
@@ -425,6 +427,7 @@ namespace PelvaVia
 								else
 								{
 									grabado = false;
+									detFallido = true;
 									// This break leaves the switch only; the loop keeps reading.
 									// grabado therefore reflects the last ASI line processed.
 									break;
@@ -494,9 +497,10 @@ namespace PelvaVia
 					}
 				}
 				sr.Close();
-				// The file is rejected when the last item line was not saved.
-				if (!grabado)
+				// The file is rejected when the last item line or any earlier one was not saved.
+				if (!grabado || detFallido)
 				{
+					Tran.Rollback();
 					return false;
 				}
 				else
@@ -537,7 +541,11 @@ namespace PelvaVia
 			}
 			catch (Exception e)
 			{
-				Tran.Rollback();
+				if (Tran != null)
+				{
+					Tran.Rollback();
+					Tran = Conn.BeginTransaction();
+				}
 				this.mensajes = e.Message + "\n" + this.linea_truncada;
 				resultado = false;
 				this.MensajeError = mensajes;
@@ -564,7 +572,7 @@ namespace PelvaVia
 					}
 					else
 					{
-						Sinserta = "declare @maxId numeric;select @maxId=isnull(MAX(Id_b2b_archivo),0) from b2b_archivo;";
+						Sinserta = "declare @maxId numeric;select @maxId=isnull(MAX(Id_b2b_archivo),0)+1 from b2b_archivo;";
 						Sinserta = Sinserta + "insert into b2b_archivo (";
 						Sinserta = Sinserta + "Id_b2b_archivo,Arc_nombre,Id_estatus,Arc_fecha,Arc_movimiento,";
 						Sinserta = Sinserta + "Arc_monitor_web,Arc_num_orden) ";
@@ -596,7 +604,7 @@ namespace PelvaVia
 						}
 						else
 						{
-							Sinserta = "declare @maxId numeric;select @maxId=isnull(MAX(Id_b2b_archivo),0) from b2b_archivo;";
+							Sinserta = "declare @maxId numeric;select @maxId=isnull(MAX(Id_b2b_archivo),0)+1 from b2b_archivo;";
 							Sinserta = Sinserta + "insert into b2b_archivo (";
 							Sinserta = Sinserta + "Id_b2b_archivo,Arc_nombre,Id_estatus,Arc_fecha,Arc_movimiento,";
 							Sinserta = Sinserta + "Arc_monitor_web,Arc_num_orden) ";
@@ -613,6 +621,11 @@ namespace PelvaVia
 				
 				// A notification is sent for every caught exception, whatever status was recorded.
 				this.EnviaMensaje(this.Archivo, mensajes, Conn, Tran);
+				if (Tran != null) Tran.Commit();
+			}
+			finally
+			{
+				if (Conn != null) Conn.Close();
 			}
 			return resultado;
 		}

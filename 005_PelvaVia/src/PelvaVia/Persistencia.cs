@@ -702,7 +702,7 @@ namespace PelvaVia
                     }
                     else
                     {
-                        Sinserta = "declare @maxId numeric;select @maxId=isnull(MAX(Id_b2b_archivo),0) from b2b_archivo;";
+                        Sinserta = "declare @maxId numeric;select @maxId=isnull(MAX(Id_b2b_archivo),0)+1 from b2b_archivo;";
                         Sinserta += "insert into b2b_archivo (";
                         Sinserta += "Id_b2b_archivo,Arc_nombre,Id_estatus,Arc_fecha,Arc_movimiento,";
                         Sinserta += "Arc_monitor_web,Arc_num_orden) ";
