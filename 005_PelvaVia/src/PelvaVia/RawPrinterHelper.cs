@@ -114,9 +114,9 @@ namespace PelvaVia
          // the string to ANSI text.
          pBytes = Marshal.StringToCoTaskMemAnsi(szString);
          // Send the converted ANSI string to the printer.
-         SendBytesToPrinter(szPrinterName, pBytes, dwCount);
+         bool success = SendBytesToPrinter(szPrinterName, pBytes, dwCount);
          Marshal.FreeCoTaskMem(pBytes);
-         return true;
+         return success;
       }
    }
 }
