@@ -89,6 +89,7 @@ namespace PelvaVia
             catch (Exception ex)
             {
                 Bitacora("PocesaB2B_3c9" + ex.Message);
+                try { Rollback(); } catch (Exception exRollback) { Bitacora("PocesaB2B_3c9" + exRollback.Message); }
             }
 
             return resultado;
