@@ -141,7 +141,7 @@ namespace PelvaVia
              // its last value to mensajes, so each marker should describe the step just reached.
              linea_truncada = "Estaba escribiendo la linea del DOC en el archivo";
 
-             strm.WriteLine(muestra.Tables[0].Rows[0]["C3B3_T_RRegId"].ToString().Trim()     +"|"
+             strm.WriteLine(muestra.Tables[0].Rows[0]["C3B3_F_RRegId"].ToString().Trim()     +"|"
              +muestra.Tables[0].Rows[0]["C3B3_F_RClassCode"].ToString().Trim()   +"|"
              +muestra.Tables[0].Rows[0]["C3B3_F_RPartnerId"].ToString().Trim()   +"|"
              +muestra.Tables[0].Rows[0]["C3B3_F_RPartnerName"].ToString().Trim()+"|"
@@ -153,7 +153,7 @@ namespace PelvaVia
 
              linea_truncada = "Estaba escribiendo la linea del T_R en el archivo";
             
-              strm.WriteLine(muestra.Tables[0].Rows[0]["C3B3_F_RRegId"].ToString().Trim()     +"|"
+              strm.WriteLine(muestra.Tables[0].Rows[0]["C3B3_T_RRegId"].ToString().Trim()     +"|"
               +muestra.Tables[0].Rows[0]["C3B3_T_RClassCode"].ToString().Trim()   +"|"
               +muestra.Tables[0].Rows[0]["C3B3_T_RPartnerId"].ToString().Trim()   +"|"
               +muestra.Tables[0].Rows[0]["C3B3_T_RPartnerName"].ToString().Trim()+"|"

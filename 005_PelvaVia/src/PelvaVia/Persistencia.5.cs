@@ -186,7 +186,7 @@ namespace PelvaVia
 
                 linea_truncada = "Estaba escribiendo la linea del DOC en el archivo";
 
-                msErrores.WriteLine(ReemplazaCaractersNoPermitidos(oDatosF.Tables[0].Rows[0]["C3B3_T_RRegId"].ToString().Trim() + "|" +
+                msErrores.WriteLine(ReemplazaCaractersNoPermitidos(oDatosF.Tables[0].Rows[0]["C3B3_F_RRegId"].ToString().Trim() + "|" +
                                         oDatosF.Tables[0].Rows[0]["C3B3_F_RClassCode"].ToString().Trim() + "|" +
                                         oDatosF.Tables[0].Rows[0]["C3B3_F_RPartnerId"].ToString().Trim() + "|" +
                                         oDatosF.Tables[0].Rows[0]["C3B3_F_RPartnerName"].ToString().Trim() + "|" +
@@ -199,7 +199,7 @@ namespace PelvaVia
                 linea_truncada = "Estaba escribiendo la linea del T_R en el archivo";
 
 
-                msErrores.WriteLine(ReemplazaCaractersNoPermitidos(oDatosF.Tables[0].Rows[0]["C3B3_F_RRegId"].ToString().Trim() + "|" +
+                msErrores.WriteLine(ReemplazaCaractersNoPermitidos(oDatosF.Tables[0].Rows[0]["C3B3_T_RRegId"].ToString().Trim() + "|" +
                                         oDatosF.Tables[0].Rows[0]["C3B3_T_RClassCode"].ToString().Trim() + "|" +
                                         oDatosF.Tables[0].Rows[0]["C3B3_T_RPartnerId"].ToString().Trim() + "|" +
                                         oDatosF.Tables[0].Rows[0]["C3B3_T_RPartnerName"].ToString().Trim() + "|" +

@@ -98,7 +98,7 @@ namespace PelvaVia
 					if(odtsRows0.Tables[odtsRows0.Tables.Count-1].Rows[0]["Fecha_3b13"] != System.DBNull.Value)						
 						Fecha3b13=odtsRows0.Tables[odtsRows0.Tables.Count-1].Rows[0]["Fecha_3b13"].ToString().Trim();
 					else
-						ContactoPOD="";
+						Fecha3b13="";
 
 
 					result=true;
@@ -228,12 +228,12 @@ namespace PelvaVia
 				m_streamWriter.WriteLine(ReemplazaCaractersNoPermitidos(Rsw3b3.Tables[0].Rows[0]["C3B3_DocRegId"].ToString().Trim() + "|" + Rsw3b3.Tables[0].Rows[0]["C3B3_DocPipId"].ToString().Trim() + "|" + Rsw3b3.Tables[0].Rows[0]["C3B3_DocFunCode"].ToString().Trim() + "|" +
 					Rsw3b3.Tables[0].Rows[0]["C3B3_DocDocId"].ToString().Trim() + "|" + FechaDoc + "|" + Rsw3b3.Tables[0].Rows[0]["C3B3_DocDocVersion"].ToString().Trim() + "|"));
 				linea_truncada="Estaba escribiendo la linea del DOC en el archivo";
-				m_streamWriter.WriteLine(ReemplazaCaractersNoPermitidos(Rsw3b3.Tables[0].Rows[0]["C3B3_T_RRegId"].ToString().Trim() + "|" + Rsw3b3.Tables[0].Rows[0]["C3B3_F_RClassCode"].ToString().Trim() + "|" + 
+				m_streamWriter.WriteLine(ReemplazaCaractersNoPermitidos(Rsw3b3.Tables[0].Rows[0]["C3B3_F_RRegId"].ToString().Trim() + "|" + Rsw3b3.Tables[0].Rows[0]["C3B3_F_RClassCode"].ToString().Trim() + "|" + 
 					Rsw3b3.Tables[0].Rows[0]["C3B3_F_RPartnerId"].ToString().Trim() + "|" + Rsw3b3.Tables[0].Rows[0]["C3B3_F_RPartnerName"].ToString().Trim() + "|" + Rsw3b3.Tables[0].Rows[0]["C3B3_F_RChainCode"].ToString().Trim() + "|" +
 					Rsw3b3.Tables[0].Rows[0]["C3B3_F_RPartClassCode"].ToString().Trim() + "|" + Rsw3b3.Tables[0].Rows[0]["C3B3_F_RContactName"].ToString().Trim() + "|" + Rsw3b3.Tables[0].Rows[0]["C3B3_F_REmail"].ToString().Trim() + "|" +
 					Rsw3b3.Tables[0].Rows[0]["C3B3_F_RTelephone"].ToString().Trim() + "|"));
 				linea_truncada="Estaba escribiendo la linea del T_R en el archivo";
-				m_streamWriter.WriteLine(ReemplazaCaractersNoPermitidos(Rsw3b3.Tables[0].Rows[0]["C3B3_F_RRegId"].ToString().Trim() + "|" + Rsw3b3.Tables[0].Rows[0]["C3B3_T_RClassCode"].ToString().Trim() + "|" + 
+				m_streamWriter.WriteLine(ReemplazaCaractersNoPermitidos(Rsw3b3.Tables[0].Rows[0]["C3B3_T_RRegId"].ToString().Trim() + "|" + Rsw3b3.Tables[0].Rows[0]["C3B3_T_RClassCode"].ToString().Trim() + "|" + 
 					Rsw3b3.Tables[0].Rows[0]["C3B3_T_RPartnerId"].ToString().Trim() + "|" + Rsw3b3.Tables[0].Rows[0]["C3B3_T_RPartnerName"].ToString().Trim() + "|" + Rsw3b3.Tables[0].Rows[0]["C3B3_T_RChainCode"].ToString().Trim() + "|" +
 					Rsw3b3.Tables[0].Rows[0]["C3B3_T_RPartClassCode"].ToString().Trim() + "|" + Rsw3b3.Tables[0].Rows[0]["C3B3_T_RContactName"].ToString().Trim() + "|" + Rsw3b3.Tables[0].Rows[0]["C3B3_T_REmail"].ToString().Trim() + "|" +
 					Rsw3b3.Tables[0].Rows[0]["C3B3_T_RTelephone"].ToString().Trim() + "|"));
@@ -321,7 +321,7 @@ namespace PelvaVia
 					linea_truncada="Se envio por FTP el archivo";
 
 					cadena_salida="update B2B_3B3CAB set C3B3_Archivo = '" + EscapaComillas(strCannon) + "'";
-					cadena_salida=cadena_salida + "where id_incidencia='" + Incidencia + "' and C3B3_SSHShipCode='SSG'";
+					cadena_salida=cadena_salida + "where Id_B2B_3B3_Cab='" + EscapaComillas(Rsw3b3.Tables[0].Rows[0]["Id_B2B_3B3_cab"].ToString().Trim()) + "' and C3B3_SSHShipCode='SSG'";
 					oPers.Sentencia =cadena_salida;
 					oPers.Muestra(Trans, Oconecc);
 
@@ -480,14 +480,14 @@ namespace PelvaVia
 							else
 								sWeight="0";
 
-							writer.WriteLine(ReemplazaCaractersNoPermitidos(Rsw3b13.Tables[0].Rows[0]["C3B13_S_FRegId"].ToString().Trim() + "|" + Rsw3b13.Tables[0].Rows[0]["C3B13_S_FTpAccount"].ToString().Trim() + "|" + 
+							writer.WriteLine(ReemplazaCaractersNoPermitidos(Rsw3b13.Tables[0].Rows[0]["C3B13_S_FRegId"].ToString().Trim() + "|" + Rsw3b13.Tables[0].Rows[0]["C3B13_S_FShipName"].ToString().Trim() + "|" + 
 								Rsw3b13.Tables[0].Rows[0]["C3B13_S_FTpAccount"].ToString().Trim() + "|" + Rsw3b13.Tables[0].Rows[0]["C3B13_S_FTpLocation"].ToString().Trim() + "|"));
 
 
-							// The SCH line reuses the document date FechaDocumento.
+							// The SCH line carries the ship date dDate.
 							writer.WriteLine(ReemplazaCaractersNoPermitidos(Rsw3b13.Tables[0].Rows[0]["C3B13_SCHRegId"].ToString().Trim() + "|" + Rsw3b13.Tables[0].Rows[0]["C3B13_SCHOrderNumber"].ToString().Trim() + "|" + 
 								sDate + "|" + Rsw3b13.Tables[0].Rows[0]["C3B13_SCHReferenceCode"].ToString().Trim() + "|" + Rsw3b13.Tables[0].Rows[0]["C3B13_SCHReferenceIdentifier"].ToString().Trim() + "|" +
-								Rsw3b13.Tables[0].Rows[0]["C3B13_SCHJobNumber"].ToString().Trim() + "|" + FechaDocumento + "|" + sWeight.Trim() + "|" +
+								Rsw3b13.Tables[0].Rows[0]["C3B13_SCHJobNumber"].ToString().Trim() + "|" + dDate + "|" + sWeight.Trim() + "|" +
 								Rsw3b13.Tables[0].Rows[0]["C3B13_SCHUom"].ToString().Trim() + "|" + Rsw3b13.Tables[0].Rows[0]["C3B13_SCHConsolodated"].ToString().Trim() + "|" +
 								Rsw3b13.Tables[0].Rows[0]["C3B13_SCHMerged"].ToString().Trim() + "|" + Rsw3b13.Tables[0].Rows[0]["C3B13_SCHPartial"].ToString().Trim() + "|" +
 								Rsw3b13.Tables[0].Rows[0]["C3B13_SCHShipCode"].ToString().Trim() + "|" + Rsw3b13.Tables[0].Rows[0]["C3B13_SCHRouting"].ToString().Trim() + "|" +
