@@ -94,9 +94,9 @@ namespace clsDGI_Lectora
 
                 //Genera el archivo con la ubicacion direccionada por el sp_FHL_TransaccionComportamiento_Consulta Trc_Valor
                 ArchivoRuta = dtsRuta.Tables[dtsRuta.Tables.Count - 1].Rows[0]["Trc_Valor"] + @"\" + v_C3B3_Archivo_Nombre;
-                // Opened in append mode, so if the name already exists the new XML is added to the
-                // end of that file.
-                using (StreamWriter swaDatos = new StreamWriter(ArchivoRuta, true))
+                // Opened in overwrite mode, so if the name already exists that file is replaced by
+                // the new XML.
+                using (StreamWriter swaDatos = new StreamWriter(ArchivoRuta, false))
                 {
                     swaDatos.WriteLine(XML);
                     swaDatos.Close();
