@@ -163,10 +163,12 @@ public class clsFHL_ClaseBase
     protected bool BeginTransaction()
     {
         bool regresa = false;
-        if (oTran == null && oConexion == null)
+        if (oTran == null)
         {
             try
             {
+                if (oConexion != null)
+                    oConexion.Dispose();
                 oConexion = new SqlConnection(connectionString);
                 oConexion.Open();
                 oTran = oConexion.BeginTransaction();
