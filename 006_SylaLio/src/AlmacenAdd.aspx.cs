@@ -165,7 +165,7 @@ namespace SylaLio
             {
                 if (dgi == "")
                 {
-                    dgi = "0";
+                    dgi = chkdgi.Checked ? "1" : "0";
                 }
                 // Add Record
                 strSQL = "exec sp_WebCat_AlmacenEdit '" + Texto(txtDescripcion.Text) + "','" + Texto(txtCalle.Text) + "',";
