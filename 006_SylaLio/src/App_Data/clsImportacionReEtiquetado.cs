@@ -244,6 +244,8 @@ namespace SylaLio.App_Data
             }
             else
             {
+                SqlTran.Rollback();
+                Cnn.Close();
                 generaDataSetError(1, "No hay ningún archivo para procesar.");
                 return false;
             }
@@ -296,7 +298,7 @@ namespace SylaLio.App_Data
                                 case tipoDeDatos.tFloat:
                                     try
                                     {
-                                        sbvalorCelda = float.Parse(archivoXls.GetCellValue(noDeLinea, currentCol).ToString().Trim()).ToString();
+                                        sbvalorCelda = double.Parse(archivoXls.GetCellValue(noDeLinea, currentCol).ToString().Trim()).ToString();
                                     }
                                     catch (Exception ex)
                                     {
