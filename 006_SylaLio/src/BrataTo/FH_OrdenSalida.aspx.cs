@@ -171,7 +171,10 @@ namespace BrataTo
 			cmbProducto.DataValueField="claveproducto";
 			cmbProducto.DataSource=SylaLio.clsPersLorraVio.BuscaInfoTabla(lsServidor,lsBase,lsQry).DefaultView;
 			DataBind();
-			Ed_Producto.Text=cmbProducto.SelectedItem.Text.Substring(0,19);
+			if (cmbProducto.SelectedItem != null)
+			{
+				Ed_Producto.Text=cmbProducto.SelectedItem.Text.Substring(0,19);
+			}
 
 		}
 		#region GR_Cabecera
@@ -179,6 +182,10 @@ namespace BrataTo
 		private void Gr_Cabecera_ItemCommand(object source, System.Web.UI.WebControls.DataGridCommandEventArgs e)
 		{
 			string lsdb;
+			if (e.Item.ItemType == ListItemType.Pager)
+			{
+				return;
+			}
 			lsdb=e.Item.Cells[0].Text;
 			Session.Add("OrdenSalida",lsdb);
 			Session.Add("Accion","GCabecera");
@@ -243,6 +250,10 @@ namespace BrataTo
 		private void Gr_Detalle_ItemCommand(object source, System.Web.UI.WebControls.DataGridCommandEventArgs e)
 		{
 			string lsdbcp;
+			if (e.Item.ItemType == ListItemType.Pager)
+			{
+				return;
+			}
 			lsdbcp=e.Item.Cells[0].Text;
 			Session.Add("OrdenSalidaDetalleProducto",lsdbcp);
 			Session.Add("Accion","GDetalle");
@@ -252,7 +263,7 @@ namespace BrataTo
 			{
 				cmbProducto.Items.FindByValue(lsdbcp).Selected=true;
 				Ed_Producto.Text=cmbProducto.SelectedValue.ToString();
-				if (e.Item.Cells[1].Text != "")
+				if (e.Item.Cells[1].Text != "" && e.Item.Cells[1].Text != "&nbsp;")
 				{
 					cmbEstatusDetalle.ClearSelection();
 					cmbEstatusDetalle.Items.FindByValue(e.Item.Cells[1].Text).Selected=true;
