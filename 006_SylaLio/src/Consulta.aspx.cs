@@ -91,7 +91,7 @@ namespace SylaLio
 				}
 
                 DataRow  dr = myTable.NewRow();
-				System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(xmlNombre);
+				System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(TheFile != null ? TheFile.FullName : xmlNombre);
 				reader.XmlResolver = null;
 				while (reader.Read()) 
 				{
@@ -216,6 +216,8 @@ namespace SylaLio
             OdbcConnection thisConnection = new OdbcConnection(conString);
             OdbcDataAdapter da = new OdbcDataAdapter(fsQry.Replace(",MostrarAntiguedad", ""), thisConnection);
             thisConnection.Open();
+            try
+            {
 
             dsTemp = new DataSet(); 
             dsReporte = new DataSet();
@@ -1030,8 +1032,11 @@ namespace SylaLio
                             String Producto = "";
                             int ticketCant = 1;
                             int jobCant = 1;
-                            Job = dsDataset.Tables[0].Rows[0]["Ticket"].ToString();
-                            Producto = dsDataset.Tables[0].Rows[0]["ClaveProducto"].ToString();
+                            if (dsDataset.Tables[0].Rows.Count > 0)
+                            {
+                                Job = dsDataset.Tables[0].Rows[0]["Ticket"].ToString();
+                                Producto = dsDataset.Tables[0].Rows[0]["ClaveProducto"].ToString();
+                            }
                             foreach (DataRow dr1 in dsDataset.Tables[0].Rows)
                             {
                                 for (int i = 0; i < Int32.Parse(dr1["Cantidad"].ToString()); i++)
@@ -1781,6 +1786,11 @@ namespace SylaLio
                         }
                     }	
 				}
+            }
+            finally
+            {
+                thisConnection.Close();
+            }
 		}
 
         private void GeneraArchivo()
