@@ -36,7 +36,7 @@ namespace SylaLio {
             lbTitulo.Text = oPers.GetHeader(0, this.ToString(), "lbTitulo" + Session["sReporte"].ToString().Trim());
 
             CargaGrid(Session["sServidor"].ToString(), Session["sBase"].ToString(), Session["sQry"].ToString(), Session["sReporte"].ToString());
-            string abc = Session["lang"].ToString();
+            string abc = Session["lang"] == null ? null : Session["lang"].ToString();
             if (abc != null) {
                 if (Session["lang"] == null) { Session.Add("lang", abc); }
                 if (abc != "") {
@@ -52,7 +52,7 @@ namespace SylaLio {
             }
         }
         protected override void InitializeCulture() {
-            String selectedLanguage = Session["lang"].ToString();
+            String selectedLanguage = Session["lang"] == null ? null : Session["lang"].ToString();
             if (selectedLanguage != null) {
                 if (selectedLanguage != "") {
                     try {
@@ -199,7 +199,12 @@ namespace SylaLio {
 
 
             CreaTmpTabla();
-            cmd.Fill(dsTemp, lsDataset);
+            try {
+                cmd.Fill(dsTemp, lsDataset);
+            } finally {
+                cmd.Dispose();
+                cnn.Dispose();
+            }
             dt = dsTemp.Tables[lsDataset];
             if (dt.Rows.Count > 0) {
                 foreach (DataRow dr in dsTemp.Tables[0].Rows) {
