@@ -47,7 +47,7 @@ namespace SylaLio
                 LlenaComboEstatusCliente();
                 LlenaComboAreaLaboral();
 
-                if (Session["NoPersona"] != DBNull.Value && Session["NoPersona"].ToString() != "0")
+                if (Session["NoPersona"] != null && Session["NoPersona"] != DBNull.Value && Session["NoPersona"].ToString() != "0")
                 {
                     BuscaPersona(Session["NoPersona"].ToString().Trim());
                 }
@@ -58,7 +58,7 @@ namespace SylaLio
                 }
             }
 
-            String cultura = Session["lang"].ToString();
+            String cultura = Session["lang"] == null ? null : Session["lang"].ToString();
             if (cultura != null)
             {
                 if(Session["lang"] == null) Session.Add("lang",cultura);
@@ -220,8 +220,10 @@ namespace SylaLio
 
                 string sConectionString;
                 sConectionString = "server='" + sServidor.Trim() + "'; user id='sa'; password='<password>'; database='" + sBaseDatos.Trim() + "'";
-                System.Data.IDbConnection oConexion = new System.Data.SqlClient.SqlConnection(sConectionString);
-                oConexion.Open();
+                using (System.Data.IDbConnection oConexion = new System.Data.SqlClient.SqlConnection(sConectionString))
+                {
+                    oConexion.Open();
+                }
                 
                     oPers.Servidor = Session["sServidor"].ToString();
 
