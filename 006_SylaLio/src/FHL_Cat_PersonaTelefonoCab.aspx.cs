@@ -275,6 +275,14 @@ namespace SylaLio
                 oPers.ShowMessage(("Ingrese la Fecha de Verificación."), this);
                 return;
             }
+            DateTime fechaValida;
+            if (!DateTime.TryParse(TxtFechaEntregado.Text, out fechaValida)
+                || !DateTime.TryParse(TxtFechaActivacion.Text, out fechaValida)
+                || !DateTime.TryParse(TxtFechaVerificacion.Text, out fechaValida))
+            {
+                oPers.ShowMessage(("Ingrese una fecha válida."), this);
+                return;
+            }
 
             //Limite del comentario
             if (TxtComentario.Text.Length > 199)
