@@ -40,6 +40,8 @@ namespace SylaLio
 
         private void CargaGrid(Boolean Filtrado)
         {
+            DateTime dtIni, dtFin;
+            if (!DateTime.TryParse(da_Ini.Text, out dtIni) || !DateTime.TryParse(da_Fin.Text, out dtFin)) return;
             FechaInicio = DateTime.Parse(da_Ini.Text).Year.ToString() + DateTime.Parse(da_Ini.Text).Month.ToString().PadLeft(2) + DateTime.Parse(da_Ini.Text).Day.ToString().PadLeft(2);
             FechaInicio = FechaInicio.Replace(" ", "0");
             FechaTermino = DateTime.Parse(da_Fin.Text).Year.ToString() + DateTime.Parse(da_Fin.Text).Month.ToString().PadLeft(2) + DateTime.Parse(da_Fin.Text).Day.ToString().PadLeft(2);
