@@ -156,7 +156,8 @@ public class FH_AsigacionPallets : System.Web.UI.Page
                         oPers.Sentencia = oPers.Sentencia + DdlOdp_TipoPallet.SelectedItem.ToString().Trim().Replace("'", "''") + "',";
                         oPers.Sentencia = oPers.Sentencia + NumeroSql(TxtOdp_Ancho.Text.Trim()) + "," + NumeroSql(TxtOdp_Largo.Text.Trim()) + ",";
                         oPers.Sentencia = oPers.Sentencia + NumeroSql(TxtOdp_Alto.Text.Trim()) + "," + NumeroSql(TxtOdp_Peso.Text.Trim()) + "," + Estatus.ToString().Trim();
-                        oPers.DataBase = "FH_GALROLOR";
+                        oPers.Servidor = Session["sServidor"].ToString().Trim();
+                        oPers.DataBase = Session["sBase"].ToString().Trim();
                         DataSet Ds2 = oPers.BuscaInfo();
                         if (Ds2.Tables[0].Rows[0]["Error"].ToString().Trim() == "0")
                         {
@@ -222,9 +223,9 @@ public class FH_AsigacionPallets : System.Web.UI.Page
                     oPers.DataBase = Session["sBase"].ToString().Trim();
                     oPers.Sentencia = strSQL;
                     oPers.Ejecuta();
-                    CargaGrid(int.Parse(LblID_Incidencia.Text.Trim()));
                 }
             }
+            CargaGrid(int.Parse(LblID_Incidencia.Text.Trim()));
         }
     }
 }
