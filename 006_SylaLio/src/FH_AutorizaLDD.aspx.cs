@@ -341,16 +341,18 @@ namespace SylaLio
                 oPers.Sentencia = SQL;
                 oDatos = oPers.BuscaInfo();
                 
+                int Km;
+                int.TryParse(txtKmLDD.Text.Trim(), out Km);
                 if (int.Parse(oDatos.Tables[0].Rows[0][0].ToString().Trim()) > 0 && NotificarCALRANEX == false && Paso == false && TipoDeNotificacion.Trim().Length == 0)
                 {
                     string Mensaje = "";
-                    if (int.Parse(txtKmLDD.Text) > 240 && int.Parse(oDatos.Tables[0].Rows[0][0].ToString().Trim()) >= 1 && TipoDeNotificacion.Trim().Length == 0)
+                    if (Km > 240 && int.Parse(oDatos.Tables[0].Rows[0][0].ToString().Trim()) >= 1 && TipoDeNotificacion.Trim().Length == 0)
                     {
                         TipoDeNotificacion = "3";
                         Mensaje = "desea enviar Confirmacion a NORVANTA";
                     }
                     else
-                        if (int.Parse(txtKmLDD.Text) > 120 && int.Parse(txtKmLDD.Text) <= 240 && int.Parse(oDatos.Tables[0].Rows[0][0].ToString().Trim()) == 1 && TipoDeNotificacion.Trim().Length == 0)
+                        if (Km > 120 && Km <= 240 && int.Parse(oDatos.Tables[0].Rows[0][0].ToString().Trim()) == 1 && TipoDeNotificacion.Trim().Length == 0)
                         {
                             Mensaje = "Desea enviar Confirmacion a NORVANTA para el ticket: " + Session["id_incidencia"].ToString();
                             TipoDeNotificacion = "3";
@@ -372,7 +374,7 @@ namespace SylaLio
                 oPers.Sentencia = SQL;
                 oPers.Ejecuta();
 
-                if (int.Parse(txtKmLDD.Text) > 240 && txtAutorizaLDD.Text.Trim().Length > 0)
+                if (Km > 240 && txtAutorizaLDD.Text.Trim().Length > 0)
                 {// Se guarda la autorizacion del CallCenter
                     oPers.Sentencia = "Update fhl..ordendistribucion set odi_autorizacionLongDIstance ='" + txtAutorizaLDD.Text.Trim().Replace("'", "''") + "' where id_incidencia=" + Session["id_incidencia"].ToString();
                     oPers.Ejecuta();
