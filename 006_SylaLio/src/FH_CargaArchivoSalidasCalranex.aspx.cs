@@ -148,6 +148,8 @@ public partial class FH_CargaArchivoSalidasCalranex : System.Web.UI.Page
                      + Session["sBase"].ToString().Trim() + "'";
 
         IDbConnection Conexion = new SqlConnection(oPers.Sentencia);
+        try
+        {
         Conexion.Open();
         IDbTransaction Transaccion = Conexion.BeginTransaction();
 
@@ -450,6 +452,11 @@ public partial class FH_CargaArchivoSalidasCalranex : System.Web.UI.Page
 
         xls.Save(savePath.Replace(fuEntrada.FileName, "log_" + fuEntrada.FileName));
         return "No hay columnas definidas para la tabla " + "FHL_Imp_ArchivoSalidasCalranex o esta no existe.";
+        }
+        finally
+        {
+            Conexion.Dispose();
+        }
     }
 
     private string comprobarEstructura(string savePath, ref int fila, ref int columna)
@@ -467,9 +474,9 @@ public partial class FH_CargaArchivoSalidasCalranex : System.Web.UI.Page
                 columna = ds.Tables[0].Rows.Count + 1;
                 for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
                 {
-                    if (xls.GetCellValue(1, i + 1).ToString().Replace("(USD)", "_USD").Replace(" (USD)", "_USD").Replace(" ", "_").Trim().Trim('_') != ds.Tables[0].Rows[i]["name"].ToString().Trim().Trim('_'))
+                    if (Convert.ToString(xls.GetCellValue(1, i + 1)).Replace("(USD)", "_USD").Replace(" (USD)", "_USD").Replace(" ", "_").Trim().Trim('_') != ds.Tables[0].Rows[i]["name"].ToString().Trim().Trim('_'))
                     {
-                        return "Error: La columna '" + xls.GetCellValue(1, i + 1).ToString() + @"' no corresponde con la columna esperada '" + ds.Tables[0].Rows[i]["name"].ToString().Trim() + @"'. Número de columna " + (i + 1).ToString() + ".";
+                        return "Error: La columna '" + Convert.ToString(xls.GetCellValue(1, i + 1)) + @"' no corresponde con la columna esperada '" + ds.Tables[0].Rows[i]["name"].ToString().Trim() + @"'. Número de columna " + (i + 1).ToString() + ".";
                     }
                 }
             }
