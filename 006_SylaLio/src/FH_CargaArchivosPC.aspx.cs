@@ -44,6 +44,7 @@ namespace SylaLio {
                         IDbConnection cnx = new System.Data.SqlClient.SqlConnection(str_cnx);
 
                         cnx.Open();
+                        try {
                         IDbTransaction trans = cnx.BeginTransaction();
                         if (fuPedidos.HasFile && fuCajas.HasFile) {
                             fuPedidos.SaveAs(@"c:\tmp\" + fuPedidos.FileName);
@@ -100,6 +101,8 @@ namespace SylaLio {
                                 }
                             }
 
+                        }
+                        } finally {
                             if (cnx.State == ConnectionState.Open) {
                                 cnx.Close();
                             }
