@@ -37,7 +37,7 @@ namespace SylaLio
                 imgLog.Visible = true;
                 Session.Remove("HayLog");
             }
-            string language = Session["lang"].ToString();
+            string language = Session["lang"] != null ? Session["lang"].ToString() : null;
             if (language != null)
             {
                 if (Session["lang"] == null) Session.Add("lang", language);
@@ -59,7 +59,7 @@ namespace SylaLio
 
         protected override void InitializeCulture()
         {
-            string language = Session["lang"].ToString();
+            string language = Session["lang"] != null ? Session["lang"].ToString() : null;
             if (language != null)
             {
                 if (language != "")
@@ -98,7 +98,7 @@ namespace SylaLio
             if (fuEntrada.HasFile)
             {
                 Archivo = fuEntrada.FileName;
-                phisicalFilename += Archivo;
+                phisicalFilename = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + Path.GetExtension(Archivo));
                 if (File.Exists(phisicalFilename)) // Si existe lo eliminamos
                     File.Delete(phisicalFilename);
                 fuEntrada.SaveAs(phisicalFilename);
@@ -148,11 +148,11 @@ namespace SylaLio
                         DataSet dsCP = oPers.BuscaInfo(trans, connection);
                         if (dsCP.Tables[0].Rows.Count > 0)
                         {
-                            strSQL = @"update fhl..codigopostal set cod_830=" + (xls.GetCellValue(c, 3).ToString().Length == 0 ? "NULL" : Numero(xls.GetCellValue(c, 3).ToString()));
-                            strSQL += ",cod_11=" + (xls.GetCellValue(c, 4).ToString().Length == 0 ? "NULL" : Numero(xls.GetCellValue(c, 4).ToString()));
-                            strSQL += ",cod_14=" + (xls.GetCellValue(c, 5).ToString().Length == 0 ? "NULL" : Numero(xls.GetCellValue(c, 5).ToString()));
-                            strSQL += ",cod_24=" + (xls.GetCellValue(c, 6).ToString().Length == 0 ? "NULL" : Numero(xls.GetCellValue(c, 6).ToString()));
-                            strSQL += ",cod_2d=" + (xls.GetCellValue(c, 7).ToString().Length == 0 ? "NULL" : Numero(xls.GetCellValue(c, 7).ToString()));
+                            strSQL = @"update fhl..codigopostal set cod_830=" + (Convert.ToString(xls.GetCellValue(c, 3)).Length == 0 ? "NULL" : Numero(Convert.ToString(xls.GetCellValue(c, 3))));
+                            strSQL += ",cod_11=" + (Convert.ToString(xls.GetCellValue(c, 4)).Length == 0 ? "NULL" : Numero(Convert.ToString(xls.GetCellValue(c, 4))));
+                            strSQL += ",cod_14=" + (Convert.ToString(xls.GetCellValue(c, 5)).Length == 0 ? "NULL" : Numero(Convert.ToString(xls.GetCellValue(c, 5))));
+                            strSQL += ",cod_24=" + (Convert.ToString(xls.GetCellValue(c, 6)).Length == 0 ? "NULL" : Numero(Convert.ToString(xls.GetCellValue(c, 6))));
+                            strSQL += ",cod_2d=" + (Convert.ToString(xls.GetCellValue(c, 7)).Length == 0 ? "NULL" : Numero(Convert.ToString(xls.GetCellValue(c, 7))));
                             strSQL += " where cod_cp=" + xls.GetCellValue(c, 1).ToString();
                             oPers.Sentencia = strSQL;
                             oPers.Ejecuta(connection, trans);
@@ -160,7 +160,7 @@ namespace SylaLio
                         else
                         {
                             string compel = "";
-                            if (xls.GetCellValue(c, 2).ToString().Length > 0)
+                            if (Convert.ToString(xls.GetCellValue(c, 2)).Length > 0)
                             {
                                 if (xls.GetCellValue(c, 2).ToString().Trim() == "TIJ" || xls.GetCellValue(c, 2).ToString().Trim() == "MXL" ||
                                     xls.GetCellValue(c, 2).ToString().Trim() == "LAP" || xls.GetCellValue(c, 2).ToString().Trim() == "NOG" ||
@@ -171,12 +171,12 @@ namespace SylaLio
                             strSQL = "declare @Maxid_cp numeric;select @Maxid_cp=isnull (max(id_cp),0)+1 from fhl..codigopostal;";
                             strSQL += @" insert into fhl..codigopostal (id_cp, id_pais,id_carrier, cod_cp,cod_iata,cod_830, cod_11,cod_14, cod_24, cod_2D,cod_compex) VALUES (@Maxid_cp ,";
                             strSQL += " 142,1," + (xls.GetCellValue(c, 1).ToString().Length == 0 ? "NULL" : xls.GetCellValue(c, 1).ToString()) + ",'";
-                            strSQL += (xls.GetCellValue(c, 2).ToString().Length == 0 ? "NULL" : xls.GetCellValue(c, 2).ToString().Replace("'", "''")) + "',";
-                            strSQL += (xls.GetCellValue(c, 3).ToString().Length == 0 ? "NULL" : Numero(xls.GetCellValue(c, 3).ToString())) + ",";
-                            strSQL += (xls.GetCellValue(c, 4).ToString().Length == 0 ? "NULL" : Numero(xls.GetCellValue(c, 4).ToString())) + ",";
-                            strSQL += (xls.GetCellValue(c, 5).ToString().Length == 0 ? "NULL" : Numero(xls.GetCellValue(c, 5).ToString())) + ",";
-                            strSQL += (xls.GetCellValue(c, 6).ToString().Length == 0 ? "NULL" : Numero(xls.GetCellValue(c, 6).ToString())) + ",";
-                            strSQL += (xls.GetCellValue(c, 7).ToString().Length == 0 ? "NULL" : Numero(xls.GetCellValue(c, 7).ToString())) + "," + compel + ")";
+                            strSQL += (Convert.ToString(xls.GetCellValue(c, 2)).Length == 0 ? "NULL" : Convert.ToString(xls.GetCellValue(c, 2)).Replace("'", "''")) + "',";
+                            strSQL += (Convert.ToString(xls.GetCellValue(c, 3)).Length == 0 ? "NULL" : Numero(Convert.ToString(xls.GetCellValue(c, 3)))) + ",";
+                            strSQL += (Convert.ToString(xls.GetCellValue(c, 4)).Length == 0 ? "NULL" : Numero(Convert.ToString(xls.GetCellValue(c, 4)))) + ",";
+                            strSQL += (Convert.ToString(xls.GetCellValue(c, 5)).Length == 0 ? "NULL" : Numero(Convert.ToString(xls.GetCellValue(c, 5)))) + ",";
+                            strSQL += (Convert.ToString(xls.GetCellValue(c, 6)).Length == 0 ? "NULL" : Numero(Convert.ToString(xls.GetCellValue(c, 6)))) + ",";
+                            strSQL += (Convert.ToString(xls.GetCellValue(c, 7)).Length == 0 ? "NULL" : Numero(Convert.ToString(xls.GetCellValue(c, 7)))) + "," + compel + ")";
                             oPers.Sentencia = strSQL;
                             oPers.Ejecuta(connection, trans);
                         }
