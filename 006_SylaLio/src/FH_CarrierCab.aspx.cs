@@ -132,11 +132,19 @@ namespace SylaLio
                 // description.
                 dsAdapter.SelectCommand.Parameters.AddWithValue("@desc", "%" + txtNoCliente.Text + "%");
             }
+            try
+            {
             myConnection.Open();
             dsTemp = new DataSet();
             // this.DataBind binds the whole page, which also raises GrCarrier's ItemDataBound for
             // the localized headers.
             dsAdapter.Fill(dsTemp, "tclientes");
+            }
+            finally
+            {
+                dsAdapter.Dispose();
+                myConnection.Dispose();
+            }
             GrCarrier.DataSource = dsTemp;
             
             this.DataBind();
