@@ -201,7 +201,7 @@ using System.Threading;
             }
             else
             {
-                strSQL = "Select Max(Isnull(Id_carrier,0))+1 Maximo from fhl..carrier ";
+                strSQL = "Select Isnull(Max(Id_carrier),0)+1 Maximo from fhl..carrier ";
                 oPers.Sentencia = strSQL;
                 ds = oPers.BuscaInfo();
                 if (ds.Tables[0].Rows.Count > 0)
