@@ -110,8 +110,15 @@ namespace SylaLio
                 MyCommand.SelectCommand.Parameters.AddWithValue("@patron", "%" + txtDescripcion.Text + "%");
             }
             MyConnection.Open();
-            dsTemp = new DataSet();
-            MyCommand.Fill(dsTemp, "tAlmacen");
+            try
+            {
+                dsTemp = new DataSet();
+                MyCommand.Fill(dsTemp, "tAlmacen");
+            }
+            finally
+            {
+                MyConnection.Close();
+            }
             GrAlmacen.DataSource = dsTemp;
             // Binding the page raises GrAlmacen_ItemDataBound, which replaces the header texts.
             DataBind();
