@@ -129,9 +129,16 @@ namespace SylaLio
                 Sqldap.SelectCommand.Parameters.AddWithValue("descripcion", "%" + txtLocalidad.Text + "%");
             }
             conecP.Open();
-            dsTemp = new DataSet();
+            try
+            {
+                dsTemp = new DataSet();
 
-            Sqldap.Fill(dsTemp, "tLocalidad");
+                Sqldap.Fill(dsTemp, "tLocalidad");
+            }
+            finally
+            {
+                conecP.Close();
+            }
 
             GrLocalidad.DataSource = dsTemp;
             this.DataBind();           
