@@ -170,9 +170,9 @@ namespace SylaLio
 			ListItem oItem=null;
 			
 			strSQL="select ClaveProducto Producto,p.Descripcion, f.Descripcion Familia,Collection MocItemGroup, SubCollection MocItemType, ";
-			strSQL+=" Departamento CostUnit,GrupoProducto BussinesUnit, SerieCliente Serie,Minimo, ";
+			strSQL+=" Costo CostUnit,GrupoProducto BussinesUnit, SerieCliente Serie,Minimo, ";
 			strSQL+=" Maximo,Marca,BSerie,modelo,PesoKilogramos,CompanyCode,contenidoreal,numerocajas,temporada,departamento, " ;
-			strSQL+=" observaciones,upc, MaterialPeligroso, TelefonoEmergenciaMex, TelefonoEmeregenciaUsa,idio.Descripcion DescripcionIdioma,[Descripcion_es-MX],[Descripcion_pt-br],Fraccion_Arancelaria" ;
+			strSQL+=" observaciones,upc,tamaño, MaterialPeligroso, TelefonoEmergenciaMex, TelefonoEmeregenciaUsa,idio.Descripcion DescripcionIdioma,[Descripcion_es-MX],[Descripcion_pt-br],Fraccion_Arancelaria" ;
 			strSQL+=" from producto p" ;
 			strSQL+=" inner join familiapt f on f.FamiliaPT=p.FamiliaPT" ;
 			strSQL+=" inner join IdiomaProducto ip on ip.producto=p.producto" ;
@@ -215,6 +215,7 @@ namespace SylaLio
 				txtObservaciones.Text=dsDatos.Tables[0].Rows[0]["Observaciones"].ToString().Trim();
 
 				txtUpc.Text=dsDatos.Tables[0].Rows[0]["upc"].ToString().Trim();
+				txtMedida.Text=dsDatos.Tables[0].Rows[0]["tamaño"].ToString().Trim();
 
 				txtMaterialPeligroso.Text=dsDatos.Tables[0].Rows[0]["MaterialPeligroso"].ToString().Trim();
 				txtTelEmergenciaMEX.Text=dsDatos.Tables[0].Rows[0]["TelefonoEmergenciaMex"].ToString().Trim();
@@ -474,6 +475,8 @@ namespace SylaLio
 			else iAlmacen=Convert.ToInt32(cboAlmacen.SelectedItem.Value);
 
 			if(txtCosto.Text.Trim().Length==0) sCosto="0";else sCosto=txtCosto.Text;	
+			string sMaximo=(txtMaximo.Text.Trim().Length==0) ? "0" : txtMaximo.Text;
+			string sMinimo=(txtMinimo.Text.Trim().Length==0) ? "0" : txtMinimo.Text;
 			dbConnection.Open();	
 			IDbTransaction oTrans=dbConnection.BeginTransaction();													
 			try
@@ -491,7 +494,7 @@ namespace SylaLio
 					strSQL+="numerocajas,temporada,observaciones,tamaño,upc,MaterialPeligroso, TelefonoEmergenciaMex, TelefonoEmeregenciaUsa) values ";
 					strSQL+=" ("+iAlmacen.ToString()+",'"+SqlTexto(txtNoProducto.Text)+"','"+SqlTexto(txtDescripcion.Text)+"','"+SqlTexto(cboFamilia.SelectedValue)+"','";					
 					strSQL+=SqlTexto(txtColeccion.Text)+"','"+SqlTexto(txtSubColeccion.Text)+"','"+SqlTexto(txtdepartamento.Text.Trim())+"','";
-					strSQL+=(chkSerie.Checked ? "S" : "N")+"','"+SqlTexto(cboGrupo.SelectedValue)+"',"+SqlNumero(txtMaximo.Text)+","+SqlNumero(txtMinimo.Text)+","+SqlNumero(sMarca);
+					strSQL+=(chkSerie.Checked ? "S" : "N")+"','"+SqlTexto(cboGrupo.SelectedValue)+"',"+SqlNumero(sMaximo)+","+SqlNumero(sMinimo)+","+SqlNumero(sMarca);
 					strSQL+=",'"+SqlTexto(cbo_Comportamiento.SelectedValue)+"','"+SqlTexto(txtModelo.Text)+"',"+SqlNumero(sCosto)+","+SqlNumero(sPesoUnit)+",'"+SqlTexto(txtCompany.Text)+"',";
 					strSQL+=SqlNumero(sContReal)+","+SqlNumero(sNumcajas)+",'"+SqlTexto(txtTemporada.Text)+"','"+SqlTexto(txtObservaciones.Text)+"','"+SqlTexto(txtMedida.Text.Trim())+"','"+SqlTexto(txtUpc.Text.Trim())+"','"+SqlTexto(txtMaterialPeligroso.Text.Trim())+"','"+SqlTexto(txtTelEmergenciaMEX.Text.Trim())+"','"+SqlTexto(txtTelEmergenciaUSA.Text.Trim())+"')";
 					EjecutaSQL(oTrans);
@@ -509,7 +512,7 @@ namespace SylaLio
 					strSQL+=" GrupoProducto,Maximo,Minimo,Marca,Bserie,Modelo, Costo,PesoKilogramos,CompanyCode,contenidoreal,numerocajas,temporada,observaciones,tamaño,upc) values ";
 				    strSQL+=" ("+iAlmacen.ToString()+",'"+SqlTexto(txtNoProducto.Text)+"','"+SqlTexto(txtDescripcion.Text)+"','"+SqlTexto(cboFamilia.SelectedValue)+"','";					
 					strSQL+=SqlTexto(txtColeccion.Text)+"','"+SqlTexto(txtSubColeccion.Text)+"','"+SqlTexto(txtdepartamento.Text.Trim())+"','";
-					strSQL+=(chkSerie.Checked ? "S" : "N")+"','"+SqlTexto(cboGrupo.SelectedValue)+"',"+SqlNumero(txtMaximo.Text)+","+SqlNumero(txtMinimo.Text)+","+SqlNumero(sMarca);
+					strSQL+=(chkSerie.Checked ? "S" : "N")+"','"+SqlTexto(cboGrupo.SelectedValue)+"',"+SqlNumero(sMaximo)+","+SqlNumero(sMinimo)+","+SqlNumero(sMarca);
 					strSQL+=",'"+SqlTexto(cbo_Comportamiento.SelectedValue)+"','"+SqlTexto(txtModelo.Text)+"',"+SqlNumero(sCosto)+","+SqlNumero(sPesoUnit)+",'"+SqlTexto(txtCompany.Text)+"',";
 					strSQL+=SqlNumero(sContReal)+","+SqlNumero(sNumcajas)+",'"+SqlTexto(txtTemporada.Text)+"','"+SqlTexto(txtObservaciones.Text)+"','"+SqlTexto(txtMedida.Text.Trim())+"','"+SqlTexto(txtUpc.Text.Trim())+"')";
 					}
@@ -522,7 +525,7 @@ namespace SylaLio
 						strSQL+=" Descripcion_ES,Descripcion_PT,Fraccion_Arancelaria)";
 				        strSQL+=" values("+iAlmacen.ToString()+",'"+SqlTexto(txtNoProducto.Text)+"','"+SqlTexto(txtDescripcion.Text)+"','"+SqlTexto(cboFamilia.SelectedValue)+"','";					
 					    strSQL+=SqlTexto(txtColeccion.Text)+"','"+SqlTexto(txtSubColeccion.Text)+"','"+SqlTexto(txtdepartamento.Text.Trim())+"','";
-					    strSQL+=(chkSerie.Checked ? "S" : "N")+"','"+SqlTexto(cboGrupo.SelectedValue)+"',"+SqlNumero(txtMaximo.Text)+","+SqlNumero(txtMinimo.Text)+","+SqlNumero(sMarca);
+					    strSQL+=(chkSerie.Checked ? "S" : "N")+"','"+SqlTexto(cboGrupo.SelectedValue)+"',"+SqlNumero(sMaximo)+","+SqlNumero(sMinimo)+","+SqlNumero(sMarca);
 					    strSQL+=",'"+SqlTexto(cbo_Comportamiento.SelectedValue)+"','"+SqlTexto(txtModelo.Text)+"',"+SqlNumero(sCosto)+","+SqlNumero(sPesoUnit)+",'"+SqlTexto(txtCompany.Text)+"',";
 					    strSQL+=SqlNumero(sContReal)+","+SqlNumero(sNumcajas)+",'"+SqlTexto(txtTemporada.Text)+"','"+SqlTexto(txtObservaciones.Text)+"','"+SqlTexto(txtMedida.Text.Trim())+"','"+SqlTexto(txtUpc.Text.Trim())+"','";
 						strSQL+=SqlTexto(txtDescripcionES.Text.Trim())+"','"+SqlTexto(txtDescripcionPT.Text.Trim())+"','"+SqlTexto(txtArancel.Text.Trim())+"')";
