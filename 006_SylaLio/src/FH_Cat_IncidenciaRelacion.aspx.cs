@@ -137,11 +137,18 @@ namespace SylaLio
             conn = new System.Data.Odbc.OdbcConnection(connetionString);
 
             da = new System.Data.Odbc.OdbcDataAdapter(strSQL, conn);
-            // The connection is opened but never closed here; Fill does not close a connection it
-            // did not open.
+            // The connection is opened here and closed once Fill has run; Fill does not close a
+            // connection it did not open.
             conn.Open();
-            dsTemp = new System.Data.DataSet();
-            da.Fill(dsTemp, "tLocalidad");
+            try
+            {
+                dsTemp = new System.Data.DataSet();
+                da.Fill(dsTemp, "tLocalidad");
+            }
+            finally
+            {
+                conn.Close();
+            }
             GrLocalidad.DataSource = dsTemp;
             this.DataBind();
         }
@@ -161,8 +168,15 @@ namespace SylaLio
 
             da = new System.Data.Odbc.OdbcDataAdapter(strSQL, conn);
             conn.Open();
-            dsTemp = new System.Data.DataSet();
-            da.Fill(dsTemp, "tLocalidad");
+            try
+            {
+                dsTemp = new System.Data.DataSet();
+                da.Fill(dsTemp, "tLocalidad");
+            }
+            finally
+            {
+                conn.Close();
+            }
             cboEstatus.DataTextField = "Descripcion";
             cboEstatus.DataValueField = "id";
             cboEstatus.DataSource = dsTemp;
