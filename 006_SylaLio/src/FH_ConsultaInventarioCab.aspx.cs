@@ -39,7 +39,7 @@ namespace SylaLio
             }
 
             //SE DECLARA LA LIBRERIA PARA QUE SE APLIQUE EL IDIOMA AL FORMULARIO
-            string lang = Session["lang"].ToString();
+            string lang = Session["lang"] == null ? null : Session["lang"].ToString();
             if (lang != null)
             {
                 if (Session["lang"] == null) Session.Add("lang", lang);
@@ -61,7 +61,7 @@ namespace SylaLio
 
         protected override void InitializeCulture()
         {
-            string lang = Session["lang"].ToString();
+            string lang = Session["lang"] == null ? null : Session["lang"].ToString();
             if (lang != null)
             {
                 if (lang != "")
@@ -91,7 +91,7 @@ namespace SylaLio
                 DataSet oData = null;
                 if (ed_Producto.Text.Trim().Length > 0)
                 {
-                    oData = oPers.ConsultaInventario(cmbAlmacen.SelectedValue, ed_Producto.Text);
+                    oData = oPers.ConsultaInventario(cmbAlmacen.SelectedValuesToString(), ed_Producto.Text);
 
                 }
                 else
@@ -151,6 +151,7 @@ namespace SylaLio
             //Partidas de una INV
             string lsClaveProducto = "";
             string lsAlmacen = "";
+            string lsDepot = "";
             System.Web.UI.WebControls.DataGridColumn dgCol = (Gr_Cabecera.Columns[0] as System.Web.UI.WebControls.DataGridColumn);
             DataGridControls.CheckBoxColumn colCheck
                 = (DataGridControls.CheckBoxColumn)dgCol;
@@ -168,13 +169,15 @@ namespace SylaLio
             {
                 foreach (int intIndex in colCheck.SelectedIndexes)
                 {
-                    lsAlmacen = Gr_Cabecera.Items[intIndex].Cells[6].Text.Trim();
+                    lsAlmacen = Gr_Cabecera.Items[intIndex].Cells[5].Text.Trim();
                     lsClaveProducto = Gr_Cabecera.Items[intIndex].Cells[2].Text.Trim();
+                    lsDepot = Gr_Cabecera.Items[intIndex].Cells[1].Text.Trim();
                 }
                 HttpContext currentContext = HttpContext.Current;
                 currentContext.Items.Add("Almacen", lsAlmacen);
                 currentContext.Items.Add("claveproducto", lsClaveProducto);
-                Response.Redirect("FH_consultaInventarioDet.aspx");
+                // El detalle lee almacen, producto y depot de la query string, no de Context.Items.
+                Response.Redirect("FH_consultaInventarioDet.aspx?almacen=" + Server.UrlEncode(lsAlmacen) + "&Prod=" + Server.UrlEncode(lsClaveProducto) + "&Depot=" + Server.UrlEncode(lsDepot));
             }
         }
         protected void imgConsultar_Click(object sender, ImageClickEventArgs e)
