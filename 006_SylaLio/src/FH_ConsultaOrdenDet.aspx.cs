@@ -85,12 +85,12 @@ namespace SylaLio
                     sMovto = ds.Tables[0].Rows[0]["movto"].ToString().Trim();
                 }
 
-                oPers.Sentencia = "select case when Odi_Guia is null or Odi_Guia ='----' then paq.Guia else paq.Guia  end odi_guia,odi_FechaAutorizaLongDistance,odi_AutorizacionLongDistance,odi_KilometrajeLongDistance";
+                oPers.Sentencia = "select case when Odi_Guia is null or Odi_Guia ='----' then paq.Guia else odi.Odi_Guia  end odi_guia,odi_FechaAutorizaLongDistance,odi_AutorizacionLongDistance,odi_KilometrajeLongDistance";
                 oPers.Sentencia += " from  fhl..OrdenDistribucion odi";
                 oPers.Sentencia += " LEFT OUTER JOIN (";
                 oPers.Sentencia += " select top 1 substring(rtrim(imppaq_referencia),0,charindex(' ',rtrim(imppaq_referencia))) Id_incidencia,ImpPaq_Guia Guia";
                 oPers.Sentencia += " from fhl_imppaqueteriaA ";
-                oPers.Sentencia += " where imppaq_referencia like '%" + SqlTexto(Session["id_incidencia"].ToString().Trim()) + "%'";
+                oPers.Sentencia += " where imppaq_referencia like '" + SqlTexto(Session["id_incidencia"].ToString().Trim()) + " %'";
                 oPers.Sentencia += " ) paq on paq.Id_incidencia =odi.Id_Incidencia ";
                 oPers.Sentencia += " Where odi.Id_incidencia =" + Session["id_incidencia"].ToString().Trim();
                 dsLD = oPers.BuscaInfo();
@@ -129,12 +129,12 @@ namespace SylaLio
                 if (sMovto == "S")
                 {
                     oPers.Sentencia = "select D3B13_SCDProduct claveproducto,D3B13_SCSSerialNumber serie,D3B13_SCDQuantity Cantidad ,Id_Incidencia,(";
-                    oPers.Sentencia += " select case when Odi_Guia is null or Odi_Guia ='----' then paq.Guia else paq.Guia  end odi_guia";
+                    oPers.Sentencia += " select case when Odi_Guia is null or Odi_Guia ='----' then paq.Guia else odi.Odi_Guia  end odi_guia";
                     oPers.Sentencia += " from  fhl..OrdenDistribucion odi";
                     oPers.Sentencia += " LEFT OUTER JOIN (";
                     oPers.Sentencia += " select top 1 substring(rtrim(imppaq_referencia),0,charindex(' ',rtrim(imppaq_referencia))) Id_incidencia,ImpPaq_Guia Guia";
                     oPers.Sentencia += " from fhl_imppaqueteriaA ";
-                    oPers.Sentencia += " where imppaq_referencia like '%" + SqlTexto(Session["Id_incidencia"].ToString().Trim()) + "%'";
+                    oPers.Sentencia += " where imppaq_referencia like '" + SqlTexto(Session["Id_incidencia"].ToString().Trim()) + " %'";
                     oPers.Sentencia += " ) paq on paq.Id_incidencia =odi.Id_Incidencia ";
                     oPers.Sentencia += " Where odi.Id_incidencia = " + Session["Id_incidencia"].ToString().Trim();
                     oPers.Sentencia += " ) as Odi_Guia from b2b_3b13det  with (nolock) where id_incidencia = " + Session["Id_incidencia"].ToString().Trim();
@@ -252,7 +252,7 @@ namespace SylaLio
             //Permisos a controles para el perfil
             oPers.PermisosxPersonaFH(this, Session["sRol"].ToString(), Session["Entidad"].ToString(), Session["Id_persona"].ToString());
 
-            sLeng = Session["lang"].ToString();
+            sLeng = Session["lang"] == null ? null : Session["lang"].ToString();
             if (sLeng != null)
             {
                 if (Session["lang"] == null)
@@ -277,7 +277,7 @@ namespace SylaLio
         }
         protected override void InitializeCulture()
         {
-            string sLeng = Session["lang"].ToString();
+            string sLeng = Convert.ToString(Session["lang"]);
 
             if (sLeng != null)
             {
