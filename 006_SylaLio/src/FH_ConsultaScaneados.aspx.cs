@@ -22,10 +22,10 @@ namespace SylaLio
 	public class FH_ConsultaScaneados : System.Web.UI.Page
 	{
 		/// <summary>
-		/// Static, so one instance is shared by every request. Servidor and DataBase are assigned
+		/// One instance per page request. Servidor and DataBase are assigned
 		/// again on each load before any query runs.
 		/// </summary>
-		static clsPersLorraVio oPers = new clsPersLorraVio();
+		clsPersLorraVio oPers = new clsPersLorraVio();
 		FlexCel.Core.ExcelFile Xls = null; 
 		private DataSet DsScaneados;
 		string strSql = "";
@@ -65,7 +65,7 @@ namespace SylaLio
 				CargaGrid();
 			}
 
-			string idioma= Session["lang"].ToString();
+			string idioma= Session["lang"] == null ? null : Session["lang"].ToString();
 			//Idioma seleccionado por el usuario
 			if (idioma != null)
 			{
@@ -94,7 +94,7 @@ namespace SylaLio
 		protected override void InitializeCulture() 
 		{
 			////Seleccion de idioma en el menú
-			string idioma= Session["lang"].ToString();
+			string idioma= Session["lang"] == null ? null : Session["lang"].ToString();
 			if (idioma!=null) 
 			{
 				if (idioma != "")

@@ -20,7 +20,7 @@ namespace SylaLio
         public const string psGuardar = "Usuario sin permiso de escritura";
         public const string psLeer = "Usuario sin permiso de lectura";
         public const string psVer = "Usuario sin permiso de visulizacion";
-        static clsPersLorraVio oPers = new clsPersLorraVio();
+        clsPersLorraVio oPers = new clsPersLorraVio();
 
         protected HtmlForm form1;
         protected AjaxControlToolkit.ToolkitScriptManager ScriptManager1;
