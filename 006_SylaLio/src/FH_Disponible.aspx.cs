@@ -62,7 +62,7 @@ namespace SylaLio
 			}
 
 			//Para Dar el Idioma 
-			string lsLang=Session["lang"].ToString();
+			string lsLang=Session["lang"] == null ? null : Session["lang"].ToString();
 			if (lsLang!=null)
 			{
 				if (Session["lang"]==null )  Session.Add("lang",lsLang);
@@ -87,7 +87,7 @@ namespace SylaLio
 		protected override void InitializeCulture()
 		{
 			//Para Dar el Idioma 
-			string lsLang=Session["lang"].ToString();
+			string lsLang=Session["lang"] == null ? null : Session["lang"].ToString();
 			if (lsLang!=null)
 			{
 				if (lsLang!="") 
@@ -172,8 +172,13 @@ namespace SylaLio
 				oPers.ShowMessage("No es posible realizar el cambio",this);
 			}
 			
-			this.CargaGCabecera(lsServidor,lsBase,"Sp_WebDisponible " + Session["AlmacenSCab"].ToString() + ",'" + Session["ClaveProducto"].ToString() + "','" + 
+			if (Session["ClaveProducto"]!=null)
+			{
+				string lsAlmacen = Session["AlmacenSCab"].ToString();
+				if (lsAlmacen.IndexOf(',') == -1 && lsAlmacen.Trim().Length > 0) lsAlmacen = lsAlmacen.Trim().PadLeft(2,' ');
+				this.CargaGCabecera(lsServidor,lsBase,"Sp_WebDisponible '" + lsAlmacen + "','" + Session["ClaveProducto"].ToString() + "','" + 
 																			Ed_Lote.Text.Trim().Replace("'","''") + "','" + Ed_Serie.Text.Trim().Replace("'","''") + "'");
+			}
 			
 			Ed_Cantidad.Text="";
 		}
