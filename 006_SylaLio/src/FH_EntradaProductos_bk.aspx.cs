@@ -47,6 +47,7 @@ namespace SylaLio
             if (Session["ErrorAlCargar"] == null) Session.Add("ErrorAlCargar", "0");
             if (fuEntrada.HasFile) {
                 if (fuEntrada.FileName != null) {
+                    Session["ArchivoEntrada"] = fuEntrada.FileName;
                     fuEntrada.Attributes["filename"] = fuEntrada.FileName;
                     lblProductos.Text = fuEntrada.Attributes["filename"].ToString();
                 }
@@ -103,7 +104,9 @@ namespace SylaLio
             byte[] buffer = new byte[10000];
             int length;
             long dataToRead;
-            string filepath = "c:\\tmp\\log_" + fuEntrada.FileName;
+            string nombreArchivo = fuEntrada.FileName;
+            if (nombreArchivo.Trim().Length == 0 && Session["ArchivoEntrada"] != null) nombreArchivo = Session["ArchivoEntrada"].ToString();
+            string filepath = "c:\\tmp\\log_" + nombreArchivo;
             string filename = Path.GetFileName(filepath);
             if (File.Exists(filepath))
             {
