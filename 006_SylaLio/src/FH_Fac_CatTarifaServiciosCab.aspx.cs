@@ -44,6 +44,8 @@ namespace SylaLio
 
         protected void imgMuestraTodo_Click(object sender, ImageClickEventArgs e)
         {
+            oPers.Servidor = Session["sservidor"].ToString();
+            oPers.DataBase = Session["sBase"].ToString();
             CargaGrid();
         }
 
