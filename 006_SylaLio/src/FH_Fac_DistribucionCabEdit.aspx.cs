@@ -193,6 +193,7 @@ namespace SylaLio
 
             dsTemp = new DataSet();
             dbDatos.Fill(dsTemp, "tLocalidad");
+            dbConn.Close();
             try
             {
                        
@@ -241,6 +242,7 @@ namespace SylaLio
             dsTemp = new DataSet();
             dbDatos.Fill(dsTemp, "tLocalidad");
 
+            dbConn.Close();
             ddlEOrigen.DataTextField = "Descripcion";
             ddlEOrigen.DataValueField = "id";
             ddlEOrigen.DataSource = dsTemp;
@@ -274,6 +276,7 @@ namespace SylaLio
             dsTemp = new DataSet();
             dbDatos.Fill(dsTemp, "tLocalidad");
 
+            dbConn.Close();
             ddlTipoTarifa.DataTextField = "Descripcion";
             ddlTipoTarifa.DataValueField = "id";
             ddlTipoTarifa.DataSource = dsTemp;
@@ -299,6 +302,7 @@ namespace SylaLio
             dsTemp = new DataSet();
             dbDatos.Fill(dsTemp, "tLocalidad");
 
+            dbConn.Close();
             ddlEDestino.DataTextField = "Descripcion";
             ddlEDestino.DataValueField = "id";
             ddlEDestino.DataSource = dsTemp;
@@ -325,6 +329,7 @@ namespace SylaLio
             dbDatos.Fill(dsTemp, "tLocalidad");
 
             
+            dbConn.Close();
             ddlFamilia.DataTextField = "Descripcion";
             ddlFamilia.DataValueField = "id";
             ddlFamilia.DataSource = dsTemp;
@@ -351,6 +356,7 @@ namespace SylaLio
             dsTemp = new DataSet();
             dbDatos.Fill(dsTemp, "tLocalidad");
 
+            dbConn.Close();
             ddlZona.DataTextField = "Descripcion";
             ddlZona.DataValueField = "id";
             ddlZona.DataSource = dsTemp;
@@ -377,6 +383,7 @@ namespace SylaLio
             dsTemp = new DataSet();
             dbDatos.Fill(dsTemp, "tLocalidad");
 
+            dbConn.Close();
             ddlTipoEnvio.DataTextField = "Descripcion";
             ddlTipoEnvio.DataValueField = "id";
             ddlTipoEnvio.DataSource = dsTemp;
@@ -402,6 +409,7 @@ namespace SylaLio
             dsTemp = new DataSet();
             dbDatos.Fill(dsTemp, "tLocalidad");
 
+            dbConn.Close();
             ddlCedis.DataTextField = "Cedis_Descripcion";
             ddlCedis.DataValueField = "ID_Cedis";
             ddlCedis.DataSource = dsTemp;
@@ -651,6 +659,8 @@ namespace SylaLio
                 }
                 else
                 {
+                    try
+                    {
                     foreach (int ctr in checkBoxCol.SelectedIndexes)
                     {
                         // The cell positions, 1 for the tariff line and 2 to 6 for origin,
@@ -664,6 +674,11 @@ namespace SylaLio
                         ddlTipoEnvio.SelectedValue = System.Web.HttpUtility.HtmlEncode(GrLocalidad.Items[ctr].Cells[5].Text);
                         ddlZona.SelectedValue = System.Web.HttpUtility.HtmlEncode(GrLocalidad.Items[ctr].Cells[6].Text);
 
+                    }
+                    }
+                    catch (Exception ex)
+                    {
+                        oPers.ShowMessage(ex.Message, this);
                     }
                 }
             }
@@ -692,11 +707,19 @@ namespace SylaLio
             strLeerSQL = "FHL..sp_FHL_FacturacionDistribucion 7,'" + EscapaSql(Session["sBase"].ToString()) + @"','" + EscapaSql(txtTicketPadre.Text.Trim()) + @"','" + EscapaSql(txtID_Procedimiento.Text.Trim()) +@"','" + EscapaSql(txtId_Tabulador.Text.Trim()) + @"' "; //query con SP
             
           // Each dropdown value goes through NumeroSql, so an empty selection or any text that is
-          // not a signed whole number throws FormatException here and nothing is sent to the
-          // database. The dropdowns must therefore always hold a numeric item, which is why
+          // not a signed whole number throws FormatException here; its message is shown and
+          // nothing is sent to the database. The dropdowns must therefore always hold a numeric item, which is why
           // limpiar and the grid handlers select "0" rather than clearing them.
+          try
+          {
           strLeerSQL=  strLeerSQL +  " ," + NumeroSql(ddlEOrigen.SelectedValue) +"," +NumeroSql(ddlEDestino.SelectedValue) +"," + NumeroSql(ddlFamilia.SelectedValue) +"," + 
                                     NumeroSql(ddlTipoEnvio.SelectedValue) + "," + NumeroSql(ddlZona.SelectedValue) +"," + Session["id_Persona"].ToString()  +",'','"+ EscapaSql(txtCedis.Text) + "'," + NumeroSql(ddlTipoTarifa.SelectedValue) + " " ;
+          }
+          catch (FormatException ex)
+          {
+              oPers.ShowMessage(ex.Message, this);
+              return;
+          }
 
             oPers.Servidor = Session["sServidor"].ToString().Trim();
             oPers.Sentencia = strLeerSQL;
@@ -736,15 +759,22 @@ namespace SylaLio
         {
             if (e.CommandName == "Select")
             {
+              try
+              {
                 txtId_Tabulador.Text =  System.Web.HttpUtility.HtmlEncode(e.Item.Cells[1].Text);
                 ddlEOrigen.SelectedValue =  System.Web.HttpUtility.HtmlEncode(e.Item.Cells[2].Text);
                 ddlEDestino.SelectedValue = System.Web.HttpUtility.HtmlEncode(e.Item.Cells[3].Text);
                 // An empty family cell is rendered as "&nbsp;", which matches no list item, so it
-                // is mapped to "0". The other cells are taken as they are, and an empty one makes
-                // SelectedValue throw.
+                // is mapped to "0". The other cells are taken as they are; an empty one makes
+                // SelectedValue throw, and the error is shown as a message.
                 ddlFamilia.SelectedValue = System.Web.HttpUtility.HtmlEncode(e.Item.Cells[4].Text.Replace("&nbsp;",""))==""?"0": System.Web.HttpUtility.HtmlEncode(e.Item.Cells[4].Text.Replace("&nbsp;",""));
                 ddlTipoEnvio.SelectedValue = System.Web.HttpUtility.HtmlEncode(e.Item.Cells[5].Text);
                 ddlZona.SelectedValue = System.Web.HttpUtility.HtmlEncode(e.Item.Cells[6].Text);
+              }
+              catch (Exception ex)
+              {
+                  oPers.ShowMessage(ex.Message, this);
+              }
 
             }
         }
