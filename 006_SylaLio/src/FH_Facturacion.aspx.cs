@@ -74,7 +74,7 @@ namespace SylaLio
             }
 
             string linguaje;
-            linguaje = Session["lang"].ToString();
+            linguaje = Session["lang"] != null ? Session["lang"].ToString() : null;
             if (linguaje != null)
             {
                 if (Session["lang"] == null) Session.Add("lang", linguaje);
@@ -96,7 +96,7 @@ namespace SylaLio
         protected override void InitializeCulture()
         {
             string linguaje;
-            linguaje = Session["lang"].ToString();
+            linguaje = Session["lang"] != null ? Session["lang"].ToString() : null;
             if (linguaje != null)
             {
                 if (linguaje != "")
