@@ -88,8 +88,11 @@ namespace SylaLio {
                 DataSet ds = oPers.BuscaInfo();
                 Gr_Cabecera.DataSource = ds;
                 Gr_Cabecera.DataBind();
-                // The filters are cleared after each search, so the next search or print uses only
+                // The filters are kept for print and then cleared, so the next search uses only
                 // what is typed again.
+                ViewState["sBuscarOrden"] = Ed_BuscarOrden.Text;
+                ViewState["sFechaInicio"] = da_FechaInicio.Text;
+                ViewState["sFechaTermino"] = da_FechaTermino.Text;
                 da_FechaInicio.Text = "";
                 da_FechaTermino.Text = "";
                 Ed_BuscarOrden.Text = "";
@@ -131,6 +134,10 @@ namespace SylaLio {
                             oPers.Sentencia += "''";
                             string s = "";
                             int n = oPers.EjecutaSQL(ref s);
+                            if (s.Trim().Length > 0) {
+                                oPers.ShowMessage("Error al guardar: " + s, this);
+                                return;
+                            }
                         }
                     }
                 } else {
@@ -172,6 +179,12 @@ namespace SylaLio {
             string sSql;
             string sFechaInicio = "";
             string sFechaFin = "";
+            // Nothing typed since the search: print what the grid shows.
+            if (ViewState["sBuscarOrden"] != null && Ed_BuscarOrden.Text.Trim() == "" && da_FechaInicio.Text.Trim() == "" && da_FechaTermino.Text.Trim() == "") {
+                Ed_BuscarOrden.Text = ViewState["sBuscarOrden"].ToString();
+                da_FechaInicio.Text = ViewState["sFechaInicio"].ToString();
+                da_FechaTermino.Text = ViewState["sFechaTermino"].ToString();
+            }
             if (Ed_BuscarOrden.Text.Trim() == "") {
                 Ed_BuscarOrden.Text = "-1";
             }
