@@ -55,7 +55,7 @@ namespace SylaLio
                 // only reloaded after a successful save.
                 cargaCampos();
             }
-            string vl_leng = Session["lang"].ToString();
+            string vl_leng = Session["lang"] == null ? null : Session["lang"].ToString();
             if (vl_leng != null)
             {
                 // This branch never runs, because ToString above has already thrown when the
@@ -85,7 +85,7 @@ namespace SylaLio
         /// </summary>
         protected override void InitializeCulture()
         {
-            string vl_leng = Session["lang"].ToString();
+            string vl_leng = Session["lang"] == null ? null : Session["lang"].ToString();
             if (vl_leng != null)
             {
                 if (vl_leng != "")
