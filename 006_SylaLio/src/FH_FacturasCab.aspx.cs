@@ -73,8 +73,8 @@ namespace SylaLio
 		
 		private void CargaGrid()
 		{
-			FechaInicio=DateTime.Parse(da_FechaInicio.Text).Year.ToString().PadLeft(4,'0') + DateTime.Parse(da_FechaInicio.Text).Month.ToString().PadLeft(2,'0') + DateTime .Parse(da_FechaInicio.Text).Day.ToString().PadLeft(2,'0');;
-			FechaTermino= DateTime.Parse(da_FechaTermino.Text).Year.ToString().PadLeft(4,'0') + DateTime.Parse(da_FechaTermino.Text).Month.ToString().PadLeft(2,'0') + DateTime .Parse(da_FechaTermino.Text).Day.ToString().PadLeft(2,'0');;
+			FechaInicio=da_FechaInicio.Text.Trim().Length==0 ? "00000000" : DateTime.Parse(da_FechaInicio.Text).Year.ToString().PadLeft(4,'0') + DateTime.Parse(da_FechaInicio.Text).Month.ToString().PadLeft(2,'0') + DateTime .Parse(da_FechaInicio.Text).Day.ToString().PadLeft(2,'0');;
+			FechaTermino=da_FechaTermino.Text.Trim().Length==0 ? "00000000" : DateTime.Parse(da_FechaTermino.Text).Year.ToString().PadLeft(4,'0') + DateTime.Parse(da_FechaTermino.Text).Month.ToString().PadLeft(2,'0') + DateTime .Parse(da_FechaTermino.Text).Day.ToString().PadLeft(2,'0');;
 
 			if(FechaInicio== "00000000")FechaInicio="";
 			if(FechaTermino== "00000000")FechaTermino="";
