@@ -111,6 +111,7 @@ namespace SylaLio
                                 this.oPers.ShowMessage("Archivo generado", this);
                                 transaction.Commit();
                                 tablesDs = null;
+                                cnn.Close();
                                 return;
                             }
                         }
@@ -121,6 +122,7 @@ namespace SylaLio
                                 this.oPers.ShowMessage("Archivo generado", this);
                                 transaction.Commit();
                                 tablesDs = null;
+                                cnn.Close();
                                 return;
                             }
                         }
@@ -364,7 +366,7 @@ namespace SylaLio
                 DataSet orden = this.oPers.BuscaInfo();
                 if (orden.Tables[0].Rows.Count > 0)
                 {
-                    if (orden.Tables[0].Rows[0]["osa_fechasolentrega"].ToString() != null)
+                    if (orden.Tables[0].Rows[0]["osa_fechasolentrega"] != DBNull.Value)
                     {
                         this.oPers.Sentencia = "select ide_fechainicio from fh_gestion..fh_incidenciadetalle where id_incidencia=" + base.Session["NoIncidencia"].ToString().Trim() + " and id_proceso=8";
                         DataSet inicioEntrega = this.oPers.BuscaInfo();
