@@ -22,6 +22,7 @@ namespace SylaLio
             {
                 fuEntrada.Attributes["filename"] = fuEntrada.FileName;
                 lblProductos.Text = fuEntrada.Attributes["filename"].ToString();
+                Session["ArchivoPartida"] = fuEntrada.FileName;
             }
 
             if (fuEntrada.FileName.Trim().Length == 0) lblProductos.Text = fuEntrada.FileName;
@@ -36,7 +37,8 @@ namespace SylaLio
             int Longitud;
             long Tamanio;
 
-            string st_file = @"c:\tmp\log_" + fuEntrada.FileName;
+            string st_nombre = fuEntrada.HasFile ? fuEntrada.FileName : Convert.ToString(Session["ArchivoPartida"]);
+            string st_file = @"c:\tmp\log_" + st_nombre;
             string FileName = Path.GetFileName(st_file);
 
             if (!File.Exists(st_file)) return;
