@@ -47,7 +47,7 @@ namespace SylaLio
 				}
 			
 			}
-			string lsLang3 = (string)Session["lang"].ToString();
+			string lsLang3 = Session["lang"] == null ? null : Session["lang"].ToString();
 			if (lsLang3 != null)
 				{
 					if (Session["lang"] == null) Session.Add("lang", lsLang3);
@@ -88,10 +88,17 @@ namespace SylaLio
 			cmd.Parameters.AddWithValue("@Consecutivo", Consecutivo);
 			da = new OdbcDataAdapter(cmd);
 			olCnnX.Open();
-			dsTemp = new DataSet();
-			da.Fill(dsTemp, "tLocalizacion");
-			this.Gr_Kit.DataSource = dsTemp;
-			this.DataBind();
+			try
+			{
+				dsTemp = new DataSet();
+				da.Fill(dsTemp, "tLocalizacion");
+				this.Gr_Kit.DataSource = dsTemp;
+				this.DataBind();
+			}
+			finally
+			{
+				olCnnX.Close();
+			}
 
 		}
 	}
