@@ -244,6 +244,8 @@ namespace SylaLio
                     if (res > 0)
                     {
                         
+                        try
+                        {
                         if (Session["id_manifiesto"].ToString() == "0")
                             {
                                 // A new manifest (session id 0) gets no id back from the
@@ -259,6 +261,11 @@ namespace SylaLio
                             {
                                 bitacora(sUsuario, Session["id_manifiesto"].ToString());
                             }
+                        }
+                        catch (Exception)
+                        {
+                            // The manifest is already saved at this point; a failed log write does not change that.
+                        }
                         
 
 
