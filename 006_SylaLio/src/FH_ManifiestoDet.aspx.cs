@@ -164,6 +164,12 @@ namespace SylaLio
 						Page.RegisterStartupScript("FrameRefresh2","<script languaje=javascript>window.parent.frames[2].location='fh_manifiestoDet.aspx';</script>");				
 
 					}
+					else
+					{
+						myTrans.Rollback();
+						Tracnsaccion.Close();
+						oPers.ShowMessage("No se Pudo Guardar la "+lsReferencia.Trim(),this);
+					}
 
 				}
 			}
