@@ -37,7 +37,7 @@ namespace SylaLio
                 }
             }
 
-            string culture = Session["lang"].ToString();
+            string culture = Session["lang"] == null ? null : Session["lang"].ToString();
             if (culture != null)
             {
                 if (Session["lang"] == null)
@@ -61,7 +61,7 @@ namespace SylaLio
 
         protected override void InitializeCulture()
         {
-            string culture = Session["lang"].ToString();
+            string culture = Session["lang"] == null ? null : Session["lang"].ToString();
             if (culture != null)
             {
                 if (culture != "")
@@ -134,10 +134,15 @@ namespace SylaLio
                     oPers.ShowMessage("No se Guardado", this);
                     return;
                 }
+                if (iFabricante == -1)
+                {
+                    oPers.ShowMessage("Debe seleccionar el fabricante", this);
+                    return;
+                }
                 if (txtIdMarca.Text.Trim().Length == 0)
                 {
 
-                    oPers.Sentencia="declare @IdMarca int;select @idMarca=max(isnull(marca,0))+1 from marca;";
+                    oPers.Sentencia="declare @IdMarca int;select @idMarca=isnull(max(marca),0)+1 from marca;";
                     oPers.Sentencia+="insert into marca(Marca,Fabricante,descripcion) ";
                     oPers.Sentencia += "values(@idMarca," + iFabricante.ToString(CultureInfo.InvariantCulture) + ",'"+ txtDescripcion.Text.Trim().Replace("'", "''") +"') ";
                 }
