@@ -13,6 +13,8 @@ namespace SylaLio
     {
         //Declarar la variable para usar las cadenas de conexion. 
         clsPersLorraVio oPers = new clsPersLorraVio();
+        // Reportes creados durante la peticion; se cierran al descargar la pagina.
+        private readonly System.Collections.Generic.List<ReportDocument> reportesAbiertos = new System.Collections.Generic.List<ReportDocument>();
         /// <summary>
         /// Reads the date range and filters from session and builds the report requested by the
         /// query string.
@@ -68,6 +70,8 @@ namespace SylaLio
             logoninfo.ConnectionInfo.UserID = "sa";
             logoninfo.ConnectionInfo.Password = "<password>";
             CrystalDecisions.CrystalReports.Engine.ReportDocument oRd = new CrystalDecisions.CrystalReports.Engine.ReportDocument();
+            reportesAbiertos.Add(reporte);
+            reportesAbiertos.Add(oRd);
             oRd.Load(Server.MapPath("MetricaDetallado.rpt"));
            CrystalDecisions.CrystalReports.Engine.Tables CrTables = reporte.Database.Tables;
             // The loaded oRd is assigned first and then replaced by the typed report further down,
@@ -171,6 +175,8 @@ namespace SylaLio
             logoninfo.ConnectionInfo.UserID = "sa";
             logoninfo.ConnectionInfo.Password = "<password>";
             CrystalDecisions.CrystalReports.Engine.ReportDocument oRd = new CrystalDecisions.CrystalReports.Engine.ReportDocument();
+            reportesAbiertos.Add(reporte);
+            reportesAbiertos.Add(oRd);
             oRd.Load(Server.MapPath("FH_MetricaConcentradoResumido.rpt"));
              CrystalDecisions.CrystalReports.Engine.Tables CrTables = reporte.Database.Tables;
             
@@ -296,6 +302,17 @@ foreach (ParameterFieldDefinition crParam in reporte.DataDefinition.ParameterFie
             crvMetricaDet.LogOnInfo.Add(logoninfo);
 
             crvMetricaDet.DataBind();
+        }
+
+        protected override void OnUnload(EventArgs e)
+        {
+            base.OnUnload(e);
+            foreach (ReportDocument rpt in reportesAbiertos)
+            {
+                rpt.Close();
+                rpt.Dispose();
+            }
+            reportesAbiertos.Clear();
         }
     }
 }
