@@ -30,7 +30,7 @@ public partial class FH_OrdeDistribucionDocumentosCab : System.Web.UI.Page
             //eliminará el documento proporcionado
             long idDocumento;
             long.TryParse(Request.QueryString["do"], out idDocumento);
-            oPers.Sentencia = "delete fhl..ordendistribuciondocumentos where id_ordendistribuciondoc="+idDocumento; 
+            oPers.Sentencia = "delete fhl..ordendistribuciondocumentos where id_ordendistribuciondoc="+idDocumento+" and id_incidencia=" + Session["id_Incidencia"].ToString(); 
             if (oPers.Ejecuta() > 0)
             {
                 oPers.ShowMessage("Se dio de baja el documento",this);
