@@ -108,7 +108,7 @@ namespace SylaLio
         }
 		//Para Manejo de Idioma---------------------
 		//Idioma
-		string lsV = Session["lang"].ToString();
+		string lsV = Session["lang"] == null ? null : Session["lang"].ToString();
 		if(lsV != null)
 		{
 			if (Session["lang"] == null)
@@ -137,7 +137,7 @@ namespace SylaLio
         protected override void InitializeCulture()
         {
             //Idioma
-            string lsV = Session["lang"].ToString();
+            string lsV = Session["lang"] == null ? null : Session["lang"].ToString();
             if (lsV != null)
             {
                 if (lsV != "")
@@ -257,9 +257,9 @@ namespace SylaLio
             ldt = clsPersLorraVio.BuscaInfoTabla(lsServidor, lsBase, ls);
             if (ldt.Rows.Count > 0)
             {
-                // The first 11 characters hold "mon dd yyyy", which is parsed with the current
+                // The first 11 characters hold "mon dd yyyy", which is parsed with the invariant
                 // culture.
-                da_FechaEntrega.Date = Convert.ToDateTime(ldt.Rows[0]["Fentrega"].ToString().Trim());
+                da_FechaEntrega.Date = DateTime.Parse(ldt.Rows[0]["Fentrega"].ToString().Trim(), CultureInfo.InvariantCulture);
                 laux=ldt.Rows[0]["Hentrega"].ToString().Trim();
                 if(ldt.Rows[0]["entregatt"].ToString().Trim()=="PM") 
                 {
@@ -268,8 +268,12 @@ namespace SylaLio
                     laux = Convert.ToString(12+Convert.ToInt32(ldt.Rows[0]["Hentrega"].ToString().Trim()));
                     if(laux =="24")
                     {
-						laux = "0";
+						laux = "12";
                     }
+                }
+                else if(laux == "12")
+                {
+					laux = "0";
                 }
 				cmbHoraEntrega.ClearSelection();
 				// The hour string must exist as a value in the hour list; FindByValue returns null
