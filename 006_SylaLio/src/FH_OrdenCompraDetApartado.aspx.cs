@@ -39,7 +39,7 @@ namespace SylaLio
             else
                 CargaGDetalle(lsServidor, lsBase, "Sp_WebOrdenCompraDetApartadoConsulta " + SqlLiteral(lsOrden) + "," + SqlLiteral(lsProducto) + "," + SqlLiteral(Ed_BuscarProducto.Text));
             
-            string lang = Session["lang"].ToString();
+            string lang = Session["lang"] == null ? null : Session["lang"].ToString();
             if (lang != null)
             {
                 if (Session["lang"] == null) Session.Add("lang", lang);
@@ -64,7 +64,7 @@ namespace SylaLio
         /// </summary>
         protected override void InitializeCulture()
         {
-            string lang = Session["lang"].ToString();
+            string lang = Session["lang"] == null ? null : Session["lang"].ToString();
             if (lang != null)
             {
                 if (lang != "")
@@ -101,6 +101,7 @@ namespace SylaLio
             this.Gr_Detalle.ItemCommand += new System.Web.UI.WebControls.DataGridCommandEventHandler(this.Gr_Detalle_ItemCommand1);
             this.imgRegresa.Click += new System.Web.UI.ImageClickEventHandler(this.imgRegresa_Click);
             this.imgBuscarProducto.Click += new System.Web.UI.ImageClickEventHandler(this.imgBuscarProducto_Click);
+            this.imgMuestraTodoDetalle.Click += new System.Web.UI.ImageClickEventHandler(this.imgMuestraTodoDetalle_Click);
             this.Load += new System.EventHandler(this.Page_Load);
         }
 
