@@ -57,7 +57,7 @@ namespace SylaLio
 			}
 
 
-			string lsIdioma = Session["lang"].ToString();
+			string lsIdioma = (Session["lang"] == null) ? null : Session["lang"].ToString();
 			if( (lsIdioma != null) && (Session["lang"] == null) ) 
 				Session.Add("lang", lsIdioma);
 
@@ -80,7 +80,7 @@ namespace SylaLio
 		#region Web Form Designer generated code
 		protected override void InitializeCulture()
 		{
-			string lsIdioma = Session["lang"].ToString();
+			string lsIdioma = (Session["lang"] == null) ? null : Session["lang"].ToString();
 			if ((lsIdioma != null) && (lsIdioma != ""))
 			{
 				try
