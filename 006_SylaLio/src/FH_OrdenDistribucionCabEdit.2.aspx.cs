@@ -612,7 +612,7 @@ namespace SylaLio
             }
             else
             {
-                cmbClienteDestino.Items.Clear();
+                cmbLugarEntregaDestino.ClearSelection();
                 this.txtIdLugarEntregaDestino.Text = "";
                 this.txtLugarEntregaDestino.Text = "";
                 this.txtCalleCteDestino.Text = "";
