@@ -242,7 +242,7 @@ namespace SylaLio
                                         oPers.ShowMessage(Session["Lang"].ToString() == "es-MX" ? "El kilometraje debe ser mayor a CERO" : "The mileage must be greater than zero", this);
                                         return false;
                                     }
-                                    else if (int.Parse(this.txtKmLongDistance.Text) < 120 && (lblIdProcedimiento.Text != "18" && cmbPrioridad.SelectedValue != "1"))
+                                    else if (int.Parse(this.txtKmLongDistance.Text) < 120 && (lblIdProcedimiento.Text != "18" || cmbPrioridad.SelectedValue != "1"))
                                     {
                                         oPers.ShowMessage(Session["Lang"].ToString() == "es-MX" ? "El kilometraje debe ser mayor a 120" : "The mileage must be greater than 120", this);
                                         return false;
@@ -597,13 +597,13 @@ namespace SylaLio
                 if (this.txtTicket.Text.Trim().Length > 0)
                 {
                     oPers.Sentencia += " and i.id_estatus!=2 and id_entidad=" + Session["Entidad"].ToString()
-                        + " and s.status <> 'CANCELADO' and i.id_incidencia not in (select id_incidencia from " + Session["sBase"].ToString()
+                        + " and (s.status is null or s.status <> 'CANCELADO') and i.id_incidencia not in (select id_incidencia from " + Session["sBase"].ToString()
                         + "..ordensalida where id_incidenciaordendistribucion='" + this.txtTicket.Text.Replace("'", "''") + "')";
                 }
                 else
                 {
                     oPers.Sentencia += " and i.id_estatus!=2 and id_entidad=" + Session["Entidad"].ToString()
-                        + " and s.status <> 'CANCELADO' and i.id_incidencia not in (select id_incidencia from " + Session["sBase"].ToString() + "..ordensalida where not id_incidenciaordendistribucion is null)";
+                        + " and (s.status is null or s.status <> 'CANCELADO') and i.id_incidencia not in (select id_incidencia from " + Session["sBase"].ToString() + "..ordensalida where not id_incidenciaordendistribucion is null)";
                 }
                 oPers.Sentencia += " order by inc_fecha_alta";
                 DataSet dstListaTickets = oPers.BuscaInfo();
