@@ -90,6 +90,7 @@ namespace SylaLio
                 {
                     foreach (DataRow Datos in dt.Rows)
                     {
+                        cuenta = 1;
 
                         // The name is the current time to the second, ddMMyyHHmmss, for example
                         // 050324143007.txt. The loop spins until the clock reaches a second with
@@ -172,7 +173,7 @@ namespace SylaLio
                                     dtOE.Rows[0]["FechaFactura"].ToString().Substring(3, 2) +
                                     dtOE.Rows[0]["FechaFactura"].ToString().Substring(0, 2) +
                                     DateTime.Now.Year.ToString().Substring(2, 2) +   // Fecha y Hora en que se genera el archivo 
-                                    DateTime.Now.Month.ToString().PadRight(2, '0') +
+                                    DateTime.Now.Month.ToString().PadLeft(2, '0') +
                                     DateTime.Now.Day.ToString().PadLeft(2, '0') +
                                     DateTime.Now.Hour.ToString().PadLeft(2, '0') + ":" +
                                     DateTime.Now.Minute.ToString().PadLeft(2, '0') + ":" +
@@ -509,10 +510,12 @@ namespace SylaLio
                     }
                     else
                     {
-                        // This parses the delivery date text. If the date is empty and the
-                        // procedure calculates it, this throws before the calculation is reached.
-                        strFechaEntrega = DateTime.Parse(((TextBox)dtpFechaEntrega).Text).Hour.ToString().Trim() + ":" + DateTime.Parse(((TextBox)dtpFechaEntrega).Text).Minute.ToString().Trim();
-                        fechaEntrega = ((TextBox)dtpFechaEntrega).Text.ToString() + " " + strFechaEntrega;
+                        // This parses the delivery date text when one has been entered.
+                        if (((TextBox)dtpFechaEntrega).Text.Trim() != "")
+                        {
+                            strFechaEntrega = DateTime.Parse(((TextBox)dtpFechaEntrega).Text).Hour.ToString().Trim() + ":" + DateTime.Parse(((TextBox)dtpFechaEntrega).Text).Minute.ToString().Trim();
+                            fechaEntrega = ((TextBox)dtpFechaEntrega).Text.ToString() + " " + strFechaEntrega;
+                        }
 
                         if (Calcula == "1")
                         {
