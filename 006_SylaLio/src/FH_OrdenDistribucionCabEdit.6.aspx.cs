@@ -56,7 +56,8 @@ namespace SylaLio
                         oPers.ShowMessage("La Referencia no puede ir vacia", this);
                         return;
                     }
-                    oPers.Sentencia = "select odi_referencia from fhl..ordendistribucion with (nolock) where odi_referencia='" + EscapaSQL(txtReferencia.Text) + "'";
+                    oPers.Sentencia = "select odi_referencia from fhl..ordendistribucion with (nolock) where odi_referencia='" + EscapaSQL(txtReferencia.Text) + "'" +
+                        (Ed_Orden.Text.Trim().Length > 0 ? " and odi_orden<>'" + EscapaSQL(Ed_Orden.Text.Trim()) + "'" : "");
                     System.Data.DataSet dsReferencia = oPers.BuscaInfo();
                     if (dsReferencia.Tables[0].Rows.Count > 0)
                     {
