@@ -228,6 +228,8 @@ namespace SylaLio
             }
 
             DataGridControls.CheckBoxColumn ochkColumCalranex = (DataGridControls.CheckBoxColumn)column;
+            if (ochkColumCalranex == null)
+                return;
 
             if (ochkColumCalranex.SelectedIndexes.Length == 0) {
                 oPers.ShowMessage("Debe seleccionar un producto. ", this);
