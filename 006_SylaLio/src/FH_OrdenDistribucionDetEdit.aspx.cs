@@ -346,10 +346,10 @@ namespace SylaLio
 				else
 					dateVal = "Null";		
 
-				decimal ldNumero;
-				if(!decimal.TryParse(Ed_Cantidad.Text.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out ldNumero)
-					|| !decimal.TryParse(Ed_Costo.Text.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out ldNumero)
-					|| !decimal.TryParse(Ed_Peso.Text.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out ldNumero))
+				decimal ldCantidad, ldCosto, ldPeso;
+				if(!ParseNumero(Ed_Cantidad.Text.Trim(), out ldCantidad)
+					|| !ParseNumero(Ed_Costo.Text.Trim(), out ldCosto)
+					|| !ParseNumero(Ed_Peso.Text.Trim(), out ldPeso))
 				{
 					oPers.ShowMessage("No es posible guardar datos",this);
 					return;
@@ -357,7 +357,7 @@ namespace SylaLio
 
 				//Armando la cadena de los querys
 				if(lblIdOrdenDistribucionDet.Text.Trim().Length == 0) lblIdOrdenDistribucionDet.Text="-1";
-                 lsQry = "Sp_WebOrdenDistribucionDetEdit " + lsOrden + "," + lblIdOrdenDistribucionDet.Text + ",'" + Ed_Producto.Text.Replace("'","''") + "'," + Ed_Cantidad.Text.Trim() + "," + cmbEstatusDetalle.SelectedValue.ToString() + "," + lsIdPersona + ",'" + Ed_Job.Text.ToUpper().Trim().Replace("'","''") + "','" + Ed_Lote.Text.ToUpper().Trim().Replace("'","''") + "','" + Ed_Serie.Text.ToUpper().Trim().Replace("'","''") + "'," + Ed_Costo.Text.Trim() + "," + intX + ",'" + Ed_KitSerie.Text.Trim().Replace("'","''") + "'," + Ed_Peso.Text.Trim() + ",'" + lsBSerie + "',' '," + dateVal + ",'" + lblCuenta.Text.Trim() + "'" ;
+                 lsQry = "Sp_WebOrdenDistribucionDetEdit " + lsOrden + "," + lblIdOrdenDistribucionDet.Text + ",'" + Ed_Producto.Text.Replace("'","''") + "'," + ldCantidad.ToString(CultureInfo.InvariantCulture) + "," + cmbEstatusDetalle.SelectedValue.ToString() + "," + lsIdPersona + ",'" + Ed_Job.Text.ToUpper().Trim().Replace("'","''") + "','" + Ed_Lote.Text.ToUpper().Trim().Replace("'","''") + "','" + Ed_Serie.Text.ToUpper().Trim().Replace("'","''") + "'," + ldCosto.ToString(CultureInfo.InvariantCulture) + "," + intX + ",'" + Ed_KitSerie.Text.Trim().Replace("'","''") + "'," + ldPeso.ToString(CultureInfo.InvariantCulture) + ",'" + lsBSerie + "',' '," + dateVal + ",'" + lblCuenta.Text.Trim() + "'" ;
 
 				//Ejecutando los querys
 				intX = principal.SSQL(Session["sServidor"].ToString(),"FHL",lsQry);
@@ -371,6 +371,12 @@ namespace SylaLio
 				}
 				
 			}	
+		}
+
+		private static bool ParseNumero(string fsTexto, out decimal fdNumero)
+		{
+			return decimal.TryParse(fsTexto, NumberStyles.Float, CultureInfo.CurrentCulture, out fdNumero)
+				|| decimal.TryParse(fsTexto, NumberStyles.Float, CultureInfo.InvariantCulture, out fdNumero);
 		}
 
 		protected void chSerie_CheckedChanged(object sender, System.EventArgs e)
