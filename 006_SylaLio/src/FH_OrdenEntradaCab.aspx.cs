@@ -377,6 +377,13 @@ namespace SylaLio
 		private void imgDocumentos_Click(object sender, System.Web.UI.ImageClickEventArgs e)
 		{
             Session["AfectoInventarioEntrada"] = "1";
+            CheckBoxColumn ChkId = (CheckBoxColumn)Gr_Cabecera.Columns[0];
+            if (ChkId.SelectedIndexes.Length != 1)
+            {
+                oPers.ShowMessage(oMensajes.Aviso("Err_SelOrdEntr", CBO_Mensajes), this);
+                return;
+            }
+            Session.Add("Oen_Orden", Gr_Cabecera.Items[ChkId.SelectedIndexes[0]].Cells[3].Text.Trim());
           
 			Response.Redirect("http://documentos.example/cgi-bin/Doctos.exe/?referencia=" + Session["Oen_Orden"].ToString().Trim() + "&cliente=" + Session["Acc_ClaveDocufy"].ToString()); 
 		}
@@ -849,6 +856,7 @@ namespace SylaLio
             {
                 ls = lsPath.Trim()+"\\"+System.DateTime.Now.Day.ToString().PadLeft(2, '0') + System.DateTime.Now.Month.ToString().PadRight(2, '0') + System.DateTime.Now.Year.ToString().Substring(2,2)  + 
                          System.DateTime.Now.Hour.ToString().PadLeft(2, '0') + System.DateTime.Now.Minute.ToString().PadLeft(2, '0') + System.DateTime.Now.Second.ToString().PadLeft(2, '0') + ".txt";
+                ArchivoTXT = new System.IO.FileInfo(ls);
             }
 
 
@@ -1109,7 +1117,7 @@ namespace SylaLio
             Session.Add("BusquedaOrdenEntrada", Gr_Cabecera.Items[liRow].Cells[6].Text.Trim());
             Session["AfectoInventarioEntrada"] = "0";
             Session["EnviaNotificacion"] = EnviarNotificacionGalrolor ? "1" : "0"; ;
-            lsQry = "select id_incidencia from ordenentrada where oen_referencia='" + Session["BusquedaOrdenEntrada"].ToString().Replace("'", "''") + "' or id_incidencia in(1,3)";
+            lsQry = "select id_incidencia from ordenentrada where oen_referencia='" + Session["BusquedaOrdenEntrada"].ToString().Replace("'", "''") + "'";
             oPers.Sentencia = lsQry;
             ds = oPers.BuscaInfo();
             if (ds.Tables[0].Rows.Count > 1)

@@ -1319,7 +1319,7 @@ namespace SylaLio
             Session["AfectoInventarioEntrada"] = "0";
             Session["EnviaNotificacion"] = "1";
 
-            string ssq = "select id_incidencia from ordenentrada where oen_referencia='" + ValorSql(Session["Oen_referencia"].ToString()) + "' or id_incidencia in(1,3)";
+            string ssq = "select id_incidencia from ordenentrada where oen_referencia='" + ValorSql(Session["Oen_referencia"].ToString()) + "'";
             oPers.Sentencia = ssq;
             DataSet ds = oPers.BuscaInfo();
             // When more than one incidence matches, the multi-entry confirmation is used;
@@ -1655,6 +1655,7 @@ namespace SylaLio
                          System.DateTime.Now.Hour.ToString().PadLeft(2, '0') + "" +
                          System.DateTime.Now.Minute.ToString().PadLeft(2, '0') + "" +
                          System.DateTime.Now.Second.ToString().PadLeft(2, '0') + ".txt";
+                fi = new System.IO.FileInfo(sFile);
             }
             // CreateText creates the file that fi points to, or overwrites it if it exists.
             System.IO.StreamWriter objFile = fi.CreateText();
