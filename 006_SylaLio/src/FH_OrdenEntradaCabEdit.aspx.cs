@@ -1126,7 +1126,8 @@ namespace SylaLio
             Session.Add("Producto", "0");
             Session.Add("Consecutivo", "0");
             Session.Add("Accion", "EDIT");
-            Session.Add("Id_Incidencia", Ed_Incidencia.Text.Trim());
+            long lIncidencia;
+            Session.Add("Id_Incidencia", long.TryParse(Ed_Incidencia.Text.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out lIncidencia) ? lIncidencia.ToString(CultureInfo.InvariantCulture) : "");
             Session.Add("Almacen", cmbAlmacen.SelectedValue.Trim());
             Session.Add("Oen_Orden", Ed_Orden.Text.Trim());
             Response.Redirect("Fh_EntradaDetalle.asp");
