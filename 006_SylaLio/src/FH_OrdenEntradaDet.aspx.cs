@@ -67,17 +67,17 @@ namespace SylaLio
 			lsStatusAsn = Session["StatusAsn"].ToString();
 
 			this.Page.RegisterStartupScript("FrameRefresh5", "<script languaje=javascript>window.parent.frames[0].location='FH_ordenEntradadetedit.aspx';</script>");
-			Ed_BuscarProducto.Text = Request.QueryString["EntradaClaveProducto"];
 			if(!IsPostBack)
 			{
+				Ed_BuscarProducto.Text = Request.QueryString["EntradaClaveProducto"];
 				if(Session["StatusAsn"].ToString().Trim() == "INGRESADO")
 				{
 					imgEdit.Visible  = false;
 					imgNuevo.Visible  = false;
 				}
-				lbTitulo.Text = lbTitulo.Text + " " + Ed_BuscarProducto.Text;
+				lbTitulo.Text = lbTitulo.Text + " " + HttpUtility.HtmlEncode(Ed_BuscarProducto.Text);
 			}	
-			if(Session["Id_Incidencia"].ToString() != null | Session["Id_Incidencia"].ToString() != "")
+			if(Session["Id_Incidencia"] != null && Session["Id_Incidencia"].ToString().Trim() != "")
 			{
 				CargaGDetalle(lsServidor,lsBase,"Sp_WebOrdenEntradaDetConsulta " + Session["Id_Incidencia"].ToString().Trim() + ",'" + Ed_BuscarProducto.Text.Replace("'","''") + "','Detalle'");
 			}
