@@ -62,7 +62,7 @@ namespace SylaLio
                           
 
           // revisa que exista la variable de sesión "Lang", en pargina que viene
-            if(Session["lang"].ToString()!= null)
+            if(Session["lang"]!= null)
             { 
                if (Session["lang"] == null)
                     Session.Add("lang", Session["lang"].ToString());
