@@ -314,7 +314,7 @@ namespace SylaLio
 				oPers.ShowMessage("Debe seleccionar una sola orden de reubicación",this);
 				return;
 			}
-			if(this.Gr_Cabecera.Items[chb.SelectedIndexes[0]].Cells[8].Text.Trim().ToUpper()=="PROCESSED" || this.Gr_Cabecera.Items[chb.SelectedIndexes[0]].Cells[8].Text.Trim().ToUpper()=="PROCESADA")
+			if(this.Gr_Cabecera.Items[chb.SelectedIndexes[0]].Cells[3].Text.Trim().ToUpper()=="PROCESSED" || this.Gr_Cabecera.Items[chb.SelectedIndexes[0]].Cells[3].Text.Trim().ToUpper()=="PROCESADA")
 			{
 				oPers.ShowMessage("Esta orden ya fue procesada",this);
 				return;
