@@ -640,7 +640,7 @@ public static string lsOrden;
                                     lsAgrupado = myDataRow["agrupado"].ToString().Trim();
                                     dsTemp = oPers.BuscaInfo(transaction, myconn);
 
-                                    oPers.Sentencia = "select max(id_Ordenentrada) as MaxID from ordenentrada";
+                                    oPers.Sentencia = "select max(id_Ordenentrada) as MaxID from ordenentrada where id_incidenciaorigen=" + Session["Id_Incidencia"].ToString();
                                     dsTemp = oPers.BuscaInfo(transaction, myconn);
 
 
@@ -702,7 +702,7 @@ public static string lsOrden;
                 {
 
                     if (mensaje.Trim().Length == 0) mensaje = err.Message;
-                    transaction.Rollback("Salida");
+                    transaction.Rollback();
                 }
                 finally { myconn.Close(); }
                 if (mensaje.Trim() != "")
@@ -884,6 +884,7 @@ public static string lsOrden;
                             if (f.Exists)
                             {
                                 lsNombreArchivo = lsRutaFactura.Trim() + "\\" + DateTime.Now.Day.ToString().PadLeft(2, '0') + DateTime.Now.Month.ToString().PadRight(2, '0') + DateTime.Now.Year.ToString().Substring(2, 2) + DateTime.Now.Hour.ToString().PadLeft(2, '0') + DateTime.Now.Minute.ToString().PadLeft(2, '0') + DateTime.Now.Second.ToString().PadLeft(2, '0') + ".txt";
+                                f = new System.IO.FileInfo(lsNombreArchivo);
                             }
                             System.IO.StreamWriter t = f.CreateText();
                             try
