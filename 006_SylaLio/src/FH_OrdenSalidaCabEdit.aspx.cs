@@ -876,11 +876,13 @@ namespace SylaLio
                     if (aa["pro_ValidaPrioridad"].ToString() == "1" & cmbPrioridad.SelectedValue.ToString().Trim() == "0")
                     {
                         oPers.ShowMessage(oMensajes.Aviso("Err_Prioridad", CBO_Mensajes), this);
+                        CierraTransaccion(aa, oTrans, oConec);
                         return 0;
                     }
                     if (aa["pro_ValidaZona"].ToString() == "1" & Ed_Zona.Text.Trim() == "")
                     {
                         oPers.ShowMessage(oMensajes.Aviso("Err_Prioridad", CBO_Mensajes), this);
+                        CierraTransaccion(aa, oTrans, oConec);
                         return 0;
                     }
 
@@ -888,6 +890,7 @@ namespace SylaLio
                     if(aa["pro_FechaEntregaCalculada"].ToString() == "0" & da_FechaEntrega.Text.ToString().Trim() == "")
                     {
                         oPers.ShowMessage(oMensajes.Aviso("Err_FechaEnt", CBO_Mensajes), this);
+                        CierraTransaccion(aa, oTrans, oConec);
                         return 0;
                     }
                 }
@@ -902,6 +905,7 @@ namespace SylaLio
                     if (cmbIncidencia.Items.FindByText(sIdentificador) == null)
                     {
                         oPers.ShowMessage(oMensajes.Aviso("Err_Servicio", CBO_Mensajes), this);
+                        CierraTransaccion(aa, oTrans, oConec);
                         return 0;
                     }
                     Session.Add("Id_Incidencia", cmbIncidencia.Items.FindByText(Ed_Identificador.Text.Trim()).Value);//Me regresa el ID de la incidencia
@@ -910,6 +914,7 @@ namespace SylaLio
                 if (Session["Id_Incidencia"] == null)
                 {
                     oPers.ShowMessage(oMensajes.Aviso("Err_ServicioTicket", CBO_Mensajes), this);
+                    CierraTransaccion(aa, oTrans, oConec);
                     return 0;
                 }
                 if (Convert.ToInt64(Session["Id_Incidencia"].ToString().Trim()) <= 0)
@@ -921,6 +926,7 @@ namespace SylaLio
                 if (Convert.ToInt64(Session["Id_Incidencia"].ToString().Trim()) <= 0)
                 {
                     oPers.ShowMessage(oMensajes.Aviso("Err_ServicioTicket", CBO_Mensajes), this);
+                    CierraTransaccion(aa, oTrans, oConec);
                     return 0;
                 }
 
@@ -1034,6 +1040,13 @@ namespace SylaLio
 
             return iError;
 
+        }
+
+        private static void CierraTransaccion(SqlDataReader aa, SqlTransaction oTrans, SqlConnection oConec)
+        {
+            if (aa != null) aa.Close();
+            oTrans.Rollback();
+            oConec.Close();
         }
 
         private static string ListaTickets(string sTickets)
@@ -1257,7 +1270,7 @@ namespace SylaLio
                 DataSet d;
                 d = oPers.BuscaInfo();
 
-                if (int.Parse(lblAlmacenOriginal.Text) != int.Parse(cmbAlmacen.SelectedValue.ToString()) && int.Parse(d.Tables[0].Rows[0]["Apartados"].ToString()) > 0)
+                if (lblAlmacenOriginal.Text.Trim() != cmbAlmacen.SelectedValue.ToString().Trim() && int.Parse(d.Tables[0].Rows[0]["Apartados"].ToString()) > 0)
                 {
                     oPers.ShowMessage("No es posible guardar datos, a cambiado de almacen, debera quitar primero el apartado", this);
                     return;
