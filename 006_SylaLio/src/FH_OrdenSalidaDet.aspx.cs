@@ -32,7 +32,7 @@ namespace SylaLio
                 CargaGDetalle("Sp_WebOrdenSalidaDetConsulta " + Session["Id_Incidencia"].ToString() + ",'" + Ed_BuscarProducto.Text.Replace("'", "''") + "'");
             }
 
-            string lang = Session["lang"].ToString();
+            string lang = Session["lang"] == null ? null : Session["lang"].ToString();
             if (lang != null)
             {
                 if (Session["lang"] == null)
@@ -54,7 +54,7 @@ namespace SylaLio
         }
         protected override void InitializeCulture()
         {
-            string lang = Session["lang"].ToString();
+            string lang = Session["lang"] == null ? null : Session["lang"].ToString();
             if (lang != null)
             {
                 if (lang != "")
