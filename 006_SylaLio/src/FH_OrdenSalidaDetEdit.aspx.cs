@@ -368,7 +368,7 @@ namespace SylaLio
 		{
 			decimal ldValor;
 			fsNumero = null;
-			if (fsTexto == null || !decimal.TryParse(fsTexto.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out ldValor))
+			if (fsTexto == null || !decimal.TryParse(fsTexto.Trim(), NumberStyles.Number, CultureInfo.CurrentCulture, out ldValor))
 				return false;
 			fsNumero = ldValor.ToString(CultureInfo.InvariantCulture);
 			return true;
