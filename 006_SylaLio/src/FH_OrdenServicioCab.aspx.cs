@@ -310,7 +310,8 @@ namespace SylaLio
 
         private void imgDocumentos_Click(object sender, System.Web.UI.ImageClickEventArgs e)
         {
-            IndexGrid();
+            if (!IndexGrid())
+                return;
             Response.Redirect(@"http://www.documentos.example/cgi-bin/Doctos.exe/?referencia=" 
                 + Session["Orden"].ToString() + "&cliente=" 
                 + Session["Acc_ClaveDocufy"].ToString());
