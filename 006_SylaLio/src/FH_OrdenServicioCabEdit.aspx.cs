@@ -390,6 +390,9 @@ namespace SylaLio
                         imgGuarda.Visible = true;
                         
                         oPers.ShowMessage(oMensajes.Aviso("Err_Prioridad", CBO_Mensajes), this);
+                        dr.Close();
+                        SqlTran.Rollback();
+                        SqlCon.Close();
                         return 0;
 					}
 
@@ -493,11 +496,13 @@ namespace SylaLio
 				iResultado=0;	
 			
 			}
-			catch(Exception)
+			catch(Exception ex)
 			{
 				if(dr!=null) dr.Close();
 				if(SqlTran!=null)SqlTran.Rollback();
 				iResultado=1;
+				imgGuarda.Visible = true;
+				oPers.ShowMessage(ex.Message, this);
 
 			}
 			
