@@ -35,7 +35,7 @@ namespace SylaLio
      
             // Measurement reports run only when FechaInicio is in the session; FechaTermino is
             // then parsed too, so it must also be present and parseable or DateTime.Parse throws.
-            if (Session["FechaInicio"]!=null) { // Reportes de Medicion
+            if (Session["FechaInicio"]!=null && Request.QueryString["Reporte"] != "Remision" && Request.QueryString["Reporte"] != "Manifiesto") { // Reportes de Medicion
                     String FechaInicioYear =  DateTime.Parse(Session["FechaInicio"].ToString()).Year.ToString();
                     // Month and day are padded to two digits, e.g. 2024-03-05 gives "2024", "03",
                     // "05", which are spliced straight into a Crystal DateTime(...) formula.
@@ -57,7 +57,8 @@ namespace SylaLio
                     if (Request.QueryString["Reporte"] != null)
                     {
                      // Only this comparison is conditional; every line after it in the block runs
-                     // for any Reporte value when FechaInicio is set, and only ServerName depends
+                     // for any Reporte value other than Remision or Manifiesto when FechaInicio is
+                     // set, and only ServerName depends
                      // on the name matching.
                      if (Request.QueryString["Reporte"].ToString() == "Movimientos Por Ingeniero")
                          myConnectionInfo.ServerName = Session["sServidor"].ToString();
@@ -117,7 +118,8 @@ namespace SylaLio
                 }
             }
                     else {
-                        // Reached only when FechaInicio is missing; Reporte must then be present
+                        // Reached when FechaInicio is missing or Reporte is Remision or Manifiesto;
+                        // Reporte must then be present
                         // or the ToString call throws.
                         if (Request.QueryString["Reporte"].ToString() == "Remision")
                         {
