@@ -381,7 +381,7 @@ namespace SylaLio
                   lsCantApartada = ds.Tables[0].Rows[0]["ORDet_Cantidad_Destino"].ToString().Trim();
                   li = int.Parse(lsCantdap) - int.Parse(lsCantApartada);
 
-                  if(li > double.Parse(lsCantdes.ToString()))
+                  if(li >= double.Parse(lsCantdes.ToString()))
                   {
                     strSQL = "exec sp_ReubicarEdit @p0,@p1,@p2,@p3,@p4,@p5,@p6,@p7,@p8";
                     oPers.Sentencia = strSQL;
@@ -447,6 +447,25 @@ namespace SylaLio
             {
               if (ds.Tables[0].Rows.Count > 0)
               {
+                strSQL = "select det.ORDet_Cantidad_Origen,det.ORDet_Cantidad_Destino from ordenreubicaciondet det ";
+                strSQL += "inner join ordenreubicacioncab cab with(nolock) on cab.ID_OrdenReubicacion=det.ID_ORCab ";
+                strSQL += "where det.ORDet_Producto=@p0 and det.ORDet_Consecutivo=@p1 and det.ORDet_Cantidad_Origen=@p2 and det.ORDet_Localidad_Origen=@p3";
+                strSQL += " and id_estatus=1";
+                oPers.Sentencia = strSQL;
+                ds = BuscaInfoParam(oTrans, oConn, strSQL, lsProducto, lsConsecutivo, lsCantidadOrigen, lsLocalidadOrigen);
+                if (ds.Tables[0].Rows.Count > 0)
+                {
+                  lsCantdap = ds.Tables[0].Rows[0]["ORDet_Cantidad_Origen"].ToString().Trim();
+                  lsCantApartada = ds.Tables[0].Rows[0]["ORDet_Cantidad_Destino"].ToString().Trim();
+                  li = int.Parse(lsCantdap) - int.Parse(lsCantApartada);
+                  if(li < double.Parse(lsCantidadOrigen.ToString()))
+                  {
+                    oTrans.Rollback();
+                    oConn.Close();
+                    oPers.ShowMessage("La cantidad ya fue apartada en otra reubicación", this);
+                    return;
+                  }
+                }
                 strSQL = "exec sp_ReubicarEdit @p0,@p1,@p2,@p3,@p4,@p5,@p6,@p7,@p8";
                 oPers.Sentencia = strSQL;
                 ds = BuscaInfoParam(oTrans, oConn, strSQL, lsProducto, lsConsecutivo, lsLocalidadOrigen, lsCantidadOrigen, lsCantidadOrigen, txtLocalidadDestino.Text.Trim(), lsLote, lsProveedor, txtincidencia.Text);
