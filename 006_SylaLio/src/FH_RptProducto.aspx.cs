@@ -126,9 +126,16 @@ namespace SylaLio
             lsCnn = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=sa; Pwd=<password>";
             olCnnX = new OdbcConnection(lsCnn);
             da = new OdbcDataAdapter(strSQL, olCnnX);
-            olCnnX.Open();
-            dsTemp = new DataSet();
-            da.Fill(dsTemp, "tclientes");
+            try
+            {
+                olCnnX.Open();
+                dsTemp = new DataSet();
+                da.Fill(dsTemp, "tclientes");
+            }
+            finally
+            {
+                olCnnX.Close();
+            }
             this.GrProductos.DataSource = dsTemp;
             // Page.DataBind binds every control on the page, not only the grid.
             this.DataBind();
@@ -171,6 +178,7 @@ namespace SylaLio
         protected override void OnInit(EventArgs e)
         {
             base.OnInit(e);
+            GrProductos.PageIndexChanged += new DataGridPageChangedEventHandler(GrProductos_PageIndexChanged);
         }
         
         /// <summary>
@@ -241,9 +249,9 @@ namespace SylaLio
 
          
             FlexCel.Report.FlexCelReport fr = new FlexCel.Report.FlexCelReport();
-            // Throws if the grid never loaded in this session, because Session["lsDataset"] is set
-            // only in CargaGrid.
-            fr.AddTable(Session["lsDataset"].ToString(), myDataSet.Tables[0]);
+            // Session["lsDataset"] is set only in CargaGrid; if the grid never loaded in this
+            // session the same table name is used directly.
+            fr.AddTable(Session["lsDataset"] == null ? "Consulta" : Session["lsDataset"].ToString(), myDataSet.Tables[0]);
             // BookCount is a value the template can reference; it is passed as zero.
             fr.SetValue("BookCount", 0);
          
