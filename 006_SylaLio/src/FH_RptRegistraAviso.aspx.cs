@@ -149,9 +149,15 @@ namespace SylaLio
 					}
 					oPers.ShowMessage(oTerminaServicio.Resultado ,this);
 				}
-				catch(Exception)
+				catch(Exception ex)
 				{
+					System.Diagnostics.Trace.TraceError(ex.ToString());
+					try { vlTransac.Rollback(); } catch (Exception) { }
 					oPers.ShowMessage("No se proceso el aviso del ticket" ,this);
+				}
+				finally
+				{
+					Conn.Close();
 				}
 			}
 
