@@ -239,9 +239,9 @@ namespace SylaLio
                 Session.Add("PaginaCab", "0");
                 strPaginaCab = "0";
             }
-            // CurrentPageIndex is zero-based, so a saved index equal to PageCount still passes
-            // this check; with 3 pages, a saved 3 would be assigned.
-            if (Convert.ToInt32(strPaginaCab) <= GrPersona.PageCount)
+            // CurrentPageIndex is zero-based, so a saved index must be below PageCount; with 3
+            // pages, only 0 to 2 are assigned.
+            if (Convert.ToInt32(strPaginaCab) < GrPersona.PageCount)
             {
                 GrPersona.CurrentPageIndex = Convert.ToInt32(strPaginaCab);
             }
