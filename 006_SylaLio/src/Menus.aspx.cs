@@ -84,6 +84,7 @@ namespace SylaLio
 				}
 
                 if(op !=null && urlContext.Items["Rol"]==null) urlContext.Items.Add("Rol", op);
+                if(urlContext.Items["Rol"]==null && Session["Rol"]!=null) urlContext.Items.Add("Rol", Session["Rol"].ToString());
 				oPers.CargaModulos(urlContext.Items["Rol"].ToString(), cmbModAsignados, true, "*");
 				lblOpcionesAsignadas.Text = this.grdMenus.Items.Count.ToString();
 				imgPreview.Attributes.Add("onclick", "AbreVentana()");
