@@ -141,13 +141,13 @@ namespace SylaLio
             // the string to ANSI text.
             pBytes = Marshal.StringToCoTaskMemAnsi(szString);
             // Send the converted ANSI string to the printer.            
-            SendBytesToPrinter(szPrinterName, pBytes, dwCount);
+            bool bSuccess = SendBytesToPrinter(szPrinterName, pBytes, dwCount);
             // The buffer from StringToCoTaskMemAnsi must be freed with FreeCoTaskMem, after the
             // send has finished.
             Marshal.FreeCoTaskMem(pBytes);
-            // The result of SendBytesToPrinter is not passed on, so callers get true even when
+            // The result of SendBytesToPrinter is passed on, so callers get false when
             // nothing was printed.
-            return true;
+            return bSuccess;
         }
     }
 } 
