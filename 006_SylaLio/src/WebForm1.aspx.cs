@@ -502,7 +502,7 @@ namespace SylaLio
 			lblMensaje.Visible=true;
 			if(ValidaUsuario(edUname.Text, edPasswd.Text,pvServidor))
 			{
-				lblsg.Text=edPasswd.Text;
+				Session["sg"]=edPasswd.Text;
 				sUsuario=Session["Per_Nombre"].ToString();
 				sLogo=Session["Per_Imagen"].ToString();
 				if(Session["sRol"]==null)
@@ -568,7 +568,7 @@ namespace SylaLio
 			if(txtNvoPwd.Text.Trim().Length >0)
 			{
 				//sentencia de modificación de password por vencimiento en su vigencia
-				oPers.Sentencia="update fh_persona set per_Contrasena='" + txtNvoPwd.Text.Replace("'", "''") + "', per_FechaUltCambioPwd=getdate() where per_alias='" + edUname.Text.Trim().Replace("'", "''") + "' and per_contrasena='" + lblsg.Text.Replace("'", "''") + "'";
+				oPers.Sentencia="update fh_persona set per_Contrasena='" + txtNvoPwd.Text.Replace("'", "''") + "', per_FechaUltCambioPwd=getdate() where per_alias='" + edUname.Text.Trim().Replace("'", "''") + "' and per_contrasena='" + Convert.ToString(Session["sg"]).Replace("'", "''") + "'";
 				oPers.Servidor=pvServidor;
 				oPers.DataBase="fh_gestion";
 				oPers.BuscaInfo();
