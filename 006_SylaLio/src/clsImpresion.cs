@@ -121,8 +121,9 @@ namespace SylaLio
                 ReportDocument doc = new ReportDocument();
 
                 paramField.Name = "@id_incidencia";
-                // The list grows on each pass, so the report for the third ticket receives all
-                // three ids as parameter values.
+                // The list is emptied on each pass, so each report receives only its own ticket id
+                // as parameter value.
+                arrIncidencias.Clear();
                 arrIncidencias.Add(aTickets[r]);
                 paramIncidencia.Value = aTickets[r].ToString();
 
