@@ -438,7 +438,17 @@ namespace SylaLio
                    bitacora(fileName, "NO se realizo la carga del archivo por " + ex.Message + "\\nLinea" + j.ToString());
                    return false;
                 }
+                finally
+                {
+                    dbConnection.Close();
+                }
 
+            }
+            else
+            {
+                dbTransaction.Rollback();
+                dbConnection.Close();
+                return false;
             }
 
             return true;
