@@ -235,6 +235,16 @@ namespace SylaLio
                     bitacora(nombreArchivo, "NO se realizo la carga del archivo por " + ex.Message + "\\nLinea" + _linea.ToString());
                     return false;
                 }
+                finally
+                {
+                    if (oTrans.Connection != null) { oTrans.Rollback(); }
+                    oConn.Close();
+                }
+            }
+            else
+            {
+                oTrans.Rollback();
+                oConn.Close();
             }
             return true;
         }
@@ -356,6 +366,7 @@ namespace SylaLio
                             xlsData.Save(@"c:\tmp\log_" + nombreArchivo);
                             oTrans.Rollback();
                             oConn.Close();
+                            return false;
                         }
                     }
                     else
@@ -364,6 +375,7 @@ namespace SylaLio
                         xlsData.Save(@"c:\tmp\log_" + nombreArchivo);
                         oTrans.Rollback();
                         oConn.Close();
+                        return false;
                     }
 
                 }
@@ -374,6 +386,16 @@ namespace SylaLio
                     bitacora(nombreArchivo, "NO se realizo la carga del archivo por " + ex.Message + "\\nLinea" + _nNOError.ToString());
                     return false;
                 }
+                finally
+                {
+                    if (oTrans.Connection != null) { oTrans.Rollback(); }
+                    oConn.Close();
+                }
+            }
+            else
+            {
+                oTrans.Rollback();
+                oConn.Close();
             }
             return true;
         }
