@@ -60,7 +60,7 @@ namespace SylaLio
                     //*******Revisamos el archivo***********
                     linea = 1;
                     //Verificamos que exista el encabezado                  
-                    if (xls.GetCellValue(1, 1).ToString().Trim() != "Folio") { ShowMessage("Archivo con formato incorrecto", oPagina); return false; }
+                    if (xls.GetCellValue(1, 1).ToString().Trim() != "Folio") { ShowMessage("Archivo con formato incorrecto", oPagina); dbtr.Rollback(); dbCon.Close(); return false; }
                     carga = 0;
                     for (int i = 2; i <= xls.RowCount; ++i)
                     {
@@ -279,6 +279,12 @@ namespace SylaLio
                     return false;
                 }
             }
+            else
+            {
+                dbtr.Rollback();
+                dbCon.Close();
+                return false;
+            }
             return true;
         }
         public bool GuardaImeisStock(string Server_MapPath, string IDPersona, System.Web.UI.WebControls.FileUpload fuLEnt, Page oPagina, string Entidad, ref string Error, bool bAfectaInventario, int id_entidad, int clientegrupo)
@@ -322,8 +328,8 @@ namespace SylaLio
                     linea = 1;
                     //Verificamos que exista el encabezado                   
 
-                    if (xls.GetCellValue(1, 1).ToString().Trim() != "Folio") { ShowMessage("Archivo con formato incorrecto", oPagina); return false; }
-                    if (xls.GetCellValue(1, 5).ToString().Trim() != "PS") { ShowMessage("Archivo con formato incorrecto", oPagina); return false; }
+                    if (xls.GetCellValue(1, 1).ToString().Trim() != "Folio") { ShowMessage("Archivo con formato incorrecto", oPagina); dbtr.Rollback(); dbCon.Close(); return false; }
+                    if (xls.GetCellValue(1, 5).ToString().Trim() != "PS") { ShowMessage("Archivo con formato incorrecto", oPagina); dbtr.Rollback(); dbCon.Close(); return false; }
 
                     carga = 0;
                     for (int i = 2; i <= xls.RowCount; ++i)
@@ -530,6 +536,12 @@ namespace SylaLio
                     xls.Save(@"c:\tmp\log_" + fileName);
                     return false;
                 }
+            }
+            else
+            {
+                dbtr.Rollback();
+                dbCon.Close();
+                return false;
             }
             return true;
         }
