@@ -115,6 +115,10 @@ namespace SylaLio
                         {
                             Descripcion = xls.GetCellValue(x, 4).ToString();
                         }
+                        else
+                        {
+                            Descripcion = "";
+                        }
 
                         //PS
                         if (xls.GetCellValue(x, 5) != null)
@@ -143,6 +147,10 @@ namespace SylaLio
                         if (xls.GetCellValue(x, 6) != null)
                         {
                             Proveedor = xls.GetCellValue(x, 6).ToString();
+                        }
+                        else
+                        {
+                            Proveedor = "";
                         }
 
                         //fecha
@@ -387,6 +395,10 @@ namespace SylaLio
                         {
                             Descripcion = xls.GetCellValue(x, 3).ToString();
                         }
+                        else
+                        {
+                            Descripcion = "";
+                        }
 
                         //PS
                         if (xls.GetCellValue(x, 4) != null)
@@ -417,6 +429,10 @@ namespace SylaLio
                         if (xls.GetCellValue(x, 5) != null)
                         {
                             Proveedor = xls.GetCellValue(x, 5).ToString();
+                        }
+                        else
+                        {
+                            Proveedor = "";
                         }
 
                         //fecha
