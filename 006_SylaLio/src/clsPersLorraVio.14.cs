@@ -133,6 +133,10 @@ namespace SylaLio
                         {
                             Hoja02 = (xls.GetCellValue(iRow, 4)).ToString();
                         }
+                        else
+                        {
+                            Hoja02 = "";
+                        }
 
 
 
@@ -142,6 +146,10 @@ namespace SylaLio
                              imsi_acc = (xls.GetCellValue(iRow, 5)).ToString();
 
                          }
+                         else
+                         {
+                             imsi_acc = "";
+                         }
 
 
                         
@@ -149,6 +157,10 @@ namespace SylaLio
                          if (xls.GetCellValue(iRow, 6) != null)
                          {
                              iccid_acc = (xls.GetCellValue(iRow, 6)).ToString();
+                         }
+                         else
+                         {
+                             iccid_acc = "";
                          }
 
 
@@ -534,6 +546,10 @@ namespace SylaLio
                         {
                             ts = (xls.GetCellValue(iRow, 3)).ToString();
                         }
+                        else
+                        {
+                            ts = "";
+                        }
                        
 
                         if (xls.GetCellValue(iRow, 4) != null)
@@ -583,6 +599,7 @@ namespace SylaLio
                         }
                         else
                         {
+                            inc = "";
                             control = 1;
                         }
 
@@ -605,6 +622,19 @@ namespace SylaLio
                         {
                             Contacto = (xls.GetCellValue(iRow, 8)).ToString();
 
+                        }
+                        else
+                        {
+                            Contacto = "";
+                        }
+
+                        if (xls.GetCellValue(iRow, 10) != null)
+                        {
+                            Notas = (xls.GetCellValue(iRow, 10)).ToString();
+                        }
+                        else
+                        {
+                            Notas = "";
                         }
 
 
