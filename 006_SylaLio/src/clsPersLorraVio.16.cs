@@ -51,9 +51,6 @@ namespace SylaLio
             XlsFile XLS = new FlexCel.XlsAdapter.XlsFile(true);
             DataSet dts;
             LorraVio.str_cnx = "server='" + Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
-            conn = new SqlConnection(str_cnx);
-            conn.Open();
-            trans = conn.BeginTransaction();
 
             if (fuLEnt.HasFile)
             {
@@ -62,6 +59,9 @@ namespace SylaLio
                 oFilename = fuLEnt.FileName;
                 WorkingDir += oFilename;
                 fuLEnt.SaveAs(WorkingDir);
+                conn = new SqlConnection(str_cnx);
+                conn.Open();
+                trans = conn.BeginTransaction();
 
 
 
@@ -89,6 +89,7 @@ namespace SylaLio
                         if (XLS.GetCellValue(Row, 5) == null)
                             break;
                      
+                        imp_CARGA = imp_CIA = imp_FECHAPROGRAMADACARGA = imp_Comentarios = imp_Factura = imp_Delivery = imp_CajaInformacion = imp_OrdenCompra = imp_RazonSocial = imp_RFC = imp_Direccion = imp_Destino = imp_CANTIDAD = imp_CantidadTotalCajas = "";
 
                         if (XLS.GetCellValue(Row, 1) != null)
                         {
@@ -292,9 +293,6 @@ namespace SylaLio
             XlsFile XLS = new FlexCel.XlsAdapter.XlsFile(true);
             DataSet dts;
             LorraVio.str_cnx = "server='" + Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
-            conn = new SqlConnection(str_cnx);
-            conn.Open();
-            trans = conn.BeginTransaction();
             
 
             if (fuLEnt.HasFile)
@@ -303,6 +301,9 @@ namespace SylaLio
                 oFilename = fuLEnt.FileName;
                 WorkingDir += oFilename;
                 fuLEnt.SaveAs(WorkingDir);
+                conn = new SqlConnection(str_cnx);
+                conn.Open();
+                trans = conn.BeginTransaction();
 
 
 
@@ -329,6 +330,7 @@ namespace SylaLio
                         if (XLS.GetCellValue(Row, 5) == null)
                             break;
                      
+                        imp_Division = imp_Temporada = imp_Expr3 = imp_UnidadesPorEmpaque = imp_Caja = "";
 
 
                         if (XLS.GetCellValue(Row, 5) != null)
@@ -514,9 +516,6 @@ namespace SylaLio
             XlsFile XLS = new FlexCel.XlsAdapter.XlsFile(true);
             DataSet dts;
             LorraVio.str_cnx = "server='" + Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
-            conn = new SqlConnection(str_cnx);
-            conn.Open();
-            trans = conn.BeginTransaction();
 
 
             if (fuLEnt.HasFile)
@@ -526,6 +525,9 @@ namespace SylaLio
                 oFilename = fuLEnt.FileName;
                 WorkingDir += oFilename;
                 fuLEnt.SaveAs(WorkingDir);
+                conn = new SqlConnection(str_cnx);
+                conn.Open();
+                trans = conn.BeginTransaction();
 
 
 
@@ -550,6 +552,7 @@ namespace SylaLio
                         if (XLS.GetCellValue(Row, 2) == null)
                             break;
                      
+                        imp_CARGA = imp_CIA = imp_FECHAPROGRAMADACARGA = imp_CANTIDAD = imp_TIPOSDECONTENEDOR = imp_CajaInformacion = imp_Factura = imp_Delivery = imp_FFV = imp_Dio = imp_setclaveLUHC = imp_QTY = imp_DescripcionPH = imp_CantidadTotalCajas = imp_Registro = "";
                         
                         if (XLS.GetCellValue(Row, 1) != null)
                         {
