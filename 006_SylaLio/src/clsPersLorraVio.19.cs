@@ -83,11 +83,11 @@ namespace SylaLio
             {
                 List.Add(NewCaja);
             }
-            public virtual colCajas this[int Index]
+            public virtual Cajas this[int Index]
             {
                 get
                 {
-                    return ((colCajas)List[Index]);
+                    return ((Cajas)List[Index]);
                 }
 
             }
@@ -103,11 +103,11 @@ namespace SylaLio
             {
                 List.Add(NewPedido);
             }
-            public virtual colPedido this[int Index]
+            public virtual PedidosNormales this[int Index]
             {
                 get
                 {
-                    return ((colPedido)List[Index]);
+                    return ((PedidosNormales)List[Index]);
                 }
 
             }
