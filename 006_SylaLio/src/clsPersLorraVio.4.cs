@@ -42,6 +42,8 @@ namespace SylaLio
                     procesolinea = 1;
                     if (xls.GetCellValue(1, 1).ToString() != "Caja")
                     {
+                        Transaccion.Rollback();
+                        Conexion.Close();
                         ShowMessage("Archivo con formato incorrecto", oPagina);
                         return false;
                     }
@@ -88,6 +90,7 @@ namespace SylaLio
                     {
                         xls.Save("c:\\tmp\\" + "log_" + sFilename + "");
                         Transaccion.Rollback();
+                        Conexion.Close();
                         return false;
                     }
                     xls.Save("c:\\tmp\\" + "log_" + sFilename + "");
@@ -102,6 +105,7 @@ namespace SylaLio
                     return false;
                 }
             }
+            Conexion.Close();
             return true;
         }
 
@@ -134,6 +138,8 @@ namespace SylaLio
                     procesolinea = 1;
                     if (xls.GetCellValue(1, 1).ToString() != "Pallet")
                     {
+                        Transaccion.Rollback();
+                        Conexion.Close();
                         ShowMessage("Archivo con formato incorrecto", oPagina);
                         return false;
                     }
@@ -179,6 +185,7 @@ namespace SylaLio
                     {
                         xls.Save("c:\\tmp\\" + "log_" + sFilename + "");
                         Transaccion.Rollback();
+                        Conexion.Close();
                         return false;
                     }
                     xls.Save("c:\\tmp\\" + "log_" + sFilename + "");
@@ -193,6 +200,7 @@ namespace SylaLio
                     return false;
                 }
             }
+            Conexion.Close();
             return true;
         }
 
@@ -228,6 +236,8 @@ namespace SylaLio
                     procesolinea = 1;
                     if (xls.GetCellValue(16, 3).ToString() != "Referencia")
                     {
+                        Transaccion.Rollback();
+                        Conexion.Close();
                         ShowMessage("Archivo con formato incorrecto", oPagina);
                         return false;
                     }
@@ -333,6 +343,7 @@ namespace SylaLio
                     {
                         xls.Save("c:\\tmp\\" + "log_" + sFilename + "");
                         Transaccion.Rollback();
+                        Conexion.Close();
                         return false;
                     }
                     xls.Save("c:\\tmp\\" + "log_" + sFilename + "");
@@ -347,6 +358,7 @@ namespace SylaLio
                     return false;
                 }
             }
+            Conexion.Close();
             return true;
         }
 
@@ -639,11 +651,14 @@ namespace SylaLio
                     Transaccion.Rollback();
                     Conexion.Close();
                     bitacora(sFilename, "NO se realizo la carga del archivo por " + errMessage.Message + "\\nLinea" + procesolinea);
+                    return false;
                 }
                 return true;
             }
             else
             {
+                Transaccion.Rollback();
+                Conexion.Close();
                 ShowMessage("Debe especificarse un archivo", oPagina);
                 return false;
             }
