@@ -325,6 +325,8 @@ namespace SylaLio
                     else
                         Sentencia = Sentencia + "(Select Sum(Cantidad) Cantidad from ApartadoPT A Where A.Producto = P.Producto and a.almacen=e.almacen  Group By A.Almacen),0) AS Comprometido,";
                 }
+                else
+                    Sentencia = Sentencia + "(Select Sum(Cantidad) Cantidad from ApartadoPT A Where A.Producto = P.Producto and a.almacen=e.almacen  Group By A.Almacen),0) AS Comprometido,";
     
                 Sentencia = Sentencia + " E.Existencia - IsNull(";
 
@@ -337,6 +339,8 @@ namespace SylaLio
                     else
                         Sentencia = Sentencia + "(Select Sum(Cantidad) Cantidad from ApartadoPT A Where A.Producto = E.Producto and a.almacen=e.almacen Group By A.Almacen), 0) AS Disponible,";
                 }
+                else
+                    Sentencia = Sentencia + "(Select Sum(Cantidad) Cantidad from ApartadoPT A Where A.Producto = E.Producto and a.almacen=e.almacen Group By A.Almacen), 0) AS Disponible,";
 
                 Sentencia = Sentencia + " E.Maximo, E.Minimo, E.Reorden, U.Unidad, U.Descripcion NombreUnidad, P.Status, F.Descripcion FamiliaPT, P.FamiliaPT Familia, ltrim(rtrim(al.descripcion))+' - Distribution - '+'MX' as Depot";
                 Sentencia = Sentencia + " From   Producto P INNER JOIN Existencia E ON P.Producto = E.Producto";
@@ -712,7 +716,7 @@ namespace SylaLio
                         //Borra actualiza
                         if (iError == 0)
                         {
-                            if (actualiza == 1)
+                            if (actualiza == 1 && DataBase.Trim() == "FH_TALTEDEX")
                             {
                                 if (DataBase.Trim() == "FH_TALTEDEX")
                                 {
@@ -781,6 +785,11 @@ namespace SylaLio
                     cnx.Close();
 
                     bitacora(filename, "NO se realizo la carga del archivo por " + ex.Message + "\\nLinea" + icolreporte.ToString());
+                    return false;
+                }
+                finally
+                {
+                    cnx.Close();
                 }
 
                 return true;
@@ -788,6 +797,7 @@ namespace SylaLio
             }
             else
             {
+                cnx.Close();
                 ShowMessage("Debe especificarse un archivo", oPagina);
                 return false;
             }
