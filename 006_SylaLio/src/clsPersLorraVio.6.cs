@@ -152,6 +152,8 @@ namespace SylaLio{
                     lineaerror = 1;
                     if (Result.GetCellValue(5, 1).ToString() != "Métier code") {
                         ShowMessage("Archivo con formato incorrecto", oPagina);
+                        __tran.Rollback();
+                        _cnx.Close();
                         return false;
                     }
                     //vacia tabla temporal
@@ -167,6 +169,17 @@ namespace SylaLio{
                     }
                     for (int x = 6; x <= Result.RowCount; x++) {
                         //inserta en la tabla temporal el catalogo
+                        fecharegistro = metiercode = metierdesc = productcode = productdesc = productimage = preoductqty = volume = weight = length = width = height = "";
+                        productdimunit = productweightunit = productinternalcolor = productsize = productexternalcolour = skucode = lotserialnum = skubarcode = skudesc = skuimage = "";
+                        skupartnumber = skumodel = skuvariant = skufamily = skuclass = skupackage = skustockfactor = skuhandingsys = skuvolume = skuweight = skulength = skuwidth = skuheight = "";
+                        skudimensionunit = skuweightunit = skuinternalcolor = skusize = skuexternalcolor = skuec = operationcode = itemid = lotnum = serialnum = itemtype = itemstatus = "";
+                        itemqualifier = itemcost = itemlotexp = currencycode = incoterm = itemcompany = itemdeclaredvalue = itemprice = itemmiscconcept = itemmiscqty = itemmiscprice = "";
+                        itemmiscdimunit = iteminvoice = itemdescription = comments = itemlen = itemwi = itemhi = itemwe = warehouseid = codigoitem = sku = "";
+                        columna70 = columna71 = columna72 = columna73 = columna74 = columna75 = columna76 = columna77 = columna78 = columna79 = columna80 = columna81 = "";
+                        columna82 = columna83 = columna84 = columna85 = columna86 = columna87 = columna88 = columna89 = columna90 = columna91 = columna92 = columna93 = "";
+                        columna94 = columna95 = columna96 = columna97 = columna98 = columna99 = columna100 = columna101 = columna102 = columna103 = columna104 = columna105 = "";
+                        columna106 = columna107 = columna108 = columna109 = columna110 = columna111 = columna112 = columna113 = columna114 = columna115 = columna116 = "";
+                        columna117 = columna118 = columna119 = columna120 = columna121 = columna122 = columna123 = "";
                         if (Result.GetCellValue(x, 1) == null) break;
                         if (Result.GetCellValue(x, 1) != null) {
                             fecharegistro = Result.GetCellValue(x, 1).ToString();
@@ -609,6 +622,9 @@ namespace SylaLio{
                     bitacora(filename, "NO se realizo la carga del archivo por " + Ex.Message + "\\nLinea" + lineaerror);
                     return false;
                 }
+            } else {
+                __tran.Rollback();
+                _cnx.Close();
             }
             return true;
 
