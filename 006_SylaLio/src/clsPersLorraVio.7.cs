@@ -144,6 +144,11 @@ namespace SylaLio
                     return false;
                 }
             }
+            else
+            {
+                idtTrnMatriz.Rollback();
+            }
+            cnMatriz.Close();
             return true;
         }
 
@@ -246,7 +251,7 @@ namespace SylaLio
                     if ((documento.Trim() != pedidoN.Documentos.Trim()))
                     {
 
-                        Sentencia = "declare @MaxId numeric;select @MaxId =isnull(Max(id_importacion),0)+1  from fh_Zensatec..importacioncab;";
+                        Sentencia = "declare @MaxId numeric;select @MaxId =isnull(Max(id_importacion),0)+1  from "+Cuenta+"..importacioncab;";
 
                         Sentencia += "insert into "+Cuenta+"..importacioncab(Id_Importacion,id_incidencia,imp_FoliodeTransporte,imp_Factura,";
                         Sentencia += " imp_Delivery, imp_SubRuta,imp_DescripcionSubruta, imp_Destinatariodemercancia, imp_Descripciondestinatario,";
