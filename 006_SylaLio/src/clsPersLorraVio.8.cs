@@ -227,7 +227,7 @@ namespace SylaLio
                         Archivo.SetCellValue(i, 19, "No se proceso por que no tiene codigo de barras");
                     }
                     
-                    Sentencia = "select id_importacion,imp_factura,imp_delivery from fh_dyclass..importacioncab where rtrim(imp_Factura)='" + EscapaSql(DatosCaja.Documento.Replace("A","").Replace(" ","").Replace("-","")) + "' and imp_destinatariodemercancia='" + EscapaSql(DatosCaja.CodigoAsesora) + "'";
+                    Sentencia = "select id_importacion,imp_factura,imp_delivery from " + NombreBase(Cuenta) + "..importacioncab where rtrim(imp_Factura)='" + EscapaSql(DatosCaja.Documento.Replace("A","").Replace(" ","").Replace("-","")) + "' and imp_destinatariodemercancia='" + EscapaSql(DatosCaja.CodigoAsesora) + "'";
                     DataSet DsCajas = BuscaInfo(trnsac, cnn);
                     DatosCaja.RenglonExcel = i;
                     if (DsCajas.Tables[0].Rows.Count > 0)
@@ -239,7 +239,7 @@ namespace SylaLio
 
                         if (DsDetImportacion.Tables[0].Rows.Count == 0)
                         {
-                                Sentencia = "declare @MAxId numeric; select @Maxid=isnull(Max(id_importacionDet),0)+1  from FH_dyclass..importaciondet ;";
+                                Sentencia = "declare @MAxId numeric; select @Maxid=isnull(Max(id_importacionDet),0)+1  from " + NombreBase(Cuenta) + "..importaciondet ;";
                                 Sentencia = Sentencia + "insert into " + NombreBase(Cuenta) + "..importaciondet (id_ImportacionDet,id_Importacion,impdet_Factura,impdet_Delivery,impdet_HandlingUnit,";
                                 Sentencia = Sentencia + " impdet_Tipodecaja, impdet_Claveproducto, impdet_Descripciondelproducto,";
                                 Sentencia = Sentencia + " impdet_Centro,impdet_Almacen,impdet_EAN13,impdet_CantidadASN,impdet_NumerodepalletASN,impdet_RenglonExcel,impdet_TipoOrden)";
