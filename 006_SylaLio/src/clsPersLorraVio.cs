@@ -723,7 +723,7 @@ namespace SylaLio
             }
             catch (Exception e)
             {
-                ReturnValue = 0;
+                throw;
             }
             return ReturnValue;
         } //Function
