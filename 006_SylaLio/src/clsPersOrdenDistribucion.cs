@@ -81,7 +81,8 @@ namespace SylaLio
                     }
 
                     
-                    GuardaServiciosAdicionales(oGrid, dbConn, i_DbTransaction, Entidad);
+                    if (!GuardaServiciosAdicionales(oGrid, dbConn, i_DbTransaction, Entidad))
+                        throw (new System.InvalidOperationException("No se guardaron los servicios adicionales de la orden"));
                     
 
                     if (DataBase=="FH_CALRANEX")
