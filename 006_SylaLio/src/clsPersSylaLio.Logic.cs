@@ -379,7 +379,8 @@ namespace SylaLio
                                         {
                                             Obsentrada = dsMoneda.Tables[0].Rows[0][0].ToString();
                                         }
-                                        Obsentrada = "null";
+                                        else
+                                            Obsentrada = "null";
                                     }
                                     else
                                         Obsentrada = "null";
@@ -405,7 +406,14 @@ namespace SylaLio
                                     if (PruebaXlsFile.GetCellValue(linea, 32) != null)
                                     {
                                         DateTime fechafun;
-                                        fechafun = DateTime.Parse(PruebaXlsFile.GetCellValue(linea, 32).ToString().Replace("-", ""));
+                                        try
+                                        {
+                                            fechafun = DateTime.Parse(PruebaXlsFile.GetCellValue(linea, 32).ToString().Replace("-", ""));
+                                        }
+                                        catch
+                                        {
+                                            fechafun = DateTime.FromOADate(double.Parse(PruebaXlsFile.GetCellValue(linea, 32).ToString().Replace("-", "")));
+                                        }
                                         strFechacad = fechafun.Year.ToString() + fechafun.Month.ToString().PadLeft(2, '0') + fechafun.Day.ToString().PadLeft(2, '0');
                                     }
                                     else
@@ -501,12 +509,12 @@ namespace SylaLio
                                         {
                                             String anio ="20";
                                             String anio2 = "10";
-                                            fechaCadProd = new DateTime(Int32.Parse(anio+anio2), Int32.Parse(fechaCadEnt.Substring(3, 2)), Int32.Parse(fechaCadEnt.Substring(0, 2)));
+                                            fechaCadProd = DateTime.FromOADate(double.Parse(fechaCadEnt));
                                         }
                                         else
                                             fechaCadProd = DateTime.Parse(fechaCadEnt);
-                                        blcampFechaE = (DateTime.Parse(fechaCadEnt) > DateTime.Now);
-                                        fechaCadEnt = DateTime.Parse(fechaCadEnt).Year.ToString() + DateTime.Parse(fechaCadEnt).Month.ToString().PadLeft(2, '0') + DateTime.Parse(fechaCadEnt).Day.ToString().PadLeft(2, '0');
+                                        blcampFechaE = (fechaCadProd > DateTime.Now);
+                                        fechaCadEnt = fechaCadProd.Year.ToString() + fechaCadProd.Month.ToString().PadLeft(2, '0') + fechaCadProd.Day.ToString().PadLeft(2, '0');
 
                                         
                                     }
@@ -869,6 +877,7 @@ namespace SylaLio
                                 else
                                     blnoExisteProducto = false;
 
+                                blcampVal = true;
                                 foreach (string s in CampObligaPartida)
                                 {
                                     noError = 599;
@@ -893,8 +902,7 @@ namespace SylaLio
                                                 PruebaXlsFile.SetCellValue(linea, 2, s.Trim() + " es un dato necesario");
                                                 blcampVal = false;
                                             }
-                                            else if (blcampVal == false)
-                                                blcampVal = true;
+
 
 
                                             break;
@@ -1096,13 +1104,17 @@ namespace SylaLio
                 else
                 {
                     oTran.Rollback();
+                    oConn.Close();
                     return false;
                 }
+                oConn.Close();
                 return true;
             }
 
             else
             {
+                oTran.Rollback();
+                oConn.Close();
                 this.ShowMessage("Debe especificarse un archivo", oPagina);
                 return false;
             }
