@@ -440,7 +440,7 @@ namespace SylaLio
                                     if (Excel.GetCellValue(ExcelX, 31) != null)
                                     {
                                         DateTime dt;
-                                        dt = DateTime.Parse(Excel.GetCellValue(ExcelX, 31).ToString().Replace("-", ""));
+                                        dt = DateTime.Parse(Excel.GetCellValue(ExcelX, 31).ToString());
                                         FechaEntrada = dt.Year.ToString() + dt.Month.ToString().PadLeft(2, '0') + dt.Day.ToString().PadLeft(2, '0');
                                     }
                                     else
@@ -452,7 +452,7 @@ namespace SylaLio
                                     if (Excel.GetCellValue(ExcelX, 32) != null)
                                     {
                                         DateTime dt;
-                                        dt = DateTime.Parse(Excel.GetCellValue(ExcelX, 32).ToString().Replace("-", ""));
+                                        dt = DateTime.Parse(Excel.GetCellValue(ExcelX, 32).ToString());
                                         FechaProgramada = dt.Year.ToString() + dt.Month.ToString().PadLeft(2, '0') + dt.Day.ToString().PadLeft(2, '0');
                                     }
                                     else

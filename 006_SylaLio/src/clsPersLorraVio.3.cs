@@ -71,11 +71,14 @@ namespace SylaLio
                             {
                                 err = 16;
                                 ShowMessage("No se pudo generar el archivo en la linea " + i.ToString(), oPagina);
+                                oDataTransaction.Rollback();
+                                oDataConnection.Close();
                                 return false;
                             }
 
                         }
                         oDataTransaction.Commit();
+                        oDataConnection.Close();
                     }
                 }
                 catch (Exception md_exc)
@@ -83,7 +86,7 @@ namespace SylaLio
                     oDataTransaction.Rollback();
                     oDataConnection.Close();
                     bitacora(strFileName, "NO se realizo la carga del archivo por " + md_exc.Message + "\\nLinea" + err.ToString());
-
+                    return false;
                 }
 
                 ShowMessage("Archivo procesado", oPagina);
@@ -91,6 +94,8 @@ namespace SylaLio
             }
             else
             { 
+                oDataTransaction.Rollback();
+                oDataConnection.Close();
                 ShowMessage("Debe especificarse un archivo", oPagina);
                 return false;
             }
@@ -148,6 +153,8 @@ namespace SylaLio
                     err = 1;
                     if (xls.GetCellValue(1, 1).ToString() != "Operador")
                     {
+                        oDataTransaction.Rollback();
+                        oDataConnection.Close();
                         ShowMessage("Archivo con formato incorrecto", oPagina);
                         return false;
                     }
@@ -172,7 +179,7 @@ namespace SylaLio
 
                             if (xls.GetCellValue(i, 4) != null)
                             {
-                                if (IsNumeric(sFolio))
+                                if (IsNumeric(xls.GetCellValue(i, 4).ToString()))
                                 {
                                     sFolio = xls.GetCellValue(i, 4).ToString();
                                 }
@@ -359,6 +366,13 @@ namespace SylaLio
                     return false;
                 }
             }
+            else
+            {
+                oDataTransaction.Rollback();
+                oDataConnection.Close();
+                ShowMessage("Debe especificarse un archivo", oPagina);
+                return false;
+            }
 
             return true;
         }
@@ -416,6 +430,8 @@ namespace SylaLio
                     err = 1;
                     if (xls.GetCellValue(1, 3).ToString() != "Almacen")
                     {
+                        oDataTransaction.Rollback();
+                        oDataConnection.Close();
                         ShowMessage("Archivo con formato incorrecto", oPagina);
                         return false;
                     }
@@ -488,7 +504,7 @@ namespace SylaLio
 
                             if (xls.GetCellValue(i, 7) != null)
                             {
-                                DateTime fecha = DateTime.Parse(xls.GetCellValue(i, 7).ToString().Replace("-",""));
+                                DateTime fecha = DateTime.Parse(xls.GetCellValue(i, 7).ToString());
                                 sFechaEntrega = fecha.Year.ToString() + fecha.Month.ToString().PadLeft(2, '0') + fecha.Day.ToString().PadLeft(2, '0');
                             }
                             else
@@ -631,7 +647,7 @@ namespace SylaLio
                                     }
                                     
                                         Sentencia = "execute " + Entidad + "..sp_apartaCargaSalidaMasiva '" + EscapaLiteralSql(sLote.Trim()) + "','" + EscapaLiteralSql(sCantidadEntrega) + "','" +
-                                            EscapaLiteralSql(sProducto.Trim()) + "'," + sAlmacen + "," + sOrdenSalida;
+                                            EscapaLiteralSql(sProducto.Trim()) + "'," + sAlmacen + "," + sOrdenSalida + (sAuxiliar.Trim() != "" ? ",'" + EscapaLiteralSql(sAuxiliar) + "'" : "");
                                     
                                     DataSet oDataSetLoad4 = BuscaInfo(oDataTransaction, oDataConnection);
                                     if (oDataSetLoad4.Tables[0].Rows.Count > 0)
@@ -664,6 +680,7 @@ namespace SylaLio
                             }
                             else
                             {
+                                continue;
                                 Sentencia = "declare @OrdenSalidadet numeric;execute " + Entidad + "..Sp_WebOrdenSalidaDetEdit '" + sOrdenSalida +
                                          "','" + EscapaLiteralSql(sProducto.Trim()) + "','" + EscapaLiteralSql(sCantidadEntrega.Trim()) + "',1,27,'',0,0,0,'0',1;select @OrdenSalidadet ordensalidadet";
 
@@ -738,6 +755,13 @@ namespace SylaLio
                     bitacora(strFileName, "NO se realizo la carga del archivo por " + md_exc.Message + "\\nLinea" + err.ToString());
                     return false;
                 }
+            }
+            else
+            {
+                oDataTransaction.Rollback();
+                oDataConnection.Close();
+                ShowMessage("Debe especificarse un archivo", oPagina);
+                return false;
             }
             return true;
         }
