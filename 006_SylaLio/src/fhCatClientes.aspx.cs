@@ -88,13 +88,14 @@ namespace SylaLio
             string connectionString = "";
             int Tipo ;
             int Cliente;
+            string sBusca = Filtrado ? txtNoCliente.Text.Trim() : "";
 
             try
             {
                 // The parsed number only picks the search type: 1 when the text is a whole number,
                 // 2 for anything else, including an empty box. The raw text is what gets sent to
                 // the procedure.
-                Cliente = Int32.Parse(txtNoCliente.Text.Trim());
+                Cliente = Int32.Parse(sBusca);
                 Tipo = 1;
             }
             catch
@@ -110,7 +111,7 @@ namespace SylaLio
             dAdaptador = new OdbcDataAdapter(strSQL, cnn);
             // ODBC binds parameters by position, not by name, so these two must stay in the same
             // order as the ? markers: the search text first, then the search type.
-            dAdaptador.SelectCommand.Parameters.AddWithValue("@Cliente", txtNoCliente.Text.Trim());
+            dAdaptador.SelectCommand.Parameters.AddWithValue("@Cliente", sBusca);
             dAdaptador.SelectCommand.Parameters.AddWithValue("@Tipo", Tipo);
 
             #region Conenta a base de datos
@@ -118,7 +119,14 @@ namespace SylaLio
   
             dsTemp = new System.Data.DataSet();
 
-            dAdaptador.Fill(dsTemp, "tclientes");
+            try
+            {
+                dAdaptador.Fill(dsTemp, "tclientes");
+            }
+            finally
+            {
+                cnn.Close();
+            }
 
             GrClientes.DataSource = dsTemp;
             // This first bind sets PageCount from the new data, so the saved page below can be
@@ -136,9 +144,9 @@ namespace SylaLio
                 strPagina = "0";
             }
 
-            // The saved page is applied only when it does not exceed PageCount. Otherwise the grid
+            // The saved page is applied only when it is below PageCount. Otherwise the grid
             // keeps its current page index.
-            if (System.Convert.ToInt32(strPagina) <= GrClientes.PageCount)
+            if (System.Convert.ToInt32(strPagina) < GrClientes.PageCount)
                 GrClientes.CurrentPageIndex = System.Convert.ToInt32(strPagina);
             
             // This second bind shows the page chosen above. Without it, the grid would stay on
