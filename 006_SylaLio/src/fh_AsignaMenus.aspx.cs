@@ -37,9 +37,9 @@ namespace SylaLio {
                 lblIdRoll.Text = Session["Rol"].ToString();
                 lblRoll.Text = oPers.BuscaRoll(Session["Rol"].ToString());
                 // Items["origen"] and Items["Rol"] exist only when another page transferred here,
-                // so a direct first request fails.
-                lblOrigen.Text = (pag.Items["origen"].ToString());
-                oPers.CargaModulos(pag.Items["Rol"].ToString(), cmbModDisponibles, false, "*");
+                // so a direct first request falls back to an empty origin and the session role.
+                lblOrigen.Text = Convert.ToString(pag.Items["origen"]);
+                oPers.CargaModulos((pag.Items["Rol"] ?? Session["Rol"]).ToString(), cmbModDisponibles, false, "*");
             }
 
             // Runs on postbacks too, before click handlers rebind the grid.
