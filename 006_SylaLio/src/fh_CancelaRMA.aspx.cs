@@ -9,6 +9,7 @@ using System.Globalization;
 using System.Threading;
 using System.Data.SqlClient;
 using System.Net.Mail;
+using System.IO;
 
 
 namespace SylaLio
@@ -122,10 +123,10 @@ namespace SylaLio
 				oPers.Sentencia+="	    left join existenciaserielote esl on esl.almacen=osda.almacen and esl.producto=osda.producto and esl.consecutivo=osda.consecutivo ";
 				oPers.Sentencia+="  where os.id_incidencia= "+numIncidencia;
 				DataSet myDataSet2=oPers.BuscaInfo(tran, myConn);
-				// The affected items are saved to a file named after the ticket, relative to the
-				// process working directory, so the notification can list them after commit.
+				// The affected items are saved to a file named after the ticket, in the
+				// temporary folder, so the notification can list them after commit.
 				if (myDataSet2.Tables[0].Rows.Count>0) 
-				{ 	myDataSet2.WriteXml("CancelRMA" + Session["NoIncidencia"].ToString() + ".xml");}
+				{ 	myDataSet2.WriteXml(Path.Combine(Path.GetTempPath(), "CancelRMA" + Session["NoIncidencia"].ToString() + ".xml"));}
 					// 173 is a fixed argument to the cancel procedure.
 					strSQL="Sp_b2bCancelaRMA '"+orden+"' ,173,'"+TXT_Motivo.Text.Replace("'", "''")+"' ";
 					oPers.Sentencia=strSQL;
@@ -212,7 +213,7 @@ namespace SylaLio
 				myDataSetLabel=new DataSet();
 				// Reads the file written during the cancellation; if no items were found, the file
 				// was never written and the outer catch drops the whole mail.
-				myDataSetLabel.ReadXml("CancelRMA" + Session["NoIncidencia"].ToString() + ".xml");
+				myDataSetLabel.ReadXml(Path.Combine(Path.GetTempPath(), "CancelRMA" + Session["NoIncidencia"].ToString() + ".xml"));
 				foreach( DataRow myRow in  myDataSetLabel.Tables[0].Rows)
 				{
 					{ strBody+=  myRow["Claveproducto"].ToString() + "\t" +  myRow["Serie"].ToString().Trim() + "\n";}
