@@ -68,7 +68,14 @@ namespace SylaLio
                 dtCommand.SelectCommand.Parameters.AddWithValue("almacen", "%" + TXT_Almacen.Value + "%");
 			Con.Open();
             dsTemp = new DataSet();
-            dtCommand.Fill(dsTemp, "tCondVenta");
+            try
+            {
+                dtCommand.Fill(dsTemp, "tCondVenta");
+            }
+            finally
+            {
+                Con.Close();
+            }
             Gr_Localizacion.DataSource = dsTemp;
             DataBind();
 
