@@ -119,13 +119,14 @@ namespace SylaLio
         }
         protected void Cbo_Almacen_SelectedIndexChanged(object sender, EventArgs e)
         {
-            strSQL = "Select almacen from Almacen";
-            strSQL = strSQL + "where almacen =" + Cbo_Almacen;
+            strSQL = "Select almacen, descripcion from Almacen";
+            strSQL = strSQL + " where almacen =" + Cbo_Almacen.SelectedValue;
 
-            int reg = EjecutaSQL();
-            if (reg > 0)
+            oPers.Sentencia = strSQL;
+            ds = oPers.BuscaInfo();
+            if (ds.Tables[0].Rows.Count > 0)
             {
-                TXT_DesAlma.Text = ds.Tables[0].Rows[0]["Almacen"].ToString().Trim();
+                TXT_DesAlma.Text = ds.Tables[0].Rows[0]["descripcion"].ToString().Trim();
             }
         }
     }
