@@ -36,7 +36,7 @@ namespace SylaLio
 			{
                 CargaGrid(Session["sServidor"].ToString(), Session["sBase"].ToString(), false);
 			}
-            string l = Session["lang"].ToString();
+            string l = Session["lang"] == null ? null : Session["lang"].ToString();
             if (l != null)
             {
                 if (Session["lang"] == null)
@@ -98,10 +98,17 @@ namespace SylaLio
                 da.SelectCommand.Parameters.AddWithValue("@Producto", lsBusca);
                 da.SelectCommand.Parameters.AddWithValue("@UPC", lsBusca);
             }
+            ViewState["Filtrar"] = Filtrar;
             conn.Open();
-
-            dsTemp = new DataSet();
-            da.Fill(dsTemp, "tclientes");
+            try
+            {
+                dsTemp = new DataSet();
+                da.Fill(dsTemp, "tclientes");
+            }
+            finally
+            {
+                conn.Close();
+            }
 
             this.GrPrioridades.DataSource = dsTemp;
             this.DataBind();
@@ -117,7 +124,7 @@ namespace SylaLio
         /// </summary>
         protected override void InitializeCulture()
         {
-            string l = Session["lang"].ToString();
+            string l = Session["lang"] == null ? null : Session["lang"].ToString();
             if (l != null)
             {
                 if (!(l.Equals("")))
@@ -164,10 +171,10 @@ namespace SylaLio
 		#endregion
 		private void GrPrioridades_PageIndexChanged(object source, System.Web.UI.WebControls.DataGridPageChangedEventArgs e)
 		{
-            // The new page index must be set before rebinding. The reload is unfiltered, so an
-            // active search is dropped when the page changes.
+            // The new page index must be set before rebinding. The reload keeps the filter of the
+            // last load, so an active search stays when the page changes.
             this.GrPrioridades.CurrentPageIndex = e.NewPageIndex;
-            CargaGrid(Session["sServidor"].ToString(), Session["sBase"].ToString(), false);
+            CargaGrid(Session["sServidor"].ToString(), Session["sBase"].ToString(), ViewState["Filtrar"] != null && (bool)ViewState["Filtrar"]);
 		}
 
 		private void GrPrioridades_ItemCommand(object source, System.Web.UI.WebControls.DataGridCommandEventArgs e)
@@ -221,6 +228,7 @@ namespace SylaLio
 
 		private void imgBuscaOrden_Click(object sender, System.Web.UI.ImageClickEventArgs e)
 		{
+            this.GrPrioridades.CurrentPageIndex = 0;
             CargaGrid(Session["sServidor"].ToString(), Session["sBase"].ToString(), true);
 		}
 
