@@ -40,11 +40,11 @@ namespace SylaLio
                 oMensajes.Descripciones(Server.MapPath("Mensajes.xml"), CBO_Mensajes);
             }
 
-            oMensajes.Idioma = Session["lang"].ToString();
+            oMensajes.Idioma = Convert.ToString(Session["lang"]);
             oMensajes.Pagina = "fh_CatTipoCliente";
             oMensajes.Descripciones(Server.MapPath("mensajes.xml"), CBO_Mensajes);
            
-            String language = Session["lang"].ToString();
+            String language = Convert.ToString(Session["lang"]);
             
 
 
@@ -88,16 +88,24 @@ namespace SylaLio
             if (Filtrado)
                 sqlDAdapter.SelectCommand.Parameters.AddWithValue("@descripcion", "%" + txtNoCliente.Text + "%");
 
+            ViewState["Filtrar"] = Filtrado;
             sqlConn.Open();
             dsTemp = new DataSet();
-            sqlDAdapter.Fill(dsTemp, "tclientes");
+            try
+            {
+                sqlDAdapter.Fill(dsTemp, "tclientes");
+            }
+            finally
+            {
+                sqlConn.Close();
+            }
             GrClientes.DataSource = dsTemp;
             this.DataBind();
 
         }
         protected override void InitializeCulture()
         {
-            String language = Session["lang"].ToString();
+            String language = Convert.ToString(Session["lang"]);
             if (language != null)
             {
                 if (language != "")
@@ -146,7 +154,7 @@ namespace SylaLio
         private void GrClientes_PageIndexChanged(object source, System.Web.UI.WebControls.DataGridPageChangedEventArgs e)
         {
             GrClientes.CurrentPageIndex = e.NewPageIndex;
-            CargaGrid(Session["sServidor"].ToString(), Session["sBase"].ToString(), false);
+            CargaGrid(Session["sServidor"].ToString(), Session["sBase"].ToString(), ViewState["Filtrar"] != null && (bool)ViewState["Filtrar"]);
         }
 
         private void GrClientes_ItemCommand(object source, System.Web.UI.WebControls.DataGridCommandEventArgs e)
