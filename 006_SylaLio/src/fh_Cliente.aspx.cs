@@ -504,7 +504,7 @@ namespace SylaLio
         {
             // Delivery places are deleted before the customer. If no delivery row is deleted, the
             // customer row is left in place.
-            strSQL = "delete entregalugar where cliente="+ Numero(txtNoCte.Text);
+            strSQL = "delete entregalugar where cliente in (select cliente from cliente where numerocliente="+ Numero(txtNoCte.Text) + ")";
             try
             {
                 if( EjecutaSQL() >0)
@@ -531,7 +531,12 @@ namespace SylaLio
         {
             // The record is replaced by deleting it and then saving the form again through
             // imgGuarda_Click.
-            strSQL = "delete entregalugar where cliente="+ Numero(txtNoCte.Text);
+            if (!DatosCompletos())
+            {
+                imgGuarda_Click(sender, e);
+                return;
+            }
+            strSQL = "delete entregalugar where cliente in (select cliente from cliente where numerocliente="+ Numero(txtNoCte.Text) + ")";
             try
             {
                 EjecutaSQL();     
@@ -551,6 +556,17 @@ namespace SylaLio
                 imgNo.Visible = false;
             }
 
+        }
+
+        private bool DatosCompletos()
+        {
+            if (Session["sbase"].ToString() == "FH_TELBEDOR" && cmbClienteGrupo.SelectedValue == "-1")
+                return false;
+            if (txtNoCte.Text.Trim().Length == 0 || txtRazonSocial.Text.Trim().Length == 0)
+                return false;
+            if (Session["Entidad"].ToString().Trim() != "2695" && txtCPCliente.Text.Trim().Length == 0)
+                return false;
+            return cmbEstado.SelectedIndex != 0 && cmbPais.SelectedIndex != 0 && cmbClienteTipo.SelectedIndex != 0 && cmbEstado.SelectedValue.Trim() != "";
         }
 
         private void imgGuarda_Click(object sender, System.Web.UI.ImageClickEventArgs e)
@@ -748,7 +764,7 @@ namespace SylaLio
                         if ( iRegs > 0)
                         {
                             txtCteLocal.Text = NoCteLocal.ToString();
-                            oPers.Sentencia = "select 'Maximo'= case when Max(entregalugar) is null then 1 else Max(entregalugar)+1 end  from entregalugar where cliente="+ Numero(txtNoCte.Text);
+                            oPers.Sentencia = "select 'Maximo'= case when Max(entregalugar) is null then 1 else Max(entregalugar)+1 end  from entregalugar where cliente="+ NoCteLocal.ToString();
                             ds = oPers.BuscaInfo();
                             iEntrega = Convert.ToInt32(ds.Tables[0].Rows[0]["Maximo"]);
                             strSQL =  "Insert into entregalugar(Cliente,Entregalugar,Calle,Colonia,Ciudad,CP,"; 
