@@ -575,10 +575,18 @@ namespace SylaLio
 
                     if (da_FechaInicio.Text.Length > 0)
                     {
-                        lsFecIni = DateTime.Parse(da_FechaInicio.Text).Year.ToString() + DateTime.Parse(da_FechaInicio.Text).Month.ToString().PadLeft(2) + DateTime.Parse(da_FechaInicio.Text).Day.ToString().PadLeft(2);
-                        lsFecIni = lsFecIni.Replace(" ", "0");
-                        lsFecFin = DateTime.Parse(da_FechaTermino.Text).Year.ToString() + DateTime.Parse(da_FechaTermino.Text).Month.ToString().PadLeft(2) + DateTime.Parse(da_FechaTermino.Text).Day.ToString().PadLeft(2);
-                        lsFecFin = lsFecFin.Replace(" ", "0");
+                        try
+                        {
+                            lsFecIni = DateTime.Parse(da_FechaInicio.Text).Year.ToString() + DateTime.Parse(da_FechaInicio.Text).Month.ToString().PadLeft(2) + DateTime.Parse(da_FechaInicio.Text).Day.ToString().PadLeft(2);
+                            lsFecIni = lsFecIni.Replace(" ", "0");
+                            lsFecFin = DateTime.Parse(da_FechaTermino.Text).Year.ToString() + DateTime.Parse(da_FechaTermino.Text).Month.ToString().PadLeft(2) + DateTime.Parse(da_FechaTermino.Text).Day.ToString().PadLeft(2);
+                            lsFecFin = lsFecFin.Replace(" ", "0");
+                        }
+                        catch (Exception exc)
+                        {
+                            oPers.ShowMessage(exc.Message, this);
+                            return;
+                        }
                     }
 
                     horaIn=Ed_TimeInicio.Hour.ToString().PadLeft(2,'0') + ":" +Ed_TimeInicio.Minute.ToString().PadLeft(2,'0');
@@ -717,11 +725,18 @@ namespace SylaLio
             cn = new System.Data.Odbc.OdbcConnection(strCnn);
             da = new System.Data.Odbc.OdbcDataAdapter(strSQL, cn);
             cn.Open();
-            ds = new System.Data.DataSet();
-            da.Fill(ds);
+            try
+            {
+                ds = new System.Data.DataSet();
+                da.Fill(ds);
+            }
+            finally
+            {
+                cn.Close();
+            }
 
             Gr_LugarEntrega.DataSource = ds;
-            this.DataBind();
+            Gr_LugarEntrega.DataBind();
 
         }
 
