@@ -233,8 +233,6 @@ namespace SylaLio
                     dataRow["osa_fechasolentrega"] = dr["osa_fechasolentrega"].ToString().Trim();
                     dataRow["FechaEntrega"] = dr["FechaEntrega"].ToString().Trim();
                     dataRow["Id_Entidad"] = dr["Id_Entidad"].ToString().Trim();
-                    dr["Ide_Latitud"] = "19.50471181422472";
-                    dr["Ide_Longitud"] = "-99.19767902232707";
 
 
                     dataRow["Ide_Latitud"] ="http://maps.google.com.mx/maps?f=q&amp;source=embed&amp;hl=es&amp;geocode=&amp;q=" + 
