@@ -55,7 +55,7 @@ namespace SylaLio
 				DataSet Ds=oPers.BuscaInfo();				
 				if(Ds.Tables[0].Rows.Count>0)
 				{
-					if(Ds.Tables[0].Rows[0]["osa_fechasolentrega"].ToString()!=null)
+					if(Ds.Tables[0].Rows[0]["osa_fechasolentrega"]!=System.DBNull.Value)
 					{
 						oPers.Sentencia = "select top 1 ide_secuencia,ide_fechainicio";
 						oPers.Sentencia +=" from fH_gestion..fh_incidenciadetalle  where id_incidencia="+Session["NoIncidencia"].ToString().Trim();
@@ -120,7 +120,7 @@ namespace SylaLio
 		{
 			bool lbSWOk=false;
 
-			if(DateTime.Parse(dtFechaEntrega.Text+" "+Ed_HoraEntrega.Hour.ToString().PadLeft(2,'0')+":"
+			if(lbFecha_Anterior.Text!="" && DateTime.Parse(dtFechaEntrega.Text+" "+Ed_HoraEntrega.Hour.ToString().PadLeft(2,'0')+":"
 				+Ed_HoraEntrega.Minute.ToString().PadLeft(2,'0'))< DateTime.Parse(lbFecha_Anterior.Text))
 			{
 				oPers.ShowMessage("La fecha proporcionada no es correcta", this);
@@ -137,6 +137,8 @@ namespace SylaLio
 				string ConnectionStringNT = "server='"+Session["sServidor"].ToString()+"'; user id='sa'; password='<password>'; database='"+Session["sBase"].ToString()+"'";
 				SqlConnection cnnNT = new SqlConnection(ConnectionStringNT);
 				cnnNT.Open();
+				try
+				{
 				System.Data.IDbConnection cnn = cnnNT;
 				System.Data.IDbTransaction trnCntrl;
 				
@@ -340,6 +342,11 @@ namespace SylaLio
 				cnnNT.Close();
 				trnCntrl = null;
 				cnn = null;
+				}
+				finally
+				{
+					cnnNT.Close();
+				}
 				
 			}
 
