@@ -130,7 +130,8 @@ namespace SylaLio
 			
 			DataSet dsFH = oPersFH.BuscaInfo();
 
-			Session["sBase"]="FHL";
+			// The tracking of every entity is read from FHL; the session database stays as it is.
+			string sBaseSeg="FHL";
 
 			strSQL="select * from " +
 				"(select ide.id_incidencia as ticket, Ide_FechaInicio, Ide_FechaTermino, isnull(Prc_Nombre,'') as Prc_Nombre,' ' as avance," +
@@ -141,22 +142,22 @@ namespace SylaLio
 				" where ide.id_incidencia=" + Session["Noincidencia"].ToString() +
 				" group by ide.id_incidencia, Ide_FechaInicio, Ide_FechaTermino,Prc_Nombre,ide.ide_secuencia, pg.Url_ImgProceso "  ;
 
-				if (dsFH.Tables[0].Rows[0][0].ToString().Trim().Length>0) oPersFH.DataBase =Session["sBase"].ToString();
+				if (dsFH.Tables[0].Rows.Count>0 && dsFH.Tables[0].Rows[0][0].ToString().Trim().Length>0) oPersFH.DataBase =sBaseSeg;
 				else strSQL+=" ) TT order by ide_secuencia,ide_fechatermino";
 
-			if (dsFH.Tables[0].Rows[0][0].ToString().Trim().Length>0) 
+			if (dsFH.Tables[0].Rows.Count>0 && dsFH.Tables[0].Rows[0][0].ToString().Trim().Length>0) 
 			{
-				if (dsFH.Tables[0].Rows[0][0].ToString().Trim().Length>0) oPersFH.DataBase =Session["sBase"].ToString();
+				if (dsFH.Tables[0].Rows[0][0].ToString().Trim().Length>0) oPersFH.DataBase =sBaseSeg;
 				strSQL+=" union all ";
 				strSQL+=" select 0 as ticket,getdate() as Ide_FechaInicio,Fecha as Ide_FechaTermino,'<ul type=square><li>'+status+'</li></ul>' as prc_Nombre,' ' as avance,20 as ide_secuencia, '' as Url_ImgProceso";
-				strSQL+=" from "+Session["sBase"].ToString().Trim()+"..solicitudserviciodistribucion ssd  with (nolock) ";
-				strSQL+=" inner join "+Session["sBase"].ToString().Trim()+"..SeguimientoGuias sg  with (nolock) on ltrim(rtrim(ssd.Sod_Guia))=ltrim(rtrim(sg.guia ))";
+				strSQL+=" from "+sBaseSeg+"..solicitudserviciodistribucion ssd  with (nolock) ";
+				strSQL+=" inner join "+sBaseSeg+"..SeguimientoGuias sg  with (nolock) on ltrim(rtrim(ssd.Sod_Guia))=ltrim(rtrim(sg.guia ))";
 				strSQL+=" where Id_Incidencia="+Session["Noincidencia"].ToString();
       
 				strSQL+=" union all";
 				strSQL+=" select 0 as ticket,getdate() as Ide_FechaInicio,Fecha_Actualizacion as Ide_FechaTermino,'<ul type=square><li>'+status+'</li></ul>' as prc_Nombre,' ' as avance,20 as ide_secuencia, '' as Url_ImgProceso";
-				strSQL+=" from "+Session["sBase"].ToString().Trim()+"..solicitudserviciodistribucion ssd  with (nolock) ";
-				strSQL+=" inner join "+Session["sBase"].ToString().Trim()+"..histseguimientoguias hsg  with (nolock) on ltrim(rtrim(ssd.sod_guia))=ltrim(rtrim(hsg.guia )) ";
+				strSQL+=" from "+sBaseSeg+"..solicitudserviciodistribucion ssd  with (nolock) ";
+				strSQL+=" inner join "+sBaseSeg+"..histseguimientoguias hsg  with (nolock) on ltrim(rtrim(ssd.sod_guia))=ltrim(rtrim(hsg.guia )) ";
 				strSQL+=" where Id_Incidencia="+Session["Noincidencia"].ToString() +") todos order by ide_secuencia,ide_fechatermino;";
 
 				
