@@ -90,10 +90,15 @@ namespace SylaLio
             DataAdapter.SelectCommand.Parameters.AddWithValue("@Serie", Session["Serie"].ToString());
             DataAdapter.SelectCommand.Parameters.AddWithValue("@Lote", Session["Lote"].ToString());
             DbConnection.Open();
-
-
-            dsTemp = new DataSet();
-            DataAdapter.Fill(dsTemp, "tLote");
+            try
+            {
+                dsTemp = new DataSet();
+                DataAdapter.Fill(dsTemp, "tLote");
+            }
+            finally
+            {
+                DbConnection.Dispose();
+            }
 
             Gr_InventarioLote.DataSource = dsTemp;
             DataBind();
