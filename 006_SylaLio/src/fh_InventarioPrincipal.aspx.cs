@@ -114,6 +114,8 @@ public partial class fh_InventarioPrincipal : System.Web.UI.Page
             myCommand.SelectCommand.Parameters.AddWithValue("@Serie", Session["Serie"].ToString());
             myCommand.SelectCommand.Parameters.AddWithValue("@CantidadInv", Session["CantidadInv"].ToString());
 
+            try
+            {
             conn.Open();
             dsTemp = new DataSet();
             myCommand.Fill(dsTemp, "tCondVenta");
@@ -133,6 +135,11 @@ public partial class fh_InventarioPrincipal : System.Web.UI.Page
             lbl_ToExis.Text = ExisTotal.ToString();
             lbl_ToDispo.Text = DispoTotal.ToString();
             lbl_ToApar.Text = AparTotal.ToString();
+            }
+            finally
+            {
+                conn.Close();
+            }
 
 
         }
