@@ -99,7 +99,7 @@ public partial class fh_LlegadaSitio : System.Web.UI.Page
         hora = Ed_HorallegadaSitio.Hour.ToString().PadLeft(2, '0') + ":" + Ed_HorallegadaSitio.Minute.ToString().PadLeft(2, '0');
 
 
-        if (DateTime.Parse(dtFechaLlegadaSitio.Text + " " + hora) < DateTime.Parse(lbFecha_Anterior.Text))
+        if (lbFecha_Anterior.Text != "" && DateTime.Parse(dtFechaLlegadaSitio.Text + " " + hora) < DateTime.Parse(lbFecha_Anterior.Text))
         {
             oPers.ShowMessage("La fecha proporcionada no debe ser menor a la del inicio de llegada a sitio",this);
             return;
