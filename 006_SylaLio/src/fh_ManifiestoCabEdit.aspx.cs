@@ -287,7 +287,7 @@ namespace SylaLio
 						if (itemSolicitud == null)
 						{
 							itemSolicitud = new ListItem(Row[0].ToString().Trim() + "|" + Row[1].ToString().Trim()+ "|" + Row[2].ToString().Trim()+ "|" + Row[3].ToString().Trim()   , Row[1].ToString().Trim());
-							cboSolicitud.Items.Add(Row[0].ToString().Trim() + "|" + Row[1].ToString().Trim()+ "|" + Row[2].ToString().Trim() + "|" + Row[3].ToString().Trim() );
+							cboSolicitud.Items.Add(itemSolicitud);
 						}
 					}
 			}
@@ -364,7 +364,7 @@ namespace SylaLio
 			{
 				// This text format must match what imgBorrar_Click rebuilds for FindByText.
 				string aSol = lblIDIncidencia.Text.Trim() + "|" + lblIDSolicitud.Text.Trim()+ "|" + lblRazonSocial.Text.Trim()+ "|"+ lblOrden.Text.Trim();				
-				string aSol2 = lblOrden.Text.Trim();
+				string aSol2 = lblIDSolicitud.Text.Trim();
 
 				itemSolicitud = new ListItem(aSol,aSol2);
 				cboSolicitud.Items.Add(itemSolicitud);
