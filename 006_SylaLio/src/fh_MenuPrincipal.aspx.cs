@@ -104,7 +104,7 @@ namespace SylaLio
                 strHTML += "<td style='width: 147px; height: 21px;'>\n";
                 if (Session["Usuario"] == null)
                     Session.Add("Usuario", Request.QueryString["Usuario"].Trim());
-                if (Session["Lang"].ToString() != "en-US")
+                if (Convert.ToString(Session["Lang"]) != "en-US")
                 {
                     strHTML += "&nbsp;<Font face='Tahoma' Size=1>Usuario:</Font><font face='tahoma' size=1>" + HttpUtility.HtmlEncode(Session["Usuario"].ToString().Trim()) + "</font></td>\n";
                 }
@@ -126,7 +126,7 @@ namespace SylaLio
                 strHTML += "</td>\n";
                 strHTML += "<td style='width: 147px; height: 22px;'>\n";
                 strHTML+="<a href='logout.asp' target='_top'>\n";
-                if (Session["Lang"].ToString() != "en-US")
+                if (Convert.ToString(Session["Lang"]) != "en-US")
                 {
                     strHTML += "<Font Size=1>Terminar Sesion</Font></td>\n";
                 }
@@ -329,7 +329,7 @@ namespace SylaLio
                                 {
                                  Response.Write("<li><a href='#'>&nbsp " + dr["Me_descripcion"].ToString().Trim() + " </a></li>");
                                 }
-                            MuestraSubSubMenus(dr["idmenu"].ToString(), Session["sRol"].ToString().Trim(),Session["lang"].ToString().Trim());
+                            MuestraSubSubMenus(dr["idmenu"].ToString(), Session["sRol"].ToString().Trim(),Convert.ToString(Session["lang"]).Trim());
                     Response.Write("</ul>\n");
                 }
             }
