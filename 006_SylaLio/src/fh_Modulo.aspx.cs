@@ -81,6 +81,7 @@ namespace SylaLio
 
         private void imgGuardar_Click(object sender, System.Web.UI.ImageClickEventArgs e)
         {
+            oPers.Servidor = Session["sServidor"].ToString();
             if (oPers.GuardaModulo(txtIdModulo.Text, txtNombreModulo.Text, 
                     txtDescripcionModulo.Text, cmbEstatus.SelectedValue))
             {
