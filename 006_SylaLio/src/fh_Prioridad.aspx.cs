@@ -232,7 +232,7 @@ namespace SylaLio
 			{
 				//****************************************************************
 				//Se calcula un nuevo Id
-				oPers.Sentencia = "Select Max(Isnull(Id_Prioridad,0))+1 Maximo from fh_gestion..fh_prioridad ";
+				oPers.Sentencia = "Select Isnull(Max(Id_Prioridad),0)+1 Maximo from fh_gestion..fh_prioridad ";
 				// The new ID is the current maximum plus one; for existing IDs 1 to 7 it is 8.
 				ds = oPers.BuscaInfo();
 				
