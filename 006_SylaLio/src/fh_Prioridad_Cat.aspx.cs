@@ -83,9 +83,17 @@ namespace SylaLio
 			MyCommand = new OdbcDataAdapter(strSQL, MyConnection);
 			if (Filtrar)
 				MyCommand.SelectCommand.Parameters.AddWithValue("@pri_nombre", "%" + TextBox1.Text + "%");
-			MyConnection.Open();
-			dsTemp = new DataSet();
-			MyCommand.Fill(dsTemp, "tclientes");
+			ViewState["Filtrar"] = Filtrar;
+			try
+			{
+				MyConnection.Open();
+				dsTemp = new DataSet();
+				MyCommand.Fill(dsTemp, "tclientes");
+			}
+			finally
+			{
+				MyConnection.Dispose();
+			}
 			
 			GrPrioridades.DataSource=dsTemp;
 			this.DataBind();
@@ -144,7 +152,7 @@ namespace SylaLio
 		private void GrPrioridades_PageIndexChanged(object source, System.Web.UI.WebControls.DataGridPageChangedEventArgs e)
 		{
 			GrPrioridades.CurrentPageIndex = e.NewPageIndex;
-			CargaGrid(Session["sServidor"].ToString(),Session["sBase"].ToString(),false);
+			CargaGrid(Session["sServidor"].ToString(),Session["sBase"].ToString(),ViewState["Filtrar"] != null && (bool)ViewState["Filtrar"]);
 		}
 
 		private void GrPrioridades_ItemCommand(object source, System.Web.UI.WebControls.DataGridCommandEventArgs e)
