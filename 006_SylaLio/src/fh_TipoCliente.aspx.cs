@@ -148,6 +148,7 @@ namespace SylaLio
                     }
                     catch (Exception ex)
                     {
+                        oPers.ShowMessage(oMensajes.Aviso("Err_NoActuali", CBO_Mensajes), this);
                     }
                 }
                 else
