@@ -93,15 +93,23 @@ namespace SylaLio
             if (Filtrado == true)
                 cmd.SelectCommand.Parameters.AddWithValue("@calle", "%" + txtNoCliente.Text.Trim() + "%");
             conn.Open();
-
-            dsTemp = new DataSet();
-            cmd.Fill(dsTemp, "tclientes");
+            try
+            {
+                dsTemp = new DataSet();
+                cmd.Fill(dsTemp, "tclientes");
+            }
+            finally
+            {
+                conn.Close();
+            }
 
             GrLugaresEntrega.DataSource = dsTemp;
             this.DataBind();
             if (dsTemp.Tables[0].Rows.Count > 0)
             {
-                lbTitulo.Text += "  " + dsTemp.Tables[0].Rows[0]["RazonSocial"].ToString().Trim();
+                if (ViewState["TituloBase"] == null)
+                    ViewState["TituloBase"] = lbTitulo.Text;
+                lbTitulo.Text = ViewState["TituloBase"].ToString() + "  " + dsTemp.Tables[0].Rows[0]["RazonSocial"].ToString().Trim();
             }
         }
 
