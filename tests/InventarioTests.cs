@@ -106,6 +106,25 @@ public class InventarioTests
     }
 
     [Fact]
+    public async Task TheRestOfAPartlyRelocatedStockCanBeRelocated()
+    {
+        var (almacen, clave) = Entrada(5);
+        var web = new Web();
+        await web.Login();
+        await web.Get("FH_OrdenReubicacionCab.aspx");
+        await web.Post(("imgNuevo!", ""));
+        await web.Post(("cmbAlmacen", almacen.ToString()), ("txtReferecia", clave), ("imgGuarda!", ""));
+        await Partidas(web, clave);
+        foreach (var cantidad in new[] { "3", "2" })
+        {
+            await web.Get("FH_Reubicacion.aspx");
+            await web.Post(("txtProducto", clave), ("ImageButton1!", ""));
+            await web.Post((Fila(web, clave), "on"), ("txtLocalidadDestino", "B-01"), ("txtCantidad", cantidad), ("imgSalidaInventario!", ""));
+            Assert.Equal("Datos Guardados", web.Aviso);
+        }
+    }
+
+    [Fact]
     public async Task RelocationOrderMovesStockAndTheStockQueryShowsTheNewLocation()
     {
         var (almacen, clave) = Entrada(5);
