@@ -249,6 +249,19 @@ namespace SylaLio
       }
       return dsRes;
     }
+    /// <summary>What is left of a stock line to relocate: its quantity less what its open relocation already holds; null when none holds it.</summary>
+    private int? CantidadLibre(SqlTransaction oTrans, SqlConnection oConn, string lsProducto, string lsConsecutivo, string lsCantidadOrigen, string lsLocalidadOrigen)
+    {
+      string strSQL = "select det.ORDet_Cantidad_Origen,det.ORDet_Cantidad_Destino from ordenreubicaciondet det ";
+      strSQL += "inner join ordenreubicacioncab cab with(nolock) on cab.ID_OrdenReubicacion=det.ID_ORCab ";
+      strSQL += "where det.ORDet_Producto=@p0 and det.ORDet_Consecutivo=@p1 and det.ORDet_Cantidad_Origen=@p2 and det.ORDet_Localidad_Origen=@p3";
+      strSQL += " and id_estatus=1";
+      oPers.Sentencia = strSQL;
+      DataSet ds = BuscaInfoParam(oTrans, oConn, strSQL, lsProducto, lsConsecutivo, lsCantidadOrigen, lsLocalidadOrigen);
+      if (ds.Tables[0].Rows.Count == 0)
+        return null;
+      return int.Parse(ds.Tables[0].Rows[0]["ORDet_Cantidad_Origen"].ToString().Trim()) - int.Parse(ds.Tables[0].Rows[0]["ORDet_Cantidad_Destino"].ToString().Trim());
+    }
     protected void ImageButton1_Click(object sender, System.Web.UI.ImageClickEventArgs e)
     {
       CargaGrid(Session["sServidor"].ToString(), Session["sBase"].ToString(), false);
@@ -258,8 +271,7 @@ namespace SylaLio
       SqlTransaction oTrans ;
       SqlConnection oConn = null;
       int iReg = -1;
-      string lsorigen = "", lsCantidadOrigen = "", lsProducto = "", lsConsecutivo = "", lsProveedor = "", lsLote = "", lsLocalidadOrigen = "", lsCantdap = "", lsCantdes = "", lsSerie = "", lsCantApartada = "";
-      int li = 0;
+      string lsorigen = "", lsCantidadOrigen = "", lsProducto = "", lsConsecutivo = "", lsProveedor = "", lsLote = "", lsLocalidadOrigen = "", lsCantdes = "", lsSerie = "";
     
       oConn = new SqlConnection("server='"+oPers.Servidor+"'; user id='sa'; password='<password>'; database='"+oPers.DataBase.Trim()+"'");
 		  oConn.Open();
@@ -275,11 +287,8 @@ namespace SylaLio
       lsProveedor = "";
       lsLote = "";
       lsLocalidadOrigen = "";
-      lsCantdap = "";
       lsCantdes = "";
       lsSerie = "";
-      lsCantApartada = "";
-      li = 0;
       try
       {
         DataGridControls.CheckBoxColumn oCol;
@@ -369,17 +378,9 @@ namespace SylaLio
           {
             if (ds.Tables[0].Rows.Count > 0)
             {
-                strSQL = "select det.ORDet_Cantidad_Origen,det.ORDet_Cantidad_Destino from ordenreubicaciondet det ";
-                strSQL += "inner join ordenreubicacioncab cab with(nolock) on cab.ID_OrdenReubicacion=det.ID_ORCab ";
-                strSQL += "where det.ORDet_Producto=@p0 and det.ORDet_Consecutivo=@p1 and det.ORDet_Cantidad_Origen=@p2 and det.ORDet_Localidad_Origen=@p3";
-                strSQL += " and id_estatus=1";
-                oPers.Sentencia = strSQL;
-                ds = BuscaInfoParam(oTrans, oConn, strSQL, lsProducto, lsConsecutivo, lsCantidadOrigen, lsLocalidadOrigen);
-                if (ds.Tables[0].Rows.Count > 0)
+                int? li = CantidadLibre(oTrans, oConn, lsProducto, lsConsecutivo, lsCantidadOrigen, lsLocalidadOrigen);
+                if (li != null)
                 {
-                  lsCantdap = ds.Tables[0].Rows[0]["ORDet_Cantidad_Origen"].ToString().Trim();
-                  lsCantApartada = ds.Tables[0].Rows[0]["ORDet_Cantidad_Destino"].ToString().Trim();
-                  li = int.Parse(lsCantdap) - int.Parse(lsCantApartada);
 
                   if(li >= double.Parse(lsCantdes.ToString()))
                   {
@@ -447,17 +448,9 @@ namespace SylaLio
             {
               if (ds.Tables[0].Rows.Count > 0)
               {
-                strSQL = "select det.ORDet_Cantidad_Origen,det.ORDet_Cantidad_Destino from ordenreubicaciondet det ";
-                strSQL += "inner join ordenreubicacioncab cab with(nolock) on cab.ID_OrdenReubicacion=det.ID_ORCab ";
-                strSQL += "where det.ORDet_Producto=@p0 and det.ORDet_Consecutivo=@p1 and det.ORDet_Cantidad_Origen=@p2 and det.ORDet_Localidad_Origen=@p3";
-                strSQL += " and id_estatus=1";
-                oPers.Sentencia = strSQL;
-                ds = BuscaInfoParam(oTrans, oConn, strSQL, lsProducto, lsConsecutivo, lsCantidadOrigen, lsLocalidadOrigen);
-                if (ds.Tables[0].Rows.Count > 0)
+                int? li = CantidadLibre(oTrans, oConn, lsProducto, lsConsecutivo, lsCantidadOrigen, lsLocalidadOrigen);
+                if (li != null)
                 {
-                  lsCantdap = ds.Tables[0].Rows[0]["ORDet_Cantidad_Origen"].ToString().Trim();
-                  lsCantApartada = ds.Tables[0].Rows[0]["ORDet_Cantidad_Destino"].ToString().Trim();
-                  li = int.Parse(lsCantdap) - int.Parse(lsCantApartada);
                   if(li < double.Parse(lsCantidadOrigen.ToString()))
                   {
                     oTrans.Rollback();
