@@ -105,27 +105,8 @@ public class InventarioTests
         await web.Get("FH_Reubicacion.aspx");
     }
 
-    [Fact]
-    public async Task TheRestOfAPartlyRelocatedStockCanBeRelocated()
-    {
-        var (almacen, clave) = Entrada(5);
-        var web = new Web();
-        await web.Login();
-        await web.Get("FH_OrdenReubicacionCab.aspx");
-        await web.Post(("imgNuevo!", ""));
-        await web.Post(("cmbAlmacen", almacen.ToString()), ("txtReferecia", clave), ("imgGuarda!", ""));
-        await Partidas(web, clave);
-        foreach (var cantidad in new[] { "3", "2" })
-        {
-            await web.Get("FH_Reubicacion.aspx");
-            await web.Post(("txtProducto", clave), ("ImageButton1!", ""));
-            await web.Post((Fila(web, clave), "on"), ("txtLocalidadDestino", "B-01"), ("txtCantidad", cantidad), ("imgSalidaInventario!", ""));
-            Assert.Equal("Datos Guardados", web.Aviso);
-        }
-    }
-
-    [Fact]
-    public async Task RelocationOrderMovesStockAndTheStockQueryShowsTheNewLocation()
+    /// <summary>Logs in and makes, on FH_OrdenReubicacionCab, a relocation order for a new warehouse holding 5 units at A-01.</summary>
+    static async Task<(Web, int, string)> NuevaOrden()
     {
         var (almacen, clave) = Entrada(5);
         var web = new Web();
@@ -134,6 +115,33 @@ public class InventarioTests
         await web.Post(("imgNuevo!", ""));
         await web.Post(("cmbAlmacen", almacen.ToString()), ("txtReferecia", clave), ("imgGuarda!", ""));
         Assert.Equal("Datos Guardados", web.Aviso);
+        return (web, almacen, clave);
+    }
+
+    /// <summary>Finds the product on FH_Reubicacion, ticks its line and relocates the quantity given to B-01.</summary>
+    static async Task Reubica(Web web, string clave, string cantidad)
+    {
+        await web.Get("FH_Reubicacion.aspx");
+        await web.Post(("txtProducto", clave), ("ImageButton1!", ""));
+        await web.Post((Fila(web, clave), "on"), ("txtLocalidadDestino", "B-01"), ("txtCantidad", cantidad), ("imgSalidaInventario!", ""));
+    }
+
+    [Fact]
+    public async Task TheRestOfAPartlyRelocatedStockCanBeRelocated()
+    {
+        var (web, _, clave) = await NuevaOrden();
+        await Partidas(web, clave);
+        foreach (var cantidad in new[] { "3", "2" })
+        {
+            await Reubica(web, clave, cantidad);
+            Assert.Equal("Datos Guardados", web.Aviso);
+        }
+    }
+
+    [Fact]
+    public async Task RelocationOrderMovesStockAndTheStockQueryShowsTheNewLocation()
+    {
+        var (web, almacen, clave) = await NuevaOrden();
         var ticket = Db.Scalar(B, "select id_incidencia from ordenreubicacioncab where OReubicacionCab_Referencia=@k", ("@k", clave)).ToString()!;
 
         await Partidas(web, clave);
@@ -142,9 +150,7 @@ public class InventarioTests
         await web.Post(("ImExcel!", ""));
         var hoja = new HSSFWorkbook(new MemoryStream(web.Bytes)).GetSheetAt(0);
         Assert.Equal(clave, hoja.GetRow(3).GetCell(0).ToString());
-        await web.Get("FH_Reubicacion.aspx");
-        await web.Post(("txtProducto", clave), ("ImageButton1!", ""));
-        await web.Post((Fila(web, clave), "on"), ("txtLocalidadDestino", "B-01"), ("txtCantidad", "3"), ("imgSalidaInventario!", ""));
+        await Reubica(web, clave, "3");
         Assert.Equal("Datos Guardados", web.Aviso);
         Assert.Contains("frames[1].location='FH_OrdenReubicacionDetEdit.aspx'", web.Page);
         await web.Get("FH_OrdenReubicacionDetEdit.aspx");
