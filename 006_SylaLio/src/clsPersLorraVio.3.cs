@@ -681,52 +681,6 @@ namespace SylaLio
                             else
                             {
                                 continue;
-                                Sentencia = "declare @OrdenSalidadet numeric;execute " + Entidad + "..Sp_WebOrdenSalidaDetEdit '" + sOrdenSalida +
-                                         "','" + EscapaLiteralSql(sProducto.Trim()) + "','" + EscapaLiteralSql(sCantidadEntrega.Trim()) + "',1,27,'',0,0,0,'0',1;select @OrdenSalidadet ordensalidadet";
-
-                                DataSet oDataSetLoad4 = BuscaInfo(oDataTransaction, oDataConnection);
-                                if (oDataSetLoad4.Tables[0].Rows.Count > 0)
-                                {
-                                    sOrdenCompraDet = oDataSetLoad4.Tables[0].Rows[0]["ordensalidadet"].ToString();
-                                    if (sOrdenCompraDet == "0")
-                                    {
-                                        xls.SetCellValue(i, 1, "No Genero el Detalle de la salida");
-                                        error = 1;
-                                        continue;
-                                    }
-                                    
-                                        Sentencia = "execute " + Entidad + "..sp_apartaCargaSalidaMasiva '" + EscapaLiteralSql(sLote.Trim()) + "','" + EscapaLiteralSql(sCantidadEntrega) + "','" +
-                                           EscapaLiteralSql(sProducto.Trim()) + "'," + sAlmacen + "," + sOrdenSalida+",'"+EscapaLiteralSql(sAuxiliar)+"'";
-                                    
-                                    DataSet oDataSetLoad5 = BuscaInfo(oDataTransaction, oDataConnection);
-                                    if (oDataSetLoad5.Tables[0].Rows.Count > 0)
-                                    {
-                                        sMensaje = oDataSetLoad5.Tables[0].Rows[0]["error"].ToString();
-                                        if (sMensaje.Trim() == "Correcto")
-                                        {
-                                            xls.SetCellValue(i, 1, "Procesado");
-                                            xls.SetCellValue(i, 2, sIncidencia);
-                                        }
-                                        else
-                                        {
-                                            xls.SetCellValue(i, 1, "No hay suficiente cantidad para apartar");
-                                            error = 1;
-                                            continue;
-                                        }
-                                    }
-                                    else
-                                    {
-                                        xls.SetCellValue(i, 1, "hubo un error en apartar");
-                                        error = 1;
-                                        continue;
-                                    }
-                                }
-                                else
-                                {
-                                    xls.SetCellValue(i, 1, "No Genero el Detalle de la salida");
-                                    error = 1;
-                                    continue;
-                                }
                             }
                             sCDocumento = sReferencia;
 
