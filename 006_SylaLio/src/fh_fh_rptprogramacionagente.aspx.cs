@@ -39,7 +39,7 @@ namespace SylaLio {
             CargaGrid(Session["sServidor"].ToString(), Session["sBase"].ToString(), Session["sQry"].ToString(), Session["sReporte"].ToString());
             //-------------------------------------------------------------
             //------------------- Manejo de Idiomas-------------------------
-            string culture = Session["lang"].ToString();
+            string culture = Session["lang"] != null ? Session["lang"].ToString() : null;
             if (culture != null) {
                 if (Session["lang"] == null)
                     Session.Add("lang", culture);
@@ -55,7 +55,7 @@ namespace SylaLio {
         }
         #region Web Form Designer generated code
         protected override void InitializeCulture() {
-            string culture = Session["lang"].ToString();
+            string culture = Session["lang"] != null ? Session["lang"].ToString() : null;
             if (culture != null) {
                 if (culture != "") {
                     try {
@@ -281,7 +281,7 @@ namespace SylaLio {
                     myRow["TiempoServicio"] = dr["TiempoAtencion"];
                     myRow["DentrodeMetrica"] = dr["ResultadoMetrica"].ToString();
                     myTable.Rows.Add(myRow);
-                    if (lstrProc.Trim().IndexOf(dr["Procedimiento"].ToString().Trim()) == -1) lstrProc = lstrProc + dr["Procedimiento"].ToString().Trim() + "|" + dr["id_Procedimiento"].ToString().Trim() + "#";
+                    if (("#" + lstrProc.Trim()).IndexOf("#" + dr["Procedimiento"].ToString().Trim() + "|") == -1) lstrProc = lstrProc + dr["Procedimiento"].ToString().Trim() + "|" + dr["id_Procedimiento"].ToString().Trim() + "#";
                 }
                 GrResultado.Visible = true;
                 double dtotalgral = 0, dTotales = 0, ddentro = 0, dfuera = 0, dPrimeraVez = 0;
