@@ -39,7 +39,7 @@ namespace procesaarchivos
             OrdenSalida = Session["Id_OrdenSalida"].ToString();
             string filepath = Request.QueryString["archivo"];
             imgProcesando.Visible=true;
-            if (AbreArchivo(filepath))
+            if (!IsPostBack && AbreArchivo(filepath))
             {
                 lblMensaje.ForeColor = System.Drawing.Color.Black;
                 lblMensaje.Text = "Se ha procesado el archivo existosamente";
