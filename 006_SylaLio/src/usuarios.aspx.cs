@@ -76,7 +76,7 @@ namespace SylaLio
 					txtApPater.Text = ds.Tables[0].Rows[0]["per_Paterno"].ToString().Trim();
 					txtNombre.Text = ds.Tables[0].Rows[0]["per_nombre"].ToString().Trim();
 					li = cmbCuentas.Items.FindByValue(Session["entidad"].ToString());
-					lblPWD.Text = ds.Tables[0].Rows[0]["per_contrasena"].ToString();
+					lblPWD.Text = "";
 					txtSeguridad.Text = ds.Tables[0].Rows[0]["per_contrasena"].ToString();
 					if(li != null)
 					{
