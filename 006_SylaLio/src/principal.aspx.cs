@@ -1859,7 +1859,7 @@ namespace SylaLio
             {
                 cadena = "sp_WebRptEntVsSal ' " + p + " ' , ' " + q + " '";
             }
-            if (btnGeneraKardex.Text == "Inv. Por Modelo ")
+            if (btnGeneraKardex.Text == "Inv. Por Modelo")
             {
                 btnGeneraKardex.Text = "Inv. Por Modelo " + cbTalla.SelectedValue;
                 lbTitulo.Text = btnGeneraKardex.Text;
