@@ -86,14 +86,14 @@ public class clsFHL_ClaseBase
             }
             catch (Exception e)
             {
-                generaResultado(1, e.Message);
+                generaResultado((int)TiposDeResultado.Mensaje, e.Message);
                 RetVal = false;
             }
             RetVal = true;
         }
         else
         {
-            generaResultado(1, "La conexción no está abierta.");
+            generaResultado((int)TiposDeResultado.Mensaje, "La conexción no está abierta.");
             RetVal = false;
         }
 
@@ -145,12 +145,12 @@ public class clsFHL_ClaseBase
             }
             catch (Exception e)
             {
-                generaResultado(1, e.Message);
+                generaResultado((int)TiposDeResultado.Mensaje, e.Message);
             }
         }
         else
         {
-            generaResultado(1, "No se encontró ninguna transacción iniciada.");
+            generaResultado((int)TiposDeResultado.Mensaje, "No se encontró ninguna transacción iniciada.");
             RetVal = false;
         }
         return RetVal;
@@ -176,7 +176,7 @@ public class clsFHL_ClaseBase
             }
             catch (Exception Ex)
             {
-                generaResultado(1, Ex.Message);
+                generaResultado((int)TiposDeResultado.Mensaje, Ex.Message);
                 regresa = false;
             }
         }
@@ -204,7 +204,7 @@ public class clsFHL_ClaseBase
         catch (Exception e)
         {
             MensajeDeResultado += e.Message;
-            generaResultado(1, MensajeDeResultado + e.Message);
+            generaResultado((int)TiposDeResultado.Mensaje, MensajeDeResultado + e.Message);
         }
         return RetVal;
     }

@@ -117,7 +117,7 @@ namespace PelvaVia
             }
             catch (Exception oEx)
             {
-                generaResultado(1, "No se realizó la llamada al Web Service. " + oEx.Message);
+                generaResultado((int)TiposDeResultado.Mensaje, "No se realizó la llamada al Web Service. " + oEx.Message);
                 return bRegresa;
             }
 
@@ -184,7 +184,7 @@ namespace PelvaVia
             // blank name stops printing with result code 1.
             if (ID_ImpresoraTermicaEtiquetas == null || ID_ImpresoraTermicaEtiquetas.Trim().Length == 0)
             {
-                generaResultado(1, "No está definida impresora alguna para la emisión de etiquetas.");
+                generaResultado((int)TiposDeResultado.Mensaje, "No está definida impresora alguna para la emisión de etiquetas.");
                 return bRegresa;
             }
 
@@ -827,7 +827,7 @@ namespace PelvaVia
             }
             catch (Exception oEx)
             {
-                generaResultado(1, oEx.Message);
+                generaResultado((int)TiposDeResultado.Mensaje, oEx.Message);
                 return false;
             }
 

@@ -52,7 +52,7 @@ namespace PelvaVia
                     }
                     catch (Exception e)
                     {
-                        generaResultado(1, "No fue posible transferir el archivo. " + e.Message);
+                        generaResultado((int)TiposDeResultado.Mensaje, "No fue posible transferir el archivo. " + e.Message);
                         Bitacora("Fayuler:TransferirARchivo:" + e.Message);
                     }
                 }
@@ -87,7 +87,7 @@ namespace PelvaVia
                     }
                     catch (Exception e)
                     {
-                        generaResultado(1, "No fue posible transferir el archivo. " + e.Message);
+                        generaResultado((int)TiposDeResultado.Mensaje, "No fue posible transferir el archivo. " + e.Message);
                         Bitacora("Fayuler:TransferirARchivo:" + e.Message);
                     }
                 }
@@ -156,12 +156,12 @@ namespace PelvaVia
             catch (Exception e)
             {
                 existe = false;
-                generaResultado(1, "No se encontró el archivo especificado. " + e.Message);
+                generaResultado((int)TiposDeResultado.Mensaje, "No se encontró el archivo especificado. " + e.Message);
                 return existe;
             }
             if (!existe)
             {
-                generaResultado(1, "No se encontró el archivo especificado.");
+                generaResultado((int)TiposDeResultado.Mensaje, "No se encontró el archivo especificado.");
             }
             //Retorno..
             return existe;
