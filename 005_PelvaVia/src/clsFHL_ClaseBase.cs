@@ -407,7 +407,7 @@ public class clsFHL_ClaseBase
         if (Fecha.Trim() != "")
         {
             if (Tipo == "Inicio")
-                return EvaluaFecha(Fecha, "00:00").ToString("yyyyMMdd HH:mm").ToString();
+                return EvaluaFecha(Fecha, "00:00").ToString("yyyyMMdd HH:mm");
             if (Tipo == "Termino")
                 return EvaluaFecha(Fecha, "23:59").ToString("yyyyMMdd HH:mm");
         }

@@ -315,7 +315,7 @@ namespace SylaLio {
                             dcantidad = Convert.ToDouble(myTable.Compute("count(clave)", "Servicio='" + strPro.Trim().Substring(0, strPro.IndexOf("|")) + "'").ToString());
                             myRowTotales["Cantidad"] = dcantidad.ToString();
                             dCuenta = (dcantidad * 100) / dtotalgral;
-                            myRowTotales["porcentaje"] = dCuenta.ToString("#.#0").ToString();
+                            myRowTotales["porcentaje"] = dCuenta.ToString("#.#0");
                             ddentro = Convert.ToDouble(myTable.Compute("count(clave)","DentrodeMetrica='Si' and Servicio='" + strPro.Trim().Substring(0, strPro.IndexOf("|")) + "'"));
                             myRowTotales["DentrodeMetrica"] = ddentro.ToString();
                             dTotales = (ddentro * 100) / dcantidad;

@@ -194,7 +194,7 @@ public class FH_AsigacionPallets : System.Web.UI.Page
             else
             {
 
-                itemindex = int.Parse(cbc.SelectedIndexes[0].ToString());
+                itemindex = cbc.SelectedIndexes[0];
                 Session["ID_OrdenDistribucionPallet"] = GrPallet.Items[itemindex].Cells[1].Text.Trim();
                 CargaPallet(int.Parse(LblID_Incidencia.Text.Trim()), int.Parse(GrPallet.Items[itemindex].Cells[2].Text.Trim()));
             }

@@ -425,7 +425,7 @@ namespace SylaLio
                 oPers.ShowMessage("Seleccione solo un producto", this);
                 return;
             }
-            Seleccion = int.Parse(check.SelectedIndexes[0].ToString());            
+            Seleccion = check.SelectedIndexes[0];            
             Almacen = grdProductos.Items[Seleccion].Cells[5].Text.Trim();
             CargaGrid(grdProductos.Items[Seleccion].Cells[1].Text.Trim(), grdProductos.Items[Seleccion].Cells[5].Text.Trim());
 

@@ -132,12 +132,12 @@ public partial class FH_CargaArchivoSalidasCalranex : System.Web.UI.Page
         int fila = 1;
         int columna = 1;
         FlexCel.XlsAdapter.XlsFile xls = new FlexCel.XlsAdapter.XlsFile(true);
-        message = comprobarEstructura(savePath, ref columna, ref fila);
+        message = comprobarEstructura(savePath, ref fila, ref columna);
 
         if (message.Trim().Length > 0)
         {
             xls.Open(savePath);
-            xls.SetCellValue(columna, fila, message.Trim());
+            xls.SetCellValue(fila, columna, message.Trim());
             xls.Save(savePath.Replace(fuEntrada.FileName, "log_" + fuEntrada.FileName));
             oPers.ShowMessage(message, this);
             return "";

@@ -112,7 +112,7 @@ namespace SylaLio
         {
             String _url = "c:\\tmp\\log_" + fuEntrada.FileName;
 
-            string realPath = _url.ToString();
+            string realPath = _url;
 
             String name = System.IO.Path.GetFileName(realPath);
 

@@ -51,7 +51,7 @@ namespace SylaLio
                     CargaCombo(cboAlmacen, "Almacen", "almacen,Descripcion", "where almacen in(" + Session["glalmacen"].ToString().Trim().Substring(1).Substring(0, Session["glalmacen"].ToString().Trim().Length - 2) + ")");
                 }
                 NoLocalidad = Request.QueryString["id"].ToString();
-                if (NoLocalidad.ToString().Trim().Length > 0)
+                if (NoLocalidad.Trim().Length > 0)
                 {
                     BuscaLocalidad(NoLocalidad);
                 }

@@ -15,7 +15,7 @@ namespace SylaLio
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            string pathFile = Request.QueryString["FILENAME"] as string;
+            string pathFile = Request.QueryString["FILENAME"];
             byte[] fileData = null;
             using (MemoryStream ms = new MemoryStream())
             {

@@ -351,7 +351,7 @@ namespace SylaLio
 
 	protected void imgEdit_Click(object sender, System.Web.UI.ImageClickEventArgs e)
 	{
-		DataGridColumn column0 = (DataGridColumn)Gr_Cabecera.Columns[0];
+		DataGridColumn column0 = Gr_Cabecera.Columns[0];
 		CheckBoxColumn chkCol = (CheckBoxColumn)column0;
 		if(chkCol.SelectedIndexes.Length==0 )
 		{

@@ -750,7 +750,7 @@ namespace SylaLio
 			cry.DataDefinition.FormulaFields["Consecutivo"].Text = Consecutivo;
 			// Rows are filtered by the incident and by the product key, and the key is placed in
 			// quotes without escaping.
-			cry.RecordSelectionFormula = "{cmdEtiquetas.id_incidencia}=" + id_incidencia.ToString() + " and {cmdEtiquetas.claveproducto}='" + ClaveProducto + "'";
+			cry.RecordSelectionFormula = "{cmdEtiquetas.id_incidencia}=" + id_incidencia + " and {cmdEtiquetas.claveproducto}='" + ClaveProducto + "'";
 		
 			cry.PrintOptions.PrinterName =ImpTermica;
 			// One copy is printed with collation off. A start and end page of 0 prints all pages.

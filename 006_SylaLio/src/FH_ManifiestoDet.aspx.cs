@@ -110,7 +110,7 @@ namespace SylaLio
 				{
 					for (int j=0;j<cc.SelectedIndexes.Length;j++)
 					{
-						liRegX=(int) cc.SelectedIndexes[j];
+						liRegX=cc.SelectedIndexes[j];
 						if(Session["sBase"].ToString().Trim()== "FH_TELBEDOR")
 						{
 							lsReferencia=GrManifiestosActivos.Items[liRegX].Cells[3].Text.Trim();

@@ -103,7 +103,7 @@ namespace SylaLio
              
            
             
-             GrMarca.DataSource =(DataSet) oPers.BuscaInfo();
+             GrMarca.DataSource =oPers.BuscaInfo();
              GrMarca.DataBind();
        }
 

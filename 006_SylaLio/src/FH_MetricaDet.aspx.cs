@@ -125,7 +125,7 @@ namespace SylaLio
              // literal; a name containing a single quote would end the literal early and break the
              // formula.
              reporte.DataDefinition.FormulaFields["UsuarioReporte"].Text = "'" + Session["Per_Nombre"].ToString() + "'";
-            reporte.DataDefinition.FormulaFields["FiltroReporte"].Text = "' de " + string.Format("{0:dd-MMM-yyyy}", DateTime.Parse(Session["FechaInicio"].ToString())) + " a " + string.Format("{0:dd-MMM-yyyy}", DateTime.Parse(Session["FechaTermino"].ToString().ToString())) + " " + Tipoproceso + "'";
+            reporte.DataDefinition.FormulaFields["FiltroReporte"].Text = "' de " + string.Format("{0:dd-MMM-yyyy}", DateTime.Parse(Session["FechaInicio"].ToString())) + " a " + string.Format("{0:dd-MMM-yyyy}", DateTime.Parse(Session["FechaTermino"].ToString())) + " " + Tipoproceso + "'";
             crvMetricaDet.ReportSource = reporte;
             
             // Log-on info is applied to the viewer after the report source is set, so the report's

@@ -340,7 +340,7 @@ namespace SylaLio
                                 MedTransp = "MEX";
 
                                 Archivo.WriteLine("IV14B" +
-                                 MedTransp.ToString().ToString().PadLeft(3, ' ')
+                                 MedTransp.ToString().PadLeft(3, ' ')
                                 );
 
                                 cuenta = cuenta + 1;

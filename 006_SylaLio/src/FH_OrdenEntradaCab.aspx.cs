@@ -925,7 +925,7 @@ namespace SylaLio
                     sw.WriteLine("IV14S" + TDC.ToString().PadLeft(3, ' '));
                     row = row + 1;
                     TipoTransporte = "MEX";
-                    sw.WriteLine("IV14B" + TipoTransporte.ToString().ToString().PadRight(3, ' '));
+                    sw.WriteLine("IV14B" + TipoTransporte.ToString().PadRight(3, ' '));
                     row = row + 1;
 
                     sw.WriteLine("IV015" + dtSalesOrder.Rows[0]["incoterm"].ToString().PadRight(4, ' ') + TDC.PadLeft(3, ' ') + dtSalesOrder.Rows[0]["Carrier"].ToString().PadRight(10, ' '));

@@ -205,7 +205,7 @@ namespace SylaLio
 			if (e.Item.ItemType == ListItemType.Header) 
 			{
 				for(int i=0;i<e.Item.Cells.Count;i++)
-				{e.Item.Cells[i].Text = oPers.GetHeader(i,this.ToString(),Gr_Detalle.ID.ToString());}
+				{e.Item.Cells[i].Text = oPers.GetHeader(i,this.ToString(),Gr_Detalle.ID);}
 			}
 
 		}

@@ -1756,7 +1756,7 @@ namespace SylaLio
                     objFile.WriteLine("IV14S" + lsEspacio.ToString().PadLeft(3, ' '));
                     iNumRenglon++;
                     sTransport = "MEX";
-                    objFile.WriteLine("IV14B" + sTransport.ToString().ToString().PadRight(3, ' '));
+                    objFile.WriteLine("IV14B" + sTransport.ToString().PadRight(3, ' '));
                     iNumRenglon++;
                     objFile.WriteLine("IV015" + dtbl.Rows[0]["incoterm"].ToString().PadRight(4,' ') + "" + 
                                       lsEspacio.ToString().PadLeft(3, ' ') + "" +

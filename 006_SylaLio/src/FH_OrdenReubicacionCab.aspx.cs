@@ -86,11 +86,11 @@ namespace SylaLio
 					sFechaTermino="";
 				if(this.Ed_BuscarOrden.Text.Trim()=="")
 				{
-					CargaGCabecera(lsServidor, lsBase, "Sp_WebOrdenReubicacionCabConsulta 0,'"  + this.Ed_BuscarOrden.Text.Trim().Replace("'","''") + "','" + sFechaInicio + "','" + sFechaTermino + "','" + this.cmbEstatus.SelectedValue.ToString().Trim().Replace("'","''") +  "','" + Session["Lang"].ToString().Trim()+ "','" + Session["GlAlmacen"].ToString() + "'");
+					CargaGCabecera(lsServidor, lsBase, "Sp_WebOrdenReubicacionCabConsulta 0,'"  + this.Ed_BuscarOrden.Text.Trim().Replace("'","''") + "','" + sFechaInicio + "','" + sFechaTermino + "','" + this.cmbEstatus.SelectedValue.Trim().Replace("'","''") +  "','" + Session["Lang"].ToString().Trim()+ "','" + Session["GlAlmacen"].ToString() + "'");
 				}
 				else
 				{
-					CargaGCabecera(lsServidor, lsBase, "Sp_WebOrdenReubicacionCabConsulta -1,'"  + this.Ed_BuscarOrden.Text.Trim().Replace("'","''") + "','" + sFechaInicio + "','" + sFechaTermino + "','" + this.cmbEstatus.SelectedValue.ToString().Trim().Replace("'","''")+  "','" + Session["Lang"].ToString().Trim()+ "','" + Session["GlAlmacen"].ToString() + "'");
+					CargaGCabecera(lsServidor, lsBase, "Sp_WebOrdenReubicacionCabConsulta -1,'"  + this.Ed_BuscarOrden.Text.Trim().Replace("'","''") + "','" + sFechaInicio + "','" + sFechaTermino + "','" + this.cmbEstatus.SelectedValue.Trim().Replace("'","''")+  "','" + Session["Lang"].ToString().Trim()+ "','" + Session["GlAlmacen"].ToString() + "'");
 				}
 			}
 			else
@@ -290,12 +290,12 @@ namespace SylaLio
 				oConn.Close();
 				oPers.ShowMessage(sMsj.Trim(),this);
 			}
-			CargaGCabecera(lsServidor, lsBase, "Sp_WebOrdenReubicacionCabConsulta -1,'"  + this.Ed_BuscarOrden.Text.Trim().Replace("'","''") + "','" + this.da_FechaInicio.Text.ToString().Trim().Replace("'","''") + "','"  + this.da_FechaTermino.Text.ToString().Trim().Replace("'","''") + "','" + this.cmbEstatus.SelectedValue.ToString().Trim().Replace("'","''")+ "','" + Session["Lang"].ToString().Trim()+ "','" + Session["GlAlmacen"].ToString() + "'");
+			CargaGCabecera(lsServidor, lsBase, "Sp_WebOrdenReubicacionCabConsulta -1,'"  + this.Ed_BuscarOrden.Text.Trim().Replace("'","''") + "','" + this.da_FechaInicio.Text.Trim().Replace("'","''") + "','"  + this.da_FechaTermino.Text.Trim().Replace("'","''") + "','" + this.cmbEstatus.SelectedValue.Trim().Replace("'","''")+ "','" + Session["Lang"].ToString().Trim()+ "','" + Session["GlAlmacen"].ToString() + "'");
 		}
 
 		protected void imgBuscaOrden_Click(object sender, System.Web.UI.ImageClickEventArgs e)
 		{
-			CargaGCabecera(lsServidor, lsBase, "Sp_WebOrdenReubicacionCabConsulta -1,'"  + this.Ed_BuscarOrden.Text.Trim().Replace("'","''") + "','" + this.da_FechaInicio.Text.ToString().Trim().Replace("'","''") + "','"  + this.da_FechaTermino.Text.ToString().Trim().Replace("'","''") + "','" + this.cmbEstatus.SelectedValue.ToString().Trim().Replace("'","''")+ "','" + Session["Lang"].ToString().Trim()+ "','" + Session["GlAlmacen"].ToString() + "'");
+			CargaGCabecera(lsServidor, lsBase, "Sp_WebOrdenReubicacionCabConsulta -1,'"  + this.Ed_BuscarOrden.Text.Trim().Replace("'","''") + "','" + this.da_FechaInicio.Text.Trim().Replace("'","''") + "','"  + this.da_FechaTermino.Text.Trim().Replace("'","''") + "','" + this.cmbEstatus.SelectedValue.Trim().Replace("'","''")+ "','" + Session["Lang"].ToString().Trim()+ "','" + Session["GlAlmacen"].ToString() + "'");
 		}
 
 		protected void img_BorrarPartidas_Click(object sender, System.Web.UI.ImageClickEventArgs e)
@@ -357,7 +357,7 @@ namespace SylaLio
 				oConn.Close();
 				oPers.ShowMessage("No se pudo cancelar el Ticket",this);
 			}
-			CargaGCabecera(lsServidor, lsBase, "Sp_WebOrdenReubicacionCabConsulta -1,'"  + this.Ed_BuscarOrden.Text.Trim().Replace("'","''") + "','" + this.da_FechaInicio.Text.ToString().Trim().Replace("'","''") + "','"  + this.da_FechaTermino.Text.ToString().Trim().Replace("'","''") + "','" + this.cmbEstatus.SelectedValue.ToString().Trim().Replace("'","''")+ "','" + Session["Lang"].ToString().Trim()+ "','" + Session["GlAlmacen"].ToString() + "'");
+			CargaGCabecera(lsServidor, lsBase, "Sp_WebOrdenReubicacionCabConsulta -1,'"  + this.Ed_BuscarOrden.Text.Trim().Replace("'","''") + "','" + this.da_FechaInicio.Text.Trim().Replace("'","''") + "','"  + this.da_FechaTermino.Text.Trim().Replace("'","''") + "','" + this.cmbEstatus.SelectedValue.Trim().Replace("'","''")+ "','" + Session["Lang"].ToString().Trim()+ "','" + Session["GlAlmacen"].ToString() + "'");
 		}
 
 		protected void imgReporteReubicacion_Click(object sender, System.Web.UI.ImageClickEventArgs e)
@@ -380,8 +380,8 @@ namespace SylaLio
 				}
 				i = Int32.Parse(chb.SelectedIndexes[0].ToString());
 				sql = "Execute FH_Galrolor..sp_WebRptReubicacionReporte  '"+ this.Gr_Cabecera.Items[i].Cells[2].Text.Trim().Replace("'","''") + "' ";
-				Session.Add("sServidor",lsServidor.ToString());
-				Session.Add("sBase",lsBase.ToString());
+				Session.Add("sServidor",lsServidor);
+				Session.Add("sBase",lsBase);
 				Session.Add("sQry",sql);
 				Session.Add("sReporte","Reporte de Reubicaciones");
 				Server.Transfer("Consulta.aspx",false);

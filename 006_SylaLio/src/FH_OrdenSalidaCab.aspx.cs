@@ -689,7 +689,7 @@ public static string lsOrden;
                             NotificaOceMinimo(lsQuerys);
                         }
                     }
-                    if (mensaje.Trim().Trim().Length == 0)
+                    if (mensaje.Trim().Length == 0)
                         transaction.Commit();
                     else
                         throw new System.ComponentModel.InvalidEnumArgumentException(mensaje.Trim());

@@ -577,7 +577,7 @@ namespace SylaLio
                 }
                 try
                 {
-                    dTotal = Convert.ToDecimal(Convert.ToDecimal(Ed_Subotal.Text) * Convert.ToDecimal("0.15"));
+                    dTotal = Convert.ToDecimal(Ed_Subotal.Text) * Convert.ToDecimal("0.15");
                     Ed_IVA.Text = dTotal.ToString("###,###,###.##");
                 }
                 catch { }

@@ -112,7 +112,7 @@ namespace SylaLio
         }
         protected void Gr_Detalle_ItemCommand(object source, DataGridCommandEventArgs e)
         {
-            if (e.CommandName.ToString() == "Select")
+            if (e.CommandName == "Select")
             {
 
                 this.Page.RegisterStartupScript("FrameRefresh6", "<script languaje=javascript>window.parent.frames[2].location='FH_apartado.aspx';</script>");

@@ -88,7 +88,7 @@ namespace SylaLio
 				 
 				 if ((Request.QueryString["SalidaClaveProducto"] != null))
 				 {
-					 BuscaProducto(Request.QueryString["SalidaClaveProducto"].ToString());
+					 BuscaProducto(Request.QueryString["SalidaClaveProducto"]);
 				 }
 				//Carga permisos  
 				oPers.PermisosxPersona(this ,Session["sRol"].ToString()  , Session["Entidad"].ToString() , Session["Id_persona"].ToString());
@@ -301,16 +301,16 @@ namespace SylaLio
 			System.Data.DataTable DT1 = clsPersLorraVio.BuscaInfoTabla(lsServidor, lsBase,lsSQl);
 			if(DT1.Rows.Count > 0)
 			{
-				ldCantComp = Convert.ToDecimal(Convert.ToDecimal( DT1.Rows[0]["CantCompra"].ToString().Trim()));
+				ldCantComp = Convert.ToDecimal( DT1.Rows[0]["CantCompra"].ToString().Trim());
 			}
 
 			int liRetVal = principal.SSQL(lsServidor ,lsBase,
 				"Sp_WebOrdenSalidaDetEdit " + ls_Id_OrdenSalida + ",'" 
-				+ Ed_Producto.Text.ToString().Replace("'", "''") + "'," 
+				+ Ed_Producto.Text.Replace("'", "''") + "'," 
 
 				+ lsCantidad + ",1," 
 				+ lsIdPersona + ",'" 
-				+ Ed_Serie.Text.ToString().Replace("'", "''") + "'," 
+				+ Ed_Serie.Text.Replace("'", "''") + "'," 
 
 				+ lsTipoCambio + "," 
 				+ lsCosto + "," 
@@ -335,7 +335,7 @@ namespace SylaLio
 				DT1 = clsPersLorraVio.BuscaInfoTabla(lsServidor, lsBase,lsSQl);
 				if(DT1.Rows.Count > 0)
 				{
-					ldCantCompActual = Convert.ToDecimal(Convert.ToDecimal( DT1.Rows[0]["CantCompra"].ToString().Trim()));
+					ldCantCompActual = Convert.ToDecimal( DT1.Rows[0]["CantCompra"].ToString().Trim());
 				}
 
 				//valida si hubo compra en esta línea
@@ -381,7 +381,7 @@ namespace SylaLio
 
 		private void cmbProducto_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
-			this.BuscaProducto(this.cmbProducto.SelectedValue.ToString());
+			this.BuscaProducto(this.cmbProducto.SelectedValue);
 		}
 
 		private void LlenaComboProductos()

@@ -298,7 +298,7 @@ namespace SylaLio
         private void imgConsulta_Click(object sender, System.Web.UI.ImageClickEventArgs e)
         {
             Session["AfectoInventario"] = "1";
-            Session.Add("sQry", "exec Sp_WebOrdenServicioCabConsulta 0,'" + Ed_BuscarOrden.Text.Trim().Replace("'", "''") + "','" + da_FechaInicio.Text.Trim().Replace("'", "''") + "','" + da_FechaTermino.Text.ToString().Trim().Replace("'", "''") + "','" + cmbEstatus.SelectedValue.ToString().Trim() + "','" + Session["Lang"].ToString() + "'");
+            Session.Add("sQry", "exec Sp_WebOrdenServicioCabConsulta 0,'" + Ed_BuscarOrden.Text.Trim().Replace("'", "''") + "','" + da_FechaInicio.Text.Trim().Replace("'", "''") + "','" + da_FechaTermino.Text.Trim().Replace("'", "''") + "','" + cmbEstatus.SelectedValue.Trim() + "','" + Session["Lang"].ToString() + "'");
             Session.Add("sReporte", lbTitulo.Text);
             Server.Transfer("Consulta.aspx", false);
         }

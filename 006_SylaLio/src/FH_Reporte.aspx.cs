@@ -189,7 +189,7 @@ namespace SylaLio
             // Caption such as "' de 01-Mar-2024 a 31-Mar-2024 , Tipo Envio: Local'", with month
             // names following the server's current culture.
             oForm.Text = "' de " + string.Format("{0:dd-MMM-yyyy}", DateTime.Parse(Session["FechaInicio"].ToString()))
-                                        + " a " + string.Format("{0:dd-MMM-yyyy}", DateTime.Parse(Session["FechaTermino"].ToString().ToString()))
+                                        + " a " + string.Format("{0:dd-MMM-yyyy}", DateTime.Parse(Session["FechaTermino"].ToString()))
                                         + " " + FiltroTipo + "'";
             
             
@@ -637,7 +637,7 @@ namespace SylaLio
             MovimientosPorIngeniero.DataDefinition.FormulaFields["UsuarioReporte"].Text = "'" + Session["Per_Nombre"].ToString() + "'";
             CrystalDecisions.CrystalReports.Engine.FormulaFieldDefinition oForm = MovimientosPorIngeniero.DataDefinition.FormulaFields["FiltroReporte"];
             oForm.Text = "' de " + string.Format("{0:dd-MMM-yyyy}", DateTime.Parse(Session["FechaInicio"].ToString()))
-                                        + " a " + string.Format("{0:dd-MMM-yyyy}", DateTime.Parse(Session["FechaTermino"].ToString().ToString()))
+                                        + " a " + string.Format("{0:dd-MMM-yyyy}", DateTime.Parse(Session["FechaTermino"].ToString()))
                                         + " " + FiltroTipo + "'";
 
 
@@ -821,7 +821,7 @@ namespace SylaLio
                 // Add each submitted value to the new ParameterDiscreteValue object.
                 parameterDiscreteValue = new ParameterDiscreteValue();
 
-                parameterDiscreteValue.Value = (object)submittedValue.ToString();
+                parameterDiscreteValue.Value = submittedValue.ToString();
               
                 currentParameterValues.Add(parameterDiscreteValue);
 

@@ -159,7 +159,7 @@ namespace SylaLio
 		private void CargaLocalidades(DropDownList ocboDatos)
 		{
       oPers.Sentencia = "select tabla.Localizacion	,	tabla.orden1	, case when isnumeric(TABLA.orden2) = 1 then CONVERT(INT,TABLA.orden2) else 0 end ORDEN22 ,";
-      oPers.Sentencia += "tabla.orden3	from (select case  when l.localizacion not like '%-%'  then 'ZZ' else SUBSTRING(l.localizacion ,0,CHARINDEX('-',l.localizacion,0)) end orden1,CASE WHEN (case  when l.localizacion not like '%-%' then '99' else SUBSTRING(l.localizacion ,CHARINDEX('-',l.localizacion,0) + 1 ,2)end ) LIKE '%-%' THEN SUBSTRING(l.localizacion , CHARINDEX('-',l.localizacion,0) + 1 ,1) ELSE SUBSTRING(l.localizacion , CHARINDEX('-',l.localizacion,0) + 1 ,2) END orden2,case  when l.localizacion not like '%-%'  then 'ZZ' else SUBSTRING(l.localizacion ,CHARINDEX('-',l.localizacion,CHARINDEX('-',l.localizacion,0)+1)+1 ,LEN(l.localizacion))enD orden3	,	localizacion from localizacion l where almacen= " + cmbAlmacen.SelectedValue.ToString() + " ) tabla Order by orden1, orden22,orden3";
+      oPers.Sentencia += "tabla.orden3	from (select case  when l.localizacion not like '%-%'  then 'ZZ' else SUBSTRING(l.localizacion ,0,CHARINDEX('-',l.localizacion,0)) end orden1,CASE WHEN (case  when l.localizacion not like '%-%' then '99' else SUBSTRING(l.localizacion ,CHARINDEX('-',l.localizacion,0) + 1 ,2)end ) LIKE '%-%' THEN SUBSTRING(l.localizacion , CHARINDEX('-',l.localizacion,0) + 1 ,1) ELSE SUBSTRING(l.localizacion , CHARINDEX('-',l.localizacion,0) + 1 ,2) END orden2,case  when l.localizacion not like '%-%'  then 'ZZ' else SUBSTRING(l.localizacion ,CHARINDEX('-',l.localizacion,CHARINDEX('-',l.localizacion,0)+1)+1 ,LEN(l.localizacion))enD orden3	,	localizacion from localizacion l where almacen= " + cmbAlmacen.SelectedValue + " ) tabla Order by orden1, orden22,orden3";
 			ds=oPers.BuscaInfo();		
 
 			ocboDatos.DataTextField="localizacion";
@@ -292,7 +292,7 @@ namespace SylaLio
       try
       {
         DataGridControls.CheckBoxColumn oCol;
-        oCol = (DataGridControls.CheckBoxColumn)(object)Gr_Ubicacion.Columns[0];
+        oCol = (DataGridControls.CheckBoxColumn)Gr_Ubicacion.Columns[0];
  	
         
         if (oCol.SelectedIndexes.Length == 0)
@@ -337,7 +337,7 @@ namespace SylaLio
             {
               if(double.Parse(lsCantdes) > 0)
               {
-                if(double.Parse(lsCantdes.ToString()) > double.Parse(lsCantidadOrigen.ToString()))
+                if(double.Parse(lsCantdes) > double.Parse(lsCantidadOrigen))
                 {
                   oTrans.Rollback();
                   oConn.Close();
@@ -382,7 +382,7 @@ namespace SylaLio
                 if (li != null)
                 {
 
-                  if(li >= double.Parse(lsCantdes.ToString()))
+                  if(li >= double.Parse(lsCantdes))
                   {
                     strSQL = "exec sp_ReubicarEdit @p0,@p1,@p2,@p3,@p4,@p5,@p6,@p7,@p8";
                     oPers.Sentencia = strSQL;
@@ -451,7 +451,7 @@ namespace SylaLio
                 int? li = CantidadLibre(oTrans, oConn, lsProducto, lsConsecutivo, lsCantidadOrigen, lsLocalidadOrigen);
                 if (li != null)
                 {
-                  if(li < double.Parse(lsCantidadOrigen.ToString()))
+                  if(li < double.Parse(lsCantidadOrigen))
                   {
                     oTrans.Rollback();
                     oConn.Close();
@@ -538,7 +538,7 @@ namespace SylaLio
 			{
 				chkSelTodos.Checked = !chkSelTodos.Checked;
 				DataGridColumn oColumn = Gr_Ubicacion.Columns[0];
-        DataGridControls.CheckBoxColumn oCol =(DataGridControls.CheckBoxColumn)(object)oColumn;
+        DataGridControls.CheckBoxColumn oCol =(DataGridControls.CheckBoxColumn)oColumn;
 				oCol.SeleccionarTodos(chkSelTodos.Checked);
 			}
 		}   

@@ -68,7 +68,7 @@ namespace SylaLio
             string lsLang;
             // ToString on Session["lang"] throws when the key is absent, so the null checks that
             // follow never see a null.
-            lsLang = (string)Session["lang"].ToString();
+            lsLang = Session["lang"].ToString();
             if (lsLang != null)
                 {
                     if (Session["lang"] == null)
@@ -156,7 +156,7 @@ namespace SylaLio
         /// </summary>
         protected override void InitializeCulture()
         {
-            string lsLang = (string)Session["lang"].ToString();
+            string lsLang = Session["lang"].ToString();
             
             if (lsLang != null)
                 {

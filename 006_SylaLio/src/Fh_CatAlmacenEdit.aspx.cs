@@ -31,7 +31,7 @@ namespace SylaLio
                 oMensajes.Descripciones(Server.MapPath("mensajes.xml"), CBO_Mensajes);
 
                 NoAlmacen = Request.QueryString["id"].ToString();
-                if (NoAlmacen.ToString().Trim().Length > 0)
+                if (NoAlmacen.Trim().Length > 0)
                 {
                     txtAlmacen.ReadOnly = true;
                     this.BuscaAlmacen(int.Parse(NoAlmacen));
@@ -61,7 +61,7 @@ namespace SylaLio
         private void BuscaAlmacen(int idAlmacen)
         {
             strSQL = "select * from almacen";
-            strSQL = strSQL + " where almacen=" + NoAlmacen.ToString();
+            strSQL = strSQL + " where almacen=" + NoAlmacen;
             oPers.Sentencia = strSQL;
             ds = oPers.BuscaInfo();
             txtAlmacen.ReadOnly = true;

@@ -125,7 +125,7 @@ namespace SylaLio
                 // as parameter value.
                 arrIncidencias.Clear();
                 arrIncidencias.Add(aTickets[r]);
-                paramIncidencia.Value = aTickets[r].ToString();
+                paramIncidencia.Value = aTickets[r];
 
 
                 // The TELBEDOR database loads its own template; every other database shares the

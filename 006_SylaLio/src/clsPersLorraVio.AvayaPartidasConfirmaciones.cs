@@ -227,7 +227,7 @@ namespace SylaLio
                 FlexCel.XlsAdapter.XlsFile xls = new FlexCel.XlsAdapter.XlsFile(true);
 
                 // Este bloque es para que funcione la opcion de que no me permita cargar el mismo archivos dos veces                        
-                this.Sentencia = "select top 1 * from FHL_ImpPartidas where ImpPar_Archivo='" + EscapaSql(strFileName.ToString().Trim()) + "'";
+                this.Sentencia = "select top 1 * from FHL_ImpPartidas where ImpPar_Archivo='" + EscapaSql(strFileName.Trim()) + "'";
 
                 DataSet dsArcExiste = BuscaInfo(trans, cnx_SQLServer);
                 if (dsArcExiste.Tables[0].Rows.Count > 0)

@@ -267,7 +267,7 @@ namespace SylaLio
 
                         try
                         {
-                            int numero = Convert.ToInt32(INFOCarga.Pedido.ToString().Trim());
+                            int numero = Convert.ToInt32(INFOCarga.Pedido.Trim());
                         }
                         catch
                         {
@@ -299,12 +299,12 @@ namespace SylaLio
                         }
                         else
                         {
-                            Sentencia = "SELECT * FROM ImportacionCab WITH(NOLOCK) WHERE imp_FoliodeTransporte = '" + INFOCarga.Documentos.ToString().Trim().Replace("'", "''") + "' and imp_Factura = '" + INFOCarga.Documentos.Replace("A", "").Replace(" ", "").Replace("-", "").Replace("'", "''") + "'";
+                            Sentencia = "SELECT * FROM ImportacionCab WITH(NOLOCK) WHERE imp_FoliodeTransporte = '" + INFOCarga.Documentos.Trim().Replace("'", "''") + "' and imp_Factura = '" + INFOCarga.Documentos.Replace("A", "").Replace(" ", "").Replace("-", "").Replace("'", "''") + "'";
                             ds = BuscaInfo(tran, cnx);
 
                             if (ds.Tables[0].Rows.Count > 0)
                             {
-                                xlsxFile.SetCellValue(i, 40, "NO PROCESADO, Porque el campo DOCUMENTO " + INFOCarga.Documentos.ToString().Trim() + " ya esta registrado.");
+                                xlsxFile.SetCellValue(i, 40, "NO PROCESADO, Porque el campo DOCUMENTO " + INFOCarga.Documentos.Trim() + " ya esta registrado.");
                                 Procesado = 1;
                             }
                         }
@@ -349,7 +349,7 @@ namespace SylaLio
                         INFOCarga.Cubicaje_pedidos_normales = xlsxFile.GetCellValue(i, 27).ToString().Trim();
                         try
                         {
-                            float numero = float.Parse(INFOCarga.Cubicaje_pedidos_normales.ToString());
+                            float numero = float.Parse(INFOCarga.Cubicaje_pedidos_normales);
                         }
                         catch
                         {

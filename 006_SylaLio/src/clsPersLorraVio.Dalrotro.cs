@@ -178,7 +178,7 @@ namespace SylaLio
                         
                         
                         
-                        if (imp_CANTIDAD == "ME3326".Trim() && int.Parse(imp_CantidadTotalCajas) >= 50)
+                        if (imp_CANTIDAD == "ME3326" && int.Parse(imp_CantidadTotalCajas) >= 50)
                         {
                             imp_CantidadTotalCajas = "50";
                         }

@@ -1073,7 +1073,7 @@ namespace SylaLio
                     PruebaXlsFile.SetCellValue(sRow, 7, "En BD");
                     PruebaXlsFile.SetCellValue(sRow, 8, dsEntrada.Tables[0].Rows[0][0].ToString());
                     sValosEnt = (int)double.Parse(dsEntrada.Tables[0].Rows[0][0].ToString());
-                    sValosDet = colOrdenEntradas.Sum(Int32.Parse(oEntrada.NoOrdenEntrada.ToString()));
+                    sValosDet = colOrdenEntradas.Sum(oEntrada.NoOrdenEntrada);
                     if (sValosDet != sValosEnt)
                     {
                         blTodoProcesado = false;

@@ -1258,7 +1258,7 @@ namespace SylaLio
                     Excel.SetCellValue(fila, 7, "En BD");
                     Excel.SetCellValue(fila, 8, dscuadre.Tables[0].Rows[0][0].ToString());
                     dCantidadEntrada = Double.Parse(dscuadre.Tables[0].Rows[0][0].ToString());
-                    dCantidadEntradaExcel = colOE.Sum(Int32.Parse(cls.NoOrdenEntrada.ToString()));
+                    dCantidadEntradaExcel = colOE.Sum(cls.NoOrdenEntrada);
                     if (dCantidadEntradaExcel != dCantidadEntrada)
                     {
                         blnSeguir = false;

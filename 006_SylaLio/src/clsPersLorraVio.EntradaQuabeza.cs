@@ -341,7 +341,7 @@ namespace SylaLio
                                 }
                                 else
                                 {
-                                    Sentencia = "execute sp_CabEntradas '" + EscaparSql(Proveedor.Trim()) + "','" + EscaparSql(FacturaE.Trim()) + "','" + EscaparSql(fileName.ToString().Trim()) + "','" + EscaparSql(Procedimiento) + "'";
+                                    Sentencia = "execute sp_CabEntradas '" + EscaparSql(Proveedor.Trim()) + "','" + EscaparSql(FacturaE.Trim()) + "','" + EscaparSql(fileName.Trim()) + "','" + EscaparSql(Procedimiento) + "'";
                                     System.Data.DataSet dsEntRet = BuscaInfo(dbTransaction, dbConnection);
                                     if (dsEntRet.Tables[0].Rows.Count > 0)
                                     {

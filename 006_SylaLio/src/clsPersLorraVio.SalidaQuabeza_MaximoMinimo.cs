@@ -154,7 +154,7 @@ namespace SylaLio
                             else
                             {
                                 // Crea cabecera
-                                Sentencia = "execute sp_importacionCabSalidas '" + SqlTexto(_dFechadeentrega) + "','" + SqlTexto(_cordendeventa.Trim()) + "','" + SqlTexto(_cCliente) + "','" + SqlTexto(_cCustomer) + "','" + SqlTexto(nombreArchivo.ToString().Trim()) + "'";
+                                Sentencia = "execute sp_importacionCabSalidas '" + SqlTexto(_dFechadeentrega) + "','" + SqlTexto(_cordendeventa.Trim()) + "','" + SqlTexto(_cCliente) + "','" + SqlTexto(_cCustomer) + "','" + SqlTexto(nombreArchivo.Trim()) + "'";
                                 DataSet dsCreaCab = BuscaInfo(oTrans, oConn);
                                 if (dsCreaCab.Tables[0].Rows.Count > 0)
                                 {
@@ -320,7 +320,7 @@ namespace SylaLio
 
                         if (_nError == 0)
                         {
-                            Sentencia = "execute sp_ImpMaximoMinimo '" + SqlTexto(_cData1.Trim()) + "','" + SqlTexto(_cData2) + "','" + SqlTexto(_cData3.Trim()) + "'," + SqlNumero(_cData4) + "," + SqlNumero(_cData5) + ",'" + SqlTexto(nombreArchivo.ToString().Trim()) + "'";
+                            Sentencia = "execute sp_ImpMaximoMinimo '" + SqlTexto(_cData1.Trim()) + "','" + SqlTexto(_cData2) + "','" + SqlTexto(_cData3.Trim()) + "'," + SqlNumero(_cData4) + "," + SqlNumero(_cData5) + ",'" + SqlTexto(nombreArchivo.Trim()) + "'";
                             DataSet dsExeSp = BuscaInfo(oTrans, oConn);
                             if (dsExeSp.Tables[0].Rows.Count > 0)
                             {
@@ -349,7 +349,7 @@ namespace SylaLio
                         return false;
                     }
 
-                    Sentencia = "execute sp_ImpActualizaMaximoMinimo '" + SqlTexto(nombreArchivo.ToString().Trim()) + "'";
+                    Sentencia = "execute sp_ImpActualizaMaximoMinimo '" + SqlTexto(nombreArchivo.Trim()) + "'";
                     DataSet dsExeSp1 = BuscaInfo(oTrans, oConn);
                     if (dsExeSp1.Tables[0].Rows.Count > 0)
                     {

@@ -73,8 +73,7 @@ namespace SylaLio
             sqlString = sqlString + " inner join fh_gestion..fh_persona pp on rtrim(ltrim(pp.Per_RazonSocial)) = rtrim(ltrim(a.Acc_Base)) ";
             sqlString = sqlString + " where p.Id_Estatus <> 2 And p.id_persona=" + Literal(sPersona) + " and per_Razonsocial is  not null and per_nombre is null";
             this.Sentencia = sqlString;
-            DataSet dataSet = this.BuscaInfo();
-            return dataSet;
+            return this.BuscaInfo();
         }
 
         public SqlDataReader UsuarioValido(string AUser, string APass)

@@ -70,7 +70,7 @@ namespace SylaLio
 			if (dbRead["Error"].ToString()=="0")
 					{
 		
-					OrdenDistribucion=(double)(double.Parse(dbRead["Id_OrdenDistribucion"].ToString()));
+					OrdenDistribucion=double.Parse(dbRead["Id_OrdenDistribucion"].ToString());
 					Incidencia=dbRead["Ticket"].ToString();
     
                     dbRead.Close();
@@ -369,7 +369,7 @@ namespace SylaLio
 			
 			string strLeyenda="";
 			string strEtiqueta=string.Empty;
-			string strDir = System.AppDomain.CurrentDomain.BaseDirectory.ToString()+ "App_LocalResources//";
+			string strDir = System.AppDomain.CurrentDomain.BaseDirectory+ "App_LocalResources//";
 			System.Resources.ResourceManager resourceManager = System.Resources.ResourceManager.CreateFileBasedResourceManager(strPagina,strDir, null);
 			System.Globalization.CultureInfo cultura=System.Threading.Thread.CurrentThread.CurrentCulture ;
 			

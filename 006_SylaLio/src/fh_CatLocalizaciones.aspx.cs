@@ -37,7 +37,7 @@ namespace SylaLio
 
             // A non-empty filter sends the list back to the first page on every request, because
             // the filtered list may have fewer pages than the stored index.
-            if (TXT_Almacen.Value.ToString().Trim() != "") {
+            if (TXT_Almacen.Value.Trim() != "") {
                 Session["PaginaCab"] = "0";
             }
 

@@ -671,7 +671,7 @@ namespace SylaLio
                                 {
                                     strSQL = "update Cliente set RazonSocial='" + Texto(txtRazonSocial.Text.Trim()) + "',calle='" + Texto(txtDireccion.Text.Trim()) + "',contacto='" + Texto(txtContacto.Text.Trim()) + "',";
                                     strSQL = strSQL + "Estado='" + Texto(cmbEstado.SelectedValue.Trim()) + "',Pais= " + Numero(cmbPais.SelectedItem.Value) + ",rfc='" + Texto(txtRFC.Text.Trim()) + "',";
-                                    strSQL = strSQL + "status='" + Texto(cmbEstatusCliente.SelectedItem.Text.ToUpper().Trim()) + "',TipoCliente=" + Numero(cmbClienteTipo.SelectedValue.ToString());
+                                    strSQL = strSQL + "status='" + Texto(cmbEstatusCliente.SelectedItem.Text.ToUpper().Trim()) + "',TipoCliente=" + Numero(cmbClienteTipo.SelectedValue);
                                     strSQL = strSQL + ",cp='" + Texto(txtCPCliente.Text.Trim()) + "', colonia='" + Texto(txtColonia.Text.Trim()) + "',ciudad='" + Texto(txtCiudad.Text.Trim())+"'";
                                     strSQL = strSQL + ",telefono='" + Texto(txtTelefonoCte.Text.Trim()) + "',fax1='" + Texto(txtFax.Text.Trim()) + "'";
                                     if (Session["sbase"].ToString().ToUpper() == "FH_DALROTRO")

@@ -568,8 +568,8 @@ namespace SylaLio
                     }
                     else
                     {
-                        psEstadoSeleccionado = cmbEstado.SelectedValue.ToString();
-                        psPaisSeleccionado = cmbPais.SelectedValue.ToString();
+                        psEstadoSeleccionado = cmbEstado.SelectedValue;
+                        psPaisSeleccionado = cmbPais.SelectedValue;
                     }
                                         
 
@@ -599,7 +599,7 @@ namespace SylaLio
                     }
                     catch (Exception exc)
                     {
-                        psNocteActual = "'" + EscapaTexto(Session["NoCliente"].ToString().ToString()) + "'";
+                        psNocteActual = "'" + EscapaTexto(Session["NoCliente"].ToString()) + "'";
                     }
                     //Actualizacion de lugar de entrega para que se guarden los cambios en la tabla original
                     

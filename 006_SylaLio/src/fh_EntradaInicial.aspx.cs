@@ -32,7 +32,7 @@ namespace SylaLio
             if (fuEntrada.HasFile && fuEntrada.FileName != null)
             {
                 fuEntrada.Attributes["filename"] = fuEntrada.FileName;
-                lblProductos.Text = fuEntrada.Attributes["filename"].ToString();
+                lblProductos.Text = fuEntrada.Attributes["filename"];
             }
 
             if (fuEntrada.FileName.Trim().Length == 0) lblProductos.Text = fuEntrada.FileName;
@@ -45,7 +45,7 @@ namespace SylaLio
             if (fuEntrada.HasFile && fuEntrada.FileName != null)
             {
                 fuEntrada.Attributes["filename"] = fuEntrada.FileName;
-                lblProductos.Text = fuEntrada.Attributes["filename"].ToString();
+                lblProductos.Text = fuEntrada.Attributes["filename"];
             }
 
             if (Session["sBase"].ToString() == "FH_GALROLOR")

@@ -151,7 +151,7 @@ public partial class fh_incidenciaEdit : System.Web.UI.Page
 
         SqlTransaction trans = conn.BeginTransaction();
 
-        fecha = da_FechaEntrega.Text.ToString() + " " + horaentrega;
+        fecha = da_FechaEntrega.Text + " " + horaentrega;
         fecha1 = DateTime.Parse(lbFecha_Anterior.Text);
         DateTime fechanueva = DateTime.Parse(fecha);
         // A date earlier than the previous one is rejected unless the order is scheduled.

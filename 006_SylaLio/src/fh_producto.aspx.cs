@@ -312,7 +312,7 @@ namespace SylaLio
 			int returnValue=0;
 			try
 			{
-				returnValue=(int) dbCmd.ExecuteNonQuery();		
+				returnValue=dbCmd.ExecuteNonQuery();		
 			}
 			finally
 			{

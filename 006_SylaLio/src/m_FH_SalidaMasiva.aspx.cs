@@ -42,7 +42,7 @@ public class FH_SalidaMasiva : System.Web.UI.Page
         if (fuEntrada.HasFile && fuEntrada.FileName != null)
         {
             fuEntrada.Attributes["filename"] = fuEntrada.FileName;
-            lblProductos.Text = fuEntrada.Attributes["filename"].ToString();
+            lblProductos.Text = fuEntrada.Attributes["filename"];
         }
         if (fuEntrada.FileName.Trim().Length == 0)
             lblProductos.Text = fuEntrada.FileName;
@@ -55,7 +55,7 @@ public class FH_SalidaMasiva : System.Web.UI.Page
         if (fuEntrada.HasFile && fuEntrada.FileName != null)
         {
             fuEntrada.Attributes["filename"] = fuEntrada.FileName;
-            lblProductos.Text = fuEntrada.Attributes["filename"].ToString();
+            lblProductos.Text = fuEntrada.Attributes["filename"];
         }
         
 

@@ -44,10 +44,10 @@ namespace SylaLio
                 if (!Page.IsPostBack)
                 {
                     oPers.MuestraRoles(grdRoles, "");
-                    HttpCookie cookieSeleccion = Request.Cookies["miCookie"] as HttpCookie;
+                    HttpCookie cookieSeleccion = Request.Cookies["miCookie"];
                     if (cookieSeleccion != null)
                     {
-                        Response.Cookies.Set(Request.Cookies["miCookie"] as HttpCookie);
+                        Response.Cookies.Set(Request.Cookies["miCookie"]);
                     }
                     else
                     {

@@ -216,15 +216,15 @@ namespace PelvaVia
                             C3B11_SOHOrderType = detalle[3];
                             C3B11_SOHDeliveryId = detalle[4];
                             C3B11_SOHRequest = detalle[5];
-                            if (detalle[6].ToString().Trim() == "")
+                            if (detalle[6].Trim() == "")
                                 C3B11_SOHDutyPaid = "null";
                             else
                                 C3B11_SOHDutyPaid = detalle[6];
-                            if (detalle[7].ToString().Trim() == "")
+                            if (detalle[7].Trim() == "")
                                 C3B11_SOHShipping = "null";
                             else
                                 C3B11_SOHShipping = detalle[7];
-                            if (detalle[8].ToString().Trim() == "")
+                            if (detalle[8].Trim() == "")
                             {
                                 C3B11_SOHTransported = detalle[7];
                                 C3B11_SOHTipoFecha = "S";
@@ -234,7 +234,7 @@ namespace PelvaVia
                                 C3B11_SOHTransported = detalle[8];
                                 C3B11_SOHTipoFecha = "R";
                             }
-                            if (detalle[7].ToString().Trim() == "" && detalle[8].ToString().Trim() == "")
+                            if (detalle[7].Trim() == "" && detalle[8].Trim() == "")
                             {
                                 C3B11_SOHTransported = "19000101T173842.001Z";
                                 C3B11_SOHTipoFecha = "ERROR";

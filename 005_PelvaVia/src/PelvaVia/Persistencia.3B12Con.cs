@@ -146,12 +146,12 @@ namespace PelvaVia
                             A002 = Cadena_Detalle[3];
                             A003 = Cadena_Detalle[4];
                             A004 = Cadena_Detalle[5];
-                            if (Cadena_Detalle[5].ToString().Trim() == "")
+                            if (Cadena_Detalle[5].Trim() == "")
                             {
                                 A004 = null;
                             }
                             A005 = Cadena_Detalle[6];
-                            if (Cadena_Detalle[6].ToString().Trim() == "")
+                            if (Cadena_Detalle[6].Trim() == "")
                             {
                                 A005 = "19000101T173842.001Z";
                             }

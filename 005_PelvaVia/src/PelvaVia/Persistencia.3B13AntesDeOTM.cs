@@ -267,9 +267,9 @@ namespace PelvaVia
 					                                  // is 3 and the remainder is "CountryOfOrigin". With
 					                                  // no colon, IndexOf gives -1, so iaux is 0 and the
 					                                  // full name is kept.
-					                                  iaux = lecturaXML.Name.ToString().IndexOf(":") + 1 ;
+					                                  iaux = lecturaXML.Name.IndexOf(":") + 1 ;
 					                                  // La lectura de XML se hace elemento a elemento, de principio a fin.
-					                                  switch( lecturaXML.Name.ToString().Substring(iaux, lecturaXML.Name.ToString().Trim().Length - iaux  ))
+					                                  switch( lecturaXML.Name.Substring(iaux, lecturaXML.Name.Trim().Length - iaux  ))
 					                                  {
 					                                      case "CountryOfOrigin":
 					                                          // ReadElementContentAs advances the reader past the

@@ -690,7 +690,7 @@ namespace PelvaVia
                                         // fifth child reads "SHT". This uses a fixed position, not
                                         // the ProcessRoleIdentifier lookup above. They are set
                                         // only when the address country is exactly MX, PE or BO.
-                                        if (_nRI.ChildNodes[0].ChildNodes[4].InnerText.ToString() == "SHT")
+                                        if (_nRI.ChildNodes[0].ChildNodes[4].InnerText == "SHT")
                                         {
                                             if (sImporte == "MX") X3Pais = true;
                                             if (sImporte == "PE") X3PaisMid = true;

@@ -346,7 +346,7 @@ namespace PelvaVia
                                 Sinserta = Sinserta + @"values(@maxdet,@maxcab,'";
                                 Sinserta = Sinserta + Literal(COP_RegId) + "','" + Literal(COP_LineNumber) + "','";
                                 Sinserta = Sinserta + Literal(COP_ProductIdentification) + "','" + Literal(COP_ProductIdentifier) + "','" + Literal(COP_Descr) + "','";
-                                Sinserta = Sinserta + Literal(COP_Unit) + "','" + Literal(COP_Consumption) + "','" + Literal(COP_ConsumptionDate.ToString().Replace("T", " ").Substring(0, 15).Insert(11, ":").Insert(14, ":")) + "','" + Literal(COP_ProductQty) + "','";
+                                Sinserta = Sinserta + Literal(COP_Unit) + "','" + Literal(COP_Consumption) + "','" + Literal(COP_ConsumptionDate.Replace("T", " ").Substring(0, 15).Insert(11, ":").Insert(14, ":")) + "','" + Literal(COP_ProductQty) + "','";
                                 Sinserta = Sinserta + Literal(COP_GlobalInventory) + "','" + Literal(COP_InventoryQty) + "'";
                                 Sinserta = Sinserta + @")";
 

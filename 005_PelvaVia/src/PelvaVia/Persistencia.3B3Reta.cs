@@ -212,11 +212,11 @@ namespace PelvaVia
 
             //Generando registro de SSH
              Sinserta = muestra.Tables[0].Rows[0]["C3B3_SSHRegId"].ToString().Trim()       +"|"
-           + dateformat1.ToString().Trim() + "|"
+           + dateformat1.Trim() + "|"
            + muestra.Tables[0].Rows[0]["C3B3_SSHOrderNumber"].ToString().Trim()           +"|"
            + muestra.Tables[0].Rows[0]["C3B3_SSHSignature"].ToString().Trim()             +"|"
            + muestra.Tables[0].Rows[0]["C3B3_SSHScacCode"].ToString().Trim()              +"|"
-           + dateformat2.ToString().Trim() + "|"
+           + dateformat2.Trim() + "|"
            + muestra.Tables[0].Rows[0]["C3B3_SSHShipCode"].ToString().Trim()              +"|"
            + muestra.Tables[0].Rows[0]["C3B3_SSHShipDescription"].ToString().Trim()       +"|"
            + muestra.Tables[0].Rows[0]["C3B3_SSHShipReporting"].ToString().Trim()         +"|"

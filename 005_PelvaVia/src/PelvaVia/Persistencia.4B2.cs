@@ -199,7 +199,7 @@ namespace PelvaVia
                                         OrderTypeRef = record.Tables[0].Rows[0]["D3B2_ASIDocumentReference"].ToString().Trim();
                                     }
                                 }
-                                sw.WriteLine(ReemplazaCaractersNoPermitidos(rec.Tables[0].Rows[0]["C4B2_RIHRegId"].ToString().Trim() + "|" + OrderNumberRef.ToString().Trim() + "|" + OrderTypeRef.ToString().Trim() + "|" + fecha2 + "|" + rec.Tables[0].Rows[0]["C4B2_RIHTotalRecived"].ToString().Trim() + "|" + fecha3 + "|" + rec.Tables[0].Rows[0]["C4B2_RIHTrackingCode"].ToString().Trim() + "|" + rec.Tables[0].Rows[0]["C4B2_RIHTrackingReference"].ToString().Trim() + "|" + rec.Tables[0].Rows[0]["C4B2_RIHJobNumber"].ToString().Trim() + "|"));
+                                sw.WriteLine(ReemplazaCaractersNoPermitidos(rec.Tables[0].Rows[0]["C4B2_RIHRegId"].ToString().Trim() + "|" + OrderNumberRef.Trim() + "|" + OrderTypeRef.Trim() + "|" + fecha2 + "|" + rec.Tables[0].Rows[0]["C4B2_RIHTotalRecived"].ToString().Trim() + "|" + fecha3 + "|" + rec.Tables[0].Rows[0]["C4B2_RIHTrackingCode"].ToString().Trim() + "|" + rec.Tables[0].Rows[0]["C4B2_RIHTrackingReference"].ToString().Trim() + "|" + rec.Tables[0].Rows[0]["C4B2_RIHJobNumber"].ToString().Trim() + "|"));
 
                                 linea_truncada = "Escribio el RIH en el archivo";
                             }

@@ -236,25 +236,25 @@ namespace PelvaVia
                             psESOH_DELIVERYID = sLinea2.Split('|')[4];
                             psESOH_MERGED = sLinea2.Split('|')[5];
                             psEDOT_UCIINFOUCICODE = sLinea2.Split('|')[6];
-                            if (sLinea2.Split('|')[6].ToString().Trim() == "")
+                            if (sLinea2.Split('|')[6].Trim() == "")
                             {
                                 psEDOT_UCIINFOUCICODE = "null";
                             }
 
                             psEDOT_UCIINFOUCIAGENCYCODE = sLinea2.Split('|')[7];
-                            if (sLinea2.Split('|')[7].ToString().Trim() == "")
+                            if (sLinea2.Split('|')[7].Trim() == "")
                             {
                                 psEDOT_UCIINFOUCIAGENCYCODE = "null";
                             }
 
                             psEDOC_ORDER_DATE = sLinea2.Split('|')[8];
                             psECML_ROUTEINSTRUCTIONSTD = "R";
-                            if (sLinea2.Split('|')[8].ToString().Trim() == "")
+                            if (sLinea2.Split('|')[8].Trim() == "")
                             {
                                 psEDOC_ORDER_DATE = sLinea2.Split('|')[7];
                                 psECML_ROUTEINSTRUCTIONSTD = "S";
                             }
-                            if (sLinea2.Split('|')[7].ToString().Trim() == "" && sLinea2.Split('|')[8].ToString().Trim() == "")
+                            if (sLinea2.Split('|')[7].Trim() == "" && sLinea2.Split('|')[8].Trim() == "")
                             {
                                 psEDOC_ORDER_DATE = "19000101T173842.001Z";
                                 psECML_ROUTEINSTRUCTIONSTD = "ERROR";

@@ -176,7 +176,7 @@ namespace PelvaVia
 
             // Single quotes are doubled because the incident id is placed inside a quoted SQL
             // literal. A quote left in the value would end the literal early.
-            Sentencia = "EXEC sp_FHL_GestionParametro_ImpresoraTermica @opcion=3,@id_incidencia= '" + ID_Incidencia.ToString().Replace("'", "''") + "'";
+            Sentencia = "EXEC sp_FHL_GestionParametro_ImpresoraTermica @opcion=3,@id_incidencia= '" + ID_Incidencia.Replace("'", "''") + "'";
             GeneraSet();
             asignaValores();
 
@@ -867,7 +867,7 @@ namespace PelvaVia
                        "SET ARITHABORT ON;EXEC sp_FHL_B2B_DGI_Label_Almacena " +
                             "@ID_XML_Entrante = " + (this.ID_XML_Entrante <= 0 ? "NULL" : this.ID_XML_Entrante.ToString()) + "" +
                             ",@ID_PersonaUsuario = " + (this.ID_PersonaUsuario <= 0 ? "NULL" : this.ID_PersonaUsuario.ToString()) + "" +
-                            ",@ID_Incidencia = " + ((this.ID_Incidencia == null || this.ID_Incidencia.Trim().Length <= 0) ? "NULL" : "'" + this.ID_Incidencia.ToString().Replace("'", "''") + "'") + "" +
+                            ",@ID_Incidencia = " + ((this.ID_Incidencia == null || this.ID_Incidencia.Trim().Length <= 0) ? "NULL" : "'" + this.ID_Incidencia.Replace("'", "''") + "'") + "" +
                             ",@ID_OrdenEntradaDetalle = " + (this.ID_OrdenEntradaDetalle <= 0 ? "NULL" : this.ID_OrdenEntradaDetalle.ToString()) + "" +
                             ",@ID_XML_Saliente = " + (this.ID_XML_Saliente <= 0 ? "NULL" : this.ID_XML_Saliente.ToString()) + "" +
                             ",@ID_B2B_DGI_Label_WS_Call = " + (this.ID_B2B_DGI_Label_WS_Call <= 0 ? "NULL" : this.ID_B2B_DGI_Label_WS_Call.ToString());                    

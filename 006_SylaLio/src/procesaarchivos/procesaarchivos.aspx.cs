@@ -144,7 +144,7 @@ namespace procesaarchivos
             desc = ds.Tables[0].Rows[0]["Producto"].ToString();
             // EjecutaSQL reads the strSQL field, so the statement must be assigned before the
             // call.
-            strSQL = "exec sp_webordensalidadetedit " + OrdenSalida.ToString() + ",@clave,";
+            strSQL = "exec sp_webordensalidadetedit " + OrdenSalida + ",@clave,";
             strSQL = strSQL + Cantidad.ToString() + ",1," + Session["id_persona"].ToString() + ",'',0,0,0,0";
             int nregistros = 0;
             nregistros = EjecutaSQL(new SqlParameter[] { new SqlParameter("@clave", Item) });
