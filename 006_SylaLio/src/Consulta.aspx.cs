@@ -1302,7 +1302,7 @@ namespace SylaLio
                                 int coord2 = Convert.ToInt32(Session["coord2"]);
                                 int mastercarta = 0;
                                 int masterRef = 0;
-                                int masterErr = 0;
+                                int masterAnio = 0;
                                 string masterCliente = "";
                                 string masterCiudad = "";
                                 double masterTarifaTotal = 0;
@@ -1358,7 +1358,7 @@ namespace SylaLio
                                             oPers.Sentencia = "sp_FHL_RptFacturacion '1','','',";
                                             oPers.Sentencia += anio.ToString().Trim() + ",";
                                             oPers.Sentencia += mes.ToString().Trim();
-                                            oPers.Sentencia += ",'" + masterErr.ToString().Trim() + "','";
+                                            oPers.Sentencia += ",'" + masterAnio.ToString().Trim() + "','";
                                             oPers.Sentencia += masterRef.ToString().Trim() + "','";
                                             oPers.Sentencia += mastercarta.ToString().Trim() + "','-888888888','-888888888',0,";
                                             oPers.Sentencia += Entidad.Trim()+" ";
@@ -1467,7 +1467,7 @@ namespace SylaLio
                                     xls.SetCellValue(coord2, 4, ReferenciaE);
                                     xls.SetCellValue(coord2, 5, pesoLbs);
 
-                                    masterErr = ano;
+                                    masterAnio = ano;
                                     masterRef = mesE;
                                     mastercarta = dia;
                                     masterCliente = cliente;
@@ -1526,7 +1526,7 @@ namespace SylaLio
                                         oPers.Sentencia = "sp_FHL_RptFacturacion '1','','',";
                                         oPers.Sentencia += anio.ToString().Trim() + ",";
                                         oPers.Sentencia += mes.ToString().Trim();
-                                        oPers.Sentencia += ",'" + masterErr.ToString().Trim() + "','";
+                                        oPers.Sentencia += ",'" + masterAnio.ToString().Trim() + "','";
                                         oPers.Sentencia += masterRef.ToString().Trim() + "','";
                                         oPers.Sentencia += mastercarta.ToString().Trim() + "','-888888888','-888888888',0,";
                                         oPers.Sentencia += Entidad.Trim() + " ";
@@ -2339,7 +2339,7 @@ namespace SylaLio
 		
 		#region Funciones
         private int LocalForaneo (int NoIncidencia ,int idAcceso) {
-			int iando = -1;
+			int iForaneoLocal = -1;
 			String myConnection = "server='" + System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"] + "'; user id='sa'; password='<password>'; database='FH_Gestion'";
 			SqlConnection Connection  = new SqlConnection(myConnection);
 			SqlCommand myCommand = new SqlCommand();
@@ -2350,9 +2350,9 @@ namespace SylaLio
 			SqlDataAdapter myDataAdapter = new SqlDataAdapter(myCommand);
 			myDataAdapter.Fill(myDataSet);
 			if (myDataSet.Tables[0].Rows.Count > 0) {
-				iando = Convert.ToInt32(myDataSet.Tables[0].Rows[0]["Sod_ForaneoLocal"]);
+				iForaneoLocal = Convert.ToInt32(myDataSet.Tables[0].Rows[0]["Sod_ForaneoLocal"]);
 			}
-			return iando;
+			return iForaneoLocal;
 		}
 
 		private bool IsNumeric(string theValue) {

@@ -36,13 +36,13 @@ namespace SylaLio {
             lbTitulo.Text = oPers.GetHeader(0, this.ToString(), "lbTitulo" + Session["sReporte"].ToString().Trim());
 
             CargaGrid(Session["sServidor"].ToString(), Session["sBase"].ToString(), Session["sQry"].ToString(), Session["sReporte"].ToString());
-            string abc = Session["lang"] == null ? null : Session["lang"].ToString();
-            if (abc != null) {
-                if (Session["lang"] == null) { Session.Add("lang", abc); }
-                if (abc != "") {
+            string selectedLanguage = Session["lang"] == null ? null : Session["lang"].ToString();
+            if (selectedLanguage != null) {
+                if (Session["lang"] == null) { Session.Add("lang", selectedLanguage); }
+                if (selectedLanguage != "") {
                     try {
-                        Thread.CurrentThread.CurrentUICulture = new CultureInfo(abc);
-                        Thread.CurrentThread.CurrentCulture = CultureInfo.CreateSpecificCulture(abc);
+                        Thread.CurrentThread.CurrentUICulture = new CultureInfo(selectedLanguage);
+                        Thread.CurrentThread.CurrentCulture = CultureInfo.CreateSpecificCulture(selectedLanguage);
                     } catch {
                         oPers.ShowMessage("Idioma no soportado", this);
                         return;
@@ -181,7 +181,7 @@ namespace SylaLio {
             OdbcConnection cnn;
             OdbcDataAdapter cmd;
             DataTable dt;
-            string lsRutaArchivoLogo = "c:/SylaLioPlantillas";
+            string lsPlantillas = "c:/SylaLioPlantillas";
             string lsCadenaConexion;
 
             lsCadenaConexion = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=sa; Pwd=<password>";
@@ -195,7 +195,7 @@ namespace SylaLio {
             lsDataset = "";
 
             lsDataset = "Servicio";
-            lsExcel = lsRutaArchivoLogo + "/Servicioconcentrado.xls";
+            lsExcel = lsPlantillas + "/Servicioconcentrado.xls";
 
 
             CreaTmpTabla();

@@ -191,9 +191,9 @@ public partial class FH_CargaArchivoSalidasCalranex : System.Web.UI.Page
                                 }
                                 else
                                 {
-                                    if (Int64.TryParse(xls.GetCellValue(i, j + 1).ToString().Trim(), out long valor65))
+                                    if (Int64.TryParse(xls.GetCellValue(i, j + 1).ToString().Trim(), out long valorNumericoLargo))
                                     {
-                                        value = valor65.ToString();
+                                        value = valorNumericoLargo.ToString();
                                     }
                                     else
                                     {

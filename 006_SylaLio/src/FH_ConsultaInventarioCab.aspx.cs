@@ -237,11 +237,11 @@ namespace SylaLio
             strSQL = strSQL + " INNER JOIN idiomaproducto ip  with (nolock) ON p.producto = ip.producto";
             strSQL = strSQL + " inner join existencia  e  with (nolock) on e.Producto=p.producto where ";
 
-            string sssss = cmbAlmacen.SelectedValuesToString();
+            string lsAlmacenes = cmbAlmacen.SelectedValuesToString();
 
-            string[] Valores = sssss.Split(',');
+            string[] Valores = lsAlmacenes.Split(',');
 
-            string lsListaAlmacenes = ListaAlmacenesNumerica(sssss);
+            string lsListaAlmacenes = ListaAlmacenesNumerica(lsAlmacenes);
 
             if (Valores.Length > 1)
             {

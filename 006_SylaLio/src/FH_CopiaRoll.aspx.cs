@@ -104,46 +104,46 @@ public class FH_CopiaRoll : System.Web.UI.Page
     /// </summary>
     private bool ValidaCaptura()
     {
-        bool vista = true;
+        bool valida = true;
         if (ed_NuevoRoll.Text.Trim().Length==0)
         {
             lbMensaje.Text = "Se requiere un Nuevo Rol";
-            vista = false;
+            valida = false;
         }
 
          if (lblEntidadActual.Text.Trim().Length == 0)
         {
             lbMensaje.Text = "Se requiere una Entidad actual";
-            vista = false;
+            valida = false;
         }
 
         // Index 0 counts as no selection, so the first item of each list is never a valid choice.
         if (cmbNuevaEntidad.SelectedIndex == 0)
         {
             lbMensaje.Text = "Se requiere una nueva Entidad";
-            vista = false;
+            valida = false;
         }
 
          if (ed_RolActual.Text.Trim().Length == 0)
         {
             lbMensaje.Text = "Se requiere el Rol actual";
-            vista = false;
+            valida = false;
         }
 
         
         if (cmbJerarquia.SelectedIndex == 0)
         {
             lbMensaje.Text = "Se requiere un Nivel";
-            vista = false;
+            valida = false;
         }
 
 
         if (cmbEstatus.SelectedIndex == 0)
         {
             lbMensaje.Text = "Se requiere un Estatus";
-            vista = false;
+            valida = false;
         }
-        return vista;
+        return valida;
     }
 
     public FH_CopiaRoll()

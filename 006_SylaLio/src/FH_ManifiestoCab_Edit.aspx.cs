@@ -176,7 +176,7 @@ namespace SylaLio
             int res = 0;
             int sNoec = 0;
             string manifiesto = "";
-            string sUsuario = "";
+            string sSentencia = "";
             if (cmbOperador.SelectedValue == "-1")
             {
                 cmbOperador.ClearSelection();
@@ -236,7 +236,7 @@ namespace SylaLio
                          Entero(cmbOperador.SelectedValue.ToString()) + ",'" + txtReferencia.Text.Trim().Replace("'", "''") + "','" +
                          txtZonaCli.Text.Trim().Replace("'", "''") + "'," + Entero(cmbZona.SelectedValue.ToString()) + ",0," + Entero(cmbTipoEnvio.SelectedValue.ToString()) + ",'" + fecha + "'," + sNoec + ","+lsEntidad ;
 
-                    sUsuario = oPers.Sentencia;
+                    sSentencia = oPers.Sentencia;
                     
                     res = oPers.Ejecuta();
                     // Logging and the success message happen only when Ejecuta returns a positive
@@ -255,11 +255,11 @@ namespace SylaLio
                                 oPers.Sentencia = "select id_manifiesto from fhl..fh_manifiesto order by 1 desc";
                                 DataSet ds = oPers.BuscaInfo();
                                 manifiesto = ds.Tables[0].Rows[0]["id_manifiesto"].ToString();
-                                bitacora(sUsuario, manifiesto);
+                                bitacora(sSentencia, manifiesto);
                             }
                             else
                             {
-                                bitacora(sUsuario, Session["id_manifiesto"].ToString());
+                                bitacora(sSentencia, Session["id_manifiesto"].ToString());
                             }
                         }
                         catch (Exception)

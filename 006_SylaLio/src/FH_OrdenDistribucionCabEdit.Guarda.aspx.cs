@@ -111,10 +111,10 @@ namespace SylaLio
                             strSQL = strSQL + NumeroSQL(txtTicket.Text.Trim()) + ",'";
                         }
                     };
-                    string Sentencia = System.DateTime.Parse(dtpFechaEntrega.Text).Year.ToString() + System.DateTime.Parse(dtpFechaEntrega.Text).Month.ToString().PadLeft(2, '0') + System.DateTime.Parse(dtpFechaEntrega.Text).Day.ToString().PadLeft(2, '0');
-                    Sentencia = Sentencia + " " + EscapaSQL(txtHoraCita.Text);
-                    string Sentencia2 = System.DateTime.Parse(dtpFechaServicio.Text).Year.ToString() + System.DateTime.Parse(dtpFechaServicio.Text).Month.ToString().PadLeft(2, '0') + System.DateTime.Parse(dtpFechaServicio.Text).Day.ToString().PadLeft(2, '0');
-                    Sentencia2 = Sentencia2 + " " + System.DateTime.Now.Hour.ToString().PadLeft(2, '0') + ":" + System.DateTime.Now.Minute.ToString().PadLeft(2, '0');
+                    string FechaEntrega = System.DateTime.Parse(dtpFechaEntrega.Text).Year.ToString() + System.DateTime.Parse(dtpFechaEntrega.Text).Month.ToString().PadLeft(2, '0') + System.DateTime.Parse(dtpFechaEntrega.Text).Day.ToString().PadLeft(2, '0');
+                    FechaEntrega = FechaEntrega + " " + EscapaSQL(txtHoraCita.Text);
+                    string FechaServicio = System.DateTime.Parse(dtpFechaServicio.Text).Year.ToString() + System.DateTime.Parse(dtpFechaServicio.Text).Month.ToString().PadLeft(2, '0') + System.DateTime.Parse(dtpFechaServicio.Text).Day.ToString().PadLeft(2, '0');
+                    FechaServicio = FechaServicio + " " + System.DateTime.Now.Hour.ToString().PadLeft(2, '0') + ":" + System.DateTime.Now.Minute.ToString().PadLeft(2, '0');
                     strSQL = strSQL + Session["sBase"].ToString().Trim() + "',";
                     strSQL = strSQL + NumeroSQL(txtIdClienteOrigen.Text) + "," + NumeroSQL(txtIdClienteDestino.Text);
                     string Lugar = "";
@@ -139,7 +139,7 @@ namespace SylaLio
                     strSQL = strSQL + "," + NumeroSQL(lblIDEntregaLugarOrigen.Text) + "," + NumeroSQL(Lugar2) + "," + NumeroSQL(Auxllamador);
                     strSQL = strSQL + "," + cmbTipoUnidad.SelectedValue + ",0," + cmbProcedimiento.SelectedValue + "," + cboUnidadMedida.SelectedValue;
                     strSQL = strSQL + "," + cboTransporte.SelectedValue + ",1,@anio,'" + EscapaSQL(Ed_Orden.Text) + "','";
-                    strSQL = strSQL + Sentencia2 + "','" + Sentencia + "','" +
+                    strSQL = strSQL + FechaServicio + "','" + FechaEntrega + "','" +
                         cboTipoServicio.SelectedValue + "'," + cmbTipoEnvio.SelectedValue + ",'";
                     strSQL = strSQL + "0','" + EscapaSQL(ed_Guia.Text.ToUpper()) + "','" + EscapaSQL(ed_Contacto.Text.Trim().ToUpper()) + "','" + EscapaSQL(ed_ContactoDestino.Text.Trim().ToUpper()) + "'," + NumeroSQL(txtCantidad.Text) + "," + NumeroSQL(txtPeso.Text) + ",'";
                     strSQL = strSQL + "   ',";

@@ -334,7 +334,7 @@ namespace SylaLio
             string lsReferencia = "";
             string lsCve = "";
             string lsProcedimiento = "";
-            string lscve = "";
+            string lsIdProducto = "";
             string lsSerieInt = "";
             string lsSerieInt1 = "";
             string s = "";
@@ -459,8 +459,8 @@ namespace SylaLio
                         // of this incidence for the product. For example, shipped 10 with 7
                         // captured leaves 3, so 4 is refused here even though it passed the check
                         // above.
-                        int iConsec = int.Parse(Session["CantidadDGI"].ToString()) - int.Parse(Session["CantidadDGIEn"].ToString());
-                        if (int.Parse(Ed_Cantidad.Text) > iConsec)
+                        int iRestante = int.Parse(Session["CantidadDGI"].ToString()) - int.Parse(Session["CantidadDGIEn"].ToString());
+                        if (int.Parse(Ed_Cantidad.Text) > iRestante)
                         {
                             oPers.ShowMessage("La cantidad no puede ser mayor que la de referencia",this);
                             return;
@@ -519,8 +519,8 @@ namespace SylaLio
                                 return;
                             }
 
-                            int iConsec = int.Parse(Session["CantidadDGI"].ToString()) - int.Parse(Session["CantidadDGIEn"].ToString());
-                            if (int.Parse(Ed_Cantidad.Text) > iConsec)
+                            int iRestante = int.Parse(Session["CantidadDGI"].ToString()) - int.Parse(Session["CantidadDGIEn"].ToString());
+                            if (int.Parse(Ed_Cantidad.Text) > iRestante)
                             {
                                 oPers.ShowMessage("La cantidad no puede ser mayor que la de referencia",this);
                                 return;
@@ -625,7 +625,7 @@ namespace SylaLio
                         dtbl = clsPersLorraVio.BuscaInfoTabla(lsServidor, lsBase, sq);
                         if (dtbl.Rows.Count > 0)
                         {
-                            lscve = dtbl.Rows[0]["producto"].ToString();
+                            lsIdProducto = dtbl.Rows[0]["producto"].ToString();
 
                         }
 
@@ -644,7 +644,7 @@ namespace SylaLio
                         sq += "where cast(substring(facturaInicial,1,3) as int) <= " + ValorNumero(lsSerieInt);
                         sq += " and cast(substring(facturaFinal,1,3) as int) >= " + ValorNumero(lsSerieInt);
                         sq += " and substring(facturaInicial,4,4) =rtrim('" + ValorSql(lsSerieInt1.Trim()) + "') and substring(facturaFinal,4,4) =rtrim('" + ValorSql(lsSerieInt1.Trim()) + "')";
-                        sq += " and osd.producto=" + ValorNumero(lscve);
+                        sq += " and osd.producto=" + ValorNumero(lsIdProducto);
 
                         oPers.Sentencia = sq;
                         DataSet dtsCosto = oPers.BuscaInfo();
@@ -662,7 +662,7 @@ namespace SylaLio
                             oPers.Sentencia += "where cast(substring(facturaInicial,1,3) as int) <= " + ValorNumero(lsSerieInt);
                             oPers.Sentencia += " and cast(substring(facturaFinal,1,3) as int) >= " + ValorNumero(lsSerieInt);
                             oPers.Sentencia += " and substring(facturaInicial,4,4) =rtrim('" + ValorSql(lsSerieInt1.Trim()) + "') and substring(facturaFinal,4,4) =rtrim('" + ValorSql(lsSerieInt1.Trim()) + "')";
-                            oPers.Sentencia += " and osd.producto=" + ValorNumero(lscve);
+                            oPers.Sentencia += " and osd.producto=" + ValorNumero(lsIdProducto);
                             DataSet dtsNumero = oPers.BuscaInfo();
 
                             System.Web.UI.WebControls.ListItem li = new System.Web.UI.WebControls.ListItem("Selecciona una opcion", "-1");
@@ -1350,7 +1350,7 @@ namespace SylaLio
             int iRetValue = 0;
             string sSql;
             string sq;
-            string sXXX = "";
+            string sProductos = "";
             string sError = "";
             bool bEnviaNotificacion = true;
             string sErrorTaltedex = "";
@@ -1361,18 +1361,18 @@ namespace SylaLio
                 oPers.Sentencia = "select ClaveProducto from ordenentrada oe with(nolock) ";
                 oPers.Sentencia += "inner join OrdenEntradaDetalle oed with(nolock) on oed.ID_OrdenEntrada=oe.ID_OrdenEntrada ";
                 oPers.Sentencia += "inner join Producto p with(nolock) on p.Producto=oed.Producto ";
-                // Every product on the receipt must have a UPC. sXXX collects the keys that lack
+                // Every product on the receipt must have a UPC. sProductos collects the keys that lack
                 // one, each followed by a comma.
                 oPers.Sentencia += "where ID_Incidencia=" + Session["Id_Incidencia"].ToString() + "	and rtrim(ltrim(upc))=''";
-                DataSet ssss = oPers.BuscaInfo();
-                if (ssss.Tables[0].Rows.Count > 0)
+                DataSet dsSinUpc = oPers.BuscaInfo();
+                if (dsSinUpc.Tables[0].Rows.Count > 0)
                 {
-                    foreach (DataRow dr in ssss.Tables[0].Rows)
+                    foreach (DataRow dr in dsSinUpc.Tables[0].Rows)
                     {
-                        sXXX = sXXX + dr["claveproducto"].ToString().Trim() + ',';
+                        sProductos = sProductos + dr["claveproducto"].ToString().Trim() + ',';
                     }
 
-                    oPers.ShowMessage("Hay productos que no cuentan con upc " + sXXX, this);
+                    oPers.ShowMessage("Hay productos que no cuentan con upc " + sProductos, this);
                     return;
                 }
 
@@ -1381,12 +1381,12 @@ namespace SylaLio
                 oPers.Sentencia += "inner join Producto p with(nolock) on p.Producto=oed.Producto  ";
                 oPers.Sentencia += "inner join B2B_3B2CAB b2b with(nolock) on b2b.Id_Incidencia=oe.ID_Incidencia ";
                 oPers.Sentencia += "where oe.ID_Incidencia=" + Session["Id_Incidencia"].ToString() + " and (Oed_pedimento='' or Oed_FechaPedimento is null or Oed_Aduana='') and oed_cantidad>0";
-                DataSet ssss3 = oPers.BuscaInfo();
+                DataSet dsSinPedimento = oPers.BuscaInfo();
 
 
                 // Line-level customs data may be missing only if the order header has it. Posting
                 // stops when both are missing; the header query leaves out warehouses 8, 9 and 10.
-                if (ssss3.Tables[0].Rows.Count > 0)
+                if (dsSinPedimento.Tables[0].Rows.Count > 0)
                 {
 
                     oPers.Sentencia = "SELECT ID_OrdenEntrada,ID_Incidencia,Oen_Pedimento, Oen_FechaPedimento,Oen_Aduana ";
@@ -1397,11 +1397,11 @@ namespace SylaLio
 
                     if (sdatos.Tables[0].Rows.Count > 0)
                     {
-                        foreach (DataRow dr in ssss3.Tables[0].Rows)
+                        foreach (DataRow dr in dsSinPedimento.Tables[0].Rows)
                         {
-                            sXXX = sXXX + dr["claveproducto"].ToString().Trim() + ',';
+                            sProductos = sProductos + dr["claveproducto"].ToString().Trim() + ',';
                         }
-                        oPers.ShowMessage("Hay productos que no tienen Pedimento o FechaPedimento " + sXXX, this);
+                        oPers.ShowMessage("Hay productos que no tienen Pedimento o FechaPedimento " + sProductos, this);
                         return;
                     }
 
@@ -1595,11 +1595,11 @@ namespace SylaLio
         {
             //Creación el archivo de salida para Galdevia
             string sFile = "";
-            string lsCliente="";
-            string sTracking = "";
+            string lsRutaFactura="";
+            string sNombreArchivo = "";
             string lsEspacio = "";
             string sTransport = "";
-            string lsTipoDocumento = "";
+            string lsMoneda = "";
             string sq;
             DataTable dtbl;
             int iNumRenglon = 1;
@@ -1634,22 +1634,22 @@ namespace SylaLio
             dtbl = clsPersLorraVio.BuscaInfoTabla(lsServidor, lsBase, sq);
             if (dtbl.Rows.Count > 0)
             {
-                lsCliente = dtbl.Rows[0]["pag_valor"].ToString().Trim();
+                lsRutaFactura = dtbl.Rows[0]["pag_valor"].ToString().Trim();
             }
 
-            sTracking = System.DateTime.Now.Day.ToString().PadLeft(2, '0') + "" +
+            sNombreArchivo = System.DateTime.Now.Day.ToString().PadLeft(2, '0') + "" +
                         System.DateTime.Now.Month.ToString().PadLeft(2, '0') + "" +
                         System.DateTime.Now.Year.ToString().Substring(2, 2) + "" +
                         System.DateTime.Now.Hour.ToString().PadLeft(2, '0') + "" +
                         System.DateTime.Now.Minute.ToString().PadLeft(2, '0') + "" +
                         System.DateTime.Now.Second.ToString().PadLeft(2, '0') + ".txt";
 
-            sFile = lsCliente.Trim() + "\\" + sTracking;
+            sFile = lsRutaFactura.Trim() + "\\" + sNombreArchivo;
 
             System.IO.FileInfo fi = new System.IO.FileInfo(sFile);
             if (fi.Exists)
             {
-                sFile = lsCliente.Trim() + "\\" + System.DateTime.Now.Day.ToString().PadLeft(2, '0') + "" +
+                sFile = lsRutaFactura.Trim() + "\\" + System.DateTime.Now.Day.ToString().PadLeft(2, '0') + "" +
                          System.DateTime.Now.Month.ToString().PadRight(2, '0') + "" +
                          System.DateTime.Now.Year.ToString().Substring(2, 2) + "" +
                          System.DateTime.Now.Hour.ToString().PadLeft(2, '0') + "" +
@@ -1704,7 +1704,7 @@ namespace SylaLio
                                         dtbl.Rows[0]["Oen_NumeroControl"].ToString().PadRight(20, ' ') + "" +
                                         lsEspacio.ToString().PadLeft(20, ' ') + "" +
                                         dtbl.Rows[0]["Mon_Clave"].ToString().PadRight(3, ' '));
-                    lsTipoDocumento = dtbl.Rows[0]["Mon_Clave"].ToString().PadRight(3, ' ');
+                    lsMoneda = dtbl.Rows[0]["Mon_Clave"].ToString().PadRight(3, ' ');
                     iNumRenglon++;
                     
                     sTransport = "Terrestre";
@@ -1800,7 +1800,7 @@ namespace SylaLio
                                              lsEspacio.ToString().PadLeft(3, ' '));
                             iNumRenglon++;
 
-                            objFile.WriteLine("IV023" + lsTipoDocumento.ToString().PadLeft(3, ' ') + "" +
+                            objFile.WriteLine("IV023" + lsMoneda.ToString().PadLeft(3, ' ') + "" +
                                                 dr["CostoPartida"].ToString().PadLeft(12, ' ') + "" +
                                                 dr["Id_Unidad"].ToString().PadLeft(2, '0') + "" +
                                                 dr["Cantidad"].ToString().PadLeft(12, ' ') + "" +

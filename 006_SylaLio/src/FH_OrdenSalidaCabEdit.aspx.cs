@@ -231,15 +231,15 @@ namespace SylaLio
 
         private void LlenaComboProcedimiento()
         {
-            string sql; string sTextoEspanol = "Pro_Nombre";
+            string sql; string sCampoNombre = "Pro_Nombre";
             if (Session["Lang"].ToString().Trim() == "en-US")
             {
-                sTextoEspanol = "Pro_Nombre_En_US";
+                sCampoNombre = "Pro_Nombre_En_US";
             }
 
-            sql = "select Id_procedimiento," + sTextoEspanol + " from FH_Gestion..Fh_Procedimiento  with (nolock) Where Id_estatus <> 2  And Pro_Tipo = 'S'";
+            sql = "select Id_procedimiento," + sCampoNombre + " from FH_Gestion..Fh_Procedimiento  with (nolock) Where Id_estatus <> 2  And Pro_Tipo = 'S'";
 
-            cmbProcedimiento.DataTextField = sTextoEspanol;
+            cmbProcedimiento.DataTextField = sCampoNombre;
             cmbProcedimiento.DataValueField = "Id_procedimiento";
             cmbProcedimiento.DataSource = clsPersLorraVio.BuscaInfoTabla(lsServidor, "FH_Gestion", sql).DefaultView;
             DataBind();
@@ -247,20 +247,20 @@ namespace SylaLio
 
         private void LlenaComboEstatus()
         {
-            string sql; string sTextoEspanol = "Est_Nombre";
+            string sql; string sCampoNombre = "Est_Nombre";
             if (Session["Lang"].ToString().Trim() == "en-US")
             {
-                sTextoEspanol = "Est_Nombre_ES_US";
+                sCampoNombre = "Est_Nombre_ES_US";
             }
 
-            sql = "select Id_estatus," + sTextoEspanol + " from FH_Gestion..Fh_estatus  with (nolock) Where Est_tipo = 1 ";
+            sql = "select Id_estatus," + sCampoNombre + " from FH_Gestion..Fh_estatus  with (nolock) Where Est_tipo = 1 ";
 
             if (Session["EstatusSalida"].ToString().Trim() != "PROCESADA" && Session["EstatusSalida"].ToString().Trim() != "PROCESSED" && Session["EstatusSalida"].ToString().Trim() != "CANCELADA" && Session["EstatusSalida"].ToString().Trim() != "CANCELED")
             {
                 sql += "and id_estatus<3";
             }
             else sql+=" and id_estatus<=3";
-            cmbEstatus.DataTextField = sTextoEspanol;
+            cmbEstatus.DataTextField = sCampoNombre;
             cmbEstatus.DataValueField = "Id_estatus";
             cmbEstatus.DataSource = clsPersLorraVio.BuscaInfoTabla(lsServidor, "FH_Gestion", sql).DefaultView;
             DataBind();
@@ -783,7 +783,7 @@ namespace SylaLio
         }
         private int GuardaCabOrdenSalida()
         {
-            string strconn; string sql; string sMensaje; string sFecha;
+            string strconn; string sql; string sFechaEntregaBd; string sFecha;
             string lsFechaEntrega; string lsEntrega; string sPorcApartado;
             string sOrden = "";
             SqlDataReader aa = null;
@@ -964,7 +964,7 @@ namespace SylaLio
                         + DateTime.Parse(lsFechaEntrega).Day.ToString().PadLeft(2);
                 sFecha = sFecha.Replace(" ", "0");
 
-                sMensaje = sFecha + " " + DateTime.Parse(lsFechaEntrega).Hour.ToString() + ":" + DateTime.Parse(lsFechaEntrega).Minute.ToString();
+                sFechaEntregaBd = sFecha + " " + DateTime.Parse(lsFechaEntrega).Hour.ToString() + ":" + DateTime.Parse(lsFechaEntrega).Minute.ToString();
                 aa.Close();
 
                 string sAlmacenDest = "";
@@ -986,7 +986,7 @@ namespace SylaLio
                 else
                 {
                     sql = @" Sp_WebOrdenSalidaCabEdit '"
-                    + Ed_Orden.Text.ToUpper().Replace("'", "''") + "'," + cmbProcedimiento.SelectedValue.ToString() + " ," + cmbEstatus.SelectedValue.ToString() + ",'" + sMensaje + "'," + lsIdPersona + ","
+                    + Ed_Orden.Text.ToUpper().Replace("'", "''") + "'," + cmbProcedimiento.SelectedValue.ToString() + " ," + cmbEstatus.SelectedValue.ToString() + ",'" + sFechaEntregaBd + "'," + lsIdPersona + ","
                     + cmbCliente.SelectedValue.ToString() + " ," + cmbIngeniero.SelectedValue.ToString() + " ,'"
                     + Ed_Identificador.Text.Trim().ToUpper().Replace("'", "''") + "','"
                     + Ed_Referencia.Text.Trim().ToUpper().Replace("'", "''") + "','"

@@ -68,8 +68,8 @@ namespace SylaLio
 
         protected void Page_Load(object sender, System.EventArgs e)
         {
-            string lsIdActual = "";
-            string lsIdAnterior = "";
+            string lsFechaInicio = "";
+            string lsFechaTermino = "";
 
             lsServidor = Session["sServidor"].ToString();
             lsBase = Session["sBase"].ToString();
@@ -115,24 +115,24 @@ namespace SylaLio
                 {
                     cmbEstatus.Items.FindByValue("PENDING").Selected = true;
                 }
-                lsIdActual = DateTime.Parse(da_FechaInicio.Text).Year.ToString().PadLeft(4, '0')
+                lsFechaInicio = DateTime.Parse(da_FechaInicio.Text).Year.ToString().PadLeft(4, '0')
                     + DateTime.Parse(da_FechaInicio.Text).Month.ToString().PadLeft(2, '0')
                     + DateTime.Parse(da_FechaInicio.Text).Day.ToString().PadLeft(2, '0');
 
-                lsIdAnterior = DateTime.Parse(da_FechaTermino.Text).Year.ToString().PadLeft(4, '0')
+                lsFechaTermino = DateTime.Parse(da_FechaTermino.Text).Year.ToString().PadLeft(4, '0')
                     + DateTime.Parse(da_FechaTermino.Text).Month.ToString().PadLeft(2, '0')
                     + DateTime.Parse(da_FechaTermino.Text).Day.ToString().PadLeft(2, '0');
-                if (lsIdActual == "00000000")
-                    lsIdActual = "";
-                if (lsIdAnterior == "00000000")
-                    lsIdAnterior = "";
+                if (lsFechaInicio == "00000000")
+                    lsFechaInicio = "";
+                if (lsFechaTermino == "00000000")
+                    lsFechaTermino = "";
                 if (Ed_BuscarOrden.Text.Trim() == "")
                 {
-                    CargaGCabecera(lsServidor, lsBase, "Sp_WebOrdenServicioCabConsulta 0,'" + Ed_BuscarOrden.Text.Trim().Replace("'", "''") + "','" + lsIdActual + "','" + lsIdAnterior + "','" + cmbEstatus.SelectedValue.ToString().Trim() + "','" + Session["Lang"].ToString() + "'");
+                    CargaGCabecera(lsServidor, lsBase, "Sp_WebOrdenServicioCabConsulta 0,'" + Ed_BuscarOrden.Text.Trim().Replace("'", "''") + "','" + lsFechaInicio + "','" + lsFechaTermino + "','" + cmbEstatus.SelectedValue.Trim() + "','" + Session["Lang"].ToString() + "'");
                 }
                 else
                 {
-                    CargaGCabecera(lsServidor, lsBase, "Sp_WebOrdenServicioCabConsulta -1,'" + Ed_BuscarOrden.Text.Trim().Replace("'", "''") + "','" + lsIdActual + "','" + lsIdAnterior + "','" + cmbEstatus.SelectedValue.ToString().Trim() + "','" + Session["Lang"].ToString() + "'");
+                    CargaGCabecera(lsServidor, lsBase, "Sp_WebOrdenServicioCabConsulta -1,'" + Ed_BuscarOrden.Text.Trim().Replace("'", "''") + "','" + lsFechaInicio + "','" + lsFechaTermino + "','" + cmbEstatus.SelectedValue.Trim() + "','" + Session["Lang"].ToString() + "'");
 
                 }
             }
@@ -148,7 +148,7 @@ namespace SylaLio
                 imgNuevo.Visible = false;
                 ImgReporte.Visible = false;
                 cmbEstatus.ClearSelection();
-                CargaGCabecera(lsServidor, lsBase, "Sp_WebOrdenServicioCabConsulta 0,'" + Ed_BuscarOrden.Text.Trim().Replace("'", "''") + "','" + lsIdActual + "','" + lsIdAnterior + "','" + cmbEstatus.SelectedValue.ToString().Trim() + "','" + Session["Lang"].ToString() + "'");
+                CargaGCabecera(lsServidor, lsBase, "Sp_WebOrdenServicioCabConsulta 0,'" + Ed_BuscarOrden.Text.Trim().Replace("'", "''") + "','" + lsFechaInicio + "','" + lsFechaTermino + "','" + cmbEstatus.SelectedValue.Trim() + "','" + Session["Lang"].ToString() + "'");
                 Session.Remove("Origen");
                 cmbEstatus.Visible = false;
             } 
@@ -238,37 +238,37 @@ namespace SylaLio
         {
             if (Session["bBusca"] != null)
                 Session["bBusca"] = true;
-            string lsIdActual = "";
-            string lsIdAnterior = "";
-            if (da_FechaInicio.Text != "01/01/0001 12:00:00 a.m." && da_FechaTermino.Text.ToString() !="01/01/0001 12:00:00 a.m.")
+            string lsFechaInicio = "";
+            string lsFechaTermino = "";
+            if (da_FechaInicio.Text != "01/01/0001 12:00:00 a.m." && da_FechaTermino.Text !="01/01/0001 12:00:00 a.m.")
             {
-                lsIdActual = DateTime.Parse(da_FechaInicio.Text).Year.ToString().PadLeft(4, '0') 
+                lsFechaInicio = DateTime.Parse(da_FechaInicio.Text).Year.ToString().PadLeft(4, '0') 
                 + DateTime.Parse(da_FechaInicio.Text).Month.ToString().PadLeft(2, '0')
                 + DateTime.Parse(da_FechaInicio.Text).Day.ToString().PadLeft(2, '0');
                 
-                lsIdAnterior = DateTime.Parse(da_FechaTermino.Text).Year.ToString().PadLeft(4, '0') 
+                lsFechaTermino = DateTime.Parse(da_FechaTermino.Text).Year.ToString().PadLeft(4, '0') 
                 + DateTime.Parse(da_FechaTermino.Text).Month.ToString().PadLeft(2, '0')
                 + DateTime.Parse(da_FechaTermino.Text).Day.ToString().PadLeft(2, '0');
                
             }
             else
             {
-                lsIdActual = "00000000";
-                lsIdAnterior = "00000000";
+                lsFechaInicio = "00000000";
+                lsFechaTermino = "00000000";
             }
-            if(lsIdActual == "00000000" || Ed_BuscarOrden.Text.Trim().Length >0 )
-                lsIdActual = "";
-            if (lsIdAnterior == "00000000" || Ed_BuscarOrden.Text.Trim().Length >0 )
-                lsIdAnterior = "";
+            if(lsFechaInicio == "00000000" || Ed_BuscarOrden.Text.Trim().Length >0 )
+                lsFechaInicio = "";
+            if (lsFechaTermino == "00000000" || Ed_BuscarOrden.Text.Trim().Length >0 )
+                lsFechaTermino = "";
             if (Ed_BuscarOrden.Text.Trim().Length > 0)
                 cmbEstatus.SelectedIndex = 0;
             if (Ed_BuscarOrden.Text.Trim() == "")
             {
-                CargaGCabecera(lsServidor, lsBase, "Sp_WebOrdenServicioCabConsulta 0,'" + Ed_BuscarOrden.Text.Trim().Replace("'", "''") + "','" + lsIdActual + "','" + lsIdAnterior + "','" + cmbEstatus.SelectedValue.ToString().Trim() + "','" + Session["Lang"].ToString() + "'");
+                CargaGCabecera(lsServidor, lsBase, "Sp_WebOrdenServicioCabConsulta 0,'" + Ed_BuscarOrden.Text.Trim().Replace("'", "''") + "','" + lsFechaInicio + "','" + lsFechaTermino + "','" + cmbEstatus.SelectedValue.Trim() + "','" + Session["Lang"].ToString() + "'");
             }
             else
             {
-                CargaGCabecera(lsServidor, lsBase, "Sp_WebOrdenServicioCabConsulta -1,'" + Ed_BuscarOrden.Text.Trim().Replace("'", "''") + "','" + lsIdActual + "','" + lsIdAnterior + "','" + cmbEstatus.SelectedValue.ToString().Trim() + "','" + Session["Lang"].ToString() + "'");
+                CargaGCabecera(lsServidor, lsBase, "Sp_WebOrdenServicioCabConsulta -1,'" + Ed_BuscarOrden.Text.Trim().Replace("'", "''") + "','" + lsFechaInicio + "','" + lsFechaTermino + "','" + cmbEstatus.SelectedValue.Trim() + "','" + Session["Lang"].ToString() + "'");
                
             }
         }
@@ -395,14 +395,14 @@ namespace SylaLio
         protected void ImgReporte_Click(object sender, ImageClickEventArgs e)
         {
             Session["AfectoInventario"] = "1";
-            string lsIdActual = "";
-            string lsIdAnterior = "";
+            string lsFechaInicio = "";
+            string lsFechaTermino = "";
 
             if (IndexGrid())
             {
-                Session.Add("Fechainicio", lsIdActual);
-                Session.Add("FechaTermino", lsIdAnterior);
-                Session.Add("sQry", "Execute Sp_WebRptOrdenServicio  '" + lsIdActual + "' , '" + lsIdAnterior + "',1," + Session["Id_Incidencia"].ToString() + ",0,''");
+                Session.Add("Fechainicio", lsFechaInicio);
+                Session.Add("FechaTermino", lsFechaTermino);
+                Session.Add("sQry", "Execute Sp_WebRptOrdenServicio  '" + lsFechaInicio + "' , '" + lsFechaTermino + "',1," + Session["Id_Incidencia"].ToString() + ",0,''");
                 Session.Add("sReporte", "Orden de Salida Detallado");
                 Server.Transfer("Consulta.aspx", false);
             }

@@ -169,8 +169,8 @@ namespace SylaLio
                 {
                     // Column 3 of the ticket grid is the key passed to noProcedeRelacion. Any
                     // error is swallowed and the grids are left as they were.
-                    String IDK = grdTicketsManuales.SelectedItem.Cells[3].Text;
-                    PelvaVia.cls_SolictudesManuales_3B11.noProcedeRelacion(IDK,"2");
+                    String IdIncidencia = grdTicketsManuales.SelectedItem.Cells[3].Text;
+                    PelvaVia.cls_SolictudesManuales_3B11.noProcedeRelacion(IdIncidencia,"2");
                     aplicaFiltro();
                 }
                 catch
@@ -190,7 +190,7 @@ namespace SylaLio
         {
             TextBox txtRMA;
             Boolean seGenero = false;
-            String Borrar = "";
+            String MensajeError = "";
             Persistencia Per = new Persistencia();
             Boolean GeneroPOD = false;
             if (grdTicketsManuales.SelectedItem == null)
@@ -299,7 +299,7 @@ namespace SylaLio
                         {
                             // The exception text is kept so the message below can show the reason
                             // after the rollback.
-                            Borrar = Ex.Message;
+                            MensajeError = Ex.Message;
                             Tran.Rollback();
                             seGenero = false;
                         }
@@ -314,7 +314,7 @@ namespace SylaLio
                     }
                     else
                     {
-                        LblMensaje.Text = "Ticket no relacionado por:<br/>" + Borrar;
+                        LblMensaje.Text = "Ticket no relacionado por:<br/>" + MensajeError;
                     }
                     Message.Show();
                 }

@@ -516,19 +516,19 @@ namespace SylaLio
       fr.AddTable(Session["lsDataset"].ToString(), ds.Tables[0]);
       fr.SetValue("BookCount", 0);
 
-      byte[] toPdf = null;
+      byte[] result = null;
 
       using (FileStream templateStream = new FileStream(strPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-      using (MemoryStream pdfStream = new MemoryStream())
+      using (MemoryStream resultStream = new MemoryStream())
       {
-        fr.Run(templateStream, pdfStream);
-        toPdf = pdfStream.ToArray();
+        fr.Run(templateStream, resultStream);
+        result = resultStream.ToArray();
       }
       Response.Clear();
       Response.AddHeader("Content-Disposition", "attachment; filename=Reubicaciones.xls");
-      Response.AddHeader("Content-Length", toPdf.Length.ToString());
+      Response.AddHeader("Content-Length", result.Length.ToString());
       Response.ContentType = "application/excel";
-      Response.BinaryWrite(toPdf);
+      Response.BinaryWrite(result);
       Response.End();
       fr.ClearConnections();
     }

@@ -55,12 +55,12 @@ public class ReorderClass
     }
     #endregion
 
-    private int m_IdaAnifiesto;
+    private int m_IdManifiesto;
 
     public int IdManifiesto
     {
-        get { return m_IdaAnifiesto; }
-        set { m_IdaAnifiesto = value; }
+        get { return m_IdManifiesto; }
+        set { m_IdManifiesto = value; }
     }
 
 }

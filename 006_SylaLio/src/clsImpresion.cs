@@ -100,7 +100,7 @@ namespace SylaLio
             ArrayList arrIncidencias = new ArrayList();
             ArrayList arrVerDetalle = new ArrayList();
             ReportInfo Param = new ReportInfo();
-            bool blnPrevio = false;
+            bool blnResultado = false;
 
 
             // Tickets is split on commas with no trimming, so "5, 6" yields " 6" as an id, and an
@@ -277,8 +277,8 @@ namespace SylaLio
                 
             }
 
-            blnPrevio = true;
-            return blnPrevio;
+            blnResultado = true;
+            return blnResultado;
         }
 
         /// <summary>

@@ -378,7 +378,7 @@ namespace SylaLio
             String cantidad = "";
             String referencia = "";
             String msgError = "";
-            String tipomovimiento = "";
+            String almacenorden = "";
             int startinglinecell = 0;
             int gridrecorre = 0;
             int iRow = 0;
@@ -409,13 +409,13 @@ namespace SylaLio
                     DataSet oSet = null;
                     if (xls.GetCellValue(2, 2) != null)
                     {
-                        tipomovimiento = xls.GetCellValue(2, 2).ToString();
-                        cSql = "select almacen from " + DataBase.Trim() + "..almacen where descripcion='" + tipomovimiento.Trim().Replace("'", "''") + "'";
+                        almacenorden = xls.GetCellValue(2, 2).ToString();
+                        cSql = "select almacen from " + DataBase.Trim() + "..almacen where descripcion='" + almacenorden.Trim().Replace("'", "''") + "'";
                         Sentencia = cSql;
                         oSet = BuscaInfo();
                         if (oSet.Tables[0].Rows.Count > 0)
                         {
-                            tipomovimiento = oSet.Tables[0].Rows[0][0].ToString();
+                            almacenorden = oSet.Tables[0].Rows[0][0].ToString();
                         }
                         else
                         {
@@ -447,7 +447,7 @@ namespace SylaLio
                         Conexion.Close();
                         return false;
                     }
-                    cSql = "declare @id_incidencia numeric;exec @id_incidencia=Sp_WebOrdenReubicacionCabEdit 0," + tipomovimiento.Trim() + ",'" + IncidenciaCabecera.Trim().Replace("'", "''") + "','',"+ ComillasSql(IDPersona.Trim())+"," + id_entidad;
+                    cSql = "declare @id_incidencia numeric;exec @id_incidencia=Sp_WebOrdenReubicacionCabEdit 0," + almacenorden.Trim() + ",'" + IncidenciaCabecera.Trim().Replace("'", "''") + "','',"+ ComillasSql(IDPersona.Trim())+"," + id_entidad;
                     Sentencia = cSql;
                     DataSet oDataSetOrdenReubica = BuscaInfo(Transaccion, Conexion);
                     if (int.Parse(oDataSetOrdenReubica.Tables[0].Rows[0][0].ToString()) > 0)
@@ -478,7 +478,7 @@ namespace SylaLio
                             if (oSet.Tables[0].Rows.Count > 0)
                             {
                                 almacenexc = oSet.Tables[0].Rows[0][0].ToString();
-                                if (tipomovimiento.Trim() != almacenexc.Trim())
+                                if (almacenorden.Trim() != almacenexc.Trim())
                                 {
                                     xls.SetCellValue(gridrecorre, 1, " El almacen es distinto al que se genero la orden");
                                     iRow = 1;
@@ -610,7 +610,7 @@ namespace SylaLio
                         procesolinea = gridrecorre;
                         if (iRow == 0)
                         {
-                            cSql = "exec sp_CargaReubicaciones " + Referencia.Trim()+ ","+tipomovimiento.Trim() + "," + prod.Trim() + ",'" + original.Replace("'", "''") + "','" + local.Replace("'", "''") + "'," + ComillasSql(cantidad.Trim()) + ",'" + referencia.Replace("'", "''") + "','" + lote.Replace("'", "''") + "'";
+                            cSql = "exec sp_CargaReubicaciones " + Referencia.Trim()+ ","+almacenorden.Trim() + "," + prod.Trim() + ",'" + original.Replace("'", "''") + "','" + local.Replace("'", "''") + "'," + ComillasSql(cantidad.Trim()) + ",'" + referencia.Replace("'", "''") + "','" + lote.Replace("'", "''") + "'";
                             Sentencia = cSql;
                             DataSet oDataSetReubica = BuscaInfo(Transaccion, Conexion);
                             //Validar que el renglon se agrego correctamente

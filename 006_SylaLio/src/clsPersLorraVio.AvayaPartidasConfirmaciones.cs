@@ -763,14 +763,14 @@ namespace SylaLio
 
         public string procedimientopropiedad(string Entidad, string Procedimiento, string Id_Propiedad, string id_Estatus)
         {
-            DataSet dsRemision;
+            DataSet dsPropiedad;
 
             this.Sentencia = "select fh_Gestion.dbo.procedimientopropiedad  (" + Entidad + ", " + Procedimiento + ", " + Id_Propiedad + ", " + id_Estatus + ")";
 
 
-            dsRemision = BuscaInfo();
-            if (dsRemision.Tables[0].Rows.Count > 0)
-                return dsRemision.Tables[0].Rows[0][0].ToString().Trim();
+            dsPropiedad = BuscaInfo();
+            if (dsPropiedad.Tables[0].Rows.Count > 0)
+                return dsPropiedad.Tables[0].Rows[0][0].ToString().Trim();
             else
                 return "";
 

@@ -145,8 +145,8 @@ namespace SylaLio
                             {
                                 Proveedor = xls.GetCellValue(i, 1).ToString();
                                     Sentencia = "select cliente from cliente where razonsocial ='" + EscaparSql(Proveedor.Trim()) + "'";
-                                    System.Data.DataSet dsVerProd =  BuscaInfo(dbTransaction, dbConnection);
-                                    if (dsVerProd.Tables[0].Rows.Count == 0)
+                                    System.Data.DataSet dsVerProv =  BuscaInfo(dbTransaction, dbConnection);
+                                    if (dsVerProv.Tables[0].Rows.Count == 0)
                                     {
                                         xls.SetCellValue(i, 16, "No existe el proveedor");
                                         iEstatus = 1;

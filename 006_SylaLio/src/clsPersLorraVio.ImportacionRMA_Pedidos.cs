@@ -164,7 +164,7 @@ namespace SylaLio
                               "Clasificación","Doble chequeo","Reubicada","Fecha reubicación","Cambio Dir","Fecha cambio Dir","Dirección","Referencia Dirección","Teléfonos","Pedido",
                               "Documentos","Cantidad Docs.","Total cajas + FC","Total cajas","Caja Tipo A","Caja Tipo B","Caja tipo mini B","Interplast","Caja tipo mini A","Caja tipo C","Cubicaje pedidos normales","Total Unidades FC","Referencia FC",
                               "Descripción Referencia FC","Cantidad FC","Cubicaje Pedidos FC"};
-            bool fallo = false;
+            bool exito = false;
             bool mande = false;
             DataSet dst = null;
             Sentencia = "select  * from "+Cuenta+"..importacioncab where imp_Archivo like '%" + EscapaTexto(Path.GetFileName(archivo)) + "%'";
@@ -293,7 +293,7 @@ namespace SylaLio
                 {
                     idMatriz.Rollback();
                     xls.Save("c:\\tmp\\logPedidos" + Path.GetFileName(archivo));
-                    fallo = false;
+                    exito = false;
 
                 }
                 else
@@ -301,14 +301,14 @@ namespace SylaLio
 
                     idMatriz.Commit();
                     xls.Save("c:\\tmp\\logPedidos" + Path.GetFileName(archivo));
-                    fallo = true;
+                    exito = true;
                 }
             }
             catch (Exception ex)
             {
                 idMatriz.Rollback();
                 Errores = ex.Message;
-                fallo = false;
+                exito = false;
 
             }
             finally
@@ -317,7 +317,7 @@ namespace SylaLio
                     cnMatriz.Close();
             }
 
-            return fallo;
+            return exito;
         }
     }
 }

@@ -405,7 +405,7 @@ namespace SylaLio
                 lote_producto = "", sclaveproducto = "", clavedocumento = "";
             string sAlmacenEntrada = "", sReferencia = "", sCliente = "", sFechaEntrega = "", sProducto = "", sCantidadEntrega = "", sIncidencia = "";
             string sUbicacion = "";
-            string sAlmacen = "", id_cliente = "", sCDocumento = "", sOrdenSalida = "", sOrdenCompraDet = "";
+            string sAlmacen = "", id_cliente = "", sCDocumento = "", sOrdenSalida = "", sOrdenSalidaDet = "";
             int iRowId = 0, iNoOrden = 0, err = 0, enc = 0, cliente = 0, icontador = 0,
                 gen_incidencia = 0, gen_salida = 0, localizacion = 0, err_detalle = 0;
 
@@ -638,8 +638,8 @@ namespace SylaLio
                                 DataSet oDataSetLoad3 = BuscaInfo(oDataTransaction, oDataConnection);
                                 if (oDataSetLoad3.Tables[0].Rows.Count > 0)
                                 {
-                                    sOrdenCompraDet = oDataSetLoad3.Tables[0].Rows[0]["ordensalidadet"].ToString();
-                                    if (sOrdenCompraDet == "0")
+                                    sOrdenSalidaDet = oDataSetLoad3.Tables[0].Rows[0]["ordensalidadet"].ToString();
+                                    if (sOrdenSalidaDet == "0")
                                     {
                                         xls.SetCellValue(i, 1, "No Genero el Detalle de la salida");
                                         error = 1;

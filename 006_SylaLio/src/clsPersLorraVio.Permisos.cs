@@ -590,8 +590,8 @@ namespace SylaLio
 	            // The file-based ResourceManager looks for compiled .resources files with this
 	            // base name under App_LocalResources in the application folder. It does not read
 	            // .resx files directly.
-	            string unsafeLocalResourcePath = AppDomain.CurrentDomain.BaseDirectory.ToString() + "App_LocalResources//";
-	            System.Resources.ResourceManager resxData = System.Resources.ResourceManager.CreateFileBasedResourceManager(strPagina, unsafeLocalResourcePath, null);
+	            string localResourcePath = AppDomain.CurrentDomain.BaseDirectory + "App_LocalResources//";
+	            System.Resources.ResourceManager resxData = System.Resources.ResourceManager.CreateFileBasedResourceManager(strPagina, localResourcePath, null);
 	            System.Globalization.CultureInfo currentCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
 	            // The resource key is the grid ID, then "Col", then the index. For example, grid
 	            // dgDatos with x = 3 gives dgDatosCol3.

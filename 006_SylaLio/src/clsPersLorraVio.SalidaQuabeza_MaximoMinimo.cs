@@ -29,7 +29,7 @@ namespace SylaLio
             string _cKgPorCaja = "";
             string _cID_GEN = "";
             double _cPesokg = 0;
-            string _cerror = "";
+            string _cID_Nuevo = "";
             //Datos Temporales
             int NumEntradas = 0;
             int _nNOError = 0;
@@ -160,9 +160,9 @@ namespace SylaLio
                                 {
                                     if (dsCreaCab.Tables[0].Rows[0]["error"].ToString().Trim() == "0")
                                     {
-                                        _cerror = dsCreaCab.Tables[0].Rows[0]["maxId"].ToString().Trim();
+                                        _cID_Nuevo = dsCreaCab.Tables[0].Rows[0]["maxId"].ToString().Trim();
                                         //Inserta detalle
-                                        Sentencia = "execute sp_importacionDetSalidas " + _cerror + ",'" + SqlTexto(_cData1.Trim()) + "','" + SqlTexto(_cProducto.Trim()) + "'," + SqlNumero(_cData3) + ",'" + SqlTexto(_cData2) + "','" + SqlTexto(_cNoCajas) + "','" + SqlTexto(_cKgPorCaja) + "'";
+                                        Sentencia = "execute sp_importacionDetSalidas " + _cID_Nuevo + ",'" + SqlTexto(_cData1.Trim()) + "','" + SqlTexto(_cProducto.Trim()) + "'," + SqlNumero(_cData3) + ",'" + SqlTexto(_cData2) + "','" + SqlTexto(_cNoCajas) + "','" + SqlTexto(_cKgPorCaja) + "'";
                                         DataSet dsDetSal = BuscaInfo(oTrans, oConn);
                                         if (dsDetSal.Tables[0].Rows.Count > 0)
                                         {

@@ -220,7 +220,7 @@ namespace SylaLio
 			strSQL +=" from FHl..ordendistribucion od";
 			strSQL +=" inner join fh_gestion..fh_persona p on p.id_persona=od.id_entidad where ";
 			
-			string sTipoEnvio;
+			string sPaginaCab;
 			int iTipoEnvio=0;
 			if (Filtrado)
 			{
@@ -268,7 +268,7 @@ namespace SylaLio
 
             GrSolicitudesDist.DataSource = dsTemp;
             GrSolicitudesDist.DataBind();
-            sTipoEnvio = Session["PaginaCab"].ToString();
+            sPaginaCab = Session["PaginaCab"].ToString();
 
             this.DataBind();
  

@@ -281,9 +281,9 @@ namespace SylaLio
 					fxlPdf.ExportSheet();
 					fxlPdf.EndExport();
 				}
-				catch(System.Exception SinError)
+				catch(System.Exception ex)
 				{
-					lbMensaje.Text = "No se genero el documento: " + SinError.Message;
+					lbMensaje.Text = "No se genero el documento: " + ex.Message;
 				}
 				finally{}
 	       

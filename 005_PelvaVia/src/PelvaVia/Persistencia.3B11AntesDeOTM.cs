@@ -121,11 +121,11 @@ namespace PelvaVia
                 fileName = CarpetaOrigen.Trim() + "\\" + Archivo.Replace("xml", "txt");
                 Bitacora("Se tradujo el archivo " + fileName);
                 bool Es_OTM = false;
-                string RegId = "";
-                string PipId = "";
-                string DocDateTime = "";
-                string ByerInfo = "";
-                Valida_Es_OTM(CarpetaRcv.Trim() + "\\" + Archivo.Trim(), ref Es_OTM, ref RegId, ref PipId, ref DocDateTime, ref ByerInfo);
+                string CarrierServiceLevel = "";
+                string TransportMode = "";
+                string SCAC = "";
+                string SCAC_CODE = "";
+                Valida_Es_OTM(CarpetaRcv.Trim() + "\\" + Archivo.Trim(), ref Es_OTM, ref CarrierServiceLevel, ref TransportMode, ref SCAC, ref SCAC_CODE);
                 #region Reemplazar enter
                 string texto;
 
@@ -440,10 +440,10 @@ namespace PelvaVia
                                 if (Es_OTM == true)
                                 {
                                     Sinserta = Sinserta + ",1,'";
-                                    Sinserta = Sinserta + RegId.Replace("'", "''") + "','";
-                                    Sinserta = Sinserta + ByerInfo.Replace("'", "''") + "','";
-                                    Sinserta = Sinserta + DocDateTime.Replace("'", "''") + "','";
-                                    Sinserta = Sinserta + PipId.Replace("'", "''") + "')";
+                                    Sinserta = Sinserta + CarrierServiceLevel.Replace("'", "''") + "','";
+                                    Sinserta = Sinserta + SCAC_CODE.Replace("'", "''") + "','";
+                                    Sinserta = Sinserta + SCAC.Replace("'", "''") + "','";
+                                    Sinserta = Sinserta + TransportMode.Replace("'", "''") + "')";
                                 }
                                 else
                                 {

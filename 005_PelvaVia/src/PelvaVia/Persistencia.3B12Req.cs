@@ -93,7 +93,7 @@ namespace PelvaVia
                 return false;
             }
 
-            int _1 = 0;
+            int iCabeceras = 0;
 
             Boolean RecibioCab = false;
             Boolean RecibioDet = false;
@@ -292,7 +292,7 @@ namespace PelvaVia
                             // It therefore uses whatever DOC, F_R, T_R, S_F, S_T and SOR values
                             // were read before that line, so those records must come before any
                             // SLI record in the file.
-                            if (_1 == 0)
+                            if (iCabeceras == 0)
                             {
                                 this.linea_truncada = "Esta Armando el Query con datos de archivo";
                                 // The warehouse is looked up by the first three characters of the
@@ -351,7 +351,7 @@ namespace PelvaVia
                                 }
 
                                 this.linea_truncada = "Paso Correctamente el Query de Insertado de Cabecera";
-                                _1++;
+                                iCabeceras++;
 
                             }
 

@@ -417,11 +417,11 @@ namespace PelvaVia
                 linea_truncada = "NO Obtuvo datos para armar el archivo 3b13";
                 resultado = true;
             }
-            catch (Exception mensajes2)
+            catch (Exception ex)
             {
                 // The exception text is combined with the last linea_truncada so that MensajeError
                 // and the log show which step was running.
-                this.mensajes = mensajes2.Message + "\n" + this.linea_truncada;
+                this.mensajes = ex.Message + "\n" + this.linea_truncada;
                 resultado = false;
                 MensajeError = this.mensajes;
                 Bitacora(mensajes);

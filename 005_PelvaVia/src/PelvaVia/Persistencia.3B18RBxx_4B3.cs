@@ -195,7 +195,7 @@ namespace PelvaVia
             bool booDET = false;
             bool booErrDet = false;
             // variables campos planos
-            bool bb3ACK = false;
+            bool bCabGuardada = false;
             string DOC_FunOnCode = "", DOC_DocId = "", DOC_DocDateTime = "", DOC_ReqId = "", DOC_ReqDate = "", DOC_DocRegId = "", DOC_PipId = "";
             string F_RClassCode = "", F_RRegId = "", F_RPartnerId = "";
             string F_RChainCode = "", F_RPartnerCode = "", F_RContactName = "", F_REmail = "", F_RTelephone = "";
@@ -327,12 +327,12 @@ namespace PelvaVia
 
                                 if (oPers.GuardaCab(sConex, tran) == true)
                                 {
-                                    bb3ACK = true;
+                                    bCabGuardada = true;
                                 }
                                 linea_truncada = "Paso Correctamente el Query de Insertado de Cabecera";
                                 id++;
                             }
-                            if (bb3ACK == true)
+                            if (bCabGuardada == true)
                             {
                                 linea_truncada = "Entro a Armar el Query con datos del Detalle";
                                 //Armado del Query de Insertado del Detalle

@@ -897,8 +897,8 @@ namespace PelvaVia {
                         int fy = 0;
                         string pais = "";
                         string qord = "";
-                        string oemid = "";
-                        string doctyp = "";
+                        string tipodoc = "";
+                        string iddoc = "";
                         string um = "";
                         /* Llenamos en serie los seriales */
                         foreach(XmlNode node in xDoc.SelectNodes("//dl:ManufacturerProfile", nsmgr)) {
@@ -925,11 +925,11 @@ namespace PelvaVia {
                         }
                         fy = 0;
                         foreach(XmlNode node in xDoc.SelectNodes("//dp:RequestingOrderLineItemReference/udc:BusinessDocumentReference", nsmgr)) {
-                            oemid = node.ChildNodes[0].InnerText;
+                            tipodoc = node.ChildNodes[0].InnerText;
                             // Only references whose first child is SAO are counted toward k, so
                             // references of any other type never shift the match.
-                            if (oemid != "SAO") continue;
-                            doctyp = node.ChildNodes[1].InnerText;
+                            if (tipodoc != "SAO") continue;
+                            iddoc = node.ChildNodes[1].InnerText;
                             if(fy == k) {
                                 break;
                             }
@@ -984,11 +984,11 @@ namespace PelvaVia {
                         writer.WriteStartAttribute("agency");
                         writer.WriteValue("RosettaNet");
                         writer.WriteEndAttribute();
-                        // oemid holds the type of the last reference read, which may not be SAO
+                        // tipodoc holds the type of the last reference read, which may not be SAO
                         // when no SAO reference matched.
-                        writer.WriteString(oemid);
+                        writer.WriteString(tipodoc);
                         writer.WriteEndElement();
-                        writer.WriteElementString("udct", "Identifier", null, doctyp);
+                        writer.WriteElementString("udct", "Identifier", null, iddoc);
                         writer.WriteEndElement();
                         writer.WriteEndElement();
                         writer.WriteEndElement();

@@ -35,7 +35,7 @@ namespace PelvaVia
 			string sqlCad;
 			IDbConnection Conn = null;
 			bool resultado = false;
-			String NumOrden="";
+			String ListaProductos="";
 			string DOCIDE="";
 			bool hayerrores=false;
 			try
@@ -400,7 +400,7 @@ namespace PelvaVia
 								Sinserta = Sinserta + ")";
 								// This is a comma-separated list of product identifiers, added to
 								// the message when the transaction-count error is caught.
-								NumOrden= NumOrden+ IDEASN+ ",";
+								ListaProductos= ListaProductos+ IDEASN+ ",";
 								// Here the check applies only to ship-to accounts starting with
 								// "MX1". A failed check empties the statement, so no detail row is
 								// stored for this line, and hayerrores is set.
@@ -470,7 +470,7 @@ namespace PelvaVia
 								Sinserta = Sinserta + ")";
 								secDet++;
 								this.Bitacora(Sinserta);
-								NumOrden = NumOrden + IDEASN + ",";
+								ListaProductos = ListaProductos + IDEASN + ",";
                                 // The account prefix is searched within this comma-separated list
                                 // of warehouses.
                                 String almacenes = "MX1,RMX,DMX,BMX,HMX";
@@ -554,7 +554,7 @@ namespace PelvaVia
 				//Para poder hacer reenvio de un mensaje de ser necesario
 				if ((e.Message.Trim().IndexOf("El recuento de transacciones después de EXECUTE indica un número no coincidente de instrucciones BEGIN y COMMIT. Recuento anterior = 1, recuento actual = 0.") >= 0) || (e.Message.Trim().IndexOf("Transaction count after EXECUTE indicates that a COMMIT or ROLLBACK TRANSACTION statement is missing. Previous count = 1, current count = 0") >= 0))
 				{
-					mensajes = mensajes + "                   " + NumOrden;
+					mensajes = mensajes + "                   " + ListaProductos;
 					// The record is looked up by file name together with the order document id
 					// taken from the last ASI read.
 					this.oPers.Sentencia = "select arc_nombre from b2b_archivo where arc_nombre = '" + TextoSql(Archivo.Trim()) + "' and Arc_num_orden= '"+TextoSql(DOCIDE) +"'";

@@ -161,7 +161,7 @@ namespace PelvaVia
                 // below are written from the start of whatever file already has this name. The
                 // name comes from nombrearchivo, called once per run.
                 FileStream fs = new FileStream(fichero, FileMode.OpenOrCreate,FileAccess.Write);
-                StreamWriter msErrores = new StreamWriter(fs);
+                StreamWriter swArchivo = new StreamWriter(fs);
                 
                 //1 se formatea el campo de fecha
                 linea_truncada = "Formateara el campo de fecha del documento";
@@ -177,7 +177,7 @@ namespace PelvaVia
                 // Each record is one pipe-delimited line with a trailing pipe. The translation
                 // maps read fields by position, so keep this order. Disallowed characters are
                 // filtered per whole line.
-                msErrores.WriteLine(ReemplazaCaractersNoPermitidos(oDatosF.Tables[0].Rows[0]["C3B3_DocRegId"].ToString().Trim() + "|" +
+                swArchivo.WriteLine(ReemplazaCaractersNoPermitidos(oDatosF.Tables[0].Rows[0]["C3B3_DocRegId"].ToString().Trim() + "|" +
                                         oDatosF.Tables[0].Rows[0]["C3B3_DocPipId"].ToString().Trim() + "|" +
                                         oDatosF.Tables[0].Rows[0]["C3B3_DocFunCode"].ToString().Trim() + "|" +
                                         oDatosF.Tables[0].Rows[0]["C3B3_DocDocId"].ToString().Trim() + "|" +
@@ -186,7 +186,7 @@ namespace PelvaVia
 
                 linea_truncada = "Estaba escribiendo la linea del DOC en el archivo";
 
-                msErrores.WriteLine(ReemplazaCaractersNoPermitidos(oDatosF.Tables[0].Rows[0]["C3B3_F_RRegId"].ToString().Trim() + "|" +
+                swArchivo.WriteLine(ReemplazaCaractersNoPermitidos(oDatosF.Tables[0].Rows[0]["C3B3_F_RRegId"].ToString().Trim() + "|" +
                                         oDatosF.Tables[0].Rows[0]["C3B3_F_RClassCode"].ToString().Trim() + "|" +
                                         oDatosF.Tables[0].Rows[0]["C3B3_F_RPartnerId"].ToString().Trim() + "|" +
                                         oDatosF.Tables[0].Rows[0]["C3B3_F_RPartnerName"].ToString().Trim() + "|" +
@@ -199,7 +199,7 @@ namespace PelvaVia
                 linea_truncada = "Estaba escribiendo la linea del T_R en el archivo";
 
 
-                msErrores.WriteLine(ReemplazaCaractersNoPermitidos(oDatosF.Tables[0].Rows[0]["C3B3_T_RRegId"].ToString().Trim() + "|" +
+                swArchivo.WriteLine(ReemplazaCaractersNoPermitidos(oDatosF.Tables[0].Rows[0]["C3B3_T_RRegId"].ToString().Trim() + "|" +
                                         oDatosF.Tables[0].Rows[0]["C3B3_T_RClassCode"].ToString().Trim() + "|" +
                                         oDatosF.Tables[0].Rows[0]["C3B3_T_RPartnerId"].ToString().Trim() + "|" +
                                         oDatosF.Tables[0].Rows[0]["C3B3_T_RPartnerName"].ToString().Trim() + "|" +
@@ -270,12 +270,12 @@ namespace PelvaVia
                             oDatosF.Tables[0].Rows[0]["C3B3_SSHPhoneContact"].ToString().Trim() + "|" ;
 
 
-                msErrores.WriteLine(ReemplazaCaractersNoPermitidos(Sinserta));
+                swArchivo.WriteLine(ReemplazaCaractersNoPermitidos(Sinserta));
 
                 linea_truncada = "Estaba escribiendo la linea del SSH en el archivo";
                 
                 //cerrar el archivo.
-                msErrores.Close();
+                swArchivo.Close();
 
                 Bitacora("Guardo info en archivo txt");
                 Bitacora ("Numero de Orden: " + oDatosF.Tables[0].Rows[0]["C3B3_SSHOrderNumber"].ToString().Trim()  +  "TLP: " + oDatosF.Tables[0].Rows[0]["C3B3_SSHTpAccount"].ToString().Trim()   );

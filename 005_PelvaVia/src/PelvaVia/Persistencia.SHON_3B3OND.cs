@@ -27,8 +27,8 @@ namespace PelvaVia
             oPers.BaseDatos = BaseDatos;
             oPers.Servidor = Servidor;
             bool flag3B11 = false;
-            bool error = false;
-            bool motivo = false;
+            bool exito = false;
+            bool bSinStock = false;
             string trama = "";
             string colonia_envio = "";
             string rcvQuienEnvio = "";
@@ -86,16 +86,16 @@ namespace PelvaVia
                 ds = oPers.Muestra(All_Trans, coneccion);
                 if (int.Parse(ds.Tables[0].Rows[0]["Error"].ToString()) == 0)
                 {
-                    error = true;
+                    exito = true;
                     linea_truncada = "Logro Procesar archivo SHON";
                 }
                 else
                 {
-                    error = false;
+                    exito = false;
                     throw new InvalidDataException("Error al procesar el archivo: " + Path.GetFileName(Archivo) + "; "+ds.Tables[0].Rows[0]["Descripcion"].ToString().Trim());                  
                 }
 
-                if (error == false)
+                if (exito == false)
                 {
                     return false;
                 }
@@ -146,11 +146,11 @@ namespace PelvaVia
 
                             EnviaMensaje(Archivo, trama, coneccion, All_Trans);
                             mensajes = "No hay suficiente stock para surtir este RMA: " + numero_orden;
-                            motivo = true;
+                            bSinStock = true;
                         }
                         else
                         {
-                            motivo = false;
+                            bSinStock = false;
                         }
                     }
                 }
@@ -164,7 +164,7 @@ namespace PelvaVia
                 linea_truncada = "Entrara a generar el 3b3";
                 Bitacora(linea_truncada);
 
-                if (motivo == false)
+                if (bSinStock == false)
                 {
                     Bitacora("Generara 3b3 (CONFIRM) SIR");
                     if (Genera3b3(YourRefNumber, "SIR", ref generoPOD, coneccion, All_Trans))
