@@ -1,5 +1,5 @@
 /// <summary>
-/// Utilerias de clsFHL_Incidencia; por ahora no expone miembros.
+/// Utilerias de clsFHL_Incidencia; no expone miembros.
 /// </summary>
 public class ClsUtilities
 {
