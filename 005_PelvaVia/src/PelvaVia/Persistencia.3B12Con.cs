@@ -12,8 +12,8 @@ namespace PelvaVia
         {
             IDbTransaction DbTrans;
             int Transmision = 0;
-            string Cuenta = "server='" + Servidor + "'; user id='sa'; password='<password>'; database='" + BaseDatos + "'";
-            IDbConnection DbConn = new SqlConnection(Cuenta);
+            string sCadenaConexion = "server='" + Servidor + "'; user id='sa'; password='<password>'; database='" + BaseDatos + "'";
+            IDbConnection DbConn = new SqlConnection(sCadenaConexion);
             DbConn.Open();
             DbTrans = DbConn.BeginTransaction();
             string incidencia = "";
@@ -61,63 +61,63 @@ namespace PelvaVia
             string DOC = "";
             System.String linea = "";
             string f_r = "";
-            string A001 = "";
-            string A002 = "";
-            string A003 = "";
-            string A004 = "";
-            string A005 = "";
-            string A007 = "";
-            string A008 = "";
-            string A009 = "";
-            string A010 = "";
+            string sDocFunCode = "";
+            string sDocDocId = "";
+            string sDocDateTime = "";
+            string sDocReqId = "";
+            string sDocReqDate = "";
+            string sF_RRegId = "";
+            string sF_RClassCode = "";
+            string sF_RPartnerId = "";
+            string sF_RChainCode = "";
             string T_R = "";
-            string A011 = "";
-            string A012 = "";
-            string A013 = "";
-            string A014 = "";
-            string A015 = "";
-            string A016 = "";
-            string A017 = "";
-            string A018 = "";
+            string sF_RPartClassCode = "";
+            string sF_RContactName = "";
+            string sF_REmail = "";
+            string sF_RTelephone = "";
+            string sT_RRegId = "";
+            string sT_RClassCode = "";
+            string sT_RPartnerId = "";
+            string sT_RChainCode = "";
             string S_F = "";
-            string A019 = "";
-            string A020 = "";
-            string A021 = "";
-            string A022 = "";
-            string A023 = "";
+            string sT_RPartClassCode = "";
+            string sT_RContactName = "";
+            string sT_REmail = "";
+            string sT_RTelephone = "";
+            string sS_FRegId = "";
             string S_T = "";
-            string A024 = "";
-            string A025 = "";
-            string A026 = "";
-            string A027 = "";
-            string A028 = "";
+            string sS_FPartnerCode = "";
+            string sS_FBusinessName = "";
+            string sS_FTpAccount = "";
+            string sS_FTpLocation = "";
+            string sS_TRegId = "";
             string SOR = "";
-            string A029 = "";
-            string A030 = "";
-            string A031 = "";
-            string A032 = "";
-            string A033 = "";
-            string A034 = "";
-            string A036a = "";
-            string A035 = "";
-            string A036 = "";
-            string A037 = "";
+            string sS_TClassCode = "";
+            string sS_TPartName = "";
+            string sS_TLocationCode = "";
+            string sS_TLocation = "";
+            string sSORRegId = "";
+            string sSOROrderNumber = "";
+            string sSOROrderStatus = "";
+            string sSOROrderDate = "";
+            string sSORDocumentReference = "";
+            string sSORRequestingOrder = "";
             string SLI = "";
-            string A038 = "";
+            string sSORMerged = "";
             string A039 = "";
-            string A040 = "";
-            string A041 = "";
-            string A042 = "";
-            string A043 = "";
-            string A044 = "";
-            string A045 = "";
-            string A046 = "";
-            string A048 = "";
-            string A049 = "";
-            string A050 = "";
-            string A051 = "";
-            string A052 = "";
-            string A053 = "";
+            string sSORDutyPaid = "";
+            string sSORRoutingInformation = "";
+            string sSLIRegId = "";
+            string sSLILineNumber = "";
+            string sSLIQuantityConfirmed = "";
+            string sSLIOrderStatus = "";
+            string sSLIOrderReason = "";
+            string sSLIClassificationCode = "";
+            string sSLIProductIdentification = "";
+            string sSLIQuantityRequested = "";
+            string sSLIUnit = "";
+            string sSLIHazardous = "";
+            string sSOROrderReason = "";
             try
             {
                 linea_truncada = "Entro a base de Datos para obtener la carpeta origen";
@@ -142,90 +142,90 @@ namespace PelvaVia
                         case "DOC":
                             DOC = Cadena_Detalle[0];
                             f_r = Cadena_Detalle[1];
-                            A001 = Cadena_Detalle[2];
-                            A002 = Cadena_Detalle[3];
-                            A003 = Cadena_Detalle[4];
-                            A004 = Cadena_Detalle[5];
+                            sDocFunCode = Cadena_Detalle[2];
+                            sDocDocId = Cadena_Detalle[3];
+                            sDocDateTime = Cadena_Detalle[4];
+                            sDocReqId = Cadena_Detalle[5];
                             if (Cadena_Detalle[5].Trim() == "")
                             {
-                                A004 = null;
+                                sDocReqId = null;
                             }
-                            A005 = Cadena_Detalle[6];
+                            sDocReqDate = Cadena_Detalle[6];
                             if (Cadena_Detalle[6].Trim() == "")
                             {
-                                A005 = "19000101T173842.001Z";
+                                sDocReqDate = "19000101T173842.001Z";
                             }
                             linea_truncada = "Paso el Bloque de DOC";
                             break;
                         case "F_R":
-                            A007 = Cadena_Detalle[0];
-                            A008 = Cadena_Detalle[1];
-                            A009 = Cadena_Detalle[2];
-                            A010 = Cadena_Detalle[3];
-                            A011 = Cadena_Detalle[4];
-                            A012 = Cadena_Detalle[5];
-                            A013 = Cadena_Detalle[6];
-                            A014 = Cadena_Detalle[7];
+                            sF_RRegId = Cadena_Detalle[0];
+                            sF_RClassCode = Cadena_Detalle[1];
+                            sF_RPartnerId = Cadena_Detalle[2];
+                            sF_RChainCode = Cadena_Detalle[3];
+                            sF_RPartClassCode = Cadena_Detalle[4];
+                            sF_RContactName = Cadena_Detalle[5];
+                            sF_REmail = Cadena_Detalle[6];
+                            sF_RTelephone = Cadena_Detalle[7];
                             linea_truncada = "Paso el Bloque de F_R";
                             break;
                         case "T_R":
-                            A015 = Cadena_Detalle[0];
-                            A016 = Cadena_Detalle[1];
-                            A017 = Cadena_Detalle[2];
-                            A018 = Cadena_Detalle[3];
-                            A019 = Cadena_Detalle[4];
-                            A020 = Cadena_Detalle[5];
-                            A021 = Cadena_Detalle[6];
-                            A022 = Cadena_Detalle[7];
+                            sT_RRegId = Cadena_Detalle[0];
+                            sT_RClassCode = Cadena_Detalle[1];
+                            sT_RPartnerId = Cadena_Detalle[2];
+                            sT_RChainCode = Cadena_Detalle[3];
+                            sT_RPartClassCode = Cadena_Detalle[4];
+                            sT_RContactName = Cadena_Detalle[5];
+                            sT_REmail = Cadena_Detalle[6];
+                            sT_RTelephone = Cadena_Detalle[7];
                             linea_truncada = "Paso el Bloque de T_R";
                             break;
                         case "S_F":
-                            A023 = Cadena_Detalle[0];
-                            A024 = Cadena_Detalle[1];
-                            A025 = Cadena_Detalle[2];
-                            A026 = Cadena_Detalle[3];
-                            A027 = Cadena_Detalle[4];
+                            sS_FRegId = Cadena_Detalle[0];
+                            sS_FPartnerCode = Cadena_Detalle[1];
+                            sS_FBusinessName = Cadena_Detalle[2];
+                            sS_FTpAccount = Cadena_Detalle[3];
+                            sS_FTpLocation = Cadena_Detalle[4];
                             linea_truncada = "Paso el Bloque de S_F";
                             break;
                         case "S_T":
-                            A028 = Cadena_Detalle[0];
-                            A029 = Cadena_Detalle[1];
-                            A030 = Cadena_Detalle[2];
-                            A031 = Cadena_Detalle[3];
-                            A032 = Cadena_Detalle[4];
+                            sS_TRegId = Cadena_Detalle[0];
+                            sS_TClassCode = Cadena_Detalle[1];
+                            sS_TPartName = Cadena_Detalle[2];
+                            sS_TLocationCode = Cadena_Detalle[3];
+                            sS_TLocation = Cadena_Detalle[4];
                             linea_truncada = "Paso el Bloque de S_T";
                             break;
                         case "SOR":
-                            A033 = Cadena_Detalle[0];
-                            A034 = Cadena_Detalle[1];
-                            A035 = Cadena_Detalle[2];
-                            A036a = Cadena_Detalle[3];
-                            A036 = Cadena_Detalle[4];
-                            A037 = Cadena_Detalle[5];
-                            A038 = Cadena_Detalle[6];
-                            A040 = Cadena_Detalle[7];
-                            A041 = Cadena_Detalle[8];
-                            A053 = Cadena_Detalle[9];
+                            sSORRegId = Cadena_Detalle[0];
+                            sSOROrderNumber = Cadena_Detalle[1];
+                            sSOROrderDate = Cadena_Detalle[2];
+                            sSOROrderStatus = Cadena_Detalle[3];
+                            sSORDocumentReference = Cadena_Detalle[4];
+                            sSORRequestingOrder = Cadena_Detalle[5];
+                            sSORMerged = Cadena_Detalle[6];
+                            sSORDutyPaid = Cadena_Detalle[7];
+                            sSORRoutingInformation = Cadena_Detalle[8];
+                            sSOROrderReason = Cadena_Detalle[9];
                             linea_truncada = "Paso el Bloque de SOR";
                             break;
                         case "SLI":
-                            A042 = Cadena_Detalle[0];
-                            A043 = Cadena_Detalle[1];
-                            A048 = Cadena_Detalle[2];
-                            A049 = Cadena_Detalle[3];
-                            A051 = Cadena_Detalle[4];
-                            A052 = Cadena_Detalle[5];
-                            A050 = Cadena_Detalle[6];
-                            A044 = Cadena_Detalle[7];
-                            A045 = Cadena_Detalle[8];
-                            A046 = Cadena_Detalle[9];
+                            sSLIRegId = Cadena_Detalle[0];
+                            sSLILineNumber = Cadena_Detalle[1];
+                            sSLIClassificationCode = Cadena_Detalle[2];
+                            sSLIProductIdentification = Cadena_Detalle[3];
+                            sSLIUnit = Cadena_Detalle[4];
+                            sSLIHazardous = Cadena_Detalle[5];
+                            sSLIQuantityRequested = Cadena_Detalle[6];
+                            sSLIQuantityConfirmed = Cadena_Detalle[7];
+                            sSLIOrderStatus = Cadena_Detalle[8];
+                            sSLIOrderReason = Cadena_Detalle[9];
                             linea_truncada = "Paso el Bloque de SLI";
 
                             if (Maximo == 0)
                             {
                                 linea_truncada = "Esta Armando el Query con datos de archivo";
                                 Sinserta = "declare @almacen int; select @almacen=isnull(almacen,0) from almacen " +
-                                    "where descripcion = '" + EscapaTexto(A027.Substring(0, 3)) + "';";
+                                    "where descripcion = '" + EscapaTexto(sS_FTpLocation.Substring(0, 3)) + "';";
 
                                 Sinserta += "declare @max numeric; select @max=isnull(MAX(Id_B2B_3B12_Cab),0)+1 from B2B_3B12CAB;" +
                                                 "insert into B2B_3B12CAB (";
@@ -239,21 +239,21 @@ namespace PelvaVia
                                 Sinserta += "C3B12_SOROrderDate,C3B12_SOROrderStatus,C3B12_SORDocumentReference,C3B12_SORRequestingOrder,C3B12_SORMerged,";
                                 Sinserta += "C3B12_SORDutyPaid,C3B12_SORRoutingInformation,C3B12_SOROrderReason,C3B12_In )";
                                 Sinserta += " values( ";
-                                Sinserta += "@max,@almacen,'" + EscapaTexto(DOC) + "','" + EscapaTexto(f_r) + "','" + EscapaTexto(A001) + "','" +
-                                                EscapaTexto(A002) + "','" + EscapaTexto(A003.Replace("T", " ").Substring(0, 15).Insert(11, ":").Insert(14, ":")) + "','";
-                                Sinserta += EscapaTexto(A004) + "','" + EscapaTexto(A005.Replace("T", " ").Substring(0, 15).Insert(11, ":").Insert(14, ":")) + "','";
-                                Sinserta += EscapaTexto(A007) + "','" + EscapaTexto(A008) + "','" + EscapaTexto(A009) + "','";
-                                Sinserta += EscapaTexto(A010) + "','" + EscapaTexto(A011) + "','" + EscapaTexto(A012) + "','";
-                                Sinserta += EscapaTexto(A013) + "','" + EscapaTexto(A014) + "','";
-                                Sinserta += EscapaTexto(A015) + "','" + EscapaTexto(A016) + "','" + EscapaTexto(A017) + "','";
-                                Sinserta += EscapaTexto(A018) + "','" + EscapaTexto(A019) + "','" + EscapaTexto(A020) + "','";
-                                Sinserta += EscapaTexto(A021) + "','" + EscapaTexto(A022) + "','" + EscapaTexto(A023) + "','" + EscapaTexto(A024) + "','";
-                                Sinserta += EscapaTexto(A025) + "','" + EscapaTexto(A026) + "','" + EscapaTexto(A027) + "','" + EscapaTexto(A028) + "','";
-                                Sinserta += EscapaTexto(A029) + "','" + EscapaTexto(A030) + "','" + EscapaTexto(A031) + "','" + EscapaTexto(A032) + "','";
-                                Sinserta += EscapaTexto(A033) + "','" + EscapaTexto(A034) + "','" + EscapaTexto(A035.Replace("T", " ").Substring(0, 15).Insert(11, ":").Insert(14, ":")) + "','";
-                                Sinserta += EscapaTexto(A036a) + "','" + EscapaTexto(A036) + "','" + EscapaTexto(A037) + "','";
-                                Sinserta += EscapaTexto(A038) + "','" + EscapaTexto(A040) + "','";
-                                Sinserta += EscapaTexto(A041) + "','" + EscapaTexto(A053) + "',1";
+                                Sinserta += "@max,@almacen,'" + EscapaTexto(DOC) + "','" + EscapaTexto(f_r) + "','" + EscapaTexto(sDocFunCode) + "','" +
+                                                EscapaTexto(sDocDocId) + "','" + EscapaTexto(sDocDateTime.Replace("T", " ").Substring(0, 15).Insert(11, ":").Insert(14, ":")) + "','";
+                                Sinserta += EscapaTexto(sDocReqId) + "','" + EscapaTexto(sDocReqDate.Replace("T", " ").Substring(0, 15).Insert(11, ":").Insert(14, ":")) + "','";
+                                Sinserta += EscapaTexto(sF_RRegId) + "','" + EscapaTexto(sF_RClassCode) + "','" + EscapaTexto(sF_RPartnerId) + "','";
+                                Sinserta += EscapaTexto(sF_RChainCode) + "','" + EscapaTexto(sF_RPartClassCode) + "','" + EscapaTexto(sF_RContactName) + "','";
+                                Sinserta += EscapaTexto(sF_REmail) + "','" + EscapaTexto(sF_RTelephone) + "','";
+                                Sinserta += EscapaTexto(sT_RRegId) + "','" + EscapaTexto(sT_RClassCode) + "','" + EscapaTexto(sT_RPartnerId) + "','";
+                                Sinserta += EscapaTexto(sT_RChainCode) + "','" + EscapaTexto(sT_RPartClassCode) + "','" + EscapaTexto(sT_RContactName) + "','";
+                                Sinserta += EscapaTexto(sT_REmail) + "','" + EscapaTexto(sT_RTelephone) + "','" + EscapaTexto(sS_FRegId) + "','" + EscapaTexto(sS_FPartnerCode) + "','";
+                                Sinserta += EscapaTexto(sS_FBusinessName) + "','" + EscapaTexto(sS_FTpAccount) + "','" + EscapaTexto(sS_FTpLocation) + "','" + EscapaTexto(sS_TRegId) + "','";
+                                Sinserta += EscapaTexto(sS_TClassCode) + "','" + EscapaTexto(sS_TPartName) + "','" + EscapaTexto(sS_TLocationCode) + "','" + EscapaTexto(sS_TLocation) + "','";
+                                Sinserta += EscapaTexto(sSORRegId) + "','" + EscapaTexto(sSOROrderNumber) + "','" + EscapaTexto(sSOROrderDate.Replace("T", " ").Substring(0, 15).Insert(11, ":").Insert(14, ":")) + "','";
+                                Sinserta += EscapaTexto(sSOROrderStatus) + "','" + EscapaTexto(sSORDocumentReference) + "','" + EscapaTexto(sSORRequestingOrder) + "','";
+                                Sinserta += EscapaTexto(sSORMerged) + "','" + EscapaTexto(sSORDutyPaid) + "','";
+                                Sinserta += EscapaTexto(sSORRoutingInformation) + "','" + EscapaTexto(sSOROrderReason) + "',1";
                                 Sinserta += ")";
 
                                 linea_truncada = "Armo el Query con los Datos del Archivo";
@@ -277,10 +277,10 @@ namespace PelvaVia
                                 Sinserta += "D3B12_SLIRegId,D3B12_SLILineNumber,D3B12_SLIClassificationCode,";
                                 Sinserta += "D3B12_SLIProductIdentification,D3B12_SLIUnit,";
                                 Sinserta += "D3B12_SLIHazardous,D3B12_SLIQuantityRequested,D3B12_SLIQuantityConfirmed,D3B12_SLIOrderStatus,D3B12_SLIOrderReason ) ";
-                                Sinserta += "values(@maxdet,@maxcab,'" + EscapaTexto(A042) + "','" + EscapaTexto(A043) + "','" + EscapaTexto(A048) + "',";
-                                Sinserta += "'" + EscapaTexto(A049) + "','" + EscapaTexto(A051) + "',";
-                                Sinserta += "'" + EscapaTexto(A052) + "','" + EscapaTexto(A050) + "','" + EscapaTexto(A044) + "',";
-                                Sinserta += "'" + EscapaTexto(A045) + "','" + EscapaTexto(A046) + "' ";
+                                Sinserta += "values(@maxdet,@maxcab,'" + EscapaTexto(sSLIRegId) + "','" + EscapaTexto(sSLILineNumber) + "','" + EscapaTexto(sSLIClassificationCode) + "',";
+                                Sinserta += "'" + EscapaTexto(sSLIProductIdentification) + "','" + EscapaTexto(sSLIUnit) + "',";
+                                Sinserta += "'" + EscapaTexto(sSLIHazardous) + "','" + EscapaTexto(sSLIQuantityRequested) + "','" + EscapaTexto(sSLIQuantityConfirmed) + "',";
+                                Sinserta += "'" + EscapaTexto(sSLIOrderStatus) + "','" + EscapaTexto(sSLIOrderReason) + "' ";
                                 Sinserta += ")";
 
                                 linea_truncada = "Paso el armado de datos del Detalle";
@@ -316,7 +316,7 @@ namespace PelvaVia
 
                 string result = "";
                 oPers.Sentencia = "select id_incidencia from fh_gestion..fh_incidencia " +
-                    " where  Inc_Identificador='" + A034.Trim().Replace("'", "''") + "' and id_entidad=173";
+                    " where  Inc_Identificador='" + sSOROrderNumber.Trim().Replace("'", "''") + "' and id_entidad=173";
                 DataSet ds = oPers.Muestra(DbTrans, DbConn);
                 if (ds.Tables[0].Rows.Count > 0)
                 {
@@ -324,21 +324,21 @@ namespace PelvaVia
                 }
                 linea_truncada = "Se recibio";
                 
-                if (A036a.Trim() == "Accepted")
+                if (sSOROrderStatus.Trim() == "Accepted")
                 {
-                    this.numero_orden = A034;
+                    this.numero_orden = sSOROrderNumber;
 
                     this.EnviaMensaje(this.Archivo, "3b12Acept", DbConn, DbTrans);
                     linea_truncada = "Se Ejecuto correctamente el envio de mail de Aceptacion";
                 }
                 else
                 {
-                    this.numero_orden = A034;
+                    this.numero_orden = sSOROrderNumber;
                     this.EnviaMensaje(this.Archivo, "3b12Cancel", DbConn, DbTrans);
 
                     linea_truncada = "Se Ejecuto correctamente el envio de mail de Cancelacion";
 
-                    oPers.Sentencia = "sp_b2b3b14 '" + A034.Trim().Replace("'", "''") + "',-1,1";
+                    oPers.Sentencia = "sp_b2b3b14 '" + sSOROrderNumber.Trim().Replace("'", "''") + "',-1,1";
                     oDsPRe = oPers.Muestra(DbTrans, DbConn);
                 }
                

@@ -421,21 +421,21 @@ namespace PelvaVia
                 }
 
                 //primero armamos el query para sacar el Cab donde se inserto
-                string elsOCAB = "-1";
+                string sIdCab = "-1";
                 // The most recent header for the order number is located by sorting on the id in
-                // descending order. If none is found, elsOCAB stays -1 and the update below
+                // descending order. If none is found, sIdCab stays -1 and the update below
                 // matches no row.
                 oPers.Sentencia = "select top 1 id_B2B_3B12_Cab  from B2B_3B12Cab  where  C3B12_SOROrderNumber=  '" + SOR_SOROrderNumber.Trim().Replace("'", "''") + "' order by 1 desc";
                 DataSet rsx = oPers.Muestra(tx, con);
                 if (rsx.Tables[0].Rows.Count > 0)
                 {
-                    elsOCAB = rsx.Tables[0].Rows[0]["id_B2B_3B12_Cab"].ToString();
+                    sIdCab = rsx.Tables[0].Rows[0]["id_B2B_3B12_Cab"].ToString();
                 }
 
                 // The translated text file path is recorded on the header. Single quotes are
                 // doubled so the path stays inside the string literal.
                 Sinserta = "update B2B_3B12CAB set C3B12_Archivo = '" + Pathdsk.Replace("'", "''") + "'";
-                Sinserta += "where id_B2B_3B12_Cab =" + elsOCAB;
+                Sinserta += "where id_B2B_3B12_Cab =" + sIdCab;
                 oPers.Sentencia = Sinserta;
                 oPers.Muestra(tx,con);
 

@@ -13,7 +13,7 @@ namespace PelvaVia
             bool fResult = false;
             string sXMLArma = "";
             string sProduct_Old = "";
-            string sQuery = "";
+            string sCierreContenedor = "";
             string sLineas = "";
             string sSerial = "";
             string sSerialLine = "";
@@ -270,12 +270,12 @@ namespace PelvaVia
                     {
                         if (iCont > 1)
                         {
-                            // Closes the previous line item before opening a new one. sQuery holds
+                            // Closes the previous line item before opening a new one. sCierreContenedor holds
                             // the closing QuantityInformation, ShippingContainerItem and
                             // ShippingContainer tags from the previous row, so it must be appended
                             // before "</ShipmentLineItem>". iCont is 1 only before the first line
                             // item, which keeps a stray closing tag out of the start.
-                            sLineas = sLineas + sQuery + "      </ShipmentLineItem>" + Environment.NewLine;
+                            sLineas = sLineas + sCierreContenedor + "      </ShipmentLineItem>" + Environment.NewLine;
                         }
                         sLineas = sLineas + "      <ShipmentLineItem>" + Environment.NewLine;
                         sLineas = sLineas + "         <GlobalProductUnitOfMeasureCode>Each</GlobalProductUnitOfMeasureCode>" + Environment.NewLine;
@@ -349,19 +349,19 @@ namespace PelvaVia
                     // Rebuilt on every row and appended only when the item closes, so the
                     // container quantity comes from the last row of each product group. The
                     // line-level shippedQuantity above uses the first row's Quantity.
-                    sQuery = "              <QuantityInformation>" + Environment.NewLine;
-                    sQuery = sQuery + "                <shippedQuantity>" + Environment.NewLine;
-                    sQuery = sQuery + "                  <ProductQuantity>" + drRowB["Quantity"].ToString() + "</ProductQuantity>" + Environment.NewLine;
-                    sQuery = sQuery + "              </shippedQuantity>" + Environment.NewLine;
-                    sQuery = sQuery + "              </QuantityInformation>" + Environment.NewLine;
-                    sQuery = sQuery + "            </ShippingContainerItem>" + Environment.NewLine;
-                    sQuery = sQuery + "         </ShippingContainer>" + Environment.NewLine;
+                    sCierreContenedor = "              <QuantityInformation>" + Environment.NewLine;
+                    sCierreContenedor = sCierreContenedor + "                <shippedQuantity>" + Environment.NewLine;
+                    sCierreContenedor = sCierreContenedor + "                  <ProductQuantity>" + drRowB["Quantity"].ToString() + "</ProductQuantity>" + Environment.NewLine;
+                    sCierreContenedor = sCierreContenedor + "              </shippedQuantity>" + Environment.NewLine;
+                    sCierreContenedor = sCierreContenedor + "              </QuantityInformation>" + Environment.NewLine;
+                    sCierreContenedor = sCierreContenedor + "            </ShippingContainerItem>" + Environment.NewLine;
+                    sCierreContenedor = sCierreContenedor + "         </ShippingContainer>" + Environment.NewLine;
                     // Written here, but nothing in this method reads it.
                     iContSerial = 0;
                 }
-                // Closes the last line item. If table 1 has no rows, sQuery is still empty and
+                // Closes the last line item. If table 1 has no rows, sCierreContenedor is still empty and
                 // this writes a lone "</ShipmentLineItem>" with no opening tag.
-                sLineas = sLineas + sQuery + "      </ShipmentLineItem>" + Environment.NewLine;
+                sLineas = sLineas + sCierreContenedor + "      </ShipmentLineItem>" + Environment.NewLine;
                 sXML = sXML + sLineas;
                 sXML = sXML + "   </ShipmentConfirmation>" + Environment.NewLine;
                 sXML = sXML + "   <thisDocumentGenerationDateTime>" + Environment.NewLine;

@@ -130,11 +130,11 @@ namespace PelvaVia
 
             string sCad;
 
-            IDbConnection sConex = new SqlConnection(@"server='" + Servidor + "'; user id='sa'; password='<password>'; database='" + BaseDatos + "'");
+            IDbConnection oConex = new SqlConnection(@"server='" + Servidor + "'; user id='sa'; password='<password>'; database='" + BaseDatos + "'");
 
-            sConex.Open();
+            oConex.Open();
 
-            tran = sConex.BeginTransaction();
+            tran = oConex.BeginTransaction();
             linea_truncada = "Obtendra el archivo: " + Archivo + " para procesar";
 
             if (!ObtieneArchivoaProcesar(Archivo))
@@ -143,12 +143,12 @@ namespace PelvaVia
                     + Archivo + " para procesar, por ";
                 mensajes = linea_truncada;
 
-                EnviaMensaje(Archivo, mensajes, sConex, tran);
+                EnviaMensaje(Archivo, mensajes, oConex, tran);
                 //finaliza transaccion
                 tran.Rollback();
-                sConex.Close();
+                oConex.Close();
                 tran = null;
-                sConex = null;
+                oConex = null;
                 return false;
             }
 
@@ -167,11 +167,11 @@ namespace PelvaVia
             #region Obtencion de parametros
             //Parametro de ruta destino para archivo xml
             oPers.Sentencia = "Select pag_valor from fh_gestion..FH_gestionparametro where pag_parametro= 'ID_b2b_rcv' ";
-            DataSet dsB2BPath = oPers.Muestra(tran, sConex);
+            DataSet dsB2BPath = oPers.Muestra(tran, oConex);
             ruta_archivos_xml = dsB2BPath.Tables[0].Rows[0][0].ToString().Trim();
 
             oPers.Sentencia = "Select pag_valor from fh_gestion..FH_gestionparametro where pag_parametro= 'ID_b2b_in' ";
-            dsB2BPath = oPers.Muestra(tran, sConex);
+            dsB2BPath = oPers.Muestra(tran, oConex);
             ruta_destino_txt = dsB2BPath.Tables[0].Rows[0][0].ToString().Trim();
             #endregion
 
@@ -184,9 +184,9 @@ namespace PelvaVia
             if (oTraductor.RunTraduction("CALRANEX", "MiviTec", "4B3", ruta_archivos_xml.Trim() + @"\" + Archivo) == false)
             {
                 linea_truncada = "Error al traducir el archivo xml";
-                EnviaMensaje(Archivo, linea_truncada, sConex, tran);
+                EnviaMensaje(Archivo, linea_truncada, oConex, tran);
                 tran.Rollback();
-                sConex.Close();
+                oConex.Close();
                 return false;
             }
 
@@ -211,7 +211,7 @@ namespace PelvaVia
             {
                 linea_truncada = "Entro a base de Datos para obtener la carpeta origen";
                 oPers.Sentencia = "select pag_valor from fh_gestion..fh_gestionparametro where pag_parametro ='ID_b2b_in'";
-                ds = oPers.Muestra(tran, sConex);
+                ds = oPers.Muestra(tran, oConex);
                 linea_truncada = "Se realizo primer Query de parametro";
                 if (ds.Tables[0].Rows.Count > 0)
                 {
@@ -325,7 +325,7 @@ namespace PelvaVia
 
                                 oPers.Sentencia = ReemplazaCaractersNoPermitidos(Sinserta);
 
-                                if (oPers.GuardaCab(sConex, tran) == true)
+                                if (oPers.GuardaCab(oConex, tran) == true)
                                 {
                                     bCabGuardada = true;
                                 }
@@ -354,7 +354,7 @@ namespace PelvaVia
 
                                 oPers.Sentencia = ReemplazaCaractersNoPermitidos(Sinserta);
 
-                                if (oPers.GuardaDet(sConex, tran) == false)
+                                if (oPers.GuardaDet(oConex, tran) == false)
                                 {
                                     booDET = false;
                                     booErrDet = true;
@@ -379,14 +379,14 @@ namespace PelvaVia
                 if (booDET == false || booErrDet)
                 {
                     tran.Rollback();
-                    sConex.Close();
+                    oConex.Close();
                     return false;
                 }
                 linea_truncada = "Entrara a ejecutar el Sp_B2B4B3";
                 #region "SP_B2B_4B3"
                 //Verificar,almacenar y consumir desde BD
                 oPers.Sentencia = "declare @resultado int; execute @resultado=Sp_B2B4B3 '" + CON_DocIdentifier.Replace("'", "''") + "'," + Entidad + ";select @resultado";
-                ds = oPers.Muestra(tran, sConex);
+                ds = oPers.Muestra(tran, oConex);
                 if (ds.Tables.Count > 0)
                 {
                     if (ds.Tables.Count == 2)
@@ -394,7 +394,7 @@ namespace PelvaVia
                         if (ds.Tables[1].Rows[0][0].ToString().Trim() == "100")
                         {
                             bool bCan = false;
-                            if (Genera3b3_4b3(CON_DocIdentifier, "SSG", ref bCan, sConex, tran) == true)
+                            if (Genera3b3_4b3(CON_DocIdentifier, "SSG", ref bCan, oConex, tran) == true)
                             {
                                 linea_truncada = "Genero archivo del 3b3 CANCEL correctamente ";
                                 Bitacora(linea_truncada);
@@ -428,10 +428,10 @@ namespace PelvaVia
                 #endregion
 
                 linea_truncada = "Se recibio";
-                EnviaMensaje(Archivo, linea_truncada, sConex, tran);
+                EnviaMensaje(Archivo, linea_truncada, oConex, tran);
                 bSW = true;
                 tran.Commit();
-                sConex.Close();
+                oConex.Close();
                 return bSW;
             }
             catch (Exception e)
@@ -443,8 +443,8 @@ namespace PelvaVia
 
                 string sSubProceso = "4B3 Lectura de Archivo";
 
-                EnviaMensaje(Archivo, mensajes, sConex, tran);
-                sConex.Close();
+                EnviaMensaje(Archivo, mensajes, oConex, tran);
+                oConex.Close();
             }
             return bSW;
         }

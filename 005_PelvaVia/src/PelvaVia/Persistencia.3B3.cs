@@ -34,7 +34,7 @@ namespace PelvaVia
 
 
             //cargar los valores de la traduccion
-            ATEB.Traductor.CallTraduction oborr = new ATEB.Traductor.CallTraduction();
+            ATEB.Traductor.CallTraduction oTraductor = new ATEB.Traductor.CallTraduction();
 
 
             try
@@ -284,10 +284,10 @@ namespace PelvaVia
                 linea_truncada = "Cerro el archivo de generacion";
                 // Replace changes every "txt" in the full path, folder names included, not only
                 // the extension.
-                oborr.FileNameResponse = fichero.Replace("txt", "xml");
+                oTraductor.FileNameResponse = fichero.Replace("txt", "xml");
 
                 //obtener las rutas de los MAPAS
-                oborr.MapsPath = "c:\\proyectos\\Calranex\\Maps\\CALRANEX";
+                oTraductor.MapsPath = "c:\\proyectos\\Calranex\\Maps\\CALRANEX";
 
                 // This only logs the size. Translation is attempted whether or not the file
                 // exists.
@@ -307,9 +307,9 @@ namespace PelvaVia
 
 
                 Bitacora("Traducira el archivo: " + fichero);
-                if (oborr.RunTraduction("MiviTec", "CALRANEX", "3B3", fichero) == false)
+                if (oTraductor.RunTraduction("MiviTec", "CALRANEX", "3B3", fichero) == false)
                 {
-                    strError = "Error al traducir: " + oborr.Error + "\n" + fichero + "     Orden:  " + Orden + "    Tipo:  " + Tipo;
+                    strError = "Error al traducir: " + oTraductor.Error + "\n" + fichero + "     Orden:  " + Orden + "    Tipo:  " + Tipo;
                     Bitacora(strError);
                     EnviaMensaje(fichero, strError, Oconecc, Trans);
                     // The exception only exists to jump to the catch. The caller then sees false,
@@ -350,7 +350,7 @@ namespace PelvaVia
 
                 Bitacora("Se actualiza en B2B_3B3CAB el nombre del archivo");
                 //actualizar la tabla de B2B_3B3Cab
-                 Sinserta = "update B2B_3B3CAB set C3B3_Archivo = '" + EscapaComillas(Path.GetFileName(oborr.FileNameResponse.Trim())) + "'";
+                 Sinserta = "update B2B_3B3CAB set C3B3_Archivo = '" + EscapaComillas(Path.GetFileName(oTraductor.FileNameResponse.Trim())) + "'";
                  Sinserta = Sinserta + "where C3B3_SSHOrderNumber='" + EscapaComillas(Orden) + "'";
                  Sinserta = Sinserta + " and C3B3_SSHShipCode='" + EscapaComillas(Tipo) + "'";
 
@@ -364,13 +364,13 @@ namespace PelvaVia
                  oPers.Muestra(Trans, Oconecc);                
 
                 //colocar la traduccion en el servidor para enviar
-                Bitacora("Se colocara el archivo" + Path.GetFileName(oborr.FileNameResponse.Trim()) + " en el servidor para enviar a CALRANEX");
+                Bitacora("Se colocara el archivo" + Path.GetFileName(oTraductor.FileNameResponse.Trim()) + " en el servidor para enviar a CALRANEX");
                 // A failure to place the file is reported through EnviaMensaje but does not fail
                 // the method. The update above has already stored the file name, and the method
                 // still returns true.
-                if (ColocaArchivoaEnviar(oborr.FileNameResponse) == false)
+                if (ColocaArchivoaEnviar(oTraductor.FileNameResponse) == false)
                 {
-                    linea_truncada = linea_truncada + "No se coloco el archivo: " + oborr.FileNameResponse + " en el servidor para enviar";
+                    linea_truncada = linea_truncada + "No se coloco el archivo: " + oTraductor.FileNameResponse + " en el servidor para enviar";
                     EnviaMensaje(Archivo, linea_truncada, Oconecc, Trans);
                 }
                 else

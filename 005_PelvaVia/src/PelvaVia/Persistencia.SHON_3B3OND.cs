@@ -155,7 +155,7 @@ namespace PelvaVia
                     }
                 }
 
-                bool generoPOD = false;//esta variable es para saber si el archivo POD  se genero se coloca true
+                bool bEncontroDatos = false;//Genera3b3 la deja en false cuando no encontro datos para generar el archivo 3b3
                 linea_truncada = "Ejecuto sp_b2b3b11 correctamente";
                 linea_truncada = "Se recibio";
                 EnviaMensaje(Archivo, linea_truncada, coneccion, All_Trans);
@@ -167,7 +167,7 @@ namespace PelvaVia
                 if (bSinStock == false)
                 {
                     Bitacora("Generara 3b3 (CONFIRM) SIR");
-                    if (Genera3b3(YourRefNumber, "SIR", ref generoPOD, coneccion, All_Trans))
+                    if (Genera3b3(YourRefNumber, "SIR", ref bEncontroDatos, coneccion, All_Trans))
                     {
                         Bitacora("Genero 3b3 (CONFIRM)  SIR");
                         linea_truncada = "Genero archivo del 3b3 CONFIRM correctamente ";
@@ -175,11 +175,11 @@ namespace PelvaVia
                         flag3B11 = true;
                     }
 
-                    if (generoPOD == false)
+                    if (bEncontroDatos == false)
                     {
                         Bitacora("Generara 3b3 SSG");
                         Bitacora("Conexion: " + coneccion.ConnectionString);
-                        if (Genera3b3(YourRefNumber, "SSG", ref generoPOD, coneccion, All_Trans))
+                        if (Genera3b3(YourRefNumber, "SSG", ref bEncontroDatos, coneccion, All_Trans))
                         {
                             Bitacora("Genero 3b3 SSG");
                             linea_truncada = "Genero archivo del 3b3 CANCEL correctamente ";
@@ -189,7 +189,7 @@ namespace PelvaVia
                     }
 
                     Bitacora("Generara 3b3 (ETA) ITF");
-                    if (Genera3b3(YourRefNumber, "ITF", ref generoPOD, coneccion, All_Trans))
+                    if (Genera3b3(YourRefNumber, "ITF", ref bEncontroDatos, coneccion, All_Trans))
                     {
                         Bitacora("Genero 3b3 ITF");
                         linea_truncada = "Genero archivo del 3b3 ETA correctamente ";
