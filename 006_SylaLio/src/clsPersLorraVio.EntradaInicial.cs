@@ -507,8 +507,8 @@ namespace SylaLio
                                         fechaCadEnt = PruebaXlsFile.GetCellValue(linea, 54).ToString();
                                         if (IsNumeric(fechaCadEnt))
                                         {
-                                            String anio ="20";
-                                            String anio2 = "10";
+                                            String siglo ="20";
+                                            String anioCorto = "10";
                                             fechaCadProd = DateTime.FromOADate(double.Parse(fechaCadEnt));
                                         }
                                         else
@@ -1047,7 +1047,7 @@ namespace SylaLio
 
                 //POner totales
                 int sRow = PruebaXlsFile.RowCount + 2;
-                int x = 0;
+                int sTotalBD = 0;
                 int sValosDet = 0;
                 int sValosEnt = 0;
                 foreach (OrdenEntrada oEntrada in colOrdenEntradas)
@@ -1082,17 +1082,17 @@ namespace SylaLio
                     }
 
                     sRow++;
-                    x += sValosEnt;
+                    sTotalBD += sValosEnt;
 
                 }
                 int sValLinea= colOrdenEntradas.TotalItemsOrdenesEntrada();
-                if (x != sValLinea)
+                if (sTotalBD != sValLinea)
                 {
                     sRow++;
                     PruebaXlsFile.SetCellValue(sRow, 1, "Total Archivo ");
                     PruebaXlsFile.SetCellValue(sRow, 2, sValLinea);
                     PruebaXlsFile.SetCellValue(sRow, 3, "Total Base de datos ");
-                    PruebaXlsFile.SetCellValue(sRow, 4, x);
+                    PruebaXlsFile.SetCellValue(sRow, 4, sTotalBD);
                     sRow++;
                     blTodoProcesado = false;
                 }

@@ -40,9 +40,9 @@ namespace SylaLio
             string Lote = "";
             string Serie = "";
             string BSERIE = "";
-            string SKU = "";
+            string Localizacion = "";
             string Descripcion = "";
-            string UPC = "";
+            string Producto = "";
             string NroParte = "";
             string Comentario = "";
             string ProductosNoEncontrados = "";
@@ -568,10 +568,10 @@ namespace SylaLio
                                         dtRef = Excel.GetCellValue(ExcelX, 54).ToString();
                                         if (IsNumeric(dtRef))
                                         {
-                                            string First15, Last15;
-                                            First15 = "20";
-                                            Last15 = "10";
-                                            dtConvertida = new DateTime(int.Parse(First15 + Last15), int.Parse(dtRef.Substring(3, 2)), int.Parse(dtRef.Substring(0, 2)));
+                                            string siglo, anioCorto;
+                                            siglo = "20";
+                                            anioCorto = "10";
+                                            dtConvertida = new DateTime(int.Parse(siglo + anioCorto), int.Parse(dtRef.Substring(3, 2)), int.Parse(dtRef.Substring(0, 2)));
 
                                         }
                                         else
@@ -680,9 +680,9 @@ namespace SylaLio
                             Paso = 20;
                             #region "Producto"
                             if (Excel.GetCellValue(ExcelX, 19) != null)
-                                UPC = Excel.GetCellValue(ExcelX, 19).ToString();
+                                Producto = Excel.GetCellValue(ExcelX, 19).ToString();
                             else
-                                UPC = "";
+                                Producto = "";
                             #endregion
 
                             Paso = 121;
@@ -726,17 +726,17 @@ namespace SylaLio
                             Paso = 125;
                             if (Excel.GetCellValue(ExcelX, 18) != null)//SKU
                             {
-                                SKU = Excel.GetCellValue(ExcelX, 18).ToString();
-                                Sentencia = "select localizacion from localizacion where localizacion='" + TextoSql(SKU) + "' and almacen=" + id_almacen;
+                                Localizacion = Excel.GetCellValue(ExcelX, 18).ToString();
+                                Sentencia = "select localizacion from localizacion where localizacion='" + TextoSql(Localizacion) + "' and almacen=" + id_almacen;
                                 DataSet dslocalizacion = this.BuscaInfo(tr,cx);
                                 if (dslocalizacion.Tables[0].Rows.Count == 0)
-                                    SKU = "";
+                                    Localizacion = "";
                                 else
-                                    SKU = dslocalizacion.Tables[0].Rows[0][0].ToString().Trim();
+                                    Localizacion = dslocalizacion.Tables[0].Rows[0][0].ToString().Trim();
                             }
                             else
                             {
-                                SKU = "";
+                                Localizacion = "";
                             }                
                             #endregion
                             #region "No. Parte"
@@ -986,7 +986,7 @@ namespace SylaLio
 
                             #region "Producto en catalogo"
                             Paso = 156;
-                            Sentencia = "select bserie,claveproducto from producto where upc='" + TextoSql(UPC.Trim()) + "'";
+                            Sentencia = "select bserie,claveproducto from producto where upc='" + TextoSql(Producto.Trim()) + "'";
                             DataSet dsProducto = this.BuscaInfo(tr,cx);
                             if (dsProducto.Tables[0].Rows.Count > 0)
                             {
@@ -1000,12 +1000,12 @@ namespace SylaLio
                                 else
                                 { SeriesRequeridas = "N"; }
                                 blProductoencontrado = true;
-                                UPC = dsProducto.Tables[0].Rows[0][1].ToString().Trim();
+                                Producto = dsProducto.Tables[0].Rows[0][1].ToString().Trim();
                             }
                             else
                             {
                                 //valida si tiene 0 el upc
-                                Sentencia = "select bserie,claveproducto from producto where upc='0" + TextoSql(UPC.Trim()) + "'";
+                                Sentencia = "select bserie,claveproducto from producto where upc='0" + TextoSql(Producto.Trim()) + "'";
                                 dsProducto = this.BuscaInfo(tr,cx);
                                 if (dsProducto.Tables[0].Rows.Count > 0)
                                 {
@@ -1019,7 +1019,7 @@ namespace SylaLio
                                     else
                                     { SeriesRequeridas = "N"; }
                                     blProductoencontrado = true;
-                                    UPC = dsProducto.Tables[0].Rows[0][1].ToString().Trim();
+                                    Producto = dsProducto.Tables[0].Rows[0][1].ToString().Trim();
                                 }
                                 else
                                 {
@@ -1080,7 +1080,7 @@ namespace SylaLio
                             }
                             
                             if (blnExisteDocumento == false && FlagSeries == false && blProductoencontrado == true && Double.Parse(Cantidad) > 0 
-                                && SKU.Trim().Length > 0 && Cliente.Trim().Length > 0 && blnCantidadCero == false && blnCantidadMenorCero == false && blFlag == true)
+                                && Localizacion.Trim().Length > 0 && Cliente.Trim().Length > 0 && blnCantidadCero == false && blnCantidadMenorCero == false && blFlag == true)
                             {
                                 blFlag = true;
 
@@ -1088,15 +1088,15 @@ namespace SylaLio
                                 objExcel = new ExcelItems();
 
                                 objExcel.NoOrdenEntrada = Int32.Parse(IDOrdenEntrada);
-                                objExcel.Producto = UPC;
+                                objExcel.Producto = Producto;
                                 objExcel.Cantidad = Int32.Parse(Cantidad);
                                 oe.Add(objExcel);
                                 #endregion
 
-                                Sentencia = "Sp_WebOrdenEntradaDetEdit "+IDOrdenEntrada+ ",'"+TextoSql(UPC.Trim())+"',"+Cantidad.Trim()+",1,"+IDPersona +
+                                Sentencia = "Sp_WebOrdenEntradaDetEdit "+IDOrdenEntrada+ ",'"+TextoSql(Producto.Trim())+"',"+Cantidad.Trim()+",1,"+IDPersona +
                                     ",'','"+TextoSql(Lote.ToUpper().Trim()) + "','"+TextoSql(Serie.ToUpper().Trim())+ "','"+TextoSql(Descripcion)+"',0.0,'',''," + NumeroSql(BSERIE.Trim()) +
                                     ",'"+SeriesRequeridas +"','"+
-                                    TextoSql(SKU.Trim()) + "'"+
+                                    TextoSql(Localizacion.Trim()) + "'"+
                                     ",0,'"+TextoSql(NroParte.Trim())+"',0,"+ PaisOrigen +","+ NumeroSql(ReferenciaBulto) +",'"+TextoSql(Nombre)+"',"+TipoUnidad+",'"+TextoSql(Poliza)+"'";
                                 this.bitacora(archivo, Sentencia);
 
@@ -1117,7 +1117,7 @@ namespace SylaLio
                                     Excel.SetCellValue(ExcelX, 45, "0");
                                     if (e.Message.IndexOf("DetEdit") > 0 || e.Message.IndexOf("T1") > 0)
                                     {
-                                        MSGDesplegar = "No Procesado porque el producto: " + UPC + " no existe en catalogo";
+                                        MSGDesplegar = "No Procesado porque el producto: " + Producto + " no existe en catalogo";
                                     }
                                     else 
                                     {
@@ -1132,12 +1132,12 @@ namespace SylaLio
                             else
                             {
                                 if (blProductoencontrado == false)
-                                    MSGDesplegar = "El producto: " + UPC + " no existe en catalogo";
+                                    MSGDesplegar = "El producto: " + Producto + " no existe en catalogo";
                                 if (FlagSeries == true)
                                     MSGDesplegar = "La serie: " + Serie + " ya existe en esta entrada";
                                 if (Int32.Parse(Cantidad) == 0)
                                     MSGDesplegar = "La cantidad no debe ser CERO";
-                                if (SKU.Trim().Length == 0)
+                                if (Localizacion.Trim().Length == 0)
                                     MSGDesplegar = "La ubicacion no existe";
                                 if (Cliente.Trim().Length == 0)
                                     MSGDesplegar = "No Existe el Cliente";
@@ -1161,10 +1161,10 @@ namespace SylaLio
                             if (dsControl != null && dsControl.Tables[0].Rows[0][0].ToString().Trim() != "")
                             {
                                 Paso = 34;
-                                ProductosNoEncontrados = ProductosNoEncontrados + UPC + ",";
+                                ProductosNoEncontrados = ProductosNoEncontrados + Producto + ",";
                                 cntInvalidos++;
                                 string path2 = archivo;
-                                this.bitacora(path2, "NO se proceso producto " + UPC + " Por la siguiente razon: " + dsControl.Tables[0].Rows[0][0].ToString().Trim() + "\nLinea " + ExcelCount.ToString());
+                                this.bitacora(path2, "NO se proceso producto " + Producto + " Por la siguiente razon: " + dsControl.Tables[0].Rows[0][0].ToString().Trim() + "\nLinea " + ExcelCount.ToString());
                                 throw new ArgumentNullException();
                             }
                             else

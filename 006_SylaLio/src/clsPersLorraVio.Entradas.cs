@@ -425,12 +425,12 @@ namespace SylaLio
             string sTemporada = "";
             string sObservaciones = "";
 
-            int iCol;
+            int iRenglon;
             int icolreporte = 0;
 
             int iError = 0;
 
-            int iRow = 0;
+            int iErrorCarga = 0;
 
             str_cnx = "server='" + Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
 
@@ -466,17 +466,17 @@ namespace SylaLio
                     Sentencia = "Delete  from " + DataBase.Trim() + "..catalogo";
                     int resultado1 = Ejecuta(cnx, transaccion);
 
-                    for (iCol = 2; iCol <= flxExcel.RowCount; iCol++)
+                    for (iRenglon = 2; iRenglon <= flxExcel.RowCount; iRenglon++)
                     {
-                        if (flxExcel.GetCellValue(iCol, 3) == null)
+                        if (flxExcel.GetCellValue(iRenglon, 3) == null)
                             break;
 
                         iError = 0;
 
                         //almacen
-                        if (flxExcel.GetCellValue(iCol, 2) != null)
+                        if (flxExcel.GetCellValue(iRenglon, 2) != null)
                         {
-                            sAlmacen = flxExcel.GetCellValue(iCol, 2).ToString();
+                            sAlmacen = flxExcel.GetCellValue(iRenglon, 2).ToString();
                             Sentencia = "select almacen from " + DataBase.Trim() + "..almacen where descripcion='" + EscapaTexto(sAlmacen) + "'";
                             Info1 = BuscaInfo();
                             if (Info1.Tables[0].Rows.Count > 0)
@@ -485,49 +485,49 @@ namespace SylaLio
                             }
                             else
                             {
-                                flxExcel.SetCellValue(iCol, 1, " Esta mal escrito el almacen");
+                                flxExcel.SetCellValue(iRenglon, 1, " Esta mal escrito el almacen");
                                 iError = 1;
-                                iRow = 1;
+                                iErrorCarga = 1;
                             }
                         }
                         else
                             sAlmacen = "";
 
                         //Producto
-                        if (flxExcel.GetCellValue(iCol, 3) != null)
+                        if (flxExcel.GetCellValue(iRenglon, 3) != null)
                         {
-                            sProducto = flxExcel.GetCellValue(iCol, 3).ToString();
+                            sProducto = flxExcel.GetCellValue(iRenglon, 3).ToString();
                             Sentencia = "select producto from " + DataBase.Trim() + "..producto where claveproducto='" + EscapaTexto(sProducto) + "'";
                             Info1 = BuscaInfo();
                             //sp_cargacatalogo busca el producto por su clave (Codigo)
                             if (Info1.Tables[0].Rows.Count == 0)
                             {
-                                flxExcel.SetCellValue(iCol, 1, " Esta mal escrito el producto");
+                                flxExcel.SetCellValue(iRenglon, 1, " Esta mal escrito el producto");
                                 iError = 1;
-                                iRow = 1;
+                                iErrorCarga = 1;
                             }
                         }
                         else
                         {
-                            flxExcel.SetCellValue(iCol, 1, " Es un dato necesario el producto");
+                            flxExcel.SetCellValue(iRenglon, 1, " Es un dato necesario el producto");
                             iError = 1;
-                            iRow = 1;
+                            iErrorCarga = 1;
                         }
 
                         //DescProducto
-                        if (flxExcel.GetCellValue(iCol, 4) != null)
-                            sDProducto = flxExcel.GetCellValue(iCol, 4).ToString();
+                        if (flxExcel.GetCellValue(iRenglon, 4) != null)
+                            sDProducto = flxExcel.GetCellValue(iRenglon, 4).ToString();
                         else
                         {
-                            flxExcel.SetCellValue(iCol, 1, " Es un dato necesario la descripción");
+                            flxExcel.SetCellValue(iRenglon, 1, " Es un dato necesario la descripción");
                             iError = 1;
-                            iRow = 1;
+                            iErrorCarga = 1;
                         }
 
                         //Familia
-                        if (flxExcel.GetCellValue(iCol, 5) != null)
+                        if (flxExcel.GetCellValue(iRenglon, 5) != null)
                         {
-                            sFamiliaPT = flxExcel.GetCellValue(iCol, 5).ToString();
+                            sFamiliaPT = flxExcel.GetCellValue(iRenglon, 5).ToString();
                             Sentencia = "select familiapt from " + DataBase.Trim() + "..familiapt where descripcion='" + EscapaTexto(sFamiliaPT) + "'";
                             Info1 = BuscaInfo();
                             if (Info1.Tables[0].Rows.Count > 0)
@@ -536,9 +536,9 @@ namespace SylaLio
                             }
                             else
                             {
-                                flxExcel.SetCellValue(iCol, 1, " Esta mal escrita la familia");
+                                flxExcel.SetCellValue(iRenglon, 1, " Esta mal escrita la familia");
                                 iError = 1;
-                                iRow = 1;
+                                iErrorCarga = 1;
                             }
                         }
                         else
@@ -547,67 +547,67 @@ namespace SylaLio
                         }
 
                         //collection
-                        if (flxExcel.GetCellValue(iCol, 6) != null)
-                            sCollection = flxExcel.GetCellValue(iCol, 6).ToString();
+                        if (flxExcel.GetCellValue(iRenglon, 6) != null)
+                            sCollection = flxExcel.GetCellValue(iRenglon, 6).ToString();
                         else
                             sCollection = "";
                         
 
-                        if (flxExcel.GetCellValue(iCol, 7) != null)
-                            sSubCollection = flxExcel.GetCellValue(iCol, 7).ToString();
+                        if (flxExcel.GetCellValue(iRenglon, 7) != null)
+                            sSubCollection = flxExcel.GetCellValue(iRenglon, 7).ToString();
                         else
                             sSubCollection = "";
 
-                        if (flxExcel.GetCellValue(iCol, 8) != null)
-                            sDepartamento = flxExcel.GetCellValue(iCol, 8).ToString();
+                        if (flxExcel.GetCellValue(iRenglon, 8) != null)
+                            sDepartamento = flxExcel.GetCellValue(iRenglon, 8).ToString();
                         else
                             sDepartamento = "";
 
-                        if (flxExcel.GetCellValue(iCol, 9) != null)
-                            sGrupoProducto = flxExcel.GetCellValue(iCol, 9).ToString();
+                        if (flxExcel.GetCellValue(iRenglon, 9) != null)
+                            sGrupoProducto = flxExcel.GetCellValue(iRenglon, 9).ToString();
                         else
                             sGrupoProducto = "";
 
                         //maximo
-                        if (flxExcel.GetCellValue(iCol, 10) != null)
+                        if (flxExcel.GetCellValue(iRenglon, 10) != null)
                         {
-                            sMaximo = flxExcel.GetCellValue(iCol, 10).ToString();
+                            sMaximo = flxExcel.GetCellValue(iRenglon, 10).ToString();
                             if (IsNumeric(sMaximo) == true)
                             {
-                                sMaximo = flxExcel.GetCellValue(iCol, 10).ToString();
+                                sMaximo = flxExcel.GetCellValue(iRenglon, 10).ToString();
                             }
                             else
                             {
-                                flxExcel.SetCellValue(iCol, 1, " Solo números en el campo maximo");
+                                flxExcel.SetCellValue(iRenglon, 1, " Solo números en el campo maximo");
                                 iError = 1;
-                                iRow = 1;
+                                iErrorCarga = 1;
                             }
                         }
                         else
                             sMaximo = "0";
 
                         //minimo
-                        if (flxExcel.GetCellValue(iCol, 11) != null)
+                        if (flxExcel.GetCellValue(iRenglon, 11) != null)
                         {
-                            sMinimo = flxExcel.GetCellValue(iCol, 11).ToString();
+                            sMinimo = flxExcel.GetCellValue(iRenglon, 11).ToString();
                             if (IsNumeric(sMinimo) == true)
                             {
-                                sMinimo = flxExcel.GetCellValue(iCol, 11).ToString();
+                                sMinimo = flxExcel.GetCellValue(iRenglon, 11).ToString();
                             }
                             else
                             {
-                                flxExcel.SetCellValue(iCol, 1, " Solo números en el campo minimo");
+                                flxExcel.SetCellValue(iRenglon, 1, " Solo números en el campo minimo");
                                 iError = 1;
-                                iRow = 1;
+                                iErrorCarga = 1;
                             }
                         }
                         else
                             sMinimo = "0";
 
                         //Marca
-                        if (flxExcel.GetCellValue(iCol, 12) != null)
+                        if (flxExcel.GetCellValue(iRenglon, 12) != null)
                         {
-                            sMarca = flxExcel.GetCellValue(iCol, 12).ToString();
+                            sMarca = flxExcel.GetCellValue(iRenglon, 12).ToString();
                             Sentencia = "select marca from " + DataBase.Trim() + "..marca where descripcion='" + EscapaTexto(sMarca) + "'";
                             Info1 = BuscaInfo();
                             if (Info1.Tables[0].Rows.Count > 0)
@@ -616,102 +616,102 @@ namespace SylaLio
                             }
                             else
                             {
-                                iRow = 1;
+                                iErrorCarga = 1;
                                 iError = 1;
-                                flxExcel.SetCellValue(iCol, 1, " Esta mal escrita la Marca");
+                                flxExcel.SetCellValue(iRenglon, 1, " Esta mal escrita la Marca");
                             }
                         }
                         else
                             sMarca = "0";
 
-                        if (flxExcel.GetCellValue(iCol, 13) != null)
-                            sBserie = flxExcel.GetCellValue(iCol, 13).ToString();
+                        if (flxExcel.GetCellValue(iRenglon, 13) != null)
+                            sBserie = flxExcel.GetCellValue(iRenglon, 13).ToString();
                         else
                             sBserie = "";
 
-                        if (flxExcel.GetCellValue(iCol, 14) != null)
-                            sModelo = flxExcel.GetCellValue(iCol, 14).ToString();
+                        if (flxExcel.GetCellValue(iRenglon, 14) != null)
+                            sModelo = flxExcel.GetCellValue(iRenglon, 14).ToString();
                         else
                             sModelo = "";
 
                         //iCosto
-                        if (flxExcel.GetCellValue(iCol, 15) != null)
+                        if (flxExcel.GetCellValue(iRenglon, 15) != null)
                         {
-                            sCosto = flxExcel.GetCellValue(iCol, 15).ToString();
+                            sCosto = flxExcel.GetCellValue(iRenglon, 15).ToString();
                             if (IsNumeric(sCosto) == true)
                             {
-                                sCosto = flxExcel.GetCellValue(iCol, 15).ToString();
+                                sCosto = flxExcel.GetCellValue(iRenglon, 15).ToString();
                             }
                             else
                             {
-                                flxExcel.SetCellValue(iCol, 1, " Solo números en el campo de costo");
+                                flxExcel.SetCellValue(iRenglon, 1, " Solo números en el campo de costo");
                                 iError = 1;
-                                iRow = 1;
+                                iErrorCarga = 1;
                             }
                         }
                         else
                             sCosto = "0";
 
                         //iPeso
-                        if (flxExcel.GetCellValue(iCol, 16) != null)
+                        if (flxExcel.GetCellValue(iRenglon, 16) != null)
                         {
-                            sPeso = flxExcel.GetCellValue(iCol, 16).ToString();
+                            sPeso = flxExcel.GetCellValue(iRenglon, 16).ToString();
                             if (IsNumeric(sPeso) == true)
                             {
-                                sPeso = flxExcel.GetCellValue(iCol, 16).ToString();
+                                sPeso = flxExcel.GetCellValue(iRenglon, 16).ToString();
                             }
                             else
                             {
-                                flxExcel.SetCellValue(iCol, 1, " Solo números en el campo de peso");
+                                flxExcel.SetCellValue(iRenglon, 1, " Solo números en el campo de peso");
                                 iError = 1;
-                                iRow = 1;
+                                iErrorCarga = 1;
                             }
                         }
                         else
                             sPeso = "0";
 
-                        if (flxExcel.GetCellValue(iCol, 17) != null)
-                            sCompanyCode = flxExcel.GetCellValue(iCol, 17).ToString();
+                        if (flxExcel.GetCellValue(iRenglon, 17) != null)
+                            sCompanyCode = flxExcel.GetCellValue(iRenglon, 17).ToString();
                         else
                             sCompanyCode = "";
 
-                        if (flxExcel.GetCellValue(iCol, 18) != null)
+                        if (flxExcel.GetCellValue(iRenglon, 18) != null)
                         {
-                            sContenidoreal = flxExcel.GetCellValue(iCol, 18).ToString();
+                            sContenidoreal = flxExcel.GetCellValue(iRenglon, 18).ToString();
                             if (IsNumeric(sContenidoreal) != true)
                             {
-                                flxExcel.SetCellValue(iCol, 1, " Solo números en el campo contenido real");
+                                flxExcel.SetCellValue(iRenglon, 1, " Solo números en el campo contenido real");
                                 iError = 1;
-                                iRow = 1;
+                                iErrorCarga = 1;
                             }
                         }
                         else
                             sContenidoreal = "0";
 
-                        if (flxExcel.GetCellValue(iCol, 19) != null)
+                        if (flxExcel.GetCellValue(iRenglon, 19) != null)
                         {
-                            sNumeroCajas = flxExcel.GetCellValue(iCol, 19).ToString();
+                            sNumeroCajas = flxExcel.GetCellValue(iRenglon, 19).ToString();
                             if (IsNumeric(sNumeroCajas) != true)
                             {
-                                flxExcel.SetCellValue(iCol, 1, " Solo números en el campo numero de cajas");
+                                flxExcel.SetCellValue(iRenglon, 1, " Solo números en el campo numero de cajas");
                                 iError = 1;
-                                iRow = 1;
+                                iErrorCarga = 1;
                             }
                         }
                         else
                             sNumeroCajas = "0";
 
-                        if (flxExcel.GetCellValue(iCol, 20) != null)
-                            sTemporada = flxExcel.GetCellValue(iCol, 20).ToString();
+                        if (flxExcel.GetCellValue(iRenglon, 20) != null)
+                            sTemporada = flxExcel.GetCellValue(iRenglon, 20).ToString();
                         else
                             sTemporada = "";
 
-                        if (flxExcel.GetCellValue(iCol, 21) != null)
-                            sObservaciones = flxExcel.GetCellValue(iCol, 21).ToString();
+                        if (flxExcel.GetCellValue(iRenglon, 21) != null)
+                            sObservaciones = flxExcel.GetCellValue(iRenglon, 21).ToString();
                         else
                             sObservaciones = "";
 
-                        icolreporte = iCol;
+                        icolreporte = iRenglon;
 
                         //Borra actualiza
                         if (iError == 0)
@@ -741,11 +741,11 @@ namespace SylaLio
                             int resultado = Ejecuta(cnx, transaccion);
                             if (resultado == 0)
                             {
-                                iRow = 1;
-                                flxExcel.SetCellValue(iCol, 1, "Error al insertar en la tabla de catalogo");
+                                iErrorCarga = 1;
+                                flxExcel.SetCellValue(iRenglon, 1, "Error al insertar en la tabla de catalogo");
                             }
                             else
-                                flxExcel.SetCellValue(iCol, 1, "Producto correcto");
+                                flxExcel.SetCellValue(iRenglon, 1, "Producto correcto");
                         }
                     }
 
@@ -756,7 +756,7 @@ namespace SylaLio
                         int resultado2 = Ejecuta(cnx, transaccion);
                         if (resultado2 == 0)
                         {
-                            iRow = 1;
+                            iErrorCarga = 1;
                             flxExcel.SetCellValue(1, 25, "Error al ejecutar el sp");
                         }
                         else
@@ -765,7 +765,7 @@ namespace SylaLio
                         }
                     }
 
-                    if (iRow == 1)
+                    if (iErrorCarga == 1)
                     {
                         flxExcel.Save("c:\\tmp\\log_" + filename);
                         transaccion.Rollback();

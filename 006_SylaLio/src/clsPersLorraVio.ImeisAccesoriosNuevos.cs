@@ -28,8 +28,8 @@ namespace SylaLio
             string TipoMateria = "";
             string Descripcion = "";
             string Eslabon = "";
-            string cuenta = "";
-            int cargaexitosa = 0;
+            string idImportacion = "";
+            int cargafallida = 0;
             int linea = 0;
             int existe = 0;
             int consecutivo=0;
@@ -66,7 +66,7 @@ namespace SylaLio
                         return false;
                     }
 
-                    cargaexitosa = 0; 
+                    cargafallida = 0; 
                     for (int x = 2; x <= xls.RowCount; x++)
                     {
                         existe = 0;
@@ -129,7 +129,7 @@ namespace SylaLio
                            if (dc.Tables[0].Rows.Count == 0)
                            {
                                xls.SetCellValue(x, 14, "No esta dado de alta el cliente");
-                               cargaexitosa = 1;
+                               cargafallida = 1;
                                existe = 1;
                            }
                            else
@@ -140,7 +140,7 @@ namespace SylaLio
                         else
                         {
                             xls.SetCellValue(x, 21, "Es necesario el punto de servicio");
-                            cargaexitosa = 1;
+                            cargafallida = 1;
                             existe = 1;
                         }
 
@@ -181,60 +181,60 @@ namespace SylaLio
                                 {
                                     if (RsultadoOpImp.Tables[0].Rows[0]["Error"].ToString().Trim()=="0")
                                     {
-                                        cuenta = RsultadoOpImp.Tables[0].Rows[0]["id_imp"].ToString().Trim();
-                                        Sentencia = "execute sp_CargaImeisDet " + cuenta + ",'" + Descripcion.Trim().Replace("'","") + "','" + TipoMateria.Trim().Replace("'", "''") + "','" + Eslabon.Trim().Replace("'", "''") + "','" + NumeroFactura.Trim().Replace("'", "''") + "'";
+                                        idImportacion = RsultadoOpImp.Tables[0].Rows[0]["id_imp"].ToString().Trim();
+                                        Sentencia = "execute sp_CargaImeisDet " + idImportacion + ",'" + Descripcion.Trim().Replace("'","") + "','" + TipoMateria.Trim().Replace("'", "''") + "','" + Eslabon.Trim().Replace("'", "''") + "','" + NumeroFactura.Trim().Replace("'", "''") + "'";
                                         DataSet detalleop = BuscaInfo(con_trans, con);
                                         if (detalleop.Tables[0].Rows.Count>0 )
                                         {
                                             if (detalleop.Tables[0].Rows[0]["Error"].ToString().Trim() == "0")
                                             {
-                                                cuenta = detalleop.Tables[0].Rows[0]["imp_det"].ToString().Trim();
+                                                idImportacion = detalleop.Tables[0].Rows[0]["imp_det"].ToString().Trim();
                                             }
                                             else
                                             {
-                                                cargaexitosa = 1;
+                                                cargafallida = 1;
                                                 xls.SetCellValue(x, 21, "Hubo un error al guardar el detalle");
                                             }
 
                                         }
                                         else
                                         {
-                                            cargaexitosa = 1;
+                                            cargafallida = 1;
                                             xls.SetCellValue(x, 21, "Hubo un error al guardar el detalle");
                                         }
                                     }
                                     else
                                     {
-                                        cargaexitosa = 1;
+                                        cargafallida = 1;
                                         xls.SetCellValue(x, 21, "Hubo un error al guardar la cabecera");
                                     }
                                 } 
                                 else
                                 {
-                                    cargaexitosa = 1;
+                                    cargafallida = 1;
                                     xls.SetCellValue(x, 21, "Hubo un error al guardar la cabecera");
                                 }
                             }
                             else
                             {
-                                cuenta = exiteorden.Tables[0].Rows[0]["id_importacion"].ToString();
-                                Sentencia = "execute sp_CargaImeisDet " + cuenta + ",'" + Descripcion.Trim().Replace("'", "") + "','" + TipoMateria.Trim().Replace("'", "''") + "','" + Eslabon.Trim().Replace("'", "''") + "','" + NumeroFactura.Trim().Replace("'", "''") + "'";
+                                idImportacion = exiteorden.Tables[0].Rows[0]["id_importacion"].ToString();
+                                Sentencia = "execute sp_CargaImeisDet " + idImportacion + ",'" + Descripcion.Trim().Replace("'", "") + "','" + TipoMateria.Trim().Replace("'", "''") + "','" + Eslabon.Trim().Replace("'", "''") + "','" + NumeroFactura.Trim().Replace("'", "''") + "'";
                                 DataSet detalleop = BuscaInfo(con_trans, con);
                                 if (detalleop.Tables[0].Rows.Count>0)
                                 {
                                     if (detalleop.Tables[0].Rows[0]["error"].ToString().Trim() == "0")
                                     {
-                                        cuenta = detalleop.Tables[0].Rows[0]["imp_det"].ToString().Trim();
+                                        idImportacion = detalleop.Tables[0].Rows[0]["imp_det"].ToString().Trim();
                                     }
                                     else
                                     {
-                                        cargaexitosa = 1;
+                                        cargafallida = 1;
                                         xls.SetCellValue(x, 21, "Hubo un error al guardar el detalle");
                                     }
                                 }
                                 else
                                 {
-                                    cargaexitosa = 1;
+                                    cargafallida = 1;
                                     xls.SetCellValue(x, 21, "Hubo un error al guardar el detalle");
                                 }
                             }
@@ -243,7 +243,7 @@ namespace SylaLio
                         #endregion
                     }
 
-                    if (cargaexitosa == 1)
+                    if (cargafallida == 1)
                     {
                         xls.Save("c:\\tmp\\log_" + filename);
                         con_trans.Rollback();
@@ -260,12 +260,12 @@ namespace SylaLio
                     {
                         if (resuldistri.Tables[consecutivo].Rows[0]["error"].ToString().Trim() == "1")
                         {
-                            cargaexitosa = 1;
+                            cargafallida = 1;
                         }
                     }
                     else
                     {
-                        cargaexitosa = 1;
+                        cargafallida = 1;
                     }
 
                     for (int x = 2; x <= xls.RowCount; x++)
@@ -282,7 +282,7 @@ namespace SylaLio
                         }
                     }
 
-                    if (cargaexitosa == 1)
+                    if (cargafallida == 1)
                     {
                         xls.Save("c:\\tmp\\log_" + filename);
                         con_trans.Rollback();
@@ -325,8 +325,8 @@ namespace SylaLio
             string Fecha = "";
             string Descripcion = "";
             string Eslabon="";
-            string cuenta = "";
-            int cargaexitosa = 0;
+            string idImportacion = "";
+            int cargafallida = 0;
             int linea = 0;
             int existe = 0;
             int consecutivo=0;
@@ -356,7 +356,7 @@ namespace SylaLio
                         return false;
                     }
 
-                    cargaexitosa = 0;
+                    cargafallida = 0;
                     for (int x = 2; x <= xls.RowCount; x++)
                     {
                         existe = 0;
@@ -409,7 +409,7 @@ namespace SylaLio
                             if (dc.Tables[0].Rows.Count == 0)
                             {
                                 xls.SetCellValue(x, 14, "No esta dado de alta el cliente");
-                                cargaexitosa = 1;
+                                cargafallida = 1;
                                 existe = 1;
                             }
                             else
@@ -420,7 +420,7 @@ namespace SylaLio
                         else
                         {
                             xls.SetCellValue(x, 21, "Es necesario el punto de servicio");
-                            cargaexitosa = 1;
+                            cargafallida = 1;
                             existe = 1;
                         }
 
@@ -462,61 +462,61 @@ namespace SylaLio
                                 {
                                     if (RsultadoOpImp.Tables[0].Rows[0]["Error"].ToString().Trim() == "0")
                                     {
-                                        cuenta = RsultadoOpImp.Tables[0].Rows[0]["id_imp"].ToString().Trim();
-                                        Sentencia = "execute sp_CargaImeisDet " + cuenta + ",'" + Descripcion.Trim().Replace("'","") + "','" + Eslabon.Trim().Replace("'", "''") + "','','" + NumeroFactura.Trim().Replace("'", "''") + "'";
+                                        idImportacion = RsultadoOpImp.Tables[0].Rows[0]["id_imp"].ToString().Trim();
+                                        Sentencia = "execute sp_CargaImeisDet " + idImportacion + ",'" + Descripcion.Trim().Replace("'","") + "','" + Eslabon.Trim().Replace("'", "''") + "','','" + NumeroFactura.Trim().Replace("'", "''") + "'";
                                         DataSet detalleop = BuscaInfo(con_trans, con);
                                         if (detalleop.Tables[0].Rows.Count>0 )
                                         {
                                             if (detalleop.Tables[0].Rows[0]["Error"].ToString().Trim() == "0")
                                             {
-                                                cuenta = (detalleop.Tables[0].Rows[0]["imp_det"].ToString().Trim());
+                                                idImportacion = (detalleop.Tables[0].Rows[0]["imp_det"].ToString().Trim());
                                             }
                                             else
                                             {
-                                                cargaexitosa = 1;
+                                                cargafallida = 1;
                                                 xls.SetCellValue(x, 21, "Hubo un error al guardar el detalle");
                                             }
 
                                         }
                                         else
                                         {
-                                            cargaexitosa = 1;
+                                            cargafallida = 1;
                                             xls.SetCellValue(x, 21, "Hubo un error al guardar el detalle");
                                         }
                                     }
                                     else
                                     {
 
-                                        cargaexitosa = 1;
+                                        cargafallida = 1;
                                         xls.SetCellValue(x, 21, "Hubo un error al guardar la cabecera");
                                     }
                                 }
                                 else
                                 {
-                                    cargaexitosa = 1;
+                                    cargafallida = 1;
                                     xls.SetCellValue(x, 21, "Hubo un error al guardar la cabecera");
                                 }
                             }
                             else
                             {
-                                cuenta = exiteorden.Tables[0].Rows[0]["id_importacion"].ToString();
-                                Sentencia = "execute sp_CargaImeisDet " + cuenta + ",'" + Descripcion.Trim().Replace("'", "") + "','" + Eslabon.Trim().Replace("'", "''") + "','','" + NumeroFactura.Trim().Replace("'", "''") + "'";
+                                idImportacion = exiteorden.Tables[0].Rows[0]["id_importacion"].ToString();
+                                Sentencia = "execute sp_CargaImeisDet " + idImportacion + ",'" + Descripcion.Trim().Replace("'", "") + "','" + Eslabon.Trim().Replace("'", "''") + "','','" + NumeroFactura.Trim().Replace("'", "''") + "'";
                                 DataSet detalleop = BuscaInfo(con_trans, con);
                                 if (detalleop.Tables[0].Rows.Count>0 )
                                 {
                                     if (detalleop.Tables[0].Rows[0]["error"].ToString().Trim() == "0")
                                     {
-                                        cuenta = detalleop.Tables[0].Rows[0]["imp_det"].ToString().Trim();
+                                        idImportacion = detalleop.Tables[0].Rows[0]["imp_det"].ToString().Trim();
                                     }
                                     else
                                     {
-                                        cargaexitosa = 1;
+                                        cargafallida = 1;
                                         xls.SetCellValue(x, 21, "Hubo un error al guardar el detalle");
                                     }
                                 }
                                 else
                                 {
-                                    cargaexitosa = 1;
+                                    cargafallida = 1;
                                     xls.SetCellValue(x, 21, "Hubo un error al guardar el detalle");
                                 }
                             }
@@ -525,7 +525,7 @@ namespace SylaLio
                         #endregion
                     }
 
-                    if (cargaexitosa == 1)
+                    if (cargafallida == 1)
                     {
                         xls.Save("c:\\tmp\\log_" + filename);
                         con_trans.Rollback();
@@ -543,12 +543,12 @@ namespace SylaLio
                         if (resuldistri.Tables[consecutivo].Rows[0]["error"].ToString().Trim() == "1")
                         {
                             xls.SetCellValue(2, 15, "Error al generar las ordenes de distribucion");
-                            cargaexitosa = 1;
+                            cargafallida = 1;
                         }
                     }
                     else
                     {
-                        cargaexitosa = 1;
+                        cargafallida = 1;
                     }
 
                     for (int x = 2; x <= xls.RowCount; x++)
@@ -565,7 +565,7 @@ namespace SylaLio
                         }
                     }
 
-                    if (cargaexitosa == 1)
+                    if (cargafallida == 1)
                     {
                         xls.Save("c:\\tmp\\log_" + filename);
                         con_trans.Rollback();

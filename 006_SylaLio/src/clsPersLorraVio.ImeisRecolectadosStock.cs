@@ -26,7 +26,7 @@ namespace SylaLio
             string ruta = @"c:\tmp\";
             string IdCatalogo = "";
             string IdCatalogo2 = "";
-            string Hostname = "";
+            string IdImportacion = "";
             string imei2 = "";
             string Reserva = "";
             string cliente = "";
@@ -153,9 +153,9 @@ namespace SylaLio
                                 {
                                     if (dsCab.Tables[0].Rows[0]["Error"].ToString().Trim() == "0")
                                     {
-                                        Hostname = dsCab.Tables[0].Rows[0]["id_imp"].ToString().Trim();
+                                        IdImportacion = dsCab.Tables[0].Rows[0]["id_imp"].ToString().Trim();
 
-                                        Sentencia = "execute sp_CargaImeisDet " + Hostname + ",'" + imei2.Trim().Replace("'", "") + "','" + IdCatalogo.Trim().Replace("'", "''") + "','" + Concepto.Trim().Replace("'", "''") + "','" + Folio.Trim().Replace("'", "''") + "'";
+                                        Sentencia = "execute sp_CargaImeisDet " + IdImportacion + ",'" + imei2.Trim().Replace("'", "") + "','" + IdCatalogo.Trim().Replace("'", "''") + "','" + Concepto.Trim().Replace("'", "''") + "','" + Folio.Trim().Replace("'", "''") + "'";
                                         DataSet dsDet = BuscaInfo(dbtr, dbCon);
                                         if (dsDet.Tables[0].Rows.Count > 0)
                                         {
@@ -190,8 +190,8 @@ namespace SylaLio
                             else
                             {
                                 //Existe la importacion sin incidencia
-                                Hostname = dsExiste.Tables[0].Rows[0]["id_importacion"].ToString();
-                                Sentencia = "execute sp_CargaImeisDet " + Hostname + ",'" + imei2.Trim().Replace("'", "") + "','" + IdCatalogo.Trim().Replace("'", "''") + "','" + Concepto.Trim().Replace("'", "''") + "','" + Folio.Trim().Replace("'", "''") + "'";
+                                IdImportacion = dsExiste.Tables[0].Rows[0]["id_importacion"].ToString();
+                                Sentencia = "execute sp_CargaImeisDet " + IdImportacion + ",'" + imei2.Trim().Replace("'", "") + "','" + IdCatalogo.Trim().Replace("'", "''") + "','" + Concepto.Trim().Replace("'", "''") + "','" + Folio.Trim().Replace("'", "''") + "'";
                                 DataSet dsDet = BuscaInfo(dbtr, dbCon);
                                 if (dsDet.Tables[0].Rows.Count > 0)
                                 {
@@ -293,7 +293,7 @@ namespace SylaLio
             string ruta = @"c:\tmp\";
             string IdCatalogo = "";
             string IdCatalogo2 = "";
-            string Hostname = "";
+            string IdImportacion = "";
             string imei2 = "";
             string Reserva = "";
             string cliente = "";
@@ -415,8 +415,8 @@ namespace SylaLio
                                 {
                                     if (dsCab.Tables[0].Rows[0]["Error"].ToString().Trim() == "0")
                                     {
-                                        Hostname = dsCab.Tables[0].Rows[0]["id_imp"].ToString().Trim();
-                                        Sentencia = "execute sp_CargaImeisDet " + Hostname + ",'" + imei2.Trim().Replace("'", "") + "','" + IdCatalogo.Trim().Replace("'", "''") + "','" + Concepto.Trim().Replace("'", "''") + "','" + Folio.Trim().Replace("'", "''") + "'";
+                                        IdImportacion = dsCab.Tables[0].Rows[0]["id_imp"].ToString().Trim();
+                                        Sentencia = "execute sp_CargaImeisDet " + IdImportacion + ",'" + imei2.Trim().Replace("'", "") + "','" + IdCatalogo.Trim().Replace("'", "''") + "','" + Concepto.Trim().Replace("'", "''") + "','" + Folio.Trim().Replace("'", "''") + "'";
                                         DataSet dsDet = BuscaInfo(dbtr, dbCon);
                                         if (dsDet.Tables[0].Rows.Count > 0)
                                         {
@@ -450,8 +450,8 @@ namespace SylaLio
                             }
                             else
                             {
-                                Hostname = dsExiste.Tables[0].Rows[0]["id_importacion"].ToString();
-                                Sentencia = "execute sp_CargaImeisDet " + Hostname + ",'" + imei2.Trim().Replace("'", "") + "','" + IdCatalogo.Trim().Replace("'", "''") + "','" + Concepto.Trim().Replace("'", "''") + "','" + Folio.Trim().Replace("'", "''") + "'";
+                                IdImportacion = dsExiste.Tables[0].Rows[0]["id_importacion"].ToString();
+                                Sentencia = "execute sp_CargaImeisDet " + IdImportacion + ",'" + imei2.Trim().Replace("'", "") + "','" + IdCatalogo.Trim().Replace("'", "''") + "','" + Concepto.Trim().Replace("'", "''") + "','" + Folio.Trim().Replace("'", "''") + "'";
                                 DataSet dsDet = BuscaInfo(dbtr, dbCon);
                                 if (dsDet.Tables[0].Rows.Count > 0)
                                 {

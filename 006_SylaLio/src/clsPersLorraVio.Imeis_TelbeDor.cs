@@ -31,9 +31,9 @@ namespace SylaLio
         
             string Hoja02 = "";
             string Folio = "";
-            string Hora = "";
-            string Tipo = "";
-            string SueldoDiario = "";
+            string imei = "";
+            string marca = "";
+            string modelo = "";
             string imsi_acc = "";
             string iccid_acc = "";
             string imp_cliente = "";
@@ -44,7 +44,7 @@ namespace SylaLio
 
             int fil = 0;
             int REG = 0;
-            int numerroGx = 0;
+            int cargafallida = 0;
 
         
 
@@ -75,7 +75,7 @@ namespace SylaLio
                       return false;
                     }
 
-                    numerroGx = 0;
+                    cargafallida = 0;
 
                     for (int iRow = 2; iRow <= xls.RowCount; iRow++)
                     {
@@ -113,7 +113,7 @@ namespace SylaLio
                                 
                                 //No existe Cliente
                                 xls.SetCellValue(iRow, 14, "No esta dado de alta el cliente");
-                                numerroGx = 1;
+                                cargafallida = 1;
                                  REG = 1;
                             }
                             else
@@ -124,7 +124,7 @@ namespace SylaLio
                         else
                         {
                             xls.SetCellValue(iRow, 14, "Es necesario el punto de servicio");
-                            numerroGx = 1;
+                            cargafallida = 1;
                             REG = 1;
                         }
 
@@ -166,34 +166,34 @@ namespace SylaLio
 
                          if (xls.GetCellValue(iRow, 7) != null)
                          {
-                             Hora = (xls.GetCellValue(iRow, 7)).ToString();
+                             imei = (xls.GetCellValue(iRow, 7)).ToString();
 
                          }
                          else
                          {
-                             Hora = "";
+                             imei = "";
                          }
          
                          if (xls.GetCellValue(iRow, 8) != null)
                          {
 
-                             Tipo = (xls.GetCellValue(iRow, 8)).ToString();
+                             marca = (xls.GetCellValue(iRow, 8)).ToString();
                          }
                          else
                          {
-                              Tipo = "0";
+                              marca = "0";
                          }
 
                          if (xls.GetCellValue(iRow, 9) != null)
                          {
 
-                             SueldoDiario = (xls.GetCellValue(iRow, 9)).ToString();
+                             modelo = (xls.GetCellValue(iRow, 9)).ToString();
 
 
                          }
                          else
                          {
-                             SueldoDiario = "0";
+                             modelo = "0";
                          }
 
                          if (xls.GetCellValue(iRow, 10) != null)
@@ -229,7 +229,7 @@ namespace SylaLio
 
                                         Sentencia = "execute sp_CargaImeisDet @p0,@p1,@p2,@p3,@p4";
                                        
-                                        DataSet oDSDatosConsultas3 = BuscaInfoParametros(oDbTransaction, oDbConnection, id_imp, Hora.Trim().Replace("'", ""), SueldoDiario.Trim(), Tipo.Trim(), Folio.Trim());
+                                        DataSet oDSDatosConsultas3 = BuscaInfoParametros(oDbTransaction, oDbConnection, id_imp, imei.Trim().Replace("'", ""), modelo.Trim(), marca.Trim(), Folio.Trim());
 
                                         if (oDSDatosConsultas3.Tables[0].Rows.Count > 0)
                                         {
@@ -240,14 +240,14 @@ namespace SylaLio
                                             }
                                             else
                                             {
-                                                numerroGx = 1;
+                                                cargafallida = 1;
                                                 xls.SetCellValue(iRow, 21, "Hubo un error al guardar el detalle");
 
                                             }
                                         }
                                         else
                                         {
-                                            numerroGx = 1;
+                                            cargafallida = 1;
                                             xls.SetCellValue(iRow, 21, "Hubo un error al guardar el detalle");
 
                                         }
@@ -255,14 +255,14 @@ namespace SylaLio
                                     }
                                     else
                                     {
-                                        numerroGx = 1;
+                                        cargafallida = 1;
                                         xls.SetCellValue(iRow, 21, "Hubo un error al guardar la cabecera");
                                     }
 
                                 }
                                 else
                                 {
-                                    numerroGx = 1;
+                                    cargafallida = 1;
                                     xls.SetCellValue(iRow, 21, "Hubo un error al guardar la cabecera");
 
                                 }
@@ -274,7 +274,7 @@ namespace SylaLio
                                 id_importacion = oDSDatosConsultasimp.Tables[0].Rows[0]["id_importacion"].ToString();
 
                                 Sentencia = "execute sp_CargaImeisDet @p0,@p1,@p2,@p3,@p4";
-                                DataSet oDSDatosConsultas2 = BuscaInfoParametros(oDbTransaction, oDbConnection, id_importacion, Hora.Trim().Replace("'", ""), SueldoDiario.Trim(), Tipo.Trim(), Folio.Trim());
+                                DataSet oDSDatosConsultas2 = BuscaInfoParametros(oDbTransaction, oDbConnection, id_importacion, imei.Trim().Replace("'", ""), modelo.Trim(), marca.Trim(), Folio.Trim());
 
                                 if (oDSDatosConsultas2.Tables[0].Rows.Count > 0)
                                 {
@@ -285,14 +285,14 @@ namespace SylaLio
                                     }
                                     else
                                     {
-                                        numerroGx = 1;
+                                        cargafallida = 1;
                                         xls.SetCellValue(iRow, 21, "Hubo un error al guardar el detalle");
                                     }
 
                                 }
                                 else
                                 {
-                                    numerroGx = 1;
+                                    cargafallida = 1;
                                     xls.SetCellValue(iRow, 21, "Hubo un error al guardar el detalle");
                                 }
 
@@ -304,7 +304,7 @@ namespace SylaLio
                        
                     }
 
-                    if (numerroGx == 1)
+                    if (cargafallida == 1)
                     {
                         xls.Save("c:\\tmp\\log_" + strPathFileNameEntOrg);
                         oDbTransaction.Rollback(); oDbConnection.Close();
@@ -322,12 +322,12 @@ namespace SylaLio
                         {
                             //Ocurrio un error al generar Ordenes de Distribucion
                             xls.SetCellValue(2, 15, "Error al generar las ordenes de distribucion");
-                            numerroGx = 1;
+                            cargafallida = 1;
                         }
                     }
                     else
                     {
-                        numerroGx = 1;
+                        cargafallida = 1;
                     }
 
                     //Buscar Numero de Orden de Distribucion
@@ -353,7 +353,7 @@ namespace SylaLio
 
 
 
-                    if (numerroGx == 1)
+                    if (cargafallida == 1)
                     {
                         xls.Save("c:\\tmp\\log_" + strPathFileNameEntOrg);
                         oDbTransaction.Rollback(); oDbConnection.Close();
@@ -407,7 +407,7 @@ namespace SylaLio
             int control = 0;
             int fil = 0;
             int REG = 0;
-            int numerroGx = 0;
+            int cargafallida = 0;
 
 
 
@@ -521,7 +521,7 @@ namespace SylaLio
                         {
                             xls.SetCellValue(iRow, 12, "Es necesario el ticket");
                             REG = 1;
-                            numerroGx = 1;
+                            cargafallida = 1;
                         }
 
                         if (Folio != ticket)
@@ -539,7 +539,7 @@ namespace SylaLio
                         {
                         xls.SetCellValue(iRow, 12, "Es necesario el os");
                             REG = 1;
-                            numerroGx = 1;
+                            cargafallida = 1;
                         }
 
                         if (xls.GetCellValue(iRow, 3) != null)
@@ -561,7 +561,7 @@ namespace SylaLio
                       
                             xls.SetCellValue(iRow, 12, "Es necesario el cac");
                             REG = 1;
-                            numerroGx = 1;
+                            cargafallida = 1;
                         }
 
                         if (xls.GetCellValue(iRow, 5) != null)
@@ -572,7 +572,7 @@ namespace SylaLio
                         {
                             xls.SetCellValue(iRow, 12, "Es necesario el cac");
                             REG = 1;
-                            numerroGx = 1;
+                            cargafallida = 1;
                         }
 
 
@@ -615,7 +615,7 @@ namespace SylaLio
                         {
                             xls.SetCellValue(iRow, 12, "Es necesario el operador");
                             REG = 1;
-                            numerroGx = 1;
+                            cargafallida = 1;
                         }
 
                         if (xls.GetCellValue(iRow, 8) != null)
@@ -649,7 +649,7 @@ namespace SylaLio
                         {
                             xls.SetCellValue(iRow, 12, "Es necesario el operador");
                             REG = 1;
-                            numerroGx = 1;
+                            cargafallida = 1;
                         }
 
 
@@ -663,7 +663,7 @@ namespace SylaLio
                                  if (estatus == "NO RECOLECTADO" && inc=="")
                                  {
                                      xls.SetCellValue(iRow, 12, "Es necesaria la incidencia");
-                                     numerroGx = 1;
+                                     cargafallida = 1;
                                  }
                                  else
                                  {
@@ -684,14 +684,14 @@ namespace SylaLio
                                          else
                                          {
                                              xls.SetCellValue(iRow, 12, "Datos No Guardados " + oDSDatosConsultas2.Tables[0].Rows[0]["error"].ToString().Trim());
-                                             numerroGx = 1;
+                                             cargafallida = 1;
 
                                          }
                                      }
                                      else
                                      {
                                          xls.SetCellValue(iRow, 12, "Datos No Guardados");
-                                         numerroGx = 1;
+                                         cargafallida = 1;
                                      }
 
                                      
@@ -701,7 +701,7 @@ namespace SylaLio
                              {
                                  //Error
                                  xls.SetCellValue(iRow, 12, "Incongruencia en los Datos");
-                                 numerroGx = 1;
+                                 cargafallida = 1;
                              }
                                  
                          }
@@ -709,7 +709,7 @@ namespace SylaLio
                          ticket = Folio;
                     }
 
-                    if (numerroGx == 1)
+                    if (cargafallida == 1)
                     {
                         xls.Save("c:\\tmp\\log_" + strPathFileNameEntOrg);
                         oDbTransaction.Rollback(); oDbConnection.Close();

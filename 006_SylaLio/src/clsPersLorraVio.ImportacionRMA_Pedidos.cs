@@ -165,7 +165,7 @@ namespace SylaLio
                               "Documentos","Cantidad Docs.","Total cajas + FC","Total cajas","Caja Tipo A","Caja Tipo B","Caja tipo mini B","Interplast","Caja tipo mini A","Caja tipo C","Cubicaje pedidos normales","Total Unidades FC","Referencia FC",
                               "Descripción Referencia FC","Cantidad FC","Cubicaje Pedidos FC"};
             bool exito = false;
-            bool mande = false;
+            bool cargafallida = false;
             DataSet dst = null;
             Sentencia = "select  * from "+Cuenta+"..importacioncab where imp_Archivo like '%" + EscapaTexto(Path.GetFileName(archivo)) + "%'";
             dst = BuscaInfo(idMatriz, cnMatriz);
@@ -281,15 +281,15 @@ namespace SylaLio
                     dsConsulta = BuscaInfo(idMatriz, cnMatriz);
                     if (dsConsulta.Tables[0].Rows.Count == 0)
                     {
-                        mande = true;
+                        cargafallida = true;
                         xls.SetCellValue(a, 34, "No se encontro el documento " + p.Documentos.Replace("A", "").Replace(" ", "").Replace("-", "") + " en la base de datos");
                     }
                     a++;
                 }
 
                 if (rows < ped.Count)
-                    mande = true;
-                if (mande)
+                    cargafallida = true;
+                if (cargafallida)
                 {
                     idMatriz.Rollback();
                     xls.Save("c:\\tmp\\logPedidos" + Path.GetFileName(archivo));

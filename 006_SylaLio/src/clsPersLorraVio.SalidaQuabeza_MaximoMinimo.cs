@@ -20,10 +20,10 @@ namespace SylaLio
             string _cordendeventa = "";
             string _cCliente = "";
             string _cProducto = "";
-            string _cData1 = "";
-            string _cData3 = "";
+            string _cClaveProducto = "";
+            string _cKg = "";
             string _nCantasis = "";
-            string _cData2 = "";
+            string _cLote = "";
             string _cCustomer = "";
             string _cNoCajas = "";
             string _cKgPorCaja = "";
@@ -115,9 +115,9 @@ namespace SylaLio
                         if (xlsData.GetCellValue(row, 2) != null) { _cordendeventa = xlsData.GetCellValue(row, 2).ToString(); } else { xlsData.SetCellValue(row, 13, "Es necesario el número de orden"); _nerrorRow = 1; _nerror = 1; }
                         if (xlsData.GetCellValue(row, 3) != null) { _cCliente = xlsData.GetCellValue(row, 3).ToString(); Sentencia = "select cliente from cliente where razonsocial ='" + SqlTexto(_cCliente.Trim()) + "'"; DataSet dsBuscaIDCLie = BuscaInfo(oTrans, oConn); if (dsBuscaIDCLie.Tables[0].Rows.Count == 0) { xlsData.SetCellValue(row, 13, "No existe el cliente"); _nerrorRow = 1; _nerror = 1; } } else { xlsData.SetCellValue(row, 13, "Es necesario el cliente"); _nerrorRow = 1; _nerror = 1; }
                         if (xlsData.GetCellValue(row, 4) != null) { _cProducto = xlsData.GetCellValue(row, 4).ToString(); }
-                        if (xlsData.GetCellValue(row, 5) != null) { _cData1 = xlsData.GetCellValue(row, 5).ToString(); Sentencia = "select claveproducto,pesokilogramos from producto with(nolock) where claveproducto='" + SqlTexto(_cData1) + "'"; DataSet dsBuscaData1 = BuscaInfo(oTrans, oConn); if (dsBuscaData1.Tables[0].Rows.Count == 0) { xlsData.SetCellValue(row, 13, "No existe el producto"); _nerrorRow = 1; _nerror = 1; } else { if (dsBuscaData1.Tables[0].Rows[0]["pesokilogramos"].ToString() == "0.00") { xlsData.SetCellValue(row, 13, "El producto tiene el peso en 0 en catalogo"); _nerrorRow = 1; _nerror = 1; } } } else { xlsData.SetCellValue(row, 13, "Es necesario la clave de producto"); _nerrorRow = 1; _nerror = 1; }
-                        if (xlsData.GetCellValue(row, 6) != null) { _cData3 = xlsData.GetCellValue(row, 6).ToString(); } else { xlsData.SetCellValue(row, 13, "Es necesario los kg"); _nerrorRow = 1; _nerror = 1; }
-                        if (xlsData.GetCellValue(row, 7) != null) { _cData2 = xlsData.GetCellValue(row, 7).ToString(); } else { xlsData.SetCellValue(row, 13, "Es necesario el lote"); _nerrorRow = 1; _nerror = 1; }
+                        if (xlsData.GetCellValue(row, 5) != null) { _cClaveProducto = xlsData.GetCellValue(row, 5).ToString(); Sentencia = "select claveproducto,pesokilogramos from producto with(nolock) where claveproducto='" + SqlTexto(_cClaveProducto) + "'"; DataSet dsBuscaData1 = BuscaInfo(oTrans, oConn); if (dsBuscaData1.Tables[0].Rows.Count == 0) { xlsData.SetCellValue(row, 13, "No existe el producto"); _nerrorRow = 1; _nerror = 1; } else { if (dsBuscaData1.Tables[0].Rows[0]["pesokilogramos"].ToString() == "0.00") { xlsData.SetCellValue(row, 13, "El producto tiene el peso en 0 en catalogo"); _nerrorRow = 1; _nerror = 1; } } } else { xlsData.SetCellValue(row, 13, "Es necesario la clave de producto"); _nerrorRow = 1; _nerror = 1; }
+                        if (xlsData.GetCellValue(row, 6) != null) { _cKg = xlsData.GetCellValue(row, 6).ToString(); } else { xlsData.SetCellValue(row, 13, "Es necesario los kg"); _nerrorRow = 1; _nerror = 1; }
+                        if (xlsData.GetCellValue(row, 7) != null) { _cLote = xlsData.GetCellValue(row, 7).ToString(); } else { xlsData.SetCellValue(row, 13, "Es necesario el lote"); _nerrorRow = 1; _nerror = 1; }
                         if (xlsData.GetCellValue(row, 8) != null) { _cCustomer = xlsData.GetCellValue(row, 8).ToString(); } else { xlsData.SetCellValue(row, 13, "Es necesario el customer"); _nerrorRow = 1; _nerror = 1; }
                         if (xlsData.GetCellValue(row, 9) != null) { _cNoCajas = xlsData.GetCellValue(row, 9).ToString(); }
                         if (xlsData.GetCellValue(row, 10) != null) { _cKgPorCaja = xlsData.GetCellValue(row, 10).ToString(); }
@@ -129,7 +129,7 @@ namespace SylaLio
                             {
                                 //Inserta detalle
                                 _cID_GEN = dsBuscaIDGen.Tables[0].Rows[0]["id_importacion"].ToString();
-                                Sentencia = "execute sp_importacionDetSalidas " + _cID_GEN + ",'" + SqlTexto(_cData1.Trim()) + "','" + SqlTexto(_cProducto.Trim()) + "'," + SqlNumero(_cData3) + ",'" + SqlTexto(_cData2) + "','" + SqlTexto(_cNoCajas) + "','" + SqlTexto(_cKgPorCaja) + "'";
+                                Sentencia = "execute sp_importacionDetSalidas " + _cID_GEN + ",'" + SqlTexto(_cClaveProducto.Trim()) + "','" + SqlTexto(_cProducto.Trim()) + "'," + SqlNumero(_cKg) + ",'" + SqlTexto(_cLote) + "','" + SqlTexto(_cNoCajas) + "','" + SqlTexto(_cKgPorCaja) + "'";
                                 DataSet dsDetSal = BuscaInfo(oTrans, oConn);
                                 if (dsDetSal.Tables[0].Rows.Count > 0)
                                 {
@@ -162,7 +162,7 @@ namespace SylaLio
                                     {
                                         _cID_Nuevo = dsCreaCab.Tables[0].Rows[0]["maxId"].ToString().Trim();
                                         //Inserta detalle
-                                        Sentencia = "execute sp_importacionDetSalidas " + _cID_Nuevo + ",'" + SqlTexto(_cData1.Trim()) + "','" + SqlTexto(_cProducto.Trim()) + "'," + SqlNumero(_cData3) + ",'" + SqlTexto(_cData2) + "','" + SqlTexto(_cNoCajas) + "','" + SqlTexto(_cKgPorCaja) + "'";
+                                        Sentencia = "execute sp_importacionDetSalidas " + _cID_Nuevo + ",'" + SqlTexto(_cClaveProducto.Trim()) + "','" + SqlTexto(_cProducto.Trim()) + "'," + SqlNumero(_cKg) + ",'" + SqlTexto(_cLote) + "','" + SqlTexto(_cNoCajas) + "','" + SqlTexto(_cKgPorCaja) + "'";
                                         DataSet dsDetSal = BuscaInfo(oTrans, oConn);
                                         if (dsDetSal.Tables[0].Rows.Count > 0)
                                         {
@@ -252,11 +252,11 @@ namespace SylaLio
         {
             string rutaTemporal = @"c:\tmp\";
             //Datos Importacion Cab
-            string _cData1 = "";
-            string _cData2 = "";
-            string _cData3 = "";
-            string _cData4 = "";
-            string _cData5 = "";
+            string _cClaveProducto = "";
+            string _cGrupo = "";
+            string _cDescripcion = "";
+            string _cMinimo = "";
+            string _cMaximo = "";
             //Datos Temporales
             int NumEntradas = 0;
             int _nNOError = 0;
@@ -312,15 +312,15 @@ namespace SylaLio
                         _nError = 0;
                         if (xlsData.GetCellValue(rowI, 1) == null) { break; }
                         //Trae datos de excel
-                        if (xlsData.GetCellValue(rowI, 1) != null) { _cData1 = xlsData.GetCellValue(rowI, 1).ToString(); } else { xlsData.SetCellValue(rowI, 7, " Es necesario la claveproducto"); _nError = 1; }
-                        if (xlsData.GetCellValue(rowI, 2) != null) { _cData2 = xlsData.GetCellValue(rowI, 2).ToString(); } else { xlsData.SetCellValue(rowI, 7, " Es necesario el grupo"); _nError = 1; }
-                        if (xlsData.GetCellValue(rowI, 3) != null) { _cData3 = xlsData.GetCellValue(rowI, 3).ToString(); }
-                        if (xlsData.GetCellValue(rowI, 4) != null) { _cData4 = xlsData.GetCellValue(rowI, 4).ToString(); } else { xlsData.SetCellValue(rowI, 7, " Es necesario el minimo"); _nError = 1; }
-                        if (xlsData.GetCellValue(rowI, 5) != null) { _cData5 = xlsData.GetCellValue(rowI, 5).ToString(); } else { xlsData.SetCellValue(rowI, 7, " Es necesario el maximo"); _nError = 1; }
+                        if (xlsData.GetCellValue(rowI, 1) != null) { _cClaveProducto = xlsData.GetCellValue(rowI, 1).ToString(); } else { xlsData.SetCellValue(rowI, 7, " Es necesario la claveproducto"); _nError = 1; }
+                        if (xlsData.GetCellValue(rowI, 2) != null) { _cGrupo = xlsData.GetCellValue(rowI, 2).ToString(); } else { xlsData.SetCellValue(rowI, 7, " Es necesario el grupo"); _nError = 1; }
+                        if (xlsData.GetCellValue(rowI, 3) != null) { _cDescripcion = xlsData.GetCellValue(rowI, 3).ToString(); }
+                        if (xlsData.GetCellValue(rowI, 4) != null) { _cMinimo = xlsData.GetCellValue(rowI, 4).ToString(); } else { xlsData.SetCellValue(rowI, 7, " Es necesario el minimo"); _nError = 1; }
+                        if (xlsData.GetCellValue(rowI, 5) != null) { _cMaximo = xlsData.GetCellValue(rowI, 5).ToString(); } else { xlsData.SetCellValue(rowI, 7, " Es necesario el maximo"); _nError = 1; }
 
                         if (_nError == 0)
                         {
-                            Sentencia = "execute sp_ImpMaximoMinimo '" + SqlTexto(_cData1.Trim()) + "','" + SqlTexto(_cData2) + "','" + SqlTexto(_cData3.Trim()) + "'," + SqlNumero(_cData4) + "," + SqlNumero(_cData5) + ",'" + SqlTexto(nombreArchivo.Trim()) + "'";
+                            Sentencia = "execute sp_ImpMaximoMinimo '" + SqlTexto(_cClaveProducto.Trim()) + "','" + SqlTexto(_cGrupo) + "','" + SqlTexto(_cDescripcion.Trim()) + "'," + SqlNumero(_cMinimo) + "," + SqlNumero(_cMaximo) + ",'" + SqlTexto(nombreArchivo.Trim()) + "'";
                             DataSet dsExeSp = BuscaInfo(oTrans, oConn);
                             if (dsExeSp.Tables[0].Rows.Count > 0)
                             {

@@ -600,17 +600,17 @@ namespace SylaLio
         /// <summary>
         /// MuestraPrioridades
         /// </summary>
-        /// <param name="ocboModulos"></param>
-        public void MuestraPrioridades(DropDownList ocboModulos)
+        /// <param name="ocboPrioridades"></param>
+        public void MuestraPrioridades(DropDownList ocboPrioridades)
         {
             strSQL = "select * from fh_prioridad";
-            ocboModulos.Items.Clear();
-            ocboModulos.Items.Add("");
+            ocboPrioridades.Items.Clear();
+            ocboPrioridades.Items.Add("");
             System.Data.DataSet ds = BuscaInfo(0);
             foreach (System.Data.DataRow dr in ds.Tables[0].Rows)
             {
                 ListItem it = new ListItem(dr["pri_nombre"].ToString(), dr["id_prioridad"].ToString());
-                ocboModulos.Items.Add(it);
+                ocboPrioridades.Items.Add(it);
             }
         }
         /// <summary>
