@@ -221,88 +221,88 @@ namespace SylaLio
 
             dsTemp = new DataSet(); 
             dsReporte = new DataSet();
-            String lsBase = "";
+            String lsTabla = "";
             String ruta_plantilla = "c:/SylaLioPlantillas";
             DataTable dtConsulta;
 
                 if (fsReporte == "Reporte Apartado Series")
                 {
-                    lsBase = "Inv" ;
+                    lsTabla = "Inv" ;
                     Session["lsDataset"] = "Inv";
                     this.lsExcel = ruta_plantilla + "/FH_WebRpt_ReporteApartadoSeries.xls";
                 }
 
                 if (fsReporte == "Reporte de Reubicaciones")
                 {
-                    lsBase = "Inv" ;
+                    lsTabla = "Inv" ;
                     Session["lsDataset"] = "Inv";
                     this.lsExcel = ruta_plantilla + "/FH_WebRpt_ReportedeReubicaciones.xls";
                 }
 
                 if (fsReporte == "ReporteFacturacionDistribucion")
                 {
-                    lsBase = "Inv";
+                    lsTabla = "Inv";
                     Session["lsDataset"] = "Inv";
                     this.lsExcel = ruta_plantilla + "/ReporteFacturacionDistribucion.xls";
         		}
 
                 if (fsReporte == "ReporteBWSeries")
                 {
-                    lsBase = "Inv";
+                    lsTabla = "Inv";
                     Session["lsDataset"] = "Inv";
                     this.lsExcel = ruta_plantilla + "/ReporteBWSeries.xls";
                 }
                 
                 if (fsReporte == "ReporteMpSeries")
                 {
-                    lsBase = "Inv";
+                    lsTabla = "Inv";
                     Session["lsDataset"] = "Inv";
                     this.lsExcel = ruta_plantilla + "/ReporteMPSeries.xls";
                 }
                 
                 if (fsReporte == "ReporteSeries") {
-                    lsBase = "Inv";
+                    lsTabla = "Inv";
                     Session["lsDataset"] = "Inv";
                     this.lsExcel = ruta_plantilla + "/ReporteSeries.xls";
                 }
                 
                 if (fsReporte == "ListaEmpaqueEmbarque")
                {
-                    lsBase = "Inv";
+                    lsTabla = "Inv";
                     Session["lsDataset"] = "Inv";
                     this.lsExcel = ruta_plantilla + "/ListaEmpaqueEmbarque.xls";
                 }
                 
                 if (fsReporte == "OrdenSalidaManual")
                 {
-                    lsBase = "Inv";
+                    lsTabla = "Inv";
                     Session["lsDataset"] = "Inv";
                     this.lsExcel = ruta_plantilla + "/OrdenSalidaManual.xls";
                 }
 
                 if (fsReporte == "ReporteNotaCarga")
                 {
-                    lsBase = "Inv";
+                    lsTabla = "Inv";
                     Session["lsDataset"] = "Inv";
                     this.lsExcel = ruta_plantilla + "/ReporteNotaCarga.xls";
                 }
 
                 if (fsReporte == "ReporteDiferencias")
                 {
-                    lsBase = "Inv";
+                    lsTabla = "Inv";
                     Session["lsDataset"] = "Inv";
                     this.lsExcel = ruta_plantilla + "/ReporteDiferencias.xls";
                 }
 
                 if (fsReporte == "CalranexReporteRecolecciones") {
-                    lsBase = "CalranexReporteRecolecciones";
-                    Session["lsDataset"] = lsBase;
+                    lsTabla = "CalranexReporteRecolecciones";
+                    Session["lsDataset"] = lsTabla;
                     this.lsExcel = ruta_plantilla + "/CalranexReporteRecolecciones.xls";
                 }
                 
                 if (fsReporte == "Consulta Kardex") {
-                    lsBase = "Kardex" ;
-                    Session["lsDataset"] = lsBase ;
+                    lsTabla = "Kardex" ;
+                    Session["lsDataset"] = lsTabla ;
                     if (Session["sBase"].ToString().ToUpper() != "FH_TALTEDEX")
                     {
                         if (Session["lang"].ToString().Trim() != null)
@@ -328,8 +328,8 @@ namespace SylaLio
                 }
 
                 if (fsReporte == "Consulta E/S") {
-                    lsBase = "EntSal" ;
-                    Session["lsDataset"] = lsBase ;
+                    lsTabla = "EntSal" ;
+                    Session["lsDataset"] = lsTabla ;
                     if (Session["lang"].ToString().Trim() != null)
                     {
                         lsExcel = ruta_plantilla + "/FH_WebRpt_EntradasSalidas.xls";
@@ -341,8 +341,8 @@ namespace SylaLio
                 }
 
                 if (fsReporte == "Inventario") {
-                    lsBase = "Inv" ;
-                    Session["lsDataset"] = lsBase ;
+                    lsTabla = "Inv" ;
+                    Session["lsDataset"] = lsTabla ;
                     if (Session["lang"].ToString().Trim() != null)
                     {
                         lsExcel = ruta_plantilla + "/FH_WebRpt_Inventario.xls";
@@ -354,8 +354,8 @@ namespace SylaLio
                 }
 
                 if (fsReporte == "Consumo") {
-                    lsBase = "Consumos" ;
-                    Session["lsDataset"] = lsBase ;
+                    lsTabla = "Consumos" ;
+                    Session["lsDataset"] = lsTabla ;
                     if (Session["lang"].ToString().Trim() != null)
                     {
                         lsExcel = ruta_plantilla + "/FH_WebRpt_Consumos.xls";
@@ -367,8 +367,8 @@ namespace SylaLio
                 }
 
                 if (fsReporte == "Antigüedad de Inventario") {
-                    lsBase = "Antiguedad" ;
-                    Session["lsDataset"] = lsBase ;
+                    lsTabla = "Antiguedad" ;
+                    Session["lsDataset"] = lsTabla ;
                     if (Session["sBase"].ToString().ToUpper() == "FH_QUABEZA")
                     {
                         if (Session["lang"].ToString().Trim() != null)
@@ -394,8 +394,8 @@ namespace SylaLio
                 }
 
                 if (fsReporte == "Ent. vs Sal.") {
-                    lsBase = "EntVSSal" ;
-                    Session["lsDataset"] = lsBase ;
+                    lsTabla = "EntVSSal" ;
+                    Session["lsDataset"] = lsTabla ;
                     if (Session["lang"].ToString().Trim() != null)
                     {
                         this.lsExcel = ruta_plantilla + "/FH_WebRpt_EntradasvsSalidas.xls";
@@ -407,8 +407,8 @@ namespace SylaLio
                 }
 
                 if (fsReporte == "Inv. Por Modelo Pantalon") {
-                    lsBase = "InvPorTalla" ;
-                    Session["lsDataset"] = lsBase ;
+                    lsTabla = "InvPorTalla" ;
+                    Session["lsDataset"] = lsTabla ;
                     if (Session["lang"].ToString().Trim() != null)
                     {
                         this.lsExcel = ruta_plantilla + "/FH_WebRpt_InvPorTallaPant.xls";
@@ -420,8 +420,8 @@ namespace SylaLio
                 }
 
                 if (fsReporte == "Inv. Por Modelo Pantalon Corto") {
-                    lsBase = "InvPorTalla" ;
-                    Session["lsDataset"] = lsBase ;
+                    lsTabla = "InvPorTalla" ;
+                    Session["lsDataset"] = lsTabla ;
                     if (Session["lang"].ToString().Trim() != null)
                     {
                         this.lsExcel = ruta_plantilla + "/FH_WebRpt_InvPorTallaPantCorto.xls";
@@ -433,8 +433,8 @@ namespace SylaLio
                 }
 
                 if (fsReporte == "Inv. Por Modelo Camisa") {
-                    lsBase = "InvPorTalla" ;
-                    Session["lsDataset"] = lsBase ;
+                    lsTabla = "InvPorTalla" ;
+                    Session["lsDataset"] = lsTabla ;
                     if (Session["lang"].ToString().Trim() != null)
                     {
                         this.lsExcel = ruta_plantilla + "/FH_WebRpt_InvPorTallaCamisa.xls";
@@ -446,8 +446,8 @@ namespace SylaLio
                 }
 
                 if (fsReporte == "Orden de Salida") {
-                    lsBase = "Salidas" ;
-                    Session["lsDataset"] = lsBase ;
+                    lsTabla = "Salidas" ;
+                    Session["lsDataset"] = lsTabla ;
                     if (Session["lang"].ToString().Trim() != null)
                     {
                         this.lsExcel = ruta_plantilla + "/FH_WebRpt_ServiciosSalida.xls";
@@ -459,8 +459,8 @@ namespace SylaLio
                 }
 
                 if (fsReporte == "Cajas Scan") {
-                    lsBase = "Consulta" ;
-                    Session["lsDataset"] = lsBase ;
+                    lsTabla = "Consulta" ;
+                    Session["lsDataset"] = lsTabla ;
                     if (Session["lang"].ToString().Trim() != null)
                     {
                         if (Session["sBase"].ToString() == "FH_ZENSATEC")
@@ -486,8 +486,8 @@ namespace SylaLio
                 }
 
                 if (fsReporte == "Pallet Scan") {
-                    lsBase = "Consulta" ;
-                    Session["lsDataset"] = lsBase ;
+                    lsTabla = "Consulta" ;
+                    Session["lsDataset"] = lsTabla ;
                     if (Session["lang"].ToString().Trim() != null)
                     {
                         this.lsExcel = ruta_plantilla + "/FH_WebRpt_PalletScaneados.es-MX.xls";
@@ -499,8 +499,8 @@ namespace SylaLio
                 }
 
                 if (fsReporte == "Reporte Tipo3 Detallado")	{
-                    lsBase = "Consulta" ;
-                    Session["lsDataset"] = lsBase ;
+                    lsTabla = "Consulta" ;
+                    Session["lsDataset"] = lsTabla ;
                     if (Session["lang"].ToString().Trim() != null)
                     {
                         this.lsExcel = ruta_plantilla + "/FH_WebRpt_Tipo3Detallado.es-MX.xls";
@@ -512,8 +512,8 @@ namespace SylaLio
                 }
 
                 if (fsReporte == "Reporte Tipo3")	{
-                    lsBase = "Consulta" ;
-                    Session["lsDataset"] = lsBase ;
+                    lsTabla = "Consulta" ;
+                    Session["lsDataset"] = lsTabla ;
                     if (Session["lang"].ToString().Trim() != null)
                     {
                         this.lsExcel = ruta_plantilla + "/FH_WebRpt_Tipo3.es-MX.xls";
@@ -525,8 +525,8 @@ namespace SylaLio
                 }
 
                 if (fsReporte == "Servicios") {
-                    lsBase = "Servicio";
-                    Session["lsDataset"] = lsBase;
+                    lsTabla = "Servicio";
+                    Session["lsDataset"] = lsTabla;
                     if (Session["lang"].ToString().Trim() != null) {
                         this.lsExcel = ruta_plantilla + "/FH_WebRpt_ServicioDetallado.xls";
                     }
@@ -537,8 +537,8 @@ namespace SylaLio
                 }
 
                 if (fsReporte == "Orden de Salida Remision") {
-                    lsBase = "Remision" ;
-                    Session["lsDataset"] = lsBase ;
+                    lsTabla = "Remision" ;
+                    Session["lsDataset"] = lsTabla ;
                     if (Session["lang"].ToString().Trim() != null)
                     {
                         this.lsExcel = ruta_plantilla + "/FH_WebRpt_ServiciosRemision.xls";
@@ -550,8 +550,8 @@ namespace SylaLio
                 }
 
                 if (fsReporte == "Orden de Entrada") {
-                    lsBase = "ServicioEntradas";
-                    Session["lsDataset"] = lsBase;
+                    lsTabla = "ServicioEntradas";
+                    Session["lsDataset"] = lsTabla;
                     if (Session["lang"].ToString().Trim() != null)
                     {
                         this.lsExcel = ruta_plantilla + "/FH_WebRpt_ServiciosEntrada.xls";
@@ -563,8 +563,8 @@ namespace SylaLio
                 }
 
                 if (fsReporte == "Entradas Concentrado") {
-                    lsBase = "ServicioEntradas";
-                    Session["lsDataset"] = lsBase;
+                    lsTabla = "ServicioEntradas";
+                    Session["lsDataset"] = lsTabla;
                     if (Session["lang"].ToString().Trim() != null)
                     {
                         if (Session["sBase"].ToString() == "FH_GALROLOR")
@@ -581,8 +581,8 @@ namespace SylaLio
                 }
 
                 if (fsReporte == "Entradas Detallado") {
-                    lsBase = "ServicioEntradas";
-                    Session["lsDataset"] = lsBase;
+                    lsTabla = "ServicioEntradas";
+                    Session["lsDataset"] = lsTabla;
                     if (Session["sBase"].ToString() != "SKYWEB")
                     {
                         if (Session["lang"].ToString().Trim() != null)
@@ -606,8 +606,8 @@ namespace SylaLio
                 }
 
                 if (fsReporte == "Orden de salida Agrupado") {
-                    lsBase = "ServicioSalidas";
-                    Session["lsDataset"] = lsBase;
+                    lsTabla = "ServicioSalidas";
+                    Session["lsDataset"] = lsTabla;
                     if (Session["lang"].ToString().Trim() != null)
                     {
                         this.lsExcel = ruta_plantilla + "/FH_WebRpt_OrdenSalida.xls";
@@ -619,8 +619,8 @@ namespace SylaLio
                 }
 
                 if (fsReporte == "Orden de Salida Detallado") {
-                    lsBase = "ServicioSalidas";
-                    Session["lsDataset"] = lsBase;
+                    lsTabla = "ServicioSalidas";
+                    Session["lsDataset"] = lsTabla;
                     if (Session["lang"].ToString().Trim() != null)
                     {
                         if(Session["sBAse"].ToString()=="FH_GALROLOR")
@@ -638,8 +638,8 @@ namespace SylaLio
                 }
 
                 if (fsReporte == "Concentrado de ServiciosR2") {
-                    lsBase = "Servicio";
-                    Session["lsDataset"] = lsBase;
+                    lsTabla = "Servicio";
+                    Session["lsDataset"] = lsTabla;
                     if (Session["lang"].ToString().Trim() != null)
                     {
                         this.lsExcel = ruta_plantilla + "/FH_WebRpt_ServicioConcentradoR2.xls";
@@ -651,8 +651,8 @@ namespace SylaLio
                 }
                 
                 if (fsReporte == "Inventario por Localidad2") {
-                    lsBase = "EntSal" ;
-                    Session["lsDataset"] = lsBase ;
+                    lsTabla = "EntSal" ;
+                    Session["lsDataset"] = lsTabla ;
                     if (Session["lang"].ToString().Trim() != null)
                     {
                         if (Session["sBase"].ToString().ToUpper() == "FH_DALROTRO")
@@ -675,8 +675,8 @@ namespace SylaLio
                     SoloRpt = 1;
                 }
                 if (fsReporte == "Inventario Existencias") {
-                    lsBase = "EntSal" ;
-                    Session["lsDataset"] = lsBase ;
+                    lsTabla = "EntSal" ;
+                    Session["lsDataset"] = lsTabla ;
                     if (Session["lang"].ToString().Trim() != null) {
                         if (Session["sBase"].ToString().ToUpper() == "FH_DALROTRO") {
                             this.lsExcel = ruta_plantilla + "/FH_WebRpt_InvPorLocalidad.Dalrotro.xls";
@@ -702,8 +702,8 @@ namespace SylaLio
                 }
                 if ( fsReporte == "Pick Slip")
                 {
-                    lsBase = "PickSlip" ;
-                    Session["lsDataset"] = lsBase ;
+                    lsTabla = "PickSlip" ;
+                    Session["lsDataset"] = lsTabla ;
                     if (Session["lang"].ToString().Trim() != null)
                     {
                         this.lsExcel = ruta_plantilla + "/FH_WebRpt_PickSlip.xls";
@@ -713,8 +713,8 @@ namespace SylaLio
                 
                 if ( fsReporte == "MaximoMinimo")
                 {
-                    lsBase = "Max" ;
-                    Session["lsDataset"] = lsBase ;
+                    lsTabla = "Max" ;
+                    Session["lsDataset"] = lsTabla ;
                     if (Session["lang"].ToString().Trim() != null)
                     {
                         this.lsExcel = ruta_plantilla + "/FH_WebRpt_MaximoMinimo.xls";
@@ -723,8 +723,8 @@ namespace SylaLio
                 }
 
                 if (fsReporte == "Weekly") {
-                    lsBase = "servicio" ;
-                    Session["lsDataset"] = lsBase ;
+                    lsTabla = "servicio" ;
+                    Session["lsDataset"] = lsTabla ;
                     if (Session["lang"].ToString().Trim() != null)
                     {
                         if (Session["lang"].ToString().Trim() != "es-MX")
@@ -744,8 +744,8 @@ namespace SylaLio
 
 
                 if (fsReporte == "Entradas Concentrado Afectado") {
-                    lsBase = "ServicioEntradas" ;
-                    Session["lsDataset"] = lsBase ;
+                    lsTabla = "ServicioEntradas" ;
+                    Session["lsDataset"] = lsTabla ;
                     if (Session["lang"].ToString().Trim() != null)
                     {
                         this.lsExcel = ruta_plantilla + "/FH_WebRpt_ServiciosEntradaConcentradoAfectado.es-MX.xls";
@@ -757,8 +757,8 @@ namespace SylaLio
                 }
                 
                 if (fsReporte == "Salidas Detallado Afectado") {
-                    lsBase = "ServicioEntradas" ;
-                    Session["lsDataset"] = lsBase ;
+                    lsTabla = "ServicioEntradas" ;
+                    Session["lsDataset"] = lsTabla ;
                     if (Session["lang"].ToString().Trim() != null)
                     {
                         this.lsExcel = ruta_plantilla + "/FH_WebRpt_ServiciosSalidaDetalladoAfectado.es-MX.xls";
@@ -770,8 +770,8 @@ namespace SylaLio
                 }
                 
                 if (fsReporte == "Salidas Concentrado Afectado") {
-                    lsBase = "ServicioEntradas" ;
-                    Session["lsDataset"] = lsBase ;
+                    lsTabla = "ServicioEntradas" ;
+                    Session["lsDataset"] = lsTabla ;
                     if (Session["lang"].ToString().Trim() != null)
                     {
                         if (Session["lang"].ToString().Trim() == "es-MX")
@@ -790,8 +790,8 @@ namespace SylaLio
                 }
                 
                 if (fsReporte == "Entradas Detallado Afectado") {
-                    lsBase = "ServicioEntradas" ;
-                    Session["lsDataset"] = lsBase ;
+                    lsTabla = "ServicioEntradas" ;
+                    Session["lsDataset"] = lsTabla ;
                     if (Session["lang"].ToString().Trim() != null)
                     {
                         this.lsExcel = ruta_plantilla + "/FH_WebRpt_ServiciosEntradaDetalladoAfectado.es-MX.xls";
@@ -803,8 +803,8 @@ namespace SylaLio
                 }
                 
                 if (fsReporte == "Entradas ABC") {
-                    lsBase = "ServicioEntradas" ;
-                    Session["lsDataset"] = lsBase ;
+                    lsTabla = "ServicioEntradas" ;
+                    Session["lsDataset"] = lsTabla ;
                     if (Session["lang"].ToString().Trim() != null)
                     {
                         this.lsExcel = ruta_plantilla + "/FH_WebRpt_EntradasABC.es-MX.xls";
@@ -816,14 +816,14 @@ namespace SylaLio
                 }
                 
                 if (fsReporte == "Recolecciones") {
-                    lsBase = "Recoleccion" ;
-                    Session["lsDataset"] = lsBase ;
+                    lsTabla = "Recoleccion" ;
+                    Session["lsDataset"] = lsTabla ;
                     this.lsExcel =  ruta_plantilla + "/Asset Recovery.xls";
                 }
                 
                 if (fsReporte == "Recolecciones Detallado") {
-                    lsBase = "Consulta" ;
-                    Session["lsDataset"] = lsBase ;
+                    lsTabla = "Consulta" ;
+                    Session["lsDataset"] = lsTabla ;
                     if (Session["lang"].ToString().Trim() != null)
                     {
                         this.lsExcel = ruta_plantilla + "/FH_WebRpt_Recolecciones.xls";
@@ -835,8 +835,8 @@ namespace SylaLio
                 }
 
                 if (fsReporte == "Facturacion") {
-                    lsBase = "SalidaF" ;
-                    Session["lsDataset"] = lsBase ;
+                    lsTabla = "SalidaF" ;
+                    Session["lsDataset"] = lsTabla ;
                     if (Session["lang"].ToString().Trim() != null)
                     {
                         if (Session["sBase"].ToString().ToUpper() == "FH_QUABEZA") {
@@ -878,8 +878,8 @@ namespace SylaLio
                 else {
 
                     if (fsReporte == "Diferencias de Escaneo") {
-                        lsBase = "Escaneo" ;
-                        Session["lsDataset"] = lsBase ;
+                        lsTabla = "Escaneo" ;
+                        Session["lsDataset"] = lsTabla ;
                         if (Session["Entidad"].ToString() == "2679") {
                             this.lsExcel = ruta_plantilla + "/FH_WebRpt_DiferenciasEscaneo_Dalrotro.es-MX.xls";
                         }
@@ -903,8 +903,8 @@ namespace SylaLio
                     }
 
                     if (fsReporte == "Diferencia de Bolsas") {
-                        lsBase = "Bolsa" ;
-                        Session["lsDataset"] = lsBase ;
+                        lsTabla = "Bolsa" ;
+                        Session["lsDataset"] = lsTabla ;
                         if (Session["lang"].ToString().Trim() != null)
                         {
                             this.lsExcel = ruta_plantilla + "/FH_WebRpt_DiferenciasEscaneoBolsa.es-MX.xls";
@@ -917,20 +917,20 @@ namespace SylaLio
                     }
                     
                     if ( fsReporte == "Facturacion_Detallado" ) {
-                        lsBase = "Facturacion" ;
-                        Session["lsDataset"] = lsBase ;
+                        lsTabla = "Facturacion" ;
+                        Session["lsDataset"] = lsTabla ;
                         this.lsExcel = ruta_plantilla + "/FacturacionDetallado.xls";
                     }
                     
                     if ( fsReporte == "Facturacion_Concentrado" ) {
-                        lsBase = "Facturacion" ;
-                        Session["lsDataset"] = lsBase ;
+                        lsTabla = "Facturacion" ;
+                        Session["lsDataset"] = lsTabla ;
                         this.lsExcel =  ruta_plantilla + "/FacturacionConcentrado.xls";
                     }
                     
                     if ( fsReporte.EndsWith("Inventario Antigüedad") ) {
-                        lsBase = "Inventario" ;
-                        Session["lsDataset"] = lsBase ;
+                        lsTabla = "Inventario" ;
+                        Session["lsDataset"] = lsTabla ;
                         if (Session["lang"].ToString().Trim() != null)
                         {
                             lsExcel = ruta_plantilla + "/FH_WebRpt_InventarioAntiguedad.es-MX.xls";
@@ -1088,18 +1088,18 @@ namespace SylaLio
                             dsReporte.Tables.Add(dtMovimientos);
                             this.lsExcel = ruta_plantilla + "/FH_WebRptMovIngeniero.xls";
                             Session["lsDataset"] = "Ingeniero";
-                            lsBase = "Ingeniero";
+                            lsTabla = "Ingeniero";
                         }
 
                         if (fsReporte.EndsWith("Orden de Entrada Detallados")) {
                             this.lsExcel = ruta_plantilla + "/FH_WebRpt_OrdenEntradaDetallado.xls";
                             Session["lsDataset"] = "Consulta" ;
-                            lsBase = "Consulta" ;
+                            lsTabla = "Consulta" ;
                         }
 
                         if (fsReporte.EndsWith("Inventario FH vs Cliente")) {
-                            lsBase = "Consulta" ;
-                            Session["lsDataset"] = lsBase ;
+                            lsTabla = "Consulta" ;
+                            Session["lsDataset"] = lsTabla ;
                             if (Session["lang"].ToString().Trim() != null)
                             {
                                 this.lsExcel = ruta_plantilla + "/FH_WebRpt_Inventario_vs_Cliente.es-MX.xls";
@@ -1111,8 +1111,8 @@ namespace SylaLio
                         }
 
                         if (fsReporte == "Cliente") {
-                            lsBase = "Consulta" ;
-                            Session["lsDataset"] = lsBase ;
+                            lsTabla = "Consulta" ;
+                            Session["lsDataset"] = lsTabla ;
                             if (Session["lang"].ToString().Trim() != null)
                             {
                                 this.lsExcel = ruta_plantilla + "/FH_WebRpt_Cliente.es-MX.xls";
@@ -1124,8 +1124,8 @@ namespace SylaLio
                         }
 
                         if (fsReporte.EndsWith("Semanal E/S")) {
-                            lsBase = "Consulta" ;
-                            Session["lsDataset"] = lsBase ;
+                            lsTabla = "Consulta" ;
+                            Session["lsDataset"] = lsTabla ;
                             if (Session["lang"].ToString().Trim() != null)
                             {
                                 this.lsExcel = ruta_plantilla + "/FH_WebRpt_Semanal.es-MX.xls";
@@ -1137,15 +1137,15 @@ namespace SylaLio
                         }
                         
                         if (fsReporte.EndsWith("ReporteRETAS")) {
-                            lsBase = "Inv" ;
-                            Session["lsDataset"] = lsBase ;
+                            lsTabla = "Inv" ;
+                            Session["lsDataset"] = lsTabla ;
                             this.lsExcel = ruta_plantilla + "/ReporteRETAS.xls";
                         }
 
                         if (fsReporte.EndsWith("Servicios Importacion")) {
                             if (Session["sBase"].ToString() == "FH_TELBEDOR") {
-                                lsBase = "Servicios" ;
-                                Session["lsDataset"] = lsBase ;
+                                lsTabla = "Servicios" ;
+                                Session["lsDataset"] = lsTabla ;
                                 this.lsExcel = ruta_plantilla + "/WebRpt_Servicios.xls";
                                 SoloRpt = 1;
                             }
@@ -1153,8 +1153,8 @@ namespace SylaLio
 
                                 if (Session["sBase"].ToString() == "FH_GALROLOR")
                                 {
-                                    lsBase = "Importacion";
-                                    Session["lsDataset"] = lsBase;
+                                    lsTabla = "Importacion";
+                                    Session["lsDataset"] = lsTabla;
                                     this.lsExcel = ruta_plantilla + "/WebRpt_Servicios_ImportacionGALROLOR.xls";
                                     SoloRpt = 1;
 
@@ -1163,14 +1163,14 @@ namespace SylaLio
                                 {
                                     if (Session["sBase"].ToString() == "FH_GALDEVIA")
                                     {
-                                        lsBase = "Importacion";
-                                        Session["lsDataset"] = lsBase;
+                                        lsTabla = "Importacion";
+                                        Session["lsDataset"] = lsTabla;
                                         this.lsExcel = ruta_plantilla + "/Reporte de Servicios Galdevia.xls";
                                     }
                                     else
                                     {
-                                        lsBase = "Importacion";
-                                        Session["lsDataset"] = lsBase;
+                                        lsTabla = "Importacion";
+                                        Session["lsDataset"] = lsTabla;
                                         this.lsExcel = ruta_plantilla + "/Servicios_Importacion.xls";
                                
                                     }
@@ -1179,23 +1179,23 @@ namespace SylaLio
                         }
                         
                         if (fsReporte.EndsWith("Servicios Importacion Facturado")) {
-                            lsBase = "Servicios" ;
-                            Session["lsDataset"] = lsBase ;
+                            lsTabla = "Servicios" ;
+                            Session["lsDataset"] = lsTabla ;
                             this.lsExcel = ruta_plantilla + "/WebRpt_ServiciosFacturado.xls";
                             SoloRpt = 1;
                         }
                         
                         if (fsReporte.EndsWith("LogisticaInversa")) {
-                            lsBase = "Inversa" ;
-                            Session["lsDataset"] = lsBase ;
+                            lsTabla = "Inversa" ;
+                            Session["lsDataset"] = lsTabla ;
                             this.lsExcel = ruta_plantilla + "/Logística Inversa.xls";
                             SoloRpt = 1;
                         }
 
                         if (fsReporte.EndsWith("Scheduledforpickup"))
                         {
-                            lsBase = "Schedule";
-                            Session["lsDataset"] = lsBase;
+                            lsTabla = "Schedule";
+                            Session["lsDataset"] = lsTabla;
                             if (fsQry.Contains(",MostrarAntiguedad"))
                             {
                                 this.lsExcel = ruta_plantilla + "/Scheduled for pickup c.xls";
@@ -1209,29 +1209,29 @@ namespace SylaLio
                         }
                         
                         if (fsReporte.EndsWith("InventariosFH")) {
-                            lsBase = "Max" ;
-                            Session["lsDataset"] = lsBase ;
+                            lsTabla = "Max" ;
+                            Session["lsDataset"] = lsTabla ;
                             this.lsExcel = ruta_plantilla + "/FHL_ReporteInventario.xls";
                             SoloRpt = 1;
                             if (Session["sBase"].ToString() == "FH_CALRANEX") 
                             {
-                                lsBase = "SalidaE" ;
-                                Session["lsDataset"] = lsBase ;
+                                lsTabla = "SalidaE" ;
+                                Session["lsDataset"] = lsTabla ;
                                 this.lsExcel = ruta_plantilla + "/InventarioConteo.xls";
                                 SoloRpt = 1;
                             }
                         }
 
                         if (fsReporte.EndsWith("Reporte Servicios")) {
-                            lsBase = "Servicios" ;
-                            Session["lsDataset"] = lsBase ;
+                            lsTabla = "Servicios" ;
+                            Session["lsDataset"] = lsTabla ;
                             this.lsExcel = ruta_plantilla + "/WebRpt_Servicios.xls";
                             SoloRpt = 1;
                         }
 
                         if ( fsReporte.EndsWith("Salidas por Cliente") ) {
-                            lsBase = "Consulta" ;
-                            Session["lsDataset"] = lsBase ;
+                            lsTabla = "Consulta" ;
+                            Session["lsDataset"] = lsTabla ;
                             if (Session["lang"].ToString().Trim() != null)
                             {
                                 this.lsExcel = ruta_plantilla + "/FH_WebRpt_SalidasXClientes.es-MX.xls";
@@ -1245,23 +1245,23 @@ namespace SylaLio
                         if(fsReporte == "Pedimento Aduana")
                         {
                             Session["lsDataset"] = "Consulta" ;
-                            lsBase = "impDet" ;
+                            lsTabla = "impDet" ;
                             this.lsExcel = ruta_plantilla + "/E_S_WMS_Quabeza.xls";
                         }
 
                         if (fsReporte == "Diferencia Ord. Entrada") {
                             Session["lsDataset"] = "Consulta";
-                            lsBase = "impDet";
+                            lsTabla = "impDet";
                             this.lsExcel = ruta_plantilla + "/ReporteDiferenciasOrden_Entrada.xls";
                         }
                         if(fsReporte == "Diferencia Ord. Salida")
                         {
                             Session["lsDataset"] = "Consulta" ;
-                            lsBase = "impDet" ;
+                            lsTabla = "impDet" ;
                             if (Session["sBase"].ToString().ToUpper() == "FH_GALROLOR")
                             {
-                                lsBase = "SalidaD";
-                                Session["lsDataset"] = lsBase;
+                                lsTabla = "SalidaD";
+                                Session["lsDataset"] = lsTabla;
                                 this.lsExcel = ruta_plantilla + "/DiferenciasSalidas_Galrolor.xls";
                             }
                             else
@@ -1271,7 +1271,7 @@ namespace SylaLio
                         if(fsReporte == "ReporteDiferenciaFechas")
                         {
                             Session["lsDataset"] = "Max" ;
-                            lsBase = "Max" ;
+                            lsTabla = "Max" ;
                             this.lsExcel = ruta_plantilla + "/ReporteDiferenciaFechas.xls";
                         }
 
@@ -1300,8 +1300,8 @@ namespace SylaLio
                                     return;
                                 }
                                 int coord2 = Convert.ToInt32(Session["coord2"]);
-                                int mastercarta = 0;
-                                int masterRef = 0;
+                                int masterDia = 0;
+                                int masterMes = 0;
                                 int masterAnio = 0;
                                 string masterCliente = "";
                                 string masterCiudad = "";
@@ -1324,9 +1324,9 @@ namespace SylaLio
                                     string ReferenciaE = dsTemp2.Tables[0].Rows[i]["RptF_Odi_Referencia"].ToString().Trim();
                                     double pesoLbs = double.Parse(dsTemp2.Tables[0].Rows[i]["RptF_Peso"].ToString().Trim());
                                     double pesoKgs = double.Parse(dsTemp2.Tables[0].Rows[i]["RptF_PesoKgs"].ToString().Trim());
-                                    if (mastercarta != dia)
+                                    if (masterDia != dia)
                                     {
-                                        if (mastercarta == 0)
+                                        if (masterDia == 0)
                                         {
                                             if(mesE==1)
                                                 xls.SetCellValue(coord2, 1, dia.ToString() + "/Enero");
@@ -1359,58 +1359,58 @@ namespace SylaLio
                                             oPers.Sentencia += anio.ToString().Trim() + ",";
                                             oPers.Sentencia += mes.ToString().Trim();
                                             oPers.Sentencia += ",'" + masterAnio.ToString().Trim() + "','";
-                                            oPers.Sentencia += masterRef.ToString().Trim() + "','";
-                                            oPers.Sentencia += mastercarta.ToString().Trim() + "','-888888888','-888888888',0,";
+                                            oPers.Sentencia += masterMes.ToString().Trim() + "','";
+                                            oPers.Sentencia += masterDia.ToString().Trim() + "','-888888888','-888888888',0,";
                                             oPers.Sentencia += Entidad.Trim()+" ";
                                             DataSet ds = oPers.BuscaInfo();
                                             xls.SetCellValue(coord2, 5, double.Parse( ds.Tables[0].Rows[0]["PesoLbs"].ToString().Trim()));
-                                            if (masterRef == 1)
+                                            if (masterMes == 1)
                                             {
-                                                xls.SetCellValue(coord2, 1, mastercarta.ToString() + "/Enero  Total");
+                                                xls.SetCellValue(coord2, 1, masterDia.ToString() + "/Enero  Total");
                                             }
-                                            else if (masterRef == 2)
+                                            else if (masterMes == 2)
                                             {
-                                                xls.SetCellValue(coord2, 1, mastercarta.ToString() + "/Febrero  Total");
+                                                xls.SetCellValue(coord2, 1, masterDia.ToString() + "/Febrero  Total");
                                             }
-                                            else if (masterRef == 3)
+                                            else if (masterMes == 3)
                                             {
-                                                xls.SetCellValue(coord2, 1, mastercarta.ToString() + "/Marzo  Total");
+                                                xls.SetCellValue(coord2, 1, masterDia.ToString() + "/Marzo  Total");
                                             }
-                                            else if (masterRef == 4)
+                                            else if (masterMes == 4)
                                             {
-                                                xls.SetCellValue(coord2, 1, mastercarta.ToString() + "/Abril  Total");
+                                                xls.SetCellValue(coord2, 1, masterDia.ToString() + "/Abril  Total");
                                             }
-                                            else if (masterRef == 5)
+                                            else if (masterMes == 5)
                                             {
-                                                xls.SetCellValue(coord2, 1, mastercarta.ToString() + "/Mayo  Total");
+                                                xls.SetCellValue(coord2, 1, masterDia.ToString() + "/Mayo  Total");
                                             }
-                                            else if (masterRef == 6)
+                                            else if (masterMes == 6)
                                             {
-                                                xls.SetCellValue(coord2, 1, mastercarta.ToString() + "/Junio  Total");
+                                                xls.SetCellValue(coord2, 1, masterDia.ToString() + "/Junio  Total");
                                             }
-                                            else if (masterRef == 7)
+                                            else if (masterMes == 7)
                                             {
-                                                xls.SetCellValue(coord2, 1, mastercarta.ToString() + "/Julio  Total");
+                                                xls.SetCellValue(coord2, 1, masterDia.ToString() + "/Julio  Total");
                                             }
-                                            else if (masterRef == 8)
+                                            else if (masterMes == 8)
                                             {
-                                                xls.SetCellValue(coord2, 1, mastercarta.ToString() + "/Agosto  Total");
+                                                xls.SetCellValue(coord2, 1, masterDia.ToString() + "/Agosto  Total");
                                             }
-                                            else if (masterRef == 9)
+                                            else if (masterMes == 9)
                                             {
-                                                xls.SetCellValue(coord2, 1, mastercarta.ToString() + "/Septiembre  Total");
+                                                xls.SetCellValue(coord2, 1, masterDia.ToString() + "/Septiembre  Total");
                                             }
-                                            else if (masterRef == 10)
+                                            else if (masterMes == 10)
                                             {
-                                                xls.SetCellValue(coord2, 1, mastercarta.ToString() + "/Octubre  Total");
+                                                xls.SetCellValue(coord2, 1, masterDia.ToString() + "/Octubre  Total");
                                             }
-                                            else if (masterRef == 11)
+                                            else if (masterMes == 11)
                                             {
-                                                xls.SetCellValue(coord2, 1, mastercarta.ToString() + "/Noviembre  Total");
+                                                xls.SetCellValue(coord2, 1, masterDia.ToString() + "/Noviembre  Total");
                                             }
-                                            else if (masterRef == 12)
+                                            else if (masterMes == 12)
                                             {
-                                                xls.SetCellValue(coord2, 1, mastercarta.ToString() + "/Diciembre  Total");
+                                                xls.SetCellValue(coord2, 1, masterDia.ToString() + "/Diciembre  Total");
                                             }
                                             coord2++;
                                             if (mesE == 1)
@@ -1439,11 +1439,11 @@ namespace SylaLio
                                                 xls.SetCellValue(coord2, 1, dia.ToString() + "/Diciembre");
                                         }
                                     }
-                                    if (masterCliente != cliente || mastercarta != dia)
+                                    if (masterCliente != cliente || masterDia != dia)
                                     {
                                         xls.SetCellValue(coord2, 2, cliente);
                                     }
-                                    if (masterCiudad != ciudad || mastercarta != dia || masterCliente != cliente)
+                                    if (masterCiudad != ciudad || masterDia != dia || masterCliente != cliente)
                                     {
                                         if (ciudad == "") ciudad = " ";
                                         xls.SetCellValue(coord2, 3, ciudad);
@@ -1468,67 +1468,67 @@ namespace SylaLio
                                     xls.SetCellValue(coord2, 5, pesoLbs);
 
                                     masterAnio = ano;
-                                    masterRef = mesE;
-                                    mastercarta = dia;
+                                    masterMes = mesE;
+                                    masterDia = dia;
                                     masterCliente = cliente;
                                     masterCiudad = ciudad;
                                     if (i == dsTemp2.Tables[0].Rows.Count-1)
                                     {
                                         coord2++;
-                                        if (masterRef == 1)
+                                        if (masterMes == 1)
                                         {
-                                            xls.SetCellValue(coord2, 1, mastercarta.ToString() + "/Enero  Total");
+                                            xls.SetCellValue(coord2, 1, masterDia.ToString() + "/Enero  Total");
                                         }
-                                        else if (masterRef == 2)
+                                        else if (masterMes == 2)
                                         {
-                                            xls.SetCellValue(coord2, 1, mastercarta.ToString() + "/Febrero  Total");
+                                            xls.SetCellValue(coord2, 1, masterDia.ToString() + "/Febrero  Total");
                                         }
-                                        else if (masterRef == 3)
+                                        else if (masterMes == 3)
                                         {
-                                            xls.SetCellValue(coord2, 1, mastercarta.ToString() + "/Marzo  Total");
+                                            xls.SetCellValue(coord2, 1, masterDia.ToString() + "/Marzo  Total");
                                         }
-                                        else if (masterRef == 4)
+                                        else if (masterMes == 4)
                                         {
-                                            xls.SetCellValue(coord2, 1, mastercarta.ToString() + "/Abril  Total");
+                                            xls.SetCellValue(coord2, 1, masterDia.ToString() + "/Abril  Total");
                                         }
-                                        else if (masterRef == 5)
+                                        else if (masterMes == 5)
                                         {
-                                            xls.SetCellValue(coord2, 1, mastercarta.ToString() + "/Mayo  Total");
+                                            xls.SetCellValue(coord2, 1, masterDia.ToString() + "/Mayo  Total");
                                         }
-                                        else if (masterRef == 6)
+                                        else if (masterMes == 6)
                                         {
-                                            xls.SetCellValue(coord2, 1, mastercarta.ToString() + "/Junio  Total");
+                                            xls.SetCellValue(coord2, 1, masterDia.ToString() + "/Junio  Total");
                                         }
-                                        else if (masterRef == 7)
+                                        else if (masterMes == 7)
                                         {
-                                            xls.SetCellValue(coord2, 1, mastercarta.ToString() + "/Julio  Total");
+                                            xls.SetCellValue(coord2, 1, masterDia.ToString() + "/Julio  Total");
                                         }
-                                        else if (masterRef == 8)
+                                        else if (masterMes == 8)
                                         {
-                                            xls.SetCellValue(coord2, 1, mastercarta.ToString() + "/Agosto  Total");
+                                            xls.SetCellValue(coord2, 1, masterDia.ToString() + "/Agosto  Total");
                                         }
-                                        else if (masterRef == 9)
+                                        else if (masterMes == 9)
                                         {
-                                            xls.SetCellValue(coord2, 1, mastercarta.ToString() + "/Septiembre  Total");
+                                            xls.SetCellValue(coord2, 1, masterDia.ToString() + "/Septiembre  Total");
                                         }
-                                        else if (masterRef == 10)
+                                        else if (masterMes == 10)
                                         {
-                                            xls.SetCellValue(coord2, 1, mastercarta.ToString() + "/Octubre  Total");
+                                            xls.SetCellValue(coord2, 1, masterDia.ToString() + "/Octubre  Total");
                                         }
-                                        else if (masterRef == 11)
+                                        else if (masterMes == 11)
                                         {
-                                            xls.SetCellValue(coord2, 1, mastercarta.ToString() + "/Noviembre  Total");
+                                            xls.SetCellValue(coord2, 1, masterDia.ToString() + "/Noviembre  Total");
                                         }
-                                        else if (masterRef == 12)
+                                        else if (masterMes == 12)
                                         {
-                                            xls.SetCellValue(coord2, 1, mastercarta.ToString() + "/Diciembre  Total");
+                                            xls.SetCellValue(coord2, 1, masterDia.ToString() + "/Diciembre  Total");
                                         }
                                         oPers.Sentencia = "sp_FHL_RptFacturacion '1','','',";
                                         oPers.Sentencia += anio.ToString().Trim() + ",";
                                         oPers.Sentencia += mes.ToString().Trim();
                                         oPers.Sentencia += ",'" + masterAnio.ToString().Trim() + "','";
-                                        oPers.Sentencia += masterRef.ToString().Trim() + "','";
-                                        oPers.Sentencia += mastercarta.ToString().Trim() + "','-888888888','-888888888',0,";
+                                        oPers.Sentencia += masterMes.ToString().Trim() + "','";
+                                        oPers.Sentencia += masterDia.ToString().Trim() + "','-888888888','-888888888',0,";
                                         oPers.Sentencia += Entidad.Trim() + " ";
                                         DataSet ds = oPers.BuscaInfo();
                                         xls.SetCellValue(coord2, 5, double.Parse(ds.Tables[0].Rows[0]["PesoLbs"].ToString().Trim()));
@@ -1567,8 +1567,8 @@ namespace SylaLio
                         if (fsReporte.Equals("Servicios"))
                         {
                             da.SelectCommand.CommandTimeout = 7200;
-                            da.Fill(dsTemp, lsBase);
-                            dtConsulta = dsTemp.Tables[lsBase];
+                            da.Fill(dsTemp, lsTabla);
+                            dtConsulta = dsTemp.Tables[lsTabla];
                         }
                         else
                         {
@@ -1592,7 +1592,7 @@ namespace SylaLio
                             String fechaTermino = "";
                             String agrupacion = "";
                             String tipo_servicio = "";
-                            String lsErr = "";
+                            String lsEnMetrica = "";
                             int servicio = 0 ;
                             int regServ = 0;
                             bool sumardesviacion = false;
@@ -1617,13 +1617,13 @@ namespace SylaLio
                                                 dtTermino = Convert.ToDateTime(fechaTermino);
                                                 diHora = dtTermino.Subtract(dtInicio);
                                                 
-                                                if (totalatencion > diHora.TotalMinutes) lsErr = "Si"; else lsErr = "No";
+                                                if (totalatencion > diHora.TotalMinutes) lsEnMetrica = "Si"; else lsEnMetrica = "No";
                                             } else {
-                                                lsErr = "No";
+                                                lsEnMetrica = "No";
                                             }
-                                        } else lsErr = "Sin Metrica";
+                                        } else lsEnMetrica = "Sin Metrica";
                                         
-                                        dr1["EnMetrica"] = lsErr;
+                                        dr1["EnMetrica"] = lsEnMetrica;
                                         myTable.Rows.Add(dr1);
                                         agrupacion = dr["descripcion"].ToString().Trim();
                                         if (IsNumeric(dr["TiempoGrupo"].ToString())) {
@@ -1637,7 +1637,7 @@ namespace SylaLio
                                         tiempo += tiempogrupo;
                                     }
                                                                         
-                                    lsErr = dr["DentroFueraGrupo"].ToString();
+                                    lsEnMetrica = dr["DentroFueraGrupo"].ToString();
                                     if (dr["FechaInicio"] != System.DBNull.Value) {
                                         EnTiempo = dr["FechaInicio"].ToString() ;
                                     } else EnTiempo = "";
@@ -1750,14 +1750,14 @@ namespace SylaLio
                                 if (fechaTermino.Length > 0) {
                                     dtTermino = Convert.ToDateTime(fechaTermino);
                                     diHora = dtTermino.Subtract(dtInicio);
-                                    if (totalatencion > diHora.TotalMinutes) lsErr = "Si"; else lsErr = "No";
+                                    if (totalatencion > diHora.TotalMinutes) lsEnMetrica = "Si"; else lsEnMetrica = "No";
                                 } else {
-                                    lsErr="No";
+                                    lsEnMetrica="No";
                                 }
-                            } else lsErr = "Sin Metrica";
+                            } else lsEnMetrica = "Sin Metrica";
                             
                             if (dsTemp.Tables[0].Rows.Count > 0) {
-                                drTotal["EnMetrica"] = lsErr;
+                                drTotal["EnMetrica"] = lsEnMetrica;
                                 drTotal["TiempoatencionGrupo"] = totalatencion;
                                 myTable.Rows[regServ]["TiempoMetrica"] = regAnt;
                                 myTable.Rows.Add(drTotal);

@@ -284,7 +284,7 @@ namespace SylaLio {
                     if (("#" + lstrProc.Trim()).IndexOf("#" + dr["Procedimiento"].ToString().Trim() + "|") == -1) lstrProc = lstrProc + dr["Procedimiento"].ToString().Trim() + "|" + dr["id_Procedimiento"].ToString().Trim() + "#";
                 }
                 GrResultado.Visible = true;
-                double dtotalgral = 0, dTotales = 0, ddentro = 0, dfuera = 0, dPrimeraVez = 0;
+                double dtotalgral = 0, dTotales = 0, ddentro = 0, dfuera = 0, dPorcentajeFuera = 0;
                 DataRow myRowTotales = dtTotales.NewRow();
                 myRowTotales["Serv"] = "Total servicios";
                 dtotalgral = Convert.ToDouble(myTable.Compute("count(clave)", ""));
@@ -296,8 +296,8 @@ namespace SylaLio {
                 myRowTotales["PorcentajeDentrodeMetrica"] = dTotales.ToString("#.#0");
                 dfuera = Convert.ToDouble(myTable.Compute("count(clave)", "DentrodeMetrica='No'").ToString());
                 myRowTotales["FueradeMetrica"] = dfuera;
-                dPrimeraVez = (dfuera * 100) / dtotalgral;
-                myRowTotales["PorcentajeFueradeMetrica"] = dPrimeraVez.ToString("#.#0");
+                dPorcentajeFuera = (dfuera * 100) / dtotalgral;
+                myRowTotales["PorcentajeFueradeMetrica"] = dPorcentajeFuera.ToString("#.#0");
 
                 dtTotales.Rows.Add(myRowTotales);
                 if (lstrProc.Trim().Length > 0) {
@@ -323,8 +323,8 @@ namespace SylaLio {
                             lstrProc = strPro.Trim().Substring(0, strPro.IndexOf("|"));
                             dfuera = Convert.ToDouble(myTable.Compute("count(clave)", "DentrodeMetrica='No' and Servicio='" + strPro.Trim().Substring(0, strPro.IndexOf("|")) + "'"));
                             myRowTotales["FueradeMetrica"] = dfuera.ToString();
-                            dPrimeraVez = (dfuera * 100) / dcantidad;
-                            myRowTotales["PorcentajeFueradeMetrica"] = dPrimeraVez.ToString("#.#0");
+                            dPorcentajeFuera = (dfuera * 100) / dcantidad;
+                            myRowTotales["PorcentajeFueradeMetrica"] = dPorcentajeFuera.ToString("#.#0");
                             dtTotales.Rows.Add(myRowTotales);
 
                             oPers.Sentencia = "select count(descripcion) as Noservicios,Descripcion as ogrupo,dentrofuera from (" +
@@ -390,16 +390,16 @@ namespace SylaLio {
                                                 myRowTotales["Serv"] = "......" + dr["ogrupo"].ToString().Trim();
 
                                                 myRowTotales["FueradeMetrica"] = dr["Noservicios"];
-                                                dPrimeraVez = (Convert.ToDouble(dr["Noservicios"]) * 100) / dcantidad;
-                                                myRowTotales["PorcentajeFueradeMetrica"] = "......" + dPrimeraVez.ToString("#.#0");
+                                                dPorcentajeFuera = (Convert.ToDouble(dr["Noservicios"]) * 100) / dcantidad;
+                                                myRowTotales["PorcentajeFueradeMetrica"] = "......" + dPorcentajeFuera.ToString("#.#0");
                                                 dtTotales.Rows.Add(myRowTotales);
                                                 iaux_nuevo = 0;
                                             } else {
                                                 myRowTotales["Serv"] = "......" + dr["ogrupo"].ToString().Trim();
 
                                                 myRowTotales["FueradeMetrica"] = dr["Noservicios"];
-                                                dPrimeraVez = (Convert.ToDouble(dr["Noservicios"]) * 100) / dcantidad;
-                                                myRowTotales["PorcentajeFueradeMetrica"] = "......" + dPrimeraVez.ToString("#.#0");
+                                                dPorcentajeFuera = (Convert.ToDouble(dr["Noservicios"]) * 100) / dcantidad;
+                                                myRowTotales["PorcentajeFueradeMetrica"] = "......" + dPorcentajeFuera.ToString("#.#0");
                                                 iaux_nuevo = 1;
                                             }
                                         } else if (dr["dentrofuera"].ToString().Trim().Equals("1")) {

@@ -143,8 +143,8 @@ namespace SylaLio
 
         protected void imgEnviaCorreo_Click(object sender, ImageClickEventArgs e)
         {
-            bool Validation = false;
-            bool ValDos = false;
+            bool bClienteEspecial = false;
+            bool bPideAutorizacion = false;
             string Cliente = "";
             if (grdProductos.Items.Count == 0)
             {
@@ -162,10 +162,10 @@ namespace SylaLio
                 int.TryParse(txtKmLDD.Text.Trim(), out Km);
                 oPers.Sentencia = @""+ Session["sBase"].ToString() +"..sp_WebValidaLDDCliente_Especial '" + Cliente.Replace("'", "''") + "'," + Km.ToString() + "";               
                 DataSet oValClient = oPers.BuscaInfo();
-                Validation = (int.Parse(oValClient.Tables[0].Rows[0]["ClienteEspecial"].ToString()) > 0);
-                ValDos = (int.Parse(oValClient.Tables[0].Rows[0]["PideAutorizacion"].ToString())>0);
+                bClienteEspecial = (int.Parse(oValClient.Tables[0].Rows[0]["ClienteEspecial"].ToString()) > 0);
+                bPideAutorizacion = (int.Parse(oValClient.Tables[0].Rows[0]["PideAutorizacion"].ToString())>0);
 
-                if ((Validation && ValDos) || (Validation == false && ValDos == true))
+                if ((bClienteEspecial && bPideAutorizacion) || (bClienteEspecial == false && bPideAutorizacion == true))
                 {
                     if (txtAutorizaLDD.Text.Trim().Length == 0)
                     {

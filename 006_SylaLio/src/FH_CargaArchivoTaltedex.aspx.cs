@@ -204,11 +204,11 @@ namespace SylaLio
 
         private void OrdenDeEntradaArchivo()
         {
-            string sPrealerta = "";
+            string sError = "";
             if (fuEntrada.HasFile)
             {
                 if (oPers.OrdenDeEntradaArchivo(Server.MapPath("/"), Session["Id_Persona"].ToString(),
-                    fuEntrada, this, Session["sBase"].ToString(), ref sPrealerta,
+                    fuEntrada, this, Session["sBase"].ToString(), ref sError,
                     chkAfectaInventario.Checked, Int32.Parse(Session["Entidad"].ToString()),
                     fuEntrada.FileName.Trim(),this.cboAlmacen.SelectedValue,this.cboCliente.SelectedValue,this.txtReferencia.Text.Replace("'","").Trim()))
                 {

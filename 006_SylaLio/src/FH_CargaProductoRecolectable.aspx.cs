@@ -93,20 +93,20 @@ public partial class FH_CargaProductoRecolectable : System.Web.UI.Page
 		long byteRem;
 
 		string strBase  = "c:\\tmp";
-		string strDir   = strBase + "\\log_"+Path.GetFileName(fuEntrada.FileName);
-		string fileName = Path.GetFileName(strDir);
+		string strRutaArchivo   = strBase + "\\log_"+Path.GetFileName(fuEntrada.FileName);
+		string fileName = Path.GetFileName(strRutaArchivo);
 
 		// Stops if the combined path resolves outside c:\tmp; only the file-name part of the
 		// upload is used.
-		if (!string.Equals(Path.GetDirectoryName(Path.GetFullPath(strDir)), Path.GetFullPath(strBase + "\\."), StringComparison.OrdinalIgnoreCase))
+		if (!string.Equals(Path.GetDirectoryName(Path.GetFullPath(strRutaArchivo)), Path.GetFullPath(strBase + "\\."), StringComparison.OrdinalIgnoreCase))
 			return;
 
-		if (!File.Exists(strDir))
+		if (!File.Exists(strRutaArchivo))
 			return;
 
 		try 
 		{
-			strm		= new FileStream(strDir, FileMode.Open, FileAccess.Read, FileShare.Read);
+			strm		= new FileStream(strRutaArchivo, FileMode.Open, FileAccess.Read, FileShare.Read);
 			byteRem     = strm.Length;
 
 			Response.ContentType = "application/vnd.ms-excel";

@@ -211,15 +211,15 @@ namespace SylaLio
 			} else {
 				if (Session["Entidad"].ToString() == "173")	ImprimeEtiquetaCalranex(chkColum);
 				if (Session["Entidad"].ToString() == "268"){
-                    string TAG = "";
+                    string strDescripcion = "";
                     string RMA = "";
                     string NotasEtiquetaParte="";
-                    string PaisOrigenParte = "";
+                    string strIngeniero = "";
                     string partenum = "";
-                    string Consecutivo="";
+                    string strClaveProducto="";
                     string strUsuario;
                     bool blnDefaultCOOFlag = false;
-                    string Descripcion = "";
+                    string strTag = "";
                     
 					// Only Cells 2 and 5 reach the print call. The other values read in this loop
 					// are not used afterward.
@@ -230,16 +230,16 @@ namespace SylaLio
                         blnDefaultCOOFlag = grdEtiquetasOCE.Items[selectedIndex].Cells[8].Text.Trim().ToUpper() == "RETORNABLE";
 
 						partenum = grdEtiquetasOCE.Items[selectedIndex].Cells[1].Text.Trim();
-						Descripcion = grdEtiquetasOCE.Items[selectedIndex].Cells[5].Text.Trim();
-						Consecutivo = grdEtiquetasOCE.Items[selectedIndex].Cells[2].Text.Trim();
-						TAG = grdEtiquetasOCE.Items[selectedIndex].Cells[3].Text.Trim();
-						PaisOrigenParte = grdEtiquetasOCE.Items[selectedIndex].Cells[6].Text.Trim();
+						strTag = grdEtiquetasOCE.Items[selectedIndex].Cells[5].Text.Trim();
+						strClaveProducto = grdEtiquetasOCE.Items[selectedIndex].Cells[2].Text.Trim();
+						strDescripcion = grdEtiquetasOCE.Items[selectedIndex].Cells[3].Text.Trim();
+						strIngeniero = grdEtiquetasOCE.Items[selectedIndex].Cells[6].Text.Trim();
                         NotasEtiquetaParte = grdEtiquetasOCE.Items[selectedIndex].Cells[7].Text.Trim();
                         NotasEtiquetaParte=NotasEtiquetaParte=="&nbsp;"?"":NotasEtiquetaParte.Trim();
-						// Descripcion is split at its last '-'. The text after it is passed as the
+						// strTag is split at its last '-'. The text after it is passed as the
 						// report's Consecutivo, and the text from index 1 up to the dash as Tag. A
-						// Descripcion without a '-' makes Substring throw.
-						ImprimeEtiquetaOCE(Session["id_Incidencia"].ToString(),Consecutivo,Descripcion.Substring(Descripcion.LastIndexOf("-")+1),Descripcion.Substring(1,Descripcion.LastIndexOf("-")-1));
+						// strTag without a '-' makes Substring throw.
+						ImprimeEtiquetaOCE(Session["id_Incidencia"].ToString(),strClaveProducto,strTag.Substring(strTag.LastIndexOf("-")+1),strTag.Substring(1,strTag.LastIndexOf("-")-1));
 					}
 				}
 				oPers.ShowMessage("Impresion realizada", this);
@@ -338,7 +338,7 @@ namespace SylaLio
             string URLCalranex = "", strUsuario = "", strPassword = "";
             string strImpresoraEtiquetas;
             int YPosLabel = 470;
-            string CompPart = "", PartDescription = "";
+            string CompPart = "", strSerie = "";
             string RMA = "";
             string NotasEtiquetaParte = "";
             string PaisOrigenParte = "";
@@ -402,7 +402,7 @@ namespace SylaLio
                 // cell 5 as the RMA.
                 partenum = grdPartidas.Items[selectedIndex].Cells[6].Text.Trim();
                 CompPart = grdPartidas.Items[selectedIndex].Cells[2].Text.Trim();
-                PartDescription = grdPartidas.Items[selectedIndex].Cells[4].Text.Trim();
+                strSerie = grdPartidas.Items[selectedIndex].Cells[4].Text.Trim();
                 RMA = grdPartidas.Items[selectedIndex].Cells[5].Text.Trim();
                 
                 //Obtiene Serial
@@ -414,7 +414,7 @@ namespace SylaLio
                 if(RMA.Trim().Length>0)oStream.WriteLine(@"<RMAIdentifier>" + RMA + @"</RMAIdentifier>");
                 oStream.WriteLine(@"<LineItem>");
                 oStream.WriteLine(@"<ProductIdentifier>" + CompPart + @"</ProductIdentifier>");
-                oStream.WriteLine(@"<SerialIdentifier>" + PartDescription + @"</SerialIdentifier>");
+                oStream.WriteLine(@"<SerialIdentifier>" + strSerie + @"</SerialIdentifier>");
                 oStream.WriteLine(@"</LineItem>");
                 oStream.WriteLine("</DispositionRequest>");
                 oStream.Close();
@@ -544,7 +544,7 @@ namespace SylaLio
                 if (file.Exists)file.Delete();
                 System.IO.File.Delete(nombarchResp);
                 
-                ImprimeEtiqueta(CompPart, PartDescription, PaisOrigenParte, Session["id_incidencia"].ToString(), RMA, NotasEtiquetaParte,Session["Per_Nombre"].ToString().Trim(),strImpresoraEtiquetas,PaisOrigen,bolDefaultCOOFlag);
+                ImprimeEtiqueta(CompPart, strSerie, PaisOrigenParte, Session["id_incidencia"].ToString(), RMA, NotasEtiquetaParte,Session["Per_Nombre"].ToString().Trim(),strImpresoraEtiquetas,PaisOrigen,bolDefaultCOOFlag);
                 // The three-second pause between labels spaces out the jobs sent to the printer.
                 // It also keeps the second-based file names from repeating in the next pass.
                 System.Threading.Thread.Sleep(3000);

@@ -337,8 +337,8 @@ namespace SylaLio
             string lsIdProducto = "";
             string lsSerieInt = "";
             string lsSerieInt1 = "";
-            string s = "";
-            string s1 = "";
+            string sKitProducto = "";
+            string sFaltaSerie = "";
             string sFactura = "";
             string sq = "";
             string sSql = "";
@@ -552,8 +552,8 @@ namespace SylaLio
                         oPers.ShowMessage("Cantidad no valida", this);
                         return;
                     }
-                    s = Ed_KitProducto.Text.Trim();
-                    if (s != "" && Ed_KitSerie.Text.Trim() == "")
+                    sKitProducto = Ed_KitProducto.Text.Trim();
+                    if (sKitProducto != "" && Ed_KitSerie.Text.Trim() == "")
                     {
                         oPers.ShowMessage("Es necesario establecer la serie del kit", this);
                         return;
@@ -570,14 +570,14 @@ namespace SylaLio
                         oPers.ShowMessage("Es necesario establecer la ubicación",this);
                         return;
                     }
-                    // s1 is passed to the stored procedure. It is "S" when the product is
+                    // sFaltaSerie is passed to the stored procedure. It is "S" when the product is
                     // serial-controlled and no serial was typed, otherwise "N".
-                    s1 = "N";
+                    sFaltaSerie = "N";
                     if (chSerie.Checked == true && Ed_Serie.Text.Trim() == "")
-                        s1 = "S";
+                        sFaltaSerie = "S";
                     // A line with a serial stands for a single unit, so only "1" or "0" is
                     // allowed. The comparison is on text, so "1.0" is refused.
-                    if (s1 == "N" && Ed_Serie.Text.Trim() != "" && Ed_Cantidad.Text.Trim() != "1" && Ed_Cantidad.Text.Trim() != "0")
+                    if (sFaltaSerie == "N" && Ed_Serie.Text.Trim() != "" && Ed_Cantidad.Text.Trim() != "1" && Ed_Cantidad.Text.Trim() != "0")
                     {
                         oPers.ShowMessage("La cantidad no puede ser mayor a 1",this);
                         return;
@@ -706,8 +706,8 @@ namespace SylaLio
                     "'," + ValorNumero(Ed_Cantidad.Text) + "," + ValorNumero(cmbEstatusDetalle.SelectedValue) +
                     "," + lsIdPersona + ",'" + ValorSql(Ed_Job.Text.ToUpper().Trim()) + "','" + ValorSql(Ed_Lote.Text.ToUpper().Trim()) +
                     "','" + ValorSql(Ed_Serie.Text.ToUpper().Trim()) + "','" + ValorSql(Ed_SerieFabrica.Text.ToUpper().Trim()) +
-                    "'," + ValorNumero(Ed_Costo.Text) + ",'" + ValorSql(s) + "','" + ValorSql(Ed_KitSerie.Text.ToUpper().Trim()) + "'," +
-                    ValorNumero(Ed_Peso.Text) + ",'" + s1 + "','" + ValorSql(cmbLocalizacion.SelectedValue.ToString()) + "'," +
+                    "'," + ValorNumero(Ed_Costo.Text) + ",'" + ValorSql(sKitProducto) + "','" + ValorSql(Ed_KitSerie.Text.ToUpper().Trim()) + "'," +
+                    ValorNumero(Ed_Peso.Text) + ",'" + sFaltaSerie + "','" + ValorSql(cmbLocalizacion.SelectedValue.ToString()) + "'," +
                     ValorNumero(Session["Consecutivo"].ToString()) + ",'" + ValorSql(Ed_Tarima.Text) + "'," + ValorNumero(ed_CantidadASN.Text) + "," + ValorNumero(cboPaisOrigen.SelectedValue)
                     + "," + sFactura + ",'" + ValorSql(txtNOM.Text.Trim()) + "'," + ValorNumero(cmbUnidadComercial.SelectedValue) + ",'" + ValorSql(cmbCosto.SelectedValue.ToString().Trim()) + "'";
                 }
@@ -717,8 +717,8 @@ namespace SylaLio
                     "'," + ValorNumero(Ed_Cantidad.Text) + "," + ValorNumero(cmbEstatusDetalle.SelectedValue) +
                     "," + lsIdPersona + ",'" + ValorSql(Ed_Job.Text.ToUpper().Trim()) + "','" + ValorSql(Ed_Lote.Text.ToUpper().Trim()) +
                     "','" + ValorSql(Ed_Serie.Text.ToUpper().Trim()) + "','" + ValorSql(Ed_SerieFabrica.Text.ToUpper().Trim()) +
-                    "'," + ValorNumero(Ed_Costo.Text) + ",'" + ValorSql(s) + "','" + ValorSql(Ed_KitSerie.Text.ToUpper().Trim()) + "'," +
-                    ValorNumero(Ed_Peso.Text) + ",'" + s1 + "','" + ValorSql(cmbLocalizacion.SelectedValue.ToString()) + "'," +
+                    "'," + ValorNumero(Ed_Costo.Text) + ",'" + ValorSql(sKitProducto) + "','" + ValorSql(Ed_KitSerie.Text.ToUpper().Trim()) + "'," +
+                    ValorNumero(Ed_Peso.Text) + ",'" + sFaltaSerie + "','" + ValorSql(cmbLocalizacion.SelectedValue.ToString()) + "'," +
                     ValorNumero(Session["Consecutivo"].ToString()) + ",'" + ValorSql(Ed_Tarima.Text) + "'," + ValorNumero(ed_CantidadASN.Text) + "," + ValorNumero(cboPaisOrigen.SelectedValue)
                     + "," + sFactura + ",'" + ValorSql(txtNOM.Text.Trim()) + "'," + ValorNumero(cmbUnidadComercial.SelectedValue) + ",''";
                 }
@@ -732,8 +732,8 @@ namespace SylaLio
                     "'," + ValorNumero(Ed_Cantidad.Text) + "," + ValorNumero(cmbEstatusDetalle.SelectedValue) +
                     "," + lsIdPersona + ",'" + ValorSql(Ed_Job.Text.ToUpper().Trim()) + "','" + ValorSql(Ed_Lote.Text.ToUpper().Trim()) +
                     "','" + ValorSql(Ed_Serie.Text.ToUpper().Trim()) + "','" + ValorSql(Ed_SerieFabrica.Text.ToUpper().Trim()) +
-                    "'," + ValorNumero(Ed_Costo.Text) + ",'" + ValorSql(s) + "','" + ValorSql(Ed_KitSerie.Text.ToUpper().Trim()) + "'," +
-                    ValorNumero(Ed_Peso.Text) + ",'" + s1 + "','" + ValorSql(cmbLocalizacion.SelectedValue.ToString()) + "'," +
+                    "'," + ValorNumero(Ed_Costo.Text) + ",'" + ValorSql(sKitProducto) + "','" + ValorSql(Ed_KitSerie.Text.ToUpper().Trim()) + "'," +
+                    ValorNumero(Ed_Peso.Text) + ",'" + sFaltaSerie + "','" + ValorSql(cmbLocalizacion.SelectedValue.ToString()) + "'," +
                     ValorNumero(Session["Consecutivo"].ToString()) + ",'";
 
 

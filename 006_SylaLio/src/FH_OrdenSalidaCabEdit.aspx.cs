@@ -786,7 +786,7 @@ namespace SylaLio
             string strconn; string sql; string sFechaEntregaBd; string sFecha;
             string lsFechaEntrega; string lsEntrega; string sPorcApartado;
             string sOrden = "";
-            SqlDataReader aa = null;
+            SqlDataReader drLector = null;
             int iError = 0;
 
             lsFechaEntrega = "";
@@ -841,18 +841,18 @@ namespace SylaLio
                 //ValidaEntradaTickets
                 if (txtOrdenEntrada.Text.Trim().Length > 0)
                 {
-                    if (aa != null) aa.Close();
+                    if (drLector != null) drLector.Close();
 
                     oPers.Sentencia = "select distinct(almacen) from fh_gestion..fh_incidencia where id_incidencia in( " + ListaTickets(txtOrdenEntrada.Text) + ")";
-                    DataSet i = oPers.BuscaInfo(oTrans, oConec);
-                    if (i.Tables[0].Rows.Count > 1)
+                    DataSet dsAlmacenes = oPers.BuscaInfo(oTrans, oConec);
+                    if (dsAlmacenes.Tables[0].Rows.Count > 1)
                     {
                         oTrans.Rollback();
                         oConec.Close();
                         oPers.ShowMessage("Los almacenes deben ser los mismos para generar la salida", this);
                         return 1;
                     }
-                    if (i.Tables[0].Rows[0][0].ToString().Trim() != cmbAlmacen.SelectedValue.ToString())
+                    if (dsAlmacenes.Tables[0].Rows[0][0].ToString().Trim() != cmbAlmacen.SelectedValue.ToString())
                     {
                         oTrans.Rollback();
                         oConec.Close();
@@ -870,27 +870,27 @@ namespace SylaLio
 
                 sql = "select pro_ValidaPrioridad,pro_ValidaZona,pro_FechaEntregaCalculada from fh_gestion..fh_procedimiento with (nolock) Where id_Procedimiento =" + cmbProcedimiento.SelectedValue.ToString();
                 oPers.Sentencia = sql;
-                aa = oPers.BuscaInfo(oTrans);
-                if (aa.HasRows)
+                drLector = oPers.BuscaInfo(oTrans);
+                if (drLector.HasRows)
                 {
-                    if (aa["pro_ValidaPrioridad"].ToString() == "1" & cmbPrioridad.SelectedValue.ToString().Trim() == "0")
+                    if (drLector["pro_ValidaPrioridad"].ToString() == "1" & cmbPrioridad.SelectedValue.ToString().Trim() == "0")
                     {
                         oPers.ShowMessage(oMensajes.Aviso("Err_Prioridad", CBO_Mensajes), this);
-                        CierraTransaccion(aa, oTrans, oConec);
+                        CierraTransaccion(drLector, oTrans, oConec);
                         return 0;
                     }
-                    if (aa["pro_ValidaZona"].ToString() == "1" & Ed_Zona.Text.Trim() == "")
+                    if (drLector["pro_ValidaZona"].ToString() == "1" & Ed_Zona.Text.Trim() == "")
                     {
                         oPers.ShowMessage(oMensajes.Aviso("Err_Prioridad", CBO_Mensajes), this);
-                        CierraTransaccion(aa, oTrans, oConec);
+                        CierraTransaccion(drLector, oTrans, oConec);
                         return 0;
                     }
 
-                    lsEntrega = aa["pro_FechaEntregaCalculada"].ToString().Trim();
-                    if(aa["pro_FechaEntregaCalculada"].ToString() == "0" & da_FechaEntrega.Text.ToString().Trim() == "")
+                    lsEntrega = drLector["pro_FechaEntregaCalculada"].ToString().Trim();
+                    if(drLector["pro_FechaEntregaCalculada"].ToString() == "0" & da_FechaEntrega.Text.ToString().Trim() == "")
                     {
                         oPers.ShowMessage(oMensajes.Aviso("Err_FechaEnt", CBO_Mensajes), this);
-                        CierraTransaccion(aa, oTrans, oConec);
+                        CierraTransaccion(drLector, oTrans, oConec);
                         return 0;
                     }
                 }
@@ -900,12 +900,12 @@ namespace SylaLio
                 string sIdentificador = Ed_Identificador.Text.Trim();
                 if (cmbIncidencia.Items.FindByText(sIdentificador) == null & lsAccion == "INSERT")
                 {
-                    aa.Close();
+                    drLector.Close();
                     GeneraServicio(oTrans);
                     if (cmbIncidencia.Items.FindByText(sIdentificador) == null)
                     {
                         oPers.ShowMessage(oMensajes.Aviso("Err_Servicio", CBO_Mensajes), this);
-                        CierraTransaccion(aa, oTrans, oConec);
+                        CierraTransaccion(drLector, oTrans, oConec);
                         return 0;
                     }
                     Session.Add("Id_Incidencia", cmbIncidencia.Items.FindByText(Ed_Identificador.Text.Trim()).Value);//Me regresa el ID de la incidencia
@@ -914,7 +914,7 @@ namespace SylaLio
                 if (Session["Id_Incidencia"] == null)
                 {
                     oPers.ShowMessage(oMensajes.Aviso("Err_ServicioTicket", CBO_Mensajes), this);
-                    CierraTransaccion(aa, oTrans, oConec);
+                    CierraTransaccion(drLector, oTrans, oConec);
                     return 0;
                 }
                 if (Convert.ToInt64(Session["Id_Incidencia"].ToString().Trim()) <= 0)
@@ -926,7 +926,7 @@ namespace SylaLio
                 if (Convert.ToInt64(Session["Id_Incidencia"].ToString().Trim()) <= 0)
                 {
                     oPers.ShowMessage(oMensajes.Aviso("Err_ServicioTicket", CBO_Mensajes), this);
-                    CierraTransaccion(aa, oTrans, oConec);
+                    CierraTransaccion(drLector, oTrans, oConec);
                     return 0;
                 }
 
@@ -949,14 +949,14 @@ namespace SylaLio
                     sql = sql + @"-1,1,0,1 ) as TiempoDeServicioMetrica" ;
 
 
-                    aa.Close();
+                    drLector.Close();
                     oPers.Sentencia = sql;
-                    aa = oPers.BuscaInfo(oTrans);
+                    drLector = oPers.BuscaInfo(oTrans);
 
-                    if (aa.HasRows)
+                    if (drLector.HasRows)
                     {
                         //Re-calcular la fecha de entrega 
-                        lsFechaEntrega = aa["TiempoDeServicioMetrica"].ToString().Trim();
+                        lsFechaEntrega = drLector["TiempoDeServicioMetrica"].ToString().Trim();
                     }
                 }
 
@@ -965,7 +965,7 @@ namespace SylaLio
                 sFecha = sFecha.Replace(" ", "0");
 
                 sFechaEntregaBd = sFecha + " " + DateTime.Parse(lsFechaEntrega).Hour.ToString() + ":" + DateTime.Parse(lsFechaEntrega).Minute.ToString();
-                aa.Close();
+                drLector.Close();
 
                 string sAlmacenDest = "";
 
@@ -998,9 +998,9 @@ namespace SylaLio
                 }
 
                 oPers.Sentencia = sql;
-                aa = oPers.BuscaInfo(oTrans);
+                drLector = oPers.BuscaInfo(oTrans);
 
-                aa.Close();
+                drLector.Close();
 
                 if (lsAccion == "EDIT")
                 {
@@ -1032,7 +1032,7 @@ namespace SylaLio
             }
             catch (Exception)
             {
-                if (aa != null) aa.Close();
+                if (drLector != null) drLector.Close();
                 if (oTrans != null) oTrans.Rollback();
                 iError = 1;
             }
@@ -1042,9 +1042,9 @@ namespace SylaLio
 
         }
 
-        private static void CierraTransaccion(SqlDataReader aa, SqlTransaction oTrans, SqlConnection oConec)
+        private static void CierraTransaccion(SqlDataReader drLector, SqlTransaction oTrans, SqlConnection oConec)
         {
-            if (aa != null) aa.Close();
+            if (drLector != null) drLector.Close();
             oTrans.Rollback();
             oConec.Close();
         }
@@ -1201,10 +1201,10 @@ namespace SylaLio
 
             oPers.Sentencia = "SELECT almacen,ID_INCIDENCIA FROM ENTRADA with (nolock) WHERE Id_IncidenciaSalida is null and status='APROBADO' and id_incidencia=" + lTicket + " and almacen=" + cmbAlmacen.SelectedValue.ToString();
 
-            DataSet i = oPers.BuscaInfo();
-            if (i.Tables[0].Rows.Count > 0)
+            DataSet dsEntrada = oPers.BuscaInfo();
+            if (dsEntrada.Tables[0].Rows.Count > 0)
             {
-                return i.Tables[0].Rows[0][0].ToString();
+                return dsEntrada.Tables[0].Rows[0][0].ToString();
             }
             else
                 return "";
@@ -1267,10 +1267,10 @@ namespace SylaLio
                 oPers.Sentencia = "select count(*) as Apartados from ordensalidadetalleapartado where id_ordensalidadetalle in ";
                 oPers.Sentencia = oPers.Sentencia + " (select id_ordensalidadetalle from ordensalidadetalle where id_ordensalida";
                 oPers.Sentencia = oPers.Sentencia + " in (select id_ordensalida from ordensalida where id_ordensalida=" + Session["ID_OrdenSalida"].ToString() + "))";
-                DataSet d;
-                d = oPers.BuscaInfo();
+                DataSet dsApartados;
+                dsApartados = oPers.BuscaInfo();
 
-                if (lblAlmacenOriginal.Text.Trim() != cmbAlmacen.SelectedValue.ToString().Trim() && int.Parse(d.Tables[0].Rows[0]["Apartados"].ToString()) > 0)
+                if (lblAlmacenOriginal.Text.Trim() != cmbAlmacen.SelectedValue.ToString().Trim() && int.Parse(dsApartados.Tables[0].Rows[0]["Apartados"].ToString()) > 0)
                 {
                     oPers.ShowMessage("No es posible guardar datos, a cambiado de almacen, debera quitar primero el apartado", this);
                     return;
@@ -1321,22 +1321,22 @@ namespace SylaLio
                 oPers.Sentencia = oPers.Sentencia + " where osa.id_incidencia=" + long.Parse(textBox1.Text.Trim());
             }
 
-            DataSet d;
+            DataSet dsOrdenSalida;
 
-            d = oPers.BuscaInfo();
+            dsOrdenSalida = oPers.BuscaInfo();
 
-            if (d.Tables[0].Rows.Count > 0)
+            if (dsOrdenSalida.Tables[0].Rows.Count > 0)
             {
                 Session.Add("Producto", "");
                 Session.Add("ClaveProducto", null);
-                Session.Add("Orden", d.Tables[0].Rows[0]["osa_orden"].ToString());
-                Session.Add("Id_OrdenSalida", d.Tables[0].Rows[0]["id_ordensalida"].ToString());
-                Session.Add("EstatusSalida", d.Tables[0].Rows[0]["StatusSalida"].ToString());
-                Session.Add("Inc_Identificador", d.Tables[0].Rows[0]["inc_identificador"].ToString());
+                Session.Add("Orden", dsOrdenSalida.Tables[0].Rows[0]["osa_orden"].ToString());
+                Session.Add("Id_OrdenSalida", dsOrdenSalida.Tables[0].Rows[0]["id_ordensalida"].ToString());
+                Session.Add("EstatusSalida", dsOrdenSalida.Tables[0].Rows[0]["StatusSalida"].ToString());
+                Session.Add("Inc_Identificador", dsOrdenSalida.Tables[0].Rows[0]["inc_identificador"].ToString());
                 Session.Add("PorcApartado", "0");
-                Session.Add("EstatusOrden", d.Tables[0].Rows[0]["est_nombre"].ToString());
-                Session.Add("AlmacenSCab", d.Tables[0].Rows[0]["Almacen"].ToString());
-                Session.Add("Id_Procedimiento", d.Tables[0].Rows[0]["id_procedimiento"].ToString());
+                Session.Add("EstatusOrden", dsOrdenSalida.Tables[0].Rows[0]["est_nombre"].ToString());
+                Session.Add("AlmacenSCab", dsOrdenSalida.Tables[0].Rows[0]["Almacen"].ToString());
+                Session.Add("Id_Procedimiento", dsOrdenSalida.Tables[0].Rows[0]["id_procedimiento"].ToString());
                 Response.Redirect("FH_SalidaDet.asp");
                 return;
             }
@@ -1368,12 +1368,12 @@ namespace SylaLio
             sql = "select pag_valor from fh_gestion..fh_gestionparametro where pag_parametro='ID_CorreoAvisoOrdenSalidaDALTAZA' and id_persona= " + Session["entidad"];
             oPers.Sentencia = sql;
 
-            DataSet c;
-            c = oPers.BuscaInfo();
+            DataSet dsCorreoAdm;
+            dsCorreoAdm = oPers.BuscaInfo();
 
-            if (c.Tables[0].Rows.Count > 0)
+            if (dsCorreoAdm.Tables[0].Rows.Count > 0)
             {
-                sCorreoadm = c.Tables[0].Rows[0][0].ToString();
+                sCorreoadm = dsCorreoAdm.Tables[0].Rows[0][0].ToString();
             }
             else return;
 
@@ -1447,22 +1447,22 @@ namespace SylaLio
                 oPers.Sentencia = oPers.Sentencia + " where osa.id_incidencia=" + long.Parse(textBox1.Text.Trim());
             }
 
-            DataSet d;
+            DataSet dsOrdenSalida;
 
-            d = oPers.BuscaInfo();
+            dsOrdenSalida = oPers.BuscaInfo();
 
-            if (d.Tables[0].Rows.Count > 0)
+            if (dsOrdenSalida.Tables[0].Rows.Count > 0)
             {
                 Session.Add("Producto", "");
                 Session.Add("ClaveProducto", null);
-                Session.Add("Orden", d.Tables[0].Rows[0]["osa_orden"].ToString());
-                Session.Add("Id_OrdenSalida", d.Tables[0].Rows[0]["id_ordensalida"].ToString());
-                Session.Add("EstatusSalida", d.Tables[0].Rows[0]["StatusSalida"].ToString());
-                Session.Add("Inc_Identificador", d.Tables[0].Rows[0]["inc_identificador"].ToString());
+                Session.Add("Orden", dsOrdenSalida.Tables[0].Rows[0]["osa_orden"].ToString());
+                Session.Add("Id_OrdenSalida", dsOrdenSalida.Tables[0].Rows[0]["id_ordensalida"].ToString());
+                Session.Add("EstatusSalida", dsOrdenSalida.Tables[0].Rows[0]["StatusSalida"].ToString());
+                Session.Add("Inc_Identificador", dsOrdenSalida.Tables[0].Rows[0]["inc_identificador"].ToString());
                 Session.Add("PorcApartado", "0");
-                Session.Add("EstatusOrden", d.Tables[0].Rows[0]["est_nombre"].ToString());
-                Session.Add("AlmacenSCab", d.Tables[0].Rows[0]["Almacen"].ToString());
-                Session.Add("Id_Procedimiento", d.Tables[0].Rows[0]["id_procedimiento"].ToString());
+                Session.Add("EstatusOrden", dsOrdenSalida.Tables[0].Rows[0]["est_nombre"].ToString());
+                Session.Add("AlmacenSCab", dsOrdenSalida.Tables[0].Rows[0]["Almacen"].ToString());
+                Session.Add("Id_Procedimiento", dsOrdenSalida.Tables[0].Rows[0]["id_procedimiento"].ToString());
                 Response.Redirect("FH_SalidaDet.asp");//cierra este y genera el det de la partida
                 return;
             }

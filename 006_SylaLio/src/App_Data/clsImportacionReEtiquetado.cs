@@ -63,28 +63,28 @@ namespace SylaLio.App_Data
 
         public bool CargaReEtiquetado(FileUpload fuReEtiquetado)
         {
-            bool CargaFacturacion = false;
+            bool bCargaReEtiquetado = false;
 
             if (!setConnectionData())
             {
                 entidadNoEncontrada();
-                return CargaFacturacion;
+                return bCargaReEtiquetado;
             }
 
             switch (this.ID_PersonaEntidad)
             {
                 case 2711:
-                    CargaFacturacion = CargaReEtiquetadoGalrolor(fuReEtiquetado);
+                    bCargaReEtiquetado = CargaReEtiquetadoGalrolor(fuReEtiquetado);
                     break;
                 default:
                     entidadNoImplementada();
                     break;
             }
 
-            return CargaFacturacion;
+            return bCargaReEtiquetado;
         }
 
-        public bool CargaReEtiquetadoGalrolor(FileUpload fuFacturacion)
+        public bool CargaReEtiquetadoGalrolor(FileUpload fuReEtiquetado)
         {
             colExcel[] definicionColumnas = 
             {
@@ -106,7 +106,7 @@ namespace SylaLio.App_Data
             };
 
             columnaEcribirError = definicionColumnas.Length + 1;
-            fileName = fuFacturacion.FileName;
+            fileName = fuReEtiquetado.FileName;
             rutaGuardaArchivo = carpetaGuardaArchivo + fileName.Trim();
 
             XlsFile archivoXls = new XlsFile(true);
@@ -121,17 +121,17 @@ namespace SylaLio.App_Data
             SqlTran = Cnn.BeginTransaction();
 
             //Validar si existe algún archivo
-            if (fuFacturacion.HasFile)
+            if (fuReEtiquetado.HasFile)
             {
                 // Verificamos si no se ha cargado anteriormente el archivo
                 oData.Sentencia = "SELECT Imr_NombreArchivo " +
                                    "FROM FHL_ImportacionReEtiquetado " +
                                    "WHERE Imr_NombreArchivo LIKE '" + fileName.Trim().Replace("'", "''") + "'";
-                DataSet dsImportacionFacturacion = oData.GetData(Cnn, SqlTran);
+                DataSet dsImportacionReEtiquetado = oData.GetData(Cnn, SqlTran);
 
-                if (dsImportacionFacturacion.Tables.Count > 0 && dsImportacionFacturacion.Tables[dsImportacionFacturacion.Tables.Count - 1].Rows.Count > 0)
+                if (dsImportacionReEtiquetado.Tables.Count > 0 && dsImportacionReEtiquetado.Tables[dsImportacionReEtiquetado.Tables.Count - 1].Rows.Count > 0)
                 {
-                    fuFacturacion.SaveAs(carpetaGuardaArchivo + "log_" + fileName.Trim());
+                    fuReEtiquetado.SaveAs(carpetaGuardaArchivo + "log_" + fileName.Trim());
 
                     archivoXls.Open(carpetaGuardaArchivo + "log_" + fileName.Trim());
                     archivoXls.SetCellValue(1, columnaEcribirError, "Anteriormente ya fue procesado este archivo");
@@ -145,7 +145,7 @@ namespace SylaLio.App_Data
                 }
                 else
                 {
-                    fuFacturacion.SaveAs(rutaGuardaArchivo);
+                    fuReEtiquetado.SaveAs(rutaGuardaArchivo);
 
                     archivoXls = new XlsFile(true);
                     archivoXls.Open(rutaGuardaArchivo);
