@@ -213,29 +213,29 @@ namespace SylaLio
 				if (Session["Entidad"].ToString() == "268"){
                     string strDescripcion = "";
                     string RMA = "";
-                    string NotasEtiquetaParte="";
+                    string strObservaciones="";
                     string strIngeniero = "";
-                    string partenum = "";
+                    string strJob = "";
                     string strClaveProducto="";
-                    string strUsuario;
+                    string strTipo;
                     bool blnDefaultCOOFlag = false;
                     string strTag = "";
                     
 					// Only Cells 2 and 5 reach the print call. The other values read in this loop
 					// are not used afterward.
 					foreach(int selectedIndex in chkColum.SelectedIndexes) {
-						strUsuario = grdEtiquetasOCE.Items[selectedIndex].Cells[8].Text.Trim();
+						strTipo = grdEtiquetasOCE.Items[selectedIndex].Cells[8].Text.Trim();
 
 
                         blnDefaultCOOFlag = grdEtiquetasOCE.Items[selectedIndex].Cells[8].Text.Trim().ToUpper() == "RETORNABLE";
 
-						partenum = grdEtiquetasOCE.Items[selectedIndex].Cells[1].Text.Trim();
+						strJob = grdEtiquetasOCE.Items[selectedIndex].Cells[1].Text.Trim();
 						strTag = grdEtiquetasOCE.Items[selectedIndex].Cells[5].Text.Trim();
 						strClaveProducto = grdEtiquetasOCE.Items[selectedIndex].Cells[2].Text.Trim();
 						strDescripcion = grdEtiquetasOCE.Items[selectedIndex].Cells[3].Text.Trim();
 						strIngeniero = grdEtiquetasOCE.Items[selectedIndex].Cells[6].Text.Trim();
-                        NotasEtiquetaParte = grdEtiquetasOCE.Items[selectedIndex].Cells[7].Text.Trim();
-                        NotasEtiquetaParte=NotasEtiquetaParte=="&nbsp;"?"":NotasEtiquetaParte.Trim();
+                        strObservaciones = grdEtiquetasOCE.Items[selectedIndex].Cells[7].Text.Trim();
+                        strObservaciones=strObservaciones=="&nbsp;"?"":strObservaciones.Trim();
 						// strTag is split at its last '-'. The text after it is passed as the
 						// report's Consecutivo, and the text from index 1 up to the dash as Tag. A
 						// strTag without a '-' makes Substring throw.
