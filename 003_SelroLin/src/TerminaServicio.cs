@@ -701,7 +701,7 @@ namespace SelroLin
             oPers.Servidor = Servidor;
             oPers.DataBase = Cuenta;
             bool bResultado = false;
-            string strCon = "server='" + Servidor.Trim() + "'; user id='sa'; password='<PASSWORD>'; database='" + Cuenta.Trim() + "'";
+            string strCon = "server='" + Servidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + Cuenta.Trim() + "'";
             System.Data.IDbConnection oCon = new System.Data.SqlClient.SqlConnection(strCon);
             oCon.Open();
             System.Data.IDbTransaction Trn = oCon.BeginTransaction();

@@ -67,7 +67,7 @@ namespace SelroLin
 
 		private string Cadena()
 		{
-			return "server='" + Servidor + "'; user id='sa'; password='<PASSWORD>'; database='" + DataBase + "'";
+			return "server='" + Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase + "'";
 		}
 
 		public string Servidor

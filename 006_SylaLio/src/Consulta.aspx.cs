@@ -211,7 +211,7 @@ namespace SylaLio
 			string conString = "Driver={SQL Server}" +
 				"; " + "Server=" + fsServidor +
 				"; " + "Database=" + fsBase +
-				"; " + "Uid=sa; Pwd=<password>";
+				"; " + "Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 
             OdbcConnection thisConnection = new OdbcConnection(conString);
             OdbcDataAdapter da = new OdbcDataAdapter(fsQry.Replace(",MostrarAntiguedad", ""), thisConnection);
@@ -2340,7 +2340,7 @@ namespace SylaLio
 		#region Funciones
         private int LocalForaneo (int NoIncidencia ,int idAcceso) {
 			int iForaneoLocal = -1;
-			String myConnection = "server='" + System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"] + "'; user id='sa'; password='<password>'; database='FH_Gestion'";
+			String myConnection = "server='" + System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"] + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='FH_Gestion'";
 			SqlConnection Connection  = new SqlConnection(myConnection);
 			SqlCommand myCommand = new SqlCommand();
 			myCommand.CommandType = CommandType.Text;

@@ -184,7 +184,7 @@ namespace SylaLio {
             string lsPlantillas = "c:/SylaLioPlantillas";
             string lsCadenaConexion;
 
-            lsCadenaConexion = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=sa; Pwd=<password>";
+            lsCadenaConexion = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 
             cnn = new OdbcConnection(lsCadenaConexion);
             cmd = new OdbcDataAdapter(fsQry, cnn);

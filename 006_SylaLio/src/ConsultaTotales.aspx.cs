@@ -86,7 +86,7 @@ namespace SylaLio {
 
             string strResultado = "";
             int LF = -1;
-            string lsSQl = "server='" + Session["sServidor"] + "'; user id='sa'; password='<password>'; database='FH_Gestion'";
+            string lsSQl = "server='" + Session["sServidor"] + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='FH_Gestion'";
             SqlConnection cn = new SqlConnection(lsSQl);
             SqlCommand cmd = new SqlCommand();
             cmd.CommandType = System.Data.CommandType.Text;

@@ -219,7 +219,7 @@ namespace SylaLio
                 string sBaseDatos = "FH_Gestion";
 
                 string sConectionString;
-                sConectionString = "server='" + sServidor.Trim() + "'; user id='sa'; password='<password>'; database='" + sBaseDatos.Trim() + "'";
+                sConectionString = "server='" + sServidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + sBaseDatos.Trim() + "'";
                 using (System.Data.IDbConnection oConexion = new System.Data.SqlClient.SqlConnection(sConectionString))
                 {
                     oConexion.Open();

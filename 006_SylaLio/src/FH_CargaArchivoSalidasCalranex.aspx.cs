@@ -144,7 +144,7 @@ public partial class FH_CargaArchivoSalidasCalranex : System.Web.UI.Page
         }
 
         oPers.Sentencia = @"server='" + Session["sServidor"].ToString().Trim()
-                   + "'; user id='sa'; password='<password>'; database='"
+                   + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='"
                      + Session["sBase"].ToString().Trim() + "'";
 
         IDbConnection Conexion = new SqlConnection(oPers.Sentencia);

@@ -39,7 +39,7 @@ namespace SylaLio {
                     if (cboTipoMovimiento.SelectedValue == "-1" && fuPedidos.HasFile) {
                         oPers.ShowMessage("Debe proporcionar el tipo de movimiento a realizar.", this);
                     } else {
-                        str_cnx = "server='" + oPers.Servidor.Trim() + @"'; user id='sa'; password='<password>'; database='" + oPers.DataBase.Trim() + "'";
+                        str_cnx = "server='" + oPers.Servidor.Trim() + @"'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + oPers.DataBase.Trim() + "'";
 
                         IDbConnection cnx = new System.Data.SqlClient.SqlConnection(str_cnx);
 

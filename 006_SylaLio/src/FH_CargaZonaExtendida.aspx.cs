@@ -104,7 +104,7 @@ namespace SylaLio
                 fuEntrada.SaveAs(phisicalFilename);
             }
             else return false;
-            System.Data.IDbConnection connection = new System.Data.SqlClient.SqlConnection("server='" + Session["sServidor"].ToString().Trim() + "'; user id='sa'; password='<password>'; database='" + Session["sBase"].ToString().Trim() + "'");
+            System.Data.IDbConnection connection = new System.Data.SqlClient.SqlConnection("server='" + Session["sServidor"].ToString().Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + Session["sBase"].ToString().Trim() + "'");
             System.Data.IDbTransaction trans = null;
             try
             {

@@ -116,7 +116,7 @@ namespace SylaLio
             OdbcDataAdapter dsAdapter = null; //Provee los datos para el DataSet
             OdbcConnection myConnection = null;
             //En connString monteamos la base de datos que deseamos accesar
-            connString = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=sa; Pwd=<password>";
+            connString = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
             // create the data adapter
             myConnection = new OdbcConnection(connString); //Realiza la conexion
             dsAdapter = new OdbcDataAdapter(strSQL, myConnection);

@@ -148,7 +148,7 @@ using System.Threading;
             oPers.Servidor = Session["sServidor"].ToString();
             oPers.DataBase = Session["sBase"].ToString();
             connectionString = "server='" + Session["sServidor"].ToString().Trim() +
-                "'; user id='sa'; password='<password>'; database='" + Session["sBase"].ToString().Trim() + "'";
+                "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + Session["sBase"].ToString().Trim() + "'";
 
             NoPrioridad = System.Convert.ToInt32(Request.QueryString["id"]);
 

@@ -96,7 +96,7 @@ namespace SylaLio
                     strSQL = strSQL + " where descripcion like ?";
             }
             strSQL = strSQL + " order by almacen";
-            sConn = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=sa; Pwd=<password>";
+            sConn = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
             MyConnection = new OdbcConnection(sConn);
             MyCommand = new OdbcDataAdapter(strSQL, MyConnection);
             if (Filtrar)

@@ -116,7 +116,7 @@ namespace SylaLio
             strConnP = "Driver={SQL Server}; " +
                            "Server=" + (fsServidor) + "; " +
                            "Database=" + (fsBase) + "; " +
-                           "Uid=sa; Pwd=YOUR_DB_PASSWORD";
+                           "Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 
             conecP = new OdbcConnection(strConnP);
             Sqldap = new OdbcDataAdapter(strSQL, conecP);

@@ -133,7 +133,7 @@ namespace SylaLio
                 // Mode 0 lists the links for the parent ticket.
                 strSQL = "FHL..sp_FHL_IncidenciaRelacion 0,0,'" + txtTicketPadre.Text.Trim().Replace("'", "''") + "' ";
            
-            connetionString = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=sa; Pwd=<password>";
+            connetionString = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
             conn = new System.Data.Odbc.OdbcConnection(connetionString);
 
             da = new System.Data.Odbc.OdbcDataAdapter(strSQL, conn);
@@ -163,7 +163,7 @@ namespace SylaLio
                 // columns.
                 strSQL = "FHL..sp_FHL_IncidenciaRelacion 2 ";
            
-            connetionString = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=sa; Pwd=<password>";
+            connetionString = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
             conn = new System.Data.Odbc.OdbcConnection(connetionString);
 
             da = new System.Data.Odbc.OdbcDataAdapter(strSQL, conn);

@@ -165,7 +165,7 @@ namespace SylaLio
             lsPlantillas = "c:/SylaLioPlantillas";
             string lsSql = "";
             // cadena conexion
-            strConnWEB = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=sa; Pwd=DB_PASSWORD_PLACEHOLDER";
+            strConnWEB = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
             cnnWEB = new OdbcConnection(strConnWEB);
             cmdWEB = new OdbcDataAdapter(fsQry, cnnWEB);
             cnnWEB.Open();

@@ -126,7 +126,7 @@ namespace SylaLio
 
             // create connection
             string db = "Driver={SQL Server}; Server=" + fsServidor
-                + "; Database=" + fsBase + "; Uid=sa; Pwd=<PASSWORD>";
+                + "; Database=" + fsBase + "; Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 
             OdbcConnection conn = new OdbcConnection(db);
             OdbcDataAdapter da = new OdbcDataAdapter(fsQry, conn);

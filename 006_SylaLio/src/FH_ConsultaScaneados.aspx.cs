@@ -161,7 +161,7 @@ namespace SylaLio
 		{
 			if (cmdScaneados.Text == "Scaneados Pallet")
 			{
-				string strProvider = "Driver={SQL Server}; Server=" + Session["sServidor"].ToString().Trim() + "; Database=" + Session["sbase"].ToString().Trim()+ "; Uid=sa; Pwd=CHANGE_ME";
+				string strProvider = "Driver={SQL Server}; Server=" + Session["sServidor"].ToString().Trim() + "; Database=" + Session["sbase"].ToString().Trim()+ "; Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 				strSql = "exec sp_WebRptPalletScaneados";
 
 				OdbcConnection myConnection = new OdbcConnection(strProvider);

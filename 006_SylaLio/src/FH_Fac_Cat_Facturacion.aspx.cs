@@ -282,7 +282,7 @@ namespace SylaLio
         protected override void OnInit(EventArgs e)
         {
             this.InitializeComponent();
-            this.connectionString = "server='" + this.Session["sServidor"].ToString().Trim() + "'; user id='sa'; password='<db-password>'; database='" + this.Session["sBase"].ToString().Trim() + "'";
+            this.connectionString = "server='" + this.Session["sServidor"].ToString().Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + this.Session["sBase"].ToString().Trim() + "'";
             base.OnInit(e);
         }
 

@@ -184,7 +184,7 @@ namespace SylaLio
             strSQL = "FHL..sp_FHL_FacturacionDistribucion 0,'" + EscapaSql(Session["sBase"].ToString()) + @"','" + EscapaSql(txtTicketPadre.Text.Trim()) + @"','"+EscapaSql(txtID_Procedimiento.Text.Trim())+@"',0,0,0,0,0,0,0,'','" + EscapaSql(txtCedis.Text.Trim()) + @"','" + EscapaSql(ddlTipoTarifa.SelectedValue.Trim()) + @"' "; //query con SP
 
 
-            strConn = @"Driver={SQL Server}; Server=" + fsServidor + @"; Database=" + fsBase + @"; Uid=sa; Pwd=PASSWORD_PLACEHOLDER";
+            strConn = @"Driver={SQL Server}; Server=" + fsServidor + @"; Database=" + fsBase + @"; Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 
             dbConn = new OdbcConnection(strConn);
             dbDatos = new OdbcDataAdapter(strSQL, dbConn);
@@ -233,7 +233,7 @@ namespace SylaLio
             strSQL = "FHL..sp_FHL_FacturacionDistribucion 1,'" + EscapaSql(Session["sBase"].ToString()) + @"','" + EscapaSql(txtTicketPadre.Text.Trim()) + @"','" + EscapaSql(txtID_Procedimiento.Text.Trim()) + @"' "; //query con SP
 
 
-            strConn = @"Driver={SQL Server}; Server=" + fsServidor + @"; Database=" + fsBase + @"; Uid=sa; Pwd=PASSWORD_PLACEHOLDER";
+            strConn = @"Driver={SQL Server}; Server=" + fsServidor + @"; Database=" + fsBase + @"; Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 
             dbConn = new OdbcConnection(strConn);
             dbDatos = new OdbcDataAdapter(strSQL, dbConn);
@@ -267,7 +267,7 @@ namespace SylaLio
             strSQL = "FHL..sp_FHL_FacturacionDistribucion 10,'" + EscapaSql(Session["sBase"].ToString()) + @"','" + EscapaSql(txtTicketPadre.Text.Trim()) + @"','" + EscapaSql(txtID_Procedimiento.Text.Trim()) + @"',0,0,0,0,0,0,0,'','" + EscapaSql(txtCedis.Text.Trim()) + @"' "; //query con SP
 
 
-            strConn = @"Driver={SQL Server}; Server=" + fsServidor + @"; Database=" + fsBase + @"; Uid=sa; Pwd=PASSWORD_PLACEHOLDER";
+            strConn = @"Driver={SQL Server}; Server=" + fsServidor + @"; Database=" + fsBase + @"; Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 
             dbConn = new OdbcConnection(strConn);
             dbDatos = new OdbcDataAdapter(strSQL, dbConn);
@@ -293,7 +293,7 @@ namespace SylaLio
             strSQL = "FHL..sp_FHL_FacturacionDistribucion 2,'" + EscapaSql(Session["sBase"].ToString()) + @"','" + EscapaSql(txtTicketPadre.Text.Trim()) + @"','" + EscapaSql(txtID_Procedimiento.Text.Trim()) + @"' "; //query con SP
 
 
-            strConn = @"Driver={SQL Server}; Server=" + fsServidor + @"; Database=" + fsBase + @"; Uid=sa; Pwd=PASSWORD_PLACEHOLDER";
+            strConn = @"Driver={SQL Server}; Server=" + fsServidor + @"; Database=" + fsBase + @"; Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 
             dbConn = new OdbcConnection(strConn);
             dbDatos = new OdbcDataAdapter(strSQL, dbConn);
@@ -319,7 +319,7 @@ namespace SylaLio
             strSQL = "FHL..sp_FHL_FacturacionDistribucion 3,'" + EscapaSql(Session["sBase"].ToString()) + @"','" + EscapaSql(txtTicketPadre.Text.Trim()) + @"','" + EscapaSql(txtID_Procedimiento.Text.Trim()) + @"' "; //query con SP
 
 
-            strConn = @"Driver={SQL Server}; Server=" + fsServidor + @"; Database=" + fsBase + @"; Uid=sa; Pwd=PASSWORD_PLACEHOLDER";
+            strConn = @"Driver={SQL Server}; Server=" + fsServidor + @"; Database=" + fsBase + @"; Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 
             dbConn = new OdbcConnection(strConn);
             dbDatos = new OdbcDataAdapter(strSQL, dbConn);
@@ -347,7 +347,7 @@ namespace SylaLio
             strSQL = "FHL..sp_FHL_FacturacionDistribucion 4,'" + EscapaSql(Session["sBase"].ToString()) + @"','" + EscapaSql(txtTicketPadre.Text.Trim()) + @"','" + EscapaSql(txtID_Procedimiento.Text.Trim()) + @"' "; //query con SP
 
 
-            strConn = @"Driver={SQL Server}; Server=" + fsServidor + @"; Database=" + fsBase + @"; Uid=sa; Pwd=PASSWORD_PLACEHOLDER";
+            strConn = @"Driver={SQL Server}; Server=" + fsServidor + @"; Database=" + fsBase + @"; Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 
             dbConn = new OdbcConnection(strConn);
             dbDatos = new OdbcDataAdapter(strSQL, dbConn);
@@ -374,7 +374,7 @@ namespace SylaLio
             strSQL = "FHL..sp_FHL_FacturacionDistribucion 5,'" + EscapaSql(Session["sBase"].ToString()) + @"','" + EscapaSql(txtTicketPadre.Text.Trim()) + @"','" + EscapaSql(txtID_Procedimiento.Text.Trim()) + @"' "; //query con SP
 
 
-            strConn = @"Driver={SQL Server}; Server=" + fsServidor + @"; Database=" + fsBase + @"; Uid=sa; Pwd=PASSWORD_PLACEHOLDER";
+            strConn = @"Driver={SQL Server}; Server=" + fsServidor + @"; Database=" + fsBase + @"; Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 
             dbConn = new OdbcConnection(strConn);
             dbDatos = new OdbcDataAdapter(strSQL, dbConn);
@@ -400,7 +400,7 @@ namespace SylaLio
             strSQL = "FHL..sp_FHL_FacturacionDistribucion 11,'" + EscapaSql(Session["sBase"].ToString()) + @"','" + EscapaSql(txtTicketPadre.Text.Trim()) + @"','" + EscapaSql(txtID_Procedimiento.Text.Trim()) + @"' "; //query con SP
 
 
-            strConn = @"Driver={SQL Server}; Server=" + fsServidor + @"; Database=" + fsBase + @"; Uid=sa; Pwd=PASSWORD_PLACEHOLDER";
+            strConn = @"Driver={SQL Server}; Server=" + fsServidor + @"; Database=" + fsBase + @"; Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 
             dbConn = new OdbcConnection(strConn);
             dbDatos = new OdbcDataAdapter(strSQL, dbConn);

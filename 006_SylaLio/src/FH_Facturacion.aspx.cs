@@ -118,7 +118,7 @@ namespace SylaLio
         {
             InitializeComponent();
             base.OnInit(e);
-            this.connectionString = "server='" + Session["sServidor"].ToString().Trim() + "'; user id='sa'; password='PLACEHOLDER_PASSWORD'; database='" + Session["sBase"].ToString().Trim() + "'";
+            this.connectionString = "server='" + Session["sServidor"].ToString().Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + Session["sBase"].ToString().Trim() + "'";
         }
         private void InitializeComponent()
         {

@@ -108,7 +108,7 @@ namespace SylaLio
             InitializeComponent();
             base.OnInit(e);
             connectionString = "server='" + Session["sServidor"].ToString().Trim()  + 
-                "'; user id='sa'; password='<password>'; database='" + Session["sBase"].ToString().Trim() + "'";
+                "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + Session["sBase"].ToString().Trim() + "'";
         }
         private void InitializeComponent()
         {

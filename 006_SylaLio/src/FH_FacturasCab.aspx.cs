@@ -104,8 +104,8 @@ namespace SylaLio
 				CrystalDecisions.Shared.ConnectionInfo myConnectionInfo = new CrystalDecisions.Shared.ConnectionInfo();
 				myConnectionInfo.DatabaseName = oPers.DataBase;
 				myConnectionInfo.ServerName = oPers.Servidor;
-				myConnectionInfo.UserID = "sa";
-				myConnectionInfo.Password = "<db-password>";
+				myConnectionInfo.UserID = System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"];
+				myConnectionInfo.Password = System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 
 	
 				int iCelda=-1;
@@ -273,8 +273,8 @@ namespace SylaLio
 			CrystalDecisions.Shared.ConnectionInfo myConnectionInfo = new CrystalDecisions.Shared.ConnectionInfo();
 			myConnectionInfo.DatabaseName = oPers.DataBase;
 			myConnectionInfo.ServerName = oPers.Servidor;
-			myConnectionInfo.UserID = "sa";
-			myConnectionInfo.Password = "<db-password>";
+			myConnectionInfo.UserID = System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"];
+			myConnectionInfo.Password = System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 
 			int iCelda=-1;
 			CheckBoxColumn ChkBox;

@@ -723,8 +723,8 @@ namespace SylaLio
 			}
 			conectinfo.DatabaseName="fH_oce";
 			conectinfo.ServerName = Session["sServidor"].ToString();
-			conectinfo.UserID = "sa";
-			conectinfo.Password = "<password>";
+			conectinfo.UserID = System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"];
+			conectinfo.Password = System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 		
 			CrystalDecisions.Shared.ReportInfo objReportInfo = new CrystalDecisions.Shared.ReportInfo();
 			CrystalDecisions.CrystalReports.Engine.ReportDocument cry = new CrystalDecisions.CrystalReports.Engine.ReportDocument();
@@ -746,7 +746,7 @@ namespace SylaLio
 			
 			}
 
-			cry.SetDatabaseLogon("sa", "<password>",Session["sServidor"].ToString(),"FH_OCE");
+			cry.SetDatabaseLogon(System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"], System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"],Session["sServidor"].ToString(),"FH_OCE");
 			cry.DataDefinition.FormulaFields["Consecutivo"].Text = Consecutivo;
 			// Rows are filtered by the incident and by the product key, and the key is placed in
 			// quotes without escaping.

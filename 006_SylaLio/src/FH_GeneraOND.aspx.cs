@@ -74,7 +74,7 @@ namespace SylaLio
             else
             {
                 strServidor = base.Session["sServidor"].ToString();
-                strConexion = "server='" + base.Session["sServidor"].ToString() + "'; user id='sa'; password='<password>'; database='" + base.Session["sBase"].ToString() + "'";
+                strConexion = "server='" + base.Session["sServidor"].ToString() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + base.Session["sBase"].ToString() + "'";
                 cnn = new System.Data.SqlClient.SqlConnection(strConexion);
                 cnn.Open();
                 transaction = cnn.BeginTransaction();

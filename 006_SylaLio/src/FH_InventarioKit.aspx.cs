@@ -79,7 +79,7 @@ namespace SylaLio
 			strSQL = "{call Sp_WebInventarioLocalizacion(?, ?, ?)}";
 			this.Gr_Kit.Visible = true;
 			OdbcDataAdapter da;
-				lsCnn = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=sa; Pwd=<password>";
+				lsCnn = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 				olCnnX = new OdbcConnection(lsCnn);
 			OdbcCommand cmd = new OdbcCommand(strSQL, olCnnX);
 			// Convert.ToString turns a missing warehouse into an empty string instead of throwing.

@@ -87,7 +87,7 @@ namespace SylaLio
 
 			SqlTransaction myTrans;
 			// Abre la coneccion a SQL SERVER
-			SqlConnection Tracnsaccion=new SqlConnection("server='"+oPers.Servidor+"'; user id='sa'; password='<password>'; database='"+oPers.DataBase.Trim()+"'");
+			SqlConnection Tracnsaccion=new SqlConnection("server='"+oPers.Servidor+"'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='"+oPers.DataBase.Trim()+"'");
 			Tracnsaccion.Open();
 			oPers.Coneccion=Tracnsaccion;
 			// Inicia Transaccion

@@ -67,8 +67,8 @@ namespace SylaLio
             CrystalDecisions.Shared.TableLogOnInfo logoninfo = new CrystalDecisions.Shared.TableLogOnInfo();
             logoninfo.ConnectionInfo.ServerName = Session["sServidor"].ToString();
             logoninfo.ConnectionInfo.DatabaseName = Session["sBase"].ToString();
-            logoninfo.ConnectionInfo.UserID = "sa";
-            logoninfo.ConnectionInfo.Password = "<password>";
+            logoninfo.ConnectionInfo.UserID = System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"];
+            logoninfo.ConnectionInfo.Password = System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
             CrystalDecisions.CrystalReports.Engine.ReportDocument oRd = new CrystalDecisions.CrystalReports.Engine.ReportDocument();
             reportesAbiertos.Add(reporte);
             reportesAbiertos.Add(oRd);
@@ -172,8 +172,8 @@ namespace SylaLio
             TableLogOnInfo logoninfo = new TableLogOnInfo();
             logoninfo.ConnectionInfo.ServerName = Session["sServidor"].ToString();
             logoninfo.ConnectionInfo.DatabaseName = Session["sBase"].ToString();
-            logoninfo.ConnectionInfo.UserID = "sa";
-            logoninfo.ConnectionInfo.Password = "<password>";
+            logoninfo.ConnectionInfo.UserID = System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"];
+            logoninfo.ConnectionInfo.Password = System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
             CrystalDecisions.CrystalReports.Engine.ReportDocument oRd = new CrystalDecisions.CrystalReports.Engine.ReportDocument();
             reportesAbiertos.Add(reporte);
             reportesAbiertos.Add(oRd);

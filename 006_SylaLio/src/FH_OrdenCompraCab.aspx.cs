@@ -68,7 +68,7 @@ namespace SylaLio
 
 		internal static DataTable Consulta(System.Web.SessionState.HttpSessionState foSesion, string fsQry, params object[] foValores)
 		{
-			SqlDataAdapter loDa = new SqlDataAdapter(fsQry, "server='" + foSesion["sServidor"].ToString().Trim() + "'; user id='sa'; password='<password>'; database='" + foSesion["sBase"].ToString().Trim() + "'");
+			SqlDataAdapter loDa = new SqlDataAdapter(fsQry, "server='" + foSesion["sServidor"].ToString().Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + foSesion["sBase"].ToString().Trim() + "'");
 			for (int i = 0; i < foValores.Length; i++)
 				loDa.SelectCommand.Parameters.AddWithValue("@p" + i, foValores[i]);
 			DataTable loTabla = new DataTable();

@@ -30,7 +30,7 @@ namespace SylaLio
                 + " left join fh_gestion..fh_estatus e on e.id_estatus = o.id_estatus where o.id_entidad = @Entidad"
                 + " and (@Busca = '' or convert(varchar(20), o.Id_Incidencia) = @Busca or o.Odi_Orden = @Busca or o.Odi_Referencia = @Busca)"
                 + " order by o.Id_OrdenDistribucion desc";
-            using (SqlConnection cnx = new SqlConnection("server='" + oPers.Servidor + "'; user id='sa'; password='<password>'; database='FHL'"))
+            using (SqlConnection cnx = new SqlConnection("server='" + oPers.Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='FHL'"))
             {
                 SqlDataAdapter da = new SqlDataAdapter(sSql, cnx);
                 da.SelectCommand.Parameters.AddWithValue("@Entidad", Session["Entidad"].ToString());

@@ -407,7 +407,7 @@ namespace SylaLio
         {
             string Ticket = oPers.Incidencia.Trim().Length > 0 ? oPers.Incidencia.Trim() : txtTicket.Text.Trim();
             string Para = "";
-            using (System.Data.SqlClient.SqlConnection cnx = new System.Data.SqlClient.SqlConnection("server='" + oPers.Servidor + "'; user id='sa'; password='<password>'; database='FH_GESTION'"))
+            using (System.Data.SqlClient.SqlConnection cnx = new System.Data.SqlClient.SqlConnection("server='" + oPers.Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='FH_GESTION'"))
             {
                 System.Data.SqlClient.SqlCommand cmd = new System.Data.SqlClient.SqlCommand("select pag_valor from fh_gestionparametro where pag_parametro=@Parametro and id_persona=@Entidad", cnx);
                 cmd.Parameters.AddWithValue("@Parametro", NotificarCALRANEX ? "ID_b2b_correosLDDConfirmacion" : "ID_b2b_correosLDDNotificacion");

@@ -881,7 +881,7 @@ namespace SylaLio
 
                         if (Session["Accion"].ToString() == "INSERT")
                         {
-                            lsConn = "user id=sa;data source=" + lsServidor + " ;persist security info=True;initial catalog=" + lsBase + ";password=<password>";
+                            lsConn = "user id=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + ";data source=" + lsServidor + " ;persist security info=True;initial catalog=" + lsBase + ";password=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
                             lsCommand = "select max(id_ordenentrada)id_ordenentrada from " + lsBase + "..ordenentrada";
                             DataTable dtTable;
 
@@ -932,7 +932,7 @@ namespace SylaLio
             string lsConn, lsSql;
             lblFechaLlegadaLaredo.Visible = true;
             lblFechaLlegadaAlmacen.Visible = true;
-            lsConn = "user id=sa;data source=" + lsServidor + " ;persist security info=True;initial catalog=" + lsBase + ";password=<password>";
+            lsConn = "user id=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + ";data source=" + lsServidor + " ;persist security info=True;initial catalog=" + lsBase + ";password=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
             lsSql = " EXEC sp_FHL_OrdenEntradaCabConsulta " + lsOrden;
             loDataTable = clsPersLorraVio.BuscaInfoTabla(lsServidor, lsBase, lsSql);
 

@@ -22,7 +22,7 @@ namespace SylaLio
 			{
 				lbTitulo.Text = "Series de la Orden de Entrada " + lsOrden + " del producto " + lsProducto;
 				SqlDataAdapter loDa = new SqlDataAdapter("select Oed_Serie Serie, Oed_Job Job from OrdenEntradaDetalle where ID_OrdenEntrada = @Orden and Producto = @Producto and ltrim(rtrim(isnull(Oed_Serie, ''))) <> '' order by Oed_Serie",
-					"server='" + Session["sServidor"].ToString().Trim() + "'; user id='sa'; password='<password>'; database='" + Session["sBase"].ToString().Trim() + "'");
+					"server='" + Session["sServidor"].ToString().Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + Session["sBase"].ToString().Trim() + "'");
 				loDa.SelectCommand.Parameters.AddWithValue("@Orden", lsOrden);
 				loDa.SelectCommand.Parameters.AddWithValue("@Producto", lsProducto);
 				DataTable loTabla = new DataTable();

@@ -98,7 +98,7 @@ namespace SylaLio
             Conexion = "Driver={SQL Server}; " +
                         "Server=" + fsServidor + "; " +
                         "Database=" + fsBase + "; " +
-                        "Uid=sa; Pwd=<password>";
+                        "Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 
 
             DbConnection = new OdbcConnection(Conexion);

@@ -245,7 +245,7 @@ namespace SylaLio
 			string sCommText="";
 			System.Data.DataSet dsInv;
 			int iBandera=0;
-			string sCadenaConexion="server='" + oPers.Servidor + "'; user id='sa'; password='<password>'; database='" + oPers.DataBase.Trim() + "'";
+			string sCadenaConexion="server='" + oPers.Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + oPers.DataBase.Trim() + "'";
 			SqlConnection oConn = new SqlConnection(sCadenaConexion);
 			oConn.Open();
 			oPers.Coneccion = oConn;
@@ -322,7 +322,7 @@ namespace SylaLio
 			i = Int32.Parse(chb.SelectedIndexes[0].ToString());
 			Session.Add("Id_Incidencia",this.Gr_Cabecera.Items[i].Cells[2].Text.Trim());
 			Session.Add("EstatusEntrada",this.Gr_Cabecera.Items[i].Cells[3].Text.Trim());
-			string sCadenaConexion="server='" + oPers.Servidor + "'; user id='sa'; password='<password>'; database='" + oPers.DataBase.Trim() + "'";
+			string sCadenaConexion="server='" + oPers.Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + oPers.DataBase.Trim() + "'";
 			SqlConnection oConn = new SqlConnection(sCadenaConexion);
 			oConn.Open();
 			oPers.Coneccion = oConn;

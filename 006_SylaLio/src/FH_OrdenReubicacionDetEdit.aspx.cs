@@ -18,7 +18,7 @@ namespace SylaLio
                 Server.Transfer("LogOut.aspx");
             // The report of the order answers its header, then its lines.
             SqlDataAdapter da = new SqlDataAdapter("exec sp_WebRptReubicacionReporte @p0", "server='" + Session["sServidor"].ToString().Trim()
-                + "'; user id='sa'; password='<password>'; database='" + Session["sBase"].ToString().Trim() + "'");
+                + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + Session["sBase"].ToString().Trim() + "'");
             da.SelectCommand.Parameters.AddWithValue("@p0", Session["id_incidencia"].ToString().Trim());
             DataSet ds = new DataSet();
             da.Fill(ds);

@@ -510,7 +510,7 @@ public static string lsOrden;
             }
             else
             {
-                string connectionString = "server='" + oPers.Servidor + "'; user id='sa'; " + "password='DB_PASSWORD_PLACEHOLDER'; database='" + oPers.DataBase.Trim() + "'";
+                string connectionString = "server='" + oPers.Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; " + "password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + oPers.DataBase.Trim() + "'";
                 SqlConnection myconn = new SqlConnection(connectionString);
                 myconn.Open();
                 oPers.Coneccion = myconn;
@@ -1059,7 +1059,7 @@ public static string lsOrden;
                     //envia duplicados --para actualizar la fecha del pre-asn
                     //------------------------------------------------------------
                     SqlTransaction transaccion;
-                    string connectionString = "server='" + oPers.Servidor + "'; user id='sa'; password='DB_PASSWORD_PLACEHOLDER'; database='" + oPers.DataBase.Trim() + "'";
+                    string connectionString = "server='" + oPers.Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + oPers.DataBase.Trim() + "'";
                     myconn = new SqlConnection(connectionString);
                     myconn.Open();
                     oPers.Coneccion = myconn;

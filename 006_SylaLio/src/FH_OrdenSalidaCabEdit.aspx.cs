@@ -819,7 +819,7 @@ namespace SylaLio
                 }
             }
 
-            strconn = "user id=sa;data source=" + lsServidor + " ;persist security info=True;initial catalog=" + lsBase + ";password=<password>";
+            strconn = "user id=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + ";data source=" + lsServidor + " ;persist security info=True;initial catalog=" + lsBase + ";password=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 
             SqlConnection oConec = new SqlConnection(strconn);
             oConec.Open();

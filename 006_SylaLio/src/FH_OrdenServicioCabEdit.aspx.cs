@@ -368,7 +368,7 @@ namespace SylaLio
 			string lsMetrica="0";
 
 
-			lsConection="user id=sa;data source="+lsServidor+" ;persist security info=True;initial catalog="+lsBase+";password=<password>";
+			lsConection="user id=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + ";data source="+lsServidor+" ;persist security info=True;initial catalog="+lsBase+";password=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 
 			SqlCon = new System.Data.SqlClient.SqlConnection(lsConection);
 			SqlCon.Open();

@@ -220,7 +220,7 @@ namespace SylaLio
                 {
                     if (grdRMAs.SelectedItem != null)
                     {
-                        String stringConnection = "server='" + Session["sSErvidor"].ToString() + "'; user id='sa'; password='<password>'; database='" + Session["sBase"].ToString() + "'";
+                        String stringConnection = "server='" + Session["sSErvidor"].ToString() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + Session["sBase"].ToString() + "'";
                         SqlConnection Coneccion = new SqlConnection(stringConnection);
                         Coneccion.Open();
                         // The link, the SIR and ITF 3b3 messages, an optional 3b13 and an optional
@@ -382,7 +382,7 @@ namespace SylaLio
         /// </summary>
         protected void imgEnviaNoStock_Click(object sender, ImageClickEventArgs e)
         {
-            String stringConnection = "server='" + Session["sSErvidor"].ToString() + "'; user id='sa'; password='<password>'; database='" + Session["sBase"].ToString() + "'";
+            String stringConnection = "server='" + Session["sSErvidor"].ToString() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + Session["sBase"].ToString() + "'";
             SqlConnection Coneccion = new SqlConnection(stringConnection);
             Coneccion.Open();
             SqlTransaction Tran = Coneccion.BeginTransaction();

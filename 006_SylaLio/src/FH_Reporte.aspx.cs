@@ -64,8 +64,8 @@ namespace SylaLio
                          myConnectionInfo.ServerName = Session["sServidor"].ToString();
 
                     myConnectionInfo.DatabaseName = Session["sBase"].ToString(); 
-                    myConnectionInfo.UserID = "sa";
-                    myConnectionInfo.Password = "<db-password>";
+                    myConnectionInfo.UserID = System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"];
+                    myConnectionInfo.Password = System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
                     String Ruta = "";
 
                     String Parametro1 = "";
@@ -148,8 +148,8 @@ namespace SylaLio
 
             tableLogon.ConnectionInfo.ServerName = Session["sServidor"].ToString();
             tableLogon.ConnectionInfo.DatabaseName = Session["sBase"].ToString(); 
-            tableLogon.ConnectionInfo.UserID = "sa";
-            tableLogon.ConnectionInfo.Password = "<db-password>";
+            tableLogon.ConnectionInfo.UserID = System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"];
+            tableLogon.ConnectionInfo.Password = System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 
             ReportDocument RD = new ReportDocument();
             // RD is loaded and assigned to the viewer, but the viewer source is replaced by
@@ -180,7 +180,7 @@ namespace SylaLio
 
             // The session key here is written "sSErvidor", differing in case from "sServidor" used
             // elsewhere.
-            Metrica.SetDatabaseLogon("sa", "<db-password>", Session["sSErvidor"].ToString(), Session["sBase"].ToString());
+            Metrica.SetDatabaseLogon(System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"], System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"], Session["sSErvidor"].ToString(), Session["sBase"].ToString());
 
             // Formula field text must be a Crystal string literal, hence the surrounding single
             // quotes; a quote inside Per_Nombre would end the literal early.
@@ -256,16 +256,16 @@ namespace SylaLio
 
             logInfo.ConnectionInfo.ServerName = Session["sServidor"].ToString() ;
             logInfo.ConnectionInfo.DatabaseName = "FH_GESTION";
-            logInfo.ConnectionInfo.UserID = "sa" ;
-            logInfo.ConnectionInfo.Password = "<db-password>";
+            logInfo.ConnectionInfo.UserID = System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] ;
+            logInfo.ConnectionInfo.Password = System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
             
 
 
             CrystalDecisions.Shared.ConnectionInfo ConexionRep = new CrystalDecisions.Shared.ConnectionInfo();
             ConexionRep.DatabaseName = "FH_GESTION";
             ConexionRep.ServerName = Session["sServidor"].ToString();
-            ConexionRep.UserID="sa";
-            ConexionRep.Password = "<db-password>";
+            ConexionRep.UserID=System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"];
+            ConexionRep.Password = System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 
             CrystalDecisions.CrystalReports.Engine.ReportDocument Reporte1 = new CrystalDecisions.CrystalReports.Engine.ReportDocument();
 
@@ -320,8 +320,8 @@ namespace SylaLio
                             
                             connInfo2.ServerName = Session["sServidor"].ToString();
                             connInfo2.DatabaseName = "FH_GESTION"; 
-                            connInfo2.UserID = "sa"; 
-                            connInfo2.Password = "<db-password>"; 
+                            connInfo2.UserID = System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"]; 
+                            connInfo2.Password = System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"]; 
                             TableLogOnInfo logOnInfo = tbl.LogOnInfo;
 
                             logOnInfo.ConnectionInfo = connInfo2;
@@ -334,7 +334,7 @@ namespace SylaLio
 
 
             // Applied after the per-table logons, again with FH_GESTION as the database.
-            Reporte1.SetDatabaseLogon("sa", "<db-password>", Session["sServidor"].ToString(), "FH_GESTION");
+            Reporte1.SetDatabaseLogon(System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"], System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"], Session["sServidor"].ToString(), "FH_GESTION");
             int j = 0;
             foreach ( string Para in Param )
             {
@@ -418,8 +418,8 @@ namespace SylaLio
 
             tableLogon.ConnectionInfo.ServerName = Session["sServidor"].ToString();
             tableLogon.ConnectionInfo.DatabaseName = Session["sBase"].ToString();
-            tableLogon.ConnectionInfo.UserID = "sa";
-            tableLogon.ConnectionInfo.Password = "<db-password>";
+            tableLogon.ConnectionInfo.UserID = System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"];
+            tableLogon.ConnectionInfo.Password = System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 
              ReportDocument RD = new ReportDocument();
              RD.Load(@"C:\SylaLioPlantillas\FH_MetricaConcentradoResumido.rpt");
@@ -613,8 +613,8 @@ namespace SylaLio
 
             tableLogon.ConnectionInfo.ServerName = Session["sServidor"].ToString();
             tableLogon.ConnectionInfo.DatabaseName = Session["sBase"].ToString();
-            tableLogon.ConnectionInfo.UserID = "sa";
-            tableLogon.ConnectionInfo.Password = "<db-password>";
+            tableLogon.ConnectionInfo.UserID = System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"];
+            tableLogon.ConnectionInfo.Password = System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 
             ReportDocument RD = new ReportDocument();
             RD.Load(Server.MapPath("FH_MovimientosPorIngeniero.rpt"));
@@ -656,15 +656,15 @@ namespace SylaLio
             CrystalDecisions.Shared.ConnectionInfo myConnectionInfo = new ConnectionInfo();
             myConnectionInfo.DatabaseName = "FHL";
             myConnectionInfo.ServerName = Session["sServidor"].ToString();
-            myConnectionInfo.UserID = "sa";
-            myConnectionInfo.Password = "<db-password>";
+            myConnectionInfo.UserID = System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"];
+            myConnectionInfo.Password = System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 
             TableLogOnInfo tableLogon = new TableLogOnInfo();
 
             tableLogon.ConnectionInfo.ServerName = Session["sServidor"].ToString();
             tableLogon.ConnectionInfo.DatabaseName = Session["sBase"].ToString();
-            tableLogon.ConnectionInfo.UserID = "sa";
-            tableLogon.ConnectionInfo.Password = "<db-password>";
+            tableLogon.ConnectionInfo.UserID = System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"];
+            tableLogon.ConnectionInfo.Password = System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 
             ReportDocument RD = new ReportDocument();
             RD.Load(@"c:\webfhplantillas\RemisionRenleVik.rpt");
@@ -728,8 +728,8 @@ namespace SylaLio
             CrystalDecisions.Shared.ConnectionInfo myConnectionInfo = new ConnectionInfo();
             myConnectionInfo.DatabaseName = Session["sBase"].ToString();
             myConnectionInfo.ServerName = Session["sServidor"].ToString();
-            myConnectionInfo.UserID="sa";
-            myConnectionInfo.Password = "<db-password>";
+            myConnectionInfo.UserID=System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"];
+            myConnectionInfo.Password = System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 
             CrystalDecisions.CrystalReports.Engine.ReportDocument Reporte  = new CrystalDecisions.CrystalReports.Engine.ReportDocument();
 
@@ -791,8 +791,8 @@ namespace SylaLio
                         {
                             connInfo2.ServerName = Session["sServidor"].ToString();
                             connInfo2.DatabaseName = Session["sBase"].ToString();
-                            connInfo2.UserID = "sa";
-                            connInfo2.Password = "<db-password>";
+                            connInfo2.UserID = System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"];
+                            connInfo2.Password = System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
                             TableLogOnInfo logOnInfo = tbl.LogOnInfo;
 
                             logOnInfo.ConnectionInfo = connInfo2;

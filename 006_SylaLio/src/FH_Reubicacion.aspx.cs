@@ -197,7 +197,7 @@ namespace SylaLio
 			InitializeComponent();
       base.OnInit(e);
 
-      this.connectionString = "server='" + Session["sServidor"].ToString().Trim() + "'; user id='sa'; password='<password>'; database='" + Session["sBase"].ToString().Trim() + "'";
+      this.connectionString = "server='" + Session["sServidor"].ToString().Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + Session["sBase"].ToString().Trim() + "'";
 		}
 
 		/// <summary>
@@ -273,7 +273,7 @@ namespace SylaLio
       int iReg = -1;
       string lsorigen = "", lsCantidadOrigen = "", lsProducto = "", lsConsecutivo = "", lsProveedor = "", lsLote = "", lsLocalidadOrigen = "", lsCantdes = "", lsSerie = "";
     
-      oConn = new SqlConnection("server='"+oPers.Servidor+"'; user id='sa'; password='<password>'; database='"+oPers.DataBase.Trim()+"'");
+      oConn = new SqlConnection("server='"+oPers.Servidor+"'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='"+oPers.DataBase.Trim()+"'");
 		  oConn.Open();
 
 		  oPers.Coneccion = oConn;

@@ -123,7 +123,7 @@ namespace SylaLio
             strSQL += "left outer join pais pa with(nolock) on pa.pais=p.pais ";
             strSQL += "order by p.producto";
 
-            lsCnn = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=sa; Pwd=<password>";
+            lsCnn = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
             olCnnX = new OdbcConnection(lsCnn);
             da = new OdbcDataAdapter(strSQL, olCnnX);
             try

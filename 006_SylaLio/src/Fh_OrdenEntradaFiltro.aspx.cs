@@ -69,7 +69,7 @@ public partial class Fh_OrdenEntradaFiltro : System.Web.UI.Page
     {
         InitializeComponent();
         base.OnInit(e);
-        connectionString = "server='" + Session["sServidor"].ToString().Trim() + "'; user id='sa'; password='<password>'; database='" + Session["sBase"].ToString().Trim() + "'";
+        connectionString = "server='" + Session["sServidor"].ToString().Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + Session["sBase"].ToString().Trim() + "'";
     }
     private void InitializeComponent()
     {

@@ -34,7 +34,7 @@ namespace SylaLio
                 sPlantilla = @"c:\SylaLioPlantillas\FH_WebRpt_ListaSurtido.xls";
 
             SqlDataAdapter da = new SqlDataAdapter("exec " + sProcedimiento + " @p0", "server='" + Session["sServidor"].ToString().Trim()
-                + "'; user id='sa'; password='<password>'; database='" + Session["sBase"].ToString().Trim() + "'");
+                + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + Session["sBase"].ToString().Trim() + "'");
             da.SelectCommand.Parameters.AddWithValue("@p0", Session["id_incidencia"].ToString().Trim());
             DataSet ds = new DataSet();
             da.Fill(ds);

@@ -153,7 +153,7 @@ namespace SylaLio
 
             lblMensaje.Text = "";
 
-            lsSQLCode = "user id=sa;data source="+fsServer+";persist security info=True;initial catalog=FH_GESTION;password=<password>";
+            lsSQLCode = "user id=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + ";data source="+fsServer+";persist security info=True;initial catalog=FH_GESTION;password=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 
             lsSQLPie = "select *,1 as id_permiso,pa_Almacen1 from fh_persona p inner join fh_personaacceso pa with(nolock) on pa.id_persona=p.id_persona inner join fh_acceso a with(nolock) on a.id_acceso=pa.id_acceso where p.Per_Alias = @Alias and p.Per_Contrasena = @Contrasena and p.per_estatus!=2";
 

@@ -144,7 +144,7 @@ namespace SylaLio
 
             String sConServ;
 
-            sConServ = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=sa; Pwd=<password>";
+            sConServ = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 
             System.Data.Odbc.OdbcConnection Conn;
             System.Data.Odbc.OdbcDataAdapter Cmd;

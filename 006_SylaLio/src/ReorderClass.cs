@@ -19,7 +19,7 @@ public class ReorderClass
             DataSet dsSel;
         dsSel = new DataSet();
 
-        SqlConnection conn = new SqlConnection("Data Source=" + Servidor.Trim() + ";Initial Catalog=FHL;Persist Security Info=True;User ID=sa;Password=YOUR_PASSWORD");
+        SqlConnection conn = new SqlConnection("Data Source=" + Servidor.Trim() + ";Initial Catalog=FHL;Persist Security Info=True;User ID=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + ";Password=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"]);
         SqlCommand cmd = new SqlCommand(vquery, conn);
         SqlDataAdapter da = new SqlDataAdapter(cmd);
 
@@ -39,7 +39,7 @@ public class ReorderClass
     {
         string  query = "execute fhl..sp_webManifiestoQuitaDet @id_manifiesto,@odi_referencia,@consecutivo";
 
-        SqlConnection conn = new SqlConnection("Data Source=" + servidor.Trim() + ";Initial Catalog=FHL;Persist Security Info=True;User ID=sa;Password=YOUR_PASSWORD");
+        SqlConnection conn = new SqlConnection("Data Source=" + servidor.Trim() + ";Initial Catalog=FHL;Persist Security Info=True;User ID=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + ";Password=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"]);
         SqlCommand cmd = new SqlCommand(query, conn);
         SqlDataAdapter da = new SqlDataAdapter(cmd);
 

@@ -15,7 +15,7 @@ namespace FHL_ImpFedex
 
         public bool GuardaInfoReferencia()
         {
-            string str_cnx = "server='" + System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"] + "'; user id='sa'; password='<password>'; database='" + BaseDatos.Trim() + "'";
+            string str_cnx = "server='" + System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"] + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + BaseDatos.Trim() + "'";
             try
             {
                 using (SqlConnection cnx = new SqlConnection(str_cnx))

@@ -112,8 +112,8 @@ namespace SylaLio
 
             infoConnection.DatabaseName = BasedeDatos;
             infoConnection.ServerName = Servidor;
-            infoConnection.UserID = "sa";
-            infoConnection.Password = "<password>";
+            infoConnection.UserID = System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"];
+            infoConnection.Password = System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 
 
             for (int r = 0; r < aTickets.Length; r++)
@@ -193,8 +193,8 @@ namespace SylaLio
                                     subInfoConnection.DatabaseName = BasedeDatos;
 
                                 
-                                subInfoConnection.UserID = "sa";
-                                subInfoConnection.Password = "<password>";
+                                subInfoConnection.UserID = System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"];
+                                subInfoConnection.Password = System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 
                                 TableLogOnInfo tableLogOnInfo = tblSub.LogOnInfo;
                                 tableLogOnInfo.ConnectionInfo = subInfoConnection;
@@ -205,7 +205,7 @@ namespace SylaLio
                 }
                 //-------------------------------------------------
 
-                doc.SetDatabaseLogon("sa", "<password>", Servidor, BasedeDatos);
+                doc.SetDatabaseLogon(System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"], System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"], Servidor, BasedeDatos);
 
 
                 // The same values go to both parameter names the template may define; a name the

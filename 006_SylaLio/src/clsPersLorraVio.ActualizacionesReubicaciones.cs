@@ -26,7 +26,7 @@ namespace SylaLio
             int procesolinea = 0;
             int halterror = 0;
             int incidenciacorrecta = 0;
-            str_cnx = "server='" + Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
+            str_cnx = "server='" + Servidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase.Trim() + "'";
             IDbConnection Conexion = new SqlConnection(str_cnx);
             Conexion.Open();
             IDbTransaction Transaccion = Conexion.BeginTransaction();
@@ -122,7 +122,7 @@ namespace SylaLio
             int procesolinea = 0;
             int halterror = 0;
             int incidenciacorrecta = 0;
-            str_cnx = "server='" + Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
+            str_cnx = "server='" + Servidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase.Trim() + "'";
             IDbConnection Conexion = new SqlConnection(str_cnx);
             Conexion.Open();
             IDbTransaction Transaccion = Conexion.BeginTransaction();
@@ -220,7 +220,7 @@ namespace SylaLio
             int procesolinea = 0;
             int halterror = 0;
             int incidenciacorrecta = 0;
-            str_cnx = "server='" + Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
+            str_cnx = "server='" + Servidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase.Trim() + "'";
             IDbConnection Conexion = new SqlConnection(str_cnx);
             Conexion.Open();
             IDbTransaction Transaccion = Conexion.BeginTransaction();
@@ -385,7 +385,7 @@ namespace SylaLio
             int procesolinea = 0;
             int halterror = 0;
             int incidenciacorrecta = 0;
-            str_cnx = "server='" + Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
+            str_cnx = "server='" + Servidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase.Trim() + "'";
             IDbConnection Conexion = new SqlConnection(str_cnx);
             Conexion.Open();
             IDbTransaction Transaccion = Conexion.BeginTransaction();

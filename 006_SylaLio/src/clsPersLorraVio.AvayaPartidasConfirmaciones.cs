@@ -120,7 +120,7 @@ namespace SylaLio
             string[] arrData;
             string[] arrFecha;
             string str_conn;
-            str_conn = "server='" + Servidor.Trim() + "'; user id='sa'; password='DB_PASSWORD'; database='" + Cuenta.Trim() + "'";
+            str_conn = "server='" + Servidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + Cuenta.Trim() + "'";
             IDbConnection cnx_SQLServer = new SqlConnection(str_conn);
             cnx_SQLServer.Open();
             IDbTransaction trans = cnx_SQLServer.BeginTransaction();
@@ -212,7 +212,7 @@ namespace SylaLio
             DataSet dsEST;
             #region Inicializa_Conexion
 
-            str_cnx = "server='" + System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"] + "'; user id='sa'; password='DB_PASSWORD'; database='" + Entidad.Trim() + "'";
+            str_cnx = "server='" + System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"] + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + Entidad.Trim() + "'";
 
             IDbConnection cnx_SQLServer = new SqlConnection(str_cnx);
             cnx_SQLServer.Open();
@@ -656,7 +656,7 @@ namespace SylaLio
             int iSQL = 0;
 
             #region Inicializa_Conexion
-            str_cnx = "server='" + Servidor.Trim() + "'; user id='sa'; password='DB_PASSWORD'; database='" + DataBase.Trim() + "'";
+            str_cnx = "server='" + Servidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase.Trim() + "'";
 
             IDbConnection cnx_SQLServer = new SqlConnection(str_cnx);
             cnx_SQLServer.Open();

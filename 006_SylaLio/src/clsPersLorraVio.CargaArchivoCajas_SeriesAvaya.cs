@@ -397,7 +397,7 @@ namespace SylaLio
             string SO_Amount = "";
             int NumerodeFilas = 0;
 
-            str_cnx = "server='" + Servidor.Trim() + "'; user id='sa'; password='PASSWORD_PLACEHOLDER'; database='" + DataBase.Trim() + "'"; 
+            str_cnx = "server='" + Servidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase.Trim() + "'"; 
             IDbConnection odbConnection = new SqlConnection(str_cnx);
             odbConnection.Open();
 

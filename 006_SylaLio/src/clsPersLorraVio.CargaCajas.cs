@@ -31,7 +31,7 @@ namespace SylaLio
             int TotaldeCajasR = 0;
 
 
-            str_cnx = " server='" + Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
+            str_cnx = " server='" + Servidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase.Trim() + "'";
             IDbConnection cnn = new SqlConnection(str_cnx);
             cnn.Open();
             

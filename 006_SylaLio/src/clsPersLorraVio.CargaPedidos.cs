@@ -24,7 +24,7 @@ namespace SylaLio
 
         public bool CargaPedidos(FileUpload fuCarga, string Cuenta, string TipoMovimiento)
         {
-            str_cnx = "server='" + Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
+            str_cnx = "server='" + Servidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase.Trim() + "'";
 
 
             SqlConnection cnx = new SqlConnection(str_cnx);

@@ -50,7 +50,7 @@ namespace SylaLio
             string oFilename;
             XlsFile XLS = new FlexCel.XlsAdapter.XlsFile(true);
             DataSet dts;
-            LorraVio.str_cnx = "server='" + Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
+            LorraVio.str_cnx = "server='" + Servidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase.Trim() + "'";
 
             if (fuLEnt.HasFile)
             {
@@ -292,7 +292,7 @@ namespace SylaLio
             string oFilename;
             XlsFile XLS = new FlexCel.XlsAdapter.XlsFile(true);
             DataSet dts;
-            LorraVio.str_cnx = "server='" + Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
+            LorraVio.str_cnx = "server='" + Servidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase.Trim() + "'";
             
 
             if (fuLEnt.HasFile)
@@ -515,7 +515,7 @@ namespace SylaLio
             string oFilename;
             XlsFile XLS = new FlexCel.XlsAdapter.XlsFile(true);
             DataSet dts;
-            LorraVio.str_cnx = "server='" + Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
+            LorraVio.str_cnx = "server='" + Servidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase.Trim() + "'";
 
 
             if (fuLEnt.HasFile)
@@ -746,7 +746,7 @@ namespace SylaLio
             }
 
             bool bError = false;
-            str_cnx = "server='" + Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
+            str_cnx = "server='" + Servidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase.Trim() + "'";
             SqlConnection conn = new SqlConnection(str_cnx);
             conn.Open();
             SqlTransaction trans = conn.BeginTransaction();

@@ -118,7 +118,7 @@ namespace SylaLio
             string sCamposObligatorios = "";
             string sCamposObligatoriosPartida = "";
 
-            this.str_cnx = "server='" + this.Servidor.Trim() + "'; user id='sa'; password='PASSWORD_PLACEHOLDER'; database='" + this.DataBase.Trim() + "'";
+            this.str_cnx = "server='" + this.Servidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + this.DataBase.Trim() + "'";
             System.Data.IDbConnection oConn = new System.Data.SqlClient.SqlConnection(this.str_cnx);
             oConn.Open();
             System.Data.IDbTransaction oTran = oConn.BeginTransaction();

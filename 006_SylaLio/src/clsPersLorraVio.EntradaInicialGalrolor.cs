@@ -120,7 +120,7 @@ namespace SylaLio
                 this.Sentencia = "BACKUP DATABASE "+ Entidad +" TO DISK='" + cpBackUp + "'";
                 this.Ejecuta();
             }
-            this.str_cnx = "server='" + this.Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + this.DataBase.Trim() + "'";
+            this.str_cnx = "server='" + this.Servidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + this.DataBase.Trim() + "'";
             IDbConnection cx = new SqlConnection(str_cnx); //abre conexion
             cx.Open();
             IDbTransaction tr = cx.BeginTransaction();//inicia transaccion

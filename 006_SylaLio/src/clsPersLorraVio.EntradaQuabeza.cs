@@ -43,7 +43,7 @@ namespace SylaLio
             string FManufact = "";
             string Procedimiento = "";
 
-            str_cnx = "server='" + Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
+            str_cnx = "server='" + Servidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase.Trim() + "'";
             System.Data.IDbConnection dbConnection = new System.Data.SqlClient.SqlConnection(str_cnx);
             dbConnection.Open();
             System.Data.IDbTransaction dbTransaction = dbConnection.BeginTransaction();

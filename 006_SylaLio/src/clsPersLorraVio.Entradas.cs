@@ -20,7 +20,7 @@ namespace SylaLio
             if (!long.TryParse(Incidencia, out nIncidencia))
                 return false;
 
-            str_cnx = "server='" + Servidor + "'; user id='sa'; password='<password>'; database='" + DataBase + "'";
+            str_cnx = "server='" + Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase + "'";
             IDbConnection cnx = new SqlConnection(str_cnx);
             IDbCommand dcmd;
             IDataReader dreader;
@@ -167,7 +167,7 @@ namespace SylaLio
             if (!long.TryParse(Incidencia, out nIncidencia))
                 return false;
 
-            str_cnx = "server='" + Servidor + "'; user id='sa'; password='<password>'; database='" + DataBase + "'";
+            str_cnx = "server='" + Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase + "'";
             IDbConnection cnx = new SqlConnection(str_cnx);
             IDbCommand dcmd;
             IDataReader dreader;
@@ -432,7 +432,7 @@ namespace SylaLio
 
             int iErrorCarga = 0;
 
-            str_cnx = "server='" + Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
+            str_cnx = "server='" + Servidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase.Trim() + "'";
 
             IDbConnection cnx = new SqlConnection(str_cnx);
             IDbTransaction transaccion;

@@ -33,7 +33,7 @@ namespace SylaLio
             int linea = 0;
             int existe = 0;
             int consecutivo=0;
-            str_cnx = "server='" + Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
+            str_cnx = "server='" + Servidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase.Trim() + "'";
 
             System.Data.IDbConnection con = new SqlConnection(str_cnx);
             con.Open();
@@ -330,7 +330,7 @@ namespace SylaLio
             int linea = 0;
             int existe = 0;
             int consecutivo=0;
-            str_cnx = "server='" + Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
+            str_cnx = "server='" + Servidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase.Trim() + "'";
 
             System.Data.IDbConnection con = new SqlConnection(str_cnx);
             con.Open();

@@ -39,7 +39,7 @@ namespace SylaLio
             int linea = 0;
             int error = 0;
 
-            str_cnx = "server='" + Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
+            str_cnx = "server='" + Servidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase.Trim() + "'";
             System.Data.IDbConnection dbCon;
             dbCon = new System.Data.SqlClient.SqlConnection(str_cnx);
             dbCon.Open();
@@ -306,7 +306,7 @@ namespace SylaLio
             int linea = 0;
             int error = 0;
 
-            str_cnx = "server='" + Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
+            str_cnx = "server='" + Servidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase.Trim() + "'";
             System.Data.IDbConnection dbCon;
             dbCon = new System.Data.SqlClient.SqlConnection(str_cnx);
             dbCon.Open();

@@ -48,7 +48,7 @@ namespace SylaLio
 
         
 
-            str_cnx = "server='" + Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
+            str_cnx = "server='" + Servidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase.Trim() + "'";
             System.Data.IDbConnection oDbConnection = new System.Data.SqlClient.SqlConnection(str_cnx);
             oDbConnection.Open();
             IDbTransaction oDbTransaction = oDbConnection.BeginTransaction();
@@ -411,7 +411,7 @@ namespace SylaLio
 
 
 
-            str_cnx = "server='" + Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
+            str_cnx = "server='" + Servidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase.Trim() + "'";
             System.Data.IDbConnection oDbConnection = new System.Data.SqlClient.SqlConnection(str_cnx);
             oDbConnection.Open();
             IDbTransaction oDbTransaction = oDbConnection.BeginTransaction();

@@ -30,7 +30,7 @@ namespace SylaLio
             int Renglon = 0;
             int col = 0;
 
-            str_cnx = "server='" + Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
+            str_cnx = "server='" + Servidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase.Trim() + "'";
 
 
             IDbConnection cnMatriz = new SqlConnection(str_cnx);
@@ -155,7 +155,7 @@ namespace SylaLio
         public bool HoyCargaPedidos(FileUpload fuCarga,string Cuenta, string TipoMovimiento)
         {
             int rows = 0;
-            str_cnx = "server='" + Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
+            str_cnx = "server='" + Servidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase.Trim() + "'";
             IDbConnection cnMatriz = new SqlConnection(str_cnx);
             cnMatriz.Open();
             IDbTransaction idMatriz = cnMatriz.BeginTransaction();

@@ -36,7 +36,7 @@ namespace SylaLio
 
 
             str_cnx = "server='" + Servidor.Trim() +
-                   "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
+                   "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase.Trim() + "'";
 
             System.Data.IDbConnection oDataConnection = new System.Data.SqlClient.SqlConnection(str_cnx);
             oDataConnection.Open();
@@ -132,7 +132,7 @@ namespace SylaLio
 
             string sOperadorAnt = "";
             str_cnx = "server='" + Servidor.Trim() +
-                   "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
+                   "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase.Trim() + "'";
 
 
             System.Data.IDbConnection oDataConnection = new System.Data.SqlClient.SqlConnection(str_cnx);
@@ -410,7 +410,7 @@ namespace SylaLio
                 gen_incidencia = 0, gen_salida = 0, localizacion = 0, err_detalle = 0;
 
             str_cnx = "server='" + Servidor.Trim() +
-                   "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
+                   "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase.Trim() + "'";
 
             System.Data.IDbConnection oDataConnection = new System.Data.SqlClient.SqlConnection(str_cnx);
             oDataConnection.Open();

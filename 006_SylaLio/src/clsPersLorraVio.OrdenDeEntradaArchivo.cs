@@ -137,7 +137,7 @@ namespace SylaLio{
             int perror = 0;
             System.Data.IDbConnection _cnx;
             System.Data.IDbTransaction __tran;
-            str_cnx = "server='" + Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + "'";
+            str_cnx = "server='" + Servidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase.Trim() + "'";
             _cnx = new System.Data.SqlClient.SqlConnection(str_cnx);
             _cnx.Open();
             __tran = _cnx.BeginTransaction();

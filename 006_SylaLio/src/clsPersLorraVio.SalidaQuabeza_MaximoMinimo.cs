@@ -39,7 +39,7 @@ namespace SylaLio
             int _nerror = 0;
             int _nError = 0;
 
-            this.str_cnx = @"server='" + Servidor.Trim() + @"'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + @"'";
+            this.str_cnx = @"server='" + Servidor.Trim() + @"'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase.Trim() + @"'";
             System.Data.IDbConnection oConn = new System.Data.SqlClient.SqlConnection(str_cnx);
             oConn.Open();
             System.Data.IDbTransaction oTrans = oConn.BeginTransaction();
@@ -266,7 +266,7 @@ namespace SylaLio
             int _nerror = 0;
             int _nError = 0;
 
-            this.str_cnx = @"server='" + Servidor.Trim() + @"'; user id='sa'; password='<password>'; database='" + DataBase.Trim() + @"'";
+            this.str_cnx = @"server='" + Servidor.Trim() + @"'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + DataBase.Trim() + @"'";
             System.Data.IDbConnection oConn = new System.Data.SqlClient.SqlConnection(str_cnx);
             oConn.Open();
             System.Data.IDbTransaction oTrans = oConn.BeginTransaction();

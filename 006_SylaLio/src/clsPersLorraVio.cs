@@ -38,7 +38,7 @@ namespace SylaLio
         public clsPersLorraVio()
         {           
             if (this.Servidor == null || this.Servidor == "") this.Servidor = System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"];
-            this.str_cnx = "server='" + this.Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + this.DataBase.Trim() + "'";
+            this.str_cnx = "server='" + this.Servidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + this.DataBase.Trim() + "'";
         } //end function
 
         private static string Literal(string valor)
@@ -81,7 +81,7 @@ namespace SylaLio
             SqlConnection sqlCon;
             SqlCommand sqlCom;
             SqlDataReader sqlRead;
-            string strConex = "user id=sa;data source=" + this.Servidor + ";persist security info=True;initial catalog=FH_GESTION;password=<password>";
+            string strConex = "user id=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + ";data source=" + this.Servidor + ";persist security info=True;initial catalog=FH_GESTION;password=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
             string strSql =  "select *,1 as id_permiso from fh_persona p inner join fh_personaacceso pa on pa.id_persona=p.id_persona inner join fh_acceso a on a.id_acceso=pa.id_acceso where p.Per_Alias = @Alias" + 
                              " and p.Per_Contrasena = @Contrasena and p.per_estatus!=2";
 
@@ -107,7 +107,7 @@ namespace SylaLio
 
         public DataSet BuscaInfo()
         {
-            str_cnx = "server='" + this.Servidor.Trim() + "'; user id='sa'; password='<password>'; database='" + this.DataBase.Trim() + "'"; //connection to the database
+            str_cnx = "server='" + this.Servidor.Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + this.DataBase.Trim() + "'"; //connection to the database
             IDbConnection idCon = new SqlConnection(str_cnx);
             IDbCommand idCom = new SqlCommand();
             idCom.CommandText = this.Sentencia;
@@ -672,7 +672,7 @@ namespace SylaLio
 
         public int Ejecuta()
         {
-			string str_cnx = "server='" + this.Servidor + "'; user id='sa'; password='<password>'; database='" + this.DataBase + "'"; //connection to the database
+			string str_cnx = "server='" + this.Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + this.DataBase + "'"; //connection to the database
 
             IDbConnection idCon = new SqlConnection(str_cnx);
             IDbCommand idCom = new SqlCommand();

@@ -49,7 +49,7 @@ namespace SylaLio
         }
         System.Data.DataSet BuscaInfo(int op)
         {
-            strConn = "server='" + Servidor + "'; user id='sa'; password='YOUR_PASSWORD'; database='fh_gestion'";
+            strConn = "server='" + Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='fh_gestion'";
             System.Data.IDbConnection SQLcnn = new System.Data.SqlClient.SqlConnection(strConn);
             System.Data.IDbCommand SQLcmd = new System.Data.SqlClient.SqlCommand();
             SQLcmd.CommandText = strSQL;
@@ -470,7 +470,7 @@ namespace SylaLio
         /// <returns></returns>
         int Ejecuta()
         {
-            strConn = "server='" + Servidor + "'; user id='sa'; password='YOUR_PASSWORD'; database='fh_gestion'";
+            strConn = "server='" + Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='fh_gestion'";
             System.Data.IDbConnection SQLcnn = new System.Data.SqlClient.SqlConnection(strConn);
             System.Data.IDbCommand SQLcmd = new System.Data.SqlClient.SqlCommand();
             SQLcmd.CommandText = strSQL;
@@ -695,7 +695,7 @@ namespace SylaLio
         {
             bool regresa = false;
             System.Data.SqlClient.SqlConnection SQLcnn = new System.Data.SqlClient.SqlConnection(
-            "server='" + Servidor + "'; user id='sa'; password='YOUR_PASSWORD'; database='fh_gestion'");
+            "server='" + Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='fh_gestion'");
             System.Data.SqlClient.SqlTransaction SQLtrans;
             
             System.Data.SqlClient.SqlCommand SQLcmd = SQLcnn.CreateCommand();

@@ -40,7 +40,7 @@ namespace SylaLio
 
         public bool GuardaOrdenDistribucion( DataGrid oGrid,string Entidad,ref string sRet,System.Web.UI.Page oPagina,string strSentencia,bool NotificaGalrolor,int accion)
 {
-	str_cnx="server='" + Servidor + "'; user id='sa'; password='<password>'; database='FHL'";
+	str_cnx="server='" + Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='FHL'";
 	//Crea la conexion con la bd
 
 	IDbConnection dbConn;
@@ -220,7 +220,7 @@ namespace SylaLio
 
 		public DataSet BuscaInfo()
 		{
-				str_cnx="server='" + Servidor + "'; user id='sa'; password='<password>'; database='FHL'";
+				str_cnx="server='" + Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='FHL'";
 				//Crea la conexion con la bd
 
 				IDbConnection dbConn;
@@ -250,7 +250,7 @@ namespace SylaLio
             IDbConnection dbConn = null;
             if (Conectar == true)
             {
-                string strConexion = "server='" + Servidor + "'; user id='sa'; password='<password>'; database='FHL'";
+                string strConexion = "server='" + Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='FHL'";
                 //Crea la conexion con la bd 
                 dbConn = new System.Data.SqlClient.SqlConnection(strConexion);
 
@@ -263,7 +263,7 @@ namespace SylaLio
 
 		public DataSet BuscaInfo(ref string Respuesta)
 		{
-				str_cnx="server='" + Servidor + "'; user id='sa'; password='<password>'; database='FHL'";
+				str_cnx="server='" + Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='FHL'";
 				
 				//Crea la conexion con la bd
 				IDbConnection dbConn;
@@ -294,7 +294,7 @@ namespace SylaLio
 
 		public int EjecutaSQL(ref string sRespuesta)
 		{
-			str_cnx="server='" + Servidor + "'; user id='sa'; password='<password>'; database='FHL'";
+			str_cnx="server='" + Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='FHL'";
 			//Crea la conexion con la bd
 			IDbConnection dbConn;
 			dbConn = new System.Data.SqlClient.SqlConnection(str_cnx);
@@ -436,7 +436,7 @@ namespace SylaLio
 			Int32 i;
 			Int32 iReg;
 
-			str_cnx = "server='" + Servidor + "'; user id='sa'; password='<password>'; database='FHL'";
+			str_cnx = "server='" + Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='FHL'";
 			//Crea la conexion con la bd
 
 			IDbConnection dbConn;

@@ -105,7 +105,7 @@ namespace SylaLio
             
             strSQL = "Execute SP_BuscaCliente ?, ?";
 
-            connectionString = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=sa; Pwd=<password>";
+            connectionString = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
             cnn = new OdbcConnection(connectionString);
 
             dAdaptador = new OdbcDataAdapter(strSQL, cnn);

@@ -46,7 +46,7 @@ namespace SylaLio
 		{
 			// Missing session keys make ToString throw, so the page needs an active session set up
 			// by the previous page.
-			connectionString="server='" +Session["sServidor"].ToString().Trim()+ "'; user id='sa'; password='<password>'; database='"+ Session["sBase"].ToString().Trim()+"'";
+			connectionString="server='" +Session["sServidor"].ToString().Trim()+ "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='"+ Session["sBase"].ToString().Trim()+"'";
 			oMensajes.Idioma=Session["lang"].ToString();
 			oMensajes.Pagina="fh_CancelaRMA";
 			//traslado de parametros
@@ -94,7 +94,7 @@ namespace SylaLio
 				// rolls back the whole cancellation.
 				int numIncidencia=Convert.ToInt32(Session["NoIncidencia"]);
 				string orden=Session["No_orden"].ToString().Replace("'", "''");
-				string strConexion ="server='" +Session["sServidor"].ToString()+"'; user id='sa'; password='<password>'; database='"+Session["sBase"].ToString()+"'";
+				string strConexion ="server='" +Session["sServidor"].ToString()+"'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='"+Session["sBase"].ToString()+"'";
                 IDbConnection myConn = new SqlConnection(strConexion);
                 myConn.Open();
                 IDbTransaction tran = myConn.BeginTransaction();

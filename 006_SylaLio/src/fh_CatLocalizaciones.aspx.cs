@@ -61,7 +61,7 @@ namespace SylaLio
             strSQL = strSQL + " order by almacen.almacen";
 
 
-            cad = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=sa; Pwd=DB_PASSWORD_PLACEHOLDER";
+            cad = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
             Con = new OdbcConnection(cad);
             dtCommand = new OdbcDataAdapter(strSQL, Con);
             if (Filtrar)

@@ -24,7 +24,7 @@ namespace SylaLio
         {
     
             connectionString = "server='" + Session["sServidor"].ToString().Trim() + "'" +
-                        "; user id='sa'; password='PLACEHOLDER_PASSWORD'; database='" + Session["sBase"].ToString().Trim() + "'";
+                        "; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + Session["sBase"].ToString().Trim() + "'";
             oMensajes.Idioma = Session["lang"].ToString();
             oMensajes.Pagina = "fh_CatLocalizacionesEdit";
             oMensajes.Descripciones(Server.MapPath("mensajes.xml"), CBO_Mensajes);
@@ -73,7 +73,7 @@ namespace SylaLio
             oPers.Servidor = Session["sServidor"].ToString();
             oPers.DataBase = Session["sBase"].ToString().Trim();
             connectionString = "server='" + Session["sServidor"].ToString().Trim() + "'" +
-                        "; user id='sa'; password='PLACEHOLDER_PASSWORD'; database='" + Session["sBase"].ToString().Trim() + "'";
+                        "; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + Session["sBase"].ToString().Trim() + "'";
           
             Nocondicion = Convert.ToInt32 ( Request.QueryString["id"]);
             // The warehouses are listed on every request, before the posted choice is read.

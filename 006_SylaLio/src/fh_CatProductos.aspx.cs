@@ -86,7 +86,7 @@ namespace SylaLio
                 
             strSQL += " order by ClaveProducto";
 
-            cDsn = "Driver={SQL Server}; Server="+fsServidor+"; Database="+fsBase+ "; Uid=sa; Pwd=YOUR_PASSWORD";
+            cDsn = "Driver={SQL Server}; Server="+fsServidor+"; Database="+fsBase+ "; Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
             conn = new OdbcConnection(cDsn);
             da = new OdbcDataAdapter(strSQL,conn);  
             if (Filtrar)

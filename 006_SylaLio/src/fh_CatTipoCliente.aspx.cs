@@ -82,7 +82,7 @@ namespace SylaLio
 
             strSQL = strSQL + " order by descripcion";
 
-            STRCONN = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=sa; Pwd=<password>";
+            STRCONN = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
             sqlConn = new OdbcConnection(STRCONN);
             sqlDAdapter = new OdbcDataAdapter(strSQL, sqlConn);
             if (Filtrado)

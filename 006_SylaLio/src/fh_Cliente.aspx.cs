@@ -342,7 +342,7 @@ namespace SylaLio
             InitializeComponent();
             // This connection string is used only by EjecutaSQL for writes. Reads go through
             // oPers, which takes its server and database from the session in Page_Load.
-            this.connectionString = @"server='" + this.Session["sServidor"].ToString().Trim() + "'; user id='sa'; password='PASSWORD_PLACEHOLDER'; database='" + this.Session["sBase"].ToString().Trim() + "'";
+            this.connectionString = @"server='" + this.Session["sServidor"].ToString().Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + this.Session["sBase"].ToString().Trim() + "'";
             
             base.OnInit(e);
         }

@@ -498,7 +498,7 @@ namespace SylaLio
             // CODEGEN: This call is required by the ASP.NET Web Form Designer.
             InitializeComponent();
             base.OnInit(e);
-            connectionString = "server='" + Session["sServidor"].ToString().Trim() + "'; user id='sa'; password='YOUR_PASSWORD'; database='" + Session["sBase"].ToString().Trim() + "'";
+            connectionString = "server='" + Session["sServidor"].ToString().Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + Session["sBase"].ToString().Trim() + "'";
             
 
         }
@@ -721,7 +721,7 @@ namespace SylaLio
             string strCnn = "";
             string strSQL = "select distinct cod_delegacion_municipio from fhl..codigopostal where cod_entidadzona='" + EscapaTexto(cmbZonaCodPos.SelectedItem.ToString().Trim()) + "'";
             System.Data.DataSet ds;
-            strCnn = "Driver={SQL Server}; Server=" + oPers.Servidor + "; Database=" + oPers.DataBase + "; Uid=sa; Pwd=YOUR_PASSWORD";
+            strCnn = "Driver={SQL Server}; Server=" + oPers.Servidor + "; Database=" + oPers.DataBase + "; Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
             cn = new System.Data.Odbc.OdbcConnection(strCnn);
             da = new System.Data.Odbc.OdbcDataAdapter(strSQL, cn);
             cn.Open();

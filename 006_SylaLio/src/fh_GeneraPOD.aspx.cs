@@ -134,7 +134,7 @@ namespace SylaLio
 			{
 				string lsServidor = Session["sServidor"].ToString();
 
-				string ConnectionStringNT = "server='"+Session["sServidor"].ToString()+"'; user id='sa'; password='<password>'; database='"+Session["sBase"].ToString()+"'";
+				string ConnectionStringNT = "server='"+Session["sServidor"].ToString()+"'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='"+Session["sBase"].ToString()+"'";
 				SqlConnection cnnNT = new SqlConnection(ConnectionStringNT);
 				cnnNT.Open();
 				try

@@ -102,7 +102,7 @@ public partial class fh_InventarioPrincipal : System.Web.UI.Page
             // stay in this order.
             strSQL = "{call sp_WebInventarioFiltro(?, ?, ?, ?, ?, ?, ?)}";
 
-            cadena = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=sa; Pwd=<password>";
+            cadena = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 
             OdbcConnection conn = new OdbcConnection(cadena);
             OdbcDataAdapter myCommand = new OdbcDataAdapter(strSQL, conn);

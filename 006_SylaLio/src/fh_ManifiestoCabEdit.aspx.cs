@@ -550,7 +550,7 @@ namespace SylaLio
 			base.OnInit(e);
 			// The connection is built from session values on every request and opened only when
 			// saving.
-			connectionString = "server='"  + Session["sServidor"].ToString().Trim()+ "'; user id='sa'; password='<password>'; database='" + Session["sBase"].ToString().Trim()+ "'";
+			connectionString = "server='"  + Session["sServidor"].ToString().Trim()+ "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + Session["sBase"].ToString().Trim()+ "'";
 
             dbConnection = new System.Data.SqlClient.SqlConnection(connectionString);
 

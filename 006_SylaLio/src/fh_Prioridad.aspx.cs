@@ -185,7 +185,7 @@ namespace SylaLio
 			base.OnInit(e);
 			oPers.Servidor = Session["sServidor"].ToString();
 			oPers.DataBase = Session["sBase"].ToString().Trim();			
-			connectionString =  "server='" + Session["sServidor"].ToString().Trim() + "'; user id='sa'; password='<password>'; database='" + Session["sBase"].ToString().Trim() + "'";	
+			connectionString =  "server='" + Session["sServidor"].ToString().Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + Session["sBase"].ToString().Trim() + "'";	
 
 			// QueryString keys are case-insensitive, so "id" reads the same value as "ID" in
 			// Page_Load. Convert.ToInt32(null) returns 0, which means a new record.

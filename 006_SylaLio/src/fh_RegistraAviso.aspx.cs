@@ -102,7 +102,7 @@ namespace SylaLio
 			}
 		
 		
-				string lsConn = "server='" + System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"] + "'; user id='sa'; password='<password>'; database='" + Session["sBase"].ToString() + "'";
+				string lsConn = "server='" + System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"] + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + Session["sBase"].ToString() + "'";
 				IDbConnection Conn = new SqlConnection(lsConn);
 				Conn.Open();
 		

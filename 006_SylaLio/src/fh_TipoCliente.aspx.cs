@@ -102,7 +102,7 @@ namespace SylaLio
             oPers.Servidor = Session["sServidor"].ToString();
             oPers.DataBase = Session["sBase"].ToString().Trim();
             connectionString = "server='" + Session["sServidor"].ToString().Trim() + "'" +
-                        "; user id='sa'; password='PLACEHOLDER_PASSWORD'; database='" + Session["sBase"].ToString().Trim() + "'";
+                        "; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + Session["sBase"].ToString().Trim() + "'";
             
             noTipoCliente  = Request.QueryString["id"];
             txtTipoCte.ReadOnly = true;

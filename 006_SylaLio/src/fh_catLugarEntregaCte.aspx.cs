@@ -85,7 +85,7 @@ namespace SylaLio
 
             strSQL += " order by EntregaLugar";
 			
-            strConn = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=sa; Pwd=PASSWORD_PLACEHOLDER";
+            strConn = "Driver={SQL Server}; Server=" + fsServidor + "; Database=" + fsBase + "; Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
             conn = new OdbcConnection(strConn);
 
             cmd = new OdbcDataAdapter(strSQL, conn);

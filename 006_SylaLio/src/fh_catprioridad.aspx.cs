@@ -69,7 +69,7 @@ namespace SylaLio
 			OdbcDataAdapter MyCommand;
 			//Se establece la conexión
 			string conn = "";
-			conn = "Driver={SQL Server}; Server=" + fsServidor+ "; Database=" + fsBase + "; Uid=sa; Pwd=<password>";
+			conn = "Driver={SQL Server}; Server=" + fsServidor+ "; Database=" + fsBase + "; Uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "; Pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
 			MyConnection = new OdbcConnection(conn);
 			
 			//se establece la sentencia sql a ejecutar

@@ -43,7 +43,7 @@ namespace SylaLio
         {
             // Rebuilt on each request from session values; OnInit builds the same string earlier,
             // and this assignment repeats it.
-            connectionString = "server='" + Session["sServidor"].ToString().Trim() + "'; user id='sa'; password='<password>'; database='" + Session["sBase"].ToString().Trim() + "'";
+            connectionString = "server='" + Session["sServidor"].ToString().Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + Session["sBase"].ToString().Trim() + "'";
             oPers.Servidor = Session["sServidor"].ToString();
             oPers.DataBase = Session["sBase"].ToString().Trim();
             oMensajes.Idioma = Session["lang"].ToString();
@@ -154,7 +154,7 @@ namespace SylaLio
             // Page_Load.
             oPers.Servidor = Session["sServidor"].ToString();
             oPers.DataBase = Session["sBase"].ToString().Trim();
-            connectionString = "server='" + Session["sServidor"].ToString().Trim() + "'; user id='sa'; password='<password>'; database='" + Session["sBase"].ToString().Trim() + "'";
+            connectionString = "server='" + Session["sServidor"].ToString().Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + Session["sBase"].ToString().Trim() + "'";
             // Convert.ToInt32 turns a missing "id" into 0, which selects insert mode, but
             // non-numeric text throws.
             Nocondicion = System.Convert.ToInt32(Request.QueryString["id"]);

@@ -27,7 +27,7 @@ public partial class fh_incidenciaEdit : System.Web.UI.Page
     {
         oBusca.Servidor = Session["sServidor"].ToString();
         oBusca.DataBase = Session["sBase"].ToString().Trim();
-        connectionString = "server='" + Session["sServidor"].ToString().Trim() + "'; user id='sa'; password='<password>'; database='" + Session["sBase"].ToString().Trim() + "'";
+        connectionString = "server='" + Session["sServidor"].ToString().Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + Session["sBase"].ToString().Trim() + "'";
         oMensajes.Idioma = Session["lang"].ToString();
         oMensajes.Pagina = "fh_incidenciaEdit";
         oMensajes.Descripciones(Server.MapPath("mensajes.xml"), CBO_Mensajes);
@@ -145,7 +145,7 @@ public partial class fh_incidenciaEdit : System.Web.UI.Page
 
         string connectionString1 = "";
 
-        connectionString1 = "server='" + Session["sServidor"].ToString() + "'; user id='sa'; password='<password>'; database='" + Session["sBase"].ToString() + "'";
+        connectionString1 = "server='" + Session["sServidor"].ToString() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + Session["sBase"].ToString() + "'";
         SqlConnection conn = new SqlConnection(connectionString1);
         conn.Open();
 

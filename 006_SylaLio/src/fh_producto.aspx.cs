@@ -110,7 +110,7 @@ namespace SylaLio
 
 			}
 
-			str_cnx = "server='" + Session["sServidor"].ToString().Trim() + "'; user id='sa'; password='<password>'; database='" + Session["sBase"].ToString().Trim() +"'";
+			str_cnx = "server='" + Session["sServidor"].ToString().Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + Session["sBase"].ToString().Trim() +"'";
 			dbConnection = new System.Data.SqlClient.SqlConnection(str_cnx);
 
 			

@@ -2582,7 +2582,7 @@ namespace SylaLio
         {
             try
             {
-                SqlConnection cn = new SqlConnection("server=" + fsServidor + ";uid=sa;pwd=YOUR_DB_PASSWORD;database=" + fsBase + ";Connect Timeout=5700");
+                SqlConnection cn = new SqlConnection("server=" + fsServidor + ";uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + ";pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + ";database=" + fsBase + ";Connect Timeout=5700");
                 SqlCommand sqc = new SqlCommand(fsQry, cn);
                 SqlDataAdapter SqlD = new SqlDataAdapter();
 
@@ -2607,7 +2607,7 @@ namespace SylaLio
         {
             try
             {
-                SqlConnection cn = new SqlConnection("server=" + fsServidor + ";uid=sa;pwd=YOUR_DB_PASSWORD;database=" + fsBase + ";Connect Timeout=5700");
+                SqlConnection cn = new SqlConnection("server=" + fsServidor + ";uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + ";pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + ";database=" + fsBase + ";Connect Timeout=5700");
                 SqlCommand sqc = new SqlCommand(fsQry, cn);
                 SqlDataAdapter SqlD = new SqlDataAdapter();
                 
@@ -2630,7 +2630,7 @@ namespace SylaLio
         public static SqlDataReader Sqlr(string fsServidor, string fsBase, string fsQry)
         {
 
-            SqlConnection cn = new SqlConnection("server=" + fsServidor +";uid=sa;pwd=YOUR_DB_PASSWORD;database=" + fsBase + ";Connect Timeout=200");
+            SqlConnection cn = new SqlConnection("server=" + fsServidor +";uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + ";pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + ";database=" + fsBase + ";Connect Timeout=200");
             SqlCommand sqc = new SqlCommand(string.Format(fsQry), cn);
             sqc.CommandTimeout = 300;
             cn.Open();
@@ -2661,7 +2661,7 @@ namespace SylaLio
         {
             try
             {
-                SqlConnection cn = new SqlConnection("server=" + fsServidor + ";uid=sa;pwd=YOUR_DB_PASSWORD;database=" + fsBase);
+                SqlConnection cn = new SqlConnection("server=" + fsServidor + ";uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + ";pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + ";database=" + fsBase);
                 SqlCommand sqc = new SqlCommand(fsSentencia, cn);
                 sqc.CommandTimeout = 300;
                 cn.Open();
@@ -2872,7 +2872,7 @@ namespace SylaLio
                 oItem = new ListItem("Sin Seleccion", "88888");
                 cmbProducto.Items.Add(oItem);
             }
-            string sconn = "user id=sa;data source=" + Session["sServidor"].ToString() + " ;persist security info=True;initial catalog=" + Session["sBase"].ToString() + ";password=YOUR_DB_PASSWORD";
+            string sconn = "user id=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + ";data source=" + Session["sServidor"].ToString() + " ;persist security info=True;initial catalog=" + Session["sBase"].ToString() + ";password=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
             cadena = "SELECT p.producto, claveproducto +'>'+Descripcion  as claveproducto from producto p";
             if (btnGeneraKardex.Text.ToUpper() != "Consulta Disposicion DGI".ToUpper())
             {

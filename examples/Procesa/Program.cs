@@ -72,7 +72,7 @@ namespace Procesa
         /// </summary>
         static string CarpetaEntrada(string servidor)
         {
-            using (SqlConnection cn = new SqlConnection("server='" + servidor + "'; user id='sa'; database='FH_GESTION'"))
+            using (SqlConnection cn = new SqlConnection("server='" + servidor + "'; user id='" + ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='FH_GESTION'"))
             using (SqlCommand cmd = new SqlCommand("select pag_valor from fh_gestionparametro where pag_parametro = @p", cn))
             {
                 cmd.Parameters.AddWithValue("@p", "ID_b2b_in");

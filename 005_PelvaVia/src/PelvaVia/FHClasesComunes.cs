@@ -273,7 +273,7 @@ namespace PelvaVia
         {
             if (oConnection == null)
             {
-                strConn = "server='" + this.Servidor + "'; user id='sa'; password='YOUR_DB_PASSWORD'; database='" + this.BaseDatos + "'";
+                strConn = "server='" + this.Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + this.BaseDatos + "'";
                 oConnection = new System.Data.SqlClient.SqlConnection(strConn);
             }
 
@@ -298,7 +298,7 @@ namespace PelvaVia
         //Abre solo el datatable
         private System.Data.DataSet BuscaInfo()
         {
-            strConn = "server='" + this.Servidor + "'; user id='sa'; password='YOUR_DB_PASSWORD'; database='" + this.BaseDatos + "'";
+            strConn = "server='" + this.Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + this.BaseDatos + "'";
             System.Data.IDbConnection oConnection = new System.Data.SqlClient.SqlConnection(strConn);
 
             System.Data.IDbCommand oCommand = new System.Data.SqlClient.SqlCommand();
@@ -345,7 +345,7 @@ namespace PelvaVia
         /// </summary>
         private int Ejecuta()
         {
-            strConn = "server='" + this.Servidor + "'; user id='sa'; password='YOUR_DB_PASSWORD'; database='" + this.BaseDatos + "'";
+            strConn = "server='" + this.Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + this.BaseDatos + "'";
             System.Data.IDbConnection oConnection = new System.Data.SqlClient.SqlConnection(strConn);
 
             System.Data.IDbCommand oCommand = new System.Data.SqlClient.SqlCommand();

@@ -23,7 +23,7 @@ namespace PelvaVia
             SqlTransaction tran = null;
             int iContador = 0;
             string sTipo = "";
-            string sCadena = "server='" + Servidor + "'; user id='sa'; password='<password>'; " + "database='" + BaseDatos + "'";
+            string sCadena = "server='" + Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; " + "database='" + BaseDatos + "'";
 
             bool Acepto = false;
 

@@ -16,7 +16,7 @@ namespace PelvaVia
             Bitacora("----------------------------------------------------------------------------------");
             Bitacora("inicia Procesob3b11");
 
-            string cadena = "server='" + Servidor + "'; user id='sa'; password='<password>'; database='" + BaseDatos + "'";
+            string cadena = "server='" + Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + BaseDatos + "'";
             IDbConnection iConn = new SqlConnection(cadena);
 
             iConn.Open();

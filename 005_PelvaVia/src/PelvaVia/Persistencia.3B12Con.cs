@@ -12,7 +12,7 @@ namespace PelvaVia
         {
             IDbTransaction DbTrans;
             int Transmision = 0;
-            string sCadenaConexion = "server='" + Servidor + "'; user id='sa'; password='<password>'; database='" + BaseDatos + "'";
+            string sCadenaConexion = "server='" + Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + BaseDatos + "'";
             IDbConnection DbConn = new SqlConnection(sCadenaConexion);
             DbConn.Open();
             DbTrans = DbConn.BeginTransaction();

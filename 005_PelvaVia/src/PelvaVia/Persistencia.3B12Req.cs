@@ -30,7 +30,7 @@ namespace PelvaVia
         {
             SqlTransaction tx = null;
             int i = 0;
-            string cadena = "server='" + Servidor + "'; user id='sa'; password='<password>'; database='" + BaseDatos + "'";
+            string cadena = "server='" + Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + BaseDatos + "'";
             SqlConnection con = new SqlConnection(cadena);
             con.Open();
             tx = con.BeginTransaction();

@@ -26,7 +26,7 @@ namespace PelvaVia
 			string carpetaOrigen_b2b_rcv="";
 			string carpetaOrigen_b2b_out="";
 			
-			string strConecc  = "server='" + Servidor +"'; user id='sa'; password='<password>'; database='" + BaseDatos +"'";
+			string strConecc  = "server='" + Servidor +"'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + BaseDatos +"'";
 			IDbConnection Oconecc;
 			Oconecc = new SqlConnection(strConecc);
 			Oconecc.Open();

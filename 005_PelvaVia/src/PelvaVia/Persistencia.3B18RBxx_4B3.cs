@@ -130,7 +130,7 @@ namespace PelvaVia
 
             string sCad;
 
-            IDbConnection oConex = new SqlConnection(@"server='" + Servidor + "'; user id='sa'; password='<password>'; database='" + BaseDatos + "'");
+            IDbConnection oConex = new SqlConnection(@"server='" + Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + BaseDatos + "'");
 
             oConex.Open();
 

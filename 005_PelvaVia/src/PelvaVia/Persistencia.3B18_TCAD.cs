@@ -28,7 +28,7 @@ namespace PelvaVia
             SeriesCollection oCoSer = new SeriesCollection();
             StringCollection miSC = new StringCollection();
             clsPersFH p_oPersFH = new clsPersFH();
-            SqlConnection oSQLConeccion = new SqlConnection("server='" + Servidor + "'; user id='sa'; password='<password>'; database='" + BaseDatos + "'");
+            SqlConnection oSQLConeccion = new SqlConnection("server='" + Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + BaseDatos + "'");
             IDbTransaction oTra, cmTranLocal = null;
             String psOrd = "", psLin = "", psNumParte = "", psNomParte = "", psDespacho = "", psZona, psNomZona = "", psSucursal = "", psNomSucursal = "",
                 psClasificacion = "", psNomClasificacion = "", psPuNo = "", psSO = "", psCodProd = "", psDireccion = "", Caracteres = "", psSKU = "", psClaveCalranexWorld = "",
@@ -190,7 +190,7 @@ namespace PelvaVia
 
 
             clsPersFH p_oPersFH = new clsPersFH();
-            SqlConnection oSQLCon = new SqlConnection("server='" + Servidor + "'; user id='sa'; password='<password>'; database='" + BaseDatos + "'");
+            SqlConnection oSQLCon = new SqlConnection("server='" + Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + BaseDatos + "'");
             Bitacora("Conexion: server='" + Servidor + "'; database='" + BaseDatos + "'");
 
 

@@ -41,7 +41,7 @@ namespace PelvaVia
 			try
 			{
 				#region 1.- Abrir Apertura de ciclo
-				sqlCad = "server='" + this.Servidor+ "'; user id='sa'; password='<password>'; database='" + this.BaseDatos + "'";
+				sqlCad = "server='" + this.Servidor+ "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + this.BaseDatos + "'";
 				Conn = new System.Data.SqlClient.SqlConnection(sqlCad);
 				Conn.Open();
 				Tran = Conn.BeginTransaction();

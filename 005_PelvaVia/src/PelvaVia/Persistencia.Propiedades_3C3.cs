@@ -92,7 +92,7 @@ namespace PelvaVia
         public bool Proc3C3()
         {
             clsPersFH ofhPers = new clsPersFH();
-            System.Data.SqlClient.SqlConnection oConexion = new System.Data.SqlClient.SqlConnection("server='" + Servidor + "'; user id='sa'; password='YOUR_DB_PASSWORD'; database='" + BaseDatos + "'");
+            System.Data.SqlClient.SqlConnection oConexion = new System.Data.SqlClient.SqlConnection("server='" + Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + BaseDatos + "'");
             System.Data.IDbTransaction oTran;
             bool swRes = false;
             string psIDpedimento = string.Empty;

@@ -19,7 +19,7 @@ namespace PelvaVia
             Bitacora("----------------------------------------------------------------------------------");
             Bitacora("inicia Procesob3b11");
             IDbTransaction All_Trans;
-            string cadconection = "server='" + Servidor + "'; user id='sa'; password='<password>'; database='" + BaseDatos + "'";
+            string cadconection = "server='" + Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + BaseDatos + "'";
             IDbConnection coneccion = new SqlConnection(cadconection);
             coneccion.Open();
             All_Trans = coneccion.BeginTransaction();

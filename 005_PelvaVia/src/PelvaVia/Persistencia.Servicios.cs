@@ -20,7 +20,7 @@ namespace PelvaVia
         /// </summary>
         private DataSet ConsultaB2B(string sentencia, IDbConnection con, IDbTransaction tran, params object[] valores)
         {
-            SqlConnection propia = con == null ? new SqlConnection("server='" + Servidor + "'; user id='sa'; password='<password>'; database='" + BaseDatos + "'") : null;
+            SqlConnection propia = con == null ? new SqlConnection("server='" + Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + BaseDatos + "'") : null;
             try
             {
                 SqlCommand cmd = new SqlCommand(sentencia, propia ?? (SqlConnection)con, tran != null && tran.Connection != null ? (SqlTransaction)tran : null);

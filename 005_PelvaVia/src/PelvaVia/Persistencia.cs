@@ -22,7 +22,7 @@ namespace PelvaVia
             string ls_cadena = "";
             bool Es_OTM = false;
             string Nivel_Servicio = "", Modo_Transporte = "", Carrier = "", SCAC = "";
-            string strConnect = "server='" + Servidor + "'; user id='sa'; password='YOUR_PASSWORD'; database='" + BaseDatos + "'";
+            string strConnect = "server='" + Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + BaseDatos + "'";
             IDbConnection loCnn = new SqlConnection(strConnect);
             loCnn.Open();
             ltTrans = loCnn.BeginTransaction();

@@ -34,9 +34,9 @@ namespace PelvaVia
             //Base de datos de uso propio del sistema de Faltantes
             BaseDeDatos="FH_CALRANEX";
             if (Pruebas)
-                connectionString="server='" + System.Configuration.ConfigurationManager.AppSettings["ServidorFHLPruebas"] + "'; user id='sa'; password='<password>'; database='"+BaseDeDatos+"'";
+                connectionString="server='" + System.Configuration.ConfigurationManager.AppSettings["ServidorFHLPruebas"] + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='"+BaseDeDatos+"'";
             else
-                connectionString = "server='" + System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"] + "'; user id='sa'; password='<password>'; database='" + BaseDeDatos + "'";
+                connectionString = "server='" + System.Configuration.ConfigurationManager.AppSettings["Servidor_10_10_4_5"] + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + BaseDeDatos + "'";
             Bitacora("inicia proceso 3C9");
 
             // The file is transferred only when a file name is set; with a null or blank name the

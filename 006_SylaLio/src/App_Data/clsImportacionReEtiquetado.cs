@@ -110,7 +110,7 @@ namespace SylaLio.App_Data
             rutaGuardaArchivo = carpetaGuardaArchivo + fileName.Trim();
 
             XlsFile archivoXls = new XlsFile(true);
-            StringConnection = "server='" + Pem_Servidor + "'; user id='sa'; password='<password>'; database='" + Pem_BaseDatos + "'";
+            StringConnection = "server='" + Pem_Servidor + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + Pem_BaseDatos + "'";
 
             IDbConnection Cnn;
             Cnn = new System.Data.SqlClient.SqlConnection(StringConnection);

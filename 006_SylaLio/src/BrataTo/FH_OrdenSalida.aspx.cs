@@ -122,7 +122,7 @@ namespace BrataTo
 		#region SSQL
 		private void SSQL(string fsServidor,string fsBase, string fsSentencia)
 		{
-			System.Data.SqlClient.SqlConnection Conn= new System.Data.SqlClient.SqlConnection("server="+fsServidor+";uid=sa;pwd=PASSWORD_PLACEHOLDER;database="+fsBase);
+			System.Data.SqlClient.SqlConnection Conn= new System.Data.SqlClient.SqlConnection("server="+fsServidor+";uid=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + ";pwd=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + ";database="+fsBase);
 			System.Data.SqlClient.SqlCommand    Cmd = new System.Data.SqlClient.SqlCommand(fsSentencia, Conn);
 			Conn.Open();
 			Cmd.ExecuteNonQuery();

@@ -35,7 +35,7 @@ namespace procesaarchivos
             oPers.Servidor = Session["sServidor"].ToString();
             oPers.DataBase = Session["sBase"].ToString().Trim();
             lbTitulo.Text = "Carga de archivo con partidas";
-            connectionString = @"server='" + Session["sServidor"].ToString().Trim() + "'; user id='sa'; password='PASSWORD_PLACEHOLDER'; database='" + Session["sBase"].ToString().Trim() + "'";
+            connectionString = @"server='" + Session["sServidor"].ToString().Trim() + "'; user id='" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + "'; password='" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"] + "'; database='" + Session["sBase"].ToString().Trim() + "'";
             OrdenSalida = Session["Id_OrdenSalida"].ToString();
             string filepath = Request.QueryString["archivo"];
             imgProcesando.Visible=true;
