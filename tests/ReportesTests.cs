@@ -375,5 +375,11 @@ public class ReportesTests
         await web.Get("FH_DescargaArchivo.aspx?FILENAME=" + Uri.EscapeDataString(archivo));
         Assert.Equal(new byte[] { 1, 2, 3, 14 }, web.Bytes);
         Assert.False(File.Exists(archivo));
+
+        // Only the temp folder's files are sent: one elsewhere is neither sent nor removed.
+        var fuera = Path.Combine(AppContext.BaseDirectory, "descarga14.xls");
+        File.WriteAllBytes(fuera, new byte[] { 1, 2, 3, 14 });
+        await web.Get("FH_DescargaArchivo.aspx?FILENAME=" + Uri.EscapeDataString(fuera));
+        Assert.True(File.Exists(fuera));
     }
 }

@@ -15,7 +15,7 @@ namespace SylaLio
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            string pathFile = Request.QueryString["FILENAME"];
+            string pathFile = Path.Combine(Path.GetTempPath(), Path.GetFileName(Request.QueryString["FILENAME"].Replace('\\', '/')));
             byte[] fileData = null;
             using (MemoryStream ms = new MemoryStream())
             {
