@@ -188,6 +188,11 @@ public class IncidenciasTests
         await web.Login();
         await web.Get("FH_RelacionaTicketsManuales.aspx");
         Assert.Contains(">" + rma + "<", web.Page);
+
+        // An earlier search does not filter the lists that the page opens with.
+        await web.Post(("txtRMABusqueda", "NINGUNO"), ("imgBuscar!", ""));
+        await web.Get("FH_RelacionaTicketsManuales.aspx");
+        Assert.Contains(">" + rma + "<", web.Page);
     }
 
     /// <summary>The mail recorded by the SMTP stand-in whose text holds <paramref name="texto"/>, or null.</summary>

@@ -58,10 +58,11 @@ namespace SylaLio
         /// </summary>
         private void EnlazaGrid(int Tipo)
         {
-            // The server and database are set on the shared class before every call, since its
+            // The server, database and RMA are set on the shared class before every call, since its
             // values are static.
             PelvaVia.cls_SolictudesManuales_3B11.Servidor = Session["sServidor"].ToString();
             PelvaVia.cls_SolictudesManuales_3B11.BasedeDatos = Session["sBase"].ToString();
+            PelvaVia.cls_SolictudesManuales_3B11.RMA = "";
             if (Tipo == 1)
             {
                 grdRMAs.DataSource = PelvaVia.cls_SolictudesManuales_3B11.ObtieneRMA_NOSTOCK_SinRelacionar(DateTime.Parse("01/01/1900"), DateTime.Parse("01/01/1900"), Tipo,0,0);
