@@ -64,6 +64,29 @@ public class EntradasTests
     }
 
     [Fact]
+    public async Task AnOrderWhoseConfirmationWasCancelledIsNotPostedByTheNextClick()
+    {
+        const string b = "FH_GALROLOR";
+        var clave = Web.Unico("OE");
+        var (almacen, cliente, p1, _) = Catalogo(b, clave);
+        var web = new Web();
+        await web.Login();
+        foreach (var referencia in new[] { clave + "A", clave + "B" })
+        {
+            await Cabecera(web, b, almacen, cliente, referencia);
+            await Partida(web, referencia, p1, "1");
+        }
+        await Afecta(web, clave + "A");
+        Assert.Equal("Inventario afectado", web.Aviso);
+        // Still on the confirmed address (?do=), the user ticks the other order, cancels its confirmation and searches.
+        await web.Post(("Ed_BuscarOrden", clave + "B"), ("imgBuscaOrden!", ""));
+        var fila = web.Page.Split("<tr").First(f => f.Contains(">" + (clave + "B").ToUpper() + "<"));
+        await web.Post((Regex.Match(fila, "name=\"([^\"]*chkSel0)\"").Groups[1].Value, "on"), ("imgEntradaInventario!", ""));
+        await web.Post(("imgBuscaOrden!", ""));
+        Assert.Equal(1L, Convert.ToInt64(Db.Scalar(b, "select existencia from existencia where almacen=@a", ("@a", almacen))));
+    }
+
+    [Fact]
     public async Task OrderWithTwoLinesIsPostedIntoStockAndMailed()
     {
         const string b = "FH_GALROLOR";

@@ -177,6 +177,26 @@ public class InventarioTests
     }
 
     [Fact]
+    public async Task AnOrderWhoseConfirmationWasCancelledIsNotPostedByTheNextClick()
+    {
+        var (web, _, posted) = await NuevaOrden();
+        var (_, _, cancelled) = await NuevaOrden();
+        foreach (var clave in new[] { posted, cancelled })
+        {
+            await Partidas(web, clave);
+            await Reubica(web, clave, "3");
+        }
+        await web.Post(await Orden(web, posted), ("imgEntradaInventario!", ""));
+        await Confirma(web);
+        Assert.Equal("Inventario Afectado", web.Aviso);
+        // Still on the confirmed address (?do=), the user ticks the other order, cancels its confirmation and searches.
+        await web.Post(("Ed_BuscarOrden", cancelled), ("imgBuscaOrden!", ""));
+        await web.Post((Fila(web, cancelled), "on"), ("imgEntradaInventario!", ""));
+        await web.Post(("imgBuscaOrden!", ""));
+        Assert.Contains("|PENDIENTE|", Filas(web, cancelled).Single());
+    }
+
+    [Fact]
     public async Task RelocationOfMoreThanTheLocationHoldsIsRefused()
     {
         var (almacen, clave) = Entrada(2);

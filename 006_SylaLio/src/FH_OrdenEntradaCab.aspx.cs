@@ -149,7 +149,7 @@ namespace SylaLio
             {
                 if (Session["AfectoInventarioEntrada"].ToString().Trim() == "0")
                 {
-                    if(Request.QueryString["do"]!=null)
+                    if(Request.QueryString["do"]==Session["Id_Incidencia"].ToString())
                     {
                         Session.Remove("do");
                         this.AfectaInventario();

@@ -167,10 +167,10 @@ namespace SylaLio
 			lsAccion			= Session["Accion"].ToString();
 			lsAlmacen			= Session["Almacen"].ToString();
             // Posting runs only when imgAfectaEntrada_Click has set the flag to "0" and the
-            // request carries "do". AfectaInventario sets the flag back to "1" after its
+            // request carries "do" with the ticket confirmed. AfectaInventario sets the flag back to "1" after its
             // pre-checks, so a repeated request does not post twice.
             if (Session["AfectoInventarioEntrada"].ToString().Trim() == "0") {
-                if (Request.QueryString["do"] != null) {
+                if (Request.QueryString["do"] == Session["Id_Incidencia"].ToString()) {
                     Session.Remove("do");
                     AfectaInventario();
                 }

@@ -97,7 +97,7 @@ namespace SylaLio
 			{
 				if (Session["AfectoInventarioReubicacion"].ToString().Trim()=="0")
 				{
-					if(Request.QueryString["do"]!=null)
+					if(Request.QueryString["do"]==Session["Id_Incidencia"].ToString())
 					{
 						Session.Remove("do");
 						AfectaInventario();

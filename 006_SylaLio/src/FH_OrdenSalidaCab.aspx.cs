@@ -145,7 +145,7 @@ public static string lsOrden;
             {
                 if (Session["AfectoInventario"].ToString().Trim() == "0")
                 {
-                    if (Request.QueryString["do"] != null)
+                    if (Request.QueryString["do"] == Session["Id_Incidencia"].ToString())
                     {
                         AfectaInventario();
                     }
