@@ -168,7 +168,9 @@ public class CatalogTests
             ("da_FechaTermino", "16/12/2026"), ("Ed_TimeFin", "18:30"), ("imgGuarda!", ""));
         Assert.Equal("Lugar de entrega guardado", web.Aviso);
 
+        // The client's first place (Juarez 1) is listed before it: the search leaves Hidalgo 5 as the only row, and that row is edited.
         await web.Get("fh_catLugarEntregaCte.aspx");
+        await web.Post(("txtNoCliente", "Hidalgo"), ("imgBuscar!", ""));
         await web.Post(Marca(web, "Hidalgo 5"), ("imgEdit!", ""));
         Assert.Equal("Hidalgo 5", Valor(web, "txtDireccion"));
         Assert.Matches("Lunes</td><td>2026-12-15 09:00:00\\s*</td><td>2026-12-16 18:30:00", web.Page);

@@ -43,7 +43,7 @@ namespace SylaLio
 
             iCliente = Convert.ToString(Session["NoCliente"]);
 			
-			CargaGrid(Session["sServidor"].ToString(), Session["sBase"].ToString(),false);
+			if (!IsPostBack) CargaGrid(Session["sServidor"].ToString(), Session["sBase"].ToString(),false);
             string lang = Session["lang"].ToString();
             if (lang != null)
             {
