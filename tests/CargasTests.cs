@@ -146,13 +146,15 @@ public class CargasTests
     {
         var cp = Random.Shared.Next(100000000, 999999999).ToString();
         var nuevo = (long.Parse(cp) + 1).ToString();
+        var sinIata = (long.Parse(cp) + 2).ToString();
         Db.Execute("FHL", "insert into codigopostal (id_cp, id_pais, id_carrier, cod_cp, cod_iata, cod_830, cod_compex) select ifnull(max(id_cp),0)+1, 142, 1, @c, 'MEX', 0, 0 from codigopostal", ("@c", cp));
         var archivo = "ZE" + cp + ".xls";
         var encabezado = new object?[] { "CP", "IATA", "830", "11", "14", "24", "2D" };
         var web = await Sube("FH_CargaZonaExtendida.aspx", "fuEntrada", archivo, Libro(new object?[] { "Zona extendida" }, encabezado,
-            new object?[] { double.Parse(cp), "MEX", 1, 2, 3, 4, 5 }, new object?[] { double.Parse(nuevo), "TIJ", 0, 0, 0, 0, 1 }), ("imgGuarda!", ""));
+            new object?[] { double.Parse(cp), "MEX", 1, 2, 3, 4, 5 }, new object?[] { double.Parse(nuevo), "TIJ", 0, 0, 0, 0, 1 },
+            new object?[] { double.Parse(sinIata), null, 0, 0, 0, 0, 1 }), ("imgGuarda!", ""));
         Assert.Equal("Se proceso el archivo " + archivo, web.Aviso);
-        Assert.Equal($"{cp} MEX 1 2 3 4 5 0|{nuevo} TIJ 0 0 0 0 1 1", Valores("FHL", "select cod_cp, cod_iata, cod_830, cod_11, cod_14, cod_24, cod_2D, cod_compex from codigopostal where cod_cp in (@a, @b) order by cod_cp", ("@a", cp), ("@b", nuevo)));
+        Assert.Equal($"{cp} MEX 1 2 3 4 5 0|{nuevo} TIJ 0 0 0 0 1 1|{sinIata} null 0 0 0 0 1 0", Valores("FHL", "select cod_cp, ifnull(cod_iata, 'null'), cod_830, cod_11, cod_14, cod_24, cod_2D, cod_compex from codigopostal where cod_cp in (@a, @b, @c) order by cod_cp", ("@a", cp), ("@b", nuevo), ("@c", sinIata)));
 
         web = await Sube("FH_CargaZonaExtendida.aspx", "fuEntrada", archivo, Libro(new object?[] { "Zona extendida" }, encabezado,
             new object?[] { double.Parse(cp), "MEX", 9, 9, 9, 9, 9 }, new object?[] { double.Parse(nuevo), "TIJ", "x", 0, 0, 0, 1 }), ("imgGuarda!", ""));

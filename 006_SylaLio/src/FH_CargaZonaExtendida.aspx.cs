@@ -159,7 +159,7 @@ namespace SylaLio
                         }
                         else
                         {
-                            string compel = "";
+                            string compel = "0";
                             if (Convert.ToString(xls.GetCellValue(c, 2)).Length > 0)
                             {
                                 if (xls.GetCellValue(c, 2).ToString().Trim() == "TIJ" || xls.GetCellValue(c, 2).ToString().Trim() == "MXL" ||
@@ -170,8 +170,8 @@ namespace SylaLio
                             }
                             strSQL = "declare @Maxid_cp numeric;select @Maxid_cp=isnull (max(id_cp),0)+1 from fhl..codigopostal;";
                             strSQL += @" insert into fhl..codigopostal (id_cp, id_pais,id_carrier, cod_cp,cod_iata,cod_830, cod_11,cod_14, cod_24, cod_2D,cod_compex) VALUES (@Maxid_cp ,";
-                            strSQL += " 142,1," + (xls.GetCellValue(c, 1).ToString().Length == 0 ? "NULL" : xls.GetCellValue(c, 1).ToString()) + ",'";
-                            strSQL += (Convert.ToString(xls.GetCellValue(c, 2)).Length == 0 ? "NULL" : Convert.ToString(xls.GetCellValue(c, 2)).Replace("'", "''")) + "',";
+                            strSQL += " 142,1," + (xls.GetCellValue(c, 1).ToString().Length == 0 ? "NULL" : xls.GetCellValue(c, 1).ToString()) + ",";
+                            strSQL += (Convert.ToString(xls.GetCellValue(c, 2)).Length == 0 ? "NULL" : "'" + Convert.ToString(xls.GetCellValue(c, 2)).Replace("'", "''") + "'") + ",";
                             strSQL += (Convert.ToString(xls.GetCellValue(c, 3)).Length == 0 ? "NULL" : Numero(Convert.ToString(xls.GetCellValue(c, 3)))) + ",";
                             strSQL += (Convert.ToString(xls.GetCellValue(c, 4)).Length == 0 ? "NULL" : Numero(Convert.ToString(xls.GetCellValue(c, 4)))) + ",";
                             strSQL += (Convert.ToString(xls.GetCellValue(c, 5)).Length == 0 ? "NULL" : Numero(Convert.ToString(xls.GetCellValue(c, 5)))) + ",";
