@@ -217,7 +217,7 @@ public class CargasTests
     }
 
     /// <summary>A user of the customer's account (database b, entity e) that logs in straight to it.</summary>
-    static async Task<Web> Cuenta(string b, int e)
+    internal static async Task<Web> Cuenta(string b, int e)
     {
         Db.Execute("FH_GESTION", "insert ignore into fh_acceso (id_acceso, Acc_Servidor, Acc_Base, Acc_ClaveDocufy) values (@e, '127.0.0.1', @b, @b);" +
             "insert ignore into fh_persona (id_persona, id_acceso, Per_RazonSocial, per_estatus) values (@e, @e, @b, 1);" +

@@ -124,9 +124,9 @@ public class CatalogTests
     }
 
     /// <summary>Saves a new client with its first delivery place from the client page; returns its number.</summary>
-    static async Task<string> NuevoCliente(Web web)
+    static async Task<string> NuevoCliente(Web web, string prefijo = "")
     {
-        var numero = Web.Unico("").Substring(1).TrimStart('0');
+        var numero = prefijo + Web.Unico("").Substring(1).TrimStart('0');
         await web.Get("fhCatClientes.aspx");
         await web.Post(("imgNuevo!", ""));
         await web.Post(("txtCPCliente", "44100"), ("btnBuscaCP!", ""));
@@ -151,6 +151,13 @@ public class CatalogTests
         await web.Post(("txtRazonSocial", "Cliente Norte"), ("imgGuarda!", ""));
         Assert.Equal("Registro actualizado", web.Aviso);
         Assert.Equal("Cliente Norte", Db.Scalar(B, "select RazonSocial from cliente where NumeroCliente=@n", ("@n", numero)));
+    }
+
+    [Fact]
+    public async Task ADalrotroClientKeepsItsNumberAsWritten()
+    {
+        var numero = await NuevoCliente(await CargasTests.Cuenta("FH_DALROTRO", 2679), "D-");
+        Assert.Equal("Cliente " + numero, Db.Scalar("FH_DALROTRO", "select RazonSocial from cliente where NumeroCliente=@n", ("@n", numero)));
     }
 
     [Fact]

@@ -751,9 +751,9 @@ namespace SylaLio
                         else  // FH DALROTRO Y COSMETICOS
                         {
                             // For the other databases the insert is the same, but without
-                            // id_clientegrupo.
+                            // id_clientegrupo; FH_DALROTRO's number goes in as quoted text.
                             strSQL = "declare @CteGlob int;select top 1 @CteGlob=clienteglobal from clienteglobal;insert into cliente (Numerocliente,cliente,RazonSocial,clienteglobal,accionpermitida,LimiteCredito,Saldoinicial,pais,Tipocliente,rfc,calle,contacto,estado,cp,telefono,fax1,colonia,Status,ciudad)";
-                            strSQL = strSQL + " values(" + Numero(txtNoCte.Text) + "," + NoCteLocal.ToString().Trim() + ",'" + Texto(txtRazonSocial.Text.Trim()) + "',@CteGlob,'TODAS',0,0," + iPais + "," + iTipo;
+                            strSQL = strSQL + " values(" + (Session["sbase"].ToString().ToUpper() == "FH_DALROTRO" ? "'" + Texto(txtNoCte.Text.Trim()) + "'" : Numero(txtNoCte.Text)) + "," + NoCteLocal.ToString().Trim() + ",'" + Texto(txtRazonSocial.Text.Trim()) + "',@CteGlob,'TODAS',0,0," + iPais + "," + iTipo;
                             strSQL = strSQL + ",'" + Texto(txtRFC.Text.Trim()) + "','" + Texto(txtDireccion.Text) + "','" + Texto(txtContacto.Text) + "','" + Texto(cmbEstado.SelectedValue) + "','";
                             strSQL = strSQL + Texto(txtCPCliente.Text) + "','" + Texto(txtTelefonoCte.Text) + "','";
                             strSQL = strSQL + Texto(txtFax.Text) + "','" + Texto(txtColonia.Text.Trim()) + "','ACTIVO','" + Texto(txtCiudad.Text) + "')";
