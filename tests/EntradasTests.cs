@@ -84,6 +84,12 @@ public class EntradasTests
         await web.Post((Regex.Match(fila, "name=\"([^\"]*chkSel0)\"").Groups[1].Value, "on"), ("imgEntradaInventario!", ""));
         await web.Post(("imgBuscaOrden!", ""));
         Assert.Equal(1L, Convert.ToInt64(Db.Scalar(b, "select existencia from existencia where almacen=@a", ("@a", almacen))));
+
+        // Of two orders with one reference, the one confirmed (after the list of both tickets) is posted.
+        await Cabecera(web, b, almacen, cliente, clave + "B");
+        await Partida(web, clave + "B", p1, "1");
+        await Afecta(web, clave + "B");
+        Assert.Equal("Inventario afectado", web.Aviso);
     }
 
     [Fact]

@@ -597,7 +597,7 @@ namespace SylaLio
             }
             sConf = sConf + "seguro que quieres afectarlo ?')\n";
             sConf = sConf + "if (x)\n";
-            sConf = sConf + "{\n document." + NombreFrame + ".action='" + PaginaDestino + "?do=" + Ticket + "';\n";
+            sConf = sConf + "{\n document." + NombreFrame + ".action='" + PaginaDestino + "?do=" + oPaginaOrigen.Session["Id_Incidencia"] + "';\n";
             sConf = sConf + "document." + NombreFrame + ".submit();\n}";
             sConf = sConf + "</script>\n";
             oPaginaOrigen.RegisterStartupScript("Cofirmando", sConf);
