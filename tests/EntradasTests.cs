@@ -219,6 +219,13 @@ public class EntradasTests
         Assert.Equal("Inventario afectado", web.Aviso);
         Assert.Equal(2L, Convert.ToInt64(Db.Scalar(b, "select existencia from existencia where almacen=@a", ("@a", almacen))));
         Assert.Contains(Archivos("partners", "MelvifenStatusUpdateWebServicesService"), x => x.Contains("updatePickupMade") && x.Contains(rma.ToUpper()));
+
+        // Posted again, it is refused with the page's message and the stock stays.
+        await web.Post(("imgAfectaEntrada!", ""));
+        web.Page = Regex.Replace(web.Page, "(<form[^>]*action=\")[^\"]*", "${1}" + accion);
+        await web.Post();
+        Assert.Equal("La cantidad de la entrada supera a los de la salida", web.Aviso);
+        Assert.Equal(2L, Convert.ToInt64(Db.Scalar(b, "select existencia from existencia where almacen=@a", ("@a", almacen))));
         Assert.Equal("P", Db.Scalar(b, "select Wcr_Tipo from WsCalranexReturn where Wcr_Referencia=@r", ("@r", rma.ToUpper())));
     }
     [Fact]

@@ -15,6 +15,9 @@ namespace SylaLio
         public Boolean GuardaEntrada(string Incidencia, ref string Mensaje, System.Web.UI.Page oPagina, ref Boolean bAfectarSalida, ref DataSet Error, Boolean EnviaNotificacionGalrolor)
         {
             Boolean Cumplimiento;
+            // The callers read Error's first table when the receipt is refused; it is handed back empty.
+            Error = new DataSet();
+            Error.Tables.Add();
 
             long nIncidencia;
             if (!long.TryParse(Incidencia, out nIncidencia))
@@ -162,6 +165,9 @@ namespace SylaLio
         public Boolean GuardaEntrada(string Incidencia, ref string Mensaje, System.Web.UI.Page oPagina, ref Boolean bAfectarSalida, ref DataSet Error)
         {
             Boolean Cumplimiento;
+            // The callers read Error's first table when the receipt is refused; it is handed back empty.
+            Error = new DataSet();
+            Error.Tables.Add();
 
             long nIncidencia;
             if (!long.TryParse(Incidencia, out nIncidencia))
