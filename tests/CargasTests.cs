@@ -142,6 +142,22 @@ public class CargasTests
     }
 
     [Fact]
+    public async Task InboundFileMakesTheOrderWithEachLinesOwnExpiry()
+    {
+        var clave = Web.Unico("EQ");
+        var (_, p1, p2) = Catalogo(B, clave);
+        object?[] Linea(string producto, string? caducidad) =>
+            new object?[] { clave, "F" + clave, "OC1", producto, null, 2, null, "P1", "2026/12/01", null, "L1", null, caducidad, clave, "RECEPCION" };
+        await Sube("FH_CargaSalida.aspx", "fuEntrada", clave + ".xls", Libro(new object?[0], new object?[0], new object?[0], new object?[0], new object?[0],
+            new object?[] { "PROVEEDOR ORIGEN", "FACTURA", "# OC", "CODIGO PRODUCTO", "DESCRIPCION", "CANTIDAD", "PRESENTACION ENVASE", "NUMERO DE PEDIMENTO",
+                "FECHADO PEDIMENTO", "CANT.  ENVASES", "LOTE", "FECHA  MANUFACT", "FECHA  CADUCIDAD", "LOCALIDAD", "TIPO SERVICIO" },
+            Linea(p1, "2027/01/31"), Linea(p2, null)), ("cmbGenera", "1"), ("imgGuarda!", ""));
+        Assert.Equal($"{p1} 2027-01-31|{p2} ", Valores(B, "select p.ClaveProducto, date_format(d.Oed_FCaducidad, '%Y-%m-%d') from importacioncab c " +
+            "join ordenentrada o on o.ID_Incidencia = c.id_incidencia join ordenentradadetalle d on d.ID_OrdenEntrada = o.ID_OrdenEntrada " +
+            "join producto p on p.producto = d.Producto where c.imp_Factura = @f order by 1", ("@f", "F" + clave)));
+    }
+
+    [Fact]
     public async Task ExtendedZoneUploadAddsAndChangesPostalCodes()
     {
         var cp = Random.Shared.Next(100000000, 999999999).ToString();

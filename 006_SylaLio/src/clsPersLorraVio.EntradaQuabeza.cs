@@ -137,6 +137,9 @@ namespace SylaLio
                         for (int i = 7; i <= xls.RowCount; i++)
                         {
                             iEstatus = 0;
+                            // The optional columns that are saved start empty on each row.
+                            Descripcion = "";
+                            FCaducidad = "";
                             if (xls.GetCellValue(i, 2) == null)
                             {
                                 break;
