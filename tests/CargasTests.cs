@@ -499,11 +499,13 @@ public class CargasTests
         var web = new Web();
         await web.Login();
         await web.Get("FH_CargaImeis.aspx");
-        await web.PostFile("fuEntrada", clave + ".xls", Libro(new object?[] { "Folio" }, Fila(almacen, clave + "1"), Fila(almacen, clave + "2")),
+        // The third phone has no IMEI: it keeps none, not the one above it.
+        await web.PostFile("fuEntrada", clave + ".xls", Libro(new object?[] { "Folio" }, Fila(almacen, clave + "1"), Fila(almacen, clave + "2"),
+            new object?[] { "F" + clave + "3", "Marca", "Modelo", null, almacen, "Punto" }),
             ("cmbClienteGrupo", almacen.ToString()), ("rbTipoIme", "0"), ("imgGuarda!", ""));
         var ticket = Db.Scalar(B, "select id_incidencia from importacioncab where imp_Archivo = @a", ("@a", clave + ".xls"))!.ToString();
         Assert.Equal(ticket, Celda(Bitacora("log_" + clave + ".xls"), 3, 7));
-        Assert.Equal($"{almacen} 2 {clave}1,{clave}2", Valores("FHL", "select o.Id_ClienteDestino, o.Odi_Piezas, " +
+        Assert.Equal($"{almacen} 3 ,{clave}1,{clave}2", Valores("FHL", "select o.Id_ClienteDestino, o.Odi_Piezas, " +
             "(select group_concat(d.impdet_EAN13 order by 1) from FH_GALROLOR.importaciondet d join FH_GALROLOR.importacioncab c on c.Id_Importacion = d.id_Importacion where c.id_incidencia = o.Id_Incidencia) " +
             "from ordendistribucion o where o.Id_Incidencia = @t", ("@t", ticket)));
 

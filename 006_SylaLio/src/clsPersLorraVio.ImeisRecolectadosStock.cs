@@ -65,6 +65,9 @@ namespace SylaLio
                     for (int i = 2; i <= xls.RowCount; ++i)
                     {
                         error = 0;
+                        // The optional IMEI2 and point of service start empty on each row.
+                        imei2 = "";
+                        NumCliente = "";
                         //Folio
                         if (xls.GetCellValue(i, 1) == null)
                         { break; }
@@ -335,6 +338,9 @@ namespace SylaLio
                     for (int i = 2; i <= xls.RowCount; ++i)
                     {
                         error = 0;
+                        // The optional IMEI2 and point of service start empty on each row.
+                        imei2 = "";
+                        NumCliente = "";
                         //Folio                        
                         if (xls.GetCellValue(i, 5) == null)
                         { break; }
