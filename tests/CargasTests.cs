@@ -516,6 +516,22 @@ public class CargasTests
         Assert.Equal(0L, Convert.ToInt64(Db.Scalar(B, "select count(*) from importacioncab where imp_Archivo = @a", ("@a", clave + "b.xls"))));
     }
 
+    [Fact]
+    public async Task CollectedImeisUploadNamesTheTicketOfEachRowInItsLog()
+    {
+        var clave = Web.Unico("IR");
+        var (almacen, _, _) = Catalogo(B, clave);
+        Db.Execute(B, "insert into fh_clientegrupo values (@a, @d)", ("@a", almacen), ("@d", clave));
+        var web = new Web();
+        await web.Login();
+        await web.Get("FH_CargaImeis.aspx");
+        await web.PostFile("fuEntrada", clave + ".xls", Libro(new object?[] { null, "Folio Orden" },
+            new object?[] { null, "F" + clave, almacen, "Punto", null, null, clave, "Marca", "Modelo" }),
+            ("cmbClienteGrupo", almacen.ToString()), ("rbTipoIme", "2"), ("imgGuarda!", ""));
+        var ticket = Db.Scalar(B, "select id_incidencia from importacioncab where imp_Archivo = @a", ("@a", clave + ".xls"))!.ToString();
+        Assert.Equal(ticket, Celda(Bitacora("log_" + clave + ".xls"), 2, 15));
+    }
+
     static byte[] ArchivoCajas(params (string Documento, string Caja, int Unidades)[] cajas) =>
         Libro(cajas.Select(c => new object?[] { "2024/01/15", "F", "N", "C" + c.Documento[^4..], "Asesora " + c.Documento, c.Documento, "Z1", "S1",
                 c.Caja[^2..], "A", c.Unidades, c.Caja })

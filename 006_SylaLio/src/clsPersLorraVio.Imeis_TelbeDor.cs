@@ -335,13 +335,13 @@ namespace SylaLio
                     for (int iRow = 2; iRow <= xls.RowCount; iRow++)
                     {
 
-                        if (xls.GetCellValue(iRow, 4) == null)
+                        if (xls.GetCellValue(iRow, 3) == null)
                         {
                             break;
                         }
 
                         Sentencia = "Select id_incidencia,Imp_Status from importacioncab where imp_Factura=@p0 and (Imp_Status='' or Imp_Status is null) order by id_incidencia desc";
-                        DataSet oDSDatosConsultas4a = BuscaInfoParametros(oDbTransaction, oDbConnection, (xls.GetCellValue(iRow, 4)).ToString().Trim());
+                        DataSet oDSDatosConsultas4a = BuscaInfoParametros(oDbTransaction, oDbConnection, (xls.GetCellValue(iRow, 3)).ToString().Trim());
                         if (oDSDatosConsultas4a.Tables[0].Rows.Count > 0)
                         {
                          xls.SetCellValue(iRow, 15, oDSDatosConsultas4a.Tables[0].Rows[0]["id_incidencia"].ToString().Trim());
