@@ -169,13 +169,7 @@ public class UsuariosTests
     /// in FH_GALROLOR's account; its id. Its own session: the person page changes Session["sBase"].</summary>
     internal static async Task<int> Persona(string alias, int rol, string imei = "")
     {
-        var web = new Web();
-        await web.Login();
-        await web.Get("MELVIFEN_Cat_PersonaCab.aspx");
-        await web.Post(("imgNuevo!", ""));
-        await web.Post(("txtNombre", "PERSONA"), ("txtPaterno", alias), ("txtMaterno", "M"), ("txtAlias", alias), ("txtCon", "pw1"), ("DdlArea", "2"),
-            ("TxtIMEI", imei), ("imgGuarda!", ""));
-        Assert.Contains(imei == "" ? "Información guardada" : "Teléfono guardado", web.Page);
+        var web = await NuevaPersona(alias, imei);
         var id = Convert.ToInt32(Db.Scalar("FH_GESTION", "select id_persona from fh_persona where Per_Alias=@a", ("@a", alias)));
 
         await web.Get("MELVIFEN_Cat_PersonaCab.aspx");
@@ -186,6 +180,36 @@ public class UsuariosTests
         await web.Post(("DDLRoll", rol.ToString()), ("imgGuarda!", ""));
         Assert.Contains("Información procesada correctamente.", web.Page);
         return id;
+    }
+
+    /// <summary>Saves a new person (PERSONA alias M, password pw1, with the IMEI given) on the person page, in the session given or a new one
+    /// logged in; the session stays on the page.</summary>
+    static async Task<Web> NuevaPersona(string alias, string imei, Web? web = null)
+    {
+        if (web == null)
+        {
+            web = new Web();
+            await web.Login();
+        }
+        await web.Get("MELVIFEN_Cat_PersonaCab.aspx");
+        await web.Post(("imgNuevo!", ""));
+        await web.Post(("txtNombre", "PERSONA"), ("txtPaterno", alias), ("txtMaterno", "M"), ("txtAlias", alias), ("txtCon", "pw1"), ("DdlArea", "2"),
+            ("TxtIMEI", imei), ("imgGuarda!", ""));
+        Assert.Contains(imei == "" ? "Información guardada" : "Teléfono guardado", web.Page);
+        return web;
+    }
+
+    [Fact]
+    public async Task APersonSavedWithItsPhoneIsSavedAgain()
+    {
+        var alias = Nuevo("Q");
+        var web = await NuevaPersona(alias, Nuevo("35"));
+        await web.Post(("txtCorreo", alias + "@localhost"), ("imgGuarda!", ""));
+        Assert.DoesNotContain("El IMEI ya está asignado", web.Page);
+        Assert.Equal(alias + "@localhost", Db.Scalar("FH_GESTION", "select Per_Correo from fh_persona where Per_Alias=@a", ("@a", alias)));
+
+        // The next new person of the session gets its own phone.
+        await NuevaPersona(alias + "B", Nuevo("35"), web);
     }
 
     [Fact]

@@ -54,6 +54,7 @@ namespace SylaLio
                 else
                 {
                     ImgAdd.Visible = true;
+                    Session["PteC_IMEI"] = null;
                     CargaControlesF();
                 }
             }
@@ -320,6 +321,7 @@ namespace SylaLio
                                         {
                                             txtPersona.Text = dsDatos.Tables[0].Rows[0]["ID_Persona"].ToString().Trim();
                                             Session["Accion"] = "1";
+                                            Session["PteC_IMEI"] = TxtIMEI.Text.Trim();
                                         }
                                         else
                                         {
