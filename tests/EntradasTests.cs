@@ -36,10 +36,10 @@ public class EntradasTests
         return Db.Scalar(b, "select id_incidencia from ordenentrada where oen_referencia=@r", ("@r", referencia)).ToString()!;
     }
 
-    /// <summary>Finds the order in the list and ticks its row.</summary>
-    static async Task<(string, string)> Busca(Web web, string referencia)
+    /// <summary>Finds the order in the list and ticks its row; the list is opened anew unless told to stay on the address it has.</summary>
+    static async Task<(string, string)> Busca(Web web, string referencia, bool abre = true)
     {
-        await web.Get("FH_OrdenEntradaCab.aspx");
+        if (abre) await web.Get("FH_OrdenEntradaCab.aspx");
         await web.Post(("Ed_BuscarOrden", referencia), ("imgBuscaOrden!", ""));
         var fila = web.Page.Split("<tr").First(f => f.Contains(">" + referencia.ToUpper() + "<"));
         return (Regex.Match(fila, "name=\"([^\"]*chkSel0)\"").Groups[1].Value, "on");
@@ -79,9 +79,7 @@ public class EntradasTests
         await Afecta(web, clave + "A");
         Assert.Equal("Inventario afectado", web.Aviso);
         // Still on the confirmed address (?do=), the user ticks the other order, cancels its confirmation and searches.
-        await web.Post(("Ed_BuscarOrden", clave + "B"), ("imgBuscaOrden!", ""));
-        var fila = web.Page.Split("<tr").First(f => f.Contains(">" + (clave + "B").ToUpper() + "<"));
-        await web.Post((Regex.Match(fila, "name=\"([^\"]*chkSel0)\"").Groups[1].Value, "on"), ("imgEntradaInventario!", ""));
+        await web.Post(await Busca(web, clave + "B", false), ("imgEntradaInventario!", ""));
         await web.Post(("imgBuscaOrden!", ""));
         Assert.Equal(1L, Convert.ToInt64(Db.Scalar(b, "select existencia from existencia where almacen=@a", ("@a", almacen))));
 
