@@ -89,10 +89,10 @@ public class InventarioTests
         Assert.Contains($"{almacen}|{clave}|Equipo|A-01||{clave}|7|0|7", filas);
     }
 
-    /// <summary>Finds a relocation order by its reference and ticks it in the orders list.</summary>
-    static async Task<(string, string)> Orden(Web web, string referencia)
+    /// <summary>Finds a relocation order by its reference and ticks it in the orders list; the list is opened anew unless told to stay on the address it has.</summary>
+    static async Task<(string, string)> Orden(Web web, string referencia, bool abre = true)
     {
-        await web.Get("FH_OrdenReubicacionCab.aspx");
+        if (abre) await web.Get("FH_OrdenReubicacionCab.aspx");
         await web.Post(("Ed_BuscarOrden", referencia), ("imgBuscaOrden!", ""));
         return (Fila(web, referencia), "on");
     }
@@ -190,8 +190,7 @@ public class InventarioTests
         await Confirma(web);
         Assert.Equal("Inventario Afectado", web.Aviso);
         // Still on the confirmed address (?do=), the user ticks the other order, cancels its confirmation and searches.
-        await web.Post(("Ed_BuscarOrden", cancelled), ("imgBuscaOrden!", ""));
-        await web.Post((Fila(web, cancelled), "on"), ("imgEntradaInventario!", ""));
+        await web.Post(await Orden(web, cancelled, false), ("imgEntradaInventario!", ""));
         await web.Post(("imgBuscaOrden!", ""));
         Assert.Contains("|PENDIENTE|", Filas(web, cancelled).Single());
     }
