@@ -196,6 +196,15 @@ public class InventarioTests
     }
 
     [Fact]
+    public async Task TheOrderHeaderOpensAgainAfterItsTicketFieldWasLeftBlankForTheLines()
+    {
+        var (web, _, _) = await NuevaOrden();
+        await web.Post(("txtIncidencia", ""), ("imgPartidas!", ""));
+        await web.Get("FH_OrdenReubicacionCabEdit.aspx");
+        Assert.Contains("id=\"txtReferecia\"", web.Page);
+    }
+
+    [Fact]
     public async Task RelocationOfMoreThanTheLocationHoldsIsRefused()
     {
         var (almacen, clave) = Entrada(2);

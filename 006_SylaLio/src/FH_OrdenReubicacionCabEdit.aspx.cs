@@ -215,8 +215,10 @@ public partial class FH_OrdenReubicacionCabEdit : System.Web.UI.Page
     {
         System.Web.UI.WebControls.ListItem itmX;
 
-        oPers.Sentencia = "Select r.*,rtrim(al.descripcion)+'-'+rtrim(al.ciudad) descripcion from  ordenreubicacioncab r with(nolock) inner join almacen al with(nolock) on al.almacen=r.OReubicacionCab_Almacen  where id_incidencia=" + Session["Id_Incidencia"];
-        ds = oPers.BuscaInfo();
+        System.Data.SqlClient.SqlDataAdapter da = new System.Data.SqlClient.SqlDataAdapter("Select r.*,rtrim(al.descripcion)+'-'+rtrim(al.ciudad) descripcion from  ordenreubicacioncab r with(nolock) inner join almacen al with(nolock) on al.almacen=r.OReubicacionCab_Almacen  where id_incidencia=@id_incidencia", connectionString);
+        da.SelectCommand.Parameters.AddWithValue("@id_incidencia", Session["Id_Incidencia"].ToString());
+        ds = new DataSet();
+        da.Fill(ds);
 
 
 
