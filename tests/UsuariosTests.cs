@@ -65,12 +65,20 @@ public class UsuariosTests
     public async Task UsersPageFindsAUserByName()
     {
         var id = Usuario(Nuevo("U"), 1);
+        var clave = Nuevo("C");
+        Db.Execute("FH_GESTION", "update fh_persona set Per_Contrasena=@c where id_persona=@p", ("@c", clave), ("@p", id));
         var web = new Web();
         await web.Login();
         await web.Get("fh_catUsuario.aspx");
         await web.Post(("imgNuevo!", ""));
         await web.Post(("txtBusqueda", "Prueba"), ("imgBuscar!", ""));
-        Assert.NotEqual("", Fila(web.Page, "grdUsuario", id));
+        var fila = Fila(web.Page, "grdUsuario", id);
+        Assert.NotEqual("", fila);
+        // The list sent to the browser, its view state included, holds no password; the user chosen opens with its own.
+        var estado = Regex.Match(web.Page, "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value;
+        Assert.DoesNotContain(clave, web.Page + System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(estado)));
+        await web.Post(("__EVENTTARGET", fila));
+        Assert.Contains($"value=\"{clave}\"", web.Page);
     }
 
     [Fact]

@@ -27,7 +27,7 @@
 <asp:BoundColumn DataField="per_Paterno" HeaderText="Paterno" />
 <asp:BoundColumn DataField="per_Materno" HeaderText="Materno" />
 <asp:BoundColumn DataField="per_Alias" HeaderText="Usuario" />
-<asp:BoundColumn DataField="per_Contrasena" Visible="false" />
+<asp:TemplateColumn Visible="false" />
 <asp:BoundColumn DataField="Estatus" HeaderText="Estatus" />
 </Columns>
 </asp:DataGrid>

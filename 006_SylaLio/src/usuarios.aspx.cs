@@ -239,6 +239,7 @@ namespace SylaLio
 				
 				if(ds.Tables[0].Rows.Count >0)
 				{
+					txtSeguridad.Text = ds.Tables[0].Rows[0]["per_contrasena"].ToString();
 					cmbCuentas.ClearSelection();
 					if(int.Parse(ds.Tables[0].Rows[0]["ID_Entidad"].ToString())!= 0)
 					{
