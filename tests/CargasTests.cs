@@ -596,8 +596,11 @@ public class CargasTests
         object?[] Fila(string producto, int kg) => new object?[] { "20/01/2024", "OV" + clave, clave, "Uno", producto, kg, "L1", "Cliente final", 1, kg };
         var archivo = clave + "s.xls";
         await Sube("FH_CargaSalida.aspx", "fuEntrada", archivo, Libro(Enumerable.Range(1, 5).Select(_ => new object?[] { "" }).Append(encabezado)
-            .Append(Fila(p1, 6)).Append(Fila(p2, 8)).ToArray()), ("cmbGenera", "2"), ("imgGuarda!", ""));
+            .Append(Fila(p1, 6)).Append(Fila(p2, 8)[..3].Append(null).Concat(Fila(p2, 8)[4..8]).ToArray()).ToArray()), ("cmbGenera", "2"), ("imgGuarda!", ""));
         Assert.Equal("Se Generaron Orden de Salida", Celda(Bitacora("log_" + archivo), 3, 15));
+        // The second line leaves its description, containers and kg per container blank: they stay blank, not the first line's.
+        Assert.Equal($"{p1} Uno 1 6|{p2}   ", Valores(B, "select d.impdet_Claveproducto, d.impdet_Descripciondelproducto, d.impdet_HandlingUnit, d.impdet_Tipodecaja " +
+            "from importaciondet d join importacioncab c on c.Id_Importacion = d.id_Importacion where c.imp_Archivo = @a order by 1", ("@a", archivo)));
         Assert.Equal($"{almacen} {p1} 3|{almacen} {p2} 4", Valores(B, "select o.Id_Cliente, p.ClaveProducto, d.Osd_Cantidad from ordensalida o " +
             "join ordensalidadetalle d on d.ID_OrdenSalida = o.ID_OrdenSalida join producto p on p.producto = d.Producto where o.Osa_Referencia = @r order by 2", ("@r", "OV" + clave)));
     }

@@ -109,6 +109,8 @@ namespace SylaLio
                     for (int row = 7; row <= xlsData.RowCount; row++)
                     {
                         _nerrorRow = 0;
+                        // The optional columns that are saved start empty on each row.
+                        _cProducto = ""; _cNoCajas = ""; _cKgPorCaja = "";
                         if (xlsData.GetCellValue(row, 2) == null) { break; }
                         //Trae datos de excel
                         if (xlsData.GetCellValue(row, 1) != null) { _dFechadeentrega = xlsData.GetCellValue(row, 1).ToString(); } else { xlsData.SetCellValue(row, 13, "Es necesario la Fecha de Entrega"); _nerrorRow = 1; _nerror = 1; }
