@@ -334,23 +334,24 @@ public class CargasTests
         const string b = "FH_AVAYA";
         var dO = Random.Shared.Next(10000000, 99999999).ToString();
         string Linea(string item, string material) =>
-            $"|{dO}|{item}|2|{material}|Telefono IP|Cliente|Destino|150|OV1|REF|15/01/2024|c12|c13|c14|c15|c16|c17|c18|c19|";
+            $"|{dO}|{item}|2|{material}|Telefono IP|Cliente|Destino|150000.75|OV1|REF|15/01/2024|c12|c13|c14|c15|c16|c17|c18|c19|";
         var texto = string.Join("\n", Enumerable.Range(1, 6).Select(n => "Encabezado " + n)
             .Concat(new[] { Linea("10", "IP-1"), Linea("20", "IP-2"), "|" + new string('-', 40) }));
         var web = await Cuenta(b, 2690);
         await web.Get("FH_CargaPedidos.aspx");
         await web.PostFile("fuPedidos", "DO" + dO + ".txt", System.Text.Encoding.UTF8.GetBytes(texto), ("imgGuardar!", ""));
         Assert.Equal("Archivo procesado", web.Aviso);
-        Assert.Equal("10 IP-1 2.0000 2024-01-15|20 IP-2 2.0000 2024-01-15", Valores(b, "select ido_Item, ido_Material, ido_Cantidad, date_format(ido_Fecha, '%Y-%m-%d') from importaciondo where ido_DO = @d order by 1", ("@d", dO)));
+        Assert.Equal("10 IP-1 2.0000 150000.7500 2024-01-15|20 IP-2 2.0000 150000.7500 2024-01-15", Valores(b, "select ido_Item, ido_Material, ido_Cantidad, ido_Importe, date_format(ido_Fecha, '%Y-%m-%d') from importaciondo where ido_DO = @d order by 1", ("@d", dO)));
 
         var encabezado = new object?[] { null, "Delivery Order", "Delivery Date", "Delivery Item", "Product", "Product Name", "Serial Number", "FUP",
             "Sales Order", "Sales Type", "Wholesaler", "Bussiness Partner", "End User", "Executive", "Customer PO", "SO Amount" };
-        object?[] Serie(string d, string serie) => new object?[] { null, d, "2024/01/15", "10", "IP-1", "Telefono IP", serie, "F", "OV1", "V", "M", "S", "U", "E", "PO", "150" };
+        object?[] Serie(string d, string serie, string? fup = "F") => new object?[] { null, d, "2024/01/15", "10", "IP-1", "Telefono IP", serie, fup, "OV1", "V", "M", "S", "U", "E", "PO", "150" };
         byte[] Series(params object?[][] filas) => Libro(Enumerable.Range(1, 6).Select(_ => new object?[] { "" }).Append(encabezado).Concat(filas).ToArray());
         await web.Get("FH_CargaPedidos.aspx");
-        await web.PostFile("fuCajas", "SE" + dO + ".xls", Series(Serie(dO, "S1" + dO), Serie(dO, "S2" + dO)), ("imgGuardar!", ""));
+        await web.PostFile("fuCajas", "SE" + dO + ".xls", Series(Serie(dO, "S1" + dO), Serie(dO, "S2" + dO, null)), ("imgGuardar!", ""));
         Assert.Equal("Correcto", Celda(Bitacora("log_SE" + dO + ".xls"), 9, 17));
-        Assert.Equal($"S1{dO}|S2{dO}", Valores(b, "select SerialNumber from importacionsaw where DeliveryOrder = @d order by 1", ("@d", dO)));
+        // The second serial leaves its FUP blank: it is kept blank, not the first serial's.
+        Assert.Equal($"S1{dO} F|S2{dO} ", Valores(b, "select SerialNumber, FUP from importacionsaw where DeliveryOrder = @d order by 1", ("@d", dO)));
 
         await web.Get("FH_CargaPedidos.aspx");
         await web.PostFile("fuCajas", "SE" + dO + "b.xls", Series(Serie(dO, "S3" + dO), Serie("X" + dO, "S4" + dO)), ("imgGuardar!", ""));

@@ -149,7 +149,7 @@ namespace SylaLio
                     AuxCampo = "'" + EscapaSql(arrFecha[1]) + "/" + EscapaSql(arrFecha[0]) + "/" + EscapaSql(arrFecha[2]) + "'";
                 }
 
-                Sentencia = Cuenta.Trim() + "..FHLsp_ImportacionDoCab '" + EscapaSql(arrData[1]) + "','" + EscapaSql(arrData[2]) + "'," + float.Parse(arrData[3]) + ",'" + EscapaSql(arrData[4]) + "','" + EscapaSql(arrData[5]) + "','" + EscapaSql(arrData[6]) + "','" + EscapaSql(arrData[7]) + "'," + float.Parse(arrData[8]) + ",'" + EscapaSql(arrData[9]) + "','" + EscapaSql(arrData[10]) + "'," + AuxCampo + ",'" + EscapaSql(arrData[12]) + "','" + EscapaSql(arrData[13]) + "','" + EscapaSql(arrData[14]) + "','" + EscapaSql(arrData[15]) + "','" + EscapaSql(arrData[16]) + "','" + EscapaSql(arrData[17]) + "','" + EscapaSql(arrData[18]) + "','" + EscapaSql(arrData[19]) +
+                Sentencia = Cuenta.Trim() + "..FHLsp_ImportacionDoCab '" + EscapaSql(arrData[1]) + "','" + EscapaSql(arrData[2]) + "'," + decimal.Parse(arrData[3]) + ",'" + EscapaSql(arrData[4]) + "','" + EscapaSql(arrData[5]) + "','" + EscapaSql(arrData[6]) + "','" + EscapaSql(arrData[7]) + "'," + decimal.Parse(arrData[8]) + ",'" + EscapaSql(arrData[9]) + "','" + EscapaSql(arrData[10]) + "'," + AuxCampo + ",'" + EscapaSql(arrData[12]) + "','" + EscapaSql(arrData[13]) + "','" + EscapaSql(arrData[14]) + "','" + EscapaSql(arrData[15]) + "','" + EscapaSql(arrData[16]) + "','" + EscapaSql(arrData[17]) + "','" + EscapaSql(arrData[18]) + "','" + EscapaSql(arrData[19]) +
 
                 "','" + EscapaSql(fuCarga.FileName) + "'";
 

@@ -437,6 +437,8 @@ namespace SylaLio
                     while (i <= xls.RowCount)
                     {
                         Error_Historico = 0;
+                        // The columns after the delivery order are optional: each row starts them empty.
+                        Delivery_Date = Delivery_Item = Product = Product_NAme = Serial_Number = FUP = Sales_Order = Sales_Type = Wholesaler = Bussines_Partner = End_User = Executive = Customer_PO = SO_Amount = "";
                         if (xls.GetCellValue(i, XLBEGIN) == null)
                             break;
                         if (xls.GetCellValue(i, XLBEGIN ) != null)
