@@ -158,6 +158,25 @@ public class SalidasTests
     }
 
     [Fact]
+    public async Task OrderRefusedForItsMissingDateIsSavedOnceWhenTheDateIsGivenAndSavedAgain()
+    {
+        var clave = Web.Unico("OF");
+        var (almacen, cliente, _) = Catalogo(B, clave, 1);
+        var web = new Web();
+        await web.Login();
+        await web.Get("FH_OrdenSalidaCab.aspx");
+        await web.Post(("imgNuevo!", ""));
+        await web.Post(("cmbProcedimiento", "20"), ("cmbAlmacen", almacen.ToString()), ("cmbCliente", cliente.ToString()),
+            ("Ed_Identificador", clave), ("Ed_Referencia", clave), ("Ed_TimeEntrega", "10:30"), ("imgGuarda!", ""));
+        Assert.Equal("Capture la fecha de entrega", web.Aviso);
+        await web.Post(("da_FechaEntrega", DateTime.Today.ToString("dd/MM/yyyy")), ("imgGuarda!", ""));
+        Assert.Equal("Datos guardados", web.Aviso);
+        await web.Post(("Ed_Obs", "Segunda"), ("imgGuarda!", ""));
+        Assert.Equal("Datos guardados", web.Aviso);
+        Assert.Equal("SEGUNDA", Db.Scalar(B, "select group_concat(osa_observaciones) from ordensalida where osa_referencia=@r", ("@r", clave)));
+    }
+
+    [Fact]
     public async Task LineReservingMoreThanTheStockIsRefused()
     {
         var clave = Web.Unico("OX");

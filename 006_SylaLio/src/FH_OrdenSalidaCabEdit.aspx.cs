@@ -799,7 +799,7 @@ namespace SylaLio
             if (cmbEstatus.SelectedValue.ToString() == "2" & float.Parse(sPorcApartado) != 0)
             {
                 oPers.ShowMessage(oMensajes.Aviso("Err_Cancelacion", CBO_Mensajes), this);
-                return 0;
+                return 1;
             }
 
             if(Session["sBase"].ToString().Trim().ToUpper()=="FH_CALRANEX")
@@ -815,7 +815,7 @@ namespace SylaLio
                 if(dsdoTrabajo.Tables[0].Rows[0]["ERROR"].ToString().Trim()!="0")
                 {
                     oPers.ShowMessage(dsdoTrabajo.Tables[0].Rows[0]["ErrorDesc"].ToString().Trim(), this);
-                    return 0;
+                    return 1;
                 }
             }
 
@@ -877,13 +877,13 @@ namespace SylaLio
                     {
                         oPers.ShowMessage(oMensajes.Aviso("Err_Prioridad", CBO_Mensajes), this);
                         CierraTransaccion(drLector, oTrans, oConec);
-                        return 0;
+                        return 1;
                     }
                     if (drLector["pro_ValidaZona"].ToString() == "1" & Ed_Zona.Text.Trim() == "")
                     {
                         oPers.ShowMessage(oMensajes.Aviso("Err_Prioridad", CBO_Mensajes), this);
                         CierraTransaccion(drLector, oTrans, oConec);
-                        return 0;
+                        return 1;
                     }
 
                     lsEntrega = drLector["pro_FechaEntregaCalculada"].ToString().Trim();
@@ -891,7 +891,7 @@ namespace SylaLio
                     {
                         oPers.ShowMessage(oMensajes.Aviso("Err_FechaEnt", CBO_Mensajes), this);
                         CierraTransaccion(drLector, oTrans, oConec);
-                        return 0;
+                        return 1;
                     }
                 }
 
@@ -906,7 +906,7 @@ namespace SylaLio
                     {
                         oPers.ShowMessage(oMensajes.Aviso("Err_Servicio", CBO_Mensajes), this);
                         CierraTransaccion(drLector, oTrans, oConec);
-                        return 0;
+                        return 1;
                     }
                     Session.Add("Id_Incidencia", cmbIncidencia.Items.FindByText(Ed_Identificador.Text.Trim()).Value);//Me regresa el ID de la incidencia
                 }
@@ -915,7 +915,7 @@ namespace SylaLio
                 {
                     oPers.ShowMessage(oMensajes.Aviso("Err_ServicioTicket", CBO_Mensajes), this);
                     CierraTransaccion(drLector, oTrans, oConec);
-                    return 0;
+                    return 1;
                 }
                 if (Convert.ToInt64(Session["Id_Incidencia"].ToString().Trim()) <= 0)
                 {
@@ -927,7 +927,7 @@ namespace SylaLio
                 {
                     oPers.ShowMessage(oMensajes.Aviso("Err_ServicioTicket", CBO_Mensajes), this);
                     CierraTransaccion(drLector, oTrans, oConec);
-                    return 0;
+                    return 1;
                 }
 
                 string lsFechaSolEntrega;
