@@ -250,6 +250,8 @@ public class ReportesTests
         await web.Get("principal.aspx?rpt=Servicios");
         var pagina = await web.Post(("da_Ini", "19/01/2001"), ("da_Fin", "19/01/2001"), ("btnGeneraKardex", "Servicios"));
         Assert.Contains("<td>1409310</td><td>Activo</td><td>FH_GALROLOR</td><td>SERVICIO 14</td>", pagina);
+        // The tickets are alike: each row shows its own times, none the times of the ticket after it.
+        Assert.Single(Regex.Matches(pagina, "<td>14093\\d\\d</td>(?:<td>[^<]*</td>){5}((?:<td>[^<]*</td>){14})").Select(m => m.Groups[1].Value).Distinct());
         Assert.DoesNotContain(">1409311<", pagina);
         await web.Post(("__EVENTTARGET", Destino(pagina)));
         Assert.Contains("<td>1409311</td>", web.Page);

@@ -1687,7 +1687,7 @@ namespace SylaLio
 
                                     servicio = int.Parse(dr["servicio"].ToString());
                                     myTable.Rows.Add(drE);
-                  				if (numero > 1) {
+                  				if (numero > 0) {
 							                myTable.Rows[regServ]["tiemposervicio"] = tiempo;
                                     }
 						
@@ -1699,7 +1699,7 @@ namespace SylaLio
                                     }
                                     myTable.Rows[regServ]["TiempoMetrica"] = regAnt;
                                     tiempo = tiempogrupo;
-                                    if (numero > 1) regServ = myTable.Rows.Count -1;
+                                    if (numero > 0) regServ = myTable.Rows.Count -1;
                                     regAnt = int.Parse(dr["TiempoDeAtencion"].ToString());
                                     sumardesviacion = false;
                                 } else {
