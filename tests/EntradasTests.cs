@@ -46,11 +46,11 @@ public class EntradasTests
     }
 
     /// <summary>Opens the lines of the order from the list and saves one line in the capture frame.</summary>
-    static async Task Partida(Web web, string referencia, string producto, string cantidad, string serie = "")
+    static async Task Partida(Web web, string referencia, string producto, string cantidad, string serie = "", string localizacion = "A-01")
     {
         await web.Post(await Busca(web, referencia), ("imgPartidas!", ""));
         await web.Get("FH_OrdenEntradaDetEdit.aspx");
-        await web.Post(("Ed_Producto", producto), ("Ed_Cantidad", cantidad), ("Ed_Serie", serie), ("cmbLocalizacion", "A-01"), ("imgGuarda!", ""));
+        await web.Post(("Ed_Producto", producto), ("Ed_Cantidad", cantidad), ("Ed_Serie", serie), ("cmbLocalizacion", localizacion), ("imgGuarda!", ""));
     }
 
     /// <summary>Posts the order from the list, answering yes to the confirmation as the browser does.</summary>
@@ -244,6 +244,30 @@ public class EntradasTests
         Assert.Equal($"D{rma} CALRANEX {p1} 4", $"{aviso[0]} {aviso[1]} {aviso[2]} {aviso[3]}");
         Assert.NotEqual("", aviso[4].ToString());
     }
+    [Fact]
+    public async Task LinesThatCouldNotBePostedAreListed()
+    {
+        const string b = "FH_GALROLOR";
+        var clave = Web.Unico("OV");
+        var (almacen, cliente, p1, p2) = Catalogo(b, clave);
+        // The order moves to a warehouse that has location A-01 but not A-02.
+        Db.Execute(b, "insert into localizacion (almacen, localizacion, descripcion) values (@a, 'A-02', 'Pasillo A2');" +
+            "insert into almacen (almacen, descripcion, ciudad) values (@a + 1000000, @d, 'Toluca');" +
+            "insert into localizacion (almacen, localizacion, descripcion) values (@a + 1000000, 'A-01', 'Pasillo A')", ("@a", almacen), ("@d", "Otro " + clave));
+        var web = new Web();
+        await web.Login();
+        await Cabecera(web, b, almacen, cliente, clave);
+        await Partida(web, clave, p1, "1");
+        await Partida(web, clave, p2, "2", "", "A-02");
+        await web.Post(await Busca(web, clave), ("imgEdit!", ""));
+        await web.Post(("cmbAlmacen", (almacen + 1000000).ToString()), ("imgGuarda!", ""));
+        Assert.Equal("Datos guardados", web.Aviso);
+        await Afecta(web, clave);
+        Assert.StartsWith("Hay partidas que no se afectaron", web.Aviso);
+        await web.Get("Consulta.aspx");
+        Assert.Matches($"<td>{p2}</td>.*<td>A-02</td>", web.Page);
+    }
+
     [Fact]
     public async Task HeaderIsOpenedFromTheListAndChanged()
     {

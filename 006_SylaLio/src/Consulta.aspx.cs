@@ -1576,11 +1576,12 @@ namespace SylaLio
                             da.Fill(dsReporte, "Consulta");
                             dtConsulta = dsReporte.Tables["Consulta"];
                             lbTitulo.Text = fsReporte;
-                            if (Session["sBase"].ToString().ToUpper() != "FH_QUABEZA" || fsReporte == "ReporteFacturacionDistribucion")
+                            // A report without a template of its own (the lines an order could not post) is shown in the grid below.
+                            if (lsExcel.Length > 0 && (Session["sBase"].ToString().ToUpper() != "FH_QUABEZA" || fsReporte == "ReporteFacturacionDistribucion"))
                             {
                                 ExportaGridAExcel(lbTitulo.Text);
                             }
-                            return;
+                            if (lsExcel.Length > 0) return;
                         }
 
                         if ( fsReporte.Equals("Servicios") ) {
