@@ -232,6 +232,34 @@ public class CargasTests
         Assert.Equal(1L, Convert.ToInt64(Db.Scalar(B, "select count(*) from ordenentrada where Oen_Documento = @d", ("@d", "D" + clave))));
     }
 
+    [Fact]
+    public async Task OpeningStockUploadOfAnotherAccountMakesEachDocumentInItsWarehouse()
+    {
+        const string b = "FH_TELBEDOR";
+        var clave = Web.Unico("EG");
+        var (almacen, p1, p2) = Catalogo(b, clave);
+        Db.Execute(b, "insert into almacen (almacen, descripcion) values (@a + 1, @d); insert into localizacion (almacen, localizacion, descripcion) values (@a + 1, 'A-01', 'A-01')",
+            ("@a", almacen), ("@d", "B" + clave));
+        Db.Execute("FHL", "insert into carrier (Id_carrier, car_descripcion) values (@a, @d)", ("@a", almacen), ("@d", clave));
+        var nombres = new Dictionary<int, string> { [10] = "Almacen", [11] = "Factura", [12] = "Documento", [14] = "Cliente", [18] = "SKU", [19] = "UPC",
+            [21] = "Cantidad", [31] = "FechaEntrada", [35] = "Transporte", [36] = "Proceso" };
+        var encabezado = Enumerable.Range(1, 54).Select(c => (object?)(nombres.TryGetValue(c, out var n) ? n : "Col" + c)).ToArray();
+        (int, object)[] Documento(string almacenes, string doc, string producto, int cantidad) => new (int, object)[] { (10, almacenes), (11, "F" + doc), (12, "D" + doc),
+            (14, clave), (18, "A-01"), (19, producto), (21, cantidad), (30, "Dolar"), (31, "2024/01/15"), (33, "Nacional"), (35, clave), (36, "RECEPCION"), (37, "EXW") };
+        var web = await Cuenta(b, 2658);
+        await web.Get("fh_EntradaInicial.aspx");
+        await web.PostFile("fuEntrada", clave + ".xls", Libro(encabezado, Fila(Documento(clave, clave + "A", p1, 5)), Fila(Documento("B" + clave, clave + "B", p2, 7))), ("imgGuarda!", ""));
+        Assert.Equal("Procesado|Procesado", Celda(Bitacora(web), 2, 2) + "|" + Celda(Bitacora(web), 3, 2));
+        Assert.Equal($"D{clave}A {almacen}|D{clave}B {almacen + 1}", Valores(b, "select Oen_Documento, Almacen from ordenentrada where Oen_Documento like @d order by 1", ("@d", "D" + clave + "%")));
+
+        // A document without its number is refused, and with it the whole file.
+        await web.Get("fh_EntradaInicial.aspx");
+        await web.PostFile("fuEntrada", clave + "b.xls", Libro(encabezado, Fila(Documento(clave, clave + "C", p1, 5)),
+            Fila(Documento(clave, clave + "D", p2, 7).Where(c => c.Item1 != 12).Append((13, "Franquicia")).ToArray())), ("imgGuarda!", ""));
+        Assert.Equal("Documento es un dato necesario", Celda(Bitacora(web), 3, 2));
+        Assert.Equal(0L, Convert.ToInt64(Db.Scalar(b, "select count(*) from ordenentrada where Oen_Documento = @d", ("@d", "D" + clave + "C"))));
+    }
+
     /// <summary>A user of the customer's account (database b, entity e) that logs in straight to it.</summary>
     internal static async Task<Web> Cuenta(string b, int e)
     {

@@ -279,7 +279,10 @@ namespace SylaLio
                                 }
 
                                 if (blCompleto == false)
+                                {
+                                    blTodoProcesado = false;
                                     continue;
+                                }
                                 if (strAlmacen != PruebaXlsFile.GetCellValue(linea, 10).ToString() || refDocto != strCampCorte)
                                 {
                                     
@@ -310,7 +313,7 @@ namespace SylaLio
                                     if (PruebaXlsFile.GetCellValue(linea, 12) != null)
                                         Aduana = PruebaXlsFile.GetCellValue(linea, 12).ToString();
                                     noError = 6;
-                                    Sentencia = "select almacen from almacen where Descripcion='" + SqlTexto(strAlmacen) + "'";
+                                    Sentencia = "select almacen from almacen where Descripcion='" + SqlTexto(PruebaXlsFile.GetCellValue(linea, 10).ToString()) + "'";
                                     Registro1 = this.BuscaInfo(oTran, oConn);
                                     noError = 7;
                                     if (Registro1 != null)
