@@ -1577,11 +1577,14 @@ namespace SylaLio
                             dtConsulta = dsReporte.Tables["Consulta"];
                             lbTitulo.Text = fsReporte;
                             // A report without a template of its own (the lines an order could not post) is shown in the grid below.
-                            if (lsExcel.Length > 0 && (Session["sBase"].ToString().ToUpper() != "FH_QUABEZA" || fsReporte == "ReporteFacturacionDistribucion"))
+                            if (lsExcel.Length > 0)
                             {
-                                ExportaGridAExcel(lbTitulo.Text);
+                                if (Session["sBase"].ToString().ToUpper() != "FH_QUABEZA" || fsReporte == "ReporteFacturacionDistribucion")
+                                {
+                                    ExportaGridAExcel(lbTitulo.Text);
+                                }
+                                return;
                             }
-                            if (lsExcel.Length > 0) return;
                         }
 
                         if ( fsReporte.Equals("Servicios") ) {

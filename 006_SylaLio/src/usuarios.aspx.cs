@@ -230,7 +230,7 @@ namespace SylaLio
 				txtNombre.Text = e.Item.Cells[2].Text.Trim();
 				txtApPater.Text = e.Item.Cells[3].Text.Trim()=="&nbsp;"?"":e.Item.Cells[3].Text.Trim();
 				txtApMater.Text = e.Item.Cells[4].Text.Trim()=="&nbsp;"?"":e.Item.Cells[4].Text.Trim();
-				txtSeguridad.Text = e.Item.Cells[6].Text.Trim()=="&nbsp;"?"":e.Item.Cells[6].Text.Trim();
+				txtSeguridad.Text = ""; // the list carries no passwords: the chosen user's is read with its row below
 				oPers.CargaRoles(cmbRoles,Session["Entidad"].ToString(),Session ["sRol"].ToString(),e.Item.Cells[1].Text.Trim());				
 				cboEstatus.SelectedIndex = cboEstatus.Items.IndexOf(cboEstatus.Items.FindByText(e.Item.Cells[7].Text.Trim()));				
 				System.Data.DataSet ds = oPers.Buscausuario(e.Item.Cells[1].Text.Trim());
