@@ -190,6 +190,29 @@ public class UsuariosTests
         return id;
     }
 
+    [Fact]
+    public async Task RolesCheckedTogetherAreAllDeleted()
+    {
+        var alias = Nuevo("R");
+        var web = await NuevaPersona(alias, "");
+        var id = Convert.ToInt32(Db.Scalar("FH_GESTION", "select id_persona from fh_persona where Per_Alias=@a", ("@a", alias)));
+        await web.Get("MELVIFEN_Cat_PersonaCab.aspx");
+        await web.Post(("TxtBusqueda", alias), ("imgBuscaOrden!", ""));
+        await web.Post((Casilla(web.Page, "GrPersona", id), "on"), ("imgRoll!", ""));
+        foreach (var rol in new[] { "6", "12" })
+        {
+            await web.Get("FHL_Cat_PersonaRollCab.aspx");
+            await web.Post(("imgNuevo!", ""));
+            await web.Post((Casilla(web.Page, "DGCuenta", 2), "on"), ("ImgAgregar!", ""));
+            await web.Post(("DDLRoll", rol), ("imgGuarda!", ""));
+        }
+
+        await web.Get("FHL_Cat_PersonaRollCab.aspx");
+        await web.Post((Casilla(web.Page, "GrPersonaRoll", $"{id}</td><td>6"), "on"), (Casilla(web.Page, "GrPersonaRoll", $"{id}</td><td>12"), "on"), ("imgEliminar!", ""));
+
+        Assert.Equal(0L, Db.Scalar("FH_GESTION", "select count(*) from fh_personaroll where id_persona=@p", ("@p", id)));
+    }
+
     /// <summary>Saves a new person (PERSONA alias M, password pw1, with the IMEI given) on the person page, in the session given or a new one
     /// logged in; the session stays on the page.</summary>
     static async Task<Web> NuevaPersona(string alias, string imei, Web? web = null)

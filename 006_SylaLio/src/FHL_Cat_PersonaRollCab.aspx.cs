@@ -118,9 +118,9 @@ namespace SylaLio
                     {
                         oPers.Sentencia = "DELETE FH_PersonaRoll WHERE ID_Persona=" + GrPersonaRoll.Items[dg_RowValue].Cells[1].Text + " AND ID_Roll=" + GrPersonaRoll.Items[dg_RowValue].Cells[2].Text;
                         oPers.Ejecuta();
-                        CargaGrid(Session["sServidor"].ToString().Trim(), "FH_Gestion", false);
                     }
                 }
+                CargaGrid(Session["sServidor"].ToString().Trim(), "FH_Gestion", false);
             }
         }
         #endregion        
