@@ -33,14 +33,15 @@ namespace SylaLio
         #region Page_Load
         protected void Page_Load(object sender, System.EventArgs e)
         {
+            // Session["sServidor"] must be set before this page loads, or this throws. oPers is
+            // created again on every request, so the save on a postback needs it too.
+            oPers.Servidor = Session["sServidor"].ToString();
+
             // HttpContext.Items lasts only for one request, so the values passed in are read on
             // the first load only; after that the controls keep their state across postbacks.
             if (!Page.IsPostBack)
             {
                 ListItem item=null;
-
-                // Session["sServidor"] must be set before this page loads, or this throws.
-                oPers.Servidor = Session["sServidor"].ToString();
 
                 oPers.MuestraPrioridades(cmbPrioridades);
                 oPers.MuestraProcedimientos(cmbProcedimiento);
