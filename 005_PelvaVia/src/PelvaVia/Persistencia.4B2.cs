@@ -170,8 +170,6 @@ namespace PelvaVia
                             }
                             else
                             {
-                                // When the job number is null, the whole block below is skipped,
-                                // including the RIH line, so the file then has no RIH record.
                                 if (rec.Tables[0].Rows[0]["C4B2_RIHJobNumber"].ToString().Length == 0)
                                 {
                                     Ticket = rec.Tables[0].Rows[0]["Id_B2B_4B2_cab"].ToString().Trim();
@@ -180,6 +178,7 @@ namespace PelvaVia
                                 {
                                     Ticket = rec.Tables[0].Rows[0]["C4B2_RIHJobNumber"].ToString().Trim();
                                 }
+                            }
                                 linea_truncada = "Paso la validacion del JOb Number";
                                 Bitacora("TICKET: " + Ticket);
 
@@ -202,7 +201,6 @@ namespace PelvaVia
                                 sw.WriteLine(ReemplazaCaractersNoPermitidos(rec.Tables[0].Rows[0]["C4B2_RIHRegId"].ToString().Trim() + "|" + OrderNumberRef.Trim() + "|" + OrderTypeRef.Trim() + "|" + fecha2 + "|" + rec.Tables[0].Rows[0]["C4B2_RIHTotalRecived"].ToString().Trim() + "|" + fecha3 + "|" + rec.Tables[0].Rows[0]["C4B2_RIHTrackingCode"].ToString().Trim() + "|" + rec.Tables[0].Rows[0]["C4B2_RIHTrackingReference"].ToString().Trim() + "|" + rec.Tables[0].Rows[0]["C4B2_RIHJobNumber"].ToString().Trim() + "|"));
 
                                 linea_truncada = "Escribio el RIH en el archivo";
-                            }
 
 
 
