@@ -105,8 +105,7 @@ namespace PelvaVia
                                 Bitacora(linea_truncada + RutaArchivoEnviar);
                                 return true;
                             }
-                            // Returning here skips the shared "resultado = true" at the end, so an
-                            // OTM order with no XML or no header rows reports false.
+                            // An OTM order with no XML or no header rows reports false.
                             return false;
                         }
                         return false;
@@ -393,8 +392,8 @@ namespace PelvaVia
                         }
 
                         // The regular path uses ColocaArchivoaReenviar, while the OTM path uses
-                        // ColocaArchivoaEnviar. A failure here only sends a message and does not
-                        // change the result.
+                        // ColocaArchivoaEnviar. As in the OTM path, a failure here sends a message
+                        // and returns false.
                         if (!ColocaArchivoaReenviar(oTraductor.FileNameResponse))
                         {
                             this.linea_truncada = this.linea_truncada + "No se coloco el archivo: " +
@@ -403,19 +402,20 @@ namespace PelvaVia
                             // strError is passed as it stands. On this path it still holds
                             // whatever value it had before, since only linea_truncada was updated.
                             EnviaMensaje(Archivo, strError);
+                            return false;
                         }
                         else
                         {
                             linea_truncada = "Se envio por FTP el archivo: ";
                             Bitacora(linea_truncada + Ruta);
                         }
+                        return true;
                     }
                 }
-                // This line runs on every path that reaches here, overwriting the FTP message
-                // above. resultado becomes true even when no header row was found or placement
-                // failed.
+                // Only reached when no header row was found for the incidence; as in the OTM
+                // path, nothing is sent and the result is false.
                 linea_truncada = "NO Obtuvo datos para armar el archivo 3b13";
-                resultado = true;
+                resultado = false;
             }
             catch (Exception ex)
             {
