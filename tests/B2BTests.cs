@@ -69,6 +69,20 @@ public class B2BTests
     }
 
     [Fact]
+    public async Task ALineWithoutAmountIsStoredWithoutTheAmountOfTheLineBefore()
+    {
+        var orden = Orden();
+        var archivo = Entrada("3B11", orden);
+        var ruta = Path.Combine(Carpeta("in"), archivo);
+        File.WriteAllText(ruta, File.ReadAllText(ruta).Replace("</ProductLineItem>", "</ProductLineItem><ProductLineItem><LineNumber>2</LineNumber><ProductIdentifier>PN-101</ProductIdentifier>" +
+            "<ProductDescription>Cable</ProductDescription><ShippedQuantity>1</ShippedQuantity><GlobalProductUnitOfMeasureCode>EA</GlobalProductUnitOfMeasureCode><HazardousMaterial>N</HazardousMaterial><MonetaryAmount/></ProductLineItem>"));
+
+        Assert.Equal("Archivo Generado", await Procesa("Procesa3b11", archivo));
+
+        Assert.Equal("150.5000,0.0000", Db.Scalar("FH_CALRANEX", "select group_concat(d.D3B11_SOIValuation order by d.D3B11_SOILineNumber) from b2b_3b11cab c join b2b_3b11det d on d.Id_B2B_3B11_Cab = c.Id_B2B_3B11_Cab where c.C3B11_Archivo = @a", ("@a", archivo)));
+    }
+
+    [Fact]
     public async Task ShipNoticeIsStoredWithItsSerials()
     {
         var envio = Orden();

@@ -37,6 +37,7 @@ namespace PelvaVia
             int x = 0;
             bool banCab = false;
             bool Isb3b11_finalizado = false;
+            bool bFalloDet = false;
             bool ban3b13 = false;
 
             string id_Arc_Origen_3b11Cab = "";
@@ -322,7 +323,7 @@ namespace PelvaVia
                             liQuantity = int.Parse(sLinea2.Split('|')[4]);
                             psESOI_UOM = sLinea2.Split('|')[5];
                             psESOI_HAZARDOUS = sLinea2.Split('|')[6];
-                            if (sLinea2.Split('|')[7].Trim().Length > 0) psESOI_VALUATION = sLinea2.Split('|')[7];
+                            psESOI_VALUATION = sLinea2.Split('|')[7].Trim().Length > 0 ? sLinea2.Split('|')[7] : "0";
                             if (sLinea2.Split('|').Length > 8)
                                 psESOI_CURRENCYCODE = sLinea2.Split('|')[8];
                             else
@@ -534,6 +535,7 @@ namespace PelvaVia
                                 if (!oPers.GuardaDet(loCnn, ltTrans))
                                 {
                                     Isb3b11_finalizado = false;
+                                    bFalloDet = true;
                                     linea_truncada = "NO se logro el insert del detalle de la 3b11cab";
                                 }
                                 else Isb3b11_finalizado = true;
@@ -557,7 +559,7 @@ namespace PelvaVia
                 stringReader.Close();
                 stringReader = null;
 
-                if (!Isb3b11_finalizado)
+                if (!Isb3b11_finalizado || bFalloDet)
                 {
                     ltTrans.Rollback();
                     loCnn.Close();
