@@ -500,13 +500,15 @@ public class CargasTests
     public async Task ManifestUploadPutsTheOrdersOfEachClientOnARoute()
     {
         var pedido = Random.Shared.Next(50000000, 99999999);
-        Db.Execute("FHL", "insert into ordendistribucion (Id_Incidencia, Id_Entidad, Odi_Referencia) values (@t, 2695, @t), (@t + 1, 2695, @t + 1)", ("@t", pedido));
-        object?[] Fila(string cliente, object pedido) => new object?[] { "Operador", "ABC-1", "M1", 1, cliente, "Toluca", "Z1", "L1", "R1", "", "", "", "", "", "", pedido };
+        Db.Execute("FHL", "insert into ordendistribucion (Id_Incidencia, Id_Entidad, Odi_Referencia) values (@t, 2695, @t), (@t + 1, 2695, @t + 1), (@t + 4, 2695, @t + 4)", ("@t", pedido));
+        object?[] Fila(string cliente, object pedido, string? destino = "Toluca") => new object?[] { "Operador", "ABC-1", "M1", 1, cliente, destino, "Z1", "L1", "R1", "", "", "", "", "", "", pedido };
         byte[] Archivo(params object?[][] filas) => Libro(filas.Prepend(new object?[] { "Operador" }).ToArray());
         var web = await Cuenta("FH_DYCLASS", 2695);
         await web.Get("FH_CargaManifiesto.aspx");
-        await web.PostFile("fuEntrada", "MA" + pedido + ".xls", Archivo(Fila("C" + pedido, pedido), Fila("C" + pedido, pedido + 1)), ("imgGuarda!", ""));
+        await web.PostFile("fuEntrada", "MA" + pedido + ".xls", Archivo(Fila("C" + pedido, pedido), Fila("C" + pedido, pedido + 1), Fila("E" + pedido, pedido + 4, null)), ("imgGuarda!", ""));
         Assert.Equal("Se genero el detalle", Celda(Bitacora("log_MA" + pedido + ".xls"), 3, 22));
+        // The next client leaves its destination blank: its manifest has none, not the one above it.
+        Assert.Equal("", Db.Scalar("FHL", "select ma_zonacliente from fh_manifiesto where ma_referencia = @c", ("@c", "E" + pedido)));
         Assert.Equal($"C{pedido} {pedido} 1|C{pedido} {pedido + 1} 2", Valores("FHL", "select m.ma_referencia, o.Odi_Referencia, d.consecutivo from fh_manifiestodetalle d " +
             "join fh_manifiesto m on m.id_manifiesto = d.id_Manifiesto join ordendistribucion o on o.Id_OrdenDistribucion = d.id_ordendistribucion " +
             "where o.Id_Incidencia in (@t, @t + 1) order by d.consecutivo", ("@t", pedido)));
@@ -708,12 +710,14 @@ public class CargasTests
             "insert into existenciaserielote (Almacen, Producto, Consecutivo, Lote, Existencia) select @a, producto, 1, 'L1', 10 from producto where ClaveProducto like @c;" +
             "insert into ubicacionpt (Almacen, Producto, Consecutivo, Localizacion, Cantidad) select @a, producto, 1, 'A-01', 10 from producto where ClaveProducto like @c",
             ("@a", almacen), ("@c", clave + "-%"));
-        object?[] Fila(string referencia, string producto, int cantidad) =>
-            new object?[] { null, null, clave, referencia, clave, null, "2024/01/20", null, producto, cantidad, "L1", "A-01" };
+        object?[] Fila(string referencia, string producto, int cantidad, object? fecha = null) =>
+            new object?[] { null, null, clave, referencia, clave, null, fecha ?? "2024/01/20", null, producto, cantidad, "L1", "A-01" };
         byte[] Archivo(params object?[][] filas) => Libro(filas.Prepend(new object?[] { null, null, "Almacen" }).ToArray());
-        var web = await Sube("m_FH_SalidaMasiva.aspx", "fuEntrada", clave + ".xls", Archivo(Fila(clave, p1, 3), Fila(clave, p2, 4)), ("imgGuarda!", ""));
+        // The delivery date typed as a date in Excel.
+        var web = await Sube("m_FH_SalidaMasiva.aspx", "fuEntrada", clave + ".xls", Archivo(Fila(clave, p1, 3, new DateTime(2024, 1, 20)), Fila(clave, p2, 4, new DateTime(2024, 1, 20))), ("imgGuarda!", ""));
         var log = Bitacora(web);
         Assert.Equal("Procesado|Procesado", Celda(log, 2, 1) + "|" + Celda(log, 3, 1));
+        Assert.Equal(12, Db.Scalar("FH_GESTION", "select Id_Procedimiento from fh_incidencia where Id_Incidencia = @t", ("@t", Celda(log, 2, 2))));
         Assert.Equal($"{p1} 3 3|{p2} 4 4", Valores(B, "select p.ClaveProducto, d.Osd_Cantidad, (select sum(a.Oda_Cantidad) from ordensalidadetalleapartado a " +
             "where a.ID_OrdenSalidaDetalle = d.ID_OrdenSalidaDetalle) from ordensalida o join ordensalidadetalle d on d.ID_OrdenSalida = o.ID_OrdenSalida " +
             "join producto p on p.producto = d.Producto where o.Osa_Referencia = @r and o.Id_Incidencia = @t order by 1", ("@r", clave), ("@t", Celda(log, 2, 2))));

@@ -176,6 +176,8 @@ namespace SylaLio
 
                             if (xls.GetCellValue(i, 3) != null)
                                 sMoviles = xls.GetCellValue(i, 3).ToString();
+                            else
+                                sMoviles = "";
 
                             if (xls.GetCellValue(i, 4) != null)
                             {
@@ -202,6 +204,8 @@ namespace SylaLio
                                 sCliente = "" ;
                             if (xls.GetCellValue(i, 6) != null)
                                 destino = xls.GetCellValue(i, 6).ToString();
+                            else
+                                destino = "";
 
                             if (xls.GetCellValue(i, 7) != null)
                                 sZona = xls.GetCellValue(i, 7).ToString();
@@ -504,7 +508,7 @@ namespace SylaLio
 
                             if (xls.GetCellValue(i, 7) != null)
                             {
-                                DateTime fecha = DateTime.Parse(xls.GetCellValue(i, 7).ToString());
+                                DateTime fecha = xls.GetCellValue(i, 7) is double ? DateTime.FromOADate((double)xls.GetCellValue(i, 7)) : DateTime.Parse(xls.GetCellValue(i, 7).ToString());
                                 sFechaEntrega = fecha.Year.ToString() + fecha.Month.ToString().PadLeft(2, '0') + fecha.Day.ToString().PadLeft(2, '0');
                             }
                             else
@@ -557,7 +561,7 @@ namespace SylaLio
                             {
                                 if (sCDocumento.Trim() != sReferencia.Trim())
                                 {
-                                    Sentencia = "declare @id_incidencia numeric;execute @id_incidencia=fh_gestion.dbo.Sp_IncidenciasGenera 'Genera',0,2712,12,'" + EscapaLiteralSql(sReferencia.Trim()) +"','Carga Salida Masiva',1,'"+sAlmacen+"';select @id_incidencia as incidencia";
+                                    Sentencia = "declare @id_incidencia numeric;execute @id_incidencia=fh_gestion.dbo.Sp_IncidenciasGenera 'Genera',0,12," + id_entidad + ",'" + EscapaLiteralSql(sReferencia.Trim()) +"','Carga Salida Masiva',1,'"+sAlmacen+"';select @id_incidencia as incidencia";
 
                                     DataSet oDataSetLoad = BuscaInfo(oDataTransaction, oDataConnection);
 
