@@ -51,7 +51,7 @@ public partial class FH_OrdenReubicacionCabEdit : System.Web.UI.Page
         oMensajes.Descripciones(Server.MapPath("mensajes.xml"), CBO_Mensajes);
 
         //Ocultar boton de guardar cuando la orden se encuentra procesa
-        if (Session["Status"].ToString().Trim() == "PROCESADA" || Session["Status"].ToString().Trim()=="PROCESADA" || ((Session["Status"].ToString().Trim() == "CANCELADA"|| Session["Status"].ToString().Trim()=="CANCELED") && lsAccion=="EDIT"))
+        if (Session["Status"].ToString().Trim() == "PROCESADA" || Session["Status"].ToString().Trim()=="PROCESSED" || ((Session["Status"].ToString().Trim() == "CANCELADA"|| Session["Status"].ToString().Trim()=="CANCELED") && lsAccion=="EDIT"))
         {
             imgGuarda.Visible = false;            
         }
