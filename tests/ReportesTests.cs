@@ -358,6 +358,10 @@ public class ReportesTests
         var web = new Web();
         await web.Login();
         await web.Get("principal.aspx?rpt=Consulta%20Kardex");
+        await web.Post(("cmbAlmacen", a.ToString()), ("Ed_Producto", clave), ("ImgbuscaProd!", ""));
+        // A mistyped code searched next leaves no product chosen.
+        await web.Post(("Ed_Producto", clave + "X"), ("ImgbuscaProd!", ""));
+        Assert.Contains("<option selected=\"selected\" value=\"88888\">", web.Page);
         await web.Post(("cmbProducto", p.ToString()), ("cmbAlmacen", a.ToString()), ("btnGeneraKardex", "Consulta Kardex"));
         Assert.Contains(Filas(web.Bytes), f => f.EndsWith($"|Entrada|{a}|{a}|{clave}|Equipo kardex|4|0"));
 

@@ -2790,8 +2790,8 @@ namespace SylaLio
         }
         protected void ImgbuscaProd_Click(object sender, ImageClickEventArgs e)
         {
-            cmbProducto.ClearSelection();
             BuscaProducto(Ed_Producto.Text);
+            cmbProducto.ClearSelection();
             string pdClave = Lb_Msg.Text;
             if (cmbProducto.Items.FindByValue(pdClave) != null)
             {
@@ -2814,6 +2814,7 @@ namespace SylaLio
             SqlCommand sqc;
             SqlDataReader rdr;
             ListItem oItem = null;
+            Lb_Msg.Text = "";
 
             if (cmbAlmacen.SelectedValue.ToString() == "-1" || cmbAlmacen.SelectedValue.ToString() == "0")
             {
