@@ -204,6 +204,9 @@ public class CatalogTests
         await web.Post(("imgNuevo!", ""));
         await web.Post(("txtDescripcion", nombre), ("imgGuarda!", ""));
         Assert.Equal("Registro guardado", web.Aviso);
+        // Saved again on the same page, the new type is changed, not added twice.
+        await web.Post(("imgGuarda!", ""));
+        Assert.Equal(1L, Db.Scalar(B, "select count(*) from tipocliente where Descripcion=@d", ("@d", nombre)));
 
         await web.Get("fh_CatTipoCliente.aspx");
         await web.Post(("txtNoCliente", nombre), ("imgBuscaOrden!", ""));

@@ -121,6 +121,8 @@ namespace SylaLio
         private void imgGuarda_Click(object sender, System.Web.UI.ImageClickEventArgs e)
         {
             int reg = 0;
+            // A new type saved before keeps its key in txtTipoCte, so saving again changes it.
+            if (txtTipoCte.Text.Trim().Length > 0) noTipoCliente = txtTipoCte.Text;
 
             if (Convert.ToInt32(noTipoCliente) > 0)
             {
@@ -176,6 +178,7 @@ namespace SylaLio
                 
 
                 reg = Convert.ToInt32(ds.Tables[0].Rows[0]["Maximo"]);
+                txtTipoCte.Text = reg.ToString();
                 strSQL = "insert into tipocliente (TipoCliente,Descripcion)";
                 strSQL += "values(" + reg.ToString() + ",@descripcion)";
                 reg = EjecutaSQL(new SqlParameter("@descripcion", txtDescripcion.Text));
