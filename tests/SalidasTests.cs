@@ -269,8 +269,11 @@ public class SalidasTests
         var web = new Web();
         await web.Login();
         await web.Get("BrataTo/FH_OrdenSalida.aspx");
-        await web.Post(("Ed_Orden", clave), ("cmbProcedimiento", "20"), ("cmbEstatus", "1"), ("Ed_FechaSolEnt", DateTime.Today.ToString("dd/MM/yyyy")),
-            ("imgGuardaCabecera!", ""));
+        foreach (var orden in new[] { clave, clave + "N" })
+            await web.Post(("Ed_Orden", orden), ("cmbProcedimiento", "20"), ("cmbEstatus", "1"), ("Ed_FechaSolEnt", DateTime.Today.ToString("dd/MM/yyyy")),
+                ("imgGuardaCabecera!", ""));
+        // The older order is found by its number and chosen among the orders found.
+        await web.Post(("Ed_BuscarOrden", clave), ("imgBuscaOrden!", ""));
         var fila = web.Page.Split("<tr").First(f => f.Contains(">" + clave + "<"));
         await web.Post(("__EVENTTARGET", Regex.Match(fila, @"__doPostBack\(&#39;([^&]*)&#39;").Groups[1].Value));
         await web.Post(("Ed_Producto", producto), ("Ed_Cantidad", "2"), ("cmbEstatusDetalle", "1"), ("imgGuardaDetalle!", ""));

@@ -60,7 +60,8 @@ namespace BrataTo
 			lsIdPersona = Session["Id_persona"].ToString();
 
 
-			CargaGCabecera(lsServidor,lsBase,"Sp_WebOrdenSalida 'ConsultaCab','',0,0,0,0,'',0,"+lsIdPersona);
+			// The orders shown are those of the search box, so a row chosen after a search is the one shown.
+			CargaGCabecera(lsServidor,lsBase,"Sp_WebOrdenSalida 'ConsultaCab','"+Ed_BuscarOrden.Text.Trim().Replace("'","''")+"',0,0,0,0,'',0,"+lsIdPersona);
 
 			if (!IsPostBack)
 			{
@@ -192,7 +193,8 @@ namespace BrataTo
 			cmbProcedimiento.ClearSelection();
 			cmbProcedimiento.Items.FindByValue(e.Item.Cells[1].Text).Selected=true;
 			cmbEstatus.ClearSelection();
-			cmbEstatus.Items.FindByValue(e.Item.Cells[2].Text).Selected=true;
+			// A posted order (status 3) has no entry in the list of statuses.
+			if (cmbEstatus.Items.FindByValue(e.Item.Cells[2].Text) != null) cmbEstatus.Items.FindByValue(e.Item.Cells[2].Text).Selected=true;
 			da_FechaEntrega.EditText="";
 			Ed_FechaSolEnt.Text="";
 			if (e.Item.Cells[6].Text != "&nbsp;")
@@ -317,7 +319,7 @@ namespace BrataTo
 			}
 			else
 			{
-				CargaGCabecera(lsServidor,lsBase,"Sp_WebOrdenSalida 'ConsultaCab',"+Ed_BuscarOrden.Text.Trim()+",0,0,0,0,'',0,"+lsIdPersona);
+				CargaGCabecera(lsServidor,lsBase,"Sp_WebOrdenSalida 'ConsultaCab','"+Ed_BuscarOrden.Text.Trim().Replace("'","''")+"',0,0,0,0,'',0,"+lsIdPersona);
 				Session.Add("DetPageIndex","0");
 				CargaGDetalle(lsServidor,lsBase,"Sp_WebOrdenSalida 'ConsultaDet','"+Ed_BuscarOrden.Text.Trim()+"',0,0,'',0,'',0,"+lsIdPersona);
 			}
@@ -365,6 +367,7 @@ namespace BrataTo
 				string lsFecha;
 				lsFecha=Ed_FechaSolEnt.Text;
 				SSQL(lsServidor,lsBase," Sp_WebOrdenSalida 'GuardaCab','"+Ed_Orden.Text.Replace("'","''")+"',"+cmbProcedimiento.SelectedValue.ToString()+" ,"+cmbEstatus.SelectedValue.ToString()+",0,0,'"+lsFecha.Replace("'","''")+"',0,"+lsIdPersona);
+				Ed_BuscarOrden.Text="";
 				CargaGCabecera(lsServidor,lsBase,"Sp_WebOrdenSalida 'ConsultaCab','',0,0,0,0,'',0,"+lsIdPersona);
 			}
 		}
@@ -378,6 +381,7 @@ namespace BrataTo
 		#region Boton Muestra todo
 		private void imgMuestraTodo_Click(object sender, System.Web.UI.ImageClickEventArgs e)
 		{
+			Ed_BuscarOrden.Text="";
 			CargaGCabecera(lsServidor,lsBase,"Sp_WebOrdenSalida 'ConsultaCab','',0,0,0,0,'',0,"+lsIdPersona);
 		}
 		#endregion
