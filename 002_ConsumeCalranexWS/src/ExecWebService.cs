@@ -49,8 +49,8 @@ public class ExecWebService
 		httpURLConnection.setRequestMethod("POST");
 		((URLConnection)httpURLConnection).setRequestProperty("Authorization", text3);
 		((URLConnection)httpURLConnection).setRequestProperty("SOAPAction", "urn:PegaRULES:SOAP:DRDServicePackage:Services#GetDisposition");
-		((URLConnection)httpURLConnection).setRequestProperty("defaultConnectTimeout", "35000");
-		((URLConnection)httpURLConnection).setRequestProperty("defaultReadTimeout", "35000");
+		((URLConnection)httpURLConnection).setConnectTimeout(35000);
+		((URLConnection)httpURLConnection).setReadTimeout(35000);
 		((URLConnection)httpURLConnection).setDoOutput(true);
 		((URLConnection)httpURLConnection).setDoInput(true);
 		((URLConnection)httpURLConnection).setRequestProperty("Content-Type", "text/xml; charset=UTF-8");

@@ -33,6 +33,10 @@ namespace java.net
 			else req.Headers[key] = value;
 		}
 
+		public virtual void setConnectTimeout(int ms) => req.Timeout = ms;
+
+		public virtual void setReadTimeout(int ms) { if (req is HttpWebRequest h) h.ReadWriteTimeout = ms; }
+
 		public virtual void setDoOutput(bool b) => doOutput = b;
 
 		public virtual void setDoInput(bool b) => doInput = b;
