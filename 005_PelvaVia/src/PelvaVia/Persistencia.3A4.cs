@@ -84,7 +84,8 @@ namespace PelvaVia
             {
                 linea_truncada = "Error al traducir el archivo xml";
                 EnviaMensaje(Archivo, linea_truncada,cnn,tran);
-                // The method returns here with the transaction still uncommitted.
+                tran.Rollback();
+                cnn.Close();
                 return false;
             }else {
                 int iCorrecto = 0;
@@ -408,6 +409,8 @@ namespace PelvaVia
                     objReader.Close();
                     //termina el proceso si no se inserto correctamente el detalle
                     if (bDetalleCorrecto == false){
+                        tran.Rollback();
+                        cnn.Close();
                         return false;
                     }
 
@@ -433,6 +436,7 @@ namespace PelvaVia
                     // Commit only happens after all inserts and, for cancellations, the procedure
                     // have completed.
                     tran.Commit();
+                    cnn.Close();
                     Ok = true;
 
                     return Ok;
@@ -447,6 +451,7 @@ namespace PelvaVia
                     MensajeError = mensajes;
                     string Proceso = "3A4 Lectura de Archivo";
                     EnviaMensaje(Archivo, mensajes,cnn,tran);
+                    cnn.Close();
                     return Ok;
                 }
             }

@@ -672,6 +672,7 @@ namespace PelvaVia
 
 
                 ltTrans.Commit();
+                loCnn.Close();
 
                 return ban;
                 #endregion
@@ -717,6 +718,7 @@ namespace PelvaVia
                     }
                 }
                 EnviaMensaje(Archivo, mensajes, loCnn, ltTrans);
+                loCnn.Close();
 
             }
 
