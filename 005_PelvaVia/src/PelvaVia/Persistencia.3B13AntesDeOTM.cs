@@ -336,7 +336,7 @@ namespace PelvaVia
                         if (!ColocaArchivoaEnviar(objTransformacion.FileNameResponse))
                         {
                             linea_truncada  = linea_truncada + "No se coloco el archivo: " + objTransformacion.FileNameResponse + " en el servidor para enviar"  ;
-                            EnviaMensaje(Archivo,strError,Oconecc,Trans);
+                            EnviaMensaje(Archivo,linea_truncada,Oconecc,Trans);
                         }
                         else
                         {
