@@ -148,6 +148,15 @@ public class B2BTests
     }
 
     [Fact]
+    public async Task ShipmentOrderNotificationOpensTheTicketOfItsOrder()
+    {
+        var orden = Orden();
+        await Ejemplo("SHON", Entrada("SHON", orden));
+
+        Assert.Equal(1L, Db.Scalar("FH_GESTION", "select count(*) from fh_incidencia where Inc_Identificador = @o", ("@o", orden)));
+    }
+
+    [Fact]
     public async Task MissingFileIsNotProcessed()
     {
         var archivo = "3B11_" + Orden() + ".xml";

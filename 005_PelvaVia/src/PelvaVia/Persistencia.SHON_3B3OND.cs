@@ -87,6 +87,7 @@ namespace PelvaVia
                 if (int.Parse(ds.Tables[0].Rows[0]["Error"].ToString()) == 0)
                 {
                     exito = true;
+                    YourRefNumber = ds.Tables[0].Rows[0]["YourRefNumber"].ToString();
                     linea_truncada = "Logro Procesar archivo SHON";
                 }
                 else
