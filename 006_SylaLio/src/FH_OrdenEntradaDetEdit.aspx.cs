@@ -634,7 +634,7 @@ namespace SylaLio
                         // "1234" gives "123" and "4". A reference shorter than four characters
                         // throws here, and the prefix must be numeric for ValorNumero.
                         lsSerieInt = lsReferencia.Trim().Substring(0,3);
-                        lsSerieInt1 = lsReferencia.Trim().Substring(0, 4).Substring(lsReferencia.Trim().Length - 1);
+                        lsSerieInt1 = lsReferencia.Trim().Substring(0, 4).Substring(3);
 
                         //Buscar Costos
                         sq = "select  esl.lote,costopromedio from ordensalida os ";
@@ -932,11 +932,11 @@ namespace SylaLio
 			// Loads one saved line by order, internal product id and consecutive number.
 			sSql		=	" select d.Id_Estatus,p.Producto,Oed_Cantidad,p.Claveproducto,isnull(p.PesoKilogramos,0),s.Almacen,Oed_Lote,Oed_Serie,pk.ClaveProducto KitClaveProducto,Localizacion," ;
 			sSql		+=	" Oed_FCaducidad,p.PesoKilogramos, " ;
-			// The customs columns are in the result only for this database; the block further down
-			// that reads them runs only for it.
-			if (Session["sBase"].ToString() == "FH_GALROLOR")
+			// The customs and fabrication columns are in the result only for these databases; the
+			// blocks further down that read them run only for them.
+			if (Session["sBase"].ToString() == "FH_GALROLOR" || Session["sBase"].ToString() == "FH_QUABEZA")
             {
-                sSql += " Oed_Tarima,Oed_SerieFabrica,oed_CantidadASN,Oed_SecuenciaFactura,Id_Pais,Oed_NOM,Oed_Costo,id_Unidad,oed_peso ,oed_pedimento,Oed_FechaPedimento,Oed_Aduana ";
+                sSql += " Oed_Tarima,Oed_SerieFabrica,oed_CantidadASN,Oed_SecuenciaFactura,Id_Pais,Oed_NOM,Oed_Costo,id_Unidad,oed_peso ,oed_pedimento,Oed_FechaPedimento,Oed_Aduana,Oed_FFabricacion ";
             }
             else
             {
@@ -976,11 +976,11 @@ namespace SylaLio
                     }
                     if (dtsOrden.Rows[0]["Oed_FCaducidad"].ToString().Trim() != "")
                     {
-                        dtFechaPedimento.Date = Convert.ToDateTime(dtsOrden.Rows[0]["Oed_FCaducidad"].ToString().Trim());
+                        da_FechaCaducidad.Date = Convert.ToDateTime(dtsOrden.Rows[0]["Oed_FCaducidad"].ToString().Trim());
                     }
                     if (dtsOrden.Rows[0]["Oed_FFabricacion"].ToString().Trim()!="")
                     {
-                        dtFechaPedimento.Date = Convert.ToDateTime(dtsOrden.Rows[0]["Oed_FFabricacion"].ToString().Trim());
+                        dtFechaFab.Date = Convert.ToDateTime(dtsOrden.Rows[0]["Oed_FFabricacion"].ToString().Trim());
                     }
                 }
                 if (Session["sBase"].ToString() == "FH_GALROLOR")
