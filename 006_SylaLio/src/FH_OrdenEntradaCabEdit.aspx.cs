@@ -882,7 +882,7 @@ namespace SylaLio
                         if (Session["Accion"].ToString() == "INSERT")
                         {
                             lsConn = "user id=" + System.Configuration.ConfigurationManager.AppSettings["UsuarioBaseDatos"] + ";data source=" + lsServidor + " ;persist security info=True;initial catalog=" + lsBase + ";password=" + System.Configuration.ConfigurationManager.AppSettings["ContrasenaBaseDatos"];
-                            lsCommand = "select max(id_ordenentrada)id_ordenentrada from " + lsBase + "..ordenentrada";
+                            lsCommand = "select max(id_ordenentrada)id_ordenentrada from " + lsBase + "..ordenentrada where id_persona=" + lsIdPersona;
                             DataTable dtTable;
 
                             dtTable = clsPersLorraVio.BuscaInfoTabla(lsServidor, lsBase, lsCommand);

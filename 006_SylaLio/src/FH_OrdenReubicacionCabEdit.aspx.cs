@@ -165,7 +165,7 @@ public partial class FH_OrdenReubicacionCabEdit : System.Web.UI.Page
                 Session["Accion"] = "EDIT";
 
                 ///Obtengo el ID generado
-                oPers.Sentencia = "Select top 1 * from ordenreubicacioncab order by 1 desc ";
+                oPers.Sentencia = "Select top 1 * from ordenreubicacioncab where id_persona=" + Session["id_Persona"].ToString() + " order by 1 desc ";
                 ds = oPers.BuscaInfo();
 
 
