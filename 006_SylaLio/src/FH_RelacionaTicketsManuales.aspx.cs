@@ -12,6 +12,10 @@ namespace SylaLio
 {
     public partial class FH_RelacionaTicketsManuales : System.Web.UI.Page
     {
+        // cls_SolictudesManuales_3B11 keeps its values in static fields, shared by every request:
+        // each use of them, from setting them to the last call that reads them, holds this lock.
+        private static readonly object oBloqueo = new object();
+
         protected void Page_Load(object sender, EventArgs e)
         {
             // Every handler reads sServidor and sBase from session, so a session without them is
@@ -58,20 +62,23 @@ namespace SylaLio
         /// </summary>
         private void EnlazaGrid(int Tipo)
         {
-            // The server, database and RMA are set on the shared class before every call, since its
-            // values are static.
-            PelvaVia.cls_SolictudesManuales_3B11.Servidor = Session["sServidor"].ToString();
-            PelvaVia.cls_SolictudesManuales_3B11.BasedeDatos = Session["sBase"].ToString();
-            PelvaVia.cls_SolictudesManuales_3B11.RMA = "";
-            if (Tipo == 1)
+            lock (oBloqueo)
             {
-                grdRMAs.DataSource = PelvaVia.cls_SolictudesManuales_3B11.ObtieneRMA_NOSTOCK_SinRelacionar(DateTime.Parse("01/01/1900"), DateTime.Parse("01/01/1900"), Tipo,0,0);
-                grdRMAs.DataBind();
-            }
-            if (Tipo == 2)
-            {
-                grdTicketsManuales.DataSource = PelvaVia.cls_SolictudesManuales_3B11.ObtieneRMA_NOSTOCK_SinRelacionar(DateTime.Parse("01/01/1900"), DateTime.Parse("01/01/1900"), Tipo, 0, 0);
-                grdTicketsManuales.DataBind();
+                // The server, database and RMA are set on the shared class before every call, since its
+                // values are static.
+                PelvaVia.cls_SolictudesManuales_3B11.Servidor = Session["sServidor"].ToString();
+                PelvaVia.cls_SolictudesManuales_3B11.BasedeDatos = Session["sBase"].ToString();
+                PelvaVia.cls_SolictudesManuales_3B11.RMA = "";
+                if (Tipo == 1)
+                {
+                    grdRMAs.DataSource = PelvaVia.cls_SolictudesManuales_3B11.ObtieneRMA_NOSTOCK_SinRelacionar(DateTime.Parse("01/01/1900"), DateTime.Parse("01/01/1900"), Tipo,0,0);
+                    grdRMAs.DataBind();
+                }
+                if (Tipo == 2)
+                {
+                    grdTicketsManuales.DataSource = PelvaVia.cls_SolictudesManuales_3B11.ObtieneRMA_NOSTOCK_SinRelacionar(DateTime.Parse("01/01/1900"), DateTime.Parse("01/01/1900"), Tipo, 0, 0);
+                    grdTicketsManuales.DataBind();
+                }
             }
         }
 
@@ -124,20 +131,23 @@ namespace SylaLio
             // DateTime.Parse throws on text it cannot read, and it uses the server culture.
             String FI = "01/01/1900", FF = "01/01/1900";
 
-            PelvaVia.cls_SolictudesManuales_3B11.Servidor = Session["sServidor"].ToString();
-            PelvaVia.cls_SolictudesManuales_3B11.BasedeDatos = Session["sBase"].ToString();
-            PelvaVia.cls_SolictudesManuales_3B11.RMA = txtRMABusqueda.Text;
+            lock (oBloqueo)
+            {
+                PelvaVia.cls_SolictudesManuales_3B11.Servidor = Session["sServidor"].ToString();
+                PelvaVia.cls_SolictudesManuales_3B11.BasedeDatos = Session["sBase"].ToString();
+                PelvaVia.cls_SolictudesManuales_3B11.RMA = txtRMABusqueda.Text;
 
-            if (txtFechaIncial.Text.Trim().Length > 0) FI = txtFechaIncial.Text;
-            if (txtFechaFinal.Text.Trim().Length > 0) FF = txtFechaFinal.Text;
+                if (txtFechaIncial.Text.Trim().Length > 0) FI = txtFechaIncial.Text;
+                if (txtFechaFinal.Text.Trim().Length > 0) FF = txtFechaFinal.Text;
 
-            // Status and reason come from the drop-downs, where 0 is the "Seleccione..." row. Both
-            // grids get the same filters: type 2 is tickets, type 1 is RMAs.
-            grdTicketsManuales.DataSource = PelvaVia.cls_SolictudesManuales_3B11.ObtieneRMA_NOSTOCK_SinRelacionar(DateTime.Parse(FI), DateTime.Parse(FF), 2, Int32.Parse(ddlEstatusRelacion.SelectedValue), Int32.Parse(ddlMotivoRegistroManual.SelectedValue));
-            grdTicketsManuales.DataBind();
+                // Status and reason come from the drop-downs, where 0 is the "Seleccione..." row. Both
+                // grids get the same filters: type 2 is tickets, type 1 is RMAs.
+                grdTicketsManuales.DataSource = PelvaVia.cls_SolictudesManuales_3B11.ObtieneRMA_NOSTOCK_SinRelacionar(DateTime.Parse(FI), DateTime.Parse(FF), 2, Int32.Parse(ddlEstatusRelacion.SelectedValue), Int32.Parse(ddlMotivoRegistroManual.SelectedValue));
+                grdTicketsManuales.DataBind();
 
-            grdRMAs.DataSource = PelvaVia.cls_SolictudesManuales_3B11.ObtieneRMA_NOSTOCK_SinRelacionar(DateTime.Parse(FI), DateTime.Parse(FF), 1, Int32.Parse(ddlEstatusRelacion.SelectedValue), Int32.Parse(ddlMotivoRegistroManual.SelectedValue));
-            grdRMAs.DataBind();
+                grdRMAs.DataSource = PelvaVia.cls_SolictudesManuales_3B11.ObtieneRMA_NOSTOCK_SinRelacionar(DateTime.Parse(FI), DateTime.Parse(FF), 1, Int32.Parse(ddlEstatusRelacion.SelectedValue), Int32.Parse(ddlMotivoRegistroManual.SelectedValue));
+                grdRMAs.DataBind();
+            }
         }
 
         /// <summary>
@@ -166,6 +176,7 @@ namespace SylaLio
             }
             else
             {
+                lock (oBloqueo)
                 try
                 {
                     // Column 3 of the ticket grid is the key passed to noProcedeRelacion. Any
@@ -228,6 +239,7 @@ namespace SylaLio
                         // DPD event all share this connection and transaction, so they commit or
                         // roll back together.
                         SqlTransaction Tran = Coneccion.BeginTransaction();
+                        lock (oBloqueo)
                         try
                         {
                             if (txtRMA.Text.Trim().Length > 0)
@@ -398,6 +410,7 @@ namespace SylaLio
             }
             else
             {
+                lock (oBloqueo)
                 try
                 {
                     RMA = grdRMAs.SelectedItem.Cells[1].Text;
