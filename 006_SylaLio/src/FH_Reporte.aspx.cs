@@ -675,7 +675,7 @@ namespace SylaLio
             {
                 // The later checks override this, so the rules apply in order: FH_ names go to
                 // FH_GESTION, and names containing Orden, Tipo or Unidad go to FHL last.
-                if (CrTable.Name.IndexOf("cliente") < 0 || CrTable.Name.IndexOf("Entrega") < 0)
+                if (CrTable.Name.IndexOf("cliente") < 0 && CrTable.Name.IndexOf("Entrega") < 0)
                 {
                     myConnectionInfo.DatabaseName = Session["sBase"].ToString();
                 }
