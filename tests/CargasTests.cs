@@ -370,6 +370,11 @@ public class CargasTests
         await web.PostFile("fuPedidos", "DO" + dO + ".txt", System.Text.Encoding.UTF8.GetBytes(texto), ("imgGuardar!", ""));
         Assert.Equal("Archivo procesado", web.Aviso);
         Assert.Equal("10 IP-1 2.0000 150000.7500 2024-01-15|20 IP-2 2.0000 150000.7500 2024-01-15", Valores(b, "select ido_Item, ido_Material, ido_Cantidad, ido_Importe, date_format(ido_Fecha, '%Y-%m-%d') from importaciondo where ido_DO = @d order by 1", ("@d", dO)));
+        // A line whose amount is not a number refuses the file: it is rolled back and the page answers.
+        await web.Get("FH_CargaPedidos.aspx");
+        await web.PostFile("fuPedidos", "DO" + dO + "b.txt", System.Text.Encoding.UTF8.GetBytes(texto.Replace("150000.75", "x")), ("imgGuardar!", ""));
+        Assert.DoesNotContain("Exception", web.Page);
+        Assert.Equal(2L, Convert.ToInt64(Db.Scalar(b, "select count(*) from importaciondo where ido_DO = @d", ("@d", dO))));
 
         var encabezado = new object?[] { null, "Delivery Order", "Delivery Date", "Delivery Item", "Product", "Product Name", "Serial Number", "FUP",
             "Sales Order", "Sales Type", "Wholesaler", "Bussiness Partner", "End User", "Executive", "Customer PO", "SO Amount" };

@@ -138,23 +138,23 @@ namespace SylaLio
                 arrData = sLine.Split('|');
 
 
-                if (sLine.Trim().Substring(1, 30) == "------------------------------")
-                    break;
-
-                if (arrData[11].Trim().Length == 0)
-                    AuxCampo = "null";
-                else
-                {
-                    arrFecha = arrData[11].Split('/');
-                    AuxCampo = "'" + EscapaSql(arrFecha[1]) + "/" + EscapaSql(arrFecha[0]) + "/" + EscapaSql(arrFecha[2]) + "'";
-                }
-
-                Sentencia = Cuenta.Trim() + "..FHLsp_ImportacionDoCab '" + EscapaSql(arrData[1]) + "','" + EscapaSql(arrData[2]) + "'," + decimal.Parse(arrData[3]) + ",'" + EscapaSql(arrData[4]) + "','" + EscapaSql(arrData[5]) + "','" + EscapaSql(arrData[6]) + "','" + EscapaSql(arrData[7]) + "'," + decimal.Parse(arrData[8]) + ",'" + EscapaSql(arrData[9]) + "','" + EscapaSql(arrData[10]) + "'," + AuxCampo + ",'" + EscapaSql(arrData[12]) + "','" + EscapaSql(arrData[13]) + "','" + EscapaSql(arrData[14]) + "','" + EscapaSql(arrData[15]) + "','" + EscapaSql(arrData[16]) + "','" + EscapaSql(arrData[17]) + "','" + EscapaSql(arrData[18]) + "','" + EscapaSql(arrData[19]) +
-
-                "','" + EscapaSql(fuCarga.FileName) + "'";
-
                 try
                 {
+                    if (sLine.Trim().Length > 30 && sLine.Trim().Substring(1, 30) == "------------------------------")
+                        break;
+
+                    if (arrData[11].Trim().Length == 0)
+                        AuxCampo = "null";
+                    else
+                    {
+                        arrFecha = arrData[11].Split('/');
+                        AuxCampo = "'" + EscapaSql(arrFecha[1]) + "/" + EscapaSql(arrFecha[0]) + "/" + EscapaSql(arrFecha[2]) + "'";
+                    }
+
+                    Sentencia = Cuenta.Trim() + "..FHLsp_ImportacionDoCab '" + EscapaSql(arrData[1]) + "','" + EscapaSql(arrData[2]) + "'," + decimal.Parse(arrData[3]) + ",'" + EscapaSql(arrData[4]) + "','" + EscapaSql(arrData[5]) + "','" + EscapaSql(arrData[6]) + "','" + EscapaSql(arrData[7]) + "'," + decimal.Parse(arrData[8]) + ",'" + EscapaSql(arrData[9]) + "','" + EscapaSql(arrData[10]) + "'," + AuxCampo + ",'" + EscapaSql(arrData[12]) + "','" + EscapaSql(arrData[13]) + "','" + EscapaSql(arrData[14]) + "','" + EscapaSql(arrData[15]) + "','" + EscapaSql(arrData[16]) + "','" + EscapaSql(arrData[17]) + "','" + EscapaSql(arrData[18]) + "','" + EscapaSql(arrData[19]) +
+
+                    "','" + EscapaSql(fuCarga.FileName) + "'";
+
                     BuscaInfo(trans, cnx_SQLServer);
                 }
                 catch (Exception Ex)
@@ -686,7 +686,7 @@ namespace SylaLio
 
 
                     this.Sentencia = Sentencia;
-                    iSQL = Ejecuta();
+                    iSQL = Ejecuta(cnx_SQLServer, trans);
 
                     for (int intRow = 2; intRow <= xls.RowCount; intRow++)
                     {
@@ -743,6 +743,11 @@ namespace SylaLio
                     return false;
                 }
 
+            }
+            else
+            {
+                trans.Rollback();
+                cnx_SQLServer.Close();
             }
             return true;
         }
