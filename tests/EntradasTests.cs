@@ -127,6 +127,28 @@ public class EntradasTests
     }
 
     [Fact]
+    public async Task LinesCapturedRightAfterANewHeaderGoToItsOrder()
+    {
+        const string b = "FH_GALROLOR";
+        var clave = Web.Unico("OP");
+        var (almacen, cliente, p1, _) = Catalogo(b, clave);
+        var web = new Web();
+        await web.Login();
+        var inc = await Cabecera(web, b, almacen, cliente, clave);
+        await web.Post(("imgPartidas!", ""));
+        await web.Get("FH_OrdenEntradaDetEdit.aspx");
+        await web.Post(("Ed_Producto", p1), ("Ed_Cantidad", "2"), ("cmbLocalizacion", "A-01"), ("imgGuarda!", ""));
+        Assert.Equal("Datos Guardados", web.Aviso);
+
+        // A line opened from the lines list and then the order's capture opened anew: the next line is added, not written over it.
+        await web.Get("FH_OrdenEntradaDet.aspx");
+        await web.Post(("__EVENTTARGET", Regex.Match(web.Page, @"__doPostBack\(&#39;([^&]*)&#39;,&#39;&#39;\)"">Editar").Groups[1].Value));
+        await Partida(web, clave, p1, "5");
+        var lineas = Db.Table(b, "select d.Oed_Cantidad from ordenentradadetalle d join ordenentrada o on o.id_ordenentrada=d.id_ordenentrada where o.id_incidencia=@i order by d.Oed_Consecutivo", ("@i", inc));
+        Assert.Equal(new[] { 2m, 5m }, lineas.Rows.Cast<System.Data.DataRow>().Select(r => Convert.ToDecimal(r[0])));
+    }
+
+    [Fact]
     public async Task LineWithoutQuantityIsRefused()
     {
         const string b = "FH_GALROLOR";

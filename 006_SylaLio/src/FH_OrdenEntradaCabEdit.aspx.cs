@@ -899,6 +899,12 @@ namespace SylaLio
                                 Ed_Incidencia.Text = dtTable.Rows[0]["id_incidencia"].ToString().Trim();
                                 Ed_Orden.Text = dtTable.Rows[0]["oen_orden"].ToString().Trim();
                             }
+                            // The new order is the one that a second save and its lines work on, as for an order chosen in the list.
+                            Session["Id_OrdenEntrada"] = lsOrdenEntrada;
+                            Session["Id_Incidencia"] = Ed_Incidencia.Text;
+                            Session["EstatusEntrada"] = Session["StatusAsn"] = Session["lang"].ToString() == "es-MX" ? "PENDIENTE" : "PENDING";
+                            Session["AlmacenSCab"] = cmbAlmacen.SelectedValue;
+                            Session["Oen_referencia"] = Ed_Referencia.Text.Trim();
 
                             oPers.ShowMessage(oMensajes.Aviso("Err_Ok",CBO_Mensajes), this);
                             Session["Accion"] = "EDIT";

@@ -139,7 +139,7 @@ namespace SylaLio
 		}
 		private void imgNuevo_Click(object sender, System.Web.UI.ImageClickEventArgs e)
 		{
-			if(Session["StatusAsn"].ToString().Trim()== "PENDIENTE")
+			if(Session["StatusAsn"].ToString().Trim()== "PENDIENTE" || Session["StatusAsn"].ToString().Trim()=="PENDING")
 			{	
 				Session.Add("Accion","NUEVO");
 				Session.Add("Consecutivo","0");

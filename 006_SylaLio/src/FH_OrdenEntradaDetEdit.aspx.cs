@@ -122,7 +122,7 @@ namespace SylaLio
                 // On the first GET the flag is reset to "1", so a "do" query value on a fresh load
                 // does not post the receipt. Session.Add overwrites an existing key.
                 Session.Add("AfectoInventarioEntrada", "1");
-                if (Session["Consecutivo"] == null) {
+                if (Session["Consecutivo"] == null || Session["Accion"].ToString() != "EDIT") {
                     Session.Add("Consecutivo", "0");
                 }
             }
@@ -1196,7 +1196,7 @@ namespace SylaLio
 		{
 			// New lines are allowed only while the ASN is pending. Reloading frame 0 with Accion
 			// "NUEVO" opens the form empty.
-			if (Session["StatusAsn"].ToString().Trim() == "PENDIENTE")
+			if (Session["StatusAsn"].ToString().Trim() == "PENDIENTE" || Session["StatusAsn"].ToString().Trim() == "PENDING")
 			{
 				Session.Add("Accion", "NUEVO");
 				Session.Add("Consecutivo", "0");
