@@ -318,6 +318,27 @@ public class IncidenciasTests
     }
 
     [Fact]
+    public async Task AManualTicketMarkedNotToProceedIsMarkedInTheAccountOfItsUser()
+    {
+        var rma = "RMA" + Random.Shared.Next(1_000_000, 9_999_999);
+        int ticket = Random.Shared.Next(10_000_000, 200_000_000);
+        Db.Execute("FH_GESTION", "insert into fh_incidencia (Id_Incidencia, Id_Entidad, Id_Estatus, Id_Procedimiento, Almacen, Inc_Identificador, Inc_Fecha_Alta) values (@t, 173, 1, 14, 1, @o, now())", ("@t", ticket), ("@o", rma));
+        Db.Execute("FH_CALRANEX", "insert into TicketManual (Id_Incidencia, Id_MotivoRegistroManual) values (@t, 1)", ("@t", ticket));
+        var web = new Web();
+        await web.Login("calranex", "calranex");
+        await web.Get("FH_RelacionaTicketsManuales.aspx");
+        await web.Post(("txtRMABusqueda", rma), ("imgBuscar!", ""));
+        await web.Post((Regex.Match(web.Page, "name=\"(grdTicketsManuales\\$[^\"]*\\$btnSel)\"").Groups[1].Value, "Sel."));
+        // Meanwhile a user of another account opens the page.
+        var admin = new Web();
+        await admin.Login();
+        await admin.Get("FH_RelacionaTicketsManuales.aspx");
+
+        await web.Post(("imgNoProcedeRelacion!", ""));
+        Assert.Equal(2, Convert.ToInt32(Db.Scalar("FH_CALRANEX", "select ID_EstatusRelacionTicketManual from TicketManual where Id_Incidencia = @t", ("@t", ticket))));
+    }
+
+    [Fact]
     public async Task AdminRelatesAManualTicketToItsAccountsRmaAndTheRelatedFilterListsIt()
     {
         var rma = await Relaciona(1, "FH_GALROLOR", "admin");

@@ -122,6 +122,8 @@ namespace SylaLio
         }
         protected void imgBuscar_Click(object sender, ImageClickEventArgs e)
         {
+            // A search can find fewer pages than the page shown: both lists start again at their first page.
+            grdTicketsManuales.CurrentPageIndex = grdRMAs.CurrentPageIndex = 0;
             aplicaFiltro();
         }
 
@@ -182,6 +184,8 @@ namespace SylaLio
                     // Column 3 of the ticket grid is the key passed to noProcedeRelacion. Any
                     // error is swallowed and the grids are left as they were.
                     String IdIncidencia = grdTicketsManuales.SelectedItem.Cells[3].Text;
+                    PelvaVia.cls_SolictudesManuales_3B11.Servidor = Session["sServidor"].ToString();
+                    PelvaVia.cls_SolictudesManuales_3B11.BasedeDatos = Session["sBase"].ToString();
                     PelvaVia.cls_SolictudesManuales_3B11.noProcedeRelacion(IdIncidencia,"2");
                     aplicaFiltro();
                 }
