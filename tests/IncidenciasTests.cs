@@ -290,7 +290,7 @@ public class IncidenciasTests
     }
 
     /// <summary>Links a ticket opened by hand (in the status given) to its RMA that came without stock, in the account of the user given; returns the RMA.</summary>
-    static async Task<string> Relaciona(int estatus, string b = "FH_CALRANEX", string usuario = "calranex")
+    static async Task<string> Relaciona(int estatus, string b = "FH_CALRANEX", string usuario = "calranex", int otm = 0)
     {
         var rma = "RMA" + Random.Shared.Next(1_000_000, 9_999_999);
         int ticket = Random.Shared.Next(10_000_000, 200_000_000);
@@ -298,10 +298,10 @@ public class IncidenciasTests
             "insert into fh_incidenciadetalle (ID_IncidenciaDetalle, ID_Incidencia, ID_Proceso, Ide_Secuencia, Ide_FechaInicio, Ide_FechaTermino) values (@t*10+4, @t, 8, 6, now(), if(@e = 3, now(), null))",
             ("@t", ticket), ("@o", rma), ("@e", estatus));
         Db.Execute(b, "insert into TicketManual (Id_Incidencia, Id_MotivoRegistroManual) values (@t, 1);" +
-            "insert into b2b_3b11cab (Id_B2B_3B11_Cab, almacen, C3B11_SOHOrderNumber, C3B11_SOHOrderDate, C3B11_SOHScac, C3B11_SOHTpAccount, C3B11_SOHTpLocation, C3B11_F_RPartnerId, C3B11_T_RPartnerId) " +
-            "values (@t, 1, @o, now(), 'FHLX', 'ACC01', 'MX1-01', 'CALRANEX', 'FHL');" +
+            "insert into b2b_3b11cab (Id_B2B_3B11_Cab, almacen, C3B11_SOHOrderNumber, C3B11_SOHOrderDate, C3B11_SOHScac, C3B11_SOHTpAccount, C3B11_SOHTpLocation, C3B11_F_RPartnerId, C3B11_T_RPartnerId, C3B11_Es_OTM) " +
+            "values (@t, 1, @o, now(), 'FHLX', 'ACC01', 'MX1-01', 'CALRANEX', 'FHL', @otm);" +
             // The line of the order, which the 3B13 of a served ticket reads.
-            (estatus != 3 ? "" : "insert into b2b_3b11det (Id_B2B_3B11_Det, Id_B2B_3B11_Cab, D3B11_SOILineNumber, D3B11_SOIProduct, D3B11_SOIQuantity, D3B11_SOIUom) values (@t, @t, 1, 'PRD-1', 1, 'EA')"), ("@t", ticket), ("@o", rma));
+            (estatus != 3 ? "" : "insert into b2b_3b11det (Id_B2B_3B11_Det, Id_B2B_3B11_Cab, D3B11_SOILineNumber, D3B11_SOIProduct, D3B11_SOIQuantity, D3B11_SOIUom) values (@t, @t, 1, 'PRD-1', 1, 'EA')"), ("@t", ticket), ("@o", rma), ("@otm", otm));
         var web = new Web();
         await web.Login(usuario, usuario);
         await web.Get("FH_RelacionaTicketsManuales.aspx");
@@ -381,5 +381,9 @@ public class IncidenciasTests
         var rma = await Relaciona(3);
         Assert.NotNull(Archivo3b3(rma, "DPD"));
         Assert.Contains(Directory.GetFiles(Salida, "FHL_3B13_*.txt"), f => File.ReadAllText(f).Contains(rma));
+
+        // The shipping confirmation of an OTM order is written as OTM's XML.
+        rma = await Relaciona(3, otm: 1);
+        Assert.Contains(Directory.GetFiles(Salida, "FHL_3B13_*.xml").Select(File.ReadAllText), x => x.Contains(rma) && x.Contains("<transportedBy>"));
     }
 }

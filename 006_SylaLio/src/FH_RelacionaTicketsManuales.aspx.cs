@@ -275,6 +275,7 @@ namespace SylaLio
                                         // Entity is fixed to "173" just before the 3b13 call; keep
                                         // this assignment ahead of it.
                                         Per.Entidad = "173";
+                                        Per.BaseDatos = Session["sBase"].ToString().Trim();
                                         if (!Per.Genera3b13(PelvaVia.cls_SolictudesManuales_3B11.id_Incidencia,Coneccion,Tran))
                                         {
                                             throw new System.InvalidProgramException("No se genero respuesta 3b13");
